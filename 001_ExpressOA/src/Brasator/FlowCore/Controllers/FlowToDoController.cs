@@ -1,0 +1,28 @@
+using Microsoft.AspNetCore.Mvc;
+using Brasator.FlowCore.Developer;
+using System.Security.Cryptography;
+using Microsoft.AspNetCore.RateLimiting;
+using System.Threading.RateLimiting;
+
+namespace Brasator.FlowCore.Controllers
+{
+    /// <summary>
+    /// Shares the "webAPI" limiter policy with the other v2 endpoints; rejected requests never
+    /// reach the action.
+    /// </summary>
+    [EnableRateLimiting("webAPI")]
+    [ApiController]
+    [Route("webapi/v2/flow/todo")]
+
+    public class FlowToDoController : ControllerBase
+    {
+        /// <summary>
+        /// userId and culture bind from the query string, and either may arrive null when omitted.
+        /// </summary>
+        [HttpGet]
+        public FlowToDoResult Get(string userId, string culture)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Localization;
+using ExpressOA.Code;
+using System.Text.Json;
+using Microsoft.AspNetCore.Authorization;
+
+namespace ExpressOA.Pages.init.departments
+{
+    /// <summary>
+    /// Sign-in is required to view a colleague's contact details.
+    /// </summary>
+    [Authorize]
+    public class userModel : PageModel
+    {
+        private readonly IStringLocalizer<userModel> _stringLocalizer;
+       /// <summary>
+       /// user_id arrives as a string on the query string, so non-numeric input still binds.
+       /// </summary>
+       [BindProperty(Name="user_id",SupportsGet=true)]
+        public string strUserId{get;set;}
+    	private string userId;
+	public string strUserName;
+	public string strDeptName;
+	public string strSex;
+	public string strPhotoAvatar;
+	public string strTelDept;
+	public string strMobile;
+	public string strEmail;
+	public string strLinkedIn;
+	public string strWhatsApp;
+	public string strMessenger;
+	public string strTeams;
+	public string strWeChat;
+	public string strRemark;
+	/// <summary>
+	/// Set when the page has a notice for the view to show instead of the profile.
+	/// </summary>
+	public string strMessage;
+
+		public userModel(IStringLocalizer<userModel> stringLocalizer)
+    		{
+        		_stringLocalizer = stringLocalizer;
+        	}
+        public void OnGet()
+        {
+        }
+    }
+}

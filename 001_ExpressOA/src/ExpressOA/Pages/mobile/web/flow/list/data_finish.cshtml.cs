@@ -1,0 +1,43 @@
+#pragma warning disable CA1806
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.AspNetCore.Mvc.Localization;
+using Microsoft.Extensions.Localization;
+using Microsoft.AspNetCore.Authorization;
+using ExpressOA.Common;
+using ExpressOA.Module;
+using ExpressOA.Module.Engine;
+
+namespace ExpressOA.Pages.mobile.web.flow.list;
+
+/// <summary>
+/// Requests must come from a signed-in user. Finishes the run named by "run_id".
+/// </summary>
+[Authorize]
+public class data_finishModel : PageModel
+{
+    private readonly IStringLocalizer<data_finishModel> _stringLocalizer;
+    public data_finishModel(IStringLocalizer<data_finishModel> stringLocalizer)
+    {
+        _stringLocalizer = stringLocalizer;
+    }
+
+    /// <summary>
+    /// This is bound from "run_id", not "id". If it is absent, it is 0.
+    /// </summary>
+    [BindProperty(Name = "run_id", SupportsGet = true)]
+    public long longRunId { get; set; }
+
+    long longUserId;
+    string strUserName;
+    public string strMenu;
+
+    /// <summary>
+    /// The result text shown after the finish attempt.
+    /// </summary>
+    public string strMessage { get; set; }
+
+    public void OnGet()
+    {
+    }
+}

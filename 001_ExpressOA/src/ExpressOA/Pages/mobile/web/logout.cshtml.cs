@@ -1,0 +1,31 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Authentication.Cookies;
+
+namespace ExpressOA.Pages.mobile.web
+{
+    [Authorize]
+    public class logoutModel : PageModel
+    {
+        public void OnGet()
+        {
+            Response.Cookies.Delete("token");
+            Response.Cookies.Delete("usercodecache");
+            Response.Cookies.Delete("userpasscache");
+
+            CookieOptions option = new CookieOptions();
+
+            if (Request.Cookies["remember"] != null)
+            {
+                option.Expires = DateTime.Now.AddDays(-1);
+                Response.Cookies.Append("remember", "", option);
+            }
+
+            this.HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
+
+            Response.Redirect("/mobile/web/login");
+        }
+    }
+}

@@ -1,0 +1,211 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Data.SqlClient;
+using Microsoft.Extensions.Localization;
+using System.Data;
+using System.Text;
+using ExpressOA.Base;
+
+namespace ExpressOA.Pages.mobile.web.office.email
+{
+    [Authorize]
+    [ValidateAntiForgeryToken]
+    public class newModel : PageModel
+    {
+        #region " Construction Function "
+
+        private readonly IStringLocalizer<newModel> _stringLocalizer;
+        public newModel(IStringLocalizer<newModel> stringLocalizer)
+        {
+            _stringLocalizer = stringLocalizer;
+        }
+
+        #endregion
+
+        #region " Object Variable "
+        private string strSql;
+        private string strWhere;
+        private string strToName;
+        private string strFileIds;
+        #endregion
+
+        #region " Page Variable "
+
+        [BindProperty]
+        public string ToId { get; set; }
+        [BindProperty]
+        public string strSubject { get; set; }
+        [BindProperty]
+        public string strEmailContent { get; set; }
+        [BindProperty]
+        public string strTempGuid { get; set; }
+
+        #endregion
+
+        #region " Class Variable "
+        public long intMaxFileSize;
+        public string strAttachMaxSize;
+        public bool isPost;
+        public string strMenu;
+        public string strMessage;
+        public string strStorageError;
+        #endregion
+
+        private StringBuilder sbDept;
+        public string strDeptText;
+
+        #region " Page GET/POST 请求处理程序 "
+        public void OnGet()
+        {
+            intMaxFileSize = ExpressOA.Base.Common.MaxRequestBodySize;
+            double intPackFileSize = (255000 - 500 - ExpressOA.Base.Common.MaxRequestBodySize / 1000000) / 1.36;
+            strAttachMaxSize = ExpressOA.Base.Common.ConvertStrToInt(intPackFileSize.ToString("0"), 0).ToString();
+            isPost = (Request.Method == "POST");
+            isPost = false;
+            if (!isPost)
+            {
+                Common.initFile(Common.getUserId(HttpContext));
+            }
+
+            string strDBConn = ExpressOA.Base.Common.InitConnectString();
+
+            string strSQL;
+
+            strSQL = " select dept_id, dept_name from asset_dept where parent_id = 0";
+
+            SqlConnection conn = new SqlConnection(strDBConn);
+
+            try
+            {
+                conn.Open();
+
+                SqlCommand cmd = new SqlCommand(strSQL, conn);
+
+                SqlDataReader dr = cmd.ExecuteReader();
+
+                while (dr.Read())
+                {
+                }
+
+                dr.Close();
+
+                conn.Close();
+            }
+            catch (Exception ex)
+            {
+                conn.Close();
+                conn.Dispose();
+                throw ex;
+            }
+        }
+
+        public void OnPost()
+        {
+         
+        }
+
+        #endregion
+
+        #region " Object Method "
+        private void ChildDepartment(ref StringBuilder sbDept,int deptId)
+        {
+            string strDBConn = ExpressOA.Base.Common.InitConnectString();
+
+            string strSQL;
+
+            strSQL = " select dept_id, dept_name from asset_dept where parent_id = @parent_id";
+
+            SqlConnection conn = new SqlConnection(strDBConn);
+
+            try
+            {
+                conn.Open();
+
+                SqlCommand cmd = new SqlCommand(strSQL, conn)
+                {
+                    Parameters = {
+                    new SqlParameter("@parent_id", SqlDbType.BigInt)
+                    {
+                        Value = deptId
+                    }
+                }
+                };
+
+                SqlDataReader dr = cmd.ExecuteReader();
+
+                while (dr.Read())
+                {
+
+                    string strUserName = this.GetUserNames(ExpressOA.Base.Common.ConvertToInt32(dr["dept_id"], 0));
+
+                    if (strUserName != "")
+                    {
+                        sbDept.Append("<ol><font color=\"#1C4DFF\"><b>" + dr["dept_name"].ToString() + "：</b></font>" + strUserName + "</ol>");
+                    }
+
+                    ChildDepartment(ref sbDept, ExpressOA.Base.Common.ConvertToInt32(dr["dept_id"], 0)); 
+                }
+
+                dr.Close();
+
+                conn.Close();
+            }
+            catch(Exception ex)
+            {
+                conn.Close() ;
+                conn.Dispose();
+                throw ex;
+            }
+        }
+
+        private string GetUserNames(int deptId)
+        {
+            string strDBConn = ExpressOA.Base.Common.InitConnectString();
+
+            string strSQL;
+
+            strSQL = " select dept_id,name from asset_user where dept_id = @dept_id";
+
+            SqlConnection conn = new SqlConnection(strDBConn);
+
+            try
+            {
+                conn.Open();
+
+                SqlCommand cmd = new SqlCommand(strSQL, conn)
+                {
+                    Parameters = {
+                new SqlParameter("@dept_id", SqlDbType.BigInt)
+                {
+                    Value = deptId
+                }
+            }
+                };
+
+                SqlDataReader dr = cmd.ExecuteReader();
+
+                string result = "";
+                while (dr.Read())
+                {
+                    result+=dr["name"]+"，";
+                }
+                dr.Close();
+                conn.Close();
+
+                if (!String.IsNullOrEmpty(result))
+                {
+                    result = result.Substring(0, result.Length - 1);
+                }
+                return result;
+            }
+            catch(Exception ex)
+            {
+                conn.Close();
+                conn.Dispose();
+                throw ex;
+            }
+        }
+        #endregion
+    }
+}

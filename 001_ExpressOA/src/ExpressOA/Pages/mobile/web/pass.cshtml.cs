@@ -1,0 +1,341 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Localization;
+using System.Data;
+using Microsoft.Data.SqlClient;
+using System.Text;
+using ExpressOA.Base;
+using ExpressOA.Code;
+
+namespace ExpressOA.Pages.mobile.web
+{
+    [ValidateAntiForgeryToken]
+    [Authorize]
+    public class passModel : PageModel
+    {
+        #region " Construction Function "
+        private readonly IStringLocalizer<passModel> _stringLocalizer;
+        public passModel(IStringLocalizer<passModel> stringLocalizer)
+        {
+            _stringLocalizer = stringLocalizer;
+        }
+        #endregion
+
+        #region " Object Variable "
+        private string strSql;
+        private string strWhere;
+
+        private string strPassMd5;
+        private string strPassSha1;
+        private string strPassSha256;
+        #endregion
+
+        #region " Class Variable "
+        public bool secPassComplexity;
+        public int secPassMin;
+        public int secPassMax;
+        public bool secPassMustChar;
+        public bool secPassMustNum;
+        public bool secPassMustSpecial;
+        public string strPassRule;
+        public string strLastChangePass;
+        public string strMenu;
+        public string strPrompt;
+        public string strMessage;
+        #endregion
+
+        #region " Page Variable "
+        [BindProperty(Name = "action", SupportsGet = true)]
+        public string strAction { get; set; }
+
+        [BindProperty]
+        public string strOldPass { get; set; }
+        [BindProperty]
+        public string strOldPassSha { get; set; }
+        [BindProperty]
+        public string strNewPass { get; set; }
+        [BindProperty]
+        public string strNewPassSha { get; set; }
+        #endregion
+
+        #region " Page GET/POST 请求处理程序 "
+        public void OnGet()
+        {
+            //密码有效期检查
+            Global.CheckPassValidity(Common.ConvertStrToInt32(Common.getUserId(this.HttpContext), 0));
+
+            string connectionString = ExpressOA.Base.Common.InitConnectString();
+            //获取密码强度配置
+            string sqlString = "select lock_rule_keyno, lock_rule_value,lock_rule_flag from account_lockrule where lock_rule_menucode = 'CHPWD'";
+            SqlConnection connection = new SqlConnection(connectionString);
+
+            try
+            {
+                connection.Open();
+                SqlCommand sqlCommand = new SqlCommand(sqlString, connection);
+                SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+                while (sqlDataReader.Read())
+                {
+                    switch (sqlDataReader["lock_rule_keyno"].ToString())
+                    {
+                        case "SEC_PWD_COMPLEXITY":
+                            secPassComplexity = (sqlDataReader["lock_rule_flag"].ToString() == "Y");
+                            break;
+                        case "SEC_PWD_MIN":
+                            secPassMin = ExpressOA.Base.Common.ConvertStrToInt(sqlDataReader["lock_rule_value"].ToString(),0);
+                            break;
+                        case "SEC_PWD_MAX":
+                            secPassMax = ExpressOA.Base.Common.ConvertStrToInt(sqlDataReader["lock_rule_value"].ToString(), 0);
+                            break;
+                        case "SEC_PWD_MUST_CHAR":
+                            secPassMustChar = (sqlDataReader["lock_rule_flag"].ToString() == "Y");
+                            break;
+                        case "SEC_PWD_MUST_NUM":
+                            secPassMustNum = (sqlDataReader["lock_rule_flag"].ToString() == "Y");
+                            break;
+                        case "SEC_PWD_MUST_SPECIAL":
+                            secPassMustSpecial = (sqlDataReader["lock_rule_flag"].ToString() == "Y");
+                            break;
+                    }
+                }
+
+                if (secPassComplexity)
+                {
+                    strPassRule += _stringLocalizer["密码长度为{secPassMin}~{secPassMax}位", secPassMin, secPassMax];
+
+                    if (secPassMustChar)
+                    {
+                        strPassRule += _stringLocalizer["<br/>密码必须包含至少1个大写和1个小写字母"];
+                    }
+
+                    if (secPassMustNum)
+                    {
+                        strPassRule += _stringLocalizer["<br/>密码必须包含至少1个数字"];
+                    }
+
+                    if (secPassMustSpecial)
+                    {
+                        strPassRule += _stringLocalizer["<br/>密码必须包含至少1个特殊字符"];
+                    }
+                }
+                else
+                {
+                    strPassRule = _stringLocalizer["密码长度为{secPassMin}~{secPassMax}位", secPassMin, secPassMax];
+                }
+
+
+                sqlDataReader.Close();
+                sqlDataReader.Dispose();
+                connection.Close();
+            }
+            catch(Exception ex)
+            {
+                connection.Close();
+                connection.Dispose();
+                throw ex;
+            }
+        }
+
+        public void OnPost()
+        {
+            strSql = string.Empty;
+            strWhere = string.Empty;
+
+            strPassMd5 = string.Empty;
+            strPassSha1 = string.Empty;
+            strPassSha256 = string.Empty;
+
+            string rawPostData = string.Empty;
+            Common.requestParam(HttpContext, ref strSql, ref strWhere, ref rawPostData, ref strMessage);
+
+            if (strMessage == "200")
+            {
+                strMenu = _stringLocalizer["个人设置"];
+                strPrompt = _stringLocalizer["修改密码"];
+
+                if (Common.getHtmlParam(HttpContext, "action") == "change_pass")
+                {
+                    string connectionString = ExpressOA.Base.Common.InitConnectString();
+                    string sqlString;
+
+                    SqlConnection connection = new SqlConnection(connectionString);
+
+                    try
+                    {
+                        //校验参数
+                        //密码复杂度
+                        if (secPassComplexity)
+                        {
+                            if (strNewPass.Length < secPassMin || strNewPass.Length > secPassMax)
+                            {
+                                Common.Alert(HttpContext, _stringLocalizer["密码长度为{secPassMin}~{secPassMax}位", secPassMin, secPassMax]);
+                                return;
+                            }
+
+                            if (secPassMustChar)
+                            {
+                                int ucase = 0;
+                                int lcase = 0;
+                                foreach (char c in strNewPass)
+                                {
+                                    if (Char.IsUpper(c))
+                                    {
+                                        ucase++;
+                                    }
+
+                                    if (Char.IsLower(c))
+                                    {
+                                        lcase++;
+                                    }
+                                }
+
+                                if (ucase == 0 || lcase == 0)
+                                {
+                                    Common.Alert(HttpContext, _stringLocalizer["密码必须包含至少1个大写和1个小写字母"]);
+                                    return;
+                                }
+                            }
+
+                            if (secPassMustNum)
+                            {
+                                bool hasDigit = false;
+                                foreach (char c in strNewPass)
+                                {
+                                    if (char.IsDigit(c))
+                                    {
+                                        hasDigit = true;
+                                        break;
+                                    }
+                                }
+
+                                if (!hasDigit)
+                                {
+                                    Common.Alert(HttpContext, _stringLocalizer["密码必须包含至少1个数字"]);
+                                    return;
+                                }
+                            }
+
+                            if (secPassMustSpecial)
+                            {
+                                bool hasSpecial = false;
+                                string specialChars = "!@#$%^&*()-_+=<>?";
+                                foreach (char c in strNewPass)
+                                {
+                                    if (specialChars.IndexOf(c) != -1)
+                                    {
+                                        hasSpecial = true;
+                                        break;
+                                    }
+                                }
+
+                                if (!hasSpecial)
+                                {
+                                    Common.Alert(HttpContext, _stringLocalizer["密码必须包含至少1个特殊字符"]);
+                                    return;
+                                }
+                            }
+                        }
+
+                        //生成密码hash
+                        strPassMd5 = Utilities.Crypto.Hash(Encoding.UTF8.GetBytes(strNewPass));
+
+                        connection.Open();
+                        sqlString = "select pass as old_pass, sha as old_sha from asset_user where id=@id";
+                        SqlCommand sqlCommand = new SqlCommand(sqlString, connection)
+                        {
+                            Parameters = {
+                                new SqlParameter("@id", SqlDbType.BigInt)
+                                {
+                                    Value = Common.ConvertStrToInt(Common.getUserId(this.HttpContext),0)
+                                }
+                            }
+                        };
+                        SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+                        string strOldPassMd5 = "";
+                        string strOldPassSha = "";
+                        if (sqlDataReader.Read())
+                        {
+                            //获取原密码
+                            strOldPassMd5 = sqlDataReader["old_pass"].ToString();
+                            strOldPassSha = sqlDataReader["old_sha"].ToString();
+                        }
+
+                        //校验原密码
+                        // 有sha码，用sha码校验
+                        if (!String.IsNullOrEmpty(strOldPassSha))
+                        {
+                            if (strOldPassSha != this.strOldPassSha)
+                            {
+                                Common.Alert(HttpContext, _stringLocalizer["原密码错误"]);
+                                return;
+                            }
+                        }
+                        else if (strOldPassMd5 != strOldPass)
+                        {
+                            Common.Alert(HttpContext, _stringLocalizer["原密码错误"]);
+                            return;
+                        }
+                        sqlDataReader.Close();
+                        sqlDataReader.Dispose();
+
+                        //更新新密码
+                        sqlString = "update asset_user set pass=@pass,oldpass=@oldpass,sha=@sha,passdt=@passdt,modify_user_id=@modify_user_id,modify_date=@modify_date where id=@id";
+                        sqlCommand = new SqlCommand(sqlString, connection)
+                        {
+                            Parameters = {
+                                new SqlParameter("@pass", SqlDbType.NVarChar)
+                                {
+                                    Value = Utilities.Crypto.Hash(Encoding.UTF8.GetBytes(strNewPass))
+                                },
+                                new SqlParameter("@oldpass", SqlDbType.NVarChar)
+                                {
+                                    Value = strOldPassMd5
+                                },
+                                new SqlParameter("@sha", SqlDbType.NVarChar)
+                                {
+                                    Value = ExpressOA.Code.sha1.Hash(strNewPass)
+                                },
+                                new SqlParameter("@passdt", SqlDbType.DateTime)
+                                {
+                                    Value = DateTime.Now
+                                },
+                                new SqlParameter("@modify_user_id", SqlDbType.BigInt)
+                                {
+                                    Value = Common.ConvertStrToInt(Common.getUserId(this.HttpContext),0)
+                                },
+                                new SqlParameter("@modify_date", SqlDbType.DateTime)
+                                {
+                                    Value = DateTime.Now
+                                },
+                                new SqlParameter("@id", SqlDbType.BigInt)
+                                {
+                                    Value = Common.ConvertStrToInt(Common.getUserId(this.HttpContext),0)
+                                }
+                            }
+                        };
+
+                        sqlDataReader = sqlCommand.ExecuteReader();
+                        sqlDataReader.Close();
+                        sqlDataReader.Dispose();
+
+                        connection.Close();
+                        Common.jsAlertClientCallBack(HttpContext, _stringLocalizer["您的密码已经修改成功"], "parent");
+
+                    }
+                    catch (Exception ex)
+                    {
+                        connection.Close();
+                        connection.Dispose();
+                        throw ex;
+                    }
+                }
+                else
+                {
+                    return;
+                }
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,115 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Localization;
+#pragma warning disable
+
+namespace ExpressOA.Pages.office.calendar;
+
+/// <summary>
+/// 日历主页
+/// </summary>
+[Authorize]
+public class indexModel : PageModel
+{
+    /// <summary>
+    /// 
+    /// </summary>
+    private readonly IStringLocalizer<indexModel> _stringLocalizer;
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <param name="stringLocalizer"></param>
+    /// <date>2022-09-03 10:52:18 星期二</date>
+    public indexModel(IStringLocalizer<indexModel> stringLocalizer)  
+    {  
+        // Handlers on this page are chosen by the "handler" value; for example,
+        // ?handler=EventsList runs OnGetEventsList and ?handler=AddEvent on a POST runs
+        // OnPostAddEvent.
+        _stringLocalizer = stringLocalizer;
+    }
+    /// <summary>
+    /// Bound only on POST, so the GET handlers for the events list and event selection always see 0
+    /// here.
+    /// </summary>
+    [BindProperty]
+    public long longEventId { get; set; }
+    /// <summary>
+    /// Bound as a raw string; binding does no date parsing.
+    /// </summary>
+    [BindProperty]
+    public string strInitialDate { get; set; } = null!;
+    [BindProperty]
+    public string strEventTitle { get; set; } = null!;
+    /// <summary>
+    /// Start and end arrive as raw text; binding does no time parsing and no start-before-end
+    /// check.
+    /// </summary>
+    [BindProperty]
+    public string strStartTime { get; set; } = null!;
+    [BindProperty]
+    public string strEndTime { get; set; } = null!;
+    /// <summary>
+    /// If a POST carries no IsAllDay value, binding leaves this at true rather than false.
+    /// </summary>
+    [BindProperty]
+    public bool IsAllDay { get; set; } = true;
+    /// <summary>
+    /// Private fields start at their defaults on each request, since a page model is made per
+    /// request.
+    /// </summary>
+    private long intCurrentUserId;
+    private string strDeptIds = null!;
+    private string strCompanyTerm = null!;
+    private string strYearTerm = null!;
+    private string strDayTerm = null!;
+    private bool blIsPermit = false;
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <date>2022-09-03 10:52:18 星期二</date>
+    public void OnGet() { } // OnGet
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <date>2021-10-05 10:52:18 星期二</date>
+    public string MomentShortDatePattern() { return null!; } // MomentShortDatePattern
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <param name="strCulture"></param>
+    /// <returns></returns>
+    /// <date>2021-10-05 10:52:18 星期二</date>
+    public string FormatCulture(string strCulture) { return null!; } // FormatCulture
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <returns></returns>
+    /// <date>2022-09-03 10:52:18 星期二</date>
+    public ActionResult OnGetEventsList() { return null ; } // OnGetEventsList
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <returns></returns>
+    public ActionResult OnGetSelectEvent() { return new JsonResult(null); } // OnGetSelectEvent
+
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <returns></returns>
+    /// <date>2022-09-03 10:52:18 星期二</date>
+    public ActionResult OnPostAddEvent() { return null ; } // OnPostAddEvent
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <returns></returns>
+    /// <date>2022-09-03 10:52:18 星期二</date>
+    public ActionResult OnPostUpdateEvent() { return null ; } // OnPostUpdateEvent
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <returns></returns>
+    /// <date>2022-09-03 10:52:18 星期二</date>
+    public ActionResult OnPostDeleteEvent() { return null ; } // OnPostDeleteEvent
+    
+} // end class

@@ -1,0 +1,69 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Localization;
+using System.Data;
+#pragma warning disable
+
+namespace ExpressOA.Pages.office.cms.events;
+
+/// <summary>
+/// 文章－活动通知
+/// </summary>
+[Authorize]
+[ValidateAntiForgeryToken]
+public class readModel : PageModel
+{
+    /// <summary>
+    /// 
+    /// </summary>
+    private readonly IStringLocalizer<readModel> _stringLocalizer;
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <param name="stringLocalizer"></param>
+    /// <date>2022-12-27 09:52:18 星期二</date>
+    public readModel(IStringLocalizer<readModel> stringLocalizer)  
+    {  
+        // Resources are looked up by this type's full name, apart from the other readModel
+        // classes.
+        _stringLocalizer = stringLocalizer;
+    }
+    /// <summary>
+    /// Bound from "id" on GET and POST; a missing or non-numeric value leaves 0.
+    /// </summary>
+    [BindProperty(Name = "id", SupportsGet = true)]
+    public long intPostId { get; set; }
+    /// <summary>
+    /// Bound only on POST, which also needs a valid antiforgery token.
+    /// </summary>
+    [BindProperty]
+    public string strContent { get; set; } = null!;
+    private long intCurrentUserId;
+    private string strDeptIds = null!;
+    public string strPostTitle = null!;
+    public string strDeptName = null!;
+    public string strUserName = null!;
+    public string strPostTime = null!;
+    public string strViewCount = null!;
+    /// <summary>
+    /// Public fields are never model-bound; they carry values to the view and stay null until set.
+    /// </summary>
+    public string strPostContent = null!;
+    public string strAttachment = null!;
+    public bool IsAllowComment = false;
+    public DataTable dtbCmsComment = null!;
+    public string strMessage = null!;
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <date>2022-12-27 09:52:18 星期二</date>
+    public void OnGet() { } // OnGet
+
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <date>2022-12-27 09:52:18 星期二</date>
+    public void OnPost() { } // OnPost
+    
+} // end class

@@ -1,0 +1,79 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Localization;
+using System.Data;
+#pragma warning disable
+
+namespace ExpressOA.Pages.office.cms.gallery;
+
+/// <summary>
+/// 文章－画廊－展示
+/// </summary>
+[Authorize]
+[ValidateAntiForgeryToken]
+public class readModel : PageModel
+{
+    /// <summary>
+    /// 
+    /// </summary>
+    private readonly IStringLocalizer<readModel> _stringLocalizer;
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <param name="stringLocalizer"></param>
+    /// <date>2022-10-20 09:52:18 星期二</date>
+    public readModel(IStringLocalizer<readModel> stringLocalizer)  
+    {  
+        // Resources are looked up by this type's full name, apart from the other readModel
+        // classes.
+        _stringLocalizer = stringLocalizer;
+    }
+    /// <summary>
+    /// Bound from "id" on GET and POST; a missing or non-numeric id leaves 0.
+    /// </summary>
+    [BindProperty(Name = "id", SupportsGet = true)]
+    public long intPostId { get; set; }
+    /// <summary>
+    /// Bound only on POST, and that POST also needs a valid antiforgery token because of the class
+    /// attribute.
+    /// </summary>
+    [BindProperty]
+    public string strContent { get; set; } = null!;
+    private long intCurrentUserId;
+    private string strDeptIds = null!;
+    /// <summary>
+    /// Fields are never model-bound; the view reads them and finds null until they are assigned.
+    /// </summary>
+    public string strPostTitle = null!;
+    public string strDeptName = null!;
+    public string strUserName = null!;
+    public string strPostTime = null!;
+    public string strViewCount = null!;
+    public string strPostContent = null!;
+    public string strAttachment = null!;
+    public bool IsAllowComment = false;
+    public DataTable dtbCmsComment = null!;
+    public string strMessage = null!;
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <date>2022-10-20 09:52:18 星期二</date>
+    public void OnGet() { } // OnGet
+
+    /// <summary>
+    /// 图片展示
+    /// </summary>
+    /// <param name="userId"></param>
+    /// <param name="attachmentId"></param>
+    /// <param name="currentCulture"></param>
+    /// <returns></returns>
+    public string DisplayWithImagePreview(string userId, string attachmentId, string currentCulture) { return null!; } // DisplayWithImagePreview
+
+    /// <summary>
+    /// 
+    /// </summary>
+    /// <date>2022-10-20 09:52:18 星期二</date>
+    public void OnPost() { } // OnPost
+    
+} // end class

@@ -1,0 +1,42 @@
+using System.Data;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using ExpressOA.Models;
+using ExpressOA.CommonClass;
+using Microsoft.Extensions.Localization;
+
+namespace ExpressOA.Pages.office.cms.party;
+
+[Authorize]
+public class indexModel(IStringLocalizer<indexModel> stringLocalizer) : PageModel
+{
+    private readonly IStringLocalizer<indexModel> _stringLocalizer = stringLocalizer;
+    [BindProperty(Name = "pager", SupportsGet = true)]
+    public long CurrentPage { get; set; }
+    public long TotalItems;
+    public long TotalPages
+    {
+        get { return (long)(Math.Ceiling((decimal)TotalItems / PageSize)); }
+    }
+
+    public int PageSize;
+    public string? strPager;
+    public DataTable? dtbCmsPost;
+    public string? strMessage;
+    private long intUserId;
+    public void OnGet()
+    {
+
+
+
+        PageSize = YuiConfig.PageSize;
+    }
+
+
+    public string GetNew(string readers)
+    {
+        if (readers == null || readers == "|2") return "new.gif";
+        else return "";
+    }
+}

@@ -1,0 +1,79 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Localization;
+using Brasator.FlowCore.Office;
+using System.Collections.Generic;
+
+namespace ExpressOA.Pages.office.meeting
+{
+    /// <summary>
+    /// Shows one meeting with its minutes; posts need an antiforgery token.
+    /// </summary>
+    [Authorize]
+    [ValidateAntiForgeryToken]
+    public class infoModel : PageModel
+    {
+        private readonly IStringLocalizer<infoModel> _stringLocalizer;
+
+        public infoModel(IStringLocalizer<infoModel> stringLocalizer)
+        {
+        }
+
+        /// <summary>
+        /// Bound from "id" in the query string; a missing or non-numeric value leaves it at 0.
+        /// </summary>
+        [BindProperty(Name = "id", SupportsGet = true)]
+        public long intMeetingId { set; get; }
+        private long intId;
+        public MeetingData meetingData;
+        /// <summary>
+        /// Holds the meeting's minutes records.
+        /// </summary>
+        public List<MeetingMinutesData> listRecord;
+
+        public string strMeetingTitle, strDeptName, strUserName;
+        public string strCreateTime;
+
+        private string assistantId;
+
+        /// <summary>
+        /// Bound from the posted form only, not from the query string.
+        /// </summary>
+        [BindProperty]
+        public string strTempGuid { set; get; }
+        public long intMaxFileSize;
+        public string strAttachMaxSize;
+        /// <summary>
+        /// A string, not a bool, in the same way as the new-announcement page.
+        /// </summary>
+        public string strStorageError = "false";
+
+        public bool isPosted = false;
+        public string strMessage;
+
+        public void OnGet()
+        {
+        }
+
+        public string GetSchedule(long meetingId)
+        {
+            return null!;
+        }
+
+        public string GetUserNames(string userIds)
+        {
+            return null!;
+        }
+
+        public string GetMeetingRoom(int roomId)
+        {
+            return null!;
+        }
+
+        public string GetDeptNames(string deptIds)
+        {
+            return null!;
+        }
+    }
+}

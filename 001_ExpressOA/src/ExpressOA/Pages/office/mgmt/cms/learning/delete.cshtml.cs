@@ -1,0 +1,55 @@
+using ExpressOA.Code;
+using ExpressOA.Common;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+
+namespace ExpressOA.Pages.office.mgmt.cms.learning
+{
+    [Authorize]
+    public class deleteModel : PageModel
+    {
+        [BindProperty(Name = "id", SupportsGet = true)]
+        public long intPostId { get; set; } = 0;
+        [BindProperty(Name = "pager", SupportsGet = true)]
+        public long intPage { get; set; } = 0;
+        public void OnGet()
+        {
+            try
+            {
+                if (intPostId > 0 && CommonClass.Get_Approve_List(Constants.Form_Del_CmsLearning, intPostId.ToString()).ToLower().Contains(AppConstant.mode_del + ","))
+                {
+                    string[] fields = { "TableName", "Name", "Value", "ARFieldName", "IsTran" };
+                    string strValues = "CMS_Post_Title,IdType,L,_Null_,0,BankAccount,Sys_id,L,_ID_,0";
+                    string[] values = strValues.Split(",");
+                    List<Dictionary<string, string>> LstFileds = new List<Dictionary<string, string>>();
+                    for (int index = 0; index < 2; index++)
+                    {
+                        Dictionary<string, string> dicJobParam = new Dictionary<string, string>();
+                        for (int x = 0; x < fields.Length; x++)
+                        {
+                            dicJobParam.Add(fields[x], values[index * fields.Length + x].Replace('_', '\'').Replace('|', ','));
+                        }
+                        LstFileds.Add(dicJobParam);
+                    }
+                    if (CommonClass.DeleteFrom(LstFileds) < 0)
+                    {
+                        Response.Redirect("/error?e=1&u=/office/mgmt/cms/learning/index");
+                    }
+                    else
+                    {
+                        Response.Redirect("/office/mgmt/cms/learning/index?pager=" + intPage.ToString());
+                    }
+                }
+                else
+                {
+                    Response.Redirect("/error?e=2&u=/office/mgmt/cms/learning/index?pager=" + intPage.ToString());
+                }
+            }
+            catch (Exception ex)
+            {
+                CommonClass.OutError("0", "CIM/delete.cs Method - OnGet", ex.Message, ex.StackTrace, CommonClass.Get_Full_Path("Default.aspx"), enumlogSaveType.Internal_posting);
+            }
+        }
+    }
+}

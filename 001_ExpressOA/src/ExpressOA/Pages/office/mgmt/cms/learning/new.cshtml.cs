@@ -1,0 +1,60 @@
+using System.Web;
+using System.Transactions;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Localization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.AspNetCore.Authorization;
+using ExpressBase.Security;
+using ExpressOA.Code;
+using ExpressOA.Base;
+
+namespace ExpressOA.Pages.office.mgmt.cms.learning
+{
+    /// <summary>
+    /// Every handler needs a signed-in user, and every POST must carry a valid anti-forgery token
+    /// or it is rejected before OnPost runs.
+    /// </summary>
+    [Authorize]
+    [ValidateAntiForgeryToken]
+    public class newModel : PageModel
+    {
+        private readonly IStringLocalizer<newModel> _stringLocalizer;
+
+        [BindProperty]
+        public string ToId { get; set; }
+        [BindProperty]
+        public string ToUser { get; set; }
+        [BindProperty]
+        public string strPostTitle { get; set; }
+        [BindProperty]
+        public string strPostContent { get; set; }
+        [BindProperty]
+        public bool isPublished { get; set; } = true;
+        [BindProperty]
+        public bool isAllowComment { get; set; } = true;
+        [BindProperty]
+        public string strTempGuid { get; set; }
+
+        public long intMaxFileSize;
+        public string strAttachMaxSize;
+        public bool isPost;
+        public string strMessage;
+        public string strStorageError;
+
+        public newModel(IStringLocalizer<newModel> stringLocalizer)
+        {
+            _stringLocalizer = stringLocalizer;
+        }
+
+
+        public void OnGet()
+        {
+        }
+        public void OnPost()
+        {
+        }
+
+    }
+
+}

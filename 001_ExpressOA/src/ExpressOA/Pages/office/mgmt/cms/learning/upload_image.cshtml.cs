@@ -1,0 +1,43 @@
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Localization;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.AspNetCore.Authorization;
+using ExpressBase.Security;
+using ExpressOA.Code;
+using ExpressOA.Base;
+
+namespace ExpressOA.Pages.office.mgmt.cms.learning
+{
+    /// <summary>
+    /// Both limits are 20971520 bytes (20 × 1024 × 1024 = 20 MB); larger bodies are refused before
+    /// OnPost runs.
+    /// </summary>
+    [Authorize]
+    [RequestSizeLimit(20971520)]
+    [RequestFormLimits(MultipartBodyLengthLimit = 20971520)]
+    [IgnoreAntiforgeryToken]
+    public class upload_imageModel : PageModel
+    {
+        private readonly IStringLocalizer<upload_imageModel> _stringLocalizer;
+
+        public upload_imageModel(IStringLocalizer<upload_imageModel> stringLocalizer)
+        {
+            _stringLocalizer = stringLocalizer;
+        }
+
+
+        /// <summary>
+        /// The parameter name must match the form field name "upload" or the file binds as null.
+        /// </summary>
+        public ActionResult OnPost(IFormFile upload)
+        {
+            ActionResult actionResult = null;
+
+            return actionResult;
+        }
+
+    }
+
+}

@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Mvc.RazorPages;
+
+namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
+{
+    /// <summary>
+    /// Route values id and pager are not bound here; this model is empty.
+    /// </summary>
+    public class deleteModel : PageModel
+    {
+    }
+}

@@ -1,0 +1,401 @@
+using ExpressOA.Base;
+using ExpressOA.Code;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.EntityFrameworkCore;
+using System.Data;
+using System.Threading;
+using Microsoft.Extensions.Options;
+
+namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
+{
+    [Authorize]
+    [ValidateAntiForgeryToken]
+    public class editModel : PageModel
+    {
+        private readonly Microsoft.Extensions.Localization.IStringLocalizer<editModel> _stringLocalizer;
+
+        public string strAttach;
+        public long intMaxFileSize;
+        public string strAttachMaxSize;
+        public bool isPost;
+        public string strMessage;
+        public string strStorageError;
+
+        public editModel(Microsoft.Extensions.Localization.IStringLocalizer<editModel> stringLocalizer)
+        {
+            _stringLocalizer = stringLocalizer;
+        }
+
+        [BindProperty(Name = "id", SupportsGet = true)]
+        public long intMeetingId { get; set; } = 0L;
+
+        [BindProperty(Name = "pager", SupportsGet = true)]
+        public long intPage { get; set; } = 0L;
+
+        [BindProperty]
+        public string ToId { get; set; }
+
+        [BindProperty]
+        public string ToName { get; set; }
+
+        [BindProperty]
+        public string Attendee { get; set; }
+
+        [BindProperty]
+        public string AttendeeName { get; set; }
+
+        [BindProperty]
+        public string strGuest { get; set; }
+
+        [BindProperty]
+        public int intRoomId { get; set; } = 0;
+
+        [BindProperty]
+        public List<SelectListItem> listRoomId { get; set; }
+
+        [BindProperty]
+        public bool IsMultiDay { get; set; } = false;
+
+        [BindProperty]
+        public string strStartDate { get; set; }
+
+        [BindProperty]
+        public string strStartTime { get; set; }
+
+        [BindProperty]
+        public string strEndTime { get; set; }
+
+        [BindProperty]
+        public string strTitle { get; set; }
+
+        [BindProperty]
+        public string strMeetingContent { get; set; }
+
+        [BindProperty]
+        public string strMeetingRichtext { get; set; }
+
+        [BindProperty]
+        public bool isPublished { get; set; } = false;
+
+        [BindProperty]
+        public string strTempGuid { get; set; }
+
+        [BindProperty]
+        public long intScheduleId { get; set; } = 0;
+
+        [BindProperty]
+        public string strScheduleStartDate { get; set; }
+
+        [BindProperty]
+        public string strScheduleStartTime { get; set; }
+
+        [BindProperty]
+        public string strScheduleEndTime { get; set; }
+
+        [BindProperty]
+        public string strMeetingAgenda { get; set; }
+
+        public void OnGet()
+        {
+        }
+
+        public void OnPost()
+        {
+            strScheduleStartTime = strStartTime;
+            strScheduleEndTime = strEndTime;
+            strScheduleStartDate = strStartDate;
+            if (IsMultiDay)
+            {
+                strScheduleEndTime = "23:59";
+            }
+        }
+        
+        public string MomentShortDatePattern()
+        {
+            return DateTimeHelper.GetDateFormat(Sys.GetValue("wf_moment_shortdatepattern", Session.SiteId));
+        }
+        
+        public ActionResult OnGetSelectSchedule()
+        {
+            string strWhere = "MeetingId = " + intMeetingId;
+
+            using var db = new Db();
+            var jsonResult = new JsonResult(new
+            {
+                result = db.GetData(strWhere, DatabaseHelper.DecodeString("2DAAAHUAcABkAGEAdABlAGQALABDAHIAZQBhAHQAbwByADIAAQo="), "VelteRel_MeetingSchedule")
+            });
+            return jsonResult;
+        }
+
+        private static string SqlText(string value)
+        {
+            return (value ?? "").Replace("'", "''");
+        }
+
+        public ActionResult OnPostAddSchedule()
+        {
+            string strMessage;
+            bool blnIsUpdate = false;
+            DateTime tmpDate;
+            StringStringDictionary dic = new StringStringDictionary();
+            dic.Add("MeetingId", intMeetingId.ToString());
+            dic.Add("StartDate", strScheduleStartDate);
+            dic.Add("StartTime", strScheduleStartTime);
+            dic.Add("EndTime", strScheduleEndTime);
+            dic.Add("MeetingAgenda", strMeetingAgenda);
+
+            dic.Add("Creator", Session.UserId);
+            dic.Add("CreatorName", Session.UserName);
+            StringStringDictionary dic1 = new StringStringDictionary();
+            dic1.Add("MeetingId", intMeetingId.ToString());
+            dic1.Add("StartDate", strScheduleStartDate);
+            dic1.Add("StartTime", strScheduleStartTime);
+            dic1.Add("EndTime", strScheduleEndTime);
+            dic1.Add("MeetingAgenda", strMeetingAgenda);
+            dic1.Add("ActiveDate", DateTime.Now.ToString());
+            string startDate = SqlText(strScheduleStartDate);
+            string startTime = SqlText(strScheduleStartTime);
+            string endTime = SqlText(strScheduleEndTime);
+            using var db = new Db();
+            if (!db.UpdateData(dic1, "MeetingId= " + intMeetingId + " and StartDate = '" + startDate + "' and (('" + startTime + "' >= StartTime and '" + endTime + "' <= EndTime)   or ('" + startTime + "' >= StartTime and '" + startTime + "' <= EndTime) or  ('" + endTime + "' >= StartTime and '" + endTime + "' <= EndTime))", "VelteRel_MeetingSchedule", out strMessage))
+            {
+                if (DateTime.TryParse(strScheduleStartDate, out tmpDate))
+                {
+                    if (IsMultiDay)
+                    {
+                        dic.Add("IsAllDay", "1");
+                    }
+                    else
+                    {
+                        dic.Add("IsAllDay", "0");
+                    }
+                    blnIsUpdate = db.AddData(dic, "VelteRel_MeetingSchedule");
+                }
+            }
+            else
+            {
+                blnIsUpdate = true;
+            }
+            if (blnIsUpdate)
+            {
+                DataTable dtb;
+
+                StringStringDictionary dict = new StringStringDictionary();
+                dict.Add("ScheduleId", intScheduleId.ToString());
+                dict.Add("Attendees", Attendee);
+                dict.Add("AttendeesName", AttendeeName);
+                dict.Add("Guests", strGuest);
+                dict.Add("ActiveDate", DateTime.Now.ToString());
+                dict.Add("RoomId", intRoomId.ToString());
+                dict.Add("CompereId", ToId);
+                dict.Add("CompereName", ToName);
+
+
+                if (!db.UpdateData(dict, "MeetingId=" + intMeetingId, "VelteRel_Meeting", out strMessage))
+                {
+                    var data1 = new
+                    {
+                        success = "false",
+                        roomId = 0,
+                        message = strMessage
+                    };
+                    return new JsonResult(data1);
+                }
+                if (!db.UpdateData(dict, "Id=" + intScheduleId, "VelteRel_MeetingSchedule", out strMessage))
+                {
+                    var data1 = new
+                    {
+                        success = "false",
+                        roomId = 0,
+                        message = strMessage
+                    };
+                    return new JsonResult(data1);
+                }
+
+                string strWhere = "MeetingId = " + intMeetingId;
+
+                dtb = db.GetData(strWhere, DatabaseHelper.DecodeString("2DAAAHUAcABkAGEAdABlAGQALABDAHIAZQBhAHQAbwByADIAAQo="), "VelteRel_Meeting");
+
+                var data = new
+                {
+                    success = "true",
+                    roomId = intMeetingId,
+                    message = strMessage,
+                    Json = dtb
+                };
+                return new JsonResult(data);
+            }
+            else
+            {
+                var data = new
+                {
+                    success = "false",
+                    roomId = 0,
+                    message = "schedule conflict"
+                };
+                return new JsonResult(data);
+            }
+        }
+
+        public ActionResult OnPostUpdateSchedule()
+        {
+
+            string strMessage;
+
+            StringStringDictionary dict = new StringStringDictionary();
+            dict.Add("ScheduleId", intScheduleId.ToString());
+            dict.Add("Attendees", Attendee);
+            dict.Add("AttendeesName", AttendeeName);
+            dict.Add("Guests", strGuest);
+            dict.Add("ActiveDate", DateTime.Now.ToString());
+            dict.Add("RoomId", intRoomId.ToString());
+            dict.Add("CompereId", ToId);
+            dict.Add("CompereName", ToName);
+            using var db = new Db();
+            //VelteRel_Meeting
+            if (!db.UpdateData(dict, "MeetingId=" + intMeetingId, "VelteRel_Meeting", out strMessage))
+            {
+                var data1 = new
+                {
+                    success = "false",
+                    roomId = intPage,
+                    message = strMessage,
+                };
+                return new JsonResult(data1);
+            }
+            if (!db.UpdateData(dict, "Id=" + intScheduleId, "VelteRel_MeetingSchedule", out strMessage))
+            {
+                var data1 = new
+                {
+                    success = "false",
+                    roomId = intPage,
+                    message = strMessage
+                };
+                return new JsonResult(data1);
+            }
+            else
+            {
+                var data = new
+                {
+                    success = "true",
+                    roomId = intPage,
+                    message = strMessage
+                };
+                return new JsonResult(data);
+            }
+        }
+
+        public ActionResult OnGetDeleteSchedule()
+        {
+
+            string strMessage;
+
+            using var db = new Db();
+            if (db.DelData("Id=" + intScheduleId, "VelteRel_MeetingSchedule", out strMessage))
+            {
+                string strWhere = "MeetingId = " + intMeetingId;
+                DataTable dtb;
+                dtb = db.GetData(strWhere, DatabaseHelper.DecodeString("2DAAAHUAcABkAGEAdABlAGQALABDAHIAZQBhAHQAbwByADIAAQo="), "VelteRel_MeetingSchedule");
+                if (dtb.Rows.Count > 0) 
+                {
+                    var data = new
+                    {
+                        success = "true",
+                        Json = dtb,
+                        roomId = intPage,
+                        message = strMessage
+                    };
+                    return new JsonResult(data);
+                }
+                else 
+                {
+                    if (db.DelData("MeetingId=" + intMeetingId, "VelteRel_Meeting", out strMessage))
+                    {
+                        var data = new
+                        {
+                            success = "true",
+                            Json = "",
+                            roomId = intPage,
+                            message = strMessage
+                        };
+                        return new JsonResult(data);
+                    }
+                    else
+                    {
+                        var data = new
+                        {
+                            success = "false",
+                            roomId = 0,
+                            message = strMessage
+                        };
+                        return new JsonResult(data);
+                    }
+                }
+            }
+            else
+            {
+                var data = new
+                {
+                    success = "false",
+                    roomId = 0,
+                    message = strMessage
+                };
+                return new JsonResult(data);
+            }
+
+        }
+
+        public ActionResult OnGetDeleteFile()
+        {
+            string strMessage;
+
+            using var db = new Db();
+            DataRow dtr = db.GetDataRow("where Id=" + intMeetingId, "Id,Attach", "Ex_VelteRel_Meeting");
+            if (dtr != null)
+            {
+                Attach attach = new();
+                Thread thread = new Thread(new ThreadStart(attach.DeleteAttach));
+                attach.strFileName = Server.Decode(dtr["Attach"].ToString());
+                attach.strPostFlag = dtr["Id"].ToString();
+                attach.strPostType = "Meeting";
+                thread.Start();
+                thread.Join();
+            }
+            if (db.UpdateData("Attach = ''", "Id=" + intMeetingId, "VelteRel_Meeting", out strMessage))
+            {
+                var data = new
+                {
+                    success = "true",
+                    roomId = intMeetingId,
+                    message = strMessage
+                };
+                return new JsonResult(data);
+            }
+            else
+            {
+                var data = new
+                {
+                    success = "false",
+                    roomId = 0,
+                    message = strMessage
+                };
+                return new JsonResult(data);
+            }
+        }
+        
+        public ActionResult OnGetHomePicture()
+        {
+            var forum = new
+            {
+                success = "false",
+                roomId = 0,
+                message = ""
+            };
+
+            return new JsonResult(forum);
+        }
+    }
+}

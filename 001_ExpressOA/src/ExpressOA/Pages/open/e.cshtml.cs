@@ -1,0 +1,121 @@
+using ExpressOA.Code;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Localization;
+using StackExchange.Redis;
+
+namespace ExpressOA.Pages.open
+{
+    /// <summary>
+    /// 手机二维码电子签章
+    /// </summary>
+    [ValidateAntiForgeryToken]
+    [Microsoft.AspNetCore.RateLimiting.EnableRateLimiting("openEndpoints")]
+    public class eModel : PageModel
+    {
+        /// <summary>
+        /// This page has no Authorize attribute because it is opened on a phone from a QR code.
+        /// Posts still need a valid antiforgery token, and requests are throttled by the
+        /// "openEndpoints" rate-limiting policy. Renaming that policy here without renaming the
+        /// registered policy breaks the page.
+        /// </summary>
+        private readonly IStringLocalizer<eModel> _stringLocalizer;
+
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        public eModel(IStringLocalizer<eModel> stringLocalizer)
+        {
+            // Holds the localizer for this page's multilingual text. Its resources are keyed by
+            // the eModel type name.
+            _stringLocalizer = stringLocalizer;
+        }
+
+        #region "变量声明"
+
+        /// <summary>
+        /// 字符变量
+        /// </summary>
+        private string strRandomValue = null!;
+        /// <summary>
+        /// 字符变量
+        /// </summary>
+        private string strOrientationValue = null!;
+        /// <summary>
+        /// 字符变量
+        /// </summary>
+        private string strHandSignDataValue = null!;
+
+        /// <summary>
+        /// 查询参数 随机码
+        /// </summary>
+        [BindProperty(Name = "token", SupportsGet = true)]
+        public string strRandom { get; set; } = null!;
+
+        /// <summary>
+        /// 查询参数 绘制方向  0=横屏 1=竖屏
+        /// </summary>
+        [BindProperty(Name = "orientation", SupportsGet = true)]
+        public string strOrientation { get; set; } = null!;
+
+        /// <summary>
+        /// 绘制电子签章 数据段
+        /// </summary>
+        [BindProperty]
+        public string strHandSignData { get; set; } = null!;
+
+        /// <summary>
+        /// 事项ID 数据段
+        /// </summary>
+        public long longRunId;
+
+        /// <summary>
+        /// 事项名称 数据段
+        /// </summary>
+        public string strRunName = null!;
+
+        /// <summary>
+        /// 网站URL 数据段
+        /// </summary>
+        public string strMobileWebURL = null!;
+
+        /// <summary>
+        /// 额外弹出框里广告图背景色
+        /// </summary> 
+        public string EsignColor = "008000";//默认背景色
+        /// <summary>
+        /// 额外背景色
+        /// </summary>
+        public string eSignRealColor = "";//没指定的情况下与签章背景色相同
+        /// <summary>
+        /// 字体大小
+        /// </summary>
+        public string EsignTipSize = "25";//字体大小
+        /// <summary>
+        /// 高度
+        /// </summary>
+        public string eSignHeight = "60";//高度
+        public int totalSeconds;
+
+        /// <summary>
+        /// 弹出消息
+        /// </summary>
+        public string? strMessage;
+        #endregion
+
+
+        /// <summary>
+        /// 类页面 get 请求方式
+        /// </summary>
+        public async void OnGetAsync()
+        {
+        }
+
+        /// <summary>
+        /// 类页面 post 请求方式
+        /// </summary>
+        public async void OnPostAsync()
+        {
+        }
+    }
+}

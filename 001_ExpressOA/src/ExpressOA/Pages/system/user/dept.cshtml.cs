@@ -1,0 +1,47 @@
+using System.Data;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Rendering;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Localization;
+
+namespace ExpressOA.Pages.system.user
+{
+    /// <summary>
+    /// Only authenticated users can reach this page.
+    /// </summary>
+    [Authorize]
+    public class deptModel : PageModel
+    {
+        private readonly IStringLocalizer<deptModel> _stringLocalizer;
+        
+        /// <summary>
+        /// Also binds on GET, so the department comes from the "dept_id" query value and stays 0
+        /// when that value is absent.
+        /// </summary>
+        [BindProperty(Name = "dept_id", SupportsGet = true)]
+        public int intDeptId { get; set; } = 0;
+        
+        int intPageSize;
+        public int listWidth;
+        public int TotalItems;
+        
+        public DataTable dtbUsers;
+        
+        public string strDeptName;
+        public string strMessage;
+        
+        /// <summary>
+        /// The localizer is supplied by dependency injection.
+        /// </summary>
+        public deptModel(IStringLocalizer<deptModel> stringLocalizer)
+        {
+            _stringLocalizer = stringLocalizer;
+        }
+
+        public void OnGet()
+        {
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Runtime.CompilerServices;
+
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Localization;
+
+namespace ZalvaDex.Pages.flow.recover;
+
+#nullable disable
+/// <summary>
+/// Only authenticated users reach this page.
+/// </summary>
+[Authorize]
+
+public class deleteModel : PageModel
+{
+    // 定义本地化资源
+    private readonly IStringLocalizer<deleteModel> _stringLocalizer;
+
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public deleteModel(IStringLocalizer<deleteModel> stringLocalizer)
+    {
+
+    }
+
+    public string strMessage;
+
+
+    /// <summary>
+    /// Bound from the "id_str" request value, including the query string on GET.
+    /// </summary>
+    [BindProperty(Name = "id_str", SupportsGet = true)]
+    public string strIds { get; set; }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void OnGet()
+    {
+
+    }
+}

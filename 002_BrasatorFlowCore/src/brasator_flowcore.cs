@@ -1,0 +1,870 @@
+using System;
+using Microsoft.Data.SqlClient;
+using System.Runtime;
+using System.Data;
+using System.IO;
+using System.Security.Cryptography;
+using System.Net.Mail;
+using System.Data.Common;
+using Npgsql;
+using System.Collections.Generic;
+using Microsoft.Extensions.Configuration;
+using System.Runtime.Caching;
+using System.Security.Cryptography.X509Certificates;
+using System.Net.Http;
+using System.Reflection.Emit;
+using System.Runtime.Serialization;
+using Amazon.S3;
+using Amazon.S3.Model;
+using Azure.Storage.Blobs;
+using System.Runtime.CompilerServices;
+using System.Net.Http.Headers;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using SkiaSharp;
+using Microsoft.AspNetCore.StaticFiles;
+
+namespace Brasator.FlowCore {
+    /// <summary>
+    /// Wraps Azure blob access behind the same member set as S3Compatible, including the key prefix
+    /// generators, existence checks and presigned links, so callers can switch storage backend with
+    /// matching calls.
+    /// </summary>
+    public class AzureBlob {
+
+        /// <summary>
+        /// Set per instance, so each storage wrapper carries its own configuration.
+        /// </summary>
+        private Brasator.FlowCore.CloudStorageConfig config;
+
+
+        public bool IsEnable {
+            // NoInlining keeps this accessor a separate call frame, so it stays visible in stack
+            // traces and to method-level instrumentation.
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return true;
+            }
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Azure.Storage.Blobs.BlobServiceClient GetBlobServiceClient() {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Azure.Storage.Blobs.BlobContainerClient GetBlobContainerClient() {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Azure.Storage.Blobs.BlobContainerClient GetBlobContainerClient(Azure.Storage.Blobs.BlobClientOptions blobOptions) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Azure.Storage.Blobs.BlobClient GetBlobClient(string blobName) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetConnectionString() {
+            return default;
+        }
+
+
+        public string BlobContainerName {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return default;
+            }
+        }
+
+
+        public bool UsingPresignedURL {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return true;
+            }
+        }
+
+
+        /// <summary>
+        /// attachmentId is passed by ref, so this method may assign it. Callers should read the id
+        /// back after the call and not rely on the value they passed in.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateFlowFilesUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateFlowComponentsFilesUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateFlowImagesUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateFlowOpenFormsUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateOfficeUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetUniqueKeyFileName(string keyPath, string fileName) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool PrefixHaveObjects(string strPrefix) {
+            return true;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool ExistsObject(string fullKey) {
+            return true;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetPreSignedDownload(string fullKey) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetPreSignedPreview(string fullKey) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetContentTypeByFileName(string fileName) {
+            return default;
+        }
+    }
+
+    /// <summary>
+    /// Holds S3-compatible client settings such as signature version, checksum validation, payload
+    /// signing and server-side encryption, and the object operations built on them.
+    /// </summary>
+    public class S3Compatible {
+
+        private CloudStorageConfig config;
+
+
+        public bool IsEnable {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return true;
+            }
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public AmazonS3Client GetS3Client() {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetAccessKey() {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetSecretKey() {
+            return default;
+        }
+
+
+        public bool UseSignatureVersion4 {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return true;
+            }
+        }
+
+
+        public string ServiceURL {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return default;
+            }
+        }
+
+
+        public string BucketName {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return default;
+            }
+        }
+
+
+        public bool ListObjectV2Enable {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return true;
+            }
+        }
+
+
+        public bool CopyObjectEnable {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return true;
+            }
+        }
+
+
+        public bool DisableDefaultChecksumValidation {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return true;
+            }
+        }
+
+
+        public bool DisablePayloadSigning {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return true;
+            }
+        }
+
+
+        public bool UsingPresignedURL {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return true;
+            }
+        }
+
+
+        public ServerSideEncryptionMethod ServerSideEncryptionMethod {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return default;
+            }
+        }
+
+
+        /// <summary>
+        /// attachmentId is passed by ref, as in the Azure version. The caller's variable can come
+        /// back changed, so use it only after the call returns.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateFlowFilesUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateFlowComponentsFilesUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateFlowImagesUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateFlowOpenFormsUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GenerateOfficeUniqueKeyPrefix(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetUniqueKeyFileName(string keyPath, string fileName) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void UploadRequest(string fullKey, string contentType, Stream inputStream) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public List<S3Object> ListObjects(string prefix) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool PrefixHaveObjects(string prefix) {
+            return true;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool ExistsObject(string fullKey) {
+            return true;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void CopyObject(string sourceKey, string destinationKey) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DeleteObject(string fullKey) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetPreSignedDownload(string fullKey) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetPreSignedPreview(string fullKey) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string GetContentTypeByFileName(string fileName) {
+            return default;
+        }
+    }
+
+    /// <summary>
+    /// Static helpers for file names. FileDenyExt is shared across all callers.
+    /// </summary>
+    public class FileNameFilter {
+
+        public static string FileDenyExt;
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string FilterSpecialChars(string fileName) {
+            return default;
+        }
+
+
+        /// <summary>
+        /// The static constructor runs once per AppDomain, before the first access to FileDenyExt
+        /// or FilterSpecialChars, so the list is set before any filtering. Because the field is
+        /// public and static, code that writes to it later changes the list for every caller.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static FileNameFilter() {
+            // Pipe-separated list where every entry keeps its leading dot, so a match has to
+            // compare the whole extension, dot included, and not a bare suffix. Adding a type
+            // means appending "|.ext" in the same form, with no spaces and lowercase like the
+            // existing entries.
+            FileDenyExt = ".htm|.html|.asp|.aspx|.ascx|.ashx|.asmx|.cdx|.cer|.config|.com|.dll|.exe|.msi|.bat|.vbs|.reg|.cgi|.sh|.js|.php|.php3|.php4|.php5|.jsp|.jspx|.vbhtm|.vbhtml|.cshtml|.cfm|.cfc";
+        }
+    }
+
+    /// <summary>
+    /// Per-user record of attachment ids. Add, Contains, Remove and ClearAll all take the user id
+    /// first, and access is always checked against a specific user.
+    /// </summary>
+    public class WorkflowFileAccessId {
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Add(string userId, string attachmentId) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool Contains(string userId, string attachmentId) {
+            return true;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Remove(string userId, string attachmentId) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void ClearAll(string userId) {
+        }
+
+
+        /// <summary>
+        /// The contract name and namespace are part of the serialized identity. Keep them stable
+        /// for any WorkflowFileAccessData already persisted or cached.
+        /// </summary>
+        [Serializable]
+        [DataContract(Name = "WorkflowFileAccessData", Namespace = "http://www.office-suite.example")]
+        [KnownType(typeof(WorkflowFileAccessData))]
+        internal class WorkflowFileAccessData {
+
+            /// <summary>
+            /// The DataMember name fixes the serialized key, so renaming the field does not change
+            /// stored or exchanged data. Changing the Name string does, and data written under the
+            /// old key would no longer bind to AttachmentIds.
+            /// </summary>
+            [DataMember(Name = "Fdo8wDHUp6")]
+            public List<string> AttachmentIds;
+        }
+    }
+
+    public class WorkflowStorage {
+
+        /// <summary>
+        /// The enum values follow declaration order starting at 0, Workflow = 0 through Temp = 7.
+        /// Reordering or inserting members changes the number of every later member, and any stored
+        /// numeric value would then map to a different type.
+        /// </summary>
+        public enum FileType {
+
+            Workflow,
+
+            Images,
+
+            ComponentImage,
+
+            ComponentAttachment,
+
+            ComponentJS,
+
+            OpenForms,
+
+            DigitalArchiving,
+
+            Temp,
+        }
+
+
+        public static string FlowFilesPath {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return default;
+            }
+        }
+
+
+        public static string FlowImagesPath {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return default;
+            }
+        }
+
+
+        public static string FlowComponentsPath {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return default;
+            }
+        }
+
+
+        public static string FlowOpenFormsPath {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return default;
+            }
+        }
+
+
+        public static string FlowArchivesPath {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get {
+                return default;
+            }
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetUniqueFileName(string fullPath) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string DisplayOpenForms(string userId, string attachmentId, string currentCulture) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string Display(string userId, string attachmentId, string currentCulture) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string DisplayImagePreview(string userId, string attachmentId, string currentCulture) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetSavedPath(string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetFlowComponentsSavedPath(string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetFlowOpenFormsSavePath(string attachmentId) {
+            return default;
+        }
+
+
+        /// <summary>
+        /// attachmentId is passed by ref. Read the path and the id together after the call, since
+        /// both may be set here.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GenerateUniquePath(ref string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GenerateFlowComponentsUniquePath(ref string attachmentId) {
+            return default;
+        }
+
+
+        /// <summary>
+        /// attachmentId is an out parameter, so any value the caller held before is discarded. The
+        /// method always assigns it before returning.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetFlowImagesUniquePath(out string attachmentId) {
+            attachmentId = default;
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetFlowComponentsUniquePath(out string attachmentId) {
+            attachmentId = default;
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetFlowOpenFormsUniquePath(out string attachmentId) {
+            attachmentId = default;
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GenerateUniqueTempPath() {
+            return default;
+        }
+
+
+        /// <summary>
+        /// This overload takes the id by ref, unlike the parameterless GenerateUniqueTempPath. Use
+        /// it when the caller needs the id that goes with the temp path.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GenerateUniqueTempPath(ref string attachId) {
+            return default;
+        }
+
+
+        /// <summary>
+        /// attachId is passed by ref, so the caller's variable may be reassigned by this call.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetWebApiUniquePath(ref string attachId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void MoveFolder(string sourcePath, string destPath) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void CopyFolder(string sourcePath, string destPath) {
+        }
+
+
+        /// <summary>
+        /// size is a long, so values above 2 GB are accepted without overflow at the call site.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string FormatSize(long size) {
+            return default;
+        }
+    }
+
+    public class ESignatureToken {
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string Base64To(string to) {
+            return default;
+        }
+
+
+        /// <summary>
+        /// strUserId, runId and strValidTimeTo are passed by ref, so results come back through
+        /// these arguments and not through a return value. Callers must supply assignable
+        /// variables.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Validate(string strTokenRandom, ref string strUserId, ref long runId, ref string strValidTimeTo) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Done(string strTokenRandom, string strItemData) {
+        }
+    }
+
+    public class MobileWebSignInToken {
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool Enable() {
+            return true;
+        }
+
+
+        /// <summary>
+        /// strTokenRandom is passed by ref and receives the token value from this call, so pass an
+        /// assignable variable.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Create(string strUserId, long runId, ref string strTokenRandom) {
+        }
+
+
+        /// <summary>
+        /// The user id and run id are returned through ref arguments. Pass variables, not
+        /// constants, and read them after the call.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Validate(string strTokenRandom, ref string strUserId, ref long runId) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Done(string strTokenRandom) {
+        }
+    }
+
+    /// <summary>
+    /// Static data access for flow file records, looked up by attachment id or by file guid.
+    /// </summary>
+    public class FlowFilesDao {
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool ExistsAttachmentId(string attachmentId) {
+            return true;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectByAttachmentId(string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectComponentJS(string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectComponentImage(string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectComponentAttachment(string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectImages(string attachmentId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectComponentJSByFileGuid(string fileGuid) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectByFileGuid(string fileGuid) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Insert(FlowFilesData data) {
+        }
+    }
+
+    /// <summary>
+    /// Static data access for form records. Each Update method takes the whole FlowFormData, while
+    /// Seal and Delete need only the form id.
+    /// </summary>
+    public class FlowFormDao {
+
+        /// <summary>
+        /// The three FlowFormData arguments are passed by ref, so each may be replaced by the call.
+        /// Read them after it returns and do not keep earlier references to the old objects.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GetFormModelByFlowId(int flowId, ref FlowFormData flowFormData, ref FlowFormData flowFormData2, ref FlowFormData flowFormData3) {
+        }
+
+
+        /// <summary>
+        /// flowFormData is passed by ref and may be reassigned, so use the variable after the call
+        /// returns.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void GetFormModelByFormId(int formId, ref FlowFormData flowFormData) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectAll() {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectAllByFlowSort(int flowSort) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectAllNotUsed() {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataTable SelectByFormId(int formId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataSet SelectAllByFlowId(int flowId) {
+            return default;
+        }
+
+
+        /// <summary>
+        /// runId is a long while the flow and form ids are ints, so run ids are not limited to the
+        /// int range.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static DataSet SelectAllByRunId(long runId) {
+            return default;
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Insert(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateName(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateModel(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateFormJsAttachmentId(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateVanillaJS(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateCssHtml(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateCssDocx(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateCssPdf(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateHeaderPdf(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void UpdateFooterPdf(FlowFormData data) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Seal(int formId) {
+        }
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool Delete(int formId) {
+            return true;
+        }
+    }
+}
