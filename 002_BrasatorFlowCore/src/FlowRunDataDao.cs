@@ -1,9 +1,5 @@
 using System.Data;
 using System.Runtime.CompilerServices;
-using Lormerel.Consts;
-using Lormerel.Entities;
-using Lormerel.Service;
-using Lormerel.Web;
 
 namespace Brasator.FlowCore
 {

@@ -1,7 +1,5 @@
 using System.Data;
 using System.Runtime.CompilerServices;
-using Lormerel.Entities;
-using Lormerel.Service;
 
 
 namespace Brasator.FlowCore

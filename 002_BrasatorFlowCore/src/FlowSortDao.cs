@@ -1,8 +1,4 @@
 using System.Data;
-using Lormerel.Consts;
-using Lormerel.Entities;
-using Lormerel.Service;
-using Lormerel.Web;
 using System.Runtime.CompilerServices;
 
 namespace Brasator.FlowCore

@@ -656,6 +656,16 @@ namespace Brasator.FlowCore {
 
     public class MobileWebSignInToken {
 
+        /// <summary>
+        /// 令牌有效时间（秒）
+        /// </summary>
+        private const int ValidSeconds = 300;
+
+        /// <summary>
+        /// 未用的令牌：用户编号、流程编号与失效时间
+        /// </summary>
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, Tuple<string, long, DateTime>> tokens = new System.Collections.Concurrent.ConcurrentDictionary<string, Tuple<string, long, DateTime>>();
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Enable() {
             return true;
@@ -668,6 +678,8 @@ namespace Brasator.FlowCore {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Create(string strUserId, long runId, ref string strTokenRandom) {
+            strTokenRandom = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
+            tokens[strTokenRandom] = Tuple.Create(strUserId, runId, DateTime.UtcNow.AddSeconds(ValidSeconds));
         }
 
 
@@ -677,11 +689,21 @@ namespace Brasator.FlowCore {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Validate(string strTokenRandom, ref string strUserId, ref long runId) {
+            // 无效或过期的令牌给出空用户编号
+            strUserId = null;
+            runId = 0;
+            if (strTokenRandom != null && tokens.TryGetValue(strTokenRandom, out Tuple<string, long, DateTime> token) && token.Item3 > DateTime.UtcNow) {
+                strUserId = token.Item1;
+                runId = token.Item2;
+            }
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Done(string strTokenRandom) {
+            if (strTokenRandom != null) {
+                tokens.TryRemove(strTokenRandom, out _);
+            }
         }
     }
 

@@ -28,6 +28,11 @@ namespace Brasator.FlowCore.Data
         /// <summary>
         /// 手动设置
         /// </summary>
-        ManualSetting
+        ManualSetting,
+
+        /// <summary>
+        /// 指定用户或部门
+        /// </summary>
+        UserOrDept
     }
 }

@@ -24,24 +24,4 @@ namespace Brasator.FlowCore.Data
 
         public string ScopeRoles { get; set; }
     }
-
-    /// <summary>
-    /// Values rely on declaration order, 全部机构 = 0, 单一机构 = 1, 指定范围 = 2, so reordering would change
-    /// stored meanings.
-    /// </summary>
-    public enum ManagementScopeType
-    {
-        /// <summary>
-        /// 全部组织机构
-        /// </summary>
-        全部机构,
-        /// <summary>
-        /// 单一组织机构
-        /// </summary>
-        单一机构,
-        /// <summary>
-        /// 仅限指定
-        /// </summary>
-        指定范围
-    }
 }

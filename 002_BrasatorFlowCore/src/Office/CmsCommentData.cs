@@ -1,6 +1,4 @@
 using System;
-using Brasator.Attribute;
-using Brasator.Common;
 
 namespace Brasator.FlowCore.Office
 {
@@ -18,7 +16,6 @@ namespace Brasator.FlowCore.Office
 		/// <summary>
 		/// 评论编号
 		/// </summary>
-		[NPLog(Name = "评论编号", Sort = 1, ControlsIsShow = false)]
 		public long CommentId
 		{
 			get;
@@ -28,7 +25,6 @@ namespace Brasator.FlowCore.Office
 		/// <summary>
 		/// 发表编号
 		/// </summary>
-		[NPLog(Name = "发表编号", Sort = 2, ControlsIsShow = false)]
 		public long PostId
 		{
 			get;
@@ -38,7 +34,6 @@ namespace Brasator.FlowCore.Office
 		/// <summary>
 		/// 评论内容
 		/// </summary>
-		[NPLog(Name = "评论内容", Sort = 3, ControlsIsShow = false)]
 		public string CommentContent
 		{
 			get;
@@ -48,7 +43,6 @@ namespace Brasator.FlowCore.Office
 		/// <summary>
 		/// 评论人编号
 		/// </summary>
-		[NPLog(Name = "评论人编号", Sort = 5, ControlsIsShow = false)]
 		public string UserId
 		{
 			get;
@@ -58,7 +52,6 @@ namespace Brasator.FlowCore.Office
 		/// <summary>
 		/// 评论人
 		/// </summary>
-		[NPLog(Name = "评论人", Sort = 6, ControlsIsShow = false)]
 		public string UserName
 		{
 			get;
@@ -68,7 +61,6 @@ namespace Brasator.FlowCore.Office
 		/// <summary>
 		/// 评论部门
 		/// </summary>
-		[NPLog(Name = "评论部门", Sort = 7, ControlsIsShow = false)]
 		public string DeptName
 		{
 			get;

@@ -45,6 +45,13 @@ namespace Brasator.FlowCore.Office
         /// </summary>
         private DateTime? _lastModifyTime = null;
         private string _lastModifyIp = ProtectedStrings.Get(28);
+        private string _showType;
+        private string _viewerType;
+        private string _homePicture;
+        private string _headLine;
+        private string _showHome;
+        private string _attachName;
+        private bool _hasPicture;
 
         public long PostId
         {
@@ -170,6 +177,69 @@ namespace Brasator.FlowCore.Office
         {
             get { return _lastModifyIp; }
             set { _lastModifyIp = value; }
+        }
+
+        /// <summary>
+        /// 显示方式
+        /// </summary>
+        public string ShowType
+        {
+            get { return _showType; }
+            set { _showType = value; }
+        }
+
+        /// <summary>
+        /// 查看范围类型
+        /// </summary>
+        public string ViewerType
+        {
+            get { return _viewerType; }
+            set { _viewerType = value; }
+        }
+
+        /// <summary>
+        /// 首页图片
+        /// </summary>
+        public string HomePicture
+        {
+            get { return _homePicture; }
+            set { _homePicture = value; }
+        }
+
+        /// <summary>
+        /// 头条
+        /// </summary>
+        public string HeadLine
+        {
+            get { return _headLine; }
+            set { _headLine = value; }
+        }
+
+        /// <summary>
+        /// 是否在首页显示("1"为显示)
+        /// </summary>
+        public string ShowHome
+        {
+            get { return _showHome; }
+            set { _showHome = value; }
+        }
+
+        /// <summary>
+        /// 附件名称
+        /// </summary>
+        public string AttachName
+        {
+            get { return _attachName; }
+            set { _attachName = value; }
+        }
+
+        /// <summary>
+        /// 是否有图片(不参与更新)
+        /// </summary>
+        public bool HasPicture
+        {
+            get { return _hasPicture; }
+            set { _hasPicture = value; }
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using ZalvaDex.EliteBase;
 
 namespace Brasator.FlowCore.Office
 {

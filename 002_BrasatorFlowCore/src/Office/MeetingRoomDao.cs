@@ -1,7 +1,6 @@
 using Dapper;
 using System.Collections.Generic;
 using Microsoft.Data.SqlClient;
-using ZalvaDex.EliteBase;
 
 namespace Brasator.FlowCore.Office
 {

@@ -1,4 +1,3 @@
-using ZalvaDex.EliteBase;
 
 namespace Brasator.FlowCore.Office
 {

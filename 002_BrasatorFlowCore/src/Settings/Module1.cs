@@ -729,6 +729,11 @@ namespace Brasator.FlowCore
         /// <param name="remark"></param>
         public static void Log(string userId, string logType, string remark)
         {
+            Brasator.FlowCore.Data.SqlHelper.ExecuteNonQuery(global::FlowCore.DbConfig.ConnectionString, System.Data.CommandType.Text,
+                "INSERT INTO org_log (user_id, log_type, remark) VALUES (@user_id, @log_type, @remark)",
+                new Microsoft.Data.SqlClient.SqlParameter("@user_id", (object)userId ?? DBNull.Value),
+                new Microsoft.Data.SqlClient.SqlParameter("@log_type", logType),
+                new Microsoft.Data.SqlClient.SqlParameter("@remark", (object)remark ?? DBNull.Value));
         }
 
         /// <summary>

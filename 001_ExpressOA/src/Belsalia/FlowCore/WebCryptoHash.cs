@@ -27,9 +27,13 @@ namespace Belsalia.FlowCore
         /// <returns>返回用SM3后得到的定长Base64数值</returns>
         public static string Sm3Hash(string rawData)
         {
-            // Returns an empty string as shown, so its result cannot be compared with a real
-            // digest.
-            return "";
+            // Hashes the UTF-8 bytes with SM3 (GB/T 32905), like Sha512Hash does with SHA-512.
+            Org.BouncyCastle.Crypto.Digests.SM3Digest sm3 = new Org.BouncyCastle.Crypto.Digests.SM3Digest();
+            byte[] bytData = System.Text.Encoding.UTF8.GetBytes(rawData);
+            byte[] bytHash = new byte[sm3.GetDigestSize()];
+            sm3.BlockUpdate(bytData, 0, bytData.Length);
+            sm3.DoFinal(bytHash, 0);
+            return Convert.ToBase64String(bytHash);
         }
 
         /// <summary>

@@ -1,7 +1,5 @@
 using Microsoft.AspNetCore.DataProtection.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
-using Brasator.Code;
-using Brasator.Entity;
 
 namespace Brasator.FlowCore;
 /// <summary>

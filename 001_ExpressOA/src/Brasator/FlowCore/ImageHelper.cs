@@ -40,7 +40,18 @@ namespace Brasator.FlowCore
 
         public static SKImage MakeMobileWebQrCode(string strQrContent)
         {
-            return null;
+            // 二维码矩阵由 ZXing 编码，逐点画为黑白方块
+            ZXing.Common.BitMatrix matrix = new ZXing.QrCode.QRCodeWriter().encode(strQrContent, ZXing.BarcodeFormat.QR_CODE, 240, 240,
+                new Dictionary<ZXing.EncodeHintType, object> { { ZXing.EncodeHintType.MARGIN, 2 }, { ZXing.EncodeHintType.CHARACTER_SET, "UTF-8" } });
+            using SKBitmap bitmap = new SKBitmap(matrix.Width, matrix.Height);
+            for (int y = 0; y < matrix.Height; y++)
+            {
+                for (int x = 0; x < matrix.Width; x++)
+                {
+                    bitmap.SetPixel(x, y, matrix[x, y] ? SKColors.Black : SKColors.White);
+                }
+            }
+            return SKImage.FromBitmap(bitmap);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System.Web;
 using System.Net.Http.Headers;
 using System.Security.Cryptography;
 using Microsoft.Extensions.Configuration;
-using ExpressOA.LiteCode;
 
 namespace Brasator.FlowCore
 {

@@ -14,8 +14,33 @@ namespace Brasator.FlowCore
         /// </summary>
         private IConfiguration configuration;
 
+        /// <summary>
+        /// 登录失败次数限制（设置 LoginManager:LoginRetryLimit）
+        /// </summary>
+        private LoginRetryLimit loginRetryLimit;
+
         public LoginManager()
         {
+        }
+
+        /// <summary>
+        /// 由设置节 LoginManager 读取各开关与数值
+        /// </summary>
+        public LoginManager(IConfiguration configuration)
+        {
+            this.configuration = configuration.GetSection("LoginManager");
+            loginRetryLimit = new LoginRetryLimit(this.configuration.GetSection("LoginRetryLimit"));
+        }
+
+        /// <summary>
+        /// 允许登入的IP范围（空为不限）
+        /// </summary>
+        public string AllowIPAddressRange
+        {
+            get
+            {
+                return configuration["AllowIPAddressRange"];
+            }
         }
 
         /// <summary>
@@ -26,7 +51,7 @@ namespace Brasator.FlowCore
             // This read-only flag tells callers whether passwords are compared in SM3-hashed form.
             get
             {
-                return  true;
+                return configuration.GetValue("SM3PasswordEnable", true);
             }
         }
 
@@ -37,7 +62,7 @@ namespace Brasator.FlowCore
         {
             get
             {
-                return true;
+                return configuration.GetValue("ImageCaptcha", true);
             }
         }
 
@@ -47,7 +72,12 @@ namespace Brasator.FlowCore
         /// </summary>
         public string GetRealConnectIp(HttpContext httpContext)
         {
-            return null;
+            string forwardedFor = httpContext.Request.Headers["X-Forwarded-For"].ToString();
+            if (!string.IsNullOrWhiteSpace(forwardedFor))
+            {
+                return forwardedFor.Split(',')[0].Trim();
+            }
+            return httpContext.Connection.RemoteIpAddress?.ToString() ?? string.Empty;
         }
 
         /// <summary>
@@ -58,7 +88,7 @@ namespace Brasator.FlowCore
         {
             get
             {
-                return true;
+                return loginRetryLimit.Enable;
             }
         }
 
@@ -66,7 +96,7 @@ namespace Brasator.FlowCore
         {
             get
             {
-                return true;
+                return loginRetryLimit.LimitByIp;
             }
         }
 
@@ -74,7 +104,7 @@ namespace Brasator.FlowCore
         {
             get
             {
-                return true;
+                return loginRetryLimit.LimitByIpWithUserId;
             }
         }
 
@@ -86,7 +116,7 @@ namespace Brasator.FlowCore
         {
             get
             {
-                return 0;
+                return loginRetryLimit.Period;
             }
         }
 
@@ -94,7 +124,7 @@ namespace Brasator.FlowCore
         {
             get
             {
-                return 0;
+                return loginRetryLimit.Times;
             }
         }
 
@@ -121,9 +151,39 @@ namespace Brasator.FlowCore
         /// <returns></returns>
         public static bool CheckIPAddressRange(string allowIPAddressRange, string realConnectIp)
         {
-            // Both the allowed range and the client address are plain strings, so their format is
-            // settled between the caller and this method.
-            return true;
+            // 范围以半角逗号、分号或换行分隔，每项为单个IP、"起始IP-结束IP"或 CIDR（如 10.0.0.0/8）；空为不限
+            if (string.IsNullOrWhiteSpace(allowIPAddressRange))
+            {
+                return true;
+            }
+            if (!System.Net.IPAddress.TryParse(realConnectIp, out System.Net.IPAddress ip))
+            {
+                return false;
+            }
+            foreach (string item in allowIPAddressRange.Split(new[] { ',', ';', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            {
+                string[] range = item.Split('-', StringSplitOptions.TrimEntries);
+                if (range.Length == 2)
+                {
+                    if (System.Net.IPAddress.TryParse(range[0], out System.Net.IPAddress from) && System.Net.IPAddress.TryParse(range[1], out System.Net.IPAddress to)
+                        && from.AddressFamily == ip.AddressFamily && CompareIp(ip, from) >= 0 && CompareIp(ip, to) <= 0)
+                    {
+                        return true;
+                    }
+                }
+                else if (item.Contains('/'))
+                {
+                    if (System.Net.IPNetwork.TryParse(item, out System.Net.IPNetwork network) && network.Contains(ip))
+                    {
+                        return true;
+                    }
+                }
+                else if (System.Net.IPAddress.TryParse(item, out System.Net.IPAddress single) && single.Equals(ip))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -132,7 +192,7 @@ namespace Brasator.FlowCore
         /// <param name="strUserId"></param>
         public static DataTable LoginByUserId(string strUserId)
         {
-            return null;
+            return Brasator.FlowCore.Data.UserDao.SelectByUserId(strUserId);
         }
 
         /// <summary>
@@ -142,7 +202,8 @@ namespace Brasator.FlowCore
         /// <returns></returns>
         public static void Logout(string strUserId)
         {
-            return;
+            // 记入系统日志，类型 L 为退出
+            SysLogger.Log(strUserId, "L", "Logout");
         }
 
         #region 尝试登录次数过多冻结机制
@@ -154,7 +215,7 @@ namespace Brasator.FlowCore
         public bool LoginRetryCheckRetryByIp(string byIp)
         {
             // A true result means the login may proceed; false means this address is frozen.
-            return true;
+            return loginRetryLimit.CheckRetryByIp(byIp);
         }
 
         /// <summary>
@@ -165,7 +226,32 @@ namespace Brasator.FlowCore
         {
             // Counts attempts per address and user together, matching
             // LoginRetryLimitByIpWithUserId.
-            return true;
+            return loginRetryLimit.CheckRetry(byIp, userId);
+        }
+
+        /// <summary>
+        /// 记录一次失败的登录
+        /// </summary>
+        public void LoginRetryAdd(string byIp, string userId)
+        {
+            loginRetryLimit.AddRetry(byIp, userId);
+        }
+
+        /// <summary>
+        /// 比较同一地址族的两个IP
+        /// </summary>
+        private static int CompareIp(System.Net.IPAddress a, System.Net.IPAddress b)
+        {
+            byte[] x = a.GetAddressBytes();
+            byte[] y = b.GetAddressBytes();
+            for (int i = 0; i < x.Length; i++)
+            {
+                if (x[i] != y[i])
+                {
+                    return x[i].CompareTo(y[i]);
+                }
+            }
+            return 0;
         }
         #endregion
     }

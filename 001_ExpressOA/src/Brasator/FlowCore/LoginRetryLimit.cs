@@ -6,6 +6,24 @@ namespace Brasator.FlowCore;
 public class LoginRetryLimit
 {
     private readonly IConfiguration configuration;
+
+    /// <summary>
+    /// 失败记录：键为 IP 或 IP|UserID，值为失败时间
+    /// </summary>
+    private readonly ConcurrentDictionary<string, ConcurrentQueue<DateTime>> failures = new();
+
+    /// <summary>
+    /// 由设置节（Enable、LimitByIp、LimitByIpWithUserId、Period、Times）读取
+    /// </summary>
+    public LoginRetryLimit(IConfiguration configuration)
+    {
+        this.configuration = configuration;
+        Enable = configuration.GetValue("Enable", Enable);
+        LimitByIp = configuration.GetValue("LimitByIp", LimitByIp);
+        LimitByIpWithUserId = LimitByIp && configuration.GetValue("LimitByIpWithUserId", LimitByIpWithUserId);
+        Period = configuration.GetValue("Period", Period);
+        Times = configuration.GetValue("Times", Times);
+    }
     
     /// <summary>
     /// 是否启用
@@ -40,7 +58,7 @@ public class LoginRetryLimit
     /// <returns>是否允许,  为 false 时, 表示不能登录了</returns>
     public bool CheckRetry(string byIp, string userId)
     {
-        return true;
+        return !Enable || !LimitByIpWithUserId || Times <= 0 || CountRetry(byIp + "|" + userId) < Times;
     }
     
     /// <summary>
@@ -50,6 +68,35 @@ public class LoginRetryLimit
     /// <returns>是否允许,  为 false 时, 表示不能登录了</returns>
     public bool CheckRetryByIp(string byIp)
     {
-        return true;
+        return !Enable || !LimitByIp || Times <= 0 || CountRetry(byIp) < Times;
+    }
+
+    /// <summary>
+    /// 记录一次失败的登录
+    /// </summary>
+    public void AddRetry(string byIp, string userId)
+    {
+        failures.GetOrAdd(byIp, _ => new ConcurrentQueue<DateTime>()).Enqueue(DateTime.UtcNow);
+        if (LimitByIpWithUserId)
+        {
+            failures.GetOrAdd(byIp + "|" + userId, _ => new ConcurrentQueue<DateTime>()).Enqueue(DateTime.UtcNow);
+        }
+    }
+
+    /// <summary>
+    /// 时间段内的失败次数，过期记录随之移除
+    /// </summary>
+    private int CountRetry(string key)
+    {
+        if (!failures.TryGetValue(key, out var queue))
+        {
+            return 0;
+        }
+        DateTime from = DateTime.UtcNow.AddMinutes(-Period);
+        while (queue.TryPeek(out DateTime time) && time < from)
+        {
+            queue.TryDequeue(out _);
+        }
+        return queue.Count;
     }
 }

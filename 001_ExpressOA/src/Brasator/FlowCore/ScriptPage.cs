@@ -18,7 +18,14 @@ namespace Brasator.FlowCore
 
         public string GetScriptString(string strId)
         {
-            return null;
+            // 脚本按编号取自 wwwroot/js/{id}.js，编号只取文件名部分；不存在时为空
+            string strKey = System.IO.Path.GetFileName(strId ?? string.Empty);
+            if (!base64File.ContainsKey(strKey))
+            {
+                string strPath = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "wwwroot", "js", strKey + ".js");
+                base64File[strKey] = strKey.Length > 0 && System.IO.File.Exists(strPath) ? System.IO.File.ReadAllText(strPath) : string.Empty;
+            }
+            return (string)base64File[strKey];
         }
     }
 }

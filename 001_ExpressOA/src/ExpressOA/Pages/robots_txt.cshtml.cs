@@ -1,6 +1,4 @@
 using ExpressOA.Base;
-using ExpressOA.Code;
-using ExpressOA.Helper;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Html;
@@ -21,12 +19,14 @@ namespace ExpressOA.Pages
     [EnableRateLimiting("openEndpoints")]
     public class robots_txtModel : PageModel
     {
-        public void OnGetAsync()
+        public IActionResult OnGetAsync()
         {
             // The content type is set before the body is written, because headers can no longer
             // change once the body starts.
             Response.ContentType = "text/plain;charset=UTF-8";
             Response.Body.Write(System.Text.Encoding.UTF8.GetBytes(BaseData.StaticProperty.strRobots_Txt));
+            // The body is complete; rendering the view would try to set headers again.
+            return new EmptyResult();
         }
     }
 }

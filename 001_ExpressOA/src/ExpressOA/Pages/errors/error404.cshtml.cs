@@ -1,10 +1,8 @@
-using ExpressOA.Base;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Options;
-using StackExchange.Redis;
 using Microsoft.AspNetCore.RateLimiting;
 
 namespace ExpressOA.Pages.errors

@@ -1,11 +1,8 @@
-using ExpressOA.Base;
-using ExpressOA.Code;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Options;
-using StackExchange.Redis;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Web;
@@ -25,7 +22,8 @@ namespace ExpressOA.Pages.errors
 
         public indexModel(IHttpClientFactory httpClientFactory, IStringLocalizer<indexModel> stringLocalizer)
         {
-           
+            _httpClientFactory = httpClientFactory;
+            _stringLocalizer = stringLocalizer;
         }
 
         /// <summary>
@@ -44,7 +42,19 @@ namespace ExpressOA.Pages.errors
 
         public void OnGetAsync()
         {
-            
+            // 状态码页面转来时带 error_code；未带时视为服务器错误
+            strMessage = strCode switch
+            {
+                "400" => "Bad Request",
+                "401" => "Unauthorized",
+                "403" => "Forbidden",
+                "404" => "Not Found",
+                "405" => "Method Not Allowed",
+                "429" => "Too Many Requests",
+                _ => "Internal Server Error"
+            };
+            strTitle = _stringLocalizer[strMessage];
+            strText = string.IsNullOrEmpty(strCode) ? "500" : strCode;
         }
 
     }

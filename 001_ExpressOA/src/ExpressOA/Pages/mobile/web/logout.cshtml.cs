@@ -9,7 +9,7 @@ namespace ExpressOA.Pages.mobile.web
     [Authorize]
     public class logoutModel : PageModel
     {
-        public void OnGet()
+        public async Task OnGetAsync()
         {
             Response.Cookies.Delete("token");
             Response.Cookies.Delete("usercodecache");
@@ -23,7 +23,8 @@ namespace ExpressOA.Pages.mobile.web
                 Response.Cookies.Append("remember", "", option);
             }
 
-            this.HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
+            Brasator.FlowCore.LoginManager.Logout(User.FindFirst(System.Security.Claims.ClaimTypes.NameIdentifier)?.Value);
+            await this.HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
 
             Response.Redirect("/mobile/web/login");
         }

@@ -1,0 +1,54 @@
+using System;
+
+namespace Brasator.FlowCore.Office;
+
+/// <summary>
+/// 团队评论数据域类
+/// </summary>
+public class TeamCommentData
+{
+    /// <summary>
+    /// 团队评论自增Id
+    /// </summary>
+    public long CommentId {get;set;}
+
+    /// <summary>
+    /// 团队Id
+    /// </summary>
+    public long TeamId {get;set;}
+
+    /// <summary>
+    /// 父节点,可以为空
+    /// </summary>
+    public string ParentGuid {get;set;}
+
+    /// <summary>
+    /// 添加日期/回复时间
+    /// </summary>
+    public DateTime CommentTime {get;set;}
+
+    /// <summary>
+    /// 评论内容/回复内容
+    /// </summary>
+    public string CommentContent {get;set;}
+
+    /// <summary>
+    /// 附件主键
+    /// </summary>
+    public string AttachmentId {get;set;}
+
+    /// <summary>
+    /// 回复者或被回复者的Id
+    /// </summary>
+    public string CommentUserId {get;set;}
+
+    /// <summary>
+    /// 回复者或被回复者的姓名
+    /// </summary>
+    public string CommentUserName {get;set;}
+
+    /// <summary>
+    /// 回复者或被回复者的部门名称
+    /// </summary>
+    public string CommentDeptName {get;set;}
+}
