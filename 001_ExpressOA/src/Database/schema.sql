@@ -75,3 +75,72 @@ CREATE TABLE org_log (
     log_time  timestamp NOT NULL DEFAULT now(),
     remark    text
 );
+
+-- ---------------------------------------------------------------------------------------------
+-- Area D: notifications, portal widgets, personal settings (mobile pass, esign_config)
+-- ---------------------------------------------------------------------------------------------
+-- System parameters (name/value); the password rules live here as SEC_PWD_* rows.
+CREATE TABLE IF NOT EXISTS org_sys_para (para_name varchar(100) PRIMARY KEY, para_value text);
+
+-- account_lockrule (mobile/web/pass): the SEC_PWD_* system parameters as rules of the change-password menu.
+-- lock_rule_flag is 'Y' for a rule that is on ('Y' or a non-zero number).
+CREATE VIEW account_lockrule AS
+SELECT para_name AS lock_rule_keyno,
+       para_value AS lock_rule_value,
+       CASE WHEN para_value IN ('N', '0', '') THEN 'N' ELSE 'Y' END AS lock_rule_flag,
+       'CHPWD'::varchar(20) AS lock_rule_menucode
+FROM org_sys_para
+WHERE para_name LIKE 'SEC\_PWD\_%';
+
+-- asset_user (mobile pages): the user row under the names the mobile SQL uses.
+ALTER TABLE org_user ADD COLUMN IF NOT EXISTS pass_sha varchar(100);
+ALTER TABLE org_user ADD COLUMN IF NOT EXISTS old_password varchar(200);
+ALTER TABLE org_user ADD COLUMN IF NOT EXISTS modify_user_id bigint;
+ALTER TABLE org_user ADD COLUMN IF NOT EXISTS modify_date timestamp;
+
+CREATE VIEW asset_user AS
+SELECT id, esign_color, esign_tip_size AS esign_tipsize, password AS pass, pass_sha AS sha, old_password AS oldpass,
+       last_change_pass AS passdt, modify_user_id, modify_date
+FROM org_user;
+
+-- A password written without its SHA-1 (by any other page) makes the stored SHA-1 stale: clear it.
+CREATE FUNCTION org_user_clear_pass_sha() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.password IS DISTINCT FROM OLD.password AND NEW.pass_sha IS NOT DISTINCT FROM OLD.pass_sha THEN
+        NEW.pass_sha := NULL;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER org_user_clear_pass_sha BEFORE UPDATE ON org_user FOR EACH ROW EXECUTE FUNCTION org_user_clear_pass_sha();
+
+-- Notifications (Brasator.FlowCore.NotificationData); remind_flag stays true until the user reads it.
+CREATE TABLE org_notification (
+    notification_id              bigserial PRIMARY KEY,
+    from_user_id                 varchar(50),
+    from_user_name               varchar(100),
+    from_dept_name               varchar(200),
+    to_user_id                   varchar(50) NOT NULL,
+    to_user_name                 varchar(100),
+    to_dept_name                 varchar(200),
+    to_email                     varchar(200),
+    to_email_flag                integer NOT NULL DEFAULT 0,
+    notification_type            varchar(50),
+    notification_content         text,
+    notification_zh_content      text,
+    notification_zh_hant_content text,
+    notification_ja_content      text,
+    notification_ko_content      text,
+    notification_parameter       text,
+    notification_time            timestamp NOT NULL DEFAULT now(),
+    notification_url             varchar(500),
+    workflow_id                  bigint,
+    official_doc_id              bigint,
+    related_id                   bigint NOT NULL DEFAULT 0,
+    remind_flag                  boolean NOT NULL DEFAULT true,
+    app_remind_flag              integer NOT NULL DEFAULT 0,
+    extension_flags              integer NOT NULL DEFAULT 0,
+    to_id                        varchar(50),
+    to_id_list                   text,
+    to_dept_list                 text
+);
+CREATE INDEX org_notification_to_user ON org_notification (to_user_id, notification_time);

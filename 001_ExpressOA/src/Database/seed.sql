@@ -6,3 +6,9 @@ SELECT setval('org_department_dept_id_seq', (SELECT max(dept_id) FROM org_depart
 INSERT INTO org_user (id, user_id, user_no, user_name, password, role_id, dept_id, position)
 VALUES (1, 'admin', '0001', 'Administrator', 'xAOaWBDmeosetyzCudny5Vyg4v0rhPVeISrTojrsibw=', 1, 1, 'Administrator');
 SELECT setval('org_user_id_seq', (SELECT max(id) FROM org_user));
+
+-- Area D: password rules of the change-password page (account_lockrule); SEC_PWD_AGE days, 0 = no limit.
+INSERT INTO org_sys_para (para_name, para_value) VALUES
+    ('SEC_PWD_COMPLEXITY', 'Y'), ('SEC_PWD_MIN', '8'), ('SEC_PWD_MAX', '20'), ('SEC_PWD_MUST_CHAR', 'Y'),
+    ('SEC_PWD_MUST_NUM', 'Y'), ('SEC_PWD_MUST_SPECIAL', 'Y'), ('SEC_PWD_AGE', '0')
+ON CONFLICT (para_name) DO NOTHING;

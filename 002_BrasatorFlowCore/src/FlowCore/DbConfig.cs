@@ -29,6 +29,17 @@ namespace FlowCore
         }
 
         /// <summary>
+        /// 启动时传入的应用配置
+        /// </summary>
+        public static IConfiguration Configuration
+        {
+            get
+            {
+                return configuration;
+            }
+        }
+
+        /// <summary>
         /// 数据库连接字符串
         /// </summary>
         public static string ConnectionString

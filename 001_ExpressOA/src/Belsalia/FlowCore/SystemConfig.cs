@@ -17,8 +17,8 @@ namespace Belsalia.FlowCore
 
         string settings(string strKey)
         {
-
-            return "";
+            // 设置节 AppSettings 下的键，缺省为空
+            return configuration["AppSettings:" + strKey] ?? "";
         }
 
         public string AdministratorRoleIds
@@ -44,7 +44,8 @@ namespace Belsalia.FlowCore
         {
             get
             {
-                return 0;
+                // 未设置时与 AppPager 的缺省一致
+                return int.TryParse(settings("PageSize"), out int pageSize) && pageSize > 0 ? pageSize : 10;
             }
         }
 
@@ -52,7 +53,7 @@ namespace Belsalia.FlowCore
         {
             get
             {
-                return 0;
+                return int.TryParse(settings("MaxPages"), out int maxPages) && maxPages > 0 ? maxPages : 100;
             }
         }
 

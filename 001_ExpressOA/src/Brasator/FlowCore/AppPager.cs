@@ -77,7 +77,7 @@ namespace Brasator.FlowCore
         /// <summary>
         /// Desktop bar: previous, numbered pages StartPage to EndPage, next. Empty output list when
         /// TotalItems is 0. baseUrl is inserted without encoding and must carry no query string,
-        /// since "?page=" is appended.
+        /// since "?pager=" is appended.
         /// </summary>
         public string GetPagerBar(string baseUrl)
         {
@@ -102,7 +102,7 @@ namespace Brasator.FlowCore
                     sb.Append("<li class=\"page-item\">");
                     sb.Append("<a class=\"page-link\" href=\"");
                     sb.Append(baseUrl);
-                    sb.Append("?page=" + nextPage.ToString());
+                    sb.Append("?pager=" + nextPage.ToString());
                     sb.Append("\" aria-label=\"Previous\">");
                     sb.Append("<span aria-hidden=\"true\">&laquo;</span>");
                     sb.Append("</a>");
@@ -122,7 +122,7 @@ namespace Brasator.FlowCore
                     }
                     sb.Append("<a class=\"page-link\" href=\"");
                     sb.Append(baseUrl);
-                    sb.Append("?page=");
+                    sb.Append("?pager=");
                     sb.Append(pageNo.ToString());
                     sb.Append("\">");
                     sb.Append(pageNo.ToString());
@@ -146,7 +146,7 @@ namespace Brasator.FlowCore
                     sb.Append("<li class=\"page-item\">");
                     sb.Append("<a class=\"page-link\" href=\"");
                     sb.Append(baseUrl);
-                    sb.Append("?page=" + nextPage.ToString());
+                    sb.Append("?pager=" + nextPage.ToString());
                     sb.Append("\" aria-label=\"Next\">");
                     sb.Append("<span aria-hidden=\"true\">&raquo;</span>");
                     sb.Append("</a>");
@@ -181,7 +181,7 @@ namespace Brasator.FlowCore
                     sb.Append("<li class=\"page-item\">");
                     sb.Append("<a class=\"page-link\" href=\"");
                     sb.Append(baseUrl);
-                    sb.Append("?page=1");
+                    sb.Append("?pager=1");
                     sb.Append("\" aria-label=\"Previous\">");
                     sb.Append("<span aria-hidden=\"true\">&laquo;</span>");
                     sb.Append("</a>");
@@ -212,7 +212,7 @@ namespace Brasator.FlowCore
                         }
                         sb.Append("<a class=\"page-link\" href=\"");
                         sb.Append(baseUrl);
-                        sb.Append("?page=");
+                        sb.Append("?pager=");
                         sb.Append(pageNo.ToString());
                         sb.Append("\">");
                         sb.Append(pageNo.ToString());
@@ -235,7 +235,7 @@ namespace Brasator.FlowCore
                     }
                     sb.Append("<a class=\"page-link\" href=\"");
                     sb.Append(baseUrl);
-                    sb.Append("?page=1");
+                    sb.Append("?pager=1");
                     sb.Append("\">");
                     sb.Append("1");
                     sb.Append("</a>");
@@ -278,7 +278,7 @@ namespace Brasator.FlowCore
                         }
                         sb.Append("<a class=\"page-link\" href=\"");
                         sb.Append(baseUrl);
-                        sb.Append("?page=");
+                        sb.Append("?pager=");
                         sb.Append(pageNo.ToString());
                         sb.Append("\">");
                         sb.Append(pageNo.ToString());
@@ -298,7 +298,7 @@ namespace Brasator.FlowCore
                     }
                     sb.Append("<a class=\"page-link\" href=\"");
                     sb.Append(baseUrl);
-                    sb.Append("?page=" + TotalPages);
+                    sb.Append("?pager=" + TotalPages);
                     sb.Append("\">");
                     sb.Append(TotalPages.ToString());
                     sb.Append("</a>");
@@ -319,7 +319,7 @@ namespace Brasator.FlowCore
                     sb.Append("<li class=\"page-item\">");
                     sb.Append("<a class=\"page-link\" href=\"");
                     sb.Append(baseUrl);
-                    sb.Append("?page=" + TotalPages);
+                    sb.Append("?pager=" + TotalPages);
                     sb.Append("\" aria-label=\"Next\">");
                     sb.Append("<span aria-hidden=\"true\">&raquo;</span>");
                     sb.Append("</a>");

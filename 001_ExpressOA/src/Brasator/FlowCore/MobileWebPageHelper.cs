@@ -19,7 +19,7 @@ namespace Brasator.FlowCore
         /// </summary>
         public static string AppMessage(string strMessage)
         {
-            return null;
+            return "<div class=\"app-message\" role=\"alert\">" + System.Net.WebUtility.HtmlEncode(strMessage) + "</div>";
         }
 
         /// <summary>

@@ -446,6 +446,27 @@ namespace Brasator.FlowCore
             {
             }
         }
+
+        /// <summary>
+        /// 显示的消息内容：中文界面取简体中文内容，其余取英文内容，为空时取另一种；
+        /// 消息参数为 NotificationParameter 的 JSON，依次替换内容中的 {0}~{6}
+        /// </summary>
+        public static string FormatContent(string zhContent, string content, string parameter)
+        {
+            string[] contents = System.Globalization.CultureInfo.CurrentUICulture.Name.StartsWith("zh") ? new[] { zhContent, content } : new[] { content, zhContent };
+            string strContent = contents.FirstOrDefault(item => !string.IsNullOrEmpty(item)) ?? "";
+            NotificationParameter notificationParameter = string.IsNullOrEmpty(parameter) ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<NotificationParameter>(parameter);
+            if (notificationParameter != null)
+            {
+                string[] items = { notificationParameter.Item0, notificationParameter.Item1, notificationParameter.Item2, notificationParameter.Item3,
+                    notificationParameter.Item4, notificationParameter.Item5, notificationParameter.Item6 };
+                for (int i = 0; i < items.Length; i++)
+                {
+                    strContent = strContent.Replace("{" + i + "}", items[i] ?? "");
+                }
+            }
+            return strContent;
+        }
     }
 
     /// <summary>
