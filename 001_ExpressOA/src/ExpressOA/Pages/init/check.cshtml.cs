@@ -15,11 +15,11 @@ public class checkModel : PageModel
     }
 
     /// <summary>
-    /// Handles POST with handler "Date"; the body returns null rather than an ActionResult.
+    /// Handles POST with handler "Date": answers the server time as text (yyyy-MM-dd HH:mm:ss).
     /// </summary>
     public ActionResult OnPostDate()
     {
-        return null;
+        return Content(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
     }
 
     public ActionResult OnPostEmail()

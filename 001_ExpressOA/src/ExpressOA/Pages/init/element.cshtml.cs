@@ -2,10 +2,12 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
+using System.Security.Claims;
+using System.Text;
+using Belsalia.FlowCore;
 using Brasator.FlowCore;
-using static ExpressOA.Base.Init;
-using static ExpressOA.Base.Lib;
-using static ExpressOA.Code.LibCode;
+using Brasator.FlowCore.Data;
+using Microsoft.Data.SqlClient;
 
 namespace ExpressOA.Pages.init;
 
@@ -15,20 +17,37 @@ public class elementModel : PageModel
     private readonly IStringLocalizer<elementModel> _stringLocalizer;
     private string strValue1;
     public string strHtmlText;
-    private AppGlobalization global;
 
     /// <summary>
-    /// The injected localizer is not stored, so _stringLocalizer stays null after construction.
+    /// 保存注入的本地化服务
     /// </summary>
     public elementModel(IStringLocalizer<elementModel> stringLocalizer)
     {
+        _stringLocalizer = stringLocalizer;
     }
 
     [BindProperty(Name = "action", SupportsGet = true)]
     public string? strAction { get; set; }
 
+    /// <summary>
+    /// 按 action 生成门户小部件；尚未在系统中的模块（流程、公告、会议、信息、邮件、日程、工作报告、计划、团队）为空
+    /// </summary>
     public void OnGetAsync()
     {
+        strHtmlText = strAction switch
+        {
+            "notifications" => GetNotifications(),
+            "flow" => GetFlowList(),
+            "announcement" => GetAnnouncement(),
+            "meeting" => GetMeeting(),
+            "news" => GetNews(),
+            "email" => GetEmail(),
+            "calendar" => GetCalendar(),
+            "workreport" => GetWorkReport(),
+            "plan" => GetPlan(),
+            "team" => GetTeam(),
+            _ => null
+        };
     }
 
     // 刷新页面搜索框上方用户信息栏
@@ -39,7 +58,18 @@ public class elementModel : PageModel
     // 通知
     private string GetNotifications()
     {
-        return null;
+        DataTable dtbNotification = SqlHelper.ExecuteDataset(FlowCore.DbConfig.ConnectionString, CommandType.Text,
+            "SELECT * FROM org_notification WHERE to_user_id = @to_user_id AND remind_flag ORDER BY notification_time DESC, notification_id DESC LIMIT @limit",
+            new SqlParameter("@to_user_id", User.FindFirstValue(ClaimTypes.NameIdentifier)), new SqlParameter("@limit", new SystemConfig().PageSize)).Tables[0];
+        StringBuilder sbHtml = new StringBuilder("<ul class=\"notifications\">");
+        foreach (DataRow drNotification in dtbNotification.Rows)
+        {
+            sbHtml.Append("<li><a href=\"/init/notifications?handler=ReadOne&amp;id=" + drNotification["notification_id"] + "\">");
+            sbHtml.Append(HtmlEncoder.Default.Encode(NotificationData.FormatContent(Convert.ToString(drNotification["notification_zh_content"]),
+                Convert.ToString(drNotification["notification_content"]), Convert.ToString(drNotification["notification_parameter"]))));
+            sbHtml.Append("</a> <time>" + ((DateTime)drNotification["notification_time"]).ToString("yyyy-MM-dd HH:mm") + "</time></li>");
+        }
+        return sbHtml.Append("</ul>").ToString();
     }
 
     //流程

@@ -23,5 +23,7 @@ public class jsModel : PageModel
 
     public void OnGetAsync()
     {
+        strHtmlText = new Brasator.FlowCore.ScriptPage().GetScriptString(strId);
+        Response.ContentType = "text/javascript; charset=utf-8";
     }
 }

@@ -3,7 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
-using Microsoft.Data.SqlClient;
+using Npgsql;
+using System.Security.Claims;
 using ExpressOA.Base;
 
 namespace ExpressOA.Pages.mobile.web
@@ -43,21 +44,21 @@ namespace ExpressOA.Pages.mobile.web
         {
             string connectionString = ExpressOA.Base.Common.InitConnectString();
             string sqlString = "select esign_color,esign_tipsize from asset_user where id=@id";
-            SqlConnection connection = new SqlConnection(connectionString);
+            NpgsqlConnection connection = new NpgsqlConnection(connectionString);
 
             try
             {
                 connection.Open();
-                SqlCommand sqlCommand = new SqlCommand(sqlString, connection)
+                NpgsqlCommand sqlCommand = new NpgsqlCommand(sqlString, connection)
                 {
                     Parameters = {
-                        new SqlParameter("@id", SqlDbType.BigInt)
+                        new NpgsqlParameter("@id", DbType.Int64)
                         {
                             Value = ExpressOA.Base.Common.ConvertStrToInt(ExpressOA.Base.Common.getUserId(this.HttpContext),0)
                         }
                     }
                 };
-                SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+                NpgsqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
                 if (sqlDataReader.Read())
                 {
                     if (!String.IsNullOrEmpty(sqlDataReader["esign_color"].ToString())) { strESignColor = sqlDataReader["esign_color"].ToString(); };
@@ -91,10 +92,14 @@ namespace ExpressOA.Pages.mobile.web
 
                 if (Common.getHtmlParam(HttpContext, "action") == "delete")
                 {
-
+                    //删除个人签名设置，恢复缺省
+                    strESignColor = null;
+                    strESignTipSize = null;
+                    Brasator.FlowCore.Data.UserDao.SetESignConfig(User.FindFirstValue(ClaimTypes.NameIdentifier), null, null);
                 }
                 else
                 {
+                    Brasator.FlowCore.Data.UserDao.SetESignConfig(User.FindFirstValue(ClaimTypes.NameIdentifier), strESignColor, strESignTipSize);
                     return;
                 }
             }

@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
-using Microsoft.Data.SqlClient;
+using Npgsql;
 using System.Text;
 using ExpressOA.Base;
 using ExpressOA.Code;
@@ -68,13 +68,13 @@ namespace ExpressOA.Pages.mobile.web
             string connectionString = ExpressOA.Base.Common.InitConnectString();
             //获取密码强度配置
             string sqlString = "select lock_rule_keyno, lock_rule_value,lock_rule_flag from account_lockrule where lock_rule_menucode = 'CHPWD'";
-            SqlConnection connection = new SqlConnection(connectionString);
+            NpgsqlConnection connection = new NpgsqlConnection(connectionString);
 
             try
             {
                 connection.Open();
-                SqlCommand sqlCommand = new SqlCommand(sqlString, connection);
-                SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+                NpgsqlCommand sqlCommand = new NpgsqlCommand(sqlString, connection);
+                NpgsqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
                 while (sqlDataReader.Read())
                 {
                     switch (sqlDataReader["lock_rule_keyno"].ToString())
@@ -102,7 +102,7 @@ namespace ExpressOA.Pages.mobile.web
 
                 if (secPassComplexity)
                 {
-                    strPassRule += _stringLocalizer["密码长度为{secPassMin}~{secPassMax}位", secPassMin, secPassMax];
+                    strPassRule += _stringLocalizer["密码长度为{0}~{1}位", secPassMin, secPassMax];
 
                     if (secPassMustChar)
                     {
@@ -121,7 +121,7 @@ namespace ExpressOA.Pages.mobile.web
                 }
                 else
                 {
-                    strPassRule = _stringLocalizer["密码长度为{secPassMin}~{secPassMax}位", secPassMin, secPassMax];
+                    strPassRule = _stringLocalizer["密码长度为{0}~{1}位", secPassMin, secPassMax];
                 }
 
 
@@ -146,6 +146,9 @@ namespace ExpressOA.Pages.mobile.web
             strPassSha1 = string.Empty;
             strPassSha256 = string.Empty;
 
+            //密码强度配置，与 GET 相同
+            OnGet();
+
             string rawPostData = string.Empty;
             Common.requestParam(HttpContext, ref strSql, ref strWhere, ref rawPostData, ref strMessage);
 
@@ -159,7 +162,7 @@ namespace ExpressOA.Pages.mobile.web
                     string connectionString = ExpressOA.Base.Common.InitConnectString();
                     string sqlString;
 
-                    SqlConnection connection = new SqlConnection(connectionString);
+                    using NpgsqlConnection connection = new NpgsqlConnection(connectionString);
 
                     try
                     {
@@ -169,7 +172,7 @@ namespace ExpressOA.Pages.mobile.web
                         {
                             if (strNewPass.Length < secPassMin || strNewPass.Length > secPassMax)
                             {
-                                Common.Alert(HttpContext, _stringLocalizer["密码长度为{secPassMin}~{secPassMax}位", secPassMin, secPassMax]);
+                                Common.Alert(HttpContext, _stringLocalizer["密码长度为{0}~{1}位", secPassMin, secPassMax]);
                                 return;
                             }
 
@@ -242,16 +245,16 @@ namespace ExpressOA.Pages.mobile.web
 
                         connection.Open();
                         sqlString = "select pass as old_pass, sha as old_sha from asset_user where id=@id";
-                        SqlCommand sqlCommand = new SqlCommand(sqlString, connection)
+                        NpgsqlCommand sqlCommand = new NpgsqlCommand(sqlString, connection)
                         {
                             Parameters = {
-                                new SqlParameter("@id", SqlDbType.BigInt)
+                                new NpgsqlParameter("@id", DbType.Int64)
                                 {
                                     Value = Common.ConvertStrToInt(Common.getUserId(this.HttpContext),0)
                                 }
                             }
                         };
-                        SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+                        NpgsqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
                         string strOldPassMd5 = "";
                         string strOldPassSha = "";
                         if (sqlDataReader.Read())
@@ -265,13 +268,13 @@ namespace ExpressOA.Pages.mobile.web
                         // 有sha码，用sha码校验
                         if (!String.IsNullOrEmpty(strOldPassSha))
                         {
-                            if (strOldPassSha != this.strOldPassSha)
+                            if (strOldPassSha != ExpressOA.Code.sha1.Hash(strOldPass ?? ""))
                             {
                                 Common.Alert(HttpContext, _stringLocalizer["原密码错误"]);
                                 return;
                             }
                         }
-                        else if (strOldPassMd5 != strOldPass)
+                        else if (strOldPassMd5 != Utilities.Crypto.Hash(Encoding.UTF8.GetBytes(strOldPass ?? "")))
                         {
                             Common.Alert(HttpContext, _stringLocalizer["原密码错误"]);
                             return;
@@ -281,34 +284,34 @@ namespace ExpressOA.Pages.mobile.web
 
                         //更新新密码
                         sqlString = "update asset_user set pass=@pass,oldpass=@oldpass,sha=@sha,passdt=@passdt,modify_user_id=@modify_user_id,modify_date=@modify_date where id=@id";
-                        sqlCommand = new SqlCommand(sqlString, connection)
+                        sqlCommand = new NpgsqlCommand(sqlString, connection)
                         {
                             Parameters = {
-                                new SqlParameter("@pass", SqlDbType.NVarChar)
+                                new NpgsqlParameter("@pass", DbType.String)
                                 {
                                     Value = Utilities.Crypto.Hash(Encoding.UTF8.GetBytes(strNewPass))
                                 },
-                                new SqlParameter("@oldpass", SqlDbType.NVarChar)
+                                new NpgsqlParameter("@oldpass", DbType.String)
                                 {
                                     Value = strOldPassMd5
                                 },
-                                new SqlParameter("@sha", SqlDbType.NVarChar)
+                                new NpgsqlParameter("@sha", DbType.String)
                                 {
                                     Value = ExpressOA.Code.sha1.Hash(strNewPass)
                                 },
-                                new SqlParameter("@passdt", SqlDbType.DateTime)
+                                new NpgsqlParameter("@passdt", DbType.DateTime2)
                                 {
                                     Value = DateTime.Now
                                 },
-                                new SqlParameter("@modify_user_id", SqlDbType.BigInt)
+                                new NpgsqlParameter("@modify_user_id", DbType.Int64)
                                 {
                                     Value = Common.ConvertStrToInt(Common.getUserId(this.HttpContext),0)
                                 },
-                                new SqlParameter("@modify_date", SqlDbType.DateTime)
+                                new NpgsqlParameter("@modify_date", DbType.DateTime2)
                                 {
                                     Value = DateTime.Now
                                 },
-                                new SqlParameter("@id", SqlDbType.BigInt)
+                                new NpgsqlParameter("@id", DbType.Int64)
                                 {
                                     Value = Common.ConvertStrToInt(Common.getUserId(this.HttpContext),0)
                                 }
