@@ -75,3 +75,112 @@ CREATE TABLE org_log (
     log_time  timestamp NOT NULL DEFAULT now(),
     remark    text
 );
+
+-- ---------------------------------------------------------------------------------------------
+-- Area A (issue 3): departments, menus and functions, log (pages system/dept, system/menu, system/log)
+-- The pages' SQL names eb_* objects; they are views over the org_* tables.
+-- ---------------------------------------------------------------------------------------------
+-- Roles: the base table belongs to the roles area; created here only when missing, same definition.
+CREATE TABLE IF NOT EXISTS org_role (role_id serial PRIMARY KEY, role_no varchar(50), role_name varchar(100) NOT NULL, func_ids text);
+
+-- Menus (Developer.SystemMenuModel) and their functions (Brasator.FlowCore.Data.SysFunctionData):
+-- a function belongs to one menu, so the menu-function link is org_function.menu_id.
+CREATE TABLE org_menu (
+    menu_id    serial PRIMARY KEY,
+    menu_name  varchar(100) NOT NULL
+);
+
+CREATE TABLE org_function (
+    func_id             serial PRIMARY KEY,
+    menu_id             integer REFERENCES org_menu (menu_id),
+    func_name           varchar(100) NOT NULL,
+    func_code           varchar(100),
+    func_url            varchar(500),
+    new_target          boolean NOT NULL DEFAULT false,
+    available_in_mobile boolean NOT NULL DEFAULT false
+);
+
+-- The log keeps the address a sign-in came from.
+ALTER TABLE org_log ADD COLUMN ip varchar(50);
+
+-- Departments: roots have parent_dept 0, shown as NULL; manager/leader hold a user id (org_user.id).
+-- Departments are not kept once deleted, so every row is live (statuscode 1).
+CREATE VIEW eb_department AS
+SELECT dept_id AS id, dept_no AS deptno, dept_name AS deptname, tel_no AS deptphone, dept_func AS deptremark,
+       NULLIF(parent_dept, 0) AS parent_dept_id,
+       CASE WHEN manager ~ '^[0-9]+$' THEN manager::integer END AS manager_id,
+       CASE WHEN leader ~ '^[0-9]+$' THEN leader::integer END AS leader_id,
+       1 AS statuscode
+FROM org_department;
+
+-- Updates through the view: parent NULL is written as 0, statuscode 2 deletes the department.
+CREATE FUNCTION eb_department_update() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.statuscode = 2 THEN
+        DELETE FROM org_department WHERE dept_id = OLD.id;
+    ELSE
+        UPDATE org_department SET dept_no = NEW.deptno, dept_name = NEW.deptname, tel_no = NEW.deptphone,
+            dept_func = NEW.deptremark, parent_dept = COALESCE(NEW.parent_dept_id, 0),
+            manager = CASE WHEN NEW.manager_id IS NOT DISTINCT FROM OLD.manager_id THEN manager ELSE NEW.manager_id::varchar END,
+            leader = CASE WHEN NEW.leader_id IS NOT DISTINCT FROM OLD.leader_id THEN leader ELSE NEW.leader_id::varchar END
+        WHERE dept_id = OLD.id;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER eb_department_update INSTEAD OF UPDATE ON eb_department FOR EACH ROW EXECUTE FUNCTION eb_department_update();
+
+-- Users: statuscode 1 = at work (user_status 0), 2 = left (user_status 1).
+CREATE VIEW eb_users AS
+SELECT id AS userid, user_name AS employee_name, dept_id, CASE WHEN user_status = 0 THEN 1 ELSE 2 END AS statuscode
+FROM org_user;
+
+CREATE FUNCTION eb_users_update() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE org_user SET user_name = NEW.employee_name, dept_id = NEW.dept_id,
+        user_status = CASE WHEN NEW.statuscode = 1 THEN 0 ELSE 1 END
+    WHERE id = OLD.userid;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER eb_users_update INSTEAD OF UPDATE ON eb_users FOR EACH ROW EXECUTE FUNCTION eb_users_update();
+
+-- Roles belong to no department here (dept_id NULL), so the department delete's role statements find no row;
+-- the triggers make those statements valid and say what a match would mean.
+CREATE VIEW eb_roles AS
+SELECT role_id AS id, role_name, NULL::integer AS dept_id, 1 AS statuscode
+FROM org_role;
+
+CREATE FUNCTION eb_roles_update() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    RETURN NULL;
+END $$;
+CREATE TRIGGER eb_roles_update INSTEAD OF UPDATE ON eb_roles FOR EACH ROW EXECUTE FUNCTION eb_roles_update();
+
+-- A user's role is org_user.role_id; removing the link clears it.
+CREATE VIEW eb_roles_userids AS
+SELECT role_id AS eb_role_id, id AS userid
+FROM org_user;
+
+CREATE FUNCTION eb_roles_userids_delete() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE org_user SET role_id = 0 WHERE id = OLD.userid;
+    RETURN OLD;
+END $$;
+CREATE TRIGGER eb_roles_userids_delete INSTEAD OF DELETE ON eb_roles_userids FOR EACH ROW EXECUTE FUNCTION eb_roles_userids_delete();
+
+CREATE VIEW eb_menus AS
+SELECT menu_id AS id, menu_name AS name, 'M'::varchar(2) AS menutype
+FROM org_menu;
+
+CREATE VIEW eb_functions AS
+SELECT func_id AS id, func_name AS name, func_code AS code, func_url AS url, available_in_mobile, menu_id, new_target
+FROM org_function;
+
+CREATE VIEW eb_menu_function AS
+SELECT func_id AS id, menu_id, func_id AS function_id
+FROM org_function;
+
+-- Log entries with the user's numeric id and name; site_id is the login id upper-cased without dashes.
+CREATE VIEW eb_log AS
+SELECT l.id, l.log_type AS logtype, u.id AS userid, l.user_id, u.user_name, upper(replace(l.user_id, '-', '')) AS site_id,
+       l.log_time AS date_created, l.ip, l.remark
+FROM org_log l LEFT JOIN org_user u ON u.user_id = l.user_id;

@@ -6,3 +6,11 @@ SELECT setval('org_department_dept_id_seq', (SELECT max(dept_id) FROM org_depart
 INSERT INTO org_user (id, user_id, user_no, user_name, password, role_id, dept_id, position)
 VALUES (1, 'admin', '0001', 'Administrator', 'xAOaWBDmeosetyzCudny5Vyg4v0rhPVeISrTojrsibw=', 1, 1, 'Administrator');
 SELECT setval('org_user_id_seq', (SELECT max(id) FROM org_user));
+
+-- Area A (issue 3): the system menu and its functions.
+INSERT INTO org_menu (menu_id, menu_name) VALUES (1, 'System');
+SELECT setval('org_menu_menu_id_seq', (SELECT max(menu_id) FROM org_menu));
+INSERT INTO org_function (menu_id, func_name, func_code, func_url) VALUES
+    (1, 'Departments', 'system_dept', '/system/dept'),
+    (1, 'Menus', 'system_menu', '/system/menu'),
+    (1, 'Logs', 'system_log', '/system/log');
