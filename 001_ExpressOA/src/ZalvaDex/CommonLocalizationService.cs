@@ -38,4 +38,15 @@ public class CommonLocalizationService
             return localizer.GetString(key);
         }
     }
+
+    /// <summary>
+    /// 按分组取文本：先找“分组.键”，没有时按键取
+    /// </summary>
+    [return: NotNullIfNotNull(nameof(key))]
+    public string? Localize(string group, string? key)
+    {
+        if (key.IsNull()) return key;
+        LocalizedString text = localizer.GetString(group + "." + key);
+        return text.ResourceNotFound ? Get(key) : text.Value;
+    }
 }
