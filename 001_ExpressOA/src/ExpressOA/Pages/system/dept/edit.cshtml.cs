@@ -184,7 +184,7 @@ namespace ExpressOA.Pages.system.dept
             for (int i = 0; i < dtbDeptTree.Rows.Count; i++)
             {
                 SelectListItem item = new SelectListItem();
-                if ((int)dtbDeptTree.Rows[i]["id"] == int.Parse(dtbDept.Rows[0]["parent_dept_id"].ToString()))
+                if ((int)dtbDeptTree.Rows[i]["id"] == (dtbDept.Rows[0]["parent_dept_id"] as int? ?? -1))
                 {
                     item.Selected = true;
                 }
@@ -195,7 +195,7 @@ namespace ExpressOA.Pages.system.dept
 
             for (int i = 0; i < dtbDeptTree.Rows.Count; i++)
             {
-                if ((int)dtbDeptTree.Rows[i]["id"] == int.Parse(dtbDept.Rows[0]["parent_dept_id"].ToString()))
+                if ((int)dtbDeptTree.Rows[i]["id"] == (dtbDept.Rows[0]["parent_dept_id"] as int? ?? -1))
                 {
                     strParentDept = (string)dtbDeptTree.Rows[i]["deptname"];
                 }
@@ -257,7 +257,7 @@ namespace ExpressOA.Pages.system.dept
                 for (i = 0; i < dtbDeptTree.Rows.Count; i++)
                 {
                     SelectListItem item = new SelectListItem();
-                    if ((int)dtbDeptTree.Rows[i]["id"] == int.Parse(dtbDept.Rows[0]["parent_dept_id"].ToString()))
+                    if ((int)dtbDeptTree.Rows[i]["id"] == (dtbDept.Rows[0]["parent_dept_id"] as int? ?? -1))
                     {
                         item.Selected = true;
                     }
@@ -281,7 +281,7 @@ namespace ExpressOA.Pages.system.dept
             manager_id = @managerid, leader_id = @leaderid WHERE id = @uid",
                     MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "dptname", DbType = EbDbTypes.String, Value = this.strDeptName }
                     , new DbParameter { ParameterName = "dptno", DbType = EbDbTypes.String, Value = this.strDeptNo }
-                    , new DbParameter { ParameterName = "parenrdeptid", DbType = EbDbTypes.Int32, Value = Request.Form["hidparentdept"] }
+                    , new DbParameter { ParameterName = "parenrdeptid", DbType = EbDbTypes.Int32, Value = Request.Form["hidparentdept"] != "-1" ? Request.Form["hidparentdept"].ToString() : null }
                     , new DbParameter { ParameterName = "deptphone", DbType = EbDbTypes.String, Value = Request.Form["strTelNo"] }
                     , new DbParameter { ParameterName = "deptremark", DbType = EbDbTypes.String, Value = Request.Form["strDeptFunc"] }
                     , new DbParameter { ParameterName = "managerid", DbType = EbDbTypes.Int32, Value = (Request.Form["ManagerId"] != "") ? int.Parse(Request.Form["ManagerId"]) : null }
@@ -339,7 +339,7 @@ namespace ExpressOA.Pages.system.dept
                     for (i = 0; i < dtbDeptTree.Rows.Count; i++)
                     {
                         SelectListItem item = new SelectListItem();
-                        if ((int)dtbDeptTree.Rows[i]["id"] == int.Parse(dtbDept.Rows[0]["parent_dept_id"].ToString()))
+                        if ((int)dtbDeptTree.Rows[i]["id"] == (dtbDept.Rows[0]["parent_dept_id"] as int? ?? -1))
                         {
                             item.Selected = true;
                         }
@@ -348,11 +348,11 @@ namespace ExpressOA.Pages.system.dept
                         listParentDept.Add(item);
                     }
 
-                    strTopMessage = "<script language=\"javascript\">parent.deptmsg.location.href('" + "/system/dept/list?state=<?php=$_REQUEST['state']?>&deptname=" + Uri.EscapeDataString(strDeptName ?? string.Empty) + "');parent.main.location.href(parent.main.location.href)</script>";
+                    strTopMessage = "<script language=\"javascript\">parent.deptmsg.location.href('" + "/system/dept?deptname=" + Uri.EscapeDataString(strDeptName ?? string.Empty) + "');parent.main.location.href(parent.main.location.href)</script>";
 
                     for (i = 0; i < dtbDeptTree.Rows.Count; i++)
                     {
-                        if ((int)dtbDeptTree.Rows[i]["id"] == int.Parse(dtbDept.Rows[0]["parent_dept_id"].ToString()))
+                        if ((int)dtbDeptTree.Rows[i]["id"] == (dtbDept.Rows[0]["parent_dept_id"] as int? ?? -1))
                         {
                             strParentDept = (string)dtbDeptTree.Rows[i]["deptname"];
                         }

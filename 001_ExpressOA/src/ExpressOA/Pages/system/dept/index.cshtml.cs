@@ -26,6 +26,11 @@ namespace ExpressOA.Pages.system.dept
 
         int k = 0;
 
+        /// <summary>
+        /// 全部在用部门，用于判断某部门有无下级
+        /// </summary>
+        DataTable dtbAllDept;
+
         public indexModel(IStringLocalizer<indexModel> stringLocalizer)
         {
             _stringLocalizer = stringLocalizer;
@@ -37,20 +42,23 @@ namespace ExpressOA.Pages.system.dept
 	                    *
 	                    FROM
 	                    eb_department 
-	                    WHERE parent_dept_id IS NULL AND statuscode = 1 GROUP BY id ORDER BY id DESC").Tables[0];
+	                    WHERE parent_dept_id IS NULL AND statuscode = 1 ORDER BY id DESC").Tables[0];
 
             strTemp = "*"; k++;
-            DataTable dtTree = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text
+            DataTable dtTree = dtbAllDept = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text
                 , @"SELECT
 a.id,a.deptno,a.deptname,a.deptphone,a.deptremark,a.parent_dept_id,b.employee_name as manager_name
 ,a.manager_id,f.employee_name as leader_name,a.leader_id,(CASE WHEN c.statuscode = 1 THEN '1' ELSE '0' END) as mystatus 
 FROM eb_department a 
-LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader_id = f.userid left join eb_users c on a.manager_id = c.userid WHERE a.parent_dept_id IS NULL AND a.statuscode = 1 GROUP BY id, deptno, deptname, deptphone, deptremark, parent_dept_id,manager_name,manager_id,leader_name,leader_id,mystatus ORDER BY id DESC").Tables[0];
+LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader_id = f.userid left join eb_users c on a.manager_id = c.userid WHERE a.statuscode = 1 GROUP BY id, deptno, deptname, deptphone, deptremark, parent_dept_id,manager_name,manager_id,leader_name,leader_id,mystatus ORDER BY id DESC").Tables[0];
 
-            DataRow[] drs = dtTree.Select("parent_dept_id = " + dtbDept.Rows[0]["id"]);
-            if (drs.Length > 0)
+            foreach (DataRow drRoot in dtbDept.Rows)
             {
-                ChildDepartment((int)dtbDept.Rows[0]["id"], strTemp + k);
+                DataRow[] drs = dtTree.Select("parent_dept_id = " + drRoot["id"]);
+                if (drs.Length > 0)
+                {
+                    ChildDepartment((int)drRoot["id"], strTemp + k);
+                }
             }
 
             strDept = sbDept.ToString();
@@ -83,7 +91,7 @@ function ShowDepartment(deptid,author){
 </script>");
                     sbDept.Append("<table border=\"0\" cellspacing=\"0\" cellpadding=\"0\" width=\"100%\">");
                 }
-                DataRow[] drs = dtTree.Select("parent_dept_id = " + (int)dtTree.Rows[i]["id"]);
+                DataRow[] drs = dtbAllDept.Select("parent_dept_id = " + (int)dtTree.Rows[i]["id"]);
                 sbDept.Append("<tr>");
                 sbDept.Append("<td id=\"" + dtTree.Rows[i]["id"] + "img\" name=\"" + strTemp + ".\" width=\"20px\" ");
                 if (drs.Length > 0)

@@ -32,7 +32,8 @@ namespace ExpressOA.Pages.system.log
         {
             if (!string.IsNullOrEmpty(this.Request.Query["loginid"]))
             {
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogById));
+                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogById
+                            , MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "id", DbType = EbDbTypes.Int32, Value = Request.Query["loginid"].ToString() })));
                 dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogById
                             , MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "id", DbType = EbDbTypes.Int32, Value = Request.Query["loginid"].ToString() }
                             , new DbParameter { ParameterName = "local_id", DbType = EbDbTypes.String, Value = CoreUsers.LoggedInLocale })).Tables[0];
@@ -40,7 +41,7 @@ namespace ExpressOA.Pages.system.log
             else
             {
                 TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.SqlAdminLogDetails));
-                dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.SqlAdminLogDetails
+                dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.SqlAdminLogDetails + " ORDER BY id DESC LIMIT @limit OFFSET @offset"
                             , MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
                             , new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 }
                             , new DbParameter { ParameterName = "localId", DbType = EbDbTypes.String, Value = CoreUsers.LoggedInLocale })).Tables[0];
@@ -174,7 +175,8 @@ namespace ExpressOA.Pages.system.log
         {
             if (!string.IsNullOrEmpty(this.Request.Query["loginid"]))
             {
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogById));
+                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogById
+                            , MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "id", DbType = EbDbTypes.Int32, Value = Request.Query["loginid"].ToString() })));
                 dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogById
                             , MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "id", DbType = EbDbTypes.Int32, Value = Request.Query["loginid"].ToString() }
                             , new DbParameter { ParameterName = "local_id", DbType = EbDbTypes.String, Value = CoreUsers.LoggedInLocale })).Tables[0];
@@ -182,7 +184,7 @@ namespace ExpressOA.Pages.system.log
             else
             {
                 TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.SqlAdminLogDetails));
-                dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.SqlAdminLogDetails
+                dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.SqlAdminLogDetails + " ORDER BY id DESC LIMIT @limit OFFSET @offset"
                             , MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
                             , new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 }
                             , new DbParameter { ParameterName = "localId", DbType = EbDbTypes.String, Value = CoreUsers.LoggedInLocale })).Tables[0];
@@ -215,7 +217,7 @@ namespace ExpressOA.Pages.system.log
                     , new DbParameter { ParameterName = "logtype", DbType = EbDbTypes.String, Value = this.strLogType }
                     , new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
                     , new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 });
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogByIdPost, parameters));
+                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters));
                 dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters).Tables[0];
             }
             if (!string.IsNullOrEmpty(this.ToId))
@@ -226,7 +228,7 @@ namespace ExpressOA.Pages.system.log
                 parameters = MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "siteid", DbType = EbDbTypes.String, Value = toId.ToUpper() }
                     ,new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
                     ,new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 });
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogByIdPost, parameters));
+                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters));
                 dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters).Tables[0];
             }
             if (!string.IsNullOrEmpty(this.strBeginTime))
@@ -237,7 +239,7 @@ namespace ExpressOA.Pages.system.log
                     ,new DbParameter { ParameterName = "endtime", DbType = EbDbTypes.Date, Value = strEndTime }
                     ,new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
                     ,new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 });
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogByIdPost, parameters));
+                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters));
                 dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters).Tables[0];
             }
             if (!string.IsNullOrEmpty(this.strIp))
@@ -247,7 +249,7 @@ namespace ExpressOA.Pages.system.log
                 parameters = MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "ip", DbType = EbDbTypes.String, Value = Request.Form["strIp"].ToString() }
                     ,new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
                     ,new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 });
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, DatabaseHelper.LogByIdPost, parameters));
+                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters));
                 dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters).Tables[0];
             }
             this.listLogType = new List<SelectListItem>

@@ -1,8 +1,10 @@
 using ExpressOA.Code;
-using ExpressOA.System;
+using Brasator.FlowCore.Data;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
+using System.Text;
+using ZalvaDex;
 
 namespace ExpressOA.Pages.system.menu
 {
@@ -29,6 +31,16 @@ namespace ExpressOA.Pages.system.menu
         }
         public void OnGet()
         {
+            DataTable dtbMenu = SysMenuDao.SelectByMenuId(strMenuId);
+            if (dtbMenu.Rows.Count > 0)
+                strMenuName = _localization.Localize("Menu", dtbMenu.Rows[0]["menu_name"].ToString());
+            StringBuilder sbFunc = new StringBuilder();
+            foreach (DataRow dr in SysFunctionDao.SelectByMenuId(strMenuId).Rows)
+            {
+                sbFunc.Append("<tr><td>" + HtmlEncoder.Default.Encode(dr["func_name"].ToString()) + "</td><td>" + HtmlEncoder.Default.Encode(dr["func_code"].ToString())
+                    + "</td><td>" + HtmlEncoder.Default.Encode(dr["func_url"].ToString()) + "</td></tr>");
+            }
+            strFuncList = sbFunc.ToString();
         }
     }
 }

@@ -1,10 +1,8 @@
 using ExpressBase;
 using ExpressBase.Common;
-using ExpressBase.Common.ApplicationSettings;
 using ExpressBase.Common.Data;
 using ExpressBase.Common.Data.CoreMySqlDatabase;
 using ExpressBase.Common.Singletons;
-using ExpressBase.Common.Structures;
 using ExpressOA.Code;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -16,6 +14,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using ZalvaDex;
 
 namespace ExpressOA.Pages.system.menu
 {
@@ -39,7 +38,7 @@ namespace ExpressOA.Pages.system.menu
 
         private int _intFuncId;
 
-        [BindProperty]
+        [BindProperty(SupportsGet = true)]
         public int intFuncId
         {
             get { return _intFuncId; }
@@ -148,7 +147,7 @@ namespace ExpressOA.Pages.system.menu
         public ActionResult OnPostAddFunc()
         {
             if (DatabaseHelper.CheckorUpdateOrDeleteinTable(DatabaseHelper.adminDBConStr, @"SELECT id FROM eb_menu_function WHERE menu_id = @id 
-                                 AND function_id = @fid LIMIT 1", MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "id", DbType = EbDbTypes.Int32, Value = this.intFuncId }
+                                 AND function_id = @fid LIMIT 1", MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "id", DbType = EbDbTypes.Int32, Value = this.strFuncMenuId }
             , new DbParameter { ParameterName = "fid", DbType = EbDbTypes.Int32, Value = this.intFuncId })))
             {
                 return new JsonResult("Menu Function Already Exists");
@@ -181,6 +180,8 @@ namespace ExpressOA.Pages.system.menu
             parameters.AddRange(MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "name", DbType = EbDbTypes.String, Value = this.strFuncName }
                                                          , new DbParameter { ParameterName = "code", DbType = EbDbTypes.String, Value = this.strFuncCode }
                                                          , new DbParameter { ParameterName = "url", DbType = EbDbTypes.String, Value = this.strFuncUrl }
+                                                         , new DbParameter { ParameterName = "menu_id", DbType = EbDbTypes.Int32, Value = strFuncMenuId }
+                                                         , new DbParameter { ParameterName = "new_target", DbType = EbDbTypes.Boolean, Value = IsNewTarget }
             ));
             if (IsEdit)
             {
