@@ -84,6 +84,7 @@ namespace ExpressOA.Pages.mobile.web
             if (dtbUser.Rows.Count == 0 || Convert.ToBoolean(dtbUser.Rows[0]["disabled"]) || strPasswordHash != Convert.ToString(dtbUser.Rows[0]["password"]))
             {
                 _loginManager.LoginRetryAdd(strIp, strUserId);
+                SysLogger.Log(strUserId, "2", null);
                 strMessage = _stringLocalizer["用户名或密码错误"];
                 return Page();
             }
@@ -112,6 +113,7 @@ namespace ExpressOA.Pages.mobile.web
             };
             await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme,
                 new ClaimsPrincipal(new ClaimsIdentity(claims, CookieAuthenticationDefaults.AuthenticationScheme)));
+            SysLogger.Log(Convert.ToString(drUser["user_id"]), "1", null);
             HttpContext.Session.SetString("UserId", strId);
             HttpContext.Session.SetInt32("Uid", Convert.ToInt32(drUser["id"]));
             return LocalRedirect(Url.IsLocalUrl(strReturnUrl) ? strReturnUrl : "/account");
