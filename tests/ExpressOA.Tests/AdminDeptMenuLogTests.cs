@@ -85,6 +85,7 @@ public class AdminDeptMenuLogTests
         string form = await AppFixture.Text(await client.GetAsync(page));
         Assert.Contains("<option value=\"-1\" selected=\"selected\">+TopDepartment</option>", form);
         Assert.Contains("name=\"ManagerName\" value=\"Administrator\"", form);
+        Assert.Matches($"<span id=\"\\*1{id}\">{name}</span>", await client.GetStringAsync("/system/dept"));
     }
 
     [Fact]

@@ -38,40 +38,28 @@ namespace ExpressOA.Pages.system.dept
 
         public void OnGet()
         {
-            DataTable dtbDept = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, @"SELECT
-	                    *
-	                    FROM
-	                    eb_department 
-	                    WHERE parent_dept_id IS NULL AND statuscode = 1 ORDER BY id DESC").Tables[0];
-
             strTemp = "*"; k++;
-            DataTable dtTree = dtbAllDept = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text
+            dtbAllDept = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text
                 , @"SELECT
 a.id,a.deptno,a.deptname,a.deptphone,a.deptremark,a.parent_dept_id,b.employee_name as manager_name
 ,a.manager_id,f.employee_name as leader_name,a.leader_id,(CASE WHEN c.statuscode = 1 THEN '1' ELSE '0' END) as mystatus 
 FROM eb_department a 
 LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader_id = f.userid left join eb_users c on a.manager_id = c.userid WHERE a.statuscode = 1 GROUP BY id, deptno, deptname, deptphone, deptremark, parent_dept_id,manager_name,manager_id,leader_name,leader_id,mystatus ORDER BY id DESC").Tables[0];
 
-            foreach (DataRow drRoot in dtbDept.Rows)
-            {
-                DataRow[] drs = dtTree.Select("parent_dept_id = " + drRoot["id"]);
-                if (drs.Length > 0)
-                {
-                    ChildDepartment((int)drRoot["id"], strTemp + k);
-                }
-            }
+            // 从顶层（上级为空）起逐级列出
+            ChildDepartment(null, strTemp + k);
 
             strDept = sbDept.ToString();
         }
 
-        private void ChildDepartment(int DeptId, string strTemp)
+        private void ChildDepartment(int? DeptId, string strTemp)
         {
             DataTable dtTree = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text
                 , @"SELECT
 a.id,a.deptno,a.deptname,a.deptphone,a.deptremark,a.parent_dept_id,b.employee_name as manager_name
 ,a.manager_id,f.employee_name as leader_name,a.leader_id,(CASE WHEN c.statuscode = 1 THEN '1' ELSE '0' END) as mystatus 
 FROM eb_department a 
-LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader_id = f.userid left join eb_users c on a.manager_id = c.userid WHERE a.parent_dept_id = @deptid AND a.statuscode = 1 GROUP BY id, deptno, deptname, deptphone, deptremark, parent_dept_id,manager_name,manager_id,leader_name,leader_id,mystatus ORDER BY id DESC"
+LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader_id = f.userid left join eb_users c on a.manager_id = c.userid WHERE a.parent_dept_id IS NOT DISTINCT FROM @deptid AND a.statuscode = 1 GROUP BY id, deptno, deptname, deptphone, deptremark, parent_dept_id,manager_name,manager_id,leader_name,leader_id,mystatus ORDER BY id DESC"
                 , MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "deptid", DbType = EbDbTypes.Int32, Value = DeptId })).Tables[0];
 
             for (int i = 0; i < dtTree.Rows.Count; i++)
