@@ -12,3 +12,11 @@ INSERT INTO org_sys_para (para_name, para_value) VALUES
     ('SEC_PWD_COMPLEXITY', 'Y'), ('SEC_PWD_MIN', '8'), ('SEC_PWD_MAX', '20'), ('SEC_PWD_MUST_CHAR', 'Y'),
     ('SEC_PWD_MUST_NUM', 'Y'), ('SEC_PWD_MUST_SPECIAL', 'Y'), ('SEC_PWD_AGE', '0')
 ON CONFLICT (para_name) DO NOTHING;
+
+-- Area A (issue 3): the system menu and its functions.
+INSERT INTO org_menu (menu_id, menu_name) VALUES (1, 'System');
+SELECT setval('org_menu_menu_id_seq', (SELECT max(menu_id) FROM org_menu));
+INSERT INTO org_function (menu_id, func_name, func_code, func_url) VALUES
+    (1, 'Departments', 'system_dept', '/system/dept'),
+    (1, 'Menus', 'system_menu', '/system/menu'),
+    (1, 'Logs', 'system_log', '/system/log');
