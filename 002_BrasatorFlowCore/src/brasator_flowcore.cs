@@ -23,6 +23,7 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using SkiaSharp;
 using Microsoft.AspNetCore.StaticFiles;
+using FlowCore;
 
 namespace Brasator.FlowCore {
     /// <summary>
@@ -37,51 +38,65 @@ namespace Brasator.FlowCore {
         /// </summary>
         private Brasator.FlowCore.CloudStorageConfig config;
 
+        /// <summary>
+        /// 设置 CloudStorage:AzureBlob:*
+        /// </summary>
+        private static string Setting(string name) {
+            return DbConfig.Configuration?["CloudStorage:AzureBlob:" + name];
+        }
+
 
         public bool IsEnable {
             // NoInlining keeps this accessor a separate call frame, so it stays visible in stack
             // traces and to method-level instrumentation.
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return true;
+                return string.Equals(Setting("Enable"), "true", StringComparison.OrdinalIgnoreCase);
             }
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Azure.Storage.Blobs.BlobServiceClient GetBlobServiceClient() {
-            return default;
+            return new Azure.Storage.Blobs.BlobServiceClient(GetConnectionString());
         }
 
 
+        /// <summary>
+        /// 容器不存在时先建立
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Azure.Storage.Blobs.BlobContainerClient GetBlobContainerClient() {
-            return default;
+            Azure.Storage.Blobs.BlobContainerClient container = GetBlobServiceClient().GetBlobContainerClient(BlobContainerName);
+            container.CreateIfNotExists();
+            return container;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Azure.Storage.Blobs.BlobContainerClient GetBlobContainerClient(Azure.Storage.Blobs.BlobClientOptions blobOptions) {
-            return default;
+            Azure.Storage.Blobs.BlobContainerClient container = new Azure.Storage.Blobs.BlobServiceClient(GetConnectionString(), blobOptions).GetBlobContainerClient(BlobContainerName);
+            container.CreateIfNotExists();
+            return container;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Azure.Storage.Blobs.BlobClient GetBlobClient(string blobName) {
-            return default;
+            return GetBlobContainerClient().GetBlobClient(blobName);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetConnectionString() {
-            return default;
+            return Setting("ConnectionString");
         }
 
 
         public string BlobContainerName {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return default;
+                return Setting("BlobContainerName");
             }
         }
 
@@ -89,7 +104,7 @@ namespace Brasator.FlowCore {
         public bool UsingPresignedURL {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return true;
+                return !string.Equals(Setting("UsingPresignedURL"), "false", StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -136,13 +151,16 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool PrefixHaveObjects(string strPrefix) {
-            return true;
+            foreach (Azure.Storage.Blobs.Models.BlobItem item in GetBlobContainerClient().GetBlobs(prefix: strPrefix)) {
+                return true;
+            }
+            return false;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ExistsObject(string fullKey) {
-            return true;
+            return GetBlobClient(fullKey).Exists().Value;
         }
 
 
@@ -172,37 +190,63 @@ namespace Brasator.FlowCore {
 
         private CloudStorageConfig config;
 
+        /// <summary>
+        /// 设置 CloudStorage:S3Compatible:*；布尔设置缺省为 true
+        /// </summary>
+        private static string Setting(string name) {
+            return DbConfig.Configuration?["CloudStorage:S3Compatible:" + name];
+        }
+
+        private static bool IsTrue(string name) {
+            return !string.Equals(Setting(name), "false", StringComparison.OrdinalIgnoreCase);
+        }
+
 
         public bool IsEnable {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return true;
+                return string.Equals(Setting("Enable"), "true", StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
+
+        /// <summary>
+        /// 服务商名称
+        /// </summary>
+        public string ProviderName {
+            get {
+                return Setting("ProviderName");
             }
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public AmazonS3Client GetS3Client() {
-            return default;
+            AmazonS3Config s3Config = new AmazonS3Config { RegionEndpoint = Amazon.RegionEndpoint.USEast1, ForcePathStyle = true, ServiceURL = ServiceURL };
+            if (DisableDefaultChecksumValidation) {
+                s3Config.RequestChecksumCalculation = Amazon.Runtime.RequestChecksumCalculation.WHEN_REQUIRED;
+                s3Config.ResponseChecksumValidation = Amazon.Runtime.ResponseChecksumValidation.WHEN_REQUIRED;
+            }
+            return new AmazonS3Client(new Amazon.Runtime.BasicAWSCredentials(GetAccessKey(), GetSecretKey()), s3Config);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetAccessKey() {
-            return default;
+            return Setting("AccessKey");
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetSecretKey() {
-            return default;
+            return Setting("SecretKey");
         }
 
 
         public bool UseSignatureVersion4 {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return true;
+                return IsTrue("UseSignatureVersion4");
             }
         }
 
@@ -210,7 +254,7 @@ namespace Brasator.FlowCore {
         public string ServiceURL {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return default;
+                return Setting("ServiceURL");
             }
         }
 
@@ -218,7 +262,7 @@ namespace Brasator.FlowCore {
         public string BucketName {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return default;
+                return Setting("BucketName");
             }
         }
 
@@ -226,7 +270,7 @@ namespace Brasator.FlowCore {
         public bool ListObjectV2Enable {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return true;
+                return IsTrue("ListObjectV2Enable");
             }
         }
 
@@ -242,7 +286,7 @@ namespace Brasator.FlowCore {
         public bool DisableDefaultChecksumValidation {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return true;
+                return IsTrue("DisableDefaultChecksumValidation");
             }
         }
 
@@ -250,7 +294,7 @@ namespace Brasator.FlowCore {
         public bool DisablePayloadSigning {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return true;
+                return IsTrue("DisablePayloadSigning");
             }
         }
 
@@ -258,7 +302,7 @@ namespace Brasator.FlowCore {
         public bool UsingPresignedURL {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return true;
+                return IsTrue("UsingPresignedURL");
             }
         }
 
@@ -266,7 +310,7 @@ namespace Brasator.FlowCore {
         public ServerSideEncryptionMethod ServerSideEncryptionMethod {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return default;
+                return string.IsNullOrEmpty(Setting("ServerSideEncryptionMethod")) ? null : ServerSideEncryptionMethod.FindValue(Setting("ServerSideEncryptionMethod"));
             }
         }
 
@@ -313,24 +357,43 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UploadRequest(string fullKey, string contentType, Stream inputStream) {
+            PutObjectRequest request = new PutObjectRequest { BucketName = BucketName, Key = fullKey, ContentType = contentType, InputStream = inputStream,
+                DisableDefaultChecksumValidation = DisableDefaultChecksumValidation, DisablePayloadSigning = DisablePayloadSigning, ServerSideEncryptionMethod = ServerSideEncryptionMethod };
+            using (AmazonS3Client client = GetS3Client()) {
+                client.PutObjectAsync(request).GetAwaiter().GetResult();
+            }
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public List<S3Object> ListObjects(string prefix) {
-            return default;
+            List<S3Object> result;
+            using (AmazonS3Client client = GetS3Client()) {
+                result = ListObjectV2Enable
+                    ? client.ListObjectsV2Async(new ListObjectsV2Request { BucketName = BucketName, Prefix = prefix }).GetAwaiter().GetResult().S3Objects
+                    : client.ListObjectsAsync(new ListObjectsRequest { BucketName = BucketName, Prefix = prefix }).GetAwaiter().GetResult().S3Objects;
+            }
+            return result ?? new List<S3Object>();
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool PrefixHaveObjects(string prefix) {
-            return true;
+            return ListObjects(prefix).Count > 0;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ExistsObject(string fullKey) {
-            return true;
+            using (AmazonS3Client client = GetS3Client()) {
+                try {
+                    client.GetObjectMetadataAsync(BucketName, fullKey).GetAwaiter().GetResult();
+                    return true;
+                }
+                catch (AmazonS3Exception e) when (e.StatusCode == System.Net.HttpStatusCode.NotFound) {
+                    return false;
+                }
+            }
         }
 
 
@@ -341,6 +404,9 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DeleteObject(string fullKey) {
+            using (AmazonS3Client client = GetS3Client()) {
+                client.DeleteObjectAsync(BucketName, fullKey).GetAwaiter().GetResult();
+            }
         }
 
 

@@ -75,3 +75,38 @@ CREATE TABLE org_log (
     log_time  timestamp NOT NULL DEFAULT now(),
     remark    text
 );
+
+-- ---------------------------------------------------------------------------------------------
+-- Area C (appearance, storage, connector): system parameters and desktop components
+-- ---------------------------------------------------------------------------------------------
+-- System parameters (Brasator.FlowCore.Data.SysParaDao; ConfigManager.Appearance* read them)
+CREATE TABLE IF NOT EXISTS org_sys_para (para_name varchar(100) PRIMARY KEY, para_value text);
+
+-- Desktop components (columns from Brasator.FlowCore.Data.SysHomeControlData, plus id, info,
+-- is_built_in 1 = built-in component and is_delete 1 = deleted)
+CREATE TABLE org_home_control (
+    id                    serial PRIMARY KEY,
+    control_id            integer NOT NULL DEFAULT 0,
+    control_no            varchar(50),
+    control_name          varchar(200),
+    control_pos           varchar(50),
+    control_path          varchar(500),
+    control_html_code     text,
+    call_stored_procedure varchar(200),
+    by_func_code          varchar(500),
+    by_user_id            text,
+    by_user_name          text,
+    sortable              integer NOT NULL DEFAULT 0,
+    is_display            boolean NOT NULL DEFAULT true,
+    info                  text,
+    is_built_in           integer NOT NULL DEFAULT 0,
+    is_delete             integer NOT NULL DEFAULT 0
+);
+
+-- The names system/appearance/home's SQL uses (unquoted, so PostgreSQL folds them to lower case)
+CREATE VIEW SysDBControl AS
+SELECT id AS ID, control_id AS IntControlId, control_name AS StrControlName, is_display AS IsDisplay,
+       control_no AS StrControlNo, control_pos AS StrControlPos, by_user_id AS StrByUserId,
+       control_html_code AS StrControlHtmlCode, by_func_code AS StrByFuncCode, info AS StrInfo,
+       is_built_in AS IsBuiltIn, is_delete AS IsDelete
+FROM org_home_control;

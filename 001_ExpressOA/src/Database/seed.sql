@@ -6,3 +6,16 @@ SELECT setval('org_department_dept_id_seq', (SELECT max(dept_id) FROM org_depart
 INSERT INTO org_user (id, user_id, user_no, user_name, password, role_id, dept_id, position)
 VALUES (1, 'admin', '0001', 'Administrator', 'xAOaWBDmeosetyzCudny5Vyg4v0rhPVeISrTojrsibw=', 1, 1, 'Administrator');
 SELECT setval('org_user_id_seq', (SELECT max(id) FROM org_user));
+
+-- Area C: the built-in desktop components (the portal sections of /init/element)
+INSERT INTO org_home_control (control_id, control_no, control_name, control_pos, control_path, sortable, is_display, is_built_in) VALUES
+    (1, 'notifications', '通知', 'left', 'notifications', 1, true, 1),
+    (2, 'flow', '流程', 'left', 'flow', 2, true, 1),
+    (3, 'announcement', '公告', 'left', 'announcement', 3, true, 1),
+    (4, 'meeting', '会议', 'left', 'meeting', 4, true, 1),
+    (5, 'news', '信息', 'left', 'news', 5, true, 1),
+    (6, 'email', '邮件', 'right', 'email', 6, true, 1),
+    (7, 'calendar', '日程', 'right', 'calendar', 7, true, 1),
+    (8, 'workreport', '工作报告', 'right', 'workreport', 8, true, 1),
+    (9, 'plan', '计划', 'right', 'plan', 9, true, 1),
+    (10, 'team', '团队', 'right', 'team', 10, true, 1);

@@ -29,6 +29,17 @@ namespace FlowCore
         }
 
         /// <summary>
+        /// 应用配置（库内读取其它设置时使用）
+        /// </summary>
+        public static IConfiguration Configuration
+        {
+            get
+            {
+                return configuration;
+            }
+        }
+
+        /// <summary>
         /// 数据库连接字符串
         /// </summary>
         public static string ConnectionString

@@ -4,6 +4,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
+using FlowCore;
 #nullable disable
 namespace Brasator.FlowCore.Settings
 {
@@ -261,62 +262,62 @@ namespace Brasator.FlowCore
     /// <summary>
     /// Portal 的首页布局信息
     /// </summary>
-    public string AppearanceHomeLayout { get { return null; } }
+    public string AppearanceHomeLayout { get { return Data.SysParaDao.GetPara("AppearanceHomeLayout"); } }
     /// <summary>
     /// 系统菜单宽度
     /// </summary>
-    public string AppearanceMenuWidth { get { return null; } }
+    public string AppearanceMenuWidth { get { return Data.SysParaDao.GetPara("AppearanceMenuWidth"); } }
     /// <summary>
     /// 在线用户数显示
     /// </summary>
-    public bool AppearanceOnlineNumber { get { return true; } }
+    public bool AppearanceOnlineNumber { get { return Data.SysParaDao.GetPara("AppearanceOnlineNumber") != "0"; } }
     /// <summary>
     /// 部门目录宽度
     /// </summary>
-    public string AppearanceDeptListWidth { get { return null; } }
+    public string AppearanceDeptListWidth { get { return Data.SysParaDao.GetPara("AppearanceDeptListWidth"); } }
 
     /// <summary>
     /// 固定业务菜单的宽度
     /// </summary>
-    public string AppearanceAttachImageWidth { get { return null; } }
+    public string AppearanceAttachImageWidth { get { return Data.SysParaDao.GetPara("AppearanceAttachImageWidth"); } }
 
     /// <summary>
     /// 固定业务菜单的高度
     /// </summary>
-    public string AppearanceAttachImageHeight { get { return null; } }
+    public string AppearanceAttachImageHeight { get { return Data.SysParaDao.GetPara("AppearanceAttachImageHeight"); } }
 
     /// <summary>
     /// 登录标题 ExpressOA Login
     /// </summary>
-    public string AppearanceLoginTitle { get { return null; } }
+    public string AppearanceLoginTitle { get { return Data.SysParaDao.GetPara("AppearanceLoginTitle"); } }
     /// <summary>
     /// 登录欢迎语 Welcome to ExpressOA Login Page
     /// </summary>
-    public string AppearanceLoginWelcome { get { return null; } }
+    public string AppearanceLoginWelcome { get { return Data.SysParaDao.GetPara("AppearanceLoginWelcome"); } }
     /// <summary>
     /// 登录页背景壁纸
     /// </summary>
-    public string AppearanceLoginWallpaper { get { return null; } }
+    public string AppearanceLoginWallpaper { get { return Data.SysParaDao.GetPara("AppearanceLoginWallpaper"); } }
     /// <summary>
     /// 登录 Layout, Layout.header
     /// </summary>
-    public string AppearanceLoginTop { get { return null; } }
+    public string AppearanceLoginTop { get { return Data.SysParaDao.GetPara("AppearanceLoginTop"); } }
     /// <summary>
     /// 登录 Footer
     /// </summary>
-    public string AppearanceLoginBottom { get { return null; } }
+    public string AppearanceLoginBottom { get { return Data.SysParaDao.GetPara("AppearanceLoginBottom"); } }
     /// <summary>
     /// 系统标题
     /// </summary>
-    public string AppearanceTitle { get { return null; } }
+    public string AppearanceTitle { get { return Data.SysParaDao.GetPara("AppearanceTitle"); } }
     /// <summary>
     /// 浏览器标题
     /// </summary>
-    public string AppearanceBrowserTitle { get { return null; } }
+    public string AppearanceBrowserTitle { get { return Data.SysParaDao.GetPara("AppearanceBrowserTitle"); } }
     /// <summary>
     /// 系统 Logo 图片
     /// </summary>
-    public string AppearanceLogoImg { get { return null; } }
+    public string AppearanceLogoImg { get { return Data.SysParaDao.GetPara("AppearanceLogoImg"); } }
     /// <summary>
     /// 系统 Logo 写入到的附件信息
     /// 因为UploadController 的下载机制的安全需要，写到 SYS_ATTACHMENT 的是具体的文件 ID，而不是文件名
@@ -997,7 +998,15 @@ namespace Brasator.FlowCore
     /// <summary>
     /// The getter always returns true, so no caller path skips S3 based on this flag.
     /// </summary>
-    public bool IsEnable { get { return true; } }
+    public bool IsEnable { get { return string.Equals(Setting("Enable"), "true", StringComparison.OrdinalIgnoreCase); } }
+
+    /// <summary>
+    /// 设置 CloudStorage:AmazonS3:*
+    /// </summary>
+    private static string Setting(string name)
+    {
+      return DbConfig.Configuration?["CloudStorage:AmazonS3:" + name];
+    }
 
     /// <summary>
     /// 构建 S3 Client
@@ -1038,28 +1047,28 @@ namespace Brasator.FlowCore
     private string GetServiceUrl()
     {
       // A null result means no custom endpoint, so the client uses the standard regional endpoint.
-      string result = null;
+      string result = Setting("ServiceURL");
       return result;
     }
 
     private string GetAccessKey()
     {
-      string result = null;
+      string result = Setting("AccessKey");
       return result;
     }
 
     private string GetSecretKey()
     {
-      string result = null;
+      string result = Setting("SecretKey");
       return result;
     }
 
-    public string BucketName { get { return null; } }
+    public string BucketName { get { return Setting("BucketName"); } }
     /// <summary>
     /// This value also drives ForcePathStyle in GetS3Client, so it affects addressing as well as
     /// link generation.
     /// </summary>
-    public bool UsingPresignedURL { get { return true; } }
+    public bool UsingPresignedURL { get { return !string.Equals(Setting("UsingPresignedURL"), "false", StringComparison.OrdinalIgnoreCase); } }
 
     /// <param name="attachmentId"></param>
     /// <returns></returns>
@@ -1109,6 +1118,10 @@ namespace Brasator.FlowCore
     /// <param name="inputStream"></param>
     public void UploadRequest(string fullKey, string contentType, System.IO.Stream inputStream)
     {
+      using (Amazon.S3.AmazonS3Client client = GetS3Client())
+      {
+        client.PutObjectAsync(new Amazon.S3.Model.PutObjectRequest { BucketName = BucketName, Key = fullKey, ContentType = contentType, InputStream = inputStream }).GetAwaiter().GetResult();
+      }
     }
 
     /// <param name="prefix"></param>
@@ -1117,6 +1130,11 @@ namespace Brasator.FlowCore
     {
       // The default is false, which callers should read as "no objects under this prefix".
       bool result = default(bool);
+      using (Amazon.S3.AmazonS3Client client = GetS3Client())
+      {
+        Amazon.S3.Model.ListObjectsV2Response response = client.ListObjectsV2Async(new Amazon.S3.Model.ListObjectsV2Request { BucketName = BucketName, Prefix = prefix, MaxKeys = 1 }).GetAwaiter().GetResult();
+        result = response.S3Objects != null && response.S3Objects.Count > 0;
+      }
       return result;
     }
 
@@ -1126,6 +1144,17 @@ namespace Brasator.FlowCore
     {
       // The default is false, which callers should read as "key not found".
       bool result = default(bool);
+      using (Amazon.S3.AmazonS3Client client = GetS3Client())
+      {
+        try
+        {
+          client.GetObjectMetadataAsync(BucketName, fullKey).GetAwaiter().GetResult();
+          result = true;
+        }
+        catch (Amazon.S3.AmazonS3Exception e) when (e.StatusCode == System.Net.HttpStatusCode.NotFound)
+        {
+        }
+      }
       return result;
     }
 
@@ -1145,6 +1174,10 @@ namespace Brasator.FlowCore
     /// <returns></returns>
     public void DeleteObject(string fullKey)
     {
+      using (Amazon.S3.AmazonS3Client client = GetS3Client())
+      {
+        client.DeleteObjectAsync(BucketName, fullKey).GetAwaiter().GetResult();
+      }
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System.Net;
+using FlowCore;
 
 namespace Belsalia.FlowCore
 {
@@ -12,7 +13,7 @@ namespace Belsalia.FlowCore
 
         public ConnectSmsAPI()
         {
-
+            configuration = DbConfig.Configuration;
         }
 
         /// <summary>
@@ -22,7 +23,7 @@ namespace Belsalia.FlowCore
         {
             get
             {
-                return "";
+                return configuration?["SmsConfig:5Connect:ServiceURL"] ?? "";
             }
         }
 
@@ -30,7 +31,7 @@ namespace Belsalia.FlowCore
         {
             get
             {
-                return "";
+                return configuration?["SmsConfig:5Connect:ApiKey"] ?? "";
             }
         }
 
@@ -38,7 +39,7 @@ namespace Belsalia.FlowCore
         {
             get
             {
-                return "";
+                return configuration?["SmsConfig:5Connect:ApiSecret"] ?? "";
             }
         }
 

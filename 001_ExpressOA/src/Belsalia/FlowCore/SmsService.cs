@@ -1,3 +1,5 @@
+using FlowCore;
+
 namespace Belsalia.FlowCore
 {
     /// <summary>
@@ -8,11 +10,11 @@ namespace Belsalia.FlowCore
         IConfiguration configuration;
 
         /// <summary>
-        /// The configuration field is never assigned in the constructor, so it stays null.
+        /// 设置来自应用配置 SmsConfig
         /// </summary>
         public SmsService()
         {
-
+            configuration = DbConfig.Configuration;
         }
 
         /// <summary>
@@ -22,7 +24,7 @@ namespace Belsalia.FlowCore
         {
             get
             {
-                return true;
+                return !string.Equals(configuration?["SmsConfig:Enabled"], "false", StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -33,7 +35,7 @@ namespace Belsalia.FlowCore
         {
             get
             {
-                return "";
+                return configuration?["SmsConfig:SmsSender"] ?? "";
             }
         }
 
@@ -41,7 +43,7 @@ namespace Belsalia.FlowCore
         {
             get
             {
-                return "";
+                return configuration?["SmsConfig:PrefixCode"] ?? "";
             }
         }
 
@@ -104,9 +106,19 @@ namespace Belsalia.FlowCore
         /// <returns></returns>
         public async Task<SmsResponse> SendCodeAsync(string phoneNumber, string smsCode)
         {
-            // Returns a default response with IsSent false and no error message, without
-            // contacting any provider.
-            return new SmsResponse();
+            // 按 SmsSender 选择服务商；未开启或未知服务商时不发送
+            if (!Enabled)
+            {
+                return new SmsResponse() { IsSent = false, ErrorMessage = "SMS is not enabled" };
+            }
+            switch (SmsSender)
+            {
+                case "5Connect":
+                    return await new ConnectSmsAPI().SendSmsCodeAsync(PrefixCode, phoneNumber, smsCode);
+                case "TencentCloud":
+                    return new TencentCloudSms().SendSmsCode(PrefixCode, phoneNumber, smsCode);
+            }
+            return new SmsResponse() { IsSent = false, ErrorMessage = "Unknown SMS sender: " + SmsSender };
         }
     }
 }

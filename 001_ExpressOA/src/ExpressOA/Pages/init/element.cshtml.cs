@@ -15,7 +15,6 @@ public class elementModel : PageModel
     private readonly IStringLocalizer<elementModel> _stringLocalizer;
     private string strValue1;
     public string strHtmlText;
-    private AppGlobalization global;
 
     /// <summary>
     /// The injected localizer is not stored, so _stringLocalizer stays null after construction.

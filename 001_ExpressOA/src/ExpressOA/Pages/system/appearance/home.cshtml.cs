@@ -17,6 +17,8 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Unicode;
 using JsonConvert = Newtonsoft.Json.JsonConvert;
+using JsonSerializer = System.Text.Json.JsonSerializer;
+using ZalvaDex;
 
 namespace ExpressOA.Pages.system.appearance
 {
@@ -32,7 +34,7 @@ namespace ExpressOA.Pages.system.appearance
 			_stringLocalizer = stringLocalizer;
 		}
 
-		[BindProperty]
+		[BindProperty(SupportsGet = true)]
 		public int intControlId { get; set; } = default!;
 
 		[BindProperty]
@@ -107,7 +109,7 @@ namespace ExpressOA.Pages.system.appearance
 			string strResult = string.Empty;
 			if ((HttpContext.Session.GetInt32("Uid") ?? 0) <= 0)
 			{
-				return new JsonResult(new { result = false, message = _stringLocalizer["LoginValidityOfError"] });
+				return new JsonResult(new { result = false, message = _stringLocalizer["LoginValidityOfError"].Value });
 			}
 			SqlSugarDbContext dbContext = new SqlSugarDbContext() { };
 
@@ -115,7 +117,7 @@ namespace ExpressOA.Pages.system.appearance
 			arrayStr[0] = "IsDelete = 1";
 
 			dbContext.UpdateInfo("SysDBControl", arrayStr, "IntControlId = " + intControlId);
-			strResult = JsonConvert.SerializeObject(new { result = true, message = _stringLocalizer["DeleteSuccess"] });
+			strResult = JsonConvert.SerializeObject(new { result = true, message = _stringLocalizer["DeleteSuccess"].Value });
 			return Content(strResult);
 		}
 		public ActionResult OnPostAdd()
@@ -124,14 +126,14 @@ namespace ExpressOA.Pages.system.appearance
 			string strControlHtmlCodeEncoder = string.Empty;
 			if ((HttpContext.Session.GetInt32("Uid") ?? 0) <= 0)
 			{
-				return new JsonResult(new { result = false, message = _stringLocalizer["LoginValidityOfError"] });
+				return new JsonResult(new { result = false, message = _stringLocalizer["LoginValidityOfError"].Value });
 			}
 
 
 			SqlSugarDbContext db = new SqlSugarDbContext();
 			if (db.GetCount("SysDBControl", "IsDelete = 0 AND IsBuiltIn = 0") >= 10)
 			{
-				strResult = JsonConvert.SerializeObject(new { result = false, message = _stringLocalizer["NewDesktopHomepageCount"] });
+				strResult = JsonConvert.SerializeObject(new { result = false, message = _stringLocalizer["NewDesktopHomepageCount"].Value });
 				return Content(strResult);
 			}
 
@@ -157,7 +159,7 @@ namespace ExpressOA.Pages.system.appearance
 			db.Insert("SysDBControl", ht);
 			if (db.ExecuteNonquery() > 0)
 			{
-				strResult = JsonConvert.SerializeObject(new { result = true, message = _stringLocalizer["AddNewDesktopCompomentSuccess"] });
+				strResult = JsonConvert.SerializeObject(new { result = true, message = _stringLocalizer["AddNewDesktopCompomentSuccess"].Value });
 			}
 
 
@@ -170,7 +172,7 @@ namespace ExpressOA.Pages.system.appearance
 			string strControlHtmlCodeEncoder = string.Empty;
 			if ((HttpContext.Session.GetInt32("Uid") ?? 0) <= 0)
 			{
-				return new JsonResult(new { result = false, message = _stringLocalizer["LoginValidityOfError"] });
+				return new JsonResult(new { result = false, message = _stringLocalizer["LoginValidityOfError"].Value });
 			}
 
 			SqlSugarDbContext db = new SqlSugarDbContext();
@@ -194,7 +196,7 @@ namespace ExpressOA.Pages.system.appearance
 			db.Update("SysDBControl", ht, "IntControlId = " + intControlId);
 			if (db.ExecuteNonquery() > 0)
 			{
-				strResult = JsonConvert.SerializeObject(new { result = true, message = _stringLocalizer["ModifyComponentSuccess"] });
+				strResult = JsonConvert.SerializeObject(new { result = true, message = _stringLocalizer["ModifyComponentSuccess"].Value });
 			}
 			return Content(strResult);
 		}
@@ -203,7 +205,7 @@ namespace ExpressOA.Pages.system.appearance
 			string strResult = string.Empty;
 			if ((HttpContext.Session.GetInt32("Uid") ?? 0) <= 0)
 			{
-				return new JsonResult(new { result = false, message = _stringLocalizer["LoginValidityOfError"] });
+				return new JsonResult(new { result = false, message = _stringLocalizer["LoginValidityOfError"].Value });
 			}
 
 			SqlSugarDbContext db = new SqlSugarDbContext();
@@ -217,7 +219,7 @@ namespace ExpressOA.Pages.system.appearance
 			db.Update("SysDBControl", ht, "IsBuiltIn = 1");
 			if (db.ExecuteNonquery() > 0)
 			{
-				strResult = JsonConvert.SerializeObject(new { result = true, message = _stringLocalizer["ModifyComponentSuccess"] });
+				strResult = JsonConvert.SerializeObject(new { result = true, message = _stringLocalizer["ModifyComponentSuccess"].Value });
 			}
 			return Content(strResult);
 		}

@@ -5,6 +5,8 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Xml;
 using ExpressOA.Code;
+using Brasator.FlowCore;
+using Brasator.FlowCore.Data;
 
 
 namespace ExpressOA.Pages.system.appearance
@@ -49,12 +51,56 @@ namespace ExpressOA.Pages.system.appearance
 
 		public void OnGet()
 		{
+			ConfigManager config = new ConfigManager();
+			strLoginTitle = config.AppearanceLoginTitle;
+			strLoginTop = config.AppearanceLoginTop;
+			strLoginHello = config.AppearanceLoginWelcome;
+			strLoginBottom = config.AppearanceLoginBottom;
+			strTitle = config.AppearanceTitle;
+			strBrowserTitle = config.AppearanceBrowserTitle;
+			strLogoImg = config.AppearanceLogoImg;
+			strLitLoginHello = strLoginHello;
+			strLitLoginWallpaper = string.IsNullOrEmpty(config.AppearanceLoginWallpaper) ? "" : "<img alt=\"wallpaper\" src=\"" + HtmlEncoder.Default.Encode(config.AppearanceLoginWallpaper) + "\" />";
 		}
 		public void OnPost()
 		{
-
-
-
+			// 壁纸只收图片
+			if (fileLoginWallpaper != null && fileLoginWallpaper.Length > 0)
+			{
+				string strFileName = Path.GetFileName(fileLoginWallpaper.FileName);
+				if (!new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp" }.Contains(Path.GetExtension(strFileName).ToLowerInvariant()))
+				{
+					OnGet();
+					strMessage = _stringLocalizer["WallpaperTypeError"];
+					return;
+				}
+				string strLoginFilePath = LoginFilePath();
+				string savePath = Path.Combine("wwwroot", strLoginFilePath);
+				Directory.CreateDirectory(savePath);
+				using (FileStream stream = new FileStream(Path.Combine(savePath, strFileName), FileMode.Create))
+				{
+					fileLoginWallpaper.CopyTo(stream);
+				}
+				SysParaDao.SetPara("AppearanceLoginWallpaper", "/" + strLoginFilePath.Trim('/') + "/" + strFileName);
+			}
+			SysParaDao.SetPara("AppearanceLoginTitle", strLoginTitle);
+			SysParaDao.SetPara("AppearanceLoginTop", strLoginTop);
+			SysParaDao.SetPara("AppearanceLoginWelcome", strLoginHello);
+			SysParaDao.SetPara("AppearanceLoginBottom", strLoginBottom);
+			SysParaDao.SetPara("AppearanceTitle", strTitle);
+			SysParaDao.SetPara("AppearanceBrowserTitle", strBrowserTitle);
+			SysParaDao.SetPara("AppearanceLogoImg", strLogoImg);
+			OnGet();
+			strMessage = _stringLocalizer["SaveSuccess"];
+		}
+		/// <summary>
+		/// 登录页壁纸目录（./appsettings.xml 的 /System/LoginFilePath，位于 wwwroot 下）
+		/// </summary>
+		private static string LoginFilePath()
+		{
+			XmlDocument xmldoc = new XmlDocument();
+			xmldoc.Load("./appsettings.xml");
+			return xmldoc.SelectSingleNode(@"/System/LoginFilePath").InnerText;
 		}
 		/// <summary>
 		/// 删除登录页面上传的壁纸
@@ -74,17 +120,17 @@ namespace ExpressOA.Pages.system.appearance
 			var files = new DirectoryInfo(savePath).GetFiles();
 			if(files.Length <= 0)
 			{
-				return new JsonResult(new { result = false, message = _stringLocalizer["DeleteWallpaperNodataError"] });
+				return new JsonResult(new { result = false, message = _stringLocalizer["DeleteWallpaperNodataError"].Value });
 			}
 			foreach (FileInfo fileInfo in files)
 			{
 				if (!SecurityFile.FileAllowDelete(Path.GetFileName(fileInfo.FullName)))
 				{
-					return new JsonResult(new { result = false, message = _stringLocalizer["WallpaperDeleteError"] });
+					return new JsonResult(new { result = false, message = _stringLocalizer["WallpaperDeleteError"].Value });
 				}
-				File.Delete(fileInfo.FullName);
+				System.IO.File.Delete(fileInfo.FullName);
 			}
-			return new JsonResult(new { result = true, message = _stringLocalizer["DeleteWallpaperSuccess"] });
+			return new JsonResult(new { result = true, message = _stringLocalizer["DeleteWallpaperSuccess"].Value });
 		}
 	}
 }

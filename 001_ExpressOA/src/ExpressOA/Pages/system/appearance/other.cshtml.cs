@@ -1,4 +1,6 @@
 using ExpressOA.Code;
+using Brasator.FlowCore;
+using Brasator.FlowCore.Data;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -104,14 +106,31 @@ namespace ExpressOA.Pages.system.appearance
         /// </summary>
         public void OnGet()
         {
-
+            ConfigManager config = new ConfigManager();
+            strHomeLayout = config.AppearanceHomeLayout;
+            strMenuWidth = config.AppearanceMenuWidth;
+            strOnlineNumber = config.AppearanceOnlineNumber ? "1" : "0";
+            strDeptListWidth = config.AppearanceDeptListWidth;
+            strHeight = config.AppearanceAttachImageHeight;
+            strWidth = config.AppearanceAttachImageWidth;
+            // 首页布局：左侧|右侧
+            string[] strLayout = (strHomeLayout ?? "").Split('|');
+            strLitHomeLeft = strLayout[0];
+            strLitHomeRight = strLayout.Length > 1 ? strLayout[1] : "";
         }
         /// <summary>
         /// 类页面 post 请求方式
         /// </summary>
         public void OnPost()
         {
-
+            SysParaDao.SetPara("AppearanceHomeLayout", strHomeLayout);
+            SysParaDao.SetPara("AppearanceMenuWidth", strMenuWidth);
+            SysParaDao.SetPara("AppearanceOnlineNumber", strOnlineNumber);
+            SysParaDao.SetPara("AppearanceDeptListWidth", strDeptListWidth);
+            SysParaDao.SetPara("AppearanceAttachImageHeight", strHeight);
+            SysParaDao.SetPara("AppearanceAttachImageWidth", strWidth);
+            OnGet();
+            strMessage = _stringLocalizer["SaveSuccess"];
         }
     }
 }

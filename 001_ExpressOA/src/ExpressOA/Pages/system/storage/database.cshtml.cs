@@ -1,6 +1,8 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
+using Brasator.FlowCore.Data;
+using FlowCore;
 
 namespace ExpressOA.Pages.system.storage
 {
@@ -25,6 +27,14 @@ namespace ExpressOA.Pages.system.storage
             if (Startup.DataBaseType == "3")
             {
                 strDatabaseType = "MySQL";
+                return;
+            }
+            if (Startup.DataBaseType == "2")
+            {
+                strDatabaseType = "PostgreSQL";
+                DataRow drInfo = SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text, "SELECT version(), pg_size_pretty(pg_database_size(current_database()))").Tables[0].Rows[0];
+                strDatabaseVersion = drInfo[0].ToString();
+                strDataBaseSize = drInfo[1].ToString();
                 return;
             }
             strDatabaseType = "SQLITE";
