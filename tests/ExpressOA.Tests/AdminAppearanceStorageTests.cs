@@ -2,6 +2,11 @@ using System.Net;
 using System.Net.Http.Headers;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
 using Npgsql;
 
 namespace ExpressOA.Tests;
@@ -270,21 +275,36 @@ public class AdminAppearanceStorageTests
         Assert.Contains(where, page);
     }
 
-    [Fact]
-    public async Task Test_sms_reaches_the_sms_service_and_its_answer_is_shown()
+    [Theory]
+    [InlineData("5Connect", "data.phone_number", "data.call_id", "verification_code")]
+    [InlineData("TencentCloud", "Response.SendStatusSet[0].PhoneNumber", "Response.SendStatusSet[0].SerialNo", "template_param[0]")]
+    public async Task Test_sms_reaches_the_sms_service_and_its_answer_is_shown(string sender, string phonePath, string idPath, string codePath)
     {
         app.Sql($"INSERT INTO org_user (user_id, user_name, password, dept_id, mobile) VALUES ('smsuser', 'SMS User', '{PasswordHash}', 1, '13800138000') ON CONFLICT (user_id) DO NOTHING");
-        HttpClient client = await SignedIn("10.13.2.1", "smsuser");
-        JsonElement answer = await Json(await Post(client, "/system/connector?handler=SendSms", new Dictionary<string, string>()));
-        Assert.True(answer.GetProperty("result").GetBoolean());
-        JsonElement receipt = JsonDocument.Parse(answer.GetProperty("message").GetString()).RootElement;
-        Assert.Equal("+8613800138000", receipt.GetProperty("data").GetProperty("phone_number").GetString());
+        // The sender is a setting: this case runs on a second host with it set; the library's
+        // configuration is given back to the shared host afterwards.
+        WebApplicationFactory<Program> host = app.WithWebHostBuilder(b => b.UseSetting("SmsConfig:SmsSender", sender));
+        try
+        {
+            HttpClient client = host.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false, HandleCookies = true });
+            client.DefaultRequestHeaders.Add("X-Forwarded-For", "10.13.2.1");
+            Assert.Equal(HttpStatusCode.Redirect, (await AppFixture.SignIn(client, "smsuser", AppFixture.AdminPassword)).StatusCode);
+            JsonElement answer = await Json(await Post(client, "/system/connector?handler=SendSms", new Dictionary<string, string>()));
+            Assert.True(answer.GetProperty("result").GetBoolean());
+            JObject receipt = JObject.Parse(answer.GetProperty("message").GetString());
+            Assert.Equal("+8613800138000", (string)receipt.SelectToken(phonePath));
 
-        using HttpClient stub = new HttpClient();
-        JsonElement sent = JsonDocument.Parse(await stub.GetStringAsync("http://127.0.0.1:4580/sent")).RootElement;
-        JsonElement record = sent.EnumerateArray().Single(r => r.GetProperty("call_id").GetString() == receipt.GetProperty("data").GetProperty("call_id").GetString());
-        Assert.Equal("13800138000", record.GetProperty("phone_number").GetString());
-        Assert.Matches("^\\d{6}$", record.GetProperty("verification_code").GetString());
+            using HttpClient stub = new HttpClient();
+            JArray sent = JArray.Parse(await stub.GetStringAsync("http://127.0.0.1:4580/sent"));
+            JToken record = sent.Single(r => (string)r["call_id"] == (string)receipt.SelectToken(idPath));
+            Assert.Equal(sender, (string)record["sender"]);
+            Assert.Matches("^\\d{6}$", (string)record.SelectToken(codePath));
+        }
+        finally
+        {
+            host.Dispose();
+            FlowCore.DbConfig.Configure(app.Services.GetRequiredService<IConfiguration>());
+        }
     }
 
     [Fact]

@@ -996,7 +996,7 @@ namespace Brasator.FlowCore
     private CloudStorageConfig storageConfig;//配置对象
 
     /// <summary>
-    /// The getter always returns true, so no caller path skips S3 based on this flag.
+    /// 是否启用（设置 CloudStorage:AmazonS3:Enable）
     /// </summary>
     public bool IsEnable { get { return string.Equals(Setting("Enable"), "true", StringComparison.OrdinalIgnoreCase); } }
 
