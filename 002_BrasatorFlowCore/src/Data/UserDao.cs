@@ -128,6 +128,11 @@ namespace Brasator.FlowCore.Data
             return EBase.Dao.Org.UserDao.TotalNumber();
         }
 
+        public static int TotalNumberDeparted()
+        {
+            return EBase.Dao.Org.UserDao.TotalNumberDeparted();
+        }
+
         public static string GetPhotoAvatar(string userId)
         {
             return EBase.Dao.Org.UserDao.GetPhotoAvatar(userId);

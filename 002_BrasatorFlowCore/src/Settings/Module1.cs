@@ -367,6 +367,8 @@ namespace Brasator.FlowCore
     /// <param name="withNumericCharacters"></param>
     public RandomString(bool withUpperCaseCharacters = false, bool withLowerCaseCharacters = true, bool withNumericCharacters = false)
     {
+      characterSet = (withUpperCaseCharacters ? "ABCDEFGHIJKLMNOPQRSTUVWXYZ" : "") + (withLowerCaseCharacters ? "abcdefghijklmnopqrstuvwxyz" : "")
+        + (withNumericCharacters ? "0123456789" : "") + "-_~";
     }
 
     /// <summary>
@@ -378,7 +380,10 @@ namespace Brasator.FlowCore
     /// <returns></returns>
     public string Generate(int fixedLength)
     {
-      return null;
+      char[] chars = new char[fixedLength];
+      for (int i = 0; i < fixedLength; i++)
+        chars[i] = characterSet[System.Security.Cryptography.RandomNumberGenerator.GetInt32(characterSet.Length)];
+      return new string(chars);
     }
   }
 }

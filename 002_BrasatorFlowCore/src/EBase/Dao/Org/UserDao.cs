@@ -154,6 +154,14 @@ namespace EBase.Dao.Org
             return Convert.ToInt32(SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text, "SELECT count(*) FROM org_user WHERE user_status = 0"));
         }
 
+        /// <summary>
+        /// 离职用户数
+        /// </summary>
+        public static int TotalNumberDeparted()
+        {
+            return Convert.ToInt32(SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text, "SELECT count(*) FROM org_user WHERE user_status = 1"));
+        }
+
         public static string GetPhotoAvatar(string userId)
         {
             return Convert.ToString(SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text,
