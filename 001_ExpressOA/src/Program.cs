@@ -31,6 +31,8 @@ builder.Services.AddSingleton<IAuthorizationMiddlewareResultHandler, Brasator.Fl
 
 builder.Services.AddSession();
 builder.Services.AddHttpClient();
+// 旧版页面经 ExpressOA.Code.Context 读取当前请求
+builder.Services.AddHttpContextAccessor();
 builder.Services.AddLocalization();
 builder.Services.AddSingleton<ZalvaDex.CommonLocalizationService>();
 builder.Services.AddSingleton<LoginManager>();
