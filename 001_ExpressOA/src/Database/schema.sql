@@ -75,3 +75,52 @@ CREATE TABLE org_log (
     log_time  timestamp NOT NULL DEFAULT now(),
     remark    text
 );
+
+-- ---------------------------------------------------------------------------------------------
+-- Area B: users, roles, organisation profile, management scope, system parameters
+-- (Brasator.FlowCore.Data.UserRoleData, SysOrgData, UserManagementScopeData; SysParaDao)
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE IF NOT EXISTS org_role (role_id serial PRIMARY KEY, role_no varchar(50), role_name varchar(100) NOT NULL, func_ids text);
+-- no_delete: the system administrator role (given SQL inserts it with NO_DELETE); such a role is not deleted
+ALTER TABLE org_role ADD COLUMN IF NOT EXISTS no_delete boolean NOT NULL DEFAULT false;
+
+-- the organisation profile: one row, org_id 1
+CREATE TABLE org_sys_org (
+    org_id     integer PRIMARY KEY DEFAULT 1 CHECK (org_id = 1),
+    name       varchar(200),
+    address    varchar(500),
+    post_code  varchar(20),
+    tel_no     varchar(100),
+    site_url   varchar(500),
+    email      varchar(200),
+    more_info  text
+);
+
+-- one row per user; scope_type = ManagementScopeType (0 None, 1 AllDepartments, 2 CurrentDepartment,
+-- 3 CurrentAndAllSubDepartments, 4 ManualSetting, 5 UserOrDept); no row means all departments
+CREATE TABLE org_user_management_scope (
+    scope_id           serial PRIMARY KEY,
+    user_id            varchar(50) NOT NULL UNIQUE,
+    scope_type         integer NOT NULL DEFAULT 0,
+    scope_departments  text,
+    scope_users        text,
+    scope_roles        text
+);
+
+CREATE TABLE IF NOT EXISTS org_sys_para (para_name varchar(100) PRIMARY KEY, para_value text);
+
+-- the given SQL inserts departments with no_delete
+ALTER TABLE org_department ADD COLUMN IF NOT EXISTS no_delete boolean NOT NULL DEFAULT false;
+
+-- Legacy names in the given SQL (system/user/new, set_pass, system/storage): views over the tables above.
+-- "user" (given as USER and `user`): PostgreSQL reads an unquoted USER as the current database user, so only
+-- SQL that quotes the name (the DBData helper's Lookup/Counting) reaches this view.
+CREATE VIEW "user" AS
+    SELECT user_id, user_name, password, email, role_id AS user_priv, dept_id FROM org_user;
+-- dept_id as bigint: the given code reads it as (long)
+CREATE VIEW department AS
+    SELECT dept_id::bigint AS dept_id, dept_name, dept_no, parent_dept AS dept_parent, no_delete FROM org_department;
+CREATE VIEW user_priv AS
+    SELECT role_id AS user_priv_id, role_name AS user_priv_name, role_no AS user_priv, func_ids AS func_id_str, no_delete FROM org_role;
+CREATE VIEW setting AS
+    SELECT para_name AS settingname, para_value AS settingvalue FROM org_sys_para;
