@@ -5,6 +5,7 @@ using System.Data;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Localization;
 using ExpressOA.Code;
+using Brasator.FlowCore.Data;
 using System.Text.Json;
 using Microsoft.AspNetCore.Authorization;
 
@@ -35,14 +36,23 @@ namespace ExpressOA.Pages.init.departments
         	}
         public void OnGet()
         {
+            DataTable dtbDept = DepartmentDao.SelectByDeptId(intDeptId);
+            if (dtbDept.Rows.Count == 0)
+            {
+                strMessage = _stringLocalizer["部门不存在"];
+                return;
+            }
+            strDeptName = Convert.ToString(dtbDept.Rows[0]["dept_name"]);
+            dtbUsers = UserDao.SelectBaseByDeptId(intDeptId);
+            TotalItems = dtbUsers.Rows.Count;
         }
 
 	/// <summary>
-	/// The flag decides whether the number is shown; this version returns null either way.
+	/// The flag decides whether the number is shown; a hidden number shows as empty.
 	/// </summary>
 	public string DisplayMobile(string mobile, bool isHideMobile)
 	{
-		return null;
+		return isHideMobile ? "" : mobile;
 	}
     }
 }

@@ -6,6 +6,7 @@ using System.Data;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Localization;
 using ExpressOA.Code;
+using Brasator.FlowCore.Data;
 using System.Text.Json;
 using Microsoft.AspNetCore.Authorization;
 
@@ -56,19 +57,36 @@ namespace ExpressOA.Pages.init.departments
         	}
     public void OnGet()
     {
+        listDeptId = new List<SelectListItem>();
+        ChildDepartment(0, "");
     }
     public void OnPost()
     {
+        OnGet();
+        isPost = true;
+        userName = strUserName;
+        deptIdValue = strDeptId;
+        mobileValue = strMobile;
+        emailValue = strEmail;
+        // 隐藏的手机号不参与查找
+        dtbUsers = new DataView(UserDao.SelectBaseAll(), "1 = 1" + RowFilter.Like("user_name", userName) + (deptIdValue.ToInt32() > 0 ? " AND dept_id = " + deptIdValue.ToInt32() : "")
+            + RowFilter.Like("mobile", mobileValue) + (string.IsNullOrEmpty(mobileValue) ? "" : " AND is_hide_mobile = false") + RowFilter.Like("email", emailValue),
+            "dept_id, id", DataViewRowState.CurrentRows).ToTable();
+        TotalItems = dtbUsers.Rows.Count;
     }
 
 	private void ChildDepartment(int DeptId, string strTemp)
 	{
-
+		foreach (DataRow dr in DepartmentDao.SelectChildAll(DeptId).Rows)
+		{
+			listDeptId.Add(new SelectListItem(strTemp + dr["dept_name"], Convert.ToString(dr["dept_id"]), Convert.ToString(dr["dept_id"]) == strDeptId));
+			ChildDepartment(Convert.ToInt32(dr["dept_id"]), strTemp + "　");
+		}
 	}
 
 	public string DisplayMobile(string mobile, bool isHideMobile)
 	{
-		return null;
+		return isHideMobile ? "" : mobile;
 	}
     }
 }

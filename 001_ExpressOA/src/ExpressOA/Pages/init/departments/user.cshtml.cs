@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Localization;
 using ExpressOA.Code;
+using Brasator.FlowCore.Data;
 using System.Text.Json;
 using Microsoft.AspNetCore.Authorization;
 
@@ -46,6 +47,27 @@ namespace ExpressOA.Pages.init.departments
         	}
         public void OnGet()
         {
+            DataTable dtbUser = UserDao.SelectByUserId(strUserId);
+            if (dtbUser.Rows.Count == 0)
+            {
+                strMessage = _stringLocalizer["用户不存在"];
+                return;
+            }
+            DataRow dr = dtbUser.Rows[0];
+            DataTable dtbDept = DepartmentDao.SelectByDeptId(Convert.ToInt32(dr["dept_id"]));
+            strUserName = Convert.ToString(dr["user_name"]);
+            strDeptName = dtbDept.Rows.Count > 0 ? Convert.ToString(dtbDept.Rows[0]["dept_name"]) : "";
+            strSex = _stringLocalizer[Convert.ToInt32(dr["sex"]) == 1 ? "女" : "男"];
+            strPhotoAvatar = Convert.ToString(dr["photo_avatar"]);
+            strTelDept = Convert.ToString(dr["tel_dept"]);
+            strMobile = Convert.ToBoolean(dr["is_hide_mobile"]) ? "" : Convert.ToString(dr["mobile"]);
+            strEmail = Convert.ToString(dr["email"]);
+            strLinkedIn = Convert.ToString(dr["linkedin"]);
+            strWhatsApp = Convert.ToString(dr["whatsapp"]);
+            strMessenger = Convert.ToString(dr["messenger"]);
+            strTeams = Convert.ToString(dr["teams"]);
+            strWeChat = Convert.ToString(dr["wechat"]);
+            strRemark = Convert.ToString(dr["remark"]);
         }
     }
 }

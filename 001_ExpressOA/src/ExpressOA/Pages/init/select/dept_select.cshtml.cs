@@ -2,8 +2,7 @@ using System.Text;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
-using static ExpressOA.Base.Init;
-using static ExpressOA.Base.Lib;
+using Brasator.FlowCore.Data;
 
 namespace ExpressOA.Pages.init.select;
 
@@ -38,6 +37,14 @@ public class dept_selectModel : PageModel
 
     public void OnGet()
     {
+        // 树根为单位名称；all_departments=1 时可选全体部门（ALL_DEPT）
+        DataTable dtbOrg = SysOrgDao.SelectAll();
+        strDeptText = dtbOrg.Rows.Count > 0 ? Convert.ToString(dtbOrg.Rows[0]["name"]) : "";
+        sbDept = new StringBuilder();
+        if (strAllDepartments == "1")
+            sbDept.Append("<div><label><input type=\"checkbox\" name=\"" + HtmlEncoder.Default.Encode(strToId ?? "") + "\" value=\"ALL_DEPT\" /> 全体部门</label></div>");
+        ChildDepartment(ref sbDept, 0, "");
+        strDeptList = sbDept.ToString();
     }
 
     /// <summary>
@@ -46,5 +53,13 @@ public class dept_selectModel : PageModel
     /// </summary>
     private void ChildDepartment(ref StringBuilder sbDept, int deptId, string strTemp)
     {
+        foreach (DataRow dr in DepartmentDao.SelectChildAll(deptId).Rows)
+        {
+            strClassName = index++ % 2 == 0 ? "TableLine1" : "TableLine2";
+            sbDept.Append("<div class=\"" + strClassName + "\"><label>" + strTemp + "<input type=\"checkbox\" name=\"" + HtmlEncoder.Default.Encode(strToId ?? "")
+                + "\" value=\"" + dr["dept_id"] + "\" data-to-name=\"" + HtmlEncoder.Default.Encode(strToName ?? "") + "\" data-name=\"" + HtmlEncoder.Default.Encode(Convert.ToString(dr["dept_name"])) + "\" /> "
+                + HtmlEncoder.Default.Encode(Convert.ToString(dr["dept_name"])) + "</label></div>");
+            ChildDepartment(ref sbDept, Convert.ToInt32(dr["dept_id"]), strTemp + "　");
+        }
     }
 }

@@ -5,6 +5,7 @@ using System.Text;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Localization;
 using ExpressOA.Code;
+using Brasator.FlowCore.Data;
 using System.Text.Json;
 using Microsoft.AspNetCore.Authorization;
 
@@ -35,6 +36,12 @@ namespace ExpressOA.Pages.init.select
 	public string strDeptText;
         public void OnGet()
         {
+            // 树根为单位名称
+            DataTable dtbOrg = SysOrgDao.SelectAll();
+            strDeptText = dtbOrg.Rows.Count > 0 ? Convert.ToString(dtbOrg.Rows[0]["name"]) : "";
+            sbDept = new StringBuilder();
+            ChildDepartment(ref sbDept, 0, "");
+            strDeptList = sbDept.ToString();
         }
 
        	/// <summary>
@@ -43,7 +50,14 @@ namespace ExpressOA.Pages.init.select
        	/// </summary>
        	private void ChildDepartment(ref StringBuilder sbDept, int deptId, string strTemp)
 	{
-
+		foreach (DataRow dr in DepartmentDao.SelectChildAll(deptId).Rows)
+		{
+			strClassName = index++ % 2 == 0 ? "TableLine1" : "TableLine2";
+			sbDept.Append("<div class=\"" + strClassName + "\"><label>" + strTemp + "<input type=\"radio\" name=\"" + HtmlEncoder.Default.Encode(strToId ?? "")
+                + "\" value=\"" + dr["dept_id"] + "\" data-to-name=\"" + HtmlEncoder.Default.Encode(strToName ?? "") + "\" data-name=\"" + HtmlEncoder.Default.Encode(Convert.ToString(dr["dept_name"])) + "\" /> "
+                + HtmlEncoder.Default.Encode(Convert.ToString(dr["dept_name"])) + "</label></div>");
+			ChildDepartment(ref sbDept, Convert.ToInt32(dr["dept_id"]), strTemp + "　");
+		}
 	}
     }
 }

@@ -5,6 +5,7 @@ using System.Text;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Localization;
 using ExpressOA.Code;
+using Brasator.FlowCore.Data;
 using System.Text.Json;
 using Microsoft.AspNetCore.Authorization;
 
@@ -38,19 +39,39 @@ namespace ExpressOA.Pages.init.select
         	}
         public void OnGet()
         {
+            toId = strToId ?? "";
+            toName = strToName ?? "";
+            sbDept = new StringBuilder();
+            ChildDepartment(0, "");
+            strUserText = sbDept.ToString();
         }
 
 		private void ChildDepartment(int deptId, string strTemp)
 	{
-
+		foreach (DataRow dr in DepartmentDao.SelectChildAll(deptId).Rows)
+		{
+			strClassName = strTemp == "" ? "dept-top" : "dept";
+			sbDept.Append("<div class=\"" + strClassName + "\">" + strTemp + HtmlEncoder.Default.Encode(Convert.ToString(dr["dept_name"])) + "</div>");
+			this.strTemp = strTemp + "　";
+			sbDept.Append(GetUserNames(Convert.ToInt32(dr["dept_id"])));
+			ChildDepartment(Convert.ToInt32(dr["dept_id"]), strTemp + "　");
+		}
 	}
 
 		/// <summary>
-		/// Returns null for every department, so callers must handle a null name list.
+		/// Returns the department's people as HTML, one pick box each.
 		/// </summary>
 		private string GetUserNames(int deptId)
 	{
-		return null;
+		// 每人一个复选框：值为用户名，送往 to_id 字段；姓名送往 to_name 字段
+		StringBuilder sbUser = new StringBuilder();
+		foreach (DataRow dr in UserDao.SelectBaseByDeptId(deptId).Rows)
+		{
+			string strName = HtmlEncoder.Default.Encode(Convert.ToString(dr["user_name"]));
+			sbUser.Append("<div class=\"user\"><label>" + strTemp + "<input type=\"checkbox\" name=\"" + HtmlEncoder.Default.Encode(toId) + "\" value=\""
+				+ HtmlEncoder.Default.Encode(Convert.ToString(dr["user_id"])) + "\" data-to-name=\"" + HtmlEncoder.Default.Encode(toName) + "\" data-name=\"" + strName + "\" /> " + strName + "</label></div>");
+		}
+		return sbUser.ToString();
 	}
     }
 }

@@ -1,8 +1,5 @@
 using ExpressOA.Code;
-using ExpressOA.Interface.Share;
-using ExpressOA.Models;
-using ExpressOA.System;
-using ExpressOA.Web;
+using Brasator.FlowCore.Data;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -55,10 +52,23 @@ namespace ExpressOA.Pages.system.org
 
         public void OnGet()
         {
+            DataTable dtbOrg = SysOrgDao.SelectAll();
+            if (dtbOrg.Rows.Count == 0)
+                return;
+            DataRow dr = dtbOrg.Rows[0];
+            strName = Convert.ToString(dr["name"]);
+            strAddress = Convert.ToString(dr["address"]);
+            strPostCode = Convert.ToString(dr["post_code"]);
+            strTelNo = Convert.ToString(dr["tel_no"]);
+            strSiteUrl = Convert.ToString(dr["site_url"]);
+            strEmail = Convert.ToString(dr["email"]);
+            strMoreInfo = Convert.ToString(dr["more_info"]);
         }
 
         public void OnPost()
         {
+            SysOrgDao.Update(new SysOrgData { Name = strName, Address = strAddress, PostCode = strPostCode, TelNo = strTelNo, SiteUrl = strSiteUrl, Email = strEmail, MoreInfo = strMoreInfo });
+            strMessage = _stringLocalizer["保存成功"];
         }
     }
 }

@@ -1,8 +1,5 @@
 using ExpressOA.Code;
-using ExpressOA.Interface.Share;
-using ExpressOA.Models;
-using ExpressOA.System;
-using ExpressOA.Web;
+using Brasator.FlowCore.Data;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -32,6 +29,7 @@ namespace ExpressOA.Pages.system.role
         }
         public void OnGet()
         {
+            strMessage = UserRoleDao.Delete(intRoleId) ? _stringLocalizer["删除成功"] : _stringLocalizer["系统管理员角色或仍有人员的角色不能删除"];
         }
     }
 }

@@ -1,7 +1,7 @@
 using ExpressOA.Code;
-using ExpressOA.Interface.Share;
-using ExpressOA.System;
-using ExpressOA.Web;
+using Brasator.FlowCore.Data;
+using System.Text;
+using ZalvaDex;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -52,10 +52,31 @@ namespace ExpressOA.Pages.system.role
 
         public void OnGet()
         {
+            DataTable dtbRole = UserRoleDao.SelectByRoleId(intRoleId);
+            if (dtbRole.Rows.Count == 0)
+            {
+                strMessage = _stringLocalizer["角色不存在"];
+                return;
+            }
+            strRoleNo = Convert.ToString(dtbRole.Rows[0]["role_no"]);
+            strRoleName = Convert.ToString(dtbRole.Rows[0]["role_name"]);
+            strRoleIdString = Convert.ToString(dtbRole.Rows[0]["func_ids"]);
+            isAdministrator = Convert.ToBoolean(dtbRole.Rows[0]["no_delete"]);
+            strMenu = newModel.FunctionMenu(_localization, strRoleIdString);
         }
         
         public void OnPost()
         {
+            if (UserRoleDao.SelectByRoleId(intRoleId).Rows.Count == 0)
+                strMessage = _stringLocalizer["角色不存在"];
+            else if (string.IsNullOrEmpty(strRoleName))
+                strMessage = _stringLocalizer["角色名称不能为空"];
+            else
+            {
+                UserRoleDao.Update(new UserRoleData { RoleId = intRoleId, RoleNo = strRoleNo, RoleName = strRoleName, FuncIds = strRoleIdString });
+                OnGet();
+                strMessage = _stringLocalizer["保存成功"];
+            }
         }
     }
 }

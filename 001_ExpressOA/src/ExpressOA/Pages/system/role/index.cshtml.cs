@@ -1,8 +1,5 @@
 using ExpressOA.Code;
-using ExpressOA.Interface.Share;
-using ExpressOA.Models;
-using ExpressOA.System;
-using ExpressOA.Web;
+using Brasator.FlowCore.Data;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
@@ -33,6 +30,10 @@ namespace ExpressOA.Pages.system.role
         }
         public void OnGet()
         {
+            dtbPriv = UserRoleDao.SelectAll();
+            TotalItems = dtbPriv.Rows.Count;
+            // 不可删除的角色即系统管理员角色
+            strAdministratorPrivids = string.Join(",", dtbPriv.Select("no_delete = true").Select(r => r["role_id"]));
         }
     }
 }

@@ -1,7 +1,7 @@
 using ExpressOA.Code;
-using ExpressOA.Interface.Share;
-using ExpressOA.System;
-using ExpressOA.Web;
+using Brasator.FlowCore.Data;
+using System.Text;
+using ZalvaDex;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -45,10 +45,32 @@ namespace ExpressOA.Pages.system.role
 
         public void OnGet()
         {
+            strMenu = FunctionMenu(_localization, strRoleIdString);
         }
         
         public void OnPost()
         {
+            if (string.IsNullOrEmpty(strRoleName))
+                strMessage = _stringLocalizer["角色名称不能为空"];
+            else
+            {
+                UserRoleDao.Insert(new UserRoleData { RoleNo = strRoleNo, RoleName = strRoleName, FuncIds = strRoleIdString });
+                strMessage = _stringLocalizer["保存成功"];
+            }
+            strMenu = FunctionMenu(_localization, strRoleIdString);
+        }
+
+        /// <summary>
+        /// 功能清单（编号、名称），角色已有的功能打勾
+        /// </summary>
+        internal static string FunctionMenu(CommonLocalizationService localization, string strRoleIdString)
+        {
+            string[] arrFuncIds = (strRoleIdString ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
+            StringBuilder sbMenu = new StringBuilder("<ul>");
+            foreach (DataRow dr in SysFunctionDao.SelectAll()?.Rows.Cast<DataRow>() ?? [])
+                sbMenu.Append("<li>" + (arrFuncIds.Contains(Convert.ToString(dr["func_id"])) ? "√ " : "") + dr["func_id"] + " "
+                    + HtmlEncoder.Default.Encode(localization.Get(Convert.ToString(dr["func_name"])) ?? "") + "</li>");
+            return sbMenu.Append("</ul>").ToString();
         }
     }
 }

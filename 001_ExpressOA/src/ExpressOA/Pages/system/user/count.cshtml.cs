@@ -1,6 +1,7 @@
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Helper;
+using Belsalia.FlowCore;
+using Brasator.FlowCore.Data;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Html;
@@ -29,6 +30,13 @@ namespace ExpressOA.Pages.system.user
         public int listWidth;
         public void OnGet()
         {
+            DataTable dtbUser = UserDao.SelectAll();
+            strNumberTotal = UserDao.TotalNumber().ToString();
+            strNumberDisabled = dtbUser.Select("disabled = true").Length.ToString();
+            strNumberLeave = UserDao.TotalNumberDeparted().ToString();
+            strNullPassword = dtbUser.Select("password IS NULL").Length.ToString();
+            strSM3NullPassword = dtbUser.Select("password = '" + WebCryptoHash.Sm3Hash("") + "'").Length.ToString();
+            strEmptyPassword = dtbUser.Select("password = ''").Length.ToString();
         }
     }
 }

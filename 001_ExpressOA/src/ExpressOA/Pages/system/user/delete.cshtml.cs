@@ -1,6 +1,6 @@
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Helper;
+using Brasator.FlowCore.Data;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Html;
@@ -25,6 +25,7 @@ namespace ExpressOA.Pages.system.user
         private readonly IStringLocalizer<deleteModel> _stringLocalizer;
         public deleteModel(IStringLocalizer<deleteModel> stringLocalizer)
         {
+            _stringLocalizer = stringLocalizer;
         }
         /// <summary>
         /// "user_id" binds on both GET and POST, so the confirm page and the delete post share one
@@ -39,12 +40,27 @@ namespace ExpressOA.Pages.system.user
         public string strMessage;
         public void OnGet()
         {
+            DataTable dtbUser = UserDao.SelectByUserId(strUserId);
+            if (dtbUser.Rows.Count == 0)
+            {
+                strMessage = _stringLocalizer["用户不存在"];
+                return;
+            }
+            intDeptId = Convert.ToInt32(dtbUser.Rows[0]["dept_id"]);
+            strUserInfo = dtbUser.Rows[0]["user_name"] + " (" + strUserId + ")";
         }
         /// <summary>
         /// Runs only after the antiforgery check on the class has accepted the token.
         /// </summary>
         public void OnPost()
         {
+            OnGet();
+            if (strMessage == null)
+            {
+                // 标记为离职，保留其历史数据
+                UserDao.Delete(strUserId);
+                strMessage = _stringLocalizer["删除成功"];
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Data;
+using Brasator.FlowCore.Data;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -42,6 +43,15 @@ namespace ExpressOA.Pages.system.user
 
         public void OnGet()
         {
+            DataTable dtbDept = DepartmentDao.SelectByDeptId(intDeptId);
+            if (dtbDept.Rows.Count == 0)
+            {
+                strMessage = _stringLocalizer["部门不存在"];
+                return;
+            }
+            strDeptName = Convert.ToString(dtbDept.Rows[0]["dept_name"]);
+            dtbUsers = UserDao.SelectByDeptId(intDeptId);
+            TotalItems = dtbUsers.Rows.Count;
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Brasator.FlowCore.Data;
+using ExpressOA.Code;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -119,14 +121,87 @@ namespace ExpressOA.Pages.system.user
 
         public void OnGet()
         {
+            DataTable dtbUser = UserDao.SelectByUserId(strUserId);
+            if (dtbUser.Rows.Count == 0)
+            {
+                strMessage = _stringLocalizer["用户不存在"];
+                return;
+            }
+            DataRow dr = dtbUser.Rows[0];
+            strUserName = Convert.ToString(dr["user_name"]);
+            intDeptId = Convert.ToInt32(dr["dept_id"]);
+            strUserPriv = Convert.ToString(dr["role_id"]);
+            strPosition = Convert.ToString(dr["position"]);
+            strSex = Convert.ToString(dr["sex"]);
+            strMobile = Convert.ToString(dr["mobile"]);
+            strUserNo = Convert.ToString(dr["user_no"]);
+            strSecureMobile = Convert.ToString(dr["secure_mobile"]);
+            isDisabled = Convert.ToBoolean(dr["disabled"]);
+            strEmailCapacity = Convert.ToString(dr["email_capacity"]);
+            strBindIp = Convert.ToString(dr["bind_ip"]);
+
+            listDeptId = new List<SelectListItem>();
+            ChildDepartment(0, "");
+            listUserPriv = UserRoleDao.SelectAll().AsEnumerable().Select(r => new SelectListItem(Convert.ToString(r["role_name"]), Convert.ToString(r["role_id"]), Convert.ToString(r["role_id"]) == strUserPriv)).ToList();
+
+            // 管理范围：all 全部，department 指定部门，user 指定人员
+            UserManagementScopeData scope = UserManagementScopeDao.Get(strUserId);
+            strManagementScopeType = scope == null || scope.ScopeType == ManagementScopeType.AllDepartments ? "all" : !string.IsNullOrEmpty(scope.ScopeDepartments) ? "department" : "user";
+            strManagedDepartments = scope?.ScopeDepartments;
+            strManagedUsers = scope?.ScopeUsers;
+            strManagedDepartmentNames = Names(strManagedDepartments, ',', id => DepartmentDao.SelectByDeptId(id.ToInt32()), "dept_name");
+            strManagedUserNames = Names(strManagedUsers, ' ', UserDao.SelectByUserId, "user_name");
         }
 
         public void OnPost()
         {
+            DataTable dtbUser = UserDao.SelectByUserId(strUserId);
+            if (dtbUser.Rows.Count == 0)
+            {
+                strMessage = _stringLocalizer["用户不存在"];
+                return;
+            }
+            // 表单没有的字段沿用原值
+            DataRow dr = dtbUser.Rows[0];
+            UserDao.Update(new UserData
+            {
+                UserId = strUserId, UserName = strUserName, UserNo = strUserNo, RoleId = strUserPriv.ToInt32(), DeptId = intDeptId, Position = strPosition,
+                Disabled = isDisabled, BindIp = strBindIp, EmailCapacity = strEmailCapacity.ToInt32(), Sex = strSex.ToInt32(), Mobile = strMobile,
+                IsHideMobile = Convert.ToBoolean(dr["is_hide_mobile"]), TelDept = dr["tel_dept"] as string, Email = dr["email"] as string,
+                Birthday = dr["birthday"] as DateTime?, Remark = dr["remark"] as string
+            });
+            switch (strManagementScopeType)
+            {
+                case "all":
+                    Context.DBData.RevokeAllUserManagementScopeForUser(strUserId);
+                    break;
+                case "department":
+                    Context.DBData.AppendOrRevokeUserManagementScopeForUserDepartment(strUserId, strManagedDepartments);
+                    break;
+                case "user":
+                    Context.DBData.AppendOrRevokeUserManagementScopeForUser(strUserId, strManagedUsers);
+                    break;
+            }
+            OnGet();
+            strMessage = _stringLocalizer["ModifySuccessfully"];
+        }
+
+        /// <summary>
+        /// 编号列表换成名称列表（逗号分隔）
+        /// </summary>
+        private static string Names(string strIds, char chrSeparator, Func<string, DataTable> select, string strColumn)
+        {
+            return string.Join(",", (strIds ?? "").Split(chrSeparator, StringSplitOptions.RemoveEmptyEntries).Select(select)
+                .Where(dtb => dtb != null && dtb.Rows.Count > 0).Select(dtb => Convert.ToString(dtb.Rows[0][strColumn])));
         }
         
         private void ChildDepartment(int deptId, string strTemp)
         {
+            foreach (DataRow dr in DepartmentDao.SelectChildAll(deptId).Rows)
+            {
+                listDeptId.Add(new SelectListItem(strTemp + dr["dept_name"], Convert.ToString(dr["dept_id"]), Convert.ToInt32(dr["dept_id"]) == intDeptId));
+                ChildDepartment(Convert.ToInt32(dr["dept_id"]), strTemp + "　");
+            }
         }
         
         /// <summary>
@@ -135,7 +210,8 @@ namespace ExpressOA.Pages.system.user
         /// </summary>
         public ActionResult OnPostClearSecureMobileAsync()
         {
-            return null;
+            UserDao.ClearSecureMobile(strUserId);
+            return new JsonResult(new { result = true, message = "" });
         }
     }
 }

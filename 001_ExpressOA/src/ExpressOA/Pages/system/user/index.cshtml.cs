@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
+using Brasator.FlowCore.Data;
+using ExpressOA.Code;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -88,14 +90,43 @@ namespace ExpressOA.Pages.system.user
 
         public void OnGet()
         {
+            Search();
         }
 
         public void OnPost()
         {
+            isPost = true;
+            Search();
+        }
+
+        /// <summary>
+        /// 按表单条件筛选在职人员（条件为空则全部）
+        /// </summary>
+        private void Search()
+        {
+            listDeptId = new List<SelectListItem>();
+            ChildDepartment(0, "");
+            listUserPriv = UserRoleDao.SelectAll().AsEnumerable().Select(r => new SelectListItem(Convert.ToString(r["role_name"]), Convert.ToString(r["role_id"]), Convert.ToString(r["role_id"]) == strUserPriv)).ToList();
+
+            strUserNameFilter = RowFilter.Like("user_id", strUserId) + RowFilter.Like("user_name", strUserName);
+            strMobileFilter = RowFilter.Like("mobile", strMobile);
+            strSecureMobileFilter = RowFilter.Like("secure_mobile", strSecureMobile);
+            strDeptIdFilter = strDeptId.ToInt32() > 0 ? " AND dept_id = " + strDeptId.ToInt32() : "";
+            strUserPrivFilter = strUserPriv.ToInt32() > 0 ? " AND role_id = " + strUserPriv.ToInt32() : "";
+            strDisabledFilter = strDisabled == "1" ? " AND disabled = true" : strDisabled == "0" ? " AND disabled = false" : "";
+            strOrderBy = "dept_id, user_no, id";
+            dtbUsers = new DataView(UserDao.SelectAll(), "1 = 1" + strUserNameFilter + strMobileFilter + strSecureMobileFilter + strDeptIdFilter + strUserPrivFilter + strDisabledFilter,
+                strOrderBy, DataViewRowState.CurrentRows).ToTable();
+            TotalItems = dtbUsers.Rows.Count;
         }
 
         private void ChildDepartment(int DeptId, string strTemp)
         {
+            foreach (DataRow dr in DepartmentDao.SelectChildAll(DeptId).Rows)
+            {
+                listDeptId.Add(new SelectListItem(strTemp + dr["dept_name"], Convert.ToString(dr["dept_id"]), Convert.ToString(dr["dept_id"]) == strDeptId));
+                ChildDepartment(Convert.ToInt32(dr["dept_id"]), strTemp + "　");
+            }
         }
     }
 }

@@ -8,6 +8,9 @@ using System.Data;
 using System.Text;
 using System.Text.RegularExpressions;
 using ExpressOA.Code;
+using Belsalia.FlowCore;
+using Brasator.FlowCore;
+using Brasator.FlowCore.Data;
 
 namespace ExpressOA.Pages.system.user
 {
@@ -121,18 +124,33 @@ namespace ExpressOA.Pages.system.user
             }
             else
                 dr.Close();
+
+            // 部门与角色下拉列表
+            strDeptId ??= "0";
+            listDeptId = new List<SelectListItem>();
+            ChildDepartment(0, "");
+            listUserPriv = UserRoleDao.SelectAll().AsEnumerable().Select(r => new SelectListItem(Convert.ToString(r["role_name"]), Convert.ToString(r["role_id"]))).ToList();
         }
 
         public void OnPost()
         {
             string strSql, strTemp;
 
+            // 检查通过后保存新用户
+            strMessage = ((ContentResult)OnPostCheck()).Content;
+            if (strMessage != "")
+                return;
+            LoginManager loginManager = HttpContext.RequestServices.GetRequiredService<LoginManager>();
+            UserDao.Insert(new UserData { UserId = strUserId, UserName = strUserName, DeptId = strDeptId.ToInt32(), RoleId = strUserPriv.ToInt32(), Position = strPosition,
+                Sex = strSex.ToInt32(), Mobile = strMobile, UserNo = strUserNo, EmailCapacity = strEmailCapacity.ToInt32(), BindIp = strBindIp,
+                Password = loginManager.SM3PasswordEnable ? WebCryptoHash.Sm3Hash(strPassword ?? "") : WebCryptoHash.Sha512Hash(strPassword ?? "") });
+
             strSql = "";
             strManagedDepartmentNames = "";
 
             if (!string.IsNullOrEmpty(strManagedDepartments))
             {
-                Context.DBData.AppendOrRevokeUserManagementScopeForUserDepartment(HttpContext.ByUID().USER_ID, strManagedDepartments);
+                Context.DBData.AppendOrRevokeUserManagementScopeForUserDepartment(strUserId, strManagedDepartments);
 
                 var arrDepartment = new Regex("[,]+", RegexOptions.IgnoreCase).Split(strManagedDepartments);
                 int intCount;
@@ -152,7 +170,7 @@ namespace ExpressOA.Pages.system.user
 
             if (!string.IsNullOrEmpty(strManagedUsers))
             {
-                Context.DBData.AppendOrRevokeUserManagementScopeForUser(HttpContext.ByUID().USER_ID, strManagedUsers);
+                Context.DBData.AppendOrRevokeUserManagementScopeForUser(strUserId, strManagedUsers);
 
                 var arrUser = new Regex("[ ]+", RegexOptions.IgnoreCase).Split(strManagedUsers);
                 int intCount;
@@ -166,6 +184,8 @@ namespace ExpressOA.Pages.system.user
                     var dr = Context.DBData.ReadData(strSql);
                     if (dr.Read())
                         strManagedUserNames = strManagedUserNames + "," + dr["USER_NAME"];
+                    else if (UserDao.SelectByUserId(arrUser[intCount]) is { Rows.Count: > 0 } dtbUser) // PostgreSQL 中 FROM USER 读不到人员
+                        strManagedUserNames = strManagedUserNames + "," + dtbUser.Rows[0]["user_name"];
                     dr.Close();
                 }
 
@@ -276,7 +296,7 @@ namespace ExpressOA.Pages.system.user
             string strSql;
             string checkResult;
 
-            if (strUserId != strUserId.ToLower())
+            if (string.IsNullOrEmpty(strUserId) || strUserId != strUserId.ToLower())
             {
                 return Content(_stringLocalizer["用户ID需要小写字母"]);
             }
@@ -339,15 +359,15 @@ namespace ExpressOA.Pages.system.user
             switch (strManagementScopeType)
             {
                 case "all":
-                    Context.DBData.RevokeAllUserManagementScopeForUser(HttpContext.ByUID().USER_ID);
+                    Context.DBData.RevokeAllUserManagementScopeForUser(strUserId);
                     strManagedDepartments = "";
                     strManagedUsers = "";
                     break;
                 case "department":
-                    Context.DBData.AppendOrRevokeUserManagementScopeForUserDepartment(HttpContext.ByUID().USER_ID, strManagedDepartments);
+                    Context.DBData.AppendOrRevokeUserManagementScopeForUserDepartment(strUserId, strManagedDepartments);
                     break;
                 case "user":
-                    Context.DBData.AppendOrRevokeUserManagementScopeForUser(HttpContext.ByUID().USER_ID, strManagedUsers);
+                    Context.DBData.AppendOrRevokeUserManagementScopeForUser(strUserId, strManagedUsers);
                     break;
             }
 
