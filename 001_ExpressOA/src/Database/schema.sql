@@ -116,7 +116,7 @@ ALTER TABLE org_department ADD COLUMN IF NOT EXISTS no_delete boolean NOT NULL D
 -- "user" (given as USER and `user`): PostgreSQL reads an unquoted USER as the current database user, so only
 -- SQL that quotes the name (the DBData helper's Lookup/Counting) reaches this view.
 CREATE VIEW "user" AS
-    SELECT user_id, user_name, password, email, role_id AS user_priv, dept_id FROM org_user;
+    SELECT user_id, user_name, password, email, role_id AS user_priv FROM org_user;
 -- dept_id as bigint: the given code reads it as (long)
 CREATE VIEW department AS
     SELECT dept_id::bigint AS dept_id, dept_name, dept_no, parent_dept AS dept_parent, no_delete FROM org_department;
