@@ -33,3 +33,9 @@ INSERT INTO org_home_control (control_id, control_no, control_name, control_pos,
     (8, 'workreport', '工作报告', 'right', 'workreport', 8, true, 1),
     (9, 'plan', '计划', 'right', 'plan', 9, true, 1),
     (10, 'team', '团队', 'right', 'team', 10, true, 1);
+
+-- Area B: the administrator role (the seeded admin has role_id 1) and the organisation profile.
+INSERT INTO org_role (role_id, role_no, role_name, func_ids, no_delete) VALUES (1, '01', '系统管理员', '', true)
+ON CONFLICT (role_id) DO UPDATE SET no_delete = true;
+SELECT setval('org_role_role_id_seq', (SELECT max(role_id) FROM org_role));
+INSERT INTO org_sys_org (org_id, name) VALUES (1, 'ExpressOA');
