@@ -334,3 +334,26 @@ CREATE VIEW user_priv AS
     SELECT role_id AS user_priv_id, role_name AS user_priv_name, role_no AS user_priv, func_ids AS func_id_str, no_delete FROM org_role;
 CREATE VIEW setting AS
     SELECT para_name AS settingname, para_value AS settingvalue FROM org_sys_para;
+
+-- ---------------------------------------------------------------------------------------------
+-- Attachments (Brasator.FlowCore.Office.OfficeFilesData): one row per stored file; attachment_id groups the
+-- files of one record (a mail, a news item, ...), file_guid names one file. Other names the given SQL uses for
+-- attachments are views over this table.
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE org_attachment (
+    id             serial PRIMARY KEY,
+    attachment_id  varchar(64) NOT NULL,
+    file_guid      varchar(64) NOT NULL UNIQUE,
+    attach_type    varchar(50),
+    name           varchar(500) NOT NULL,
+    file_path      text,
+    content_type   varchar(200),
+    content_length bigint NOT NULL DEFAULT 0,
+    user_id        varchar(50),
+    user_name      varchar(100),
+    dept_name      varchar(200),
+    add_time       timestamp NOT NULL DEFAULT now(),
+    add_ip         varchar(64),
+    delete_flag    boolean NOT NULL DEFAULT false
+);
+CREATE INDEX org_attachment_attachment_id ON org_attachment (attachment_id);
