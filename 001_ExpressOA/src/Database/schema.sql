@@ -357,3 +357,104 @@ CREATE TABLE org_attachment (
     delete_flag    boolean NOT NULL DEFAULT false
 );
 CREATE INDEX org_attachment_attachment_id ON org_attachment (attachment_id);
+
+-- ---------------------------------------------------------------------------------------------
+-- Issue 4, news and announcements. News (信息; Brasator.FlowCore.Office.NewsData, NewsCommentData) are read
+-- through ExpressOA.Base.News and NewsDao; announcements (公告; ZalvaDex OfficeAnnouncement,
+-- OfficeAnnouncementToId) through the EF MyDbContext and ExpressOA.Base.Announcement. User ids here are
+-- org_user.id.
+-- ---------------------------------------------------------------------------------------------
+-- News: to_id holds the receiving departments ('0' = every department), to_user the receiving users (comma
+-- lists of ids); readers the users who have read it.
+CREATE TABLE org_news (
+    news_id        bigserial PRIMARY KEY,
+    user_id        varchar(50) NOT NULL,
+    to_id          text,
+    to_user        text,
+    subject        varchar(500) NOT NULL,
+    news_content   text,
+    send_time      timestamp NOT NULL DEFAULT now(),
+    attachment_id  varchar(64),
+    view_count     integer NOT NULL DEFAULT 0,
+    readers        text,
+    home_picture   varchar(500)
+);
+
+CREATE TABLE org_news_comment (
+    comment_id       bigserial PRIMARY KEY,
+    news_id          bigint NOT NULL REFERENCES org_news (news_id) ON DELETE CASCADE,
+    user_id          varchar(50) NOT NULL,
+    comment_content  text NOT NULL,
+    reply_time       timestamp NOT NULL DEFAULT now()
+);
+
+-- Announcements: shown to their readers from begin_date to end_date (whole days); is_com_priv 1 = important;
+-- readers holds the users who have read it.
+CREATE TABLE org_announcement (
+    announcement_id        bigserial PRIMARY KEY,
+    user_id                bigint NOT NULL,
+    subject                varchar(500) NOT NULL,
+    begin_date             timestamp NOT NULL,
+    end_date               timestamp NOT NULL,
+    announcement_content   text,
+    announcement_richtext  text,
+    is_com_priv            integer NOT NULL DEFAULT 0,
+    attachment             text,
+    send_time              timestamp NOT NULL DEFAULT now(),
+    last_update_time       timestamp,
+    update_user_id         bigint,
+    view_count             integer NOT NULL DEFAULT 0,
+    readers                text
+);
+
+-- Who an announcement goes to (one row per announcement): departments (to_id, 'ALLDEPT_PRIV' = all), users
+-- (to_user, 'ALL_USER' = all) and roles (priv_other_id); comma lists of ids.
+CREATE TABLE org_announcement_to (
+    announcement_id  bigint PRIMARY KEY REFERENCES org_announcement (announcement_id) ON DELETE CASCADE,
+    to_id            text,
+    to_user          text,
+    priv_other_id    text
+);
+
+-- Replies to an announcement
+CREATE TABLE org_announcement_comment (
+    comment_id       bigserial PRIMARY KEY,
+    announcement_id  bigint NOT NULL REFERENCES org_announcement (announcement_id) ON DELETE CASCADE,
+    user_id          bigint NOT NULL,
+    comment_content  text NOT NULL,
+    reply_time       timestamp NOT NULL DEFAULT now()
+);
+
+-- The names the announcement pages' SQL uses (unquoted, so PostgreSQL folds them to lower case)
+CREATE VIEW office_announcement AS
+SELECT announcement_id, user_id, subject, begin_date, end_date, announcement_content, announcement_richtext, is_com_priv,
+       attachment, send_time, last_update_time, update_user_id, view_count, readers
+FROM org_announcement;
+
+-- dept_id and user_id: the chosen departments and users, empty when all are chosen
+CREATE VIEW office_announcement_to_id AS
+SELECT announcement_id, to_id, to_user, priv_other_id,
+       CASE WHEN to_id = 'ALLDEPT_PRIV' THEN NULL ELSE to_id END AS dept_id,
+       CASE WHEN to_user = 'ALL_USER' THEN NULL ELSE to_user END AS user_id
+FROM org_announcement_to;
+
+-- every user (at work) an announcement goes to
+CREATE VIEW office_announcement_to_user AS
+SELECT t.announcement_id, u.id::bigint AS user_id
+FROM org_announcement_to t
+JOIN org_user u ON u.user_status = 0 AND (t.to_id = 'ALLDEPT_PRIV' OR t.to_user = 'ALL_USER'
+    OR ',' || t.to_id || ',' LIKE '%,' || u.dept_id || ',%'
+    OR ',' || t.to_user || ',' LIKE '%,' || u.id || ',%'
+    OR ',' || t.priv_other_id || ',' LIKE '%,' || u.role_id || ',%');
+
+-- standard privileges are the roles; a role chosen as reader (PRIV_OTHER) stands for itself
+CREATE VIEW stnd_priv AS
+SELECT role_id AS stnd_priv_no, role_name AS stnd_priv_name FROM org_role;
+CREATE VIEW priv_other AS
+SELECT role_id AS priv_other_no, role_id AS stnd_priv_no FROM org_role;
+
+-- users with their department; running_flag_desc 在职 (at work) or 离职 (left), appellation_no the position
+CREATE VIEW user_info AS
+SELECT u.id::bigint AS user_id, u.user_name, u.dept_id, d.dept_name, u.role_id,
+       CASE WHEN u.user_status = 0 THEN '在职' ELSE '离职' END AS running_flag_desc, u.position AS appellation_no
+FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id;
