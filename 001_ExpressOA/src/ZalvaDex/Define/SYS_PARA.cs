@@ -1,0 +1,23 @@
+namespace ZalvaDex.Define
+{
+    /// <summary>
+    /// 附件相关的系统参数
+    /// </summary>
+    public static class SYS_PARA
+    {
+        /// <summary>
+        /// 附件大小上限（MB），与上传页的请求上限 20 MB 相同
+        /// </summary>
+        public static string AttachSize => "20";
+
+        /// <summary>
+        /// 上传临时目录（相对网站根目录）
+        /// </summary>
+        public static string UPLOAD_PATH_TEMP => "upload/temp/";
+
+        /// <summary>
+        /// 对象存储的 bucket（设置 CloudStorage:AmazonS3:BucketName）
+        /// </summary>
+        public static string OSS_BUCKET => new Brasator.FlowCore.AmazonS3().BucketName;
+    }
+}
