@@ -74,6 +74,15 @@ namespace ExpressOA.Pages.office.news
         public void OnGet()
         {
             strMessage = TempData["Message"] as string;
+
+            PageSize = 10;
+            var news = new ExpressOA.Base.News(long.Parse(User.Identity.Name));
+            TotalItems = news.GetTotalItem("", "", "", "");
+            CurrentPage = Math.Clamp(CurrentPage, 1, Math.Max(TotalPages, 1));
+            dtbNews = news.GetNews((int)CurrentPage, PageSize, "", "", "", "", "", "");
+            strPager = new Brasator.FlowCore.AppPager(TotalItems, CurrentPage, PageSize).GetPagerBar("Index");
+            // 删除页据此计算删除后的条数
+            TempData["TotalItems"] = TotalItems.ToString();
         }
 
         /// <summary>
@@ -101,7 +110,7 @@ namespace ExpressOA.Pages.office.news
         /// <returns>附件html</returns>
         public string DisplayAttachment(string attachmentId)
         {
-            return ExpressOA.System.Attachment.DisplayNameOnly(attachmentId);
+            return ExpressOA.Base.Attachment.DisplayNameOnly(attachmentId);
         }
 
         /// <summary>
@@ -112,7 +121,7 @@ namespace ExpressOA.Pages.office.news
         /// <returns>附件html</returns>
         public string DisplayAttachment(string attachmentId, string strCss)
         {
-            return ExpressOA.System.Attachment.DisplayIconNameOnly(attachmentId, strCss);
+            return ExpressOA.Base.Attachment.DisplayIconNameOnly(attachmentId, strCss);
         }
     }
 }

@@ -122,7 +122,7 @@ namespace ExpressOA.Pages.office.news
         /// <returns>附件html</returns>
         public string DisplayAttachment(string attachmentId)
         {
-            return ExpressOA.System.Attachment.DisplayNameOnly(attachmentId);
+            return ExpressOA.Base.Attachment.DisplayNameOnly(attachmentId);
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace ExpressOA.Pages.office.news
         /// <returns>附件html</returns>
         public string DisplayAttachment(string attachmentId, string strCss)
         {
-            return ExpressOA.System.Attachment.DisplayIconNameOnly(attachmentId, strCss);
+            return ExpressOA.Base.Attachment.DisplayIconNameOnly(attachmentId, strCss);
         }
     }
 }

@@ -124,9 +124,12 @@ namespace ExpressOA.Pages.office.news
                     strSendTime = drNews["fsendtime"].ToString();
                     strViewCount = drNews["fviewno"].ToString();
                     strNewsContent = drNews["fcontext"].ToString();
-                    strAttachment = ExpressOA.System.Attachment.DisplayNameOnly(drNews["fattachment"].ToString());
+                    strAttachment = ExpressOA.Base.Attachment.DisplayNameOnly(drNews["fattachment"].ToString());
 
                     new ExpressOA.Base.News(long.Parse(User.Identity.Name)).UpdateViewCount(intNewsId);
+
+                    dtbNewsComment = Brasator.FlowCore.Office.NewsCommentDao.SelectByNewsId(intNewsId);
+                    TotalItems = dtbNewsComment.Rows.Count;
                 }
             }
             else

@@ -28,8 +28,8 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
 
         public void OnGet()
         {
-            lngAnnouncementId = Tools.Conv2Long(Tools.Request2Str("intAnnouncementId"));
-            lngPage = Tools.Conv2Int(Tools.Request2Str("intPage"));
+            lngAnnouncementId = Tools.Conv2Long(Tools.Request2Str("id"));
+            lngPage = Tools.Conv2Int(Tools.Request2Str("pager"));
 
             if (!ZalvaDex.OA.Fun.isUserPrivMgmt(OA.MyOfficeDefine.OFFICE_ANNT, OA.MyOfficeDefine.PRIV_DELETE))
             {
@@ -46,7 +46,7 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
                 return;
             }
 
-            dbContext.Database.ExecuteSqlRaw("DELETE OFFICE_ANNOUNCEMENT WHERE ANNOUNCEMENT_ID = {0}", lngAnnouncementId);
+            dbContext.Database.ExecuteSqlRaw("DELETE FROM OFFICE_ANNOUNCEMENT WHERE ANNOUNCEMENT_ID = {0}", lngAnnouncementId);
 
             strMessage = OA.HtmlTools.Message(_stringLocalizer, _stringLocalizer["MSG_DEL_SUCCESS"], "anls?pager.offset=" + lngPage, true);
         }

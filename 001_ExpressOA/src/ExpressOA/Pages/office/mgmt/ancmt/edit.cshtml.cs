@@ -97,8 +97,8 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
         public void OnGet()
         {
             // get the announcement
-            lngAnnouncementId = Tools.Conv2Long(Tools.Request2Str("intAnnouncementId"));
-            lngPage = Tools.Conv2Int(Tools.Request2Str("intPage"));
+            lngAnnouncementId = Tools.Conv2Long(Tools.Request2Str("id"));
+            lngPage = Tools.Conv2Int(Tools.Request2Str("pager"));
 
             if (!ZalvaDex.OA.Fun.isUserPrivMgmt(
                 OA.MyOfficeDefine.OFFICE_ANNT,
@@ -238,7 +238,7 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
 
                     for (int i = 0; i < dtbUserInfo.Rows.Count; i++)
                     {
-                        ToName = ToName + Tools.Nvl(dtbUserInfo.Rows[i]["USER_NAME"]) + "(" + Tools.Nvl(dtbUserInfo.Rows[i]["DEPT_NAME"]) + ")<BR>";
+                        ToName = ToName + Tools.Nvl(dtbUserInfo.Rows[i]["USER_NAME"]) + "(" + Tools.Nvl(dtbUserInfo.Rows[i]["DEPT_ID"]) + ")<BR>";
                     }
                 }
                 catch (Exception ex)
@@ -332,6 +332,11 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
         public void OnPost()
         {
             OSS oSS = new();
+            if (!ZalvaDex.OA.Fun.isUserPrivMgmt(OA.MyOfficeDefine.OFFICE_ANNT, OA.MyOfficeDefine.PRIV_UPDATE))
+            {
+                strMessage = OA.HtmlTools.Message(_stringLocalizer, _stringLocalizer["MSG_MOD_PERMISSION"], "", true);
+                return;
+            }
             
             // set the parameter into the page which will submit the html form
             strAttachMaxSize = ZalvaDex.Define.SYS_PARA.AttachSize;
@@ -369,7 +374,7 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
 
                     if (str.Contains(','))
                     {
-                        typepost tp = JsonSerializer.Deserialize<typepost>(str, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+                        typepost tp = System.Text.Json.JsonSerializer.Deserialize<typepost>(str, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
 
                         strDecodedFileNames[i] = tp.TempFile;
 
@@ -596,7 +601,7 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
             string MapPath(string strVirtualPath)
             {
                 IWebHostEnvironment webHostEnvironment = HttpContext.RequestServices.GetRequiredService<IWebHostEnvironment>();
-                return Path.Combine(webHostEnvironment.WebRootPath, strVirtualPath.TrimStart('~', '/', '\\'));
+                return Path.Combine(webHostEnvironment.WebRootPath ?? Path.Combine(webHostEnvironment.ContentRootPath, "wwwroot"), strVirtualPath.TrimStart('~', '/', '\\'));
             }
         }
 

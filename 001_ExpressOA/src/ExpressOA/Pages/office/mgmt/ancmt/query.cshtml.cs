@@ -45,15 +45,33 @@ namespace ExpressOA.Pages.office.mgmt.ancmt
 
         public void OnGet()
         {
+            strMessage = TempData["Message"] as string;
         }
 
+        /// <summary>
+        /// 按标题与开始日期查询全部公告
+        /// </summary>
         public void OnPost()
         {
+            strUserId = User.Identity.Name;
+            if (!ZalvaDex.OA.Fun.isUserPrivMgmt(ZalvaDex.OA.MyOfficeDefine.OFFICE_ANNT, ZalvaDex.OA.MyOfficeDefine.PRIV_UPDATE))
+            {
+                strMessage = "没有管理公告的权限!";
+                return;
+            }
+            isPost = true;
+            var announcement = new ExpressOA.Base.Announcement(long.Parse(strUserId), true);
+            TotalItems = announcement.GetTotalItem(strSubject, strBeginTime, strEndTime);
+            dtbAnnouncement = announcement.GetAnnouncements(0, 0, strSubject, strBeginTime, strEndTime);
+            if (dtbAnnouncement.Rows.Count == 0)
+            {
+                strMessage = "没有符合条件的记录!";
+            }
         }
 
         public string GetCount(string readers)
         {
-            return null!;
+            return ExpressOA.Base.Announcement.CountReaders(readers).ToString();
         }
 
         /// <summary>
@@ -61,22 +79,22 @@ namespace ExpressOA.Pages.office.mgmt.ancmt
         /// </summary>
         public string GetNew(string readers)
         {
-            return null!;
+            return (("," + readers + ",").IndexOf("," + User.Identity.Name + ",") > -1) ? "" : "&nbsp;<span class=\"bx bx-store\"></span>";
         }
 
         public string GetUserNames(string userIds)
         {
-            return null!;
+            return ExpressOA.Base.Announcement.GetUserNames(userIds);
         }
 
         public string GetDeptNames(string deptIds)
         {
-            return null!;
+            return ExpressOA.Base.Announcement.GetDeptNames(deptIds);
         }
 
         public string DisplayAttachment(string attachmentId)
         {
-            return null!;
+            return ExpressOA.Base.Attachment.DisplayNameOnly(attachmentId);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace ExpressOA.Pages.office.mgmt.news
             string strSubject = ExpressOA.Base.News.GetSubject(intNewsId);
             ExpressOA.Base.News.Delete(intNewsId);
 
-            long totalItems = long.Parse(TempData["TotalItems"] + "") - 1;
+            long totalItems = long.TryParse(TempData["TotalItems"] + "", out long lngTotalItems) ? lngTotalItems - 1 : ExpressOA.Base.News.CountNews();
             if (totalItems > 0)
             {
                 TempData["Message"] = "公告删除成功!";
@@ -38,13 +38,13 @@ namespace ExpressOA.Pages.office.mgmt.news
 
                 if (ExpressOA.Base.News.CountNews() == 0)
                 {
-                    Response.Redirect("default");
+                    Response.Redirect("/office/news/Index");
                 }
                 else
                 {
                     if (Request.Headers["Referer"].ToString() == "")
                     {
-                        Response.Redirect("index");
+                        Response.Redirect("/office/news/Index");
                     }
                     else
                     {

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Mvc.Localization;
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
-using ExpressOA.Common;
 
 namespace ExpressOA.Pages.mobile.web.office.ancmt;
 
@@ -48,5 +47,12 @@ public class indexModel : PageModel
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void OnGet()
     {
+        // 发给当前用户、在发布期内的公告
+        longUserId = long.Parse(User.Identity.Name);
+        var announcement = new ExpressOA.Base.Announcement(longUserId);
+        TotalItems = announcement.GetTotalItem("", "", "");
+        CurrentPage = Math.Clamp(CurrentPage, 1, Math.Max(TotalPages, 1));
+        dtbAnnouncement = announcement.GetAnnouncements(CurrentPage, PageSize, "", "", "");
+        strPager = new Brasator.FlowCore.AppPager(TotalItems, CurrentPage, PageSize).GetMobilePagerBar("index");
     }
 }

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Mvc.Localization;
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
-using ExpressOA.Common;
 
 namespace ExpressOA.Pages.mobile.web.office.ancmt;
 
@@ -50,5 +49,21 @@ public class readModel : PageModel
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void OnGet()
     {
+        // 只能阅读发给自己、在发布期内的公告；阅读计入阅读数
+        intUserId = int.Parse(User.Identity.Name);
+        var announcement = new ExpressOA.Base.Announcement(intUserId);
+        DataTable dtbAnnouncement = announcement.GetCurrent(intAnnouncementId);
+        if (dtbAnnouncement.Rows.Count == 0)
+        {
+            strMessage = "没有浏览此公告的权限!";
+            return;
+        }
+        announcement.UpdateViewCount(intAnnouncementId);
+        DataRow drAnnouncement = dtbAnnouncement.Rows[0];
+        strSubject = drAnnouncement["subject"].ToString();
+        strUserName = drAnnouncement["user_name"].ToString();
+        strSendTime = drAnnouncement["send_time"].ToString();
+        strAnnouncementContent = drAnnouncement["announcement_content"].ToString();
+        strAnnouncementAttach = ExpressOA.Base.Attachment.DisplayNameOnly(drAnnouncement["attachment"].ToString());
     }
 }
