@@ -357,3 +357,48 @@ CREATE TABLE org_attachment (
     delete_flag    boolean NOT NULL DEFAULT false
 );
 CREATE INDEX org_attachment_attachment_id ON org_attachment (attachment_id);
+
+-- ---------------------------------------------------------------------------------------------
+-- Area 4c: attachments, wordpad and calendar
+-- ---------------------------------------------------------------------------------------------
+-- Wordpad (personal text templates; Brasator.FlowCore.Office.WordPadData plus the columns the pages write):
+-- creator is the author's numeric org_user.id, dept_code the department id, word_flag 0 = in use.
+CREATE TABLE org_wordpad (
+    word_id      serial PRIMARY KEY,
+    word_subject varchar(500) NOT NULL DEFAULT '',
+    word_content text,
+    word_time    timestamp NOT NULL DEFAULT now(),
+    creator      bigint NOT NULL,
+    dept_code    varchar(50),
+    word_flag    integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_wordpad_creator ON org_wordpad (creator);
+-- the name the wordpad pages' SQL uses
+CREATE VIEW app_office_wordpad AS
+    SELECT word_id, word_subject, word_content, word_time, creator, dept_code, word_flag FROM org_wordpad;
+
+-- Calendar events (Brasator.FlowCore.Office.OfficeCalendarData): user_id is the owner's login id; manager_* is
+-- the managing user who put the event into that calendar.
+CREATE TABLE org_calendar (
+    event_id                   bigserial PRIMARY KEY,
+    event_type                 varchar(50),
+    event_title                varchar(500) NOT NULL,
+    event_location             varchar(500),
+    event_description          text,
+    user_id                    varchar(50) NOT NULL,
+    user_name                  varchar(100),
+    dept_name                  varchar(200),
+    start_time                 timestamp NOT NULL,
+    end_time                   timestamp,
+    is_all_day                 boolean NOT NULL DEFAULT false,
+    recurrence_rule            text,
+    attachment_id              varchar(64),
+    add_time                   timestamp NOT NULL DEFAULT now(),
+    manager_user_id            varchar(50),
+    manager_user_name          varchar(100),
+    manager_dept_name          varchar(200),
+    manager_attachment_id      varchar(64),
+    manager_submit_description text,
+    manager_submit_time        timestamp
+);
+CREATE INDEX org_calendar_user_id ON org_calendar (user_id, start_time);
