@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Text.Encodings.Web;
 
@@ -35,7 +37,7 @@ namespace ExpressOA.Pages.office.attach
             string strAttachmentPath = commonBuilder.GetAttachmentPathAsync(strGuid).GetAwaiter().GetResult();
             int imgHeight = imageHeight;
             int imgWidth = imageWidth;
-            string strThumbnailPath = strAttachmentPath ;
+            string strThumbnailPath = GetThumbnailPath(strAttachmentPath, imgWidth, imgHeight);
             if (!System.IO.File.Exists(strThumbnailPath))
             {
                 HtmlEncoder htmlEncoder = HtmlEncoder.Default;

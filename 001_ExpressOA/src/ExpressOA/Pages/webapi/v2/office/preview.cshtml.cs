@@ -1,6 +1,5 @@
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Helper;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Html;
@@ -25,6 +24,7 @@ namespace ExpressOA.Pages.webapi.v2.office
         private readonly IStringLocalizer _localizer;
         public previewModel(IStringLocalizerFactory factory)
         {
+            _localizer = factory.Create(typeof(previewModel));
         }
         /// <summary>
         /// The "guid" query or route value binds on GET only because SupportsGet is set.
@@ -34,7 +34,20 @@ namespace ExpressOA.Pages.webapi.v2.office
         string strTemp;
         public ActionResult OnGetAsync()
         {
-            return null;
+            // 开放接口用登录 Cookie 认证；只给上传者本人和被允许的用户
+            if (User.Identity?.IsAuthenticated != true)
+            {
+                return Unauthorized();
+            }
+            CommonBuilder commonBuilder = new(new HostConfig(HttpContext));
+            DataTable dtb = commonBuilder.GetAttachmentInfoAsync(strGuid).GetAwaiter().GetResult();
+            strTemp = commonBuilder.GetAttachmentPathAsync(strGuid).GetAwaiter().GetResult();
+            if (dtb.Rows.Count == 0 || !System.IO.File.Exists(strTemp))
+            {
+                return NotFound(_localizer["Attachment info does not exist in database."].Value);
+            }
+            string strName = dtb.Rows[0]["name"].ToString();
+            return PhysicalFile(strTemp, CommonBuilder.GetFileContentType(Path.GetExtension(strName)));
         }
     }
 }

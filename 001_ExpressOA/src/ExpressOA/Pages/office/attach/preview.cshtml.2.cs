@@ -1,0 +1,12 @@
+namespace ExpressOA.Pages.office.attach
+{
+    /// <summary>
+    /// 附件内嵌显示（页面的另一半）
+    /// </summary>
+    public partial class previewModel
+    {
+        private HostConfig _HostConfig => new(HttpContext);
+
+        private string GetFileContentType(string strExt) => CommonBuilder.GetFileContentType(strExt);
+    }
+}
