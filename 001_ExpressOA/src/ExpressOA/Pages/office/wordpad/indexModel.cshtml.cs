@@ -14,7 +14,7 @@ namespace ExpressOA.Pages.office.wordpad
         [BindProperty(Name = "pager", SupportsGet = true)]
         public long CurrentPage { get; set; } = 0;
 
-        [BindProperty]
+        [BindProperty(SupportsGet = true)]
         public long intWordId { get; set; } = 0;
 
         [BindProperty]
@@ -114,7 +114,7 @@ namespace ExpressOA.Pages.office.wordpad
             }
 
             Response.Redirect("./?pager=" + CurrentPage);
-            Response.End();
+            return;
         }
 
         /// <summary>

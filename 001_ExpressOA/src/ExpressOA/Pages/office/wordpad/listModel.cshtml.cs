@@ -47,15 +47,15 @@ namespace ExpressOA.Pages.office.wordpad
                     {
                         if (strJson != "")
                         {
-                            strJson = strJson + ",[{\"id\":" + dtbWord.Rows[i]["word_id"] + "},{\"subject\":\"" + dtbWord.Rows[i]["word_subject"] + "\"},{\"content\":\"" + dtbWord.Rows[i]["word_content"] + "\"}]";
+                            strJson = strJson + ",[{\"id\":" + dtbWord.Rows[i]["word_id"] + "},{\"subject\":\"" + HttpUtility.JavaScriptStringEncode(dtbWord.Rows[i]["word_subject"].ToString()) + "\"},{\"content\":\"" + HttpUtility.JavaScriptStringEncode(dtbWord.Rows[i]["word_content"].ToString()) + "\"}]";
                         }
                         else
                         {
-                            strJson = "[{\"id\":" + dtbWord.Rows[i]["word_id"] + "},{\"subject\":\"" + dtbWord.Rows[i]["word_subject"] + "\"},{\"content\":\"" + dtbWord.Rows[i]["word_content"] + "\"}]";
+                            strJson = "[{\"id\":" + dtbWord.Rows[i]["word_id"] + "},{\"subject\":\"" + HttpUtility.JavaScriptStringEncode(dtbWord.Rows[i]["word_subject"].ToString()) + "\"},{\"content\":\"" + HttpUtility.JavaScriptStringEncode(dtbWord.Rows[i]["word_content"].ToString()) + "\"}]";
                         }
                     }
                 }
-                Response.WriteAsync(strJson);
+                ViewData["Json"] = strJson;
             }
         }
     }
