@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -29,10 +30,9 @@ public class indexModel : PageModel
         _stringLocalizer = stringLocalizer;
     }
     /// <summary>
-    /// Bound only on POST, so the GET handlers for the events list and event selection always see 0
-    /// here.
+    /// Bound on GET too, so event selection (?handler=SelectEvent&amp;longEventId=) sees the id.
     /// </summary>
-    [BindProperty]
+    [BindProperty(SupportsGet = true)]
     public long longEventId { get; set; }
     /// <summary>
     /// Bound as a raw string; binding does no date parsing.
@@ -73,43 +73,47 @@ public class indexModel : PageModel
     /// 
     /// </summary>
     /// <date>2021-10-05 10:52:18 星期二</date>
-    public string MomentShortDatePattern() { return null!; } // MomentShortDatePattern
+    public string MomentShortDatePattern() { return CultureInfo.CurrentUICulture.Name switch { "en-US" => "M/D/YYYY", _ => "D/M/YYYY", }; } // MomentShortDatePattern
     /// <summary>
     /// 
     /// </summary>
     /// <param name="strCulture"></param>
     /// <returns></returns>
     /// <date>2021-10-05 10:52:18 星期二</date>
-    public string FormatCulture(string strCulture) { return null!; } // FormatCulture
+    public string FormatCulture(string strCulture) { return strCulture switch { "zh-Hans" => "zh-cn", null => "en-US", _ => strCulture, }; } // FormatCulture
     /// <summary>
     /// 
     /// </summary>
     /// <returns></returns>
     /// <date>2022-09-03 10:52:18 星期二</date>
-    public ActionResult OnGetEventsList() { return null ; } // OnGetEventsList
+    public ActionResult OnGetEventsList() { return new JsonResult(GetCommonBuilder().GetEventsList(new HostConfig(HttpContext).UserId)); } // OnGetEventsList
     /// <summary>
     /// 
     /// </summary>
     /// <returns></returns>
-    public ActionResult OnGetSelectEvent() { return new JsonResult(null); } // OnGetSelectEvent
+    public ActionResult OnGetSelectEvent() { return new JsonResult(GetCommonBuilder().GetEvent(longEventId)); } // OnGetSelectEvent
 
     /// <summary>
     /// 
     /// </summary>
     /// <returns></returns>
     /// <date>2022-09-03 10:52:18 星期二</date>
-    public ActionResult OnPostAddEvent() { return null ; } // OnPostAddEvent
+    public ActionResult OnPostAddEvent() { return GetCommonBuilder().AddEvent(new HostConfig(HttpContext).UserId, strEventTitle, strStartTime, strEndTime, IsAllDay) > 0 ? RedirectToPage("/office/calendar/index") : BadRequest(_stringLocalizer["Enter a title and a valid start and end time."].Value); } // OnPostAddEvent
     /// <summary>
     /// 
     /// </summary>
     /// <returns></returns>
     /// <date>2022-09-03 10:52:18 星期二</date>
-    public ActionResult OnPostUpdateEvent() { return null ; } // OnPostUpdateEvent
+    public ActionResult OnPostUpdateEvent() { return GetCommonBuilder().UpdateEvent(longEventId, strEventTitle, strStartTime, strEndTime, IsAllDay) ? RedirectToPage("/office/calendar/index") : BadRequest(_stringLocalizer["The event does not exist, or the title or time is not valid."].Value); } // OnPostUpdateEvent
     /// <summary>
     /// 
     /// </summary>
     /// <returns></returns>
     /// <date>2022-09-03 10:52:18 星期二</date>
-    public ActionResult OnPostDeleteEvent() { return null ; } // OnPostDeleteEvent
+    public ActionResult OnPostDeleteEvent() { return GetCommonBuilder().DeleteEvent(longEventId) ? RedirectToPage("/office/calendar/index") : NotFound(); } // OnPostDeleteEvent
+    /// <summary>
+    /// 日程公用方法（模块 calendar）
+    /// </summary>
+    private CommonBuilder GetCommonBuilder() => new(new HostConfig(HttpContext), "calendar", "Default");
     
 } // end class

@@ -1,7 +1,10 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
+using System.Net;
+using System.Security.Claims;
 using System.Text;
+using Brasator.FlowCore.Data;
 #pragma warning disable
 
 namespace ExpressOA.Pages.office.calendar.managed;
@@ -46,18 +49,48 @@ public class indexModel : PageModel
     /// 
     /// </summary>
     /// <date>2022-09-05 10:52:18 星期二</date>
-    public void OnGet() { } // OnGet
+    public void OnGet()
+    {
+        sbDept = new StringBuilder();
+        foreach (DataRow dr in DepartmentDao.SelectParentAll().Rows)
+        {
+            ChildDepartment(Convert.ToInt32(dr["dept_id"]), "");
+        }
+        strUserText = sbDept.ToString();
+        if (strUserText == "")
+        {
+            strMessage = _stringLocalizer["No user is in your management scope."];
+        }
+    } // OnGet
 
     /// <summary>
     /// 部门层级
     /// </summary>
     /// <param name="deptId"></param>
     /// <param name="strTemp"></param>
-    private void ChildDepartment(int deptId, string strTemp) { return; } // ChildDepartment
+    private void ChildDepartment(int deptId, string strTemp)
+    {
+        DataTable dtbDept = DepartmentDao.SelectByDeptId(deptId);
+        string strUserNames = GetUserNames(deptId);
+        if (strUserNames != "" && dtbDept.Rows.Count > 0)
+        {
+            sbDept.Append("<div class=\"dept\">" + strTemp + WebUtility.HtmlEncode(Convert.ToString(dtbDept.Rows[0]["dept_name"])) + ": " + strUserNames + "</div>\n");
+        }
+        foreach (DataRow dr in DepartmentDao.SelectChildAll(deptId).Rows)
+        {
+            ChildDepartment(Convert.ToInt32(dr["dept_id"]), strTemp + "&nbsp;&nbsp;");
+        }
+    } // ChildDepartment
     /// <summary>
     /// 
     /// </summary>
     /// <param name="deptId"></param>
     /// <returns></returns>
-    private string GetUserNames(int deptId) { return null!; } // GetUserNames
+    private string GetUserNames(int deptId)
+    {
+        string strUserId = User.FindFirstValue(ClaimTypes.NameIdentifier);
+        return string.Join(", ", UserDao.SelectByDeptId(deptId).Rows.Cast<DataRow>()
+            .Where(dr => UserManagementScopeDao.IsUserInManagementScope(strUserId, Convert.ToString(dr["user_id"])))
+            .Select(dr => "<a href=\"/office/calendar/managed/user?user_id=" + Uri.EscapeDataString(Convert.ToString(dr["user_id"])) + "\">" + WebUtility.HtmlEncode(Convert.ToString(dr["user_name"])) + "</a>"));
+    } // GetUserNames
 } // end class

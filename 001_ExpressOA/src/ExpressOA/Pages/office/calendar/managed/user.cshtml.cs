@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 
 namespace ExpressOA.Pages.office.calendar.@managed
@@ -47,6 +49,10 @@ namespace ExpressOA.Pages.office.calendar.@managed
         {
             CommonBuilder commonBuilder = new(this._HostConfig, GetModuleName(), GetConnectionName());
             strUserName = commonBuilder.GetUserName(strUserId);
+            if (!commonBuilder.IsManagedUser(strUserId))
+            {
+                strMessage = _stringLocalizer["The user is not in your management scope."];
+            }
         }
 
         public string MomentShortDatePattern() => GetCurrentCulture() switch { "en-US" => "M/D/YYYY", _ => "D/M/YYYY", };
@@ -58,8 +64,9 @@ namespace ExpressOA.Pages.office.calendar.@managed
 
         public ActionResult OnPostAddEvent()
         {
-            isEventAdded = true;
-            return RedirectToPage("/office/calendar/user", new { user_id = strUserId });
+            CommonBuilder commonBuilder = new(this._HostConfig, GetModuleName(), GetConnectionName());
+            isEventAdded = commonBuilder.IsManagedUser(strUserId) && commonBuilder.AddEvent(strUserId, strEventTitle, strStartTime, strEndTime, IsAllDay) > 0;
+            return RedirectToPage("/office/calendar/managed/user", new { user_id = strUserId });
         }
 
         public string FormatCulture(string strCulture) => strCulture switch { "zh-Hans" => "zh-cn", null => "en-US", _ => strCulture, };
