@@ -113,6 +113,7 @@ public class PortalPersonalTests
     public async Task Notifications_read_one_and_read_all()
     {
         HttpClient client = await SignedIn("pd_read", "Start@123", "10.14.4.1");
+        app.Sql("DELETE FROM org_notification WHERE to_user_id = 'pd_other'");
         Notify("pd_read", "Report {0} is ready", "/account", "{\"Item0\":\"Q3-plan\"}");
         Notify("pd_read", "Second notice");
         Notify("pd_other", "Not for this user");
