@@ -234,6 +234,25 @@ public class OfficeNewsAncmtTests
     }
 
     [Fact]
+    public async Task News_attachment_opens_for_a_reader_once_the_news_shows_it()
+    {
+        string id = NewId();
+        int dept = NewDepartment("F " + id);
+        NewUser(id, dept);
+        string path = Brasator.FlowCore.Office.OfficeStorage.GenerateUniquePath(out string attachmentId);
+        File.WriteAllText(Path.Combine(path, "minutes.txt"), "news file " + id);
+        Brasator.FlowCore.Office.OfficeFilesDao.Insert(new Brasator.FlowCore.Office.OfficeFilesData { AttachmentId = attachmentId, AttachType = "news", Name = "minutes.txt", UserId = "admin", ContentType = "text/plain" });
+        long newsId = NewNews("Filed " + id, dept.ToString(), "");
+        app.Sql($"UPDATE org_news SET attachment_id = '{attachmentId}' WHERE news_id = {newsId}");
+        string guid = Convert.ToString(Scalar($"SELECT file_guid FROM org_attachment WHERE attachment_id = '{attachmentId}'"));
+
+        HttpClient client = await SignedIn(id, "10.42.9.1");
+        Assert.DoesNotContain("news file", await Get(client, "/office/attach/download?guid=" + guid));
+        Assert.Contains("minutes.txt", await Get(client, "/office/news/read?id=" + newsId));
+        Assert.Equal("news file " + id, await Get(client, "/office/attach/download?guid=" + guid));
+    }
+
+    [Fact]
     public async Task News_read_counts_views_and_takes_a_comment()
     {
         string id = NewId();

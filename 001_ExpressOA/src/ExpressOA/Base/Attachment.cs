@@ -5,7 +5,7 @@ using Brasator.FlowCore.Office;
 namespace ExpressOA.Base
 {
     /// <summary>
-    /// 附件显示（表 org_attachment，经 OfficeFilesDao）：每个文件一个下载链接 /office/attach/download?guid=
+    /// 附件显示（表 org_attachment，经 OfficeFilesDao）：每个文件一个下载链接 /office/attach/download?guid=，当前用户随之可打开
     /// </summary>
     public class Attachment
     {
@@ -19,6 +19,8 @@ namespace ExpressOA.Base
                 return Array.Empty<DataRow>();
             }
             DataTable dtbFiles = OfficeFilesDao.SelectByAttachmentId(attachmentId);
+            // 显示过的附件，当前用户即可打开
+            OfficeFileAccessId.Add(ExpressOA.Code.Context.HttpContext?.User.FindFirst(System.Security.Claims.ClaimTypes.NameIdentifier)?.Value, attachmentId);
             return dtbFiles == null ? Array.Empty<DataRow>() : dtbFiles.Select();
         }
 
