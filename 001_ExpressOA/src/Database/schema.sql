@@ -357,3 +357,175 @@ CREATE TABLE org_attachment (
     delete_flag    boolean NOT NULL DEFAULT false
 );
 CREATE INDEX org_attachment_attachment_id ON org_attachment (attachment_id);
+
+-- ---------------------------------------------------------------------------------------------
+-- Issue 4, mail and contacts (office/email, mobile/web/office/email, office/contact): one mail table,
+-- one receipts table, one contact table, one contact-group table; the names the given SQL uses are views.
+-- ---------------------------------------------------------------------------------------------
+-- Mail (ExpressOA EmailData): one row per mail written. uid = sender (org_user.id); to_id = the recipients'
+-- org_user.id list as posted (separated by , ; or |); attachment = org_attachment.attachment_id of its files;
+-- status 1 = in the sender's outbox, 0 = the sender deleted it.
+CREATE TABLE org_email (
+    id             bigserial PRIMARY KEY,
+    uid            bigint NOT NULL,
+    from_id        integer NOT NULL DEFAULT 0,
+    to_id          text NOT NULL DEFAULT '',
+    to_types       integer NOT NULL DEFAULT 1,
+    to_name        text,
+    receiver       text,
+    title          varchar(1000) NOT NULL DEFAULT '',
+    content        text,
+    attachment     varchar(64) NOT NULL DEFAULT '',
+    is_astrict     integer NOT NULL DEFAULT 0,
+    status         integer NOT NULL DEFAULT 1,
+    status2        integer NOT NULL DEFAULT 1,
+    forward_userid bigint NOT NULL DEFAULT 0,
+    crystal        integer NOT NULL DEFAULT 0,
+    create_time    timestamp NOT NULL DEFAULT now(),
+    update_time    timestamp NOT NULL DEFAULT now(),
+    send_time      timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX org_email_uid ON org_email (uid);
+
+-- Receipts (EmailReceiveData): one row per recipient of a mail, the recipient's inbox.
+-- read_flag '0' unread, '1' read; delete_flag '0' kept, '1' deleted by the recipient.
+CREATE TABLE org_email_receipt (
+    id               bigserial PRIMARY KEY,
+    parent_id        bigint NOT NULL REFERENCES org_email (id) ON DELETE CASCADE,
+    to_userid        bigint NOT NULL,
+    read_flag        varchar(1) NOT NULL DEFAULT '0',
+    delete_flag      varchar(1) NOT NULL DEFAULT '0',
+    receive_type     varchar(1) NOT NULL DEFAULT '1',
+    is_allow_forward integer NOT NULL DEFAULT 1,
+    read_time        timestamp
+);
+CREATE INDEX org_email_receipt_to_userid ON org_email_receipt (to_userid);
+CREATE INDEX org_email_receipt_parent_id ON org_email_receipt (parent_id);
+
+-- Contact groups (is_public 1 = public group, else owned by user_id) and contacts (Office.ContactData).
+CREATE TABLE org_contact_group (
+    group_id   serial PRIMARY KEY,
+    group_name varchar(200) NOT NULL,
+    is_public  integer NOT NULL DEFAULT 0,
+    user_id    varchar(50),
+    sort_no    integer NOT NULL DEFAULT 0
+);
+CREATE TABLE org_contact (
+    contact_id    bigserial PRIMARY KEY,
+    contact_name  varchar(200) NOT NULL,
+    add_time      timestamp NOT NULL DEFAULT now(),
+    group_id      integer NOT NULL DEFAULT 0,
+    is_public     boolean NOT NULL DEFAULT true,
+    attachment_id varchar(64),
+    share_to      text,
+    user_id       varchar(50),
+    user_name     varchar(100),
+    sex           integer NOT NULL DEFAULT 0,
+    birthday      date,
+    dept_name     varchar(200),
+    company_name  varchar(200),
+    job_title     varchar(100),
+    department    varchar(200),
+    address       text,
+    mobile_phone  varchar(50),
+    landline      varchar(50),
+    email         varchar(200),
+    notes         text
+);
+CREATE VIEW contact_group AS SELECT * FROM org_contact_group;
+CREATE VIEW contact AS SELECT * FROM org_contact;
+
+-- MySQL / SQL Server functions the given mail SQL calls.
+CREATE OR REPLACE FUNCTION locate(substr text, str text) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT strpos(str, substr) $$;
+CREATE OR REPLACE FUNCTION charindex(substr text, str text) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT strpos(str, substr) $$;
+CREATE OR REPLACE FUNCTION find_in_set(str text, strlist text) RETURNS integer LANGUAGE sql IMMUTABLE AS
+$$ SELECT coalesce(array_position(string_to_array(strlist, ','), str), 0) $$;
+CREATE OR REPLACE FUNCTION isnull(anyelement, anyelement) RETURNS anyelement LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce($1, $2) $$;
+CREATE OR REPLACE FUNCTION group_concat_step(acc text, str text) RETURNS text LANGUAGE sql IMMUTABLE AS
+$$ SELECT CASE WHEN str IS NULL THEN acc WHEN acc IS NULL THEN str ELSE acc || ',' || str END $$;
+CREATE OR REPLACE AGGREGATE group_concat(text) (SFUNC = group_concat_step, STYPE = text);
+
+-- Desktop mail SQL (office/email/query): mixed-case names in quotes, the same names unquoted in lower case;
+-- user ids as text, because the given SQL compares them with the recipient list.
+CREATE VIEW OA_email AS
+SELECT id AS "Id", uid::text AS "Uid", from_id AS "FromId", to_id AS "ToId", to_id AS toid, title AS "Title",
+       content AS "Content", attachment AS "Attachment", is_astrict AS "IsAstrict", send_time AS "SendTime",
+       update_time AS "UpdateTime", create_time AS "CreateTime", crystal AS "Crystal", to_types AS "ToTypes",
+       status AS "Status", status2 AS "Status2", forward_userid AS "ForwardUserid"
+FROM org_email;
+CREATE VIEW OA_email_attach AS
+SELECT id AS "Id", parent_id AS "ParentId", parent_id AS parentid, to_userid AS "ToUserid", to_userid AS touserid,
+       read_flag AS "ReadFlag", delete_flag AS "DeleteFlag", receive_type AS "ReceiveType", is_allow_forward AS "IsAllowForward"
+FROM org_email_receipt;
+CREATE VIEW OA_email_door AS
+SELECT r.parent_id AS parentid, e.from_id AS "FromId", r.to_userid AS touserid
+FROM org_email_receipt r JOIN org_email e ON e.id = r.parent_id;
+CREATE VIEW OA_Account_User AS SELECT id::text AS "UId", id::text AS uid, user_id AS "UserName" FROM org_user;
+CREATE VIEW OA_Hr_Employee AS SELECT id::text AS uid, user_name AS truename FROM org_user;
+
+-- Files: the legacy one-row-per-file view (attachment_id is the file's row id; a record's group id is
+-- attachment_group) and the mobile file views (sys_file.file_id is the mail id).
+CREATE VIEW attachment AS
+SELECT id AS attachment_id, attachment_id AS attachment_group, ''::varchar(10) AS attach_secret,
+       CASE WHEN name ~ '\.[^.]+$' THEN regexp_replace(name, '\.[^.]+$', '') ELSE name END AS file_name,
+       coalesce(substring(name FROM '\.([^.]+)$'), '') AS file_ext, content_length AS file_size, file_path, user_id, add_time
+FROM org_attachment WHERE NOT delete_flag;
+CREATE VIEW sys_file AS
+SELECT e.id AS file_id, a.id AS ufile_id, a.name AS filename, a.file_path, ''::text AS dravavan_store_url,
+       ''::text AS aws_store_url, ceil(a.content_length / 1024.0)::bigint AS filesize
+FROM org_attachment a JOIN org_email e ON e.attachment = a.attachment_id AND e.attachment <> ''
+WHERE NOT a.delete_flag;
+CREATE VIEW sys_ufile AS SELECT id AS ufile_id, name AS real_name FROM org_attachment;
+
+-- The legacy mail view (office/email/read, sent, contact/public): one row per mail with comma lists of the
+-- recipients; belong_system 'oa' while the mail is in the sender's outbox; send_flag 1 once a recipient read it.
+CREATE VIEW email AS
+SELECT e.id AS email_id, e.id AS root_id, 0::bigint AS reply_email_id,
+       CASE WHEN e.status = 1 THEN 'oa' ELSE 'deleted' END::varchar(20) AS belong_system,
+       e.uid AS sender_id, su.user_name AS sender_realname, sd.dept_name AS sender_deptname,
+       e.title, e.title AS subject, e.content, e.send_time,
+       CASE WHEN r.read_count > 0 THEN 1 ELSE 0 END AS send_flag,
+       coalesce(r.to_id, '') AS to_id, coalesce(r.to_name, '') AS to_name, coalesce(r.to_deptname, '') AS to_deptname,
+       coalesce(r.to_account, '') AS to_account, coalesce(r.to_email, '') AS to_email, 'to'::varchar(10) AS to_flag,
+       coalesce((SELECT string_agg(a.id::text, ',' ORDER BY a.id) FROM org_attachment a
+                 WHERE e.attachment <> '' AND a.attachment_id = e.attachment AND NOT a.delete_flag), '') AS attachment_id
+FROM org_email e
+LEFT JOIN org_user su ON su.id = e.uid
+LEFT JOIN org_department sd ON sd.dept_id = su.dept_id
+LEFT JOIN LATERAL (
+    SELECT string_agg(u.id::text, ',' ORDER BY x.id) AS to_id, string_agg(u.user_name, ',' ORDER BY x.id) AS to_name,
+           string_agg(coalesce(d.dept_name, ''), ',' ORDER BY x.id) AS to_deptname,
+           string_agg(u.user_id, ',' ORDER BY x.id) AS to_account,
+           string_agg(coalesce(split_part(u.email, '@', 2), ''), ',' ORDER BY x.id) AS to_email,
+           count(*) FILTER (WHERE x.read_flag <> '0') AS read_count
+    FROM org_email_receipt x JOIN org_user u ON u.id = x.to_userid LEFT JOIN org_department d ON d.dept_id = u.dept_id
+    WHERE x.parent_id = e.id) r ON true;
+
+-- The mobile mail SQL (SQL Server era): one row per recipient; read_flag/delete_flag 'N'/'Y'.
+-- cc_user_id is the ',id,' list of copies (the mail here has none).
+CREATE VIEW office_email AS
+SELECT e.id, (CASE WHEN e.attachment <> '' THEN e.id ELSE 0 END)::bigint AS file_id, e.title AS subject,
+       e.content AS email_content, e.uid AS from_user_id, r.to_userid AS to_user_id, ','::text AS cc_user_id,
+       e.send_time, CASE WHEN r.read_flag = '0' THEN 'N' ELSE 'Y' END::varchar(1) AS read_flag,
+       CASE WHEN r.delete_flag = '0' THEN 'N' ELSE 'Y' END::varchar(1) AS delete_flag
+FROM org_email_receipt r JOIN org_email e ON e.id = r.parent_id;
+CREATE FUNCTION office_email_update() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE org_email_receipt
+    SET read_flag = CASE WHEN NEW.read_flag = 'Y' THEN '1' ELSE '0' END,
+        read_time = CASE WHEN NEW.read_flag = 'Y' THEN coalesce(read_time, now()) END,
+        delete_flag = CASE WHEN NEW.delete_flag = 'Y' THEN '1' ELSE '0' END
+    WHERE parent_id = OLD.id AND to_userid = OLD.to_user_id;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER office_email_update INSTEAD OF UPDATE ON office_email FOR EACH ROW EXECUTE FUNCTION office_email_update();
+
+-- Users and departments under the names the mobile mail pages use (asset_user keeps area D's columns first).
+CREATE OR REPLACE VIEW asset_user AS
+SELECT id, esign_color, esign_tip_size AS esign_tipsize, password AS pass, pass_sha AS sha, old_password AS oldpass,
+       last_change_pass AS passdt, modify_user_id, modify_date, user_name AS name, dept_id
+FROM org_user;
+CREATE VIEW asset_dept AS SELECT dept_id, dept_name, parent_dept AS parent_id FROM org_department;
+CREATE VIEW OA_DEPARTMENT AS SELECT dept_id, dept_name, parent_dept AS parent_id FROM org_department;
+CREATE VIEW VIEW_DEPT_TREE AS SELECT dept_id, parent_dept AS parent_id, dept_name FROM org_department;
+CREATE VIEW OA_USER AS SELECT id AS user_id, user_name, dept_id FROM org_user WHERE user_status = 0;

@@ -83,14 +83,14 @@ namespace ExpressOA.Pages.mobile.web
             strWhere = string.Empty;
 
             string rawPostData = string.Empty;
-            Common.requestParam(HttpContext, ref strSql, ref strWhere, ref rawPostData, ref strMessage);
+            Base.Common.requestParam(HttpContext, ref strSql, ref strWhere, ref rawPostData, ref strMessage);
 
             if (strMessage == "200")
             {
                 strTitle = _stringLocalizer["个人设置列表"];
                 strMenu = _stringLocalizer["个人设置"];
 
-                if (Common.getHtmlParam(HttpContext, "action") == "delete")
+                if (Base.Common.getHtmlParam(HttpContext, "action") == "delete")
                 {
                     //删除个人签名设置，恢复缺省
                     strESignColor = null;

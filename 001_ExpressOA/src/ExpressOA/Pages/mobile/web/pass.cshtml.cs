@@ -63,7 +63,7 @@ namespace ExpressOA.Pages.mobile.web
         public void OnGet()
         {
             //密码有效期检查
-            Global.CheckPassValidity(Common.ConvertStrToInt32(Common.getUserId(this.HttpContext), 0));
+            Global.CheckPassValidity(Base.Common.ConvertStrToInt32(Base.Common.getUserId(this.HttpContext), 0));
 
             string connectionString = ExpressOA.Base.Common.InitConnectString();
             //获取密码强度配置
@@ -150,14 +150,14 @@ namespace ExpressOA.Pages.mobile.web
             OnGet();
 
             string rawPostData = string.Empty;
-            Common.requestParam(HttpContext, ref strSql, ref strWhere, ref rawPostData, ref strMessage);
+            Base.Common.requestParam(HttpContext, ref strSql, ref strWhere, ref rawPostData, ref strMessage);
 
             if (strMessage == "200")
             {
                 strMenu = _stringLocalizer["个人设置"];
                 strPrompt = _stringLocalizer["修改密码"];
 
-                if (Common.getHtmlParam(HttpContext, "action") == "change_pass")
+                if (Base.Common.getHtmlParam(HttpContext, "action") == "change_pass")
                 {
                     string connectionString = ExpressOA.Base.Common.InitConnectString();
                     string sqlString;
@@ -172,7 +172,7 @@ namespace ExpressOA.Pages.mobile.web
                         {
                             if (strNewPass.Length < secPassMin || strNewPass.Length > secPassMax)
                             {
-                                Common.Alert(HttpContext, _stringLocalizer["密码长度为{0}~{1}位", secPassMin, secPassMax]);
+                                Base.Common.Alert(HttpContext, _stringLocalizer["密码长度为{0}~{1}位", secPassMin, secPassMax]);
                                 return;
                             }
 
@@ -195,7 +195,7 @@ namespace ExpressOA.Pages.mobile.web
 
                                 if (ucase == 0 || lcase == 0)
                                 {
-                                    Common.Alert(HttpContext, _stringLocalizer["密码必须包含至少1个大写和1个小写字母"]);
+                                    Base.Common.Alert(HttpContext, _stringLocalizer["密码必须包含至少1个大写和1个小写字母"]);
                                     return;
                                 }
                             }
@@ -214,7 +214,7 @@ namespace ExpressOA.Pages.mobile.web
 
                                 if (!hasDigit)
                                 {
-                                    Common.Alert(HttpContext, _stringLocalizer["密码必须包含至少1个数字"]);
+                                    Base.Common.Alert(HttpContext, _stringLocalizer["密码必须包含至少1个数字"]);
                                     return;
                                 }
                             }
@@ -234,7 +234,7 @@ namespace ExpressOA.Pages.mobile.web
 
                                 if (!hasSpecial)
                                 {
-                                    Common.Alert(HttpContext, _stringLocalizer["密码必须包含至少1个特殊字符"]);
+                                    Base.Common.Alert(HttpContext, _stringLocalizer["密码必须包含至少1个特殊字符"]);
                                     return;
                                 }
                             }
@@ -250,7 +250,7 @@ namespace ExpressOA.Pages.mobile.web
                             Parameters = {
                                 new NpgsqlParameter("@id", DbType.Int64)
                                 {
-                                    Value = Common.ConvertStrToInt(Common.getUserId(this.HttpContext),0)
+                                    Value = Base.Common.ConvertStrToInt(Base.Common.getUserId(this.HttpContext),0)
                                 }
                             }
                         };
@@ -270,13 +270,13 @@ namespace ExpressOA.Pages.mobile.web
                         {
                             if (strOldPassSha != ExpressOA.Code.sha1.Hash(strOldPass ?? ""))
                             {
-                                Common.Alert(HttpContext, _stringLocalizer["原密码错误"]);
+                                Base.Common.Alert(HttpContext, _stringLocalizer["原密码错误"]);
                                 return;
                             }
                         }
                         else if (strOldPassMd5 != Utilities.Crypto.Hash(Encoding.UTF8.GetBytes(strOldPass ?? "")))
                         {
-                            Common.Alert(HttpContext, _stringLocalizer["原密码错误"]);
+                            Base.Common.Alert(HttpContext, _stringLocalizer["原密码错误"]);
                             return;
                         }
                         sqlDataReader.Close();
@@ -305,7 +305,7 @@ namespace ExpressOA.Pages.mobile.web
                                 },
                                 new NpgsqlParameter("@modify_user_id", DbType.Int64)
                                 {
-                                    Value = Common.ConvertStrToInt(Common.getUserId(this.HttpContext),0)
+                                    Value = Base.Common.ConvertStrToInt(Base.Common.getUserId(this.HttpContext),0)
                                 },
                                 new NpgsqlParameter("@modify_date", DbType.DateTime2)
                                 {
@@ -313,7 +313,7 @@ namespace ExpressOA.Pages.mobile.web
                                 },
                                 new NpgsqlParameter("@id", DbType.Int64)
                                 {
-                                    Value = Common.ConvertStrToInt(Common.getUserId(this.HttpContext),0)
+                                    Value = Base.Common.ConvertStrToInt(Base.Common.getUserId(this.HttpContext),0)
                                 }
                             }
                         };
@@ -323,7 +323,7 @@ namespace ExpressOA.Pages.mobile.web
                         sqlDataReader.Dispose();
 
                         connection.Close();
-                        Common.jsAlertClientCallBack(HttpContext, _stringLocalizer["您的密码已经修改成功"], "parent");
+                        Base.Common.jsAlertClientCallBack(HttpContext, _stringLocalizer["您的密码已经修改成功"], "parent");
 
                     }
                     catch (Exception ex)

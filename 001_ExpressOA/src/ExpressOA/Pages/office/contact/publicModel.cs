@@ -12,9 +12,9 @@ namespace ExpressOA.Pages.office.contact
     [Authorize]
     public class publicModel : PageModel
     {
-        private readonly IStringLocalizer<indexModel> _stringLocalizer;
+        private readonly IStringLocalizer<publicModel> _stringLocalizer;
 
-        public publicModel(IStringLocalizer<indexModel> stringLocalizer)
+        public publicModel(IStringLocalizer<publicModel> stringLocalizer)
         {
             _stringLocalizer = stringLocalizer;
         }

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA.Common;
 using Brasator.FlowCore.Office;
 using Microsoft.Extensions.Localization;
-using Brasator.FlowCore.System.User;
 
 namespace ExpressOA.Pages.office.email
 {

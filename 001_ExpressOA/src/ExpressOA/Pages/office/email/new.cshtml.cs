@@ -95,24 +95,24 @@ namespace ExpressOA.Pages.office.email
                 if (MyValue.CStr(strTempGuid) != "")
                 {
                     string strTempPath = SystemConfig.TempPath.Replace("{guid}", strTempGuid);
-                    if (Directory.Exists(strTempPath + "\\clientimg") && Directory.GetFiles(strTempPath + "\\clientimg")?.Length != 0)
+                    if (Directory.Exists(strTempPath + "/clientimg") && Directory.GetFiles(strTempPath + "/clientimg")?.Length != 0)
                     {
-                        string strClientimgTarget = SystemConfig.AttachmentPath + "\\attachment_email\\" + intUserId + "\\clientimg";
+                        string strClientimgTarget = SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/clientimg";
                         Check.Directory(strClientimgTarget);
-                        new FastZip().ExtractZip(strTempPath + "\\clientimg", SystemConfig.AttachmentPath + "\\attachment_email\\" + intUserId + "\\clientimg", FastZip.Overwrite.Always, null, "", "", true);
+                        MyIO.CopyDir(strTempPath + "/clientimg", SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/clientimg");
                     }
 
-                    if (Directory.Exists(strTempPath + "\\file") && Directory.GetFiles(strTempPath + "\\file")?.Length != 0)
+                    if (Directory.Exists(strTempPath + "/file") && Directory.GetFiles(strTempPath + "/file")?.Length != 0)
                     {
-                        string strFileTarget = SystemConfig.AttachmentPath + "\\attachment_email\\" + intUserId + "\\file";
+                        string strFileTarget = SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file";
                         Check.Directory(strFileTarget);
-                        new FastZip().ExtractZip(strTempPath + "\\file", SystemConfig.AttachmentPath + "\\attachment_email\\" + intUserId + "\\file", FastZip.Overwrite.Always, null, "", "", true);
+                        MyIO.CopyDir(strTempPath + "/file", SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file");
                         objEmail.Attachment = objEmail.Attachment != "" ? objEmail.Attachment + "," : objEmail.Attachment;
 
                         string[] strFiles = Directory.GetFiles(strFileTarget, "*.*");
                         for (int i = 0; i < strFiles.Length; i++)
                         {
-                            objEmail.Attachment += strFiles[i].ToString()[(strFiles[i].ToString().LastIndexOf('\\') + 1)..];
+                            objEmail.Attachment += strFiles[i].ToString()[(strFiles[i].ToString().LastIndexOf('/') + 1)..];
                             if (i < strFiles.Length - 1)
                                 objEmail.Attachment = objEmail.Attachment != "" ? objEmail.Attachment + "," : objEmail.Attachment;
                         }

@@ -174,7 +174,7 @@ namespace ExpressOA.Pages.office.email
                             {
                                 Check.Directory(SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/clientimg");
 
-                                new FastZip().ExtractZip(strTempPath + "/clientimg", SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/clientimg", FastZip.Overwrite.Always, null, "", "", true);
+                                MyIO.CopyDir(strTempPath + "/clientimg", SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/clientimg");
                                 Directory.Delete(strTempPath + "/clientimg", true);
                             }
 
@@ -182,7 +182,7 @@ namespace ExpressOA.Pages.office.email
                             {
                                 Check.Directory(SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file");
 
-                                new FastZip().ExtractZip(strTempPath + "/file", SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file", FastZip.Overwrite.Always, null, "", "", true);
+                                MyIO.CopyDir(strTempPath + "/file", SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file");
                                 Directory.Delete(strTempPath + "/file", true);
                                 objEmail.Attachment = objEmail.Attachment != "" ? objEmail.Attachment+"," : objEmail.Attachment;
 

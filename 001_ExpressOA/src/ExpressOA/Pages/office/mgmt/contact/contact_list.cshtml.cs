@@ -1,9 +1,7 @@
-using ExpressOA.EntityFrameworkCore;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.EntityFrameworkCore;
-using Brasator.FlowCore.Contact;
 
 namespace ExpressOA.Pages.office.mgmt.contact;
 /// <summary>

@@ -3,7 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
-using Microsoft.Data.SqlClient;
+using Npgsql;
+using NpgsqlTypes;
 using ExpressOA.Base;
 
 namespace ExpressOA.Pages.mobile.web.office.email
@@ -52,35 +53,35 @@ namespace ExpressOA.Pages.mobile.web.office.email
         {
             string connectionString = ExpressOA.Base.Common.InitConnectString();
             string sqlString;
-            SqlDataAdapter sqlDataAdapter = new SqlDataAdapter();
+            NpgsqlDataAdapter sqlDataAdapter = new NpgsqlDataAdapter();
 
             intUserId = ExpressOA.Base.Common.ConvertStrToInt(ExpressOA.Base.Common.getUserId(this.HttpContext),0);
 
             //  run sql get unread count
             //
             sqlString = "select count(0) from office_email " +
-                    " where delete_flag = 'N' and (to_user_id = @to_user_id or charindex(','+convert(varchar(10),@to_user_id1)+',',cc_user_id)>0) and read_flag='N' ";
+                    " where delete_flag = 'N' and (to_user_id = @to_user_id or charindex(concat(',',@to_user_id1,','),cc_user_id)>0) and read_flag='N' ";
 
-            SqlConnection connection = new SqlConnection(connectionString);
+            NpgsqlConnection connection = new NpgsqlConnection(connectionString);
 
             try
             {
                 connection.Open();
 
-                SqlCommand sqlCommand = new SqlCommand(sqlString, connection)
+                NpgsqlCommand sqlCommand = new NpgsqlCommand(sqlString, connection)
                 {
                     Parameters = {
-                        new SqlParameter("@to_user_id", SqlDbType.BigInt)
+                        new NpgsqlParameter("@to_user_id", NpgsqlDbType.Bigint)
                         {
                             Value = intUserId
                         },
-                        new SqlParameter("@to_user_id1", SqlDbType.BigInt)
+                        new NpgsqlParameter("@to_user_id1", NpgsqlDbType.Bigint)
                         {
                             Value = intUserId
                         }
                     }
                 };
-                TotalNew = (int)sqlCommand.ExecuteScalar();
+                TotalNew = (long)sqlCommand.ExecuteScalar();
                 sqlCommand.Dispose();
 
                 connection.Close();
@@ -90,18 +91,18 @@ namespace ExpressOA.Pages.mobile.web.office.email
                 //
 
                 sqlString = " select Count(*) AS intCount " +
-                    " from office_email where delete_flag = 'N' and (to_user_id = @to_user_id or charindex(','+convert(varchar(10),@to_user_id1)+',',cc_user_id)>0)";
+                    " from office_email where delete_flag = 'N' and (to_user_id = @to_user_id or charindex(concat(',',@to_user_id1,','),cc_user_id)>0)";
 
                 connection.Open();
 
-                SqlCommand sqlCommandCount = new SqlCommand(sqlString, connection)
+                NpgsqlCommand sqlCommandCount = new NpgsqlCommand(sqlString, connection)
                 {
                     Parameters = {
-                        new SqlParameter("@to_user_id", SqlDbType.BigInt)
+                        new NpgsqlParameter("@to_user_id", NpgsqlDbType.Bigint)
                         {
                             Value = intUserId
                         },
-                        new SqlParameter("@to_user_id1", SqlDbType.BigInt)
+                        new NpgsqlParameter("@to_user_id1", NpgsqlDbType.Bigint)
                         {
                             Value = intUserId
                         }
@@ -112,7 +113,7 @@ namespace ExpressOA.Pages.mobile.web.office.email
 
                 connection.Close();
 
-                TotalItems = (Int32)tmpCount;
+                TotalItems = (Int64)tmpCount;
 
                 PageSize = 15;
 
@@ -126,14 +127,14 @@ namespace ExpressOA.Pages.mobile.web.office.email
 
                 sqlString = " select (row_number() over (order by send_time desc)) rowno,a.id ,a.file_id,isnull(a.subject, '') as subject, b.name as from_name, a.send_time, a.read_flag, c.name as to_name, a.cc_user_id " +
                     " from office_email a, asset_user b, asset_user c " +
-                    " where a.from_user_id = b.id and a.to_user_id = c.id and a.delete_flag = 'N' and (a.to_user_id = @to_user_id or charindex(','+convert(varchar(10),@to_user_id1)+',',cc_user_id)>0)";
-                sqlString = "select top (@page_size) * from(" + sqlString + ")z where rowno>@row_offset order by rowno";
+                    " where a.from_user_id = b.id and a.to_user_id = c.id and a.delete_flag = 'N' and (a.to_user_id = @to_user_id or charindex(concat(',',@to_user_id1,','),cc_user_id)>0)";
+                sqlString = "select * from(" + sqlString + ")z where rowno>@row_offset order by rowno limit @page_size";
 
-                sqlDataAdapter = new SqlDataAdapter(sqlString, connection);
-                sqlDataAdapter.SelectCommand.Parameters.Add(new SqlParameter("@to_user_id", SqlDbType.BigInt) { Value = intUserId });
-                sqlDataAdapter.SelectCommand.Parameters.Add(new SqlParameter("@to_user_id1", SqlDbType.BigInt) { Value = intUserId });
-                sqlDataAdapter.SelectCommand.Parameters.Add(new SqlParameter("@page_size", SqlDbType.Int) { Value = PageSize });
-                sqlDataAdapter.SelectCommand.Parameters.Add(new SqlParameter("@row_offset", SqlDbType.BigInt) { Value = (CurrentPage - 1) * PageSize });
+                sqlDataAdapter = new NpgsqlDataAdapter(sqlString, connection);
+                sqlDataAdapter.SelectCommand.Parameters.Add(new NpgsqlParameter("@to_user_id", NpgsqlDbType.Bigint) { Value = intUserId });
+                sqlDataAdapter.SelectCommand.Parameters.Add(new NpgsqlParameter("@to_user_id1", NpgsqlDbType.Bigint) { Value = intUserId });
+                sqlDataAdapter.SelectCommand.Parameters.Add(new NpgsqlParameter("@page_size", NpgsqlDbType.Integer) { Value = PageSize });
+                sqlDataAdapter.SelectCommand.Parameters.Add(new NpgsqlParameter("@row_offset", NpgsqlDbType.Bigint) { Value = (CurrentPage - 1) * PageSize });
                 sqlDataAdapter.Fill(ds);
                 connection.Close();
 

@@ -3,7 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
-using Microsoft.Data.SqlClient;
+using Npgsql;
+using NpgsqlTypes;
 using ExpressOA.Base;
 
 namespace ExpressOA.Pages.mobile.web.office.email
@@ -53,8 +54,8 @@ namespace ExpressOA.Pages.mobile.web.office.email
 
             string strFromName;
 
-            SqlConnection connection = new SqlConnection(connectionString);
-            SqlDataAdapter sqlDataAdapter = new SqlDataAdapter();
+            NpgsqlConnection connection = new NpgsqlConnection(connectionString);
+            NpgsqlDataAdapter sqlDataAdapter = new NpgsqlDataAdapter();
             //  retrieve the email content
             
 
@@ -66,37 +67,37 @@ namespace ExpressOA.Pages.mobile.web.office.email
                     " from office_email a, asset_user b, asset_user c" +
                             " where a.id = @id" +
                             " and a.from_user_id = b.id and a.to_user_id = c.id" +
-                            " and (a.to_user_id = @to_user_id or a.from_user_id = @from_user_id or charindex(','+convert(varchar(10),@to_user_id1)+',',a.cc_user_id)>0)";
+                            " and (a.to_user_id = @to_user_id or a.from_user_id = @from_user_id or charindex(concat(',',@to_user_id1,','),a.cc_user_id)>0)";
 
-                SqlCommand sqlCommand = new SqlCommand(sqlString, connection)
+                NpgsqlCommand sqlCommand = new NpgsqlCommand(sqlString, connection)
                 {
                     Parameters = {
-                        new SqlParameter("@id", SqlDbType.BigInt)
+                        new NpgsqlParameter("@id", NpgsqlDbType.Bigint)
                         {
                             Value = intEmailId
                         },
-                        new SqlParameter("@to_user_id", SqlDbType.BigInt)
+                        new NpgsqlParameter("@to_user_id", NpgsqlDbType.Bigint)
                         {
                             Value = intUserId
                         },
-                        new SqlParameter("@from_user_id", SqlDbType.BigInt)
+                        new NpgsqlParameter("@from_user_id", NpgsqlDbType.Bigint)
                         {
                             Value = intUserId
                         },
-                        new SqlParameter("@to_user_id1", SqlDbType.BigInt)
+                        new NpgsqlParameter("@to_user_id1", NpgsqlDbType.Bigint)
                         {
                             Value = intUserId
                         }
                     }
                 };
-                SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+                NpgsqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
 
                 if (sqlDataReader.Read())
                 {
                     strSubject = sqlDataReader["subject"].ToString();
                     strToName = sqlDataReader["to_name"].ToString();
                     strFromName = sqlDataReader["from_name"].ToString();
-                    strSendTime = Common.FormatDateTime(sqlDataReader["send_time"],"yyyy-MM-dd HH:mm");
+                    strSendTime = Base.Common.FormatDateTime(sqlDataReader["send_time"],"yyyy-MM-dd HH:mm");
                     strReadFlag = sqlDataReader["read_flag"].ToString();
                     strEmailContent = sqlDataReader["email_content"].ToString();
 
@@ -115,21 +116,21 @@ namespace ExpressOA.Pages.mobile.web.office.email
                             " from sys_file a, sys_ufile b " +
                                             " where a.ufile_id = b.ufile_id " +
                                             " and a.file_id = @id";
-                        sqlCommand = new SqlCommand(sqlString, connection)
+                        sqlCommand = new NpgsqlCommand(sqlString, connection)
                         {
                             Parameters = {
-                                new SqlParameter("@id", SqlDbType.BigInt)
+                                new NpgsqlParameter("@id", NpgsqlDbType.Bigint)
                                 {
                                     Value = intFileId
                                 }
                             }
                         };
 
-                        sqlDataAdapter = new SqlDataAdapter(sqlCommand);
+                        sqlDataAdapter = new NpgsqlDataAdapter(sqlCommand);
                         DataSet ds = new DataSet();
                         sqlDataAdapter.Fill(ds);
 
-                        long attachCount = Common.fileCount(intFileId.ToString());
+                        long attachCount = Base.Common.fileCount(intFileId.ToString());
                         if (ds.Tables[0].Rows.Count > 0)
                         {
                             foreach (DataRow rowFileInfo in ds.Tables[0].Rows)
@@ -176,8 +177,8 @@ namespace ExpressOA.Pages.mobile.web.office.email
                                                 strThumbWidth = fileHttps + dravavanThumbServer1 + strThumbWidth;
                                             }
 
-                                            long intDravavanAtt = Common.fileCount(intFileId.ToString());
-                                            var strAttach1 = Common.fileEmailLinks(intDravavanAtt, arrDravavanKeys[0], rowFileInfo["filename"].ToString(), strThumbHeight, strThumbWidth, rowFileInfo["filesize"].ToString() + "KB");
+                                            long intDravavanAtt = Base.Common.fileCount(intFileId.ToString());
+                                            var strAttach1 = Base.Common.fileEmailLinks(intDravavanAtt, arrDravavanKeys[0], rowFileInfo["filename"].ToString(), strThumbHeight, strThumbWidth, rowFileInfo["filesize"].ToString() + "KB");
                                             strAttach += Base.Common.FileSplit(strAttach1);
                                         }
                                     }
@@ -186,11 +187,11 @@ namespace ExpressOA.Pages.mobile.web.office.email
                                     string sharefilePathDomain = (string)Base.Common.getAppSetting("sharefile_path_domain_" + basePath);
                                     if (sharefilePathDomain != "")
                                     {
-                                        strAttach += Common.fileEmailLinks(attachCount, "10_" + intFileId.ToString(), rowFileInfo["real_name"].ToString());
+                                        strAttach += Base.Common.fileEmailLinks(attachCount, "10_" + intFileId.ToString(), rowFileInfo["real_name"].ToString());
                                     }
                                     else
                                     {
-                                        strAttach += Common.fileEmailLinks(attachCount, "10_" + intFileId.ToString(), rowFileInfo["real_name"].ToString());
+                                        strAttach += Base.Common.fileEmailLinks(attachCount, "10_" + intFileId.ToString(), rowFileInfo["real_name"].ToString());
                                     }
                                 }
                             }
@@ -198,23 +199,24 @@ namespace ExpressOA.Pages.mobile.web.office.email
                         ds.Dispose();
                     }
                 }
+                sqlDataReader.Close();
 
                 //
                 // sql statement to change email status
                 //
 
-                sqlString = "update office_email set read_flag = 'Y' " +
+                sqlString = "with u as (update office_email set read_flag = 'Y' " +
                                 "where id = @id " +
                                 "and to_user_id = @to_user_id " +
-                                " select @@ROWCOUNT";
-                sqlCommand = new SqlCommand(sqlString, connection)
+                                " returning 1) select count(*)::int from u";
+                sqlCommand = new NpgsqlCommand(sqlString, connection)
                 {
                     Parameters = {
-                        new SqlParameter("@id", SqlDbType.BigInt)
+                        new NpgsqlParameter("@id", NpgsqlDbType.Bigint)
                         {
                             Value = intEmailId
                         },
-                        new SqlParameter("@to_user_id", SqlDbType.BigInt)
+                        new NpgsqlParameter("@to_user_id", NpgsqlDbType.Bigint)
                         {
                             Value = intUserId
                         }

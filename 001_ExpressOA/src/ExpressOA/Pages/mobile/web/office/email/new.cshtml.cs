@@ -1,7 +1,8 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
-using Microsoft.Data.SqlClient;
+using Npgsql;
+using NpgsqlTypes;
 using Microsoft.Extensions.Localization;
 using System.Data;
 using System.Text;
@@ -65,7 +66,7 @@ namespace ExpressOA.Pages.mobile.web.office.email
             isPost = false;
             if (!isPost)
             {
-                Common.initFile(Common.getUserId(HttpContext));
+                Base.Common.initFile(Base.Common.getUserId(HttpContext));
             }
 
             string strDBConn = ExpressOA.Base.Common.InitConnectString();
@@ -74,15 +75,15 @@ namespace ExpressOA.Pages.mobile.web.office.email
 
             strSQL = " select dept_id, dept_name from asset_dept where parent_id = 0";
 
-            SqlConnection conn = new SqlConnection(strDBConn);
+            NpgsqlConnection conn = new NpgsqlConnection(strDBConn);
 
             try
             {
                 conn.Open();
 
-                SqlCommand cmd = new SqlCommand(strSQL, conn);
+                NpgsqlCommand cmd = new NpgsqlCommand(strSQL, conn);
 
-                SqlDataReader dr = cmd.ExecuteReader();
+                NpgsqlDataReader dr = cmd.ExecuteReader();
 
                 while (dr.Read())
                 {
@@ -116,23 +117,23 @@ namespace ExpressOA.Pages.mobile.web.office.email
 
             strSQL = " select dept_id, dept_name from asset_dept where parent_id = @parent_id";
 
-            SqlConnection conn = new SqlConnection(strDBConn);
+            NpgsqlConnection conn = new NpgsqlConnection(strDBConn);
 
             try
             {
                 conn.Open();
 
-                SqlCommand cmd = new SqlCommand(strSQL, conn)
+                NpgsqlCommand cmd = new NpgsqlCommand(strSQL, conn)
                 {
                     Parameters = {
-                    new SqlParameter("@parent_id", SqlDbType.BigInt)
+                    new NpgsqlParameter("@parent_id", NpgsqlDbType.Bigint)
                     {
                         Value = deptId
                     }
                 }
                 };
 
-                SqlDataReader dr = cmd.ExecuteReader();
+                NpgsqlDataReader dr = cmd.ExecuteReader();
 
                 while (dr.Read())
                 {
@@ -167,23 +168,23 @@ namespace ExpressOA.Pages.mobile.web.office.email
 
             strSQL = " select dept_id,name from asset_user where dept_id = @dept_id";
 
-            SqlConnection conn = new SqlConnection(strDBConn);
+            NpgsqlConnection conn = new NpgsqlConnection(strDBConn);
 
             try
             {
                 conn.Open();
 
-                SqlCommand cmd = new SqlCommand(strSQL, conn)
+                NpgsqlCommand cmd = new NpgsqlCommand(strSQL, conn)
                 {
                     Parameters = {
-                new SqlParameter("@dept_id", SqlDbType.BigInt)
+                new NpgsqlParameter("@dept_id", NpgsqlDbType.Bigint)
                 {
                     Value = deptId
                 }
             }
                 };
 
-                SqlDataReader dr = cmd.ExecuteReader();
+                NpgsqlDataReader dr = cmd.ExecuteReader();
 
                 string result = "";
                 while (dr.Read())
