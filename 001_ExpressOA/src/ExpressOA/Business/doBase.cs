@@ -17,6 +17,14 @@ namespace ExpressOA.Business
         }
 
         /// <summary>
+        /// 带参数的查询（参数名如 @name）
+        /// </summary>
+        public DataTable getDataTable(string strSql, params Microsoft.Data.SqlClient.SqlParameter[] parameters)
+        {
+            return Brasator.FlowCore.Data.SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text, strSql, parameters).Tables[0];
+        }
+
+        /// <summary>
         /// 第一行第一列的值；没有记录为空字符串
         /// </summary>
         public object getDataValue(string strSql)

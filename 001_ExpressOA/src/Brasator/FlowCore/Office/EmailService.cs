@@ -123,6 +123,22 @@ namespace Brasator.FlowCore.Office
         }
 
         /// <summary>
+        /// 发信：上传临时目录（SystemConfig.TempPath，tempGuid 为临时编号）file 子目录中的文件作为附件，返回收件人数
+        /// </summary>
+        public int Send(EmailData data, string tempGuid)
+        {
+            string strTempPath = SystemConfig.TempPath.Replace("{guid}", MyIO.SafeFileName(tempGuid ?? ""));
+            if (!string.IsNullOrEmpty(MyIO.SafeFileName(tempGuid ?? "")) && Directory.Exists(strTempPath + "/file"))
+            {
+                string strFileDir = SystemConfig.AttachmentPath + "/attachment_email/" + data.Uid + "/file";
+                MyIO.CopyDir(strTempPath + "/file", strFileDir);
+                data.Attachment = string.Join(",", Directory.GetFiles(strTempPath + "/file").Select(Path.GetFileName));
+                Directory.Delete(strTempPath, true);
+            }
+            return Insert(data);
+        }
+
+        /// <summary>
         /// 把发件人附件目录（attachment_email/发件人编号/file）中列出的文件移入新的附件编号目录并记入附件表，返回附件编号
         /// </summary>
         private static string SaveAttachments(long uid, string fileNames)
@@ -193,6 +209,15 @@ namespace Brasator.FlowCore.Office
             if (string.IsNullOrEmpty(attachmentId))
                 return new DataTable();
             return Query("SELECT id, name, content_length FROM org_attachment WHERE attachment_id = @attachment_id AND NOT delete_flag ORDER BY id", Param("@attachment_id", attachmentId));
+        }
+
+        /// <summary>
+        /// 附件表的一个文件：id, attachment_id, name, file_path, content_type；没有时为 null
+        /// </summary>
+        public DataRow GetAttachmentFile(long id)
+        {
+            DataTable dtb = Query("SELECT id, attachment_id, name, file_path, content_type FROM org_attachment WHERE id = @id AND NOT delete_flag", Param("@id", id));
+            return dtb.Rows.Count > 0 ? dtb.Rows[0] : null;
         }
 
         /// <summary>

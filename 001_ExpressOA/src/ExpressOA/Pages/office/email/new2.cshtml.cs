@@ -75,7 +75,7 @@ namespace ExpressOA.Pages.office.email
             if (intEmailId > 0)
             {
                 emailData.Get(intEmailId);
-                if (emailData.Id > 0)
+                if (emailData.Id > 0 && new EmailService().IsParty(emailData.Id, MyCookie.DecryptNumber(MyAuth.GetSignature("UserId"), emailData.Crystal)))
                 {
                     string strContent = "";
 					emailData.Attachment = "../../uploads/attachment_email/" + emailData.Id;

@@ -245,7 +245,7 @@ namespace ExpressOA.Pages.office.email
                     "a.\"ToId\", \r\n" +
                     "a.\"Title\", \r\n" +
                     "(Select Truename From OA_Hr_Employee Where UId=a.\"Uid\") as Truename,\r\n" +
-                    "(Select  Truename From OA_Hr_Employee Where FIND_IN_SET (UId , a.\"ToId\")) as ToName,\r\n" +
+                    "(Select  Truename From OA_Hr_Employee Where FIND_IN_SET (UId , a.\"ToId\") > 0) as ToName,\r\n" +
                     "a.\"Attachment\", \r\n" +
                     "a.\"IsAstrict\", \r\n" +
                     "a.\"SendTime\", \r\n" +
@@ -272,7 +272,7 @@ namespace ExpressOA.Pages.office.email
                     (Select ""UserName"" From OA_Account_User Where UId =""Uid"") as FName,
                     0 As SmallDoorTotal,
                     0 As SmallAttachTotal,
-                    """" As AttachId,
+                    '' As AttachId,
                     ""ToId"",
                     ""Title"",
                     (Select Truename From OA_Hr_Employee Where UId =""ToId"") as Truename,
@@ -311,7 +311,7 @@ namespace ExpressOA.Pages.office.email
                 else
                 {
                     strSqlG = strQuerySql + "&dtbInboxSN=-1";
-                    string str = strSqlInbox2 + " union all " + strSqlOutbox2;
+                    string str = "(" + strSqlInbox2 + ") union all (" + strSqlOutbox2 + ")";
                     intCnt =  emailData.GetTotal(intUserId, strSqlG, str);
                     InboxTotalItems = emailData.GetTotal(intUserId, strSqlG, strSqlInbox2);
                     if (intCnt > 0)

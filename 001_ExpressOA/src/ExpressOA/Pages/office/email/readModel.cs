@@ -39,6 +39,8 @@ namespace ExpressOA.Pages.office.email
             doEmail _doEmail = new doEmail();
             string strSql = "select * from email where email_id=" + ybz;
             DataTable dtbEmail = _doEmail.getDataTable(strSql);
+            if (dtbEmail.Rows.Count > 0 && dtbEmail.Rows[0]["sender_id"].ToString() != HttpContext.User.FindFirst("UserID")?.Value && !dtbEmail.Rows[0]["to_id"].ToString().Split(',').Contains(HttpContext.User.FindFirst("UserID")?.Value))
+                dtbEmail.Rows.Clear();//只有发件人与收件人能阅读
             if (dtbEmail.Rows.Count > 0)
             {
                 DataRow dr = dtbEmail.Rows[0];

@@ -7,6 +7,7 @@ using Microsoft.Extensions.Localization;
 using System.Data;
 using System.Text;
 using ExpressOA.Base;
+using Brasator.FlowCore.Office;
 
 namespace ExpressOA.Pages.mobile.web.office.email
 {
@@ -103,7 +104,21 @@ namespace ExpressOA.Pages.mobile.web.office.email
 
         public void OnPost()
         {
-         
+            isPost = true;
+            strMenu = _stringLocalizer["邮件"];
+            EmailData emailData = new()
+            {
+                Uid = ExpressOA.Base.Common.ConvertStrToLong(Base.Common.getUserId(HttpContext), 0),
+                ToId = ToId ?? "",
+                Title = ExpressOA.Common.MyValue.Left(strSubject, 1000),
+                Content = ExpressOA.Common.MyValue.Left(strEmailContent, 50000),
+                CreateTime = DateTime.Now,
+                UpdateTime = DateTime.Now
+            };
+            if (new EmailService().Send(emailData, strTempGuid) > 0)
+                Response.Redirect("/mobile/web/office/email/sent");
+            else
+                strMessage = _stringLocalizer["请选择收件人"];
         }
 
         #endregion

@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Mvc.Localization;
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 using ExpressOA.Common;
+using Brasator.FlowCore.Office;
 using System.Reflection;
 
 namespace ExpressOA.Pages.mobile.web.office.email;
@@ -80,6 +81,27 @@ public string strAttach;
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void OnGet()
     {
+        strMenu = _stringLocalizer["邮件"];
+        intMaxFileSize = ExpressOA.Base.Common.MaxRequestBodySize;
+        strAttachMaxSize = SystemConfig.AttachMaxSize.ToString();
+        longUserId = ExpressOA.Base.Common.ConvertStrToLong(ExpressOA.Base.Common.getUserId(HttpContext), 0);
+        EmailData emailData = new();
+        emailData.Get(intEmailId);
+        if (emailData.Id < 1 || !new EmailService().IsParty(emailData.Id, longUserId))
+        {
+            strMessage = _stringLocalizer["邮件不存在"];
+            return;
+        }
+        // 回复给原发件人，转发时由用户选择收件人
+        strTitle = (strAction == "forward" ? "Fw: " : "Re: ") + emailData.Title;
+        strSubject = strTitle;
+        if (strAction != "forward")
+        {
+            ToId = emailData.Uid.ToString();
+            ToName = SystemUser.GetTruename(ToId);
+        }
+        strEmailContent = "<blockquote>" + emailData.Content + "</blockquote>";
+        strAttach = new MyHtml().DisplayFile(emailData.Attachment, "id", "/", "file");
     }
 
     /// <summary>
@@ -156,6 +178,22 @@ public string strAttach;
 
     public void OnPost()
     {
+        isPost = true;
+        strMenu = _stringLocalizer["邮件"];
+        longUserId = ExpressOA.Base.Common.ConvertStrToLong(ExpressOA.Base.Common.getUserId(HttpContext), 0);
+        EmailData emailData = new()
+        {
+            Uid = longUserId,
+            ToId = ToId ?? "",
+            Title = MyValue.Left(strSubject, 1000),
+            Content = MyValue.Left(strEmailContent, 50000),
+            CreateTime = DateTime.Now,
+            UpdateTime = DateTime.Now
+        };
+        if (new EmailService().Send(emailData, strTempGuid) > 0)
+            Response.Redirect("/mobile/web/office/email/sent");
+        else
+            strMessage = _stringLocalizer["请选择收件人"];
     }
 
     /// <summary>
@@ -163,6 +201,10 @@ public string strAttach;
     /// </summary>
     public ActionResult OnGetDeleteFile()
     {
+        // attach 为上传的临时编号，data 为文件名
+        string strFile = SystemConfig.TempPath.Replace("{guid}", MyIO.SafeFileName(Request.Query["attach"].ToString())) + "/file/" + MyIO.SafeFileName(Request.Query["data"].ToString());
+        if (MyIO.SafeFileName(Request.Query["attach"].ToString()) != "" && System.IO.File.Exists(strFile))
+            System.IO.File.Delete(strFile);
         return new OkResult();
     }
 }

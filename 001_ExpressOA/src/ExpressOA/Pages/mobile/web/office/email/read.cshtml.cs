@@ -7,6 +7,7 @@ using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 using ExpressOA.Common;
 using ExpressOA.Module;
+using Brasator.FlowCore.Office;
 
 namespace ExpressOA.Pages.mobile.web.office.email;
 
@@ -55,5 +56,23 @@ public class readModel : PageModel
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void OnGet()
     {
+        strMenu = _stringLocalizer["邮件"];
+        longUserId = ExpressOA.Base.Common.ConvertStrToLong(ExpressOA.Base.Common.getUserId(HttpContext), 0);
+        EmailData emailData = new();
+        emailData.Get(intEmailId);
+        if (emailData.Id < 1 || !new EmailService().IsParty(emailData.Id, longUserId))
+        {
+            strMessage = _stringLocalizer["邮件不存在"];
+            return;
+        }
+        strSubject = emailData.Title;
+        strToName = emailData.ToName;
+        strFromName = SystemUser.GetTruename(emailData.Uid.ToString());
+        strSendTime = emailData.SendTime.ToString("yyyy-MM-dd HH:mm");
+        strEmailContent = emailData.Content;
+        strAttach = new MyHtml().DisplayFile(emailData.Attachment, "id", "/", "file");
+        EmailReceiveData emailReceiveData = new();
+        emailReceiveData.GetByEmailId(emailData.Id);
+        isAllowForward = emailReceiveData.Id > 0 && emailReceiveData.IsAllowForward == 1;
     }
 }

@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Mvc.Localization;
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 using ExpressOA.Common;
+using Brasator.FlowCore.Office;
 
 namespace ExpressOA.Pages.mobile.web.office.email;
 
@@ -48,5 +49,13 @@ public class sentModel : PageModel
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void OnGet()
     {
+        strMenu = _stringLocalizer["邮件"];
+        longUserId = ExpressOA.Base.Common.ConvertStrToLong(ExpressOA.Base.Common.getUserId(HttpContext), 0);
+        if (CurrentPage < 1)
+            CurrentPage = 1;
+        EmailService emailService = new() { PageSize = PageSize };
+        TotalItems = emailService.GetTotalOutbox(longUserId);
+        dtbEmail = emailService.GetOutbox((int)CurrentPage);
+        strPager = ExpressOA.Base.Utilities.Pager.generatePagerHTML(CurrentPage, TotalPages, "/mobile/web/office/email/sent", new string[,] { }, HttpContext);
     }
 }

@@ -1,0 +1,27 @@
+using Brasator.FlowCore.Office;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+
+namespace ExpressOA.Pages.attachment
+{
+    /// <summary>
+    /// 附件下载：页面链接的 /attachment/{附件编号}/{文件名}（附件编号为附件表 org_attachment 一个文件的 id，视图 attachment
+    /// 的 attachment_id）。邮件的附件只有发件人与收件人能下载。
+    /// </summary>
+    [Authorize]
+    public class indexModel : PageModel
+    {
+        [BindProperty(Name = "id", SupportsGet = true)]
+        public long intAttachmentId { get; set; }
+
+        public IActionResult OnGet()
+        {
+            DataRow row = new EmailService().GetAttachmentFile(intAttachmentId);
+            if (row == null || !System.IO.File.Exists(row["file_path"].ToString()))
+                return NotFound();
+            if (!new EmailService().CanReadAttachment(row["attachment_id"].ToString(), ExpressOA.Base.Common.ConvertStrToLong(ExpressOA.Base.Common.getUserId(HttpContext), 0)))
+                return Forbid();
+            return PhysicalFile(row["file_path"].ToString(), row["content_type"] is string strType && strType != "" ? strType : "application/octet-stream", row["name"].ToString());
+        }
+    }
+}
