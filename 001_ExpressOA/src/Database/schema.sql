@@ -446,6 +446,7 @@ $$ SELECT CASE WHEN str IS NULL THEN acc WHEN acc IS NULL THEN str ELSE acc || '
 CREATE OR REPLACE AGGREGATE group_concat(text) (SFUNC = group_concat_step, STYPE = text);
 
 -- Desktop mail SQL (office/email/query): mixed-case names in quotes, the same names unquoted in lower case;
+-- OA_email_door."FromId" as text: the query unions it with an empty string;
 -- user ids as text, because the given SQL compares them with the recipient list.
 CREATE VIEW OA_email AS
 SELECT id AS "Id", uid::text AS "Uid", from_id AS "FromId", to_id AS "ToId", to_id AS toid, title AS "Title",
@@ -458,7 +459,7 @@ SELECT id AS "Id", parent_id AS "ParentId", parent_id AS parentid, to_userid AS 
        read_flag AS "ReadFlag", delete_flag AS "DeleteFlag", receive_type AS "ReceiveType", is_allow_forward AS "IsAllowForward"
 FROM org_email_receipt;
 CREATE VIEW OA_email_door AS
-SELECT r.parent_id AS parentid, e.from_id AS "FromId", r.to_userid AS touserid
+SELECT r.parent_id AS parentid, e.from_id::text AS "FromId", r.to_userid AS touserid
 FROM org_email_receipt r JOIN org_email e ON e.id = r.parent_id;
 CREATE VIEW OA_Account_User AS SELECT id::text AS "UId", id::text AS uid, user_id AS "UserName" FROM org_user;
 CREATE VIEW OA_Hr_Employee AS SELECT id::text AS uid, user_name AS truename FROM org_user;

@@ -41,6 +41,9 @@ namespace Brasator.FlowCore.Office
 
         private static SqlParameter Param(string name, object value)
         {
+            // 时间不带时区（timestamp）
+            if (value is DateTime)
+                return new SqlParameter(name, SqlDbType.DateTime2) { Value = value };
             return new SqlParameter(name, value ?? DBNull.Value);
         }
 

@@ -84,7 +84,7 @@ namespace ExpressOA.Pages.office.contact
             //历史收件人
             doEmail _doEmail = new doEmail();
             long.TryParse(HttpContext.User.FindFirst("UserID")?.Value, out long intUserId);
-            strSql = "select to_id,to_account,to_email,to_name from email where sender_id=" + intUserId + " and belong_system='oa' and reply_email_id=0 and email_id=root_id and to_flag='to' order by email_id desc limit 0,15";
+            strSql = "select to_id,to_account,to_email,to_name from email where sender_id=" + intUserId + " and belong_system='oa' and reply_email_id=0 and email_id=root_id and to_flag='to' order by email_id desc limit 15 offset 0";
             DataTable dtbOftenUsed = _doEmail.getDataTable(strSql);
             strHtmlBuilder.Append("|");
             for (var i = 0; i < dtbOftenUsed.Rows.Count; i++)

@@ -286,7 +286,7 @@ namespace ExpressOA.Pages.office.email
                     From OA_email a   
                     Where 1=1 {0} AND ""ToTypes"" = '3'
                     and ""Status"" = '1'
-                    and ""Uid"" = {1}
+                    and ""Uid"" = '{1}'
                     And ""ForwardUserid"" = '0'
                     and ""Status2"" = '1'
                     Order BY 

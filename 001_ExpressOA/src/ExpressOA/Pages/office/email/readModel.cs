@@ -66,7 +66,7 @@ namespace ExpressOA.Pages.office.email
             {
                 return;
             }
-            if (dtbEmail.Rows[0]["attachment_id"].ToString().Length > 1)
+            if (dtbEmail.Rows[0]["attachment_id"].ToString().Length > 0)
             {
                 int intFileCounter = 0;
                 string[] strAttachmentId = dtbEmail.Rows[0]["attachment_id"].ToString().Split(',');

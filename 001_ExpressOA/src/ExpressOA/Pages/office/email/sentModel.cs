@@ -42,7 +42,7 @@ namespace ExpressOA.Pages.office.email
             }
 
             //生产邮件列表
-            string strSql = "select email_id,to_name,subject,send_time,send_flag from email where sender_id=" + intUserId + " and reply_email_id=0 and email_id=root_id and belong_system='oa' order by root_id desc limit " + (CurrentPage - 1) * yca + "," + yca;
+            string strSql = "select email_id,to_name,subject,send_time,send_flag from email where sender_id=" + intUserId + " and reply_email_id=0 and email_id=root_id and belong_system='oa' order by root_id desc limit " + yca + " offset " + (CurrentPage - 1) * yca;
 
             DataTable dtbEmailTemp = new DataTable();
             dtbEmailTemp = _doEmail.getDataTable(strSql);
@@ -58,7 +58,7 @@ namespace ExpressOA.Pages.office.email
                 DataRow dr = dtbEmail.NewRow();
                 dr = dtbEmailTemp.Rows[i];
                 drNew["email_id"] = dr["email_id"];
-                strSql = "select title from email where belong_system='oa' and root_id=" + dr["email_id"] + " and reply_email_id>0 order by root_id desc,email_id desc limit 0,1";
+                strSql = "select title from email where belong_system='oa' and root_id=" + dr["email_id"] + " and reply_email_id>0 order by root_id desc,email_id desc limit 1 offset 0";
                 drNew["subject"] = _doEmail.getDataValue(strSql);
                 if (drNew["subject"].ToString() == "")
                 {
