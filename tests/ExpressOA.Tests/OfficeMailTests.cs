@@ -137,6 +137,43 @@ public class OfficeMailTests
     }
 
     [Fact]
+    public async Task Mobile_reply_is_addressed_to_the_sender()
+    {
+        (HttpClient a, long aId) = await SignedIn("ml_a11", "10.41.11.1");
+        (HttpClient b, long bId) = await SignedIn("ml_b11", "10.41.11.2");
+        string subject = "Trip " + Guid.NewGuid().ToString("N")[..8];
+        long mailId = await Send(a, bId, subject);
+
+        string url = $"/mobile/web/office/email/new2?id={mailId}&action=reply";
+        string form = await AppFixture.Text(await b.GetAsync(url));
+        Assert.Contains($"name=\"ToId\" value=\"{aId}\"", form);
+        Assert.Contains($"name=\"strSubject\" value=\"Re: {subject}\"", form);
+        HttpResponseMessage replied = await Post(b, url, new Dictionary<string, string>
+        {
+            ["ToId"] = aId.ToString(),
+            ["strSubject"] = "Re: " + subject,
+            ["strEmailContent"] = "Fine"
+        });
+        Assert.Equal("/mobile/web/office/email/sent", replied.Headers.Location.OriginalString);
+        Assert.Contains("Re: " + subject, await AppFixture.Text(await a.GetAsync("/mobile/web/office/email/index")));
+    }
+
+    [Fact]
+    public async Task Reply_page_deletes_an_attached_file_inside_the_mail_folder_only()
+    {
+        (HttpClient b, _) = await SignedIn("ml_b12", "10.41.12.1");
+        string dir = "../../uploads/attachment_email/" + Guid.NewGuid().ToString("N");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(dir + "/a.txt", "a");
+        File.WriteAllText("outside.txt", "keep");
+
+        await b.GetAsync($"/office/email/new2?handler=DeleteFile&attach={Uri.EscapeDataString(dir)}&data=a.txt");
+        Assert.False(File.Exists(dir + "/a.txt"));
+        await b.GetAsync($"/office/email/new2?handler=DeleteFile&attach={Uri.EscapeDataString(dir)}&data=../../../../outside.txt");
+        Assert.True(File.Exists("outside.txt"));
+    }
+
+    [Fact]
     public async Task Sender_deletes_the_mail_from_the_outbox_and_the_recipient_keeps_it()
     {
         (HttpClient a, _) = await SignedIn("ml_a4", "10.41.4.1");

@@ -17,11 +17,13 @@ namespace ExpressOA.Pages.attachment
         public IActionResult OnGet()
         {
             DataRow row = new EmailService().GetAttachmentFile(intAttachmentId);
-            if (row == null || !System.IO.File.Exists(row["file_path"].ToString()))
+            // file_path 可为绝对路径（邮件附件），或相对附件存储目录的路径
+            string strPath = row == null ? "" : Path.Combine(OfficeStorage.OfficeFilesPath ?? "", row["file_path"].ToString());
+            if (row == null || !System.IO.File.Exists(strPath))
                 return NotFound();
             if (!new EmailService().CanReadAttachment(row["attachment_id"].ToString(), ExpressOA.Base.Common.ConvertStrToLong(ExpressOA.Base.Common.getUserId(HttpContext), 0)))
                 return Forbid();
-            return PhysicalFile(row["file_path"].ToString(), row["content_type"] is string strType && strType != "" ? strType : "application/octet-stream", row["name"].ToString());
+            return PhysicalFile(strPath, row["content_type"] is string strType && strType != "" ? strType : "application/octet-stream", row["name"].ToString());
         }
     }
 }
