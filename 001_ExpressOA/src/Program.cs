@@ -36,6 +36,8 @@ builder.Services.AddHttpContextAccessor();
 builder.Services.AddLocalization();
 builder.Services.AddSingleton<ZalvaDex.CommonLocalizationService>();
 builder.Services.AddSingleton<LoginManager>();
+builder.Services.AddScoped<ExpressOA.Base.UserInfo>();
+builder.Services.AddDbContext<ExpressOA.DbEntity.ExpOAContext>(options => options.UseNpgsql(DbConfig.ConnectionString));
 
 // 限流策略 "openEndpoints" 与 "webAPI"（固定窗口，设置见 RateLimiting）
 builder.Services.AddRateLimiter(options =>

@@ -357,3 +357,193 @@ CREATE TABLE org_attachment (
     delete_flag    boolean NOT NULL DEFAULT false
 );
 CREATE INDEX org_attachment_attachment_id ON org_attachment (attachment_id);
+
+-- ---------------------------------------------------------------------------------------------
+-- Content (CMS): categories, posts and comments (issue 5). One table each; the names the CMS pages'
+-- SQL uses (cms_type, cms_post, Cms_Post, CmsPost, cms_comment, OFFICE_CMS_*, sys_user, ...) are views.
+-- Users and departments keep their own tables; in the ZalvaDex names a user's or a department's gid is
+-- its numeric id as text.
+-- ---------------------------------------------------------------------------------------------
+-- Categories (Brasator.FlowCore.Office.CmsTypeData: type_id, type_name, type_setting). post_type is the
+-- section (Brasator.FlowCore.Office.PostType) a built-in category stands for, NULL for the categories the
+-- administrator adds; func_id is the ZalvaDex function (emCmsType: 1 post). The allow/forbid lists hold
+-- comma-separated department ids (org) and user ids; manage_user the users who manage the category.
+CREATE TABLE org_cms_type (
+    type_id          serial PRIMARY KEY,
+    gid              varchar(36) NOT NULL UNIQUE DEFAULT gen_random_uuid()::text,
+    type_name        varchar(200) NOT NULL,
+    type_setting     text,
+    post_type        integer,
+    func_id          integer NOT NULL DEFAULT 1,
+    parent_id        integer NOT NULL DEFAULT 0,
+    type_chief       varchar(500) NOT NULL DEFAULT '',
+    allow_comment    integer NOT NULL DEFAULT 1,
+    remark           text NOT NULL DEFAULT '',
+    new_filename     varchar(500) NOT NULL DEFAULT '',
+    allow_org_id     text NOT NULL DEFAULT '',
+    allow_user       text NOT NULL DEFAULT '',
+    forbidden_org_id text NOT NULL DEFAULT '',
+    forbidden_user   text NOT NULL DEFAULT '',
+    manage_user      text NOT NULL DEFAULT '',
+    allow_groups     varchar(36)
+);
+
+-- Posts (Brasator.FlowCore.Office.CmsPostData). The category is kept by number (type_id) and by gid
+-- (type_gid, the ZalvaDex pages' type_id); the trigger fills the one from the other, the section
+-- (post_type) from the category and the author's name and department from user_id (org_user.id as text).
+-- to_id / to_user: comma-separated departments / users that may read it ('' = everyone).
+-- The files of a post are org_attachment rows with attach_type 'cms' and attachment_id = the post id.
+CREATE TABLE org_cms_post (
+    post_id          bigserial PRIMARY KEY,
+    gid              varchar(36) NOT NULL DEFAULT gen_random_uuid()::text,
+    type_id          integer,
+    type_gid         varchar(36),
+    post_type        integer,
+    post_title       varchar(500) NOT NULL DEFAULT '',
+    post_outline     text,
+    post_content     text,
+    post_time        timestamp NOT NULL DEFAULT now(),
+    post_ip          varchar(64),
+    post_browser     varchar(500),
+    attachment_id    varchar(64),
+    public_attach    text NOT NULL DEFAULT '',
+    private_attach   text NOT NULL DEFAULT '',
+    home_picture     varchar(64),
+    user_id          varchar(50),
+    user_name        varchar(100),
+    dept_id          integer,
+    dept_name        varchar(200),
+    to_id            text NOT NULL DEFAULT '',
+    to_user          text NOT NULL DEFAULT '',
+    is_important     integer NOT NULL DEFAULT 0,
+    is_published     integer NOT NULL DEFAULT 1,
+    is_allow_comment integer NOT NULL DEFAULT 1,
+    view_count       integer NOT NULL DEFAULT 0,
+    comment_count    integer NOT NULL DEFAULT 0,
+    display_order    integer NOT NULL DEFAULT 9999,
+    publish_date     date,
+    is_top           integer NOT NULL DEFAULT 0,
+    is_bottom        integer NOT NULL DEFAULT 0,
+    post_status      integer NOT NULL DEFAULT 1,
+    last_modify_time timestamp,
+    last_modify_ip   varchar(64),
+    last_modify_user varchar(50),
+    delete_flag      integer NOT NULL DEFAULT 0,
+    delete_user      varchar(50),
+    delete_time      timestamp
+);
+CREATE INDEX org_cms_post_type ON org_cms_post (type_id, post_time);
+
+-- Comments (Brasator.FlowCore.Office.CmsCommentData). comment_gid is the key the ZalvaDex pages write
+-- (their cms_comment.id), gid their global id; reply_to is the comment a reply answers.
+CREATE TABLE org_cms_comment (
+    comment_id      bigserial PRIMARY KEY,
+    comment_gid     varchar(36) NOT NULL UNIQUE DEFAULT gen_random_uuid()::text,
+    gid             varchar(36) NOT NULL DEFAULT gen_random_uuid()::text,
+    post_id         bigint NOT NULL,
+    comment_content text,
+    comment_time    timestamp NOT NULL DEFAULT now(),
+    user_id         varchar(50),
+    user_name       varchar(100),
+    dept_id         integer,
+    dept_name       varchar(200),
+    user_ip         varchar(64),
+    reply_to        bigint,
+    comment_status  integer NOT NULL DEFAULT 1
+);
+CREATE INDEX org_cms_comment_post ON org_cms_comment (post_id);
+
+CREATE FUNCTION org_cms_post_fill() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.type_gid IS NOT NULL AND (TG_OP = 'INSERT' OR NEW.type_gid IS DISTINCT FROM OLD.type_gid) THEN
+        NEW.type_id := (SELECT type_id FROM org_cms_type WHERE gid = NEW.type_gid);
+    ELSIF NEW.type_id IS NOT NULL THEN
+        NEW.type_gid := (SELECT gid FROM org_cms_type WHERE type_id = NEW.type_id);
+    END IF;
+    NEW.post_type := (SELECT post_type FROM org_cms_type WHERE type_id = NEW.type_id);
+    NEW.attachment_id := COALESCE(NEW.attachment_id, NEW.post_id::text);
+    IF NEW.user_id IS NOT NULL AND (TG_OP = 'INSERT' OR NEW.user_id IS DISTINCT FROM OLD.user_id) THEN
+        SELECT u.user_name, u.dept_id, d.dept_name INTO NEW.user_name, NEW.dept_id, NEW.dept_name
+        FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id::text = NEW.user_id;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER org_cms_post_fill BEFORE INSERT OR UPDATE ON org_cms_post FOR EACH ROW EXECUTE FUNCTION org_cms_post_fill();
+
+CREATE FUNCTION org_cms_comment_fill() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.user_id IS NOT NULL AND NEW.user_name IS NULL THEN
+        SELECT u.user_name, u.dept_id, d.dept_name INTO NEW.user_name, NEW.dept_id, NEW.dept_name
+        FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id::text = NEW.user_id;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER org_cms_comment_fill BEFORE INSERT ON org_cms_comment FOR EACH ROW EXECUTE FUNCTION org_cms_comment_fill();
+
+-- A post's comments go with it.
+CREATE FUNCTION org_cms_post_delete() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    DELETE FROM org_cms_comment WHERE post_id = OLD.post_id;
+    RETURN OLD;
+END $$;
+CREATE TRIGGER org_cms_post_delete AFTER DELETE ON org_cms_post FOR EACH ROW EXECUTE FUNCTION org_cms_post_delete();
+
+-- SQL Server functions the given SQL calls.
+CREATE OR REPLACE FUNCTION getdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT localtimestamp';
+CREATE OR REPLACE FUNCTION isnull(anyelement, anyelement) RETURNS anyelement LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2)';
+
+-- Categories: cms_type (reader pages: type_id, type_name; ZalvaDex: id = gid, name, func_id, lists;
+-- Cms_Type: f_cms_type_*) and OFFICE_CMS_TYPE (category settings page).
+CREATE VIEW cms_type AS
+    SELECT type_id, type_name, gid AS id, type_name AS name, func_id, post_type, allow_org_id, allow_user, forbidden_org_id,
+           forbidden_user, manage_user, allow_groups, type_id::text AS f_cms_type_id, parent_id::text AS f_cms_type_parent_id
+    FROM org_cms_type;
+CREATE VIEW office_cms_type AS
+    SELECT type_id, type_name, type_chief, allow_comment, remark, new_filename, post_type FROM org_cms_type;
+
+-- Posts: cms_post carries the names of every dialect that folds to it: reader pages (post_id, post_title,
+-- post_content, create_time, attachment, allow_comment, ...), ZalvaDex (id, title, content, creator,
+-- read_count, published / is_published, ...), Cms_Post (f_cms_post_*; ids as text, like Sys_User's) and the
+-- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...).
+CREATE VIEW cms_post AS
+    SELECT post_id, post_id AS id, gid, type_gid AS type_id, type_id AS category_id, post_type, post_title, post_title AS title,
+           post_content, post_content AS content, post_time AS create_time, post_time, user_id, user_id AS creator, user_name,
+           dept_id, dept_name, to_id, to_id AS display_name, to_user, attachment_id AS attachment, attachment_id, public_attach,
+           private_attach, home_picture, view_count, view_count AS read_count, comment_count, is_allow_comment AS allow_comment,
+           is_allow_comment, is_published AS published, is_published, publish_date, display_order, is_top, is_bottom,
+           post_ip, post_status, delete_flag,
+           post_id::text AS f_cms_post_id, type_id::text AS f_cms_type_id, post_title AS f_cms_post_title,
+           post_content AS f_cms_post_content, post_ip AS f_cms_post_ip_address, post_browser AS f_cms_post_browser,
+           user_id AS f_user_id, post_time AS f_cms_post_date, to_char(post_time, 'YYYY') AS f_cms_post_year,
+           CASE WHEN post_type = 3 THEN 'XKJIGOUZWGK-GONGKAIZHINAN-ZHINANLANMU-GUIZHANGZHIDU' END AS channel_code,
+           CASE WHEN is_published = 1 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
+           CASE WHEN to_id = '' AND to_user = '' THEN ',1,' ELSE ',' || regexp_replace(to_id || ',', '([^,]+),', '#department#,\1,', 'g')
+               || regexp_replace(to_user || ',', '([^,]+),', '#user#,\1,', 'g') END AS readers,
+           ',' || CASE WHEN to_user = '' THEN '0,' ELSE regexp_replace(to_user || ',', '([^,]+),', 'u\1,', 'g') END AS to_be_read_id,
+           ''::text AS is_read_id,
+           post_time AS post_org_date
+    FROM org_cms_post;
+
+-- Comments: reader pages (post_id, content, user_id, create_time) and ZalvaDex (id, gid, creator).
+CREATE VIEW cms_comment AS
+    SELECT comment_gid AS id, gid, comment_id, post_id, comment_content AS content, comment_time AS create_time, user_id,
+           user_id AS creator, user_name, dept_name, reply_to
+    FROM org_cms_comment;
+
+-- People and departments under the names the CMS SQL uses.
+CREATE VIEW user_role AS SELECT id::bigint AS user_id, role_id FROM org_user;
+CREATE VIEW dept AS SELECT dept_id, dept_name FROM org_department;
+CREATE VIEW sys_user AS
+    SELECT id::text AS gid, user_name AS name, id::text AS default_position_gid, position AS post_name, id::text AS f_user_id,
+           user_name AS f_user_name, dept_id::text AS f_dept_id
+    FROM org_user;
+CREATE VIEW sys_user_position AS
+    SELECT id::text AS id, id::text AS gid, id::text AS user_gid, dept_id::text AS dir_gid, user_name AS name FROM org_user;
+CREATE VIEW sys_dir AS
+    SELECT dept_id::text AS id, dept_id::text AS gid, dept_name AS name, dept_name AS display_name FROM org_department;
+CREATE VIEW sys_dept AS SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_name FROM org_department;
+
+-- Box_File (regulation v3.0): the CMS files; rid is the record, del_group the upload's temporary group.
+CREATE VIEW box_file AS
+    SELECT id, attachment_id AS rid, attachment_id AS del_group, attach_type AS del_groupid, delete_flag AS del, name, file_guid
+    FROM org_attachment;

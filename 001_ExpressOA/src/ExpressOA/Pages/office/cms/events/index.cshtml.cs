@@ -3,6 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using Brasator.FlowCore.Office;
+using ExpressOA.Models;
 #pragma warning disable
 
 namespace ExpressOA.Pages.office.cms.events;
@@ -46,7 +48,10 @@ public class indexModel : PageModel
     /// 
     /// </summary>
     /// <date>2022-12-27 09:52:18 星期二</date>
-    public void OnGet() { } // OnGet
+    public void OnGet()
+    {
+        dtbCmsPost = CmsPosts.List(CmsPosts.SectionTypeId(PostType.Events), true, "", null, null, Math.Max(1, CurrentPage), PageSize, out TotalItems);
+    } // OnGet
 
     /// <summary>
     /// 获取最新通知的读取状态
@@ -55,6 +60,6 @@ public class indexModel : PageModel
     /// <returns>打开过的通知ID串,用 - 分隔</returns>
     public string GetNew(string readers)
     {
-        return null!;
+        return readers == null || readers == "|2" ? "new.gif" : "";
     } // GetNew
 }

@@ -3,6 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using Brasator.FlowCore.Office;
+using ExpressOA.Models;
 #pragma warning disable
 
 namespace ExpressOA.Pages.office.cms.events;
@@ -60,7 +62,11 @@ public class queryModel : PageModel
     /// <summary>
     /// 
     /// </summary>
-    public void OnPost() { } // OnPost
+    public void OnPost()
+    {
+        isPost = true;
+        dtbCmsPost = CmsPosts.List(CmsPosts.SectionTypeId(PostType.Events), true, strPostTitle, strBeginTime, strEndTime, 1, 1000, out TotalItems);
+    } // OnPost
 
     /// <summary>
     /// 获取最新通知的读取状态
@@ -69,6 +75,6 @@ public class queryModel : PageModel
     /// <returns>打开过的通知ID串,用 - 分隔</returns>
     public string GetNew(string readers)
     {
-        return null!;
+        return readers == null || readers == "|2" ? "new.gif" : "";
     } // GetNew
 }

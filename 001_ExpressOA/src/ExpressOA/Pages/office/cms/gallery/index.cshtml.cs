@@ -3,6 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using Brasator.FlowCore.Office;
+using ExpressOA.Models;
 #pragma warning disable
 
 namespace ExpressOA.Pages.office.cms.gallery;
@@ -47,7 +49,10 @@ public class indexModel : PageModel
     /// 
     /// </summary>
     /// <date>2022-10-20 09:52:18 星期二</date>
-    public void OnGet() { } // OnGet
+    public void OnGet()
+    {
+        dtbCmsPost = CmsPosts.List(CmsPosts.SectionTypeId(PostType.Gallery), true, "", null, null, Math.Max(1, CurrentPage), PageSize, out TotalItems);
+    } // OnGet
 
     /// <summary>
     /// 获取最新更新图片的附件id
@@ -55,7 +60,7 @@ public class indexModel : PageModel
     /// <param name="readers">通知id组成</param>
     /// <returns>通知id和附件id串</returns>
     /// <date>2022-10-25 02:26 星期二</date>
-    public string GetNew(string readers) { return null!; } // GetNew
+    public string GetNew(string readers) { return readers == null || readers == "|2" ? "new.gif" : ""; } // GetNew
     /// <summary>
     /// 画廊缩略图
     /// </summary>
@@ -65,5 +70,5 @@ public class indexModel : PageModel
     /// <returns></returns>
     /// <date>2022-10-25 09:52:18 星期二</date>
     public string DisplayGalleryThumbnail(string postId, string attachmentId, string homePicture)
-    { return null!; } // DisplayGalleryThumbnail
+    { return long.TryParse(postId, out long id) ? CmsPosts.ImageTag(id, homePicture) : ""; } // DisplayGalleryThumbnail
 } // end class

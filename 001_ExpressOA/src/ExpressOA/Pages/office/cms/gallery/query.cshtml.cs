@@ -3,6 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using Brasator.FlowCore.Office;
+using ExpressOA.Models;
 #pragma warning disable
 
 namespace ExpressOA.Pages.office.cms.gallery;
@@ -63,7 +65,11 @@ public class queryModel : PageModel
     /// 
     /// </summary>
     /// <date>2023-05-16 09:52:18 星期二</date>
-    public void OnPost() { } // OnPost
+    public void OnPost()
+    {
+        isPost = true;
+        dtbCmsPost = CmsPosts.List(CmsPosts.SectionTypeId(PostType.Gallery), true, strPostTitle, strBeginTime, strEndTime, 1, 1000, out TotalItems);
+    } // OnPost
 
     /// <summary>
     /// 获取最新更新图片的附件id
@@ -71,7 +77,7 @@ public class queryModel : PageModel
     /// <param name="readers">通知id组成</param>
     /// <returns>通知id和附件id串</returns>
     /// <date>2022-10-25 02:26 星期二</date>
-    public string GetNew(string readers) { return null!; } // GetNew
+    public string GetNew(string readers) { return readers == null || readers == "|2" ? "new.gif" : ""; } // GetNew
     /// <summary>
     /// 画廊缩略图
     /// </summary>
@@ -81,5 +87,5 @@ public class queryModel : PageModel
     /// <returns></returns>
     /// <date>2022-10-25 09:52:18 星期二</date>
     public string DisplayGalleryThumbnail(string postId, string attachmentId, string homePicture)
-    { return null!; } // DisplayGalleryThumbnail
+    { return long.TryParse(postId, out long id) ? CmsPosts.ImageTag(id, homePicture) : ""; } // DisplayGalleryThumbnail
 } // end class

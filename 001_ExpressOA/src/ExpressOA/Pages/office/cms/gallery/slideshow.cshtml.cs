@@ -2,7 +2,8 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
-using System.Collections.Generic;
+using Brasator.FlowCore.Office;
+using ExpressOA.Models;
 #pragma warning disable
 
 namespace ExpressOA.Pages.office.cms.gallery;
@@ -49,5 +50,18 @@ public class slideshowModel : PageModel
     /// 
     /// </summary>
     /// <date>2022-10-20 09:52:18 星期二</date>
-    public void OnGet() { } // OnGet
+    public void OnGet()
+    {
+        System.Data.DataRow drPost = CmsPosts.Read(intPostId, CmsPosts.SectionTypeId(PostType.Gallery), true);
+        if (drPost == null)
+        {
+            strMessage = _stringLocalizer["not-have-page-post"];
+            return;
+        }
+        strPostTitle = drPost["post_title"].ToString();
+        listImages = CmsPosts.Images(intPostId);
+        string strFirst = string.IsNullOrEmpty(strFileGuid) ? "" : CmsPosts.ImageTag(intPostId, strFileGuid);
+        if (strFirst != "")
+            listImages = listImages.OrderBy(src => strFirst.Contains(src) ? 0 : 1).ToList();
+    } // OnGet
 } // end class

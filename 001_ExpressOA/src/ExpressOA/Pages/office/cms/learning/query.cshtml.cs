@@ -2,8 +2,8 @@ using System.Data;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA.Models;
-using ExpressOA.CommonClass;
 using Microsoft.Extensions.Localization;
+using Brasator.FlowCore.Office;
 using Microsoft.AspNetCore.Authorization;
 
 namespace ExpressOA.Pages.office.cms.learning;
@@ -39,6 +39,7 @@ public class queryModel(IStringLocalizer<queryModel> stringLocalizer) : PageMode
         isPost = true;
 
         AdoHelper ado = new();
+        dtbCmsPost = CmsPosts.List(CmsPosts.SectionTypeId(PostType.Learning), true, strPostTitle, strBeginTime, strEndTime, 1, 1000, out TotalItems);
 
     }
 

@@ -3,6 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using Brasator.FlowCore.Office;
+using ExpressOA.Models;
 #pragma warning disable
 
 namespace ExpressOA.Pages.office.cms.learning;
@@ -56,12 +58,39 @@ public class readModel : PageModel
     /// 
     /// </summary>
     /// <date>2023-09-13 09:52:18 星期一</date>
-    public void OnGet() { } // OnGet
+    public void OnGet()
+    {
+        DataRow drPost = CmsPosts.Read(intPostId, CmsPosts.SectionTypeId(PostType.Learning), true);
+        if (drPost == null)
+        {
+            strMessage = _stringLocalizer["not-have-page-post"];
+            return;
+        }
+        strPostTitle = drPost["post_title"].ToString();
+        strDeptName = drPost["dept_name"].ToString();
+        strUserName = drPost["user_name"].ToString();
+        strPostTime = ((DateTime)drPost["create_time"]).ToString("yyyy-MM-dd HH:mm");
+        strViewCount = (Convert.ToInt32(drPost["view_count"]) + 1).ToString();
+        strPostContent = drPost["post_content"].ToString();
+        strAttachment = CmsPosts.FileListHtml(intPostId);
+        IsAllowComment = Convert.ToInt32(drPost["is_allow_comment"]) == 1;
+        dtbCmsComment = IsAllowComment ? CmsPosts.Comments(intPostId) : null;
+        if (HttpMethods.IsGet(Request.Method))
+            CmsPosts.AddView(intPostId);
+    } // OnGet
 
     /// <summary>
     /// 
     /// </summary>
     /// <date>2023-05-16 09:52:18 星期二</date>
-    public void OnPost() { } // OnPost
+    public void OnPost()
+    {
+        OnGet();
+        if (strPostTitle == null || !IsAllowComment || string.IsNullOrWhiteSpace(strContent))
+            return;
+        CmsPosts.AddComment(intPostId, strContent, HttpContext.Connection.RemoteIpAddress?.ToString());
+        dtbCmsComment = CmsPosts.Comments(intPostId);
+        strMessage = "okClear";
+    } // OnPost
     
 } // end class

@@ -3,8 +3,8 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA.Models;
-using ExpressOA.CommonClass;
 using Microsoft.Extensions.Localization;
+using Brasator.FlowCore.Office;
 
 namespace ExpressOA.Pages.office.cms.party;
 
@@ -31,6 +31,7 @@ public class indexModel(IStringLocalizer<indexModel> stringLocalizer) : PageMode
 
 
         PageSize = YuiConfig.PageSize;
+        dtbCmsPost = CmsPosts.List(CmsPosts.SectionTypeId(PostType.Party), true, "", null, null, Math.Max(1, CurrentPage), PageSize, out TotalItems);
     }
 
 

@@ -3,8 +3,8 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA.Models;
-using ExpressOA.CommonClass;
 using Microsoft.Extensions.Localization;
+using Brasator.FlowCore.Office;
 
 namespace ExpressOA.Pages.office.cms.party;
 
@@ -39,6 +39,7 @@ public class queryModel(IStringLocalizer<queryModel> stringLocalizer) : PageMode
         isPost = true;
 
         AdoHelper ado = new();
+        dtbCmsPost = CmsPosts.List(CmsPosts.SectionTypeId(PostType.Party), true, strPostTitle, strBeginTime, strEndTime, 1, 1000, out TotalItems);
 
     }
 

@@ -5,14 +5,13 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA.Models;
-using ExpressOA.CommonClass;
 using Microsoft.Extensions.Localization;
 
 namespace ExpressOA.Pages.office.cms.party;
 
 [Authorize]
 [ValidateAntiForgeryToken]
-public class readModel(IStringLocalizer<readModel> stringLocalizer) : PageModel
+public class readModel(IStringLocalizer<readModel> stringLocalizer) : CmsPageModel
 {
     private readonly IStringLocalizer<readModel> _stringLocalizer = stringLocalizer;
     [BindProperty(Name = "id", SupportsGet = true)]

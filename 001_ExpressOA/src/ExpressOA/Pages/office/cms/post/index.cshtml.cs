@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA.Models;
-using ExpressOA.CommonClass;
 using Microsoft.Extensions.Localization;
 
 namespace ExpressOA.Pages.office.cms.post;
@@ -53,6 +52,8 @@ public class indexModel(IStringLocalizer<indexModel> stringLocalizer) : PageMode
         strTypeName = ado.ExecuteScalar<string?>(SQL, lstType);
 
         PageSize = YuiConfig.PageSize;
+        strReadRoles = strUserRoles;
+        dtbCmsPost = CmsPosts.List((int)typeId, true, "", null, null, Math.Max(1, CurrentPage), PageSize, out TotalItems);
 
     }
 

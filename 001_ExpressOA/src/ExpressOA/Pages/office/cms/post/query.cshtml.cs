@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA.Models;
-using ExpressOA.CommonClass;
 using Microsoft.Extensions.Localization;
 
 namespace ExpressOA.Pages.office.cms.post;
@@ -57,7 +56,8 @@ public class queryModel(IStringLocalizer<queryModel> stringLocalizer) : PageMode
         List<AdoParameter> lstType = [];
         lstType.Add(AdoParameter.Create("@type_id", long.TryParse(strTypeId, out long typeId) ? typeId : 0L));
         strTypeName = ado.ExecuteScalar<string?>(SQL, lstType);
-
+        dtbCmsPost = CmsPosts.List((int)typeId, true, strPostTitle, strBeginTime, strEndTime, 1, 1000, out TotalItems);
+        strReadRoles = "";
     }
 
     public string GetNew(string readers)

@@ -4,7 +4,6 @@ using System.Data;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA.Models;
-using ExpressOA.CommonClass;
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 
@@ -12,7 +11,7 @@ namespace ExpressOA.Pages.office.cms.post;
 
 [ValidateAntiForgeryToken]
 [Authorize]
-public class readModel(IStringLocalizer<readModel> stringLocalizer) : PageModel
+public class readModel(IStringLocalizer<readModel> stringLocalizer) : CmsPageModel
 {
     private readonly IStringLocalizer<readModel> _stringLocalizer = stringLocalizer;
     [BindProperty(Name = "type_id", SupportsGet = true)]
