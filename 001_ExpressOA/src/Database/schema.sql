@@ -547,3 +547,25 @@ CREATE VIEW sys_dept AS SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_n
 CREATE VIEW box_file AS
     SELECT id, attachment_id AS rid, attachment_id AS del_group, attach_type AS del_groupid, delete_flag AS del, name, file_guid
     FROM org_attachment;
+
+-- ic_inf_receive (ZalvaDex post replies): the notices of a reply to a post, kept as notifications of type
+-- 'cms_reply' (to_id the user's id, type_id the category gid, inf_id the post, active 1 unread / 0 read / -1 own).
+CREATE VIEW ic_inf_receive AS
+    SELECT notification_id::text AS id, notification_id::text AS gid, 1 AS inf_type, notification_parameter AS type_id, to_id,
+           related_id::text AS inf_id, extension_flags AS active, notification_time AS create_time,
+           CASE WHEN remind_flag THEN NULL ELSE notification_time END AS sign_time
+    FROM org_notification WHERE notification_type = 'cms_reply';
+CREATE FUNCTION ic_inf_receive_write() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF TG_OP = 'INSERT' THEN
+        INSERT INTO org_notification (to_user_id, to_id, notification_type, notification_parameter, related_id, extension_flags, remind_flag,
+                                      notification_content, notification_url)
+        SELECT u.user_id, NEW.to_id, 'cms_reply', NEW.type_id, NEW.inf_id::bigint, NEW.active, NEW.active = 1, p.post_title,
+               '/office/mgmt/cms/post/read?type_id=' || NEW.type_id || '&id=' || NEW.inf_id
+        FROM org_user u LEFT JOIN org_cms_post p ON p.post_id = NEW.inf_id::bigint WHERE u.id::text = NEW.to_id;
+        RETURN NEW;
+    END IF;
+    UPDATE org_notification SET extension_flags = NEW.active, remind_flag = (NEW.active = 1) WHERE notification_id = OLD.id::bigint;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER ic_inf_receive_write INSTEAD OF INSERT OR UPDATE ON ic_inf_receive FOR EACH ROW EXECUTE FUNCTION ic_inf_receive_write();

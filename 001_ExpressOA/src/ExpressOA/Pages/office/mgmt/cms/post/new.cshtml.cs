@@ -163,7 +163,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
 
         strPostContent = RemoveDangerousHtml(strPostContent);
         string strPostGuid = string.Empty;
-        strPostGuid = GetGuid;
+        strPostGuid = conn.GetFieldValue("SELECT nextval('org_cms_post_post_id_seq')");
         strSql = @"INSERT INTO cms_post(id, gid, to_id, to_user, type_id, title, content, public_attach, private_attach,
 					display_order, published, publish_date, allow_comment, create_time, creator, read_count)
 					VALUES ('" + strPostGuid + "', '" + GetGuid + "', '" + ToSafeSQL(Request.Cookies["CurrentOrgId"]) + "', '" + ToSafeSQL(Request.Cookies["CurrentUserGid"])

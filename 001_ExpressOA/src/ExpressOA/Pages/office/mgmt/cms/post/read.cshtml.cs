@@ -8,7 +8,6 @@ using ZalvaDex.Common;
 using ZalvaDex.Utils;
 using static ZalvaDex.Common.Common;
 using System.Linq;
-using ZalvaDex.Code.Document;
 
 namespace ZalvaDex.Pages.office.mgmt.cms.post
 {
@@ -115,7 +114,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
       strSql = @"SELECT is_published, 
 							T.name, 
 							is_allow_comment, 
-							gid 
+							T.gid 
 					FROM cms_post A INNER JOIN sys_user T ON A.creator=T.gid WHERE A.id='" + postId + "'";
       strPublished = conn.GetDataTable(strSql).Rows[0]["is_published"].ToString();
       strUserName = conn.GetDataTable(strSql).Rows[0]["name"].ToString();
@@ -234,7 +233,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
         strMessage = _stringLocalizer["please-specify-attribute", _stringLocalizer["including"] + _stringLocalizer["page"] + _stringLocalizer["attribute"]];
         return;
       }
-      else if (strReplyPostId.Length != 36)
+      else if (!long.TryParse(strReplyPostId, out _))
       {
         strMessage = _stringLocalizer["please-specify-correct-attribute", _stringLocalizer["including"] + _stringLocalizer["page"] + _stringLocalizer["attribute"]];
         return;
@@ -331,7 +330,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
       string strPostGuid = GetGuid;
       strSql = @"INSERT INTO cms_comment(id, gid, post_id, content, create_time, creator)
 					VALUES('" + strPostGuid + "', '" + GetGuid + "', '" + postId + "', '" + ToSafeSQL(strContent)
-               + "', " + strCurrTimeSql + ", '" + ToSafeSQL(Request.Cookies["CurrentUserGid"]) + "')";
+               + "', " + strCurrTimeSql + ", '" + ToSafeSQL(ZalvaDex.GVariable.CurUserGid) + "')";
 
       conn.ExecuteNonQuery(strSql);
 

@@ -151,6 +151,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
       if (GVariable.strStorageType == emStorageType.Aliyun)
       {
         var key = "upload/cms/subtype/" + strSafeTypeId + "/files/" + strClippedFile;
+        OSSService.PutObject(key, headerContentType, Convert.FromBase64String(fileToSave));
         if (!OSSService.ExistObject(key))
           return new JsonResult(new
           {
@@ -163,6 +164,8 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
       }
       else if (GVariable.strStorageType == emStorageType.Local)
       {
+        Directory.CreateDirectory(Path.GetDirectoryName(strClippedFullFile));
+        System.IO.File.WriteAllBytes(strClippedFullFile, Convert.FromBase64String(fileToSave));
         if (!System.IO.File.Exists(strClippedFullFile))
           return new JsonResult(new
           {

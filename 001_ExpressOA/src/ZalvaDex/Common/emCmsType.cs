@@ -1,0 +1,10 @@
+namespace ZalvaDex.Common
+{
+    /// <summary>
+    /// 文章功能
+    /// </summary>
+    public enum emCmsType
+    {
+        post = 1
+    }
+}
