@@ -505,6 +505,7 @@ CREATE VIEW office_cms_type AS
 -- post_content, create_time, attachment, allow_comment, ...), ZalvaDex (id, title, content, creator,
 -- read_count, published / is_published, ...), Cms_Post (f_cms_post_*; ids as text, like Sys_User's) and the
 -- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...).
+-- Cms_Post's type id is text, as the v3.0 pages compare it with text parameters.
 CREATE VIEW cms_post AS
     SELECT post_id, post_id AS id, gid, type_gid AS type_id, type_id AS category_id, post_type, post_title, post_title AS title,
            post_content, post_content AS content, post_time AS create_time, post_time, user_id, user_id AS creator, user_name,
@@ -512,7 +513,7 @@ CREATE VIEW cms_post AS
            private_attach, home_picture, view_count, view_count AS read_count, comment_count, is_allow_comment AS allow_comment,
            is_allow_comment, is_published AS published, is_published, publish_date, display_order, is_top, is_bottom,
            post_ip, post_status, delete_flag,
-           post_id::text AS f_cms_post_id, type_id::text AS f_cms_type_id, post_title AS f_cms_post_title,
+           post_id AS f_cms_post_id, type_id::text AS f_cms_type_id, post_title AS f_cms_post_title,
            post_content AS f_cms_post_content, post_ip AS f_cms_post_ip_address, post_browser AS f_cms_post_browser,
            user_id AS f_user_id, post_time AS f_cms_post_date, to_char(post_time, 'YYYY') AS f_cms_post_year,
            CASE WHEN post_type = 3 THEN 'XKJIGOUZWGK-GONGKAIZHINAN-ZHINANLANMU-GUIZHANGZHIDU' END AS channel_code,
@@ -543,9 +544,9 @@ CREATE VIEW sys_dir AS
     SELECT dept_id::text AS id, dept_id::text AS gid, dept_name AS name, dept_name AS display_name FROM org_department;
 CREATE VIEW sys_dept AS SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_name FROM org_department;
 
--- Box_File (regulation v3.0): the CMS files; rid is the record, del_group the upload's temporary group.
+-- Box_File (regulation v3.0): the CMS files; rid is the record (a post id), del_group the upload's group.
 CREATE VIEW box_file AS
-    SELECT id, attachment_id AS rid, attachment_id AS del_group, attach_type AS del_groupid, delete_flag AS del, name, file_guid
+    SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS rid, attachment_id AS del_group, attach_type AS del_groupid, delete_flag AS del, name, file_guid
     FROM org_attachment;
 
 -- ic_inf_receive (ZalvaDex post replies): the notices of a reply to a post, kept as notifications of type
@@ -569,3 +570,31 @@ BEGIN
     RETURN NEW;
 END $$;
 CREATE TRIGGER ic_inf_receive_write INSTEAD OF INSERT OR UPDATE ON ic_inf_receive FOR EACH ROW EXECUTE FUNCTION ic_inf_receive_write();
+
+-- SQL Server string concatenation (N'%' + @PostTitle + N'%') for text.
+DO $$ BEGIN
+    CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
+EXCEPTION WHEN duplicate_function OR duplicate_object THEN NULL;
+END $$;
+
+-- Regulation administration (CmsPost, HrDepartment, HrEmployee, CmsFiles and the dbo functions it calls):
+-- the regulation section's posts; DeleteYn marks a post deleted.
+CREATE VIEW cmspost AS
+    SELECT post_id AS postid, post_time AS issuedate, post_title AS title, post_content AS content, is_published AS ispublished,
+           is_allow_comment AS isallowcomment, to_user AS touser, to_id AS toid, user_id AS createuser, post_time AS createdate,
+           last_modify_user AS changeuser, last_modify_time AS changedate, delete_flag AS deleteyn, delete_user AS deleteuser,
+           delete_time AS deletedate
+    FROM org_cms_post WHERE post_type = 3;
+CREATE VIEW hrdepartment AS SELECT dept_id::text AS departmentid, dept_name AS name FROM org_department;
+CREATE VIEW hremployee AS SELECT id::text AS guid, user_name AS name FROM org_user;
+CREATE VIEW cmsfiles AS
+    SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS postid, name, file_guid
+    FROM org_attachment WHERE attach_type = 'cms';
+CREATE SCHEMA IF NOT EXISTS dbo;
+-- names of comma-separated user ids / department ids
+CREATE FUNCTION dbo.funhremployeename(ids text) RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT string_agg(user_name, ',' ORDER BY id) FROM org_user WHERE id::text = ANY (string_to_array(ids, ','))
+$$;
+CREATE FUNCTION dbo.funhrdepartmentname(ids text) RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT string_agg(dept_name, ',' ORDER BY dept_id) FROM org_department WHERE dept_id::text = ANY (string_to_array(ids, ','))
+$$;

@@ -11,7 +11,6 @@ using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Options;
-using StackExchange.Redis;
 
 namespace ExpressOA.Pages.office.mgmt.cms.post
 {
@@ -50,7 +49,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.post
                 " AND (Cms_Type.f_cms_type_id = Cms_Post.f_cms_type_id OR Cms_Type.f_cms_type_parent_id = Cms_Post.f_cms_type_id)" +
                 " AND Cms_Post.f_cms_post_id = @intPostId" +
                 " AND Cms_Post.f_cms_type_id = '" + lngTypeId + "'" +
-                " AND (Sys_User.f_user_id = Sys_Dept.f_dept_id)"
+                " AND (Sys_User.f_dept_id = Sys_Dept.f_dept_id)"
                     ;
             UserInfo userInfo = HttpContext.RequestServices.GetRequiredService<UserInfo>();
             DataTable dtbCmsPost = new();
@@ -78,7 +77,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.post
                     dbCommand.Parameters.Add(parameter);
 
                     // v3.0
-                    using (var adapter = new SqlDataAdapter())
+                    using (var adapter = new Npgsql.NpgsqlDataAdapter())
                     {
                         adapter.SelectCommand = dbCommand;
                         adapter.Fill(dtbCmsPost);
@@ -90,17 +89,20 @@ namespace ExpressOA.Pages.office.mgmt.cms.post
                 var dtrCmsPost = dtbCmsPost.Rows[0];
 
                 string strPostTitle = dtrCmsPost[2].ToString();
+                Models.CmsPosts.Delete(intPostId);
 
                 // ****** add to log
                 string strDesc = "新增布告訊息於「" + strPostTitle + "」中";
                 Logger.addLogDelete(strDesc, Constant.intEventCms);
                 // ******
+                Response.Redirect(Url.Page("index", new { type_id = strTypeId, pager = intPage }));
             }
             catch (Exception e)
             {
                 string estr1 = "[CMS] Sql: " + strSql;
                 string estr99 = " Exception: " + e;
 #pragma warning disable CA1416 // 驗證平台相容性
+                if (OperatingSystem.IsWindows())
                 EventLog.WriteEntry(Constant.strEventLog, estr1 + estr99, EventLogEntryType.Error,
                     Constant.intEventCms);
 #pragma warning restore CA1416 // 驗證平台相容性

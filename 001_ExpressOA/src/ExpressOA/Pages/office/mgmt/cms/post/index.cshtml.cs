@@ -56,6 +56,16 @@ namespace ExpressOA.Pages.office.mgmt.cms.post
 
         public void OnGet()
         {
+            int intTypeId = int.TryParse(strTypeId, out int intValue) ? intValue : 0;
+            strTypeName = Models.CmsPosts.TypeName(intTypeId);
+            PageSize = Models.YuiConfig.PageSize;
+            strMessage = Request.Query["msg"];
+            if (!ValidationBLL.chkGroupReadAuth(strTypeId, HttpContext.RequestServices.GetRequiredService<UserInfo>().intPolicy))
+            {
+                strMessage = "很抱歉！您尚未擁有此類看板的讀取權限！";
+                return;
+            }
+            dtbCmsPost = Models.CmsPosts.List(intTypeId, false, "", null, null, Math.Max(1, CurrentPage), PageSize, out TotalItems);
         }
 
 

@@ -10,7 +10,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Options;
-using StackExchange.Redis;
 
 namespace ExpressOA.Pages.office.mgmt.cms.regulation
 {
@@ -172,6 +171,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.regulation
                     string estr1 = "[CMS] Sql: " + strSql;
                     string estr99 = " Exception: " + e;
 #pragma warning disable CA1416 // 驗證平台相容性
+                    if (OperatingSystem.IsWindows())
                     EventLog.WriteEntry(Constant.strEventLog, estr1 + estr99, EventLogEntryType.Error,
                         Constant.intEventCms);
 #pragma warning restore CA1416 // 驗證平台相容性

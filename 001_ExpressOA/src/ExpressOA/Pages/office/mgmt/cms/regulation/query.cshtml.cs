@@ -11,7 +11,6 @@ using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Options;
-using StackExchange.Redis;
 
 namespace ExpressOA.Pages.office.mgmt.cms.regulation
 {
@@ -41,7 +40,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.regulation
         [BindProperty]
         public string strEndTime { get; set; }
 
-        private string strTypeId;
+        private string strTypeId = Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Regulation).ToString();
 
         #endregion
 
@@ -79,7 +78,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.regulation
                     " Cms_Post.f_cms_post_title LIKE N'%' + @PostTitle + N'%'" +
                     " AND Cms_Post.f_cms_post_year >= @BeginYear" +
                     " AND Cms_Post.f_cms_post_year <= @EndYear" +
-                    " AND (Sys_User.f_user_id = Sys_Dept.f_dept_id" +
+                    " AND (Sys_User.f_dept_id = Sys_Dept.f_dept_id" +
                     ") ORDER BY Cms_Post.f_cms_post_id DESC";
                 dynamic dbCommand = null;
 
@@ -119,7 +118,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.regulation
                             strEndTime == null || strEndTime.Length == 0 ? "9999" : strEndTime);
 
                         // v3.0
-                        using (var adapter = new SqlDataAdapter())
+                        using (var adapter = new Npgsql.NpgsqlDataAdapter())
                         {
                             adapter.SelectCommand = dbCommand;
                             adapter.Fill(dtbCmsPost);
@@ -132,6 +131,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.regulation
                     string estr1 = "[CMS] Sql: " + strSql;
                     string estr99 = " Exception: " + e;
 #pragma warning disable CA1416 // 驗證平台相容性
+                    if (OperatingSystem.IsWindows())
                     EventLog.WriteEntry(Constant.strEventLog, estr1 + estr99, EventLogEntryType.Error,
                         Constant.intEventCms);
 #pragma warning restore CA1416 // 驗證平台相容性
