@@ -588,8 +588,11 @@ CREATE VIEW cmspost AS
 CREATE VIEW hrdepartment AS SELECT dept_id::text AS departmentid, dept_name AS name FROM org_department;
 CREATE VIEW hremployee AS SELECT id::text AS guid, user_name AS name FROM org_user;
 CREATE VIEW cmsfiles AS
-    SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS postid, name, file_guid
+    SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS postid, name, file_guid,
+           CASE WHEN file_guid = (SELECT home_picture FROM org_cms_post WHERE post_id::text = attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
     FROM org_attachment WHERE attach_type = 'cms';
+-- CmsLearning (learning administration's delete): the learning section's posts.
+CREATE VIEW cmslearning AS SELECT post_id AS postid, post_title AS title FROM org_cms_post WHERE post_type = 0;
 CREATE SCHEMA IF NOT EXISTS dbo;
 -- names of comma-separated user ids / department ids
 CREATE FUNCTION dbo.funhremployeename(ids text) RETURNS text LANGUAGE sql STABLE AS $$
@@ -597,4 +600,101 @@ CREATE FUNCTION dbo.funhremployeename(ids text) RETURNS text LANGUAGE sql STABLE
 $$;
 CREATE FUNCTION dbo.funhrdepartmentname(ids text) RETURNS text LANGUAGE sql STABLE AS $$
     SELECT string_agg(dept_name, ',' ORDER BY dept_id) FROM org_department WHERE dept_id::text = ANY (string_to_array(ids, ','))
+$$;
+
+-- Stored procedures of the notice (party, post_type 4) and learning (post_type 0) administration, as functions.
+-- All parameters are text, as the pages pass them; flags are 'Y' / 'N'.
+CREATE FUNCTION org_cms_section_type(section integer, category text) RETURNS integer LANGUAGE sql STABLE AS $$
+    SELECT COALESCE(NULLIF(category, '0')::integer, (SELECT type_id FROM org_cms_type WHERE post_type = section ORDER BY type_id LIMIT 1))
+$$;
+CREATE FUNCTION sp_insert_cms_post(cmspostid text, templateto text, cmsposttitle text, cmspostcontent text, cmspostcontentrichtxt text,
+        cmspoststate text, commentmode text, modifiedby text, supunitid text, companyid text, departmentid text, isanonymous text,
+        modifieddate text, formid text, cmspostcategoryid text) RETURNS bigint LANGUAGE sql AS $$
+    INSERT INTO org_cms_post (type_id, to_id, post_title, post_content, is_published, is_allow_comment, user_id, post_time, publish_date)
+    VALUES (org_cms_section_type(4, cmspostcategoryid), COALESCE(templateto, ''), cmsposttitle, COALESCE(NULLIF(cmspostcontentrichtxt, ''), cmspostcontent),
+            CASE WHEN cmspoststate = 'Y' THEN 1 ELSE 0 END, CASE WHEN commentmode = 'Y' THEN 1 ELSE 0 END, modifiedby,
+            COALESCE(modifieddate::timestamp, localtimestamp), current_date)
+    RETURNING post_id
+$$;
+-- Notices found by title and time (a page of pagesize from pageindex 0), with the total.
+CREATE FUNCTION sp_get_cms_post(jobtitle text, starttime text, endtime text, userid text, deptid text, companyid text, trantype text,
+        pageindex text, pagesize text)
+    RETURNS TABLE (id bigint, title varchar, posttime timestamp, username varchar, deptname varchar, ispublished text, viewedcount integer, total_count bigint)
+    LANGUAGE sql STABLE AS $$
+    SELECT post_id, post_title, post_time, user_name, dept_name, CASE WHEN is_published = 1 THEN 'Y' ELSE 'N' END, view_count, count(*) OVER ()
+    FROM org_cms_post
+    WHERE post_type = 4 AND delete_flag = 0 AND post_title ILIKE '%' || COALESCE(jobtitle, '') || '%'
+      AND post_time >= COALESCE(starttime::timestamp, '-infinity') AND post_time <= COALESCE(endtime::timestamp, 'infinity')
+    ORDER BY post_time DESC, post_id DESC
+    LIMIT COALESCE(NULLIF(pagesize, '')::integer, 15) OFFSET COALESCE(NULLIF(pageindex, '')::integer, 0) * COALESCE(NULLIF(pagesize, '')::integer, 15)
+$$;
+-- One notice; compare_user 'Y' counts a view.
+CREATE FUNCTION sp_get_cms_posts(post_id text, a_u_id text, a_c_id text, a_d_id text, trantype text, compare_dept text, compare_user text, status text)
+    RETURNS TABLE (deptname varchar, username varchar, posttime timestamp, viewedcount integer, content text, filepath text, cloudfilepath text,
+                   cloudfiletitle text, cloudfilename text, title varchar, posttype integer, createruserid varchar, status integer, commentmode text,
+                   uniqueid text)
+    LANGUAGE sql AS $$
+    UPDATE org_cms_post p SET view_count = p.view_count + 1 WHERE p.post_id = $1::bigint AND $7 = 'Y';
+    SELECT p.dept_name, p.user_name, p.post_time, p.view_count, p.post_content,
+           (SELECT string_agg(a.name, ', ' ORDER BY a.id) FROM org_attachment a WHERE a.attach_type = 'cms' AND a.attachment_id = p.post_id::text),
+           p.home_picture::text, h.name::text, h.name::text, p.post_title, p.post_type, p.user_id, p.post_status,
+           CASE WHEN p.is_allow_comment = 1 THEN 'Y' ELSE 'N' END, p.post_id::text
+    FROM org_cms_post p LEFT JOIN org_attachment h ON h.attach_type = 'cms' AND h.file_guid = p.home_picture
+    WHERE p.post_id = $1::bigint AND p.delete_flag = 0
+$$;
+CREATE FUNCTION sp_get_cms_comments(post_id text, r_u_id text, r_c_id text, r_d_id text, is1st text, trantype text, compare_dept text,
+        compare_user text, status text)
+    RETURNS TABLE (id bigint, content text, create_time timestamp, user_id varchar, user_name varchar, dept_name varchar)
+    LANGUAGE sql STABLE AS $$
+    SELECT comment_id, comment_content, comment_time, user_id, user_name, dept_name FROM org_cms_comment
+    WHERE org_cms_comment.post_id = sp_get_cms_comments.post_id::bigint ORDER BY comment_time, comment_id
+$$;
+-- A comment is deleted by its author or a system administrator; -1 when neither.
+CREATE FUNCTION sp_delete_cmscommentreply(id text, intd_u_id text) RETURNS integer LANGUAGE plpgsql AS $$
+DECLARE deleted integer;
+BEGIN
+    DELETE FROM org_cms_comment c WHERE c.comment_id = sp_delete_cmscommentreply.id::bigint
+        AND (c.user_id = intd_u_id OR EXISTS (SELECT 1 FROM org_user u JOIN org_role r ON r.role_id = u.role_id WHERE u.id::text = intd_u_id AND r.no_delete));
+    GET DIAGNOSTICS deleted = ROW_COUNT;
+    RETURN CASE WHEN deleted = 0 THEN -1 ELSE deleted END;
+END $$;
+CREATE FUNCTION sp_insert_cms_comment_reply(post_id text, commentby text, commentcontent text, commentcontentrichtxt text, modifiedby text,
+        companyid text, departmentid text) RETURNS bigint LANGUAGE sql AS $$
+    UPDATE org_cms_post SET comment_count = comment_count + 1 WHERE org_cms_post.post_id = sp_insert_cms_comment_reply.post_id::bigint;
+    INSERT INTO org_cms_comment (post_id, comment_content, user_id) VALUES (post_id::bigint, COALESCE(NULLIF(commentcontentrichtxt, ''), commentcontent), commentby)
+    RETURNING comment_id
+$$;
+-- Learning posts for the administration list: the newest pagesize in the time range, with the total.
+CREATE FUNCTION sp_get_all_cms_post(starttime text, endtime text, companyid text, pagesize text)
+    RETURNS TABLE (id bigint, title varchar, posttime timestamp, username varchar, deptname varchar, ispublished text, viewedcount integer, total_count bigint)
+    LANGUAGE sql STABLE AS $$
+    SELECT post_id, post_title, post_time, user_name, dept_name, CASE WHEN is_published = 1 THEN 'Y' ELSE 'N' END, view_count, count(*) OVER ()
+    FROM org_cms_post
+    WHERE post_type = 0 AND delete_flag = 0 AND post_time >= COALESCE(starttime::timestamp, '-infinity') AND post_time <= COALESCE(endtime::timestamp, 'infinity')
+    ORDER BY post_time DESC, post_id DESC LIMIT COALESCE(NULLIF(pagesize, '')::integer, 15)
+$$;
+CREATE FUNCTION sp_get_cms_post_edit(id text, dept_id text, user_id text, comp_id text, comp_deptid text, departmentid text, userid text, companyid text)
+    RETURNS TABLE (cmsposttitle varchar, cmspostcontentrichtxt text, templateto text, templatetoname text, ispublishshow text, isallowcomment text,
+                   cloudfilepath bytea, cloudfilecategory varchar, cloudfiletitle varchar, cloudfilename varchar)
+    LANGUAGE sql STABLE AS $$
+    SELECT p.post_title, p.post_content, p.to_id, dbo.funhrdepartmentname(p.to_id), CASE WHEN p.is_published = 1 THEN 'Y' ELSE 'N' END,
+           CASE WHEN p.is_allow_comment = 1 THEN 'Y' ELSE 'N' END, NULL::bytea, h.content_type, h.name, h.name
+    FROM org_cms_post p LEFT JOIN org_attachment h ON h.attach_type = 'cms' AND h.file_guid = p.home_picture
+    WHERE p.post_id = sp_get_cms_post_edit.id::bigint AND p.delete_flag = 0
+$$;
+CREATE FUNCTION sp_update_cms_post(id text, templateto text, cmsposttitle text, cmspostcontent text, cmspostcontentrichtxt text, cmspoststate text,
+        commentmode text, modifiedby text, companyid text, departmentid text, supunitid text, supsubunitid text, username text, modifieddate text,
+        userid text, opr text, formid text, selectedstr text) RETURNS integer LANGUAGE sql AS $$
+    UPDATE org_cms_post SET to_id = COALESCE(templateto, ''), post_title = cmsposttitle,
+           post_content = COALESCE(NULLIF(cmspostcontentrichtxt, ''), cmspostcontent), is_published = CASE WHEN cmspoststate = 'Y' THEN 1 ELSE 0 END,
+           is_allow_comment = CASE WHEN commentmode = 'Y' THEN 1 ELSE 0 END, last_modify_user = modifiedby, last_modify_time = localtimestamp
+    WHERE post_id = sp_update_cms_post.id::bigint;
+    SELECT 1
+$$;
+-- The home picture: the file uniqueid of the post, or its first image.
+CREATE FUNCTION sp_set_cms_home_picture(post_id text, userid text, uniqueid text, is_home_picture text) RETURNS integer LANGUAGE sql AS $$
+    UPDATE org_cms_post p SET home_picture = (SELECT a.file_guid FROM org_attachment a WHERE a.attach_type = 'cms' AND a.attachment_id = p.post_id::text
+           AND (a.file_guid = uniqueid OR a.content_type LIKE 'image/%') ORDER BY a.file_guid = uniqueid DESC, a.id LIMIT 1)
+    WHERE p.post_id = sp_set_cms_home_picture.post_id::bigint AND is_home_picture = 'Y';
+    SELECT 1
 $$;

@@ -39,3 +39,10 @@ INSERT INTO org_role (role_id, role_no, role_name, func_ids, no_delete) VALUES (
 ON CONFLICT (role_id) DO UPDATE SET no_delete = true;
 SELECT setval('org_role_role_id_seq', (SELECT max(role_id) FROM org_role));
 INSERT INTO org_sys_org (org_id, name) VALUES (1, 'ExpressOA');
+
+-- Content (CMS, issue 5): a general post category and one category per section (post_type =
+-- Brasator.FlowCore.Office.PostType: 5 events, 3 regulation, 4 notices, 2 gallery, 0 learning);
+-- events is category 2, as its pages name it, managed by the administrator.
+INSERT INTO org_cms_type (type_id, type_name, post_type, type_chief) VALUES
+    (1, '文章', NULL, ''), (2, '三会一课', 5, '1'), (3, '规章制度', 3, ''), (4, '通知公告', 4, ''), (5, '画廊', 2, ''), (6, '学习天地', 0, '');
+SELECT setval('org_cms_type_type_id_seq', (SELECT max(type_id) FROM org_cms_type));

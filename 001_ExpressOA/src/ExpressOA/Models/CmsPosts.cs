@@ -290,5 +290,12 @@ namespace ExpressOA.Models
             return row == null ? "" : "<img src=\"data:" + row["content_type"] + ";base64," + Convert.ToBase64String(FileContent(Convert.ToString(row["file_path"]))) +
                 "\" alt=\"" + System.Net.WebUtility.HtmlEncode(Convert.ToString(row["name"])) + "\" />";
         }
+        /// <summary>
+        /// 对象存储中缺少的文章文件（文件名，逗号分隔）；都在时为空
+        /// </summary>
+        public static string MissingInStorage(long postId)
+        {
+            return string.Join(",", Files(postId).Rows.Cast<DataRow>().Where(r => !GAliyunOSS.Instance.ExistObject(Convert.ToString(r["file_path"]))).Select(r => r["name"]));
+        }
     }
 }

@@ -3,9 +3,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Authorization;
-using ExpressBase.Security;
 using ExpressOA.Code;
-using ExpressBase.Web2;
 
 namespace ExpressOA.Pages.office.mgmt.cms.gallery
 {

@@ -4,7 +4,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Authorization;
-using ExpressBase.Security;
 using ExpressOA.Code;
 
 namespace ExpressOA.Pages.office.mgmt.cms.gallery

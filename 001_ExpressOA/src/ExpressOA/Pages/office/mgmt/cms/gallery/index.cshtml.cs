@@ -6,10 +6,7 @@ using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Authorization;
-using ExpressBase.Security;
 using ExpressOA.Code;
-using ExpressBase.Web2;
-using ExpressBase.Web.Base;
 
 namespace ExpressOA.Pages.office.mgmt.cms.gallery
 {

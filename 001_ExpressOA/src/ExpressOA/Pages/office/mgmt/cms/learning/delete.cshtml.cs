@@ -1,5 +1,4 @@
 using ExpressOA.Code;
-using ExpressOA.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -20,7 +19,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
                 if (intPostId > 0 && CommonClass.Get_Approve_List(Constants.Form_Del_CmsLearning, intPostId.ToString()).ToLower().Contains(AppConstant.mode_del + ","))
                 {
                     string[] fields = { "TableName", "Name", "Value", "ARFieldName", "IsTran" };
-                    string strValues = "CMS_Post_Title,IdType,L,_Null_,0,BankAccount,Sys_id,L,_ID_,0";
+                    string strValues = "CmsLearning,PostId," + intPostId + ",_Null_,0,CmsFiles,PostId," + intPostId + ",_Null_,0";
                     string[] values = strValues.Split(",");
                     List<Dictionary<string, string>> LstFileds = new List<Dictionary<string, string>>();
                     for (int index = 0; index < 2; index++)
@@ -34,7 +33,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
                     }
                     if (CommonClass.DeleteFrom(LstFileds) < 0)
                     {
-                        Response.Redirect("/error?e=1&u=/office/mgmt/cms/learning/index");
+                        Response.Redirect("/errors?e=1&u=/office/mgmt/cms/learning/index");
                     }
                     else
                     {
@@ -43,7 +42,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
                 }
                 else
                 {
-                    Response.Redirect("/error?e=2&u=/office/mgmt/cms/learning/index?pager=" + intPage.ToString());
+                    Response.Redirect("/errors?e=2&u=/office/mgmt/cms/learning/index?pager=" + intPage.ToString());
                 }
             }
             catch (Exception ex)

@@ -1,13 +1,12 @@
 using ExpressBase.Common;
 using ExpressOA.Code;
-using ExpressOA.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 
 namespace ExpressOA.Pages.office.mgmt.cms.learning
 {
@@ -74,7 +73,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
                     && !CommonClass.Get_Approve_List(Constants.Form_Edit_CmsPost, intPostId.ToString()).ToLower().Contains(AppConstant.mode_edit + ",")
                     && !CommonClass.Get_Approve_List(Constants.Form_Edit_CmsPost, intPostId.ToString()).ToLower().Contains(AppConstant.mode_del + ","))
                 {
-                    Response.Redirect("/error?e=9");
+                    Response.Redirect("/errors?e=9");
                 }
 
                 SqlParameter[] sqlParameters = new SqlParameter[8];
@@ -136,23 +135,19 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
 
                 ToName = HttpContext.Request.Form["DepartmentName_temp"];
 
-                string strValues = strPostId + "," + ToId + "," + strPostTitle + "," + strPostContent +
-                    "," + strPostContentRichtext + "," + "P" + "," + (isPublished ? "Y" : "N") + "," + (isAllowComment ? "N" : "Y") +
-                    "," + strUserId + "," + strCompanyId + "," + strDepartmentId + "," + strCompanyId + "_" + strDepartmentId;
-
-                strValues = strValues + "," + strCompanyId + "_" + strDepartmentId + "_" + strUserId;
-
-                strValues = strValues + "," + AppConstant.No + ",";
+                List<string> strValues = [strPostId, ToId, strPostTitle, strPostContent, strPostContentRichtext, (isPublished ? "Y" : "N"), (isAllowComment ? "Y" : "N"),
+                    strUserId, strCompanyId, strDepartmentId, strCompanyId + "_" + strDepartmentId, strCompanyId + "_" + strDepartmentId + "_" + strUserId, AppConstant.No,
+                    DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")];
 
                 int intFormId = ExpressOAUserInfo.IsAdmin.ToUpper().Equals(AppConstant.Yes) ? AppConstant.FormIdAdmin : AppConstant.FormIdCmsPost;
 
                 strOpr = "E";
                 SqlParameter[] departParams = new SqlParameter[1];
                 departParams[0] = new SqlParameter("intUserId", strUserId);
-                strValues = strValues + departParams[0].Value + "," + strOpr + "," + intFormId + "," + strPostId + poAmt;
+                strValues.AddRange([Convert.ToString(departParams[0].Value), strOpr, intFormId.ToString(), strPostId + poAmt]);
 
                 for (int i = 0; i < sqlParameters.Length; i++)
-                    sqlParameters[i] = new SqlParameter(spParams[i], strValues.Split(",")[i]);
+                    sqlParameters[i] = new SqlParameter(spParams[i], strValues[i] ?? "");
 
                 if (CommonClass.ExecuteStoreProcedure("sp_Update_CMS_Post", sqlParameters) < 0)
                     strMessage = _stringLocalizer["message_save_failed"];

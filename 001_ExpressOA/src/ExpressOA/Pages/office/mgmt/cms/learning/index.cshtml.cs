@@ -1,7 +1,6 @@
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Data;
 using ExpressOA.Code;
-using ExpressOA.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;

@@ -5,7 +5,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Authorization;
-using ExpressBase.Security;
 using ExpressOA.Code;
 using ExpressOA.Base;
 

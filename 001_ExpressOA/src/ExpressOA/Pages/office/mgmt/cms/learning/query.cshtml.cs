@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Authorization;
 using ExpressOA.Code;
-using ExpressBase.Security;
 
 namespace ExpressOA.Pages.office.mgmt.cms.learning
 {

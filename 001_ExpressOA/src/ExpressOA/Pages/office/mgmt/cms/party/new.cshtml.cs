@@ -1,14 +1,12 @@
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using ExpressBase.Common;
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Web;
-using ExpressOA.queryPage.mgmt.office;
 
 namespace ExpressOA.Pages.office.mgmt.cms.party
 {
@@ -73,13 +71,10 @@ namespace ExpressOA.Pages.office.mgmt.cms.party
 
                 var (strSupUnitId, strFromUserId, strFromUserName) = CommonClass.GetUserBaseDataByAction(AppConstant.FORM_ACTIVITY_CREATE);
 
-                var strValues = strPostId + "," + ToId + "," + strPostTitle + "," + strPostContent +
-                    "," + "P" + "," + (isPublished ? "Y" : "N") + "," + (isAllowComment ? "N" : "Y") +
-                    "," + strUserId + "," + strSupUnitId + "," + strCompanyId + "," + strDepartmentId + ",";
-
-                strValues = strValues + AppConstant.No + ",";
+                string[] strValues = { strPostId, ToId, strPostTitle, strPostContent, strPostContent, (isPublished ? "Y" : "N"), (isAllowComment ? "Y" : "N"),
+                    strUserId, strSupUnitId, strCompanyId, strDepartmentId, AppConstant.No };
                 for (int i = 0; i < 12; i++)
-                    sqlParameters[i] = new SqlParameter(spParams[i], strValues.Split(",")[i]);
+                    sqlParameters[i] = new SqlParameter(spParams[i], strValues[i] ?? "");
 
                 sqlParameters[12] = new SqlParameter(spParams[12], DateTime.Now);
                 sqlParameters[13] = new SqlParameter(spParams[13], AppConstant.FormIdCmsPost);

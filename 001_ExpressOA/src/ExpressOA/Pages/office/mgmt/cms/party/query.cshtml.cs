@@ -1,15 +1,12 @@
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Data;
 using ExpressBase.Common;
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
-using ExpressOA.queryPage.basedata.expressbase;
-using ExpressOA.queryPage.workflow;
 
 namespace ExpressOA.Pages.office.mgmt.cms.party
 {
@@ -85,11 +82,10 @@ namespace ExpressOA.Pages.office.mgmt.cms.party
                 if (!string.IsNullOrEmpty(strEndTime))
                     dtEndTime = DateTime.Parse(strEndTime);
 
-                string strValues = strPostTitle + "," + dtBeginTime + "," + dtEndTime + "," + strUserId + "," +
-                    strDepartmentId + "," + strCompanyId + ",L,0,15";
+                object[] strValues = { strPostTitle ?? "", dtBeginTime, dtEndTime, strUserId, strDepartmentId, strCompanyId, "L", "0", "15" };
 
                 for (int i = 0; i < sqlParameters.Length; i++)
-                    sqlParameters[i] = new SqlParameter(spParams[i], strValues.Split(",")[i]);
+                    sqlParameters[i] = new SqlParameter(spParams[i], strValues[i]);
 
                 TotalItems = CommonClass.ExecuteStoreProcedure_Count("Sp_Get_CMS_Post", sqlParameters);
                 dtbCmsPost = CommonClass.ExecuteStoreProcedureToDataTable("Sp_Get_CMS_Post", sqlParameters);

@@ -6,9 +6,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
-using System.Data.SqlClient;
-using ExpressOA.queryPage.workflow;
-using ExpressOA.queryPage.mgmt.office;
+using Microsoft.Data.SqlClient;
 
 namespace ExpressOA.Pages.office.mgmt.cms.party
 {
@@ -140,10 +138,10 @@ namespace ExpressOA.Pages.office.mgmt.cms.party
                 string strDepartmentId = ExpressOAUserInfo.DepartmentId;
                 SqlParameter[] sqlParameters = new SqlParameter[7];
                 string[] spParams = "Post_Id,CommentBy,CommentContent,CommentContentRichtxt,ModifiedBy,CompanyId,DepartmentId".Split(",");
-                string strValues = intPostId + "," + strUserId + "," + strContent + "," + strContent + "," + strUserId + "," + strCompanyId + "," + strDepartmentId;
+                string[] strValues = { intPostId.ToString(), strUserId, strContent ?? "", strContent ?? "", strUserId, strCompanyId, strDepartmentId };
                 for (int i = 0; i < 7; i++)
                 {
-                    sqlParameters[i] = new SqlParameter(spParams[i], strValues.Split(",")[i]);
+                    sqlParameters[i] = new SqlParameter(spParams[i], strValues[i]);
                 }
                 int intResult = CommonClass.ExecuteStoreProcedure("Sp_Insert_CMS_Comment_Reply", sqlParameters);
                 if (intResult < 0)

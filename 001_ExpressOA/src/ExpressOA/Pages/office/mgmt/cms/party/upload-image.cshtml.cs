@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using ExpressOA.Code;
-using ExpressOA.Common;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Web;
