@@ -33,10 +33,13 @@ namespace ExpressOA.Pages.office.mgmt.cms.events
         public long intPage { get; set; }
 
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Events);
+
         public void OnGet()
         {
-            
-
+            if (ExpressOA.Models.CmsPosts.CanManage(intTypeId) && ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false) != null)
+                ExpressOA.Models.CmsPosts.Delete(intPostId);
+            Response.Redirect("index?pager=" + intPage);
         }
 
     }

@@ -98,15 +98,51 @@ namespace ExpressOA.Pages.office.mgmt.cms.events
         public string strMessage;
         public string strStorageError;
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Events);
+
         public void OnGet()
         {
-
+            intMaxFileSize = 20;
+            strAttachMaxSize = intMaxFileSize + "MB";
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+            {
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
+                return;
+            }
+            System.Data.DataRow drPost = ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false);
+            if (drPost == null)
+            {
+                strMessage = "找不到文章。";
+                return;
+            }
+            if (!isPost)
+            {
+                ToId = drPost["to_id"].ToString();
+                ToUser = drPost["to_user"].ToString();
+                strPostTitle = drPost["post_title"].ToString();
+                strPostContent = strPostContentRichtext = drPost["post_content"].ToString();
+                isPublished = Convert.ToInt32(drPost["is_published"]) == 1;
+                isAllowComment = Convert.ToInt32(drPost["is_allow_comment"]) == 1;
+            }
+            strAttach = ExpressOA.Models.CmsPosts.FileListHtml(intPostId);
         }
 
         public void OnPost()
         {
-
-
+            isPost = true;
+            OnGet();
+            if (strMessage != null)
+                return;
+            if (string.IsNullOrWhiteSpace(strPostTitle))
+            {
+                strMessage = "标题不能为空。";
+                return;
+            }
+            ExpressOA.Models.CmsPosts.Save(intPostId, intTypeId, strPostTitle, strPostContentRichtext ?? strPostContent, ToId, ToUser, isPublished, isAllowComment, HttpContext.Connection.RemoteIpAddress?.ToString());
+            if (Request.HasFormContentType)
+                ExpressOA.Models.CmsPosts.SaveFiles(intPostId, Request.Form.Files, false);
+            strAttach = ExpressOA.Models.CmsPosts.FileListHtml(intPostId);
+            strMessage = "修改成功！";
         }
 
 
@@ -116,9 +152,9 @@ namespace ExpressOA.Pages.office.mgmt.cms.events
         /// </summary>
         public ActionResult OnGetDeleteFile()
         {
-
-
-            return null;
+            if (ExpressOA.Models.CmsPosts.CanManage(intTypeId) && ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false) != null)
+                ExpressOA.Models.CmsPosts.DeleteFile(intPostId, Request.Query["file_guid"]);
+            return RedirectToPage("edit", new { id = intPostId, pager = intPage });
         }
 
         /// <summary>
@@ -127,8 +163,9 @@ namespace ExpressOA.Pages.office.mgmt.cms.events
         /// </summary>
         public ActionResult OnGetHomePicture()
         {
-
-            return null;
+            if (ExpressOA.Models.CmsPosts.CanManage(intTypeId) && ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false) != null)
+                ExpressOA.Models.CmsPosts.SetHomePicture(intPostId, Request.Query["file_guid"]);
+            return RedirectToPage("edit", new { id = intPostId, pager = intPage });
         }
 
 

@@ -46,10 +46,17 @@ namespace ExpressOA.Pages.office.mgmt.cms.events
         public long TotalPages => (long)Math.Ceiling((double)TotalItems / (double)PageSize);
 
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Events);
+
         public void OnGet()
         {
-
-
+            PageSize = ExpressOA.Models.YuiConfig.PageSize;
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+            {
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
+                return;
+            }
+            dtbCmsPost = ExpressOA.Models.CmsPosts.List(intTypeId, false, "", null, null, Math.Max(1, CurrentPage), PageSize, out TotalItems);
         }
 
     }

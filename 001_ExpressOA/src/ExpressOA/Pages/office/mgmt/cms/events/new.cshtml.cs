@@ -1,11 +1,9 @@
-using ZalvaDex.Unrestricted;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Web;
 
-using Models = ZalvaDex.Models;
 
 namespace ZalvaDex.Pages.office.mgmt.cms.events
 {
@@ -58,13 +56,32 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
         public string strMessage = "";
         public string strStorageError = "";
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Events);
+
         public void OnGet()
         {
-
+            intMaxFileSize = 20;
+            strAttachMaxSize = intMaxFileSize + "MB";
+            strTempGuid ??= Guid.NewGuid().ToString();
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
         }
 
         public void OnPost()
         {
+            isPost = true;
+            OnGet();
+            if (strMessage != null)
+                return;
+            if (string.IsNullOrWhiteSpace(strPostTitle))
+            {
+                strMessage = "标题不能为空。";
+                return;
+            }
+            long lngPostId = ExpressOA.Models.CmsPosts.Save(0, intTypeId, strPostTitle, strPostContent, ToId, ToUser, isPublished, isAllowComment, HttpContext.Connection.RemoteIpAddress?.ToString());
+            if (Request.HasFormContentType)
+                ExpressOA.Models.CmsPosts.SaveFiles(lngPostId, Request.Form.Files, false);
+            strMessage = "新增成功！";
         }
     }
 }

@@ -23,8 +23,13 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         [BindProperty(Name = "pager", SupportsGet = true)]
         public long intPage { get; set; }
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Gallery);
+
         public void OnGet()
         {
+            if (ExpressOA.Models.CmsPosts.CanManage(intTypeId) && ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false) != null)
+                ExpressOA.Models.CmsPosts.Delete(intPostId);
+            Response.Redirect("index?pager=" + intPage);
         }
 
     }

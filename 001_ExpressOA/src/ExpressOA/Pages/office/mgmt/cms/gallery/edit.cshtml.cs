@@ -69,11 +69,50 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         }
 
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Gallery);
+
         public void OnGet()
         {
+            intMaxFileSize = 20;
+            strAttachMaxSize = intMaxFileSize + "MB";
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+            {
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
+                return;
+            }
+            System.Data.DataRow drPost = ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false);
+            if (drPost == null)
+            {
+                strMessage = "找不到文章。";
+                return;
+            }
+            if (!isPost)
+            {
+                ToId = drPost["to_id"].ToString();
+                ToUser = drPost["to_user"].ToString();
+                strPostTitle = drPost["post_title"].ToString();
+                strPostContent = strPostContentRichtext = drPost["post_content"].ToString();
+                isPublished = Convert.ToInt32(drPost["is_published"]) == 1;
+                isAllowComment = Convert.ToInt32(drPost["is_allow_comment"]) == 1;
+            }
+            strAttach = ExpressOA.Models.CmsPosts.FileListHtml(intPostId);
         }
         public void OnPost()
         {
+            isPost = true;
+            OnGet();
+            if (strMessage != null)
+                return;
+            if (string.IsNullOrWhiteSpace(strPostTitle))
+            {
+                strMessage = "标题不能为空。";
+                return;
+            }
+            ExpressOA.Models.CmsPosts.Save(intPostId, intTypeId, strPostTitle, strPostContentRichtext ?? strPostContent, ToId, ToUser, isPublished, isAllowComment, HttpContext.Connection.RemoteIpAddress?.ToString());
+            if (Request.HasFormContentType)
+                ExpressOA.Models.CmsPosts.SaveFiles(intPostId, Request.Form.Files, true);
+            strAttach = ExpressOA.Models.CmsPosts.FileListHtml(intPostId);
+            strMessage = "修改成功！";
         }
         /// <summary>
         /// Runs for handler=DeleteFile on a GET request, which is not covered by the anti-forgery
@@ -81,9 +120,9 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         /// </summary>
         public ActionResult OnGetDeleteFile()
         {
-            ActionResult actionResult = null;
-
-            return actionResult;
+            if (ExpressOA.Models.CmsPosts.CanManage(intTypeId) && ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false) != null)
+                ExpressOA.Models.CmsPosts.DeleteFile(intPostId, Request.Query["file_guid"]);
+            return RedirectToPage("edit", new { id = intPostId, pager = intPage });
         }
         /// <summary>
         /// Runs for handler=HomePicture on a GET request, which is not covered by the anti-forgery
@@ -91,9 +130,9 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         /// </summary>
         public ActionResult OnGetHomePicture()
         {
-            ActionResult actionResult = null;
-
-            return actionResult;
+            if (ExpressOA.Models.CmsPosts.CanManage(intTypeId) && ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false) != null)
+                ExpressOA.Models.CmsPosts.SetHomePicture(intPostId, Request.Query["file_guid"]);
+            return RedirectToPage("edit", new { id = intPostId, pager = intPage });
         }
     }
 

@@ -40,9 +40,17 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
             _stringLocalizer = stringLocalizer;
         }
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Gallery);
+
         public void OnGet()
         {
-
+            PageSize = ExpressOA.Models.YuiConfig.PageSize;
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+            {
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
+                return;
+            }
+            dtbCmsPost = ExpressOA.Models.CmsPosts.List(intTypeId, false, "", null, null, Math.Max(1, CurrentPage), PageSize, out TotalItems);
         }
 
         /// <summary>
@@ -50,9 +58,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         /// </summary>
         public string DisplayGalleryThumbnail(string postId, string attachmentId, string homePicture)
         {
-            string html = "";
-
-            return html;
+            return long.TryParse(postId, out long lngPostId) ? ExpressOA.Models.CmsPosts.ImageTag(lngPostId, homePicture) : "";
         }
     }
 

@@ -69,15 +69,32 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         public string strMessage;
         public string strStorageError;
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Gallery);
+
         public void OnGet()
         {
-
+            intMaxFileSize = 20;
+            strAttachMaxSize = intMaxFileSize + "MB";
+            strTempGuid ??= Guid.NewGuid().ToString();
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
         }
 
         public void OnPost()
         {
-
-
+            isPost = true;
+            OnGet();
+            if (strMessage != null)
+                return;
+            if (string.IsNullOrWhiteSpace(strPostTitle))
+            {
+                strMessage = "标题不能为空。";
+                return;
+            }
+            long lngPostId = ExpressOA.Models.CmsPosts.Save(0, intTypeId, strPostTitle, strPostContent, ToId, ToUser, isPublished, isAllowComment, HttpContext.Connection.RemoteIpAddress?.ToString());
+            if (Request.HasFormContentType)
+                ExpressOA.Models.CmsPosts.SaveFiles(lngPostId, Request.Form.Files, true);
+            strMessage = "新增成功！";
         }
     }
 }

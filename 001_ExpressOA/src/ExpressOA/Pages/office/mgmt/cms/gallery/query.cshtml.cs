@@ -53,10 +53,17 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
 
         }
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Gallery);
+
         public void OnPost()
         {
-
-
+            isPost = true;
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+            {
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
+                return;
+            }
+            dtbCmsPost = ExpressOA.Models.CmsPosts.List(intTypeId, false, strPostTitle, strBeginTime, strEndTime, 1, 1000, out TotalItems);
         }
 
         /// <summary>
@@ -64,8 +71,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         /// </summary>
         public string DisplayGalleryThumbnail(string postId, string attachmentId, string homePicture)
         {
-
-            return null;
+            return long.TryParse(postId, out long lngPostId) ? ExpressOA.Models.CmsPosts.ImageTag(lngPostId, homePicture) : "";
         }
 
     }

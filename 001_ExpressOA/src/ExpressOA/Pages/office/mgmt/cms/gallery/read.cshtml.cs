@@ -53,9 +53,29 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         public string strContent { get; set; }
 
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Gallery);
+
         public void OnGet()
         {
-
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+            {
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
+                return;
+            }
+            System.Data.DataRow drPost = ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false);
+            if (drPost == null)
+            {
+                strMessage = "找不到文章。";
+                return;
+            }
+            strPostTitle = drPost["post_title"].ToString();
+            strDeptName = drPost["dept_name"].ToString();
+            strUserName = drPost["user_name"].ToString();
+            strPostTime = ((DateTime)drPost["create_time"]).ToString("yyyy-MM-dd HH:mm");
+            strViewCount = drPost["view_count"].ToString();
+            strPostContent = drPost["post_content"].ToString();
+            strAttachment = ExpressOA.Models.CmsPosts.FileListHtml(intPostId);
+            dtbCmsComment = ExpressOA.Models.CmsPosts.Comments(intPostId);
         }
 
         /// <summary>
@@ -63,7 +83,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         /// </summary>
         public string DisplayWithImagePreview(string userId, string attachmentId, string currentCulture)
         {
-            return null;
+            return long.TryParse(attachmentId, out long lngPostId) ? string.Concat(ExpressOA.Models.CmsPosts.Images(lngPostId).Select(src => "<img src=\"" + src + "\" />")) : "";
         }
 
 
@@ -72,14 +92,18 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         /// </summary>
         public void OnGetDeleteReply()
         {
-
-
+            OnGet();
+            if (strPostTitle != null && long.TryParse(Request.Query["comment_id"], out long lngCommentId) && ExpressOA.Models.CmsPosts.DeleteComment(intPostId, lngCommentId) > 0)
+                dtbCmsComment = ExpressOA.Models.CmsPosts.Comments(intPostId);
         }
 
         public void OnPost()
         {
-
-
+            OnGet();
+            if (strPostTitle == null || string.IsNullOrWhiteSpace(strContent))
+                return;
+            ExpressOA.Models.CmsPosts.AddComment(intPostId, strContent, HttpContext.Connection.RemoteIpAddress?.ToString());
+            dtbCmsComment = ExpressOA.Models.CmsPosts.Comments(intPostId);
         }
     }
 }

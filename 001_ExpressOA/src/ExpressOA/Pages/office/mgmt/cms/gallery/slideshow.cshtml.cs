@@ -45,9 +45,18 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         [BindProperty(Name = "guid", SupportsGet = true)]
         public string strFileGuid { get; set; }
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Gallery);
+
         public void OnGet()
         {
-            
+            System.Data.DataRow drPost = ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false);
+            if (drPost == null)
+            {
+                strMessage = "找不到文章。";
+                return;
+            }
+            strPostTitle = drPost["post_title"].ToString();
+            listImages = ExpressOA.Models.CmsPosts.Images(intPostId);
         }
 
     }

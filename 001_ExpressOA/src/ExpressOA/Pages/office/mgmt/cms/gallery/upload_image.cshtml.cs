@@ -33,10 +33,14 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         /// <summary>
         /// The parameter name must match the multipart field name "upload", or the file binds null.
         /// </summary>
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Gallery);
+
         public ActionResult OnPost(IFormFile upload) 
         {
-
-            return null;
+            // 与规章制度的编辑器图片相同：图片以 data URL 交给编辑器
+            const string strMsg = "<script type=\"text/javascript\">window.parent.CKEDITOR.tools.callFunction( arguments[1], '{0}');</script>";
+            byte[] imgBytes = upload == null || upload.Length <= 0 ? null : ExpressOA.Code.Misc.FileFormat.GetRightImage(upload.OpenReadStream());
+            return Content(string.Format(strMsg, imgBytes == null || imgBytes.Length > 20971520 ? "" : "data:" + upload.ContentType + ";base64," + Convert.ToBase64String(imgBytes)), "text/html");
         }
 
     }

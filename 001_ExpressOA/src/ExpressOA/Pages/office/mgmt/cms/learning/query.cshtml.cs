@@ -44,8 +44,17 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
         {
         }
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Learning);
+
         public void OnPost()
         {
+            isPost = true;
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+            {
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
+                return;
+            }
+            dtbCmsPost = ExpressOA.Models.CmsPosts.List(intTypeId, false, strPostTitle, strBeginTime, strEndTime, 1, 1000, out TotalItems);
         }
 
     }

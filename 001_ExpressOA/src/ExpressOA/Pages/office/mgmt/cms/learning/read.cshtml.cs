@@ -45,8 +45,29 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
         }
 
 
+        private int intTypeId => ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Learning);
+
         public void OnGet()
         {
+            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
+            {
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
+                return;
+            }
+            System.Data.DataRow drPost = ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false);
+            if (drPost == null)
+            {
+                strMessage = "找不到文章。";
+                return;
+            }
+            strPostTitle = drPost["post_title"].ToString();
+            strDeptName = drPost["dept_name"].ToString();
+            strUserName = drPost["user_name"].ToString();
+            strPostTime = ((DateTime)drPost["create_time"]).ToString("yyyy-MM-dd HH:mm");
+            strViewCount = drPost["view_count"].ToString();
+            strPostContent = drPost["post_content"].ToString();
+            strAttachment = ExpressOA.Models.CmsPosts.FileListHtml(intPostId);
+            dtbCmsComment = ExpressOA.Models.CmsPosts.Comments(intPostId);
         }
         /// <summary>
         /// Named handler reached with handler=DeleteReply in the query; being a GET, it carries no
@@ -54,10 +75,18 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
         /// </summary>
         public void OnGetDeleteReply()
         {
+            OnGet();
+            if (strPostTitle != null && long.TryParse(Request.Query["comment_id"], out long lngCommentId) && ExpressOA.Models.CmsPosts.DeleteComment(intPostId, lngCommentId) > 0)
+                dtbCmsComment = ExpressOA.Models.CmsPosts.Comments(intPostId);
         }
 
         public void OnPost()
         {
+            OnGet();
+            if (strPostTitle == null || string.IsNullOrWhiteSpace(strContent))
+                return;
+            ExpressOA.Models.CmsPosts.AddComment(intPostId, strContent, HttpContext.Connection.RemoteIpAddress?.ToString());
+            dtbCmsComment = ExpressOA.Models.CmsPosts.Comments(intPostId);
         }
 
     }
