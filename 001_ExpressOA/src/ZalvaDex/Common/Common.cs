@@ -72,11 +72,11 @@ namespace ZalvaDex.Common
         }
 
         /// <summary>
-        /// 放入 LIKE 模式的值：通配符按原字符查找
+        /// 放入 LIKE 模式的值：% 按原字符查找（页面也用它处理网址，故 _ 不转义）
         /// </summary>
         public static string ToSafeSQLForLike(string strValue)
         {
-            return ToSafeSQL(strValue).Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_");
+            return ToSafeSQL(strValue).Replace("%", "\\%");
         }
 
         /// <summary>

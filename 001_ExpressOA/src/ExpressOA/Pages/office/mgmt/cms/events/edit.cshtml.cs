@@ -131,7 +131,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.events
         {
             isPost = true;
             OnGet();
-            if (strMessage != null)
+            if (!string.IsNullOrEmpty(strMessage))
                 return;
             if (string.IsNullOrWhiteSpace(strPostTitle))
             {

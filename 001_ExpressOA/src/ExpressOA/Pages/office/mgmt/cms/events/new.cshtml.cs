@@ -71,7 +71,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
         {
             isPost = true;
             OnGet();
-            if (strMessage != null)
+            if (!string.IsNullOrEmpty(strMessage))
                 return;
             if (string.IsNullOrWhiteSpace(strPostTitle))
             {

@@ -84,7 +84,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         {
             isPost = true;
             OnGet();
-            if (strMessage != null)
+            if (!string.IsNullOrEmpty(strMessage))
                 return;
             if (string.IsNullOrWhiteSpace(strPostTitle))
             {

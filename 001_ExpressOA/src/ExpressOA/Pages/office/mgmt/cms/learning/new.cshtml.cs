@@ -61,7 +61,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
         {
             isPost = true;
             OnGet();
-            if (strMessage != null)
+            if (!string.IsNullOrEmpty(strMessage))
                 return;
             if (string.IsNullOrWhiteSpace(strPostTitle))
             {

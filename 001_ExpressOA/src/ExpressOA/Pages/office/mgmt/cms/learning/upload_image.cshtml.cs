@@ -37,7 +37,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
             // 与规章制度的编辑器图片相同：图片以 data URL 交给编辑器
             const string strMsg = "<script type=\"text/javascript\">window.parent.CKEDITOR.tools.callFunction( arguments[1], '{0}');</script>";
             byte[] imgBytes = upload == null || upload.Length <= 0 ? null : ExpressOA.Code.Misc.FileFormat.GetRightImage(upload.OpenReadStream());
-            return Content(string.Format(strMsg, imgBytes == null || imgBytes.Length > 20971520 ? "" : "data:" + upload.ContentType + ";base64," + Convert.ToBase64String(imgBytes)), "text/html");
+            return Content(string.Format(strMsg, imgBytes == null || imgBytes.Length > 20971520 ? "" : "data:image/png;base64," + Convert.ToBase64String(imgBytes)), "text/html");
         }
 
     }
