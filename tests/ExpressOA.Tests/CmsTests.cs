@@ -411,4 +411,22 @@ public class CmsTests
         Assert.Contains("please-specify-correct-attribute", await Get(admin, "/office/mgmt/cms/post/new?type_id=1"));
         Assert.Contains("標題", await Post(admin, "/office/mgmt/cms/regulation/new", PostForm("")));
     }
+
+    [Fact]
+    public async Task Category_is_added_selected_renamed_and_deleted_by_the_administrator_only()
+    {
+        HttpClient admin = await Admin("10.51.12.1");
+        string name = NewTitle();
+        Assert.Equal("ADD_CATEGORY_OK", await Post(admin, "/office/mgmt/cms/config/index?handler=AddCategory", new() { ["strTypeName"] = name }));
+        int typeId = Convert.ToInt32(Scalar($"SELECT type_id FROM org_cms_type WHERE type_name = '{name}'"));
+        Assert.Equal($"1*|*{name}*|**|*1*|*", await Get(admin, $"/office/mgmt/cms/config/index?handler=Select&intTypeId={typeId}"));
+        Assert.Equal("UPDATE_CATEGORY_OK", await Post(admin, "/office/mgmt/cms/config/index?handler=UpdateCategory", new() { ["intTypeId"] = typeId.ToString(), ["strTypeName"] = name + "u" }));
+        Assert.Equal(name + "u", Scalar($"SELECT type_name FROM org_cms_type WHERE type_id = {typeId}"));
+
+        (HttpClient reader, _, _) = await Reader("10.51.12.2");
+        Assert.Equal(HttpStatusCode.Unauthorized, (await reader.GetAsync($"/office/mgmt/cms/config/index?handler=Delete&intTypeId={typeId}")).StatusCode);
+        Assert.Equal("DELETE_OK", await Get(admin, $"/office/mgmt/cms/config/index?handler=Delete&intTypeId={typeId}"));
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_cms_type WHERE type_id = {typeId}"));
+        Assert.Equal("0*|*|*", await Get(admin, $"/office/mgmt/cms/config/index?handler=Select&intTypeId={typeId}"));
+    }
 }

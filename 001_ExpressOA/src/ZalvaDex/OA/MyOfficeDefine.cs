@@ -15,5 +15,7 @@ namespace ZalvaDex.OA
         public const string MODULE_MGMT = "mgmt";
         public const string PRIV_UPDATE = "update";
         public const string PRIV_DELETE = "delete";
+        public const string OFFICE_CMS = "office_cms";
+        public const string PRIV_ADD = "add";
     }
 }

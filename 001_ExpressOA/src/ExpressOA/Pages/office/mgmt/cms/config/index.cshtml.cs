@@ -71,6 +71,8 @@ namespace ZalvaDex.Pages.office.mgmt.cms.config
                 return new ContentResult() { StatusCode = 200, Content = "OBJECT_NOT_FOUND" };
             }
 
+            dbContext.Database.ExecuteSqlRaw("DELETE FROM OFFICE_CMS_TYPE WHERE TYPE_ID = {0}", intSelectTypeId);
+
             return new ContentResult() { StatusCode = 200, Content = "DELETE_OK" };
         }
 
@@ -80,6 +82,9 @@ namespace ZalvaDex.Pages.office.mgmt.cms.config
             {
                 return new ContentResult() { StatusCode = 401, Content = _stringLocalizer["MSG_ADD_CATEGORY_PERMISSION"] };
             }
+
+            using MyDbContext dbContext = Tools.GetDbContext();
+            dbContext.Database.ExecuteSqlRaw("INSERT INTO OFFICE_CMS_TYPE (TYPE_NAME) VALUES ({0})", strTypeName ?? "");
 
             return new ContentResult() { StatusCode = 200, Content = "ADD_CATEGORY_OK" };
         }
@@ -92,6 +97,9 @@ namespace ZalvaDex.Pages.office.mgmt.cms.config
             }
 
             intSelectTypeId = Tools.Conv2Int(Tools.Request2Str("intTypeId"));
+
+            using MyDbContext dbContext = Tools.GetDbContext();
+            dbContext.Database.ExecuteSqlRaw("UPDATE OFFICE_CMS_TYPE SET TYPE_NAME = {0} WHERE TYPE_ID = {1}", strTypeName ?? "", intSelectTypeId);
 
             return new ContentResult() { StatusCode = 200, Content = "UPDATE_CATEGORY_OK" };
         }
