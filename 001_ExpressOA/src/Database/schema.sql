@@ -674,3 +674,343 @@ CREATE VIEW asset_dept AS SELECT dept_id, dept_name, parent_dept AS parent_id FR
 CREATE VIEW OA_DEPARTMENT AS SELECT dept_id, dept_name, parent_dept AS parent_id FROM org_department;
 CREATE VIEW VIEW_DEPT_TREE AS SELECT dept_id, parent_dept AS parent_id, dept_name FROM org_department;
 CREATE VIEW OA_USER AS SELECT id AS user_id, user_name, dept_id FROM org_user WHERE user_status = 0;
+
+-- Content (CMS): categories, posts and comments (issue 5). One table each; the names the CMS pages'
+-- SQL uses (cms_type, cms_post, Cms_Post, CmsPost, cms_comment, OFFICE_CMS_*, sys_user, ...) are views.
+-- Users and departments keep their own tables; in the ZalvaDex names a user's or a department's gid is
+-- its numeric id as text.
+-- ---------------------------------------------------------------------------------------------
+-- Categories (Brasator.FlowCore.Office.CmsTypeData: type_id, type_name, type_setting). post_type is the
+-- section (Brasator.FlowCore.Office.PostType) a built-in category stands for, NULL for the categories the
+-- administrator adds; func_id is the ZalvaDex function (emCmsType: 1 post). The allow/forbid lists hold
+-- comma-separated department ids (org) and user ids; manage_user the users who manage the category.
+CREATE TABLE org_cms_type (
+    type_id          serial PRIMARY KEY,
+    gid              varchar(36) NOT NULL UNIQUE DEFAULT gen_random_uuid()::text,
+    type_name        varchar(200) NOT NULL,
+    type_setting     text,
+    post_type        integer,
+    func_id          integer NOT NULL DEFAULT 1,
+    parent_id        integer NOT NULL DEFAULT 0,
+    type_chief       varchar(500) NOT NULL DEFAULT '',
+    allow_comment    integer NOT NULL DEFAULT 1,
+    remark           text NOT NULL DEFAULT '',
+    new_filename     varchar(500) NOT NULL DEFAULT '',
+    allow_org_id     text NOT NULL DEFAULT '',
+    allow_user       text NOT NULL DEFAULT '',
+    forbidden_org_id text NOT NULL DEFAULT '',
+    forbidden_user   text NOT NULL DEFAULT '',
+    manage_user      text NOT NULL DEFAULT '',
+    allow_groups     varchar(36)
+);
+
+-- Posts (Brasator.FlowCore.Office.CmsPostData). The category is kept by number (type_id) and by gid
+-- (type_gid, the ZalvaDex pages' type_id); the trigger fills the one from the other, the section
+-- (post_type) from the category and the author's name and department from user_id (org_user.id as text).
+-- to_id / to_user: comma-separated departments / users that may read it ('' = everyone).
+-- The files of a post are org_attachment rows with attach_type 'cms' and attachment_id = the post id.
+CREATE TABLE org_cms_post (
+    post_id          bigserial PRIMARY KEY,
+    gid              varchar(36) NOT NULL DEFAULT gen_random_uuid()::text,
+    type_id          integer,
+    type_gid         varchar(36),
+    post_type        integer,
+    post_title       varchar(500) NOT NULL DEFAULT '',
+    post_outline     text,
+    post_content     text,
+    post_time        timestamp NOT NULL DEFAULT now(),
+    post_ip          varchar(64),
+    post_browser     varchar(500),
+    attachment_id    varchar(64),
+    public_attach    text NOT NULL DEFAULT '',
+    private_attach   text NOT NULL DEFAULT '',
+    home_picture     varchar(64),
+    user_id          varchar(50),
+    user_name        varchar(100),
+    dept_id          integer,
+    dept_name        varchar(200),
+    to_id            text NOT NULL DEFAULT '',
+    to_user          text NOT NULL DEFAULT '',
+    is_important     integer NOT NULL DEFAULT 0,
+    is_published     integer NOT NULL DEFAULT 1,
+    is_allow_comment integer NOT NULL DEFAULT 1,
+    view_count       integer NOT NULL DEFAULT 0,
+    comment_count    integer NOT NULL DEFAULT 0,
+    display_order    integer NOT NULL DEFAULT 9999,
+    publish_date     date,
+    is_top           integer NOT NULL DEFAULT 0,
+    is_bottom        integer NOT NULL DEFAULT 0,
+    post_status      integer NOT NULL DEFAULT 1,
+    last_modify_time timestamp,
+    last_modify_ip   varchar(64),
+    last_modify_user varchar(50),
+    delete_flag      integer NOT NULL DEFAULT 0,
+    delete_user      varchar(50),
+    delete_time      timestamp
+);
+CREATE INDEX org_cms_post_type ON org_cms_post (type_id, post_time);
+
+-- Comments (Brasator.FlowCore.Office.CmsCommentData). comment_gid is the key the ZalvaDex pages write
+-- (their cms_comment.id), gid their global id; reply_to is the comment a reply answers.
+CREATE TABLE org_cms_comment (
+    comment_id      bigserial PRIMARY KEY,
+    comment_gid     varchar(36) NOT NULL UNIQUE DEFAULT gen_random_uuid()::text,
+    gid             varchar(36) NOT NULL DEFAULT gen_random_uuid()::text,
+    post_id         bigint NOT NULL,
+    comment_content text,
+    comment_time    timestamp NOT NULL DEFAULT now(),
+    user_id         varchar(50),
+    user_name       varchar(100),
+    dept_id         integer,
+    dept_name       varchar(200),
+    user_ip         varchar(64),
+    reply_to        bigint,
+    comment_status  integer NOT NULL DEFAULT 1
+);
+CREATE INDEX org_cms_comment_post ON org_cms_comment (post_id);
+
+CREATE FUNCTION org_cms_post_fill() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.type_gid IS NOT NULL AND (TG_OP = 'INSERT' OR NEW.type_gid IS DISTINCT FROM OLD.type_gid) THEN
+        NEW.type_id := (SELECT type_id FROM org_cms_type WHERE gid = NEW.type_gid);
+    ELSIF NEW.type_id IS NOT NULL THEN
+        NEW.type_gid := (SELECT gid FROM org_cms_type WHERE type_id = NEW.type_id);
+    END IF;
+    NEW.post_type := (SELECT post_type FROM org_cms_type WHERE type_id = NEW.type_id);
+    NEW.attachment_id := COALESCE(NEW.attachment_id, NEW.post_id::text);
+    IF NEW.user_id IS NOT NULL AND (TG_OP = 'INSERT' OR NEW.user_id IS DISTINCT FROM OLD.user_id) THEN
+        SELECT u.user_name, u.dept_id, d.dept_name INTO NEW.user_name, NEW.dept_id, NEW.dept_name
+        FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id::text = NEW.user_id;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER org_cms_post_fill BEFORE INSERT OR UPDATE ON org_cms_post FOR EACH ROW EXECUTE FUNCTION org_cms_post_fill();
+
+CREATE FUNCTION org_cms_comment_fill() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.user_id IS NOT NULL AND NEW.user_name IS NULL THEN
+        SELECT u.user_name, u.dept_id, d.dept_name INTO NEW.user_name, NEW.dept_id, NEW.dept_name
+        FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id::text = NEW.user_id;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER org_cms_comment_fill BEFORE INSERT ON org_cms_comment FOR EACH ROW EXECUTE FUNCTION org_cms_comment_fill();
+
+-- A post's comments go with it.
+CREATE FUNCTION org_cms_post_delete() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    DELETE FROM org_cms_comment WHERE post_id = OLD.post_id;
+    RETURN OLD;
+END $$;
+CREATE TRIGGER org_cms_post_delete AFTER DELETE ON org_cms_post FOR EACH ROW EXECUTE FUNCTION org_cms_post_delete();
+
+-- SQL Server functions the given SQL calls.
+CREATE OR REPLACE FUNCTION getdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT localtimestamp';
+CREATE OR REPLACE FUNCTION isnull(anyelement, anyelement) RETURNS anyelement LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2)';
+
+-- Categories: cms_type (reader pages: type_id, type_name; ZalvaDex: id = gid, name, func_id, lists;
+-- Cms_Type: f_cms_type_*) and OFFICE_CMS_TYPE (category settings page).
+CREATE VIEW cms_type AS
+    SELECT type_id, type_name, gid AS id, type_name AS name, func_id, post_type, allow_org_id, allow_user, forbidden_org_id,
+           forbidden_user, manage_user, allow_groups, type_id::text AS f_cms_type_id, parent_id::text AS f_cms_type_parent_id
+    FROM org_cms_type;
+CREATE VIEW office_cms_type AS
+    SELECT type_id, type_name, type_chief, allow_comment, remark, new_filename, post_type FROM org_cms_type;
+
+-- Posts: cms_post carries the names of every dialect that folds to it: reader pages (post_id, post_title,
+-- post_content, create_time, attachment, allow_comment, ...), ZalvaDex (id, title, content, creator,
+-- read_count, published / is_published, ...), Cms_Post (f_cms_post_*; ids as text, like Sys_User's) and the
+-- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...).
+-- Cms_Post's type id is text, as the v3.0 pages compare it with text parameters.
+CREATE VIEW cms_post AS
+    SELECT post_id, post_id AS id, gid, type_gid AS type_id, type_id AS category_id, post_type, post_title, post_title AS title,
+           post_content, post_content AS content, post_time AS create_time, post_time, user_id, user_id AS creator, user_name,
+           dept_id, dept_name, to_id, to_id AS display_name, to_user, attachment_id AS attachment, attachment_id, public_attach,
+           private_attach, home_picture, view_count, view_count AS read_count, comment_count, is_allow_comment AS allow_comment,
+           is_allow_comment, is_published AS published, is_published, publish_date, display_order, is_top, is_bottom,
+           post_ip, post_status, delete_flag,
+           post_id AS f_cms_post_id, type_id::text AS f_cms_type_id, post_title AS f_cms_post_title,
+           post_content AS f_cms_post_content, post_ip AS f_cms_post_ip_address, post_browser AS f_cms_post_browser,
+           user_id AS f_user_id, post_time AS f_cms_post_date, to_char(post_time, 'YYYY') AS f_cms_post_year,
+           CASE WHEN post_type = 3 THEN 'XKJIGOUZWGK-GONGKAIZHINAN-ZHINANLANMU-GUIZHANGZHIDU' END AS channel_code,
+           CASE WHEN is_published = 1 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
+           CASE WHEN to_id = '' AND to_user = '' THEN ',1,' ELSE ',' || regexp_replace(to_id || ',', '([^,]+),', '#department#,\1,', 'g')
+               || regexp_replace(to_user || ',', '([^,]+),', '#user#,\1,', 'g') END AS readers,
+           ',' || CASE WHEN to_user = '' THEN '0,' ELSE regexp_replace(to_user || ',', '([^,]+),', 'u\1,', 'g') END AS to_be_read_id,
+           ''::text AS is_read_id,
+           post_time AS post_org_date
+    FROM org_cms_post;
+
+-- Comments: reader pages (post_id, content, user_id, create_time) and ZalvaDex (id, gid, creator).
+CREATE VIEW cms_comment AS
+    SELECT comment_gid AS id, gid, comment_id, post_id, comment_content AS content, comment_time AS create_time, user_id,
+           user_id AS creator, user_name, dept_name, reply_to
+    FROM org_cms_comment;
+
+-- People and departments under the names the CMS SQL uses.
+CREATE VIEW user_role AS SELECT id::bigint AS user_id, role_id FROM org_user;
+CREATE VIEW dept AS SELECT dept_id, dept_name FROM org_department;
+CREATE VIEW sys_user AS
+    SELECT id::text AS gid, user_name AS name, id::text AS default_position_gid, position AS post_name, id::text AS f_user_id,
+           user_name AS f_user_name, dept_id::text AS f_dept_id
+    FROM org_user;
+CREATE VIEW sys_user_position AS
+    SELECT id::text AS id, id::text AS gid, id::text AS user_gid, dept_id::text AS dir_gid, user_name AS name FROM org_user;
+CREATE VIEW sys_dir AS
+    SELECT dept_id::text AS id, dept_id::text AS gid, dept_name AS name, dept_name AS display_name FROM org_department;
+CREATE VIEW sys_dept AS SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_name FROM org_department;
+
+-- Box_File (regulation v3.0): the CMS files; rid is the record (a post id), del_group the upload's group.
+CREATE VIEW box_file AS
+    SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS rid, attachment_id AS del_group, attach_type AS del_groupid, delete_flag AS del, name, file_guid
+    FROM org_attachment;
+
+-- ic_inf_receive (ZalvaDex post replies): the notices of a reply to a post, kept as notifications of type
+-- 'cms_reply' (to_id the user's id, type_id the category gid, inf_id the post, active 1 unread / 0 read / -1 own).
+CREATE VIEW ic_inf_receive AS
+    SELECT notification_id::text AS id, notification_id::text AS gid, 1 AS inf_type, notification_parameter AS type_id, to_id,
+           related_id::text AS inf_id, extension_flags AS active, notification_time AS create_time,
+           CASE WHEN remind_flag THEN NULL ELSE notification_time END AS sign_time
+    FROM org_notification WHERE notification_type = 'cms_reply';
+CREATE FUNCTION ic_inf_receive_write() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF TG_OP = 'INSERT' THEN
+        INSERT INTO org_notification (to_user_id, to_id, notification_type, notification_parameter, related_id, extension_flags, remind_flag,
+                                      notification_content, notification_url)
+        SELECT u.user_id, NEW.to_id, 'cms_reply', NEW.type_id, NEW.inf_id::bigint, NEW.active, NEW.active = 1, p.post_title,
+               '/office/mgmt/cms/post/read?type_id=' || NEW.type_id || '&id=' || NEW.inf_id
+        FROM org_user u LEFT JOIN org_cms_post p ON p.post_id = NEW.inf_id::bigint WHERE u.id::text = NEW.to_id;
+        RETURN NEW;
+    END IF;
+    UPDATE org_notification SET extension_flags = NEW.active, remind_flag = (NEW.active = 1) WHERE notification_id = OLD.id::bigint;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER ic_inf_receive_write INSTEAD OF INSERT OR UPDATE ON ic_inf_receive FOR EACH ROW EXECUTE FUNCTION ic_inf_receive_write();
+
+-- SQL Server string concatenation (N'%' + @PostTitle + N'%') for text.
+DO $$ BEGIN
+    CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
+EXCEPTION WHEN duplicate_function OR duplicate_object THEN NULL;
+END $$;
+
+-- Regulation administration (CmsPost, HrDepartment, HrEmployee, CmsFiles and the dbo functions it calls):
+-- the regulation section's posts; DeleteYn marks a post deleted.
+CREATE VIEW cmspost AS
+    SELECT post_id AS postid, post_time AS issuedate, post_title AS title, post_content AS content, is_published AS ispublished,
+           is_allow_comment AS isallowcomment, to_user AS touser, to_id AS toid, user_id AS createuser, post_time AS createdate,
+           last_modify_user AS changeuser, last_modify_time AS changedate, delete_flag AS deleteyn, delete_user AS deleteuser,
+           delete_time AS deletedate
+    FROM org_cms_post WHERE post_type = 3;
+CREATE VIEW hrdepartment AS SELECT dept_id::text AS departmentid, dept_name AS name FROM org_department;
+CREATE VIEW hremployee AS SELECT id::text AS guid, user_name AS name FROM org_user;
+CREATE VIEW cmsfiles AS
+    SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS postid, name, file_guid,
+           CASE WHEN file_guid = (SELECT home_picture FROM org_cms_post WHERE post_id::text = attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
+    FROM org_attachment WHERE attach_type = 'cms';
+-- CmsLearning (learning administration's delete): the learning section's posts.
+CREATE VIEW cmslearning AS SELECT post_id AS postid, post_title AS title FROM org_cms_post WHERE post_type = 0;
+CREATE SCHEMA IF NOT EXISTS dbo;
+-- names of comma-separated user ids / department ids
+CREATE FUNCTION dbo.funhremployeename(ids text) RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT string_agg(user_name, ',' ORDER BY id) FROM org_user WHERE id::text = ANY (string_to_array(ids, ','))
+$$;
+CREATE FUNCTION dbo.funhrdepartmentname(ids text) RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT string_agg(dept_name, ',' ORDER BY dept_id) FROM org_department WHERE dept_id::text = ANY (string_to_array(ids, ','))
+$$;
+
+-- Stored procedures of the notice (party, post_type 4) and learning (post_type 0) administration, as functions.
+-- All parameters are text, as the pages pass them; flags are 'Y' / 'N'.
+CREATE FUNCTION org_cms_section_type(section integer, category text) RETURNS integer LANGUAGE sql STABLE AS $$
+    SELECT COALESCE(NULLIF(category, '0')::integer, (SELECT type_id FROM org_cms_type WHERE post_type = section ORDER BY type_id LIMIT 1))
+$$;
+CREATE FUNCTION sp_insert_cms_post(cmspostid text, templateto text, cmsposttitle text, cmspostcontent text, cmspostcontentrichtxt text,
+        cmspoststate text, commentmode text, modifiedby text, supunitid text, companyid text, departmentid text, isanonymous text,
+        modifieddate text, formid text, cmspostcategoryid text) RETURNS bigint LANGUAGE sql AS $$
+    INSERT INTO org_cms_post (type_id, to_id, post_title, post_content, is_published, is_allow_comment, user_id, post_time, publish_date)
+    VALUES (org_cms_section_type(4, cmspostcategoryid), COALESCE(templateto, ''), cmsposttitle, COALESCE(NULLIF(cmspostcontentrichtxt, ''), cmspostcontent),
+            CASE WHEN cmspoststate = 'Y' THEN 1 ELSE 0 END, CASE WHEN commentmode = 'Y' THEN 1 ELSE 0 END, modifiedby,
+            COALESCE(modifieddate::timestamp, localtimestamp), current_date)
+    RETURNING post_id
+$$;
+-- Notices found by title and time (a page of pagesize from pageindex 0), with the total.
+CREATE FUNCTION sp_get_cms_post(jobtitle text, starttime text, endtime text, userid text, deptid text, companyid text, trantype text,
+        pageindex text, pagesize text)
+    RETURNS TABLE (id bigint, title varchar, posttime timestamp, username varchar, deptname varchar, ispublished text, viewedcount integer, total_count bigint)
+    LANGUAGE sql STABLE AS $$
+    SELECT post_id, post_title, post_time, user_name, dept_name, CASE WHEN is_published = 1 THEN 'Y' ELSE 'N' END, view_count, count(*) OVER ()
+    FROM org_cms_post
+    WHERE post_type = 4 AND delete_flag = 0 AND post_title ILIKE '%' || COALESCE(jobtitle, '') || '%'
+      AND post_time >= COALESCE(starttime::timestamp, '-infinity') AND post_time <= COALESCE(endtime::timestamp, 'infinity')
+    ORDER BY post_time DESC, post_id DESC
+    LIMIT COALESCE(NULLIF(pagesize, '')::integer, 15) OFFSET COALESCE(NULLIF(pageindex, '')::integer, 0) * COALESCE(NULLIF(pagesize, '')::integer, 15)
+$$;
+-- One notice; compare_user 'Y' counts a view.
+CREATE FUNCTION sp_get_cms_posts(post_id text, a_u_id text, a_c_id text, a_d_id text, trantype text, compare_dept text, compare_user text, status text)
+    RETURNS TABLE (deptname varchar, username varchar, posttime timestamp, viewedcount integer, content text, filepath text, cloudfilepath text,
+                   cloudfiletitle text, cloudfilename text, title varchar, posttype integer, createruserid varchar, status integer, commentmode text,
+                   uniqueid text)
+    LANGUAGE sql AS $$
+    UPDATE org_cms_post p SET view_count = p.view_count + 1 WHERE p.post_id = $1::bigint AND $7 = 'Y';
+    SELECT p.dept_name, p.user_name, p.post_time, p.view_count, p.post_content,
+           (SELECT string_agg(a.name, ', ' ORDER BY a.id) FROM org_attachment a WHERE a.attach_type = 'cms' AND a.attachment_id = p.post_id::text),
+           p.home_picture::text, h.name::text, h.name::text, p.post_title, p.post_type, p.user_id, p.post_status,
+           CASE WHEN p.is_allow_comment = 1 THEN 'Y' ELSE 'N' END, p.post_id::text
+    FROM org_cms_post p LEFT JOIN org_attachment h ON h.attach_type = 'cms' AND h.file_guid = p.home_picture
+    WHERE p.post_id = $1::bigint AND p.delete_flag = 0
+$$;
+CREATE FUNCTION sp_get_cms_comments(post_id text, r_u_id text, r_c_id text, r_d_id text, is1st text, trantype text, compare_dept text,
+        compare_user text, status text)
+    RETURNS TABLE (id bigint, content text, create_time timestamp, user_id varchar, user_name varchar, dept_name varchar)
+    LANGUAGE sql STABLE AS $$
+    SELECT comment_id, comment_content, comment_time, user_id, user_name, dept_name FROM org_cms_comment
+    WHERE org_cms_comment.post_id = sp_get_cms_comments.post_id::bigint ORDER BY comment_time, comment_id
+$$;
+-- A comment is deleted by its author or a system administrator; -1 when neither.
+CREATE FUNCTION sp_delete_cmscommentreply(id text, intd_u_id text) RETURNS integer LANGUAGE plpgsql AS $$
+DECLARE deleted integer;
+BEGIN
+    DELETE FROM org_cms_comment c WHERE c.comment_id = sp_delete_cmscommentreply.id::bigint
+        AND (c.user_id = intd_u_id OR EXISTS (SELECT 1 FROM org_user u JOIN org_role r ON r.role_id = u.role_id WHERE u.id::text = intd_u_id AND r.no_delete));
+    GET DIAGNOSTICS deleted = ROW_COUNT;
+    RETURN CASE WHEN deleted = 0 THEN -1 ELSE deleted END;
+END $$;
+CREATE FUNCTION sp_insert_cms_comment_reply(post_id text, commentby text, commentcontent text, commentcontentrichtxt text, modifiedby text,
+        companyid text, departmentid text) RETURNS bigint LANGUAGE sql AS $$
+    UPDATE org_cms_post SET comment_count = comment_count + 1 WHERE org_cms_post.post_id = sp_insert_cms_comment_reply.post_id::bigint;
+    INSERT INTO org_cms_comment (post_id, comment_content, user_id) VALUES (post_id::bigint, COALESCE(NULLIF(commentcontentrichtxt, ''), commentcontent), commentby)
+    RETURNING comment_id
+$$;
+-- Learning posts for the administration list: the newest pagesize in the time range, with the total.
+CREATE FUNCTION sp_get_all_cms_post(starttime text, endtime text, companyid text, pagesize text)
+    RETURNS TABLE (id bigint, title varchar, posttime timestamp, username varchar, deptname varchar, ispublished text, viewedcount integer, total_count bigint)
+    LANGUAGE sql STABLE AS $$
+    SELECT post_id, post_title, post_time, user_name, dept_name, CASE WHEN is_published = 1 THEN 'Y' ELSE 'N' END, view_count, count(*) OVER ()
+    FROM org_cms_post
+    WHERE post_type = 0 AND delete_flag = 0 AND post_time >= COALESCE(starttime::timestamp, '-infinity') AND post_time <= COALESCE(endtime::timestamp, 'infinity')
+    ORDER BY post_time DESC, post_id DESC LIMIT COALESCE(NULLIF(pagesize, '')::integer, 15)
+$$;
+CREATE FUNCTION sp_get_cms_post_edit(id text, dept_id text, user_id text, comp_id text, comp_deptid text, departmentid text, userid text, companyid text)
+    RETURNS TABLE (cmsposttitle varchar, cmspostcontentrichtxt text, templateto text, templatetoname text, ispublishshow text, isallowcomment text,
+                   cloudfilepath bytea, cloudfilecategory varchar, cloudfiletitle varchar, cloudfilename varchar)
+    LANGUAGE sql STABLE AS $$
+    SELECT p.post_title, p.post_content, p.to_id, dbo.funhrdepartmentname(p.to_id), CASE WHEN p.is_published = 1 THEN 'Y' ELSE 'N' END,
+           CASE WHEN p.is_allow_comment = 1 THEN 'Y' ELSE 'N' END, NULL::bytea, h.content_type, h.name, h.name
+    FROM org_cms_post p LEFT JOIN org_attachment h ON h.attach_type = 'cms' AND h.file_guid = p.home_picture
+    WHERE p.post_id = sp_get_cms_post_edit.id::bigint AND p.delete_flag = 0
+$$;
+CREATE FUNCTION sp_update_cms_post(id text, templateto text, cmsposttitle text, cmspostcontent text, cmspostcontentrichtxt text, cmspoststate text,
+        commentmode text, modifiedby text, companyid text, departmentid text, supunitid text, supsubunitid text, username text, modifieddate text,
+        userid text, opr text, formid text, selectedstr text) RETURNS integer LANGUAGE sql AS $$
+    UPDATE org_cms_post SET to_id = COALESCE(templateto, ''), post_title = cmsposttitle,
+           post_content = COALESCE(NULLIF(cmspostcontentrichtxt, ''), cmspostcontent), is_published = CASE WHEN cmspoststate = 'Y' THEN 1 ELSE 0 END,
+           is_allow_comment = CASE WHEN commentmode = 'Y' THEN 1 ELSE 0 END, last_modify_user = modifiedby, last_modify_time = localtimestamp
+    WHERE post_id = sp_update_cms_post.id::bigint;
+    SELECT 1
+$$;
+-- The home picture: the file uniqueid of the post, or its first image.
+CREATE FUNCTION sp_set_cms_home_picture(post_id text, userid text, uniqueid text, is_home_picture text) RETURNS integer LANGUAGE sql AS $$
+    UPDATE org_cms_post p SET home_picture = (SELECT a.file_guid FROM org_attachment a WHERE a.attach_type = 'cms' AND a.attachment_id = p.post_id::text
+           AND (a.file_guid = uniqueid OR a.content_type LIKE 'image/%') ORDER BY a.file_guid = uniqueid DESC, a.id LIMIT 1)
+    WHERE p.post_id = sp_set_cms_home_picture.post_id::bigint AND is_home_picture = 'Y';
+    SELECT 1
+$$;
