@@ -751,7 +751,8 @@ CREATE TABLE org_cms_post (
 CREATE INDEX org_cms_post_type ON org_cms_post (type_id, post_time);
 
 -- Comments (Brasator.FlowCore.Office.CmsCommentData). comment_gid is the key the ZalvaDex pages write
--- (their cms_comment.id), gid their global id; reply_to is the comment a reply answers.
+-- (their cms_comment.id), gid their global id; reply_to is the comment a reply answers; is_reply and
+-- post_id_tree are what the events administration (OFFICE_CMS_COMMENT) writes with a reply.
 CREATE TABLE org_cms_comment (
     comment_id      bigserial PRIMARY KEY,
     comment_gid     varchar(36) NOT NULL UNIQUE DEFAULT gen_random_uuid()::text,
@@ -765,7 +766,9 @@ CREATE TABLE org_cms_comment (
     dept_name       varchar(200),
     user_ip         varchar(64),
     reply_to        bigint,
-    comment_status  integer NOT NULL DEFAULT 1
+    comment_status  integer NOT NULL DEFAULT 1,
+    is_reply        integer NOT NULL DEFAULT 0,
+    post_id_tree    text
 );
 CREATE INDEX org_cms_comment_post ON org_cms_comment (post_id);
 
@@ -820,7 +823,8 @@ CREATE VIEW office_cms_type AS
 -- Posts: cms_post carries the names of every dialect that folds to it: reader pages (post_id, post_title,
 -- post_content, create_time, attachment, allow_comment, ...), ZalvaDex (id, title, content, creator,
 -- read_count, published / is_published, ...), Cms_Post (f_cms_post_*; ids as text, like Sys_User's) and the
--- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...).
+-- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...). In readers
+-- ',1,' marks a post for everyone, so one for department 1 or user 1 ('#department#,1,') reads as public too.
 -- Cms_Post's type id is text, as the v3.0 pages compare it with text parameters.
 CREATE VIEW cms_post AS
     SELECT post_id, post_id AS id, gid, type_gid AS type_id, type_id AS category_id, post_type, post_title, post_title AS title,
@@ -833,10 +837,10 @@ CREATE VIEW cms_post AS
            post_content AS f_cms_post_content, post_ip AS f_cms_post_ip_address, post_browser AS f_cms_post_browser,
            user_id AS f_user_id, post_time AS f_cms_post_date, to_char(post_time, 'YYYY') AS f_cms_post_year,
            CASE WHEN post_type = 3 THEN 'XKJIGOUZWGK-GONGKAIZHINAN-ZHINANLANMU-GUIZHANGZHIDU' END AS channel_code,
-           CASE WHEN is_published = 1 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
+           CASE WHEN is_published = 1 AND delete_flag = 0 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
            CASE WHEN to_id = '' AND to_user = '' THEN ',1,' ELSE ',' || regexp_replace(to_id || ',', '([^,]+),', '#department#,\1,', 'g')
                || regexp_replace(to_user || ',', '([^,]+),', '#user#,\1,', 'g') END AS readers,
-           ',' || CASE WHEN to_user = '' THEN '0,' ELSE regexp_replace(to_user || ',', '([^,]+),', 'u\1,', 'g') END AS to_be_read_id,
+           ',' || CASE WHEN to_id = '' AND to_user = '' THEN '0,' ELSE regexp_replace(to_user || ',', '([^,]+),', 'u\1,', 'g') END AS to_be_read_id,
            ''::text AS is_read_id,
            post_time AS post_org_date
     FROM org_cms_post;
@@ -905,8 +909,8 @@ CREATE VIEW hrdepartment AS SELECT dept_id::text AS departmentid, dept_name AS n
 CREATE VIEW hremployee AS SELECT id::text AS guid, user_name AS name FROM org_user;
 CREATE VIEW cmsfiles AS
     SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS postid, name, file_guid,
-           CASE WHEN file_guid = (SELECT home_picture FROM org_cms_post WHERE post_id::text = attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
-    FROM org_attachment WHERE attach_type = 'cms';
+           CASE WHEN file_guid = (SELECT p.home_picture FROM org_cms_post p WHERE p.post_id::text = f.attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
+    FROM org_attachment f WHERE attach_type = 'cms';
 -- CmsLearning (learning administration's delete): the learning section's posts.
 CREATE VIEW cmslearning AS SELECT post_id AS postid, post_title AS title FROM org_cms_post WHERE post_type = 0;
 CREATE SCHEMA IF NOT EXISTS dbo;
@@ -1014,3 +1018,53 @@ CREATE FUNCTION sp_set_cms_home_picture(post_id text, userid text, uniqueid text
     WHERE p.post_id = sp_set_cms_home_picture.post_id::bigint AND is_home_picture = 'Y';
     SELECT 1
 $$;
+
+-- Regulation reader (cms/regulation index, query: cms_post above) and events administration
+-- (mgmt/cms/events query, read, upload_image): the OFFICE_CMS_* names of their Oracle SQL.
+-- Oracle functions that SQL calls (its bare sysdate is written sysdate() there).
+CREATE OR REPLACE FUNCTION sysdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT localtimestamp';
+CREATE OR REPLACE FUNCTION trunc(timestamp) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT date_trunc(''day'', $1)';
+
+-- Posts not deleted: list_id is the post id; user_id / post_user the author (org_user.id), first_time the
+-- posting time, last_time the last edit or reply; has_attachment 1 when the post has files.
+CREATE VIEW office_cms_post AS
+    SELECT post_id AS list_id, type_id, post_title, post_content, post_time, post_time AS first_time,
+           COALESCE(last_modify_time, post_time) AS last_time,
+           CASE WHEN EXISTS (SELECT 1 FROM org_attachment a WHERE a.attach_type = 'cms' AND a.attachment_id = post_id::text AND NOT a.delete_flag)
+                THEN 1 ELSE 0 END AS has_attachment,
+           is_allow_comment, CASE WHEN user_id ~ '^[0-9]+$' THEN user_id::bigint END AS user_id,
+           CASE WHEN user_id ~ '^[0-9]+$' THEN user_id::bigint END AS post_user, dept_id, view_count, is_published
+    FROM org_cms_post WHERE delete_flag = 0;
+
+-- Replies: comm_id (also list_id_reply) is the reply, list_id its post, post_user the author's name.
+CREATE VIEW office_cms_comment AS
+    SELECT comment_id AS comm_id, comment_id AS list_id_reply, reply_to AS comm_id_reply, post_id AS list_id,
+           comment_content AS comm_content, is_reply, comment_time AS post_time, dept_id, user_id, user_name AS post_user, user_ip, post_id_tree
+    FROM org_cms_comment;
+
+-- The events administration writes reply ids itself (the largest + 1): keep the id sequence past them.
+CREATE FUNCTION org_cms_comment_sequence() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.comment_id >= (SELECT last_value FROM org_cms_comment_comment_id_seq) THEN
+        PERFORM setval('org_cms_comment_comment_id_seq', NEW.comment_id);
+    END IF;
+    RETURN NULL;
+END $$;
+CREATE TRIGGER org_cms_comment_sequence AFTER INSERT ON org_cms_comment FOR EACH ROW EXECUTE FUNCTION org_cms_comment_sequence();
+
+-- CMS files: a post's own files (attach_type 'cms', upload_module 1) and the images the events editor
+-- uploads (attach_type 'office_cms', upload_module 0; list_id_new is their post, 0 before they have one).
+-- upload_sub_module is 'HOME_PIC' for a post's home picture.
+CREATE VIEW office_cms_attachment AS
+    SELECT id AS attach_id, file_guid, name AS file_name, file_path, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS list_id_new,
+           CASE WHEN attach_type = 'cms' THEN 1 ELSE 0 END AS upload_module,
+           CASE WHEN file_guid = (SELECT p.home_picture FROM org_cms_post p WHERE p.post_id::text = f.attachment_id) THEN 'HOME_PIC' ELSE '' END AS upload_sub_module,
+           add_time, user_id, user_name
+    FROM org_attachment f WHERE attach_type IN ('cms', 'office_cms');
+
+-- Reply settings of the CMS (scope 1): the system parameters CMS_ALLOW_REPLY and CMS_ALLOW_REPLY_DELETE
+-- ('1' = allowed); no row while neither is set.
+CREATE VIEW office_cms_config AS
+    SELECT 1 AS config_scope, max(para_value) FILTER (WHERE para_name = 'CMS_ALLOW_REPLY') AS allow_reply,
+           max(para_value) FILTER (WHERE para_name = 'CMS_ALLOW_REPLY_DELETE') AS allow_reply_delete
+    FROM org_sys_para WHERE para_name IN ('CMS_ALLOW_REPLY', 'CMS_ALLOW_REPLY_DELETE') HAVING count(*) > 0;

@@ -46,3 +46,5 @@ INSERT INTO org_sys_org (org_id, name) VALUES (1, 'ExpressOA');
 INSERT INTO org_cms_type (type_id, type_name, post_type, type_chief) VALUES
     (1, '文章', NULL, ''), (2, '三会一课', 5, '1'), (3, '规章制度', 3, ''), (4, '通知公告', 4, ''), (5, '画廊', 2, ''), (6, '学习天地', 0, '');
 SELECT setval('org_cms_type_type_id_seq', (SELECT max(type_id) FROM org_cms_type));
+-- Replies to CMS posts may be written and deleted (events administration).
+INSERT INTO org_sys_para (para_name, para_value) VALUES ('CMS_ALLOW_REPLY', '1'), ('CMS_ALLOW_REPLY_DELETE', '1') ON CONFLICT (para_name) DO NOTHING;

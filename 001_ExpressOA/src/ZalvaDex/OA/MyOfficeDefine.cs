@@ -17,5 +17,20 @@ namespace ZalvaDex.OA
         public const string PRIV_DELETE = "delete";
         public const string OFFICE_CMS = "office_cms";
         public const string PRIV_ADD = "add";
+        public const string PRIV_QUERY = "query";
+        public const string PRIV_REPLY_ADD = "reply_add";
+        public const string PRIV_REPLY_DELETE = "reply_delete";
+        /// <summary>
+        /// 文章类别名称，下标为类别编号（org_cms_type.type_id）
+        /// </summary>
+        public static readonly CmsTypeNames OFFICE_CMS_TYPE = new CmsTypeNames();
+
+        /// <summary>
+        /// 按类别编号取类别名称
+        /// </summary>
+        public class CmsTypeNames
+        {
+            public string this[int typeId] => ExpressOA.Models.CmsPosts.TypeName(typeId);
+        }
     }
 }
