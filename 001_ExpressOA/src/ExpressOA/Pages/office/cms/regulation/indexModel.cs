@@ -38,7 +38,7 @@ namespace ExpressOA.Pages.office.cms.regulation
             }
             string strSql = "select post_id,post_title,to_be_read_id,is_read_id from cms_post where channel_code like 'XKJIGOUZWGK-GONGKAIZHINAN-ZHINANLANMU-GUIZHANGZHIDU%' ";
             strSql = strSql + "and process_flag='end' and highlight like '%iscontent%' and (readers like '%,1,%' or readers like '%#department#," + SqlEscape(HttpContext.User.FindFirst("DeptCode")?.Value) + ",%' or readers like '%#department-level#," + SqlEscape(HttpContext.User.FindFirst("DeptLevelCode")?.Value) + "%' or readers like '%#job-level#," + SqlEscape(HttpContext.User.FindFirst("JobCode")?.Value) + "%' or readers like '%#membership-area#," + SqlEscape(HttpContext.User.FindFirst("MemberCode")?.Value) + "%' or readers like '%#public-area#," + SqlEscape(HttpContext.User.FindFirst("MemberArea")?.Value) + "%' or readers like '%#user#," + SqlEscape(HttpContext.User.FindFirst("UserID")?.Value) + ",%' or to_be_read_id like '%,0,%' or to_be_read_id like '%,u" + SqlEscape(HttpContext.User.FindFirst("UserID")?.Value) + ",%') ";
-            strSql = strSql + "order by post_org_date desc limit " + (CurrentPage - 1) * ycv + "," + ycv + "";
+            strSql = strSql + "order by post_org_date desc offset " + (CurrentPage - 1) * ycv + " limit " + ycv + "";
             PageSize = Convert.ToInt32(ViewData["PageSize"]);
             doCmsPost _doCmsPost = new doCmsPost();
             dtbCmsPost = _doCmsPost.getDataTable(strSql);

@@ -76,7 +76,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
             }
 
             object[] pars = new object[] { "HOME_PIC" };
-            dbContext.Database.ExecuteSqlRaw("DELETE OFFICE_CMS_ATTACHMENT WHERE UPLOAD_MODULE = 0 AND ADD_TIME < trunc(sysdate) AND LIST_ID_NEW not in (SELECT LIST_ID FROM OFFICE_CMS_POST WHERE TYPE_ID = 2) AND UPLOAD_SUB_MODULE <> {0} ", pars);
+            dbContext.Database.ExecuteSqlRaw("DELETE FROM OFFICE_CMS_ATTACHMENT WHERE UPLOAD_MODULE = 0 AND ADD_TIME < trunc(sysdate()) AND LIST_ID_NEW not in (SELECT LIST_ID FROM OFFICE_CMS_POST WHERE TYPE_ID = 2) AND UPLOAD_SUB_MODULE <> {0} ", pars);
             int intLimit = (pathLocale == "zh-cn") ? 30 : 60;
             if ((OA.Skin1.MySkin.SystemPriv != "00000000") & (arrPostTitle.Length > intLimit))
             {
@@ -89,7 +89,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
             sb.SelectList = @"B.TYPE_ID, B.LIST_ID, B.POST_TITLE, B.POST_TIME, B.HAS_ATTACHMENT, A.NEW_FILENAME, B.IS_ALLOW_COMMENT, B.POST_USER, B.USER_ID, C.DEPT_ID, C.DEPT_NAME, D.USER_NAME, E.USER_NAME POST_USER_NAME";
             sb.FromList = @"OFFICE_CMS_TYPE A, OFFICE_CMS_POST B, DEPARTMENT C, USER_INFO D, USER_INFO E";
 
-            sb.WhereClause = @"A.TYPE_ID=2 AND A.TYPE_ID=B.TYPE_ID AND B.DEPT_ID=C.DEPT_ID AND B.USER_ID=D.USER_ID(+) AND B.POST_USER=E.USER_ID(+)";
+            sb.WhereClause = @"A.TYPE_ID=2 AND A.TYPE_ID=B.TYPE_ID AND B.DEPT_ID=C.DEPT_ID AND B.USER_ID=D.USER_ID AND B.POST_USER=E.USER_ID ";
 
             sb.WhereClause = sb.WhereClause + "AND B.POST_TITLE LIKE :POST_TITLE ";
 
@@ -102,7 +102,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
             DataParameter DataParameter1;
             if (Tools.isStrChrSet(strBeginTime, OA.Skin1.DateChrSet))
             {
-                sb.WhereClause += "AND TO_CHAR(FIRST_TIME,'yyyy-m-d') >= :STATSDATE1 ";
+                sb.WhereClause += "AND TO_CHAR(FIRST_TIME,'yyyy-mm-dd') >= :STATSDATE1 ";
 
                 DataParameter1 = new DataParameter();
                 DataParameter1.ParameterName = "STATSDATE1";
@@ -113,7 +113,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
 
             if (Tools.isStrChrSet(strEndTime, OA.Skin1.DateChrSet))
             {
-                sb.WhereClause += "AND TO_CHAR(LAST_TIME,'yyyy-m-d') <= :STATSDATE2 ";
+                sb.WhereClause += "AND TO_CHAR(LAST_TIME,'yyyy-mm-dd') <= :STATSDATE2 ";
                 DataParameter1 = new DataParameter();
                 DataParameter1.ParameterName = "STATSDATE2";
                 DataParameter1.DbType = DbType.String;

@@ -43,7 +43,27 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
 
         public void OnGet()
         {
+            if (!ZalvaDex.OA.Fun.isUserPrivMgmt(OA.MyOfficeDefine.OFFICE_CMS, OA.MyOfficeDefine.PRIV_QUERY))
+            {
+                strMessage = OA.HtmlTools.Message(_stringLocalizer, _stringLocalizer["MSG_QUERY_PERMISSION"], "", true);
+                return;
+            }
 
+            DataRow drCmsPost = ExpressOA.Models.CmsPosts.Read(intPostId, ExpressOA.Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Events), false);
+            if (drCmsPost == null)
+            {
+                strMessage = OA.HtmlTools.Message(_stringLocalizer, _stringLocalizer["MSG_NO_DATA"], "", true);
+                return;
+            }
+
+            strPostTitle = Tools.Nvl(drCmsPost["post_title"]);
+            strDeptName = Tools.Nvl(drCmsPost["dept_name"]);
+            strUserName = Tools.Nvl(drCmsPost["user_name"]);
+            strPostTime = Convert.ToDateTime(drCmsPost["post_time"]).ToString("yyyy-MM-dd HH:mm");
+            strViewCount = Tools.Nvl(drCmsPost["view_count"]);
+            strPostContent = Tools.Nvl(drCmsPost["post_content"]);
+            strAttachment = ExpressOA.Models.CmsPosts.FileListHtml(intPostId);
+            dtbCmsComment = ExpressOA.Models.CmsPosts.Comments(intPostId);
         }
 
         public void OnGetDeleteReply()
@@ -79,7 +99,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
                 return;
             }
 
-            dbContext.Database.ExecuteSqlRaw("DELETE OFFICE_CMS_COMMENT WHERE LIST_ID_REPLY = {0}", lngReplyId);
+            dbContext.Database.ExecuteSqlRaw("DELETE FROM OFFICE_CMS_COMMENT WHERE LIST_ID_REPLY = {0}", lngReplyId);
 
             strText = _stringLocalizer["MSG_DEL_NOTES_SUCCESS"];
 
@@ -123,7 +143,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
                 (dtbCmsComment.Rows.Count == 0) ? intPostId + "," + OA.Skin1.MySkin.PostUserId + ","
                                                 : intPostId + "," + OA.Skin1.MySkin.PostUserId + "," + Tools.Nvl(dtbCmsComment.Rows[0]["POST_ID_TREE"]);
 
-            long maxId = dbContext.CmsComment.Max(c => c.CommId);
+            long maxId = dbContext.CmsComment.Max(c => (long?)c.CommId) ?? 0;
 
             CmsComment cms_comment = new()
             {
@@ -145,7 +165,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
             dbContext.CmsComment.Add(cms_comment);
             dbContext.SaveChanges();
 
-            HttpContext.Response.Redirect("read.cshtml?id=" + intPostId);
+            HttpContext.Response.Redirect("read?id=" + intPostId);
         }
     }
 }
