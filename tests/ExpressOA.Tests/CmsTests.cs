@@ -429,4 +429,193 @@ public class CmsTests
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_cms_type WHERE type_id = {typeId}"));
         Assert.Equal("0*|*|*", await Get(admin, $"/office/mgmt/cms/config/index?handler=Select&intTypeId={typeId}"));
     }
+
+    private string OtherDept() => Convert.ToString(Scalar("INSERT INTO org_department (dept_no, parent_dept, dept_name) VALUES ('C', 1, 'Other') RETURNING dept_id"));
+
+    private long Regulation(string title, string toId = "", string toUser = "", int published = 1, int deleted = 0, string postTime = "localtimestamp") =>
+        Convert.ToInt64(Scalar("INSERT INTO org_cms_post (type_id, post_title, post_content, user_id, to_id, to_user, is_published, delete_flag, post_time) " +
+            $"VALUES (3, '{title}', 'Rule', '1', '{toId}', '{toUser}', {published}, {deleted}, {postTime}) RETURNING post_id"));
+
+    [Fact]
+    public async Task Regulation_reader_list_shows_the_rules_a_reader_may_see_ten_to_a_page()
+    {
+        (HttpClient reader, long readerId, int deptId) = await Reader("10.52.1.1");
+        string title = NewTitle();
+        Regulation(title + "public");
+        Regulation(title + "dept", toId: deptId.ToString());
+        Regulation(title + "user", toUser: readerId.ToString());
+        Regulation(title + "other", toId: OtherDept());
+        Regulation(title + "draft", published: 0);
+        Regulation(title + "deleted", deleted: 1);
+        string list = await Get(reader, "/office/cms/regulation/index");
+        Assert.Matches(title + "public</a><img src=\"/images/icons_new.png\"", list);
+        Assert.Contains(title + "dept", list);
+        Assert.Matches(title + "user</a></td>", list);
+        foreach (string hidden in new[] { "other", "draft", "deleted" })
+            Assert.DoesNotContain(title + hidden, list);
+
+        long[] paged = Enumerable.Range(1, 11).Select(i => Regulation(title + "p" + i.ToString("00"), postTime: $"'2999-01-{i:00}'")).ToArray();
+        try
+        {
+            string first = await Get(reader, "/office/cms/regulation/index");
+            Assert.Contains(title + "p11", first);
+            Assert.Contains(title + "p02", first);
+            Assert.DoesNotContain(title + "p01", first);
+            long total = long.Parse(Regex.Match(first, "<p id=\"TotalItems\">(\\d+)</p>").Groups[1].Value);
+            Assert.Contains($"<p id=\"TotalPages\">{(total + 9) / 10}</p>", first);
+            Assert.Contains("pager=2", first);
+            string second = await Get(reader, "/office/cms/regulation/index?pager=2");
+            Assert.Contains(title + "p01", second);
+            Assert.DoesNotContain(title + "p02", second);
+        }
+        finally
+        {
+            app.Sql($"DELETE FROM org_cms_post WHERE post_id IN ({string.Join(",", paged)})");
+        }
+    }
+
+    [Fact]
+    public async Task Regulation_reader_search_finds_visible_rules_by_title_and_date()
+    {
+        (HttpClient reader, _, int deptId) = await Reader("10.52.2.1");
+        string title = NewTitle();
+        Regulation(title + "public");
+        Regulation(title + "dept", toId: deptId.ToString());
+        Regulation(title + "other", toId: OtherDept());
+        string today = DateTime.Today.ToString("yyyy-MM-dd"), tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+
+        string found = await Post(reader, "/office/cms/regulation/query", new() { ["strPostTitle"] = title, ["strBeginTime"] = today, ["strEndTime"] = tomorrow });
+        Assert.Contains(title + "public", found);
+        Assert.Contains(title + "dept", found);
+        Assert.DoesNotContain(title + "other", found);
+        Assert.Contains("<p id=\"TotalItems\">2</p>", found);
+
+        string none = await Post(reader, "/office/cms/regulation/query", new() { ["strPostTitle"] = title, ["strBeginTime"] = tomorrow, ["strEndTime"] = "" });
+        Assert.Contains("<p id=\"TotalItems\">0</p>", none);
+        Assert.Contains("对不起，你没有浏览权限。", none);
+    }
+
+    private long Event(string title) =>
+        Convert.ToInt64(Scalar($"INSERT INTO org_cms_post (type_id, post_title, post_content, user_id) VALUES (2, '{title}', '<p>Plan of {title}</p>', '1') RETURNING post_id"));
+
+    [Fact]
+    public async Task Event_administration_search_sorts_filters_by_date_and_clears_stale_editor_images()
+    {
+        HttpClient admin = await Admin("10.52.3.1");
+        string title = NewTitle();
+        long a = Event(title + "a"), b = Event(title + "b");
+        app.Sql($"INSERT INTO org_attachment (attachment_id, file_guid, attach_type, name) VALUES ('{a}', '{Guid.NewGuid()}', 'cms', 'plan.pdf')");
+        string stale = Guid.NewGuid().ToString(), fresh = Guid.NewGuid().ToString();
+        app.Sql($"INSERT INTO org_attachment (attachment_id, file_guid, attach_type, name, add_time) VALUES ('0', '{stale}', 'office_cms', 'old.png', localtimestamp - interval '2 days'), " +
+            $"('0', '{fresh}', 'office_cms', 'new.png', localtimestamp)");
+        string today = DateTime.Today.ToString("yyyy-MM-dd");
+        Dictionary<string, string> form = new() { ["strPostTitle"] = title, ["strBeginTime"] = today, ["strEndTime"] = today };
+
+        string found = await Post(admin, "/office/mgmt/cms/events/query", form);
+        Assert.Contains("<p id=\"TotalItems\">2</p>", found);
+        Assert.Contains($"<a href=\"read?id={a}\">{title}a</a></td><td>", found);
+        Assert.Matches($"{title}a</a></td><td>[^<]+</td><td>ExpressOA</td><td>Administrator</td><td>1</td>", found);
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_attachment WHERE file_guid = '{stale}'"));
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_attachment WHERE file_guid = '{fresh}'"));
+
+        string ascending = await Post(admin, "/office/mgmt/cms/events/query?pager.sortBy=POST_TITLE&pager.sort=Asc", form);
+        Assert.True(ascending.IndexOf(title + "a<") < ascending.IndexOf(title + "b<"));
+        string descending = await Post(admin, "/office/mgmt/cms/events/query?pager.sortBy=POST_TITLE&pager.sort=Desc", form);
+        Assert.True(descending.IndexOf(title + "a<") > descending.IndexOf(title + "b<"));
+
+        form["strEndTime"] = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+        string none = await Post(admin, "/office/mgmt/cms/events/query", form);
+        Assert.Contains("MSG_NO_DATA", none);
+        Assert.DoesNotContain($"read?id={a}", none);
+
+        (HttpClient reader, _, _) = await Reader("10.52.3.2");
+        string refused = await Post(reader, "/office/mgmt/cms/events/query", new() { ["strPostTitle"] = title, ["strBeginTime"] = "", ["strEndTime"] = "" });
+        Assert.Contains("MSG_QUERY_PERMISSION", refused);
+        Assert.DoesNotContain($"read?id={a}", refused);
+    }
+
+    [Fact]
+    public async Task Event_administration_read_shows_the_event_adds_chained_replies_and_deletes_one()
+    {
+        HttpClient admin = await Admin("10.52.4.1");
+        string title = NewTitle();
+        long id = Event(title);
+        app.Sql($"INSERT INTO org_attachment (attachment_id, file_guid, attach_type, name) VALUES ('{id}', '{Guid.NewGuid()}', 'cms', 'agenda.pdf')");
+
+        string read = await Get(admin, $"/office/mgmt/cms/events/read?id={id}");
+        Assert.Contains($"<p id=\"strPostTitle\">{title}</p>", read);
+        Assert.Contains("<p id=\"strUserName\">Administrator</p>", read);
+        Assert.Contains($"<p>Plan of {title}</p>", read);
+        Assert.Contains("agenda.pdf", read);
+
+        HttpResponseMessage replied = await Send(admin, $"/office/mgmt/cms/events/read?id={id}", new() { ["strContent"] = "<b>First</b> reply" });
+        Assert.Equal(HttpStatusCode.Redirect, replied.StatusCode);
+        Assert.Equal($"read?id={id}", replied.Headers.Location.OriginalString);
+        await Send(admin, $"/office/mgmt/cms/events/read?id={id}", new() { ["strContent"] = "Second reply" });
+        long first = (long)Scalar($"SELECT comment_id FROM org_cms_comment WHERE post_id = {id} AND comment_content = 'First reply' AND is_reply = 1" +
+            $" AND post_id_tree = '{id},1,' AND user_name = 'Administrator' AND dept_id = 1 AND user_ip = '10.52.4.1' AND reply_to = comment_id");
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_cms_comment WHERE post_id = {id} AND comment_id = {first + 1} AND post_id_tree = '{id},1,{id},1,'"));
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_cms_post WHERE post_id = {id} AND last_modify_time IS NOT NULL"));
+
+        (HttpClient reader, _, _) = await Reader("10.52.4.2");
+        Assert.Contains("okClear", await Post(reader, $"/office/cms/events/read?id={id}", new() { ["strContent"] = "Reader's note" }));
+        Assert.Equal(3L, Comments(id));
+        read = await Get(admin, $"/office/mgmt/cms/events/read?id={id}");
+        Assert.Contains("First reply", read);
+        Assert.Contains("Reader's note", read);
+
+        Assert.Contains("MSG_DEL_NOTES_SUCCESS", await Get(admin, $"/office/mgmt/cms/events/read?handler=DeleteReply&id={id}&strReply={first}"));
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_cms_comment WHERE comment_id = {first}"));
+        Assert.Equal(2L, Comments(id));
+    }
+
+    [Fact]
+    public async Task Event_replies_are_refused_when_blank_missing_not_allowed_or_not_permitted()
+    {
+        HttpClient admin = await Admin("10.52.5.1");
+        long id = Event(NewTitle());
+        await Send(admin, $"/office/mgmt/cms/events/read?id={id}", new() { ["strContent"] = "Kept" });
+        long kept = (long)Scalar($"SELECT comment_id FROM org_cms_comment WHERE post_id = {id}");
+
+        Assert.Contains("MSG_BLANK_REPLY", await Post(admin, $"/office/mgmt/cms/events/read?id={id}", new() { ["strContent"] = " " }));
+        Assert.Contains("MSG_NO_DATA", await Get(admin, $"/office/mgmt/cms/events/read?handler=DeleteReply&id={id}&strReply=0"));
+        Assert.Contains("MSG_NO_DATA", await Get(admin, "/office/mgmt/cms/events/read?id=0"));
+
+        (HttpClient reader, _, _) = await Reader("10.52.5.2");
+        Assert.Contains("MSG_QUERY_PERMISSION", await Get(reader, $"/office/mgmt/cms/events/read?id={id}"));
+        Assert.Contains("MSG_NO_PERMISSION", await Post(reader, $"/office/mgmt/cms/events/read?id={id}", new() { ["strContent"] = "Mine" }));
+        Assert.Contains("MSG_DEL_NOTES_PERMISSION", await Get(reader, $"/office/mgmt/cms/events/read?handler=DeleteReply&id={id}&strReply={kept}"));
+
+        app.Sql("UPDATE org_sys_para SET para_value = '0' WHERE para_name = 'CMS_ALLOW_REPLY_DELETE'");
+        try
+        {
+            Assert.Contains("MSG_DEL_NOTES_BLOCKED", await Get(admin, $"/office/mgmt/cms/events/read?handler=DeleteReply&id={id}&strReply={kept}"));
+        }
+        finally
+        {
+            app.Sql("UPDATE org_sys_para SET para_value = '1' WHERE para_name = 'CMS_ALLOW_REPLY_DELETE'");
+        }
+        Assert.Equal(1L, Comments(id));
+    }
+
+    [Fact]
+    public async Task Event_editor_image_is_saved_under_the_upload_folder_and_served()
+    {
+        HttpClient admin = await Admin("10.52.6.1");
+        MultipartFormDataContent content = new MultipartFormDataContent();
+        content.Add(new ByteArrayContent(Convert.FromBase64String(Png)), "upload", "editor.PNG");
+        string json = await AppFixture.Text(await admin.PostAsync("/office/mgmt/cms/events/upload_image", content));
+        Match url = Regex.Match(json, "\"url\":\"http://localhost(/upload/news/1/([0-9]+\\.png))\"");
+        Assert.True(url.Success, json);
+        Assert.Contains("\"uploaded\":1", json);
+        Assert.Equal(Convert.FromBase64String(Png), await admin.GetByteArrayAsync(url.Groups[1].Value));
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_attachment WHERE attach_type = 'office_cms' AND attachment_id = '0' AND name = '{url.Groups[2].Value}'" +
+            $" AND file_path = 'upload/news/1/{url.Groups[2].Value}' AND user_id = '1' AND user_name = 'Administrator' AND content_type = 'image/png'"));
+
+        content = new MultipartFormDataContent();
+        content.Add(new ByteArrayContent(Convert.FromBase64String(Png)), "upload", "notes.txt");
+        string refused = await AppFixture.Text(await admin.PostAsync("/office/mgmt/cms/events/upload_image", content));
+        Assert.Contains("\"success\":false", refused);
+        Assert.Contains("MSG_UPLOAD_INVALID", refused);
+    }
 }
