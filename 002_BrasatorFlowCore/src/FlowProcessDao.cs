@@ -1,5 +1,9 @@
+using System;
 using System.Data;
 using System.Runtime.CompilerServices;
+using Microsoft.Data.SqlClient;
+using Brasator.FlowCore.Data;
+using FlowCore;
 
 namespace Brasator.FlowCore
 {
@@ -8,6 +12,66 @@ namespace Brasator.FlowCore
     /// </summary>
 	public class FlowProcessDao
 	{
+        private static DataTable Query(string sql, params SqlParameter[] parameters)
+        {
+            return SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text, sql, parameters).Tables[0];
+        }
+
+        private static void Execute(string sql, params SqlParameter[] parameters)
+        {
+            SqlHelper.ExecuteNonQuery(DbConfig.ConnectionString, CommandType.Text, sql, parameters);
+        }
+
+        private static SqlParameter Param(string name, object value)
+        {
+            return new SqlParameter(name, value ?? DBNull.Value);
+        }
+
+        /// <summary>
+        /// 可为空的整数（为空时仍按整数传递）
+        /// </summary>
+        private static SqlParameter Param(string name, int? value)
+        {
+            return new SqlParameter(name, SqlDbType.Int) { Value = value.HasValue ? value.Value : DBNull.Value };
+        }
+
+        private static SqlParameter[] Params(FlowProcessData data)
+        {
+            return new[]
+            {
+                Param("@process_id", data.ProcessId), Param("@flow_id", data.FlowId), Param("@prcs_id", data.PrcsId), Param("@prcs_name", data.PrcsName),
+                Param("@prcs_guid", data.PrcsGuid ?? Guid.NewGuid().ToString()), Param("@forms_title", data.FormsTitle), Param("@forms_id", data.FormsId),
+                Param("@forms_verify_type", data.FormsVerifyType), Param("@forms_begin_user", data.FormsBeginUser), Param("@forms_random", data.FormsRandom),
+                Param("@forms_attach", data.FormsAttach), Param("@approval_field", data.ApprovalField), Param("@prcs_item", data.PrcsItem),
+                Param("@auto_item", data.AutoItem), Param("@hidden_item", data.HiddenItem), Param("@prcs_user", data.PrcsUser), Param("@prcs_dept", data.PrcsDept),
+                Param("@prcs_to", data.PrcsTo), Param("@set_left", data.SetLeft), Param("@set_top", data.SetTop), Param("@condition_in", data.ConditionIn),
+                Param("@condition_in_formula", data.ConditionInFormula), Param("@condition_out", data.ConditionOut),
+                Param("@condition_out_formula", data.ConditionOutFormula), Param("@condition_desc", data.ConditionDesc), Param("@comment", data.Comment),
+                Param("@turn_priv", data.TurnPriv), Param("@user_filter", data.UserFilter), Param("@auto_type", data.AutoType), Param("@user_lock", data.UserLock),
+                Param("@top_default", data.TopDefault), Param("@auto_user_op", data.AutoUserOp), Param("@auto_user", data.AutoUser), Param("@time_out", data.TimeOut),
+                Param("@allow_back", data.AllowBack), Param("@attach_priv", data.AttachPriv)
+            };
+        }
+
+        private const string InsertColumns = "flow_id, prcs_id, prcs_name, prcs_guid, approval_field, prcs_item, auto_item, hidden_item, prcs_user, prcs_dept, prcs_to, "
+            + "set_left, set_top, condition_in, condition_in_formula, condition_out, condition_out_formula, condition_desc, comment, turn_priv, user_filter, auto_type, "
+            + "user_lock, top_default, auto_user_op, auto_user, time_out, allow_back, attach_priv";
+
+        private const string InsertValues = "@flow_id, @prcs_id, @prcs_name, @prcs_guid, @approval_field, @prcs_item, @auto_item, @hidden_item, @prcs_user, @prcs_dept, "
+            + "@prcs_to, @set_left, @set_top, @condition_in, @condition_in_formula, @condition_out, @condition_out_formula, @condition_desc, @comment, @turn_priv, "
+            + "@user_filter, @auto_type, @user_lock, @top_default, @auto_user_op, @auto_user, @time_out, @allow_back, @attach_priv";
+
+        private const string BaseColumns = "prcs_id = @prcs_id, prcs_name = @prcs_name, approval_field = @approval_field, prcs_to = @prcs_to, comment = @comment, "
+            + "turn_priv = @turn_priv, user_filter = @user_filter, auto_type = @auto_type, user_lock = @user_lock, top_default = @top_default, "
+            + "auto_user_op = @auto_user_op, auto_user = @auto_user, time_out = @time_out, allow_back = @allow_back";
+
+        private const string OpenFormsColumns = "forms_title = @forms_title, forms_id = @forms_id, forms_verify_type = @forms_verify_type, "
+            + "forms_begin_user = @forms_begin_user, forms_random = @forms_random, forms_attach = @forms_attach";
+
+        /// <summary>
+        /// 工作的流程中某一设计步骤，连同工作编号、名称
+        /// </summary>
+        private const string RunDesign = "SELECT r.run_id, r.run_name, p.* FROM org_flow_run r JOIN org_flow_process p ON p.flow_id = r.flow_id WHERE r.run_id = @run_id";
         /// <summary>
         /// 获取流程实例的信息
         /// </summary>
@@ -17,9 +81,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectRunInfo(long runId, int prcsId)
         {
-            // Each call returns a new, empty DataTable with no columns, so callers must check
-            // Rows.Count before reading any row.
-            return new DataTable();
+            return Query(RunDesign + " AND p.prcs_id = @prcs_id", Param("@run_id", runId), Param("@prcs_id", prcsId));
         }
 
         /// <summary>
@@ -31,9 +93,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectDesignInfo(long runId, int flowPrcs)
         {
-            // Same empty-table result as SelectRunInfo. Reading Rows[0] without a count check
-            // throws.
-            return new DataTable();
+            return Query(RunDesign + " AND p.process_id = @process_id", Param("@run_id", runId), Param("@process_id", flowPrcs));
         }
 
         /// <summary>
@@ -44,8 +104,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectById(int processId)
         {
-            // Any processId, including zero or negative, yields an empty table.
-            return new DataTable();
+            return Query("SELECT * FROM org_flow_process WHERE process_id = @process_id", Param("@process_id", processId));
         }
 
         /// <summary>
@@ -56,9 +115,8 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectByFlowId(int flowId)
         {
-            // An empty table means no start step was found for this flowId, so callers need a
-            // fallback.
-            return new DataTable();
+            // 流程的全部步骤，按步骤编号排列（第一行为起始步骤）
+            return Query("SELECT * FROM org_flow_process WHERE flow_id = @flow_id ORDER BY prcs_id", Param("@flow_id", flowId));
         }
 
         /// <summary>
@@ -69,8 +127,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectFirstByFlowId(int flowId)
         {
-            // No row comes back here, so there is no smallest step number to read.
-            return new DataTable();
+            return Query("SELECT * FROM org_flow_process WHERE flow_id = @flow_id ORDER BY prcs_id LIMIT 1", Param("@flow_id", flowId));
         }
 
         /// <summary>
@@ -81,9 +138,8 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectByRunId(long runId)
         {
-            // The table is new on every call, so callers may add columns or rows without affecting
-            // other callers.
-            return new DataTable();
+            return Query("SELECT p.* FROM org_flow_process p JOIN org_flow_run r ON r.flow_id = p.flow_id WHERE r.run_id = @run_id ORDER BY p.prcs_id",
+                Param("@run_id", runId));
         }
 
         /// <summary>
@@ -93,6 +149,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Insert(FlowProcessData data)
         {
+            Execute("INSERT INTO org_flow_process (" + InsertColumns + ") VALUES (" + InsertValues + ")", Params(data));
         }
 
         /// <summary>
@@ -102,6 +159,8 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void InsertWithOpenForms(FlowProcessData data)
         {
+            Execute("INSERT INTO org_flow_process (" + InsertColumns + ", forms_title, forms_id, forms_verify_type, forms_begin_user, forms_random, forms_attach) VALUES ("
+                + InsertValues + ", @forms_title, @forms_id, @forms_verify_type, @forms_begin_user, @forms_random, @forms_attach)", Params(data));
         }
 
         /// <summary>
@@ -111,6 +170,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Delete(int processId)
         {
+            Execute("DELETE FROM org_flow_process WHERE process_id = @process_id", Param("@process_id", processId));
         }
 
         /// <summary>
@@ -120,6 +180,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetBase(FlowProcessData data)
         {
+            Execute("UPDATE org_flow_process SET " + BaseColumns + " WHERE process_id = @process_id", Params(data));
         }
 
         /// <summary>
@@ -129,6 +190,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetBaseWithOpenForms(FlowProcessData data)
         {
+            Execute("UPDATE org_flow_process SET " + BaseColumns + ", " + OpenFormsColumns + " WHERE process_id = @process_id", Params(data));
         }
 
 
@@ -139,6 +201,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetPrcsItemPriv(FlowProcessData data)
         {
+            Execute("UPDATE org_flow_process SET prcs_item = @prcs_item, attach_priv = @attach_priv, comment = @comment WHERE process_id = @process_id", Params(data));
         }
 
         /// <summary>
@@ -148,6 +211,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetAutoItem(FlowProcessData data)
         {
+            Execute("UPDATE org_flow_process SET auto_item = @auto_item WHERE process_id = @process_id", Params(data));
         }
 
         /// <summary>
@@ -157,6 +221,8 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetPrcsUser(FlowProcessData data)
         {
+            // 经办人 prcs_user、经办部门 prcs_dept、主办人 auto_user_op
+            Execute("UPDATE org_flow_process SET prcs_user = @prcs_user, prcs_dept = @prcs_dept, auto_user_op = @auto_user_op WHERE process_id = @process_id", Params(data));
         }
 
         /// <summary>
@@ -166,6 +232,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetHiddenItem(FlowProcessData data)
         {
+            Execute("UPDATE org_flow_process SET hidden_item = @hidden_item WHERE process_id = @process_id", Params(data));
         }
 
         /// <summary>
@@ -175,23 +242,26 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SetCondition(FlowProcessData data)
         {
+            Execute("UPDATE org_flow_process SET condition_in = @condition_in, condition_in_formula = @condition_in_formula, condition_out = @condition_out, "
+                + "condition_out_formula = @condition_out_formula, condition_desc = @condition_desc WHERE process_id = @process_id", Params(data));
         }
 
         /// <param name="processId"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable ByUser(int processId)
         {
-            // The attribute stops the JIT from inlining this method. The result is an empty table,
-            // so it lists no users.
-            return new DataTable();
+            // 步骤的经办人
+            return Query("SELECT u.id, u.user_id, u.user_name, u.dept_id FROM org_user u JOIN org_flow_process p ON instr(COALESCE(p.prcs_user, ''), ',' || u.id || ',') > 0"
+                + " WHERE p.process_id = @process_id ORDER BY u.id", Param("@process_id", processId));
         }
 
         /// <param name="processId"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable ByDept(int processId)
         {
-            // No department rows come back for any processId.
-            return new DataTable();
+            // 步骤的经办部门
+            return Query("SELECT d.dept_id, d.dept_name, d.parent_dept FROM org_department d JOIN org_flow_process p ON instr(COALESCE(p.prcs_dept, ''), ',' || d.dept_id || ',') > 0"
+                + " WHERE p.process_id = @process_id ORDER BY d.dept_id", Param("@process_id", processId));
         }
         /// <summary>
         /// 获取流程实例中，必经步骤的人员信息
@@ -202,8 +272,11 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataSet AutoUser(long runId, int prcsId)
         {
-            // The DataSet holds no tables, so Tables[0] throws. Check Tables.Count first.
-            return new DataSet();
+            // 工作所属流程中该步骤的经办人
+            return SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text,
+                "SELECT u.id, u.user_id, u.user_name, u.dept_id FROM org_flow_run r JOIN org_flow_process p ON p.flow_id = r.flow_id AND p.prcs_id = @prcs_id"
+                + " JOIN org_user u ON instr(COALESCE(p.prcs_user, ''), ',' || u.id || ',') > 0 WHERE r.run_id = @run_id ORDER BY u.id",
+                Param("@run_id", runId), Param("@prcs_id", prcsId));
         }
 
         /// <summary>
@@ -214,9 +287,9 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetPrcsNameByRunPrcsId(long runPrcsId)
         {
-            // Every runPrcsId gives an empty string, never null, so string operations on the
-            // result need no null guard.
-            return "";
+            return Convert.ToString(SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text,
+                "SELECT p.prcs_name FROM org_flow_run_prcs rp JOIN org_flow_run r ON r.run_id = rp.run_id JOIN org_flow_process p ON p.flow_id = r.flow_id AND p.prcs_id = rp.prcs_id"
+                + " WHERE rp.id = @id", Param("@id", runPrcsId))) ?? "";
         }
 
         /// <summary>
@@ -228,6 +301,8 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SavePosition(int processId, int setLeft, int setTop)
         {
+            Execute("UPDATE org_flow_process SET set_left = @set_left, set_top = @set_top WHERE process_id = @process_id",
+                Param("@set_left", setLeft), Param("@set_top", setTop), Param("@process_id", processId));
         }
     }
 }

@@ -1,5 +1,9 @@
+using System;
 using System.Data;
 using System.Runtime.CompilerServices;
+using Microsoft.Data.SqlClient;
+using Brasator.FlowCore.Data;
+using FlowCore;
 
 namespace Brasator.FlowCore
 {
@@ -8,6 +12,53 @@ namespace Brasator.FlowCore
     /// </summary>
 	public class FlowRuleDao
 	{
+        private const string Names = "SELECT r.*, u.user_name, p.user_name AS to_name, t.flow_name FROM org_flow_rule r LEFT JOIN org_user u ON u.id::text = r.user_id"
+            + " LEFT JOIN org_user p ON p.id::text = r.to_id LEFT JOIN org_flow_type t ON t.flow_id = r.flow_id";
+
+        private static DataTable Query(string sql, params SqlParameter[] parameters)
+        {
+            return SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text, sql, parameters).Tables[0];
+        }
+
+        private static void Execute(string sql, params SqlParameter[] parameters)
+        {
+            SqlHelper.ExecuteNonQuery(DbConfig.ConnectionString, CommandType.Text, sql, parameters);
+        }
+
+        private static SqlParameter Param(string name, object value)
+        {
+            return new SqlParameter(name, value ?? DBNull.Value);
+        }
+
+        private static SqlParameter[] Params(FlowRuleData data)
+        {
+            return new[]
+            {
+                Param("@rule_id", data.RuleId), new SqlParameter("@flow_id", SqlDbType.Int) { Value = (object)data.FlowId ?? DBNull.Value }, Param("@user_id", data.UserId), Param("@to_id", data.ToId),
+                new SqlParameter("@begin_date", SqlDbType.DateTime) { Value = (object)data.BeginDate ?? DBNull.Value },
+                new SqlParameter("@end_date", SqlDbType.DateTime) { Value = (object)data.EndDate ?? DBNull.Value }
+            };
+        }
+
+        /// <summary>
+        /// 分页查询规则：column 为 user_id（转出）或 to_id（转入）；isCountNumber 时只返回总数
+        /// </summary>
+        private static DataTable SelectPaged(string column, string limit, long pageSize, long pageIndex, bool isCountNumber, string userId)
+        {
+            if (isCountNumber)
+            {
+                return Query("SELECT count(*) AS total FROM org_flow_rule WHERE " + column + " = @user_id", Param("@user_id", userId));
+            }
+            return Query(Names + " WHERE r." + column + " = @user_id ORDER BY r.rule_id DESC " + limit,
+                Param("@user_id", userId), Param("@limit", pageSize), Param("@offset", Math.Max(pageIndex - 1, 0) * pageSize));
+        }
+
+        private static DataTable SelectPaged(string column, long pageSize, long pageIndex, bool isCountNumber, string userId)
+        {
+            return DbConfig.GetDbDataType() == DbDataType.SqlServer
+                ? SelectPaged(column, "OFFSET @offset ROWS FETCH NEXT @limit ROWS ONLY", pageSize, pageIndex, isCountNumber, userId)
+                : SelectPaged(column, "LIMIT @limit OFFSET @offset", pageSize, pageIndex, isCountNumber, userId);
+        }
         /// <summary>
         /// 获取 数据
         /// </summary>
@@ -15,8 +66,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectAll()
         {
-            // All delegation rules are requested, but the table always comes back with no rows.
-            return new DataTable();
+            return Query(Names + " ORDER BY r.rule_id DESC");
         }
 
         /// <summary>
@@ -26,6 +76,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Insert(FlowRuleData data)
         {
+            Execute("INSERT INTO org_flow_rule (flow_id, user_id, to_id, begin_date, end_date) VALUES (@flow_id, @user_id, @to_id, @begin_date, @end_date)", Params(data));
         }
 
         /// <summary>
@@ -35,6 +86,8 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Update(FlowRuleData data)
         {
+            Execute("UPDATE org_flow_rule SET flow_id = @flow_id, user_id = @user_id, to_id = @to_id, begin_date = @begin_date, end_date = @end_date WHERE rule_id = @rule_id",
+                Params(data));
         }
 
         /// <summary>
@@ -46,8 +99,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectByRuleId(int ruleId, string userId)
         {
-            // An empty table here means no rule matches this ruleId and userId pair.
-            return new DataTable();
+            return Query(Names + " WHERE r.rule_id = @rule_id AND r.user_id = @user_id", Param("@rule_id", ruleId), Param("@user_id", userId));
         }
 
         /// <summary>
@@ -58,6 +110,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DeleteByUserId(int ruleId, string userId)
         {
+            Execute("DELETE FROM org_flow_rule WHERE rule_id = @rule_id AND user_id = @user_id", Param("@rule_id", ruleId), Param("@user_id", userId));
         }
 
         /// <summary>
@@ -67,6 +120,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Delete(int ruleId)
         {
+            Execute("DELETE FROM org_flow_rule WHERE rule_id = @rule_id", Param("@rule_id", ruleId));
         }
 
         /// <summary>
@@ -76,9 +130,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectPagedFrom(long pageSize, long pageIndex, bool isCountNumber, string userId)
         {
-            // With no rows, a caller reading a total count when isCountNumber is true has no value
-            // to read.
-            return new DataTable();
+            return SelectPaged("user_id", pageSize, pageIndex, isCountNumber, userId);
         }
 
         /// <summary>
@@ -88,9 +140,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectPagedFromPostgreSQL(long pageSize, long pageIndex, bool isCountNumber, string userId)
         {
-            // The PostgreSQL variant returns the same empty result as SelectPagedFrom, so
-            // switching database type does not change what callers see.
-            return new DataTable();
+            return SelectPaged("user_id", "LIMIT @limit OFFSET @offset", pageSize, pageIndex, isCountNumber, userId);
         }
 
         /// <summary>
@@ -100,9 +150,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectPagedFromMySQL(long pageSize, long pageIndex, bool isCountNumber, string userId)
         {
-            // The MySQL variant returns the same empty result as the other two outgoing-rule
-            // pagers.
-            return new DataTable();
+            return SelectPaged("user_id", "LIMIT @limit OFFSET @offset", pageSize, pageIndex, isCountNumber, userId);
         }
 
         /// <summary>
@@ -112,9 +160,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectPagedTo(long pageSize, long pageIndex, bool isCountNumber, string userId)
         {
-            // Incoming rules come back as an empty table for every pageSize and pageIndex,
-            // including zero.
-            return new DataTable();
+            return SelectPaged("to_id", pageSize, pageIndex, isCountNumber, userId);
         }
 
         /// <summary>
@@ -124,8 +170,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectPagedToPostgreSQL(long pageSize, long pageIndex, bool isCountNumber, string userId)
         {
-            // The PostgreSQL variant matches SelectPagedTo, with no rows and no columns.
-            return new DataTable();
+            return SelectPaged("to_id", "LIMIT @limit OFFSET @offset", pageSize, pageIndex, isCountNumber, userId);
         }
 
         /// <summary>
@@ -135,8 +180,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectPagedToMySQL(long pageSize, long pageIndex, bool isCountNumber, string userId)
         {
-            // The MySQL variant matches SelectPagedTo, with no rows and no columns.
-            return new DataTable();
+            return SelectPaged("to_id", "LIMIT @limit OFFSET @offset", pageSize, pageIndex, isCountNumber, userId);
         }
 
         /// <summary>
@@ -147,8 +191,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectRuleFrom(string userId)
         {
-            // An empty table means no outgoing rule exists for this delegator.
-            return new DataTable();
+            return Query(Names + " WHERE r.user_id = @user_id ORDER BY r.rule_id", Param("@user_id", userId));
         }
 
         /// <summary>
@@ -159,8 +202,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectRuleTo(string userId)
         {
-            // An empty table means no incoming rule exists for this delegate.
-            return new DataTable();
+            return Query(Names + " WHERE r.to_id = @user_id ORDER BY r.rule_id", Param("@user_id", userId));
         }
 
         /// <summary>
@@ -172,8 +214,11 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string RuleToId(long runId, string userId)
         {
-            // An empty string, not null, is returned for every runId and userId.
-            return "";
+            // 该用户此刻对该工作所属流程生效的规则（不限流程的规则也适用）
+            return Convert.ToString(SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text,
+                "SELECT r.rule_id FROM org_flow_rule r JOIN org_flow_run w ON w.run_id = @run_id WHERE r.user_id = @user_id AND (r.flow_id IS NULL OR r.flow_id = 0 OR r.flow_id = w.flow_id)"
+                + " AND (r.begin_date IS NULL OR r.begin_date <= now()) AND (r.end_date IS NULL OR r.end_date >= now()) ORDER BY r.rule_id LIMIT 1",
+                Param("@run_id", runId), Param("@user_id", userId))) ?? "";
         }
     }
 }

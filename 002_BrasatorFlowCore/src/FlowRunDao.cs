@@ -1,5 +1,9 @@
+using System;
 using System.Data;
 using System.Runtime.CompilerServices;
+using Microsoft.Data.SqlClient;
+using Brasator.FlowCore.Data;
+using FlowCore;
 
 namespace Brasator.FlowCore
 {
@@ -33,9 +37,13 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Delete(long runId, string userId)
         {
-            // This always reports success, so callers cannot use the result to tell whether
-            // anything was removed.
-            return true;
+            // 删除工作及其步骤，记入日志（105 数据）；没有该工作时返回 false
+            bool isDeleted = Convert.ToInt32(SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text,
+                "WITH p AS (DELETE FROM org_flow_run_prcs WHERE run_id = @run_id), r AS (DELETE FROM org_flow_run WHERE run_id = @run_id RETURNING run_id, flow_id, run_name),"
+                + " l AS (INSERT INTO org_log (user_id, log_type, remark) SELECT COALESCE((SELECT u.user_id FROM org_user u WHERE u.id::text = @user_id), @user_id), '105',"
+                + " 'flow run ' || r.run_id || ' (flow ' || r.flow_id || ') deleted: ' || COALESCE(r.run_name, '') FROM r) SELECT count(*) FROM r",
+                new SqlParameter("@run_id", runId), new SqlParameter("@user_id", userId ?? ""))) > 0;
+            return isDeleted;
         }
 
         /// <summary>
@@ -45,8 +53,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool DeleteByManager(long runId, string userId)
         {
-            // Like Delete, this returns true for every runId and userId.
-            return true;
+            return Delete(runId, userId);
         }
 
         /// <summary>

@@ -1,5 +1,9 @@
+using System;
 using System.Data;
 using System.Runtime.CompilerServices;
+using Microsoft.Data.SqlClient;
+using Brasator.FlowCore.Data;
+using FlowCore;
 
 namespace Brasator.FlowCore
 {
@@ -8,6 +12,22 @@ namespace Brasator.FlowCore
     /// </summary>
 	public class FlowSortDao
 	{
+        private const string TypeCount = "SELECT s.sort_id, s.sort_name, (SELECT count(*) FROM org_flow_type t WHERE t.sort_id = s.sort_id) AS type_count FROM org_flow_sort s";
+
+        private static DataTable Query(string sql, params SqlParameter[] parameters)
+        {
+            return SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text, sql, parameters).Tables[0];
+        }
+
+        private static void Execute(string sql, params SqlParameter[] parameters)
+        {
+            SqlHelper.ExecuteNonQuery(DbConfig.ConnectionString, CommandType.Text, sql, parameters);
+        }
+
+        private static SqlParameter Param(string name, object value)
+        {
+            return new SqlParameter(name, value ?? DBNull.Value);
+        }
         /// <summary>
         /// 获取流程类型分类数据
         /// </summary>
@@ -15,8 +35,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectAll()
         {
-            // No category rows come back.
-            return new DataTable();
+            return Query("SELECT sort_id, sort_name FROM org_flow_sort ORDER BY sort_name, sort_id");
         }
 
         /// <summary>
@@ -26,8 +45,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectAllWithSortCount()
         {
-            // With no rows, there are no per-category type counts to read.
-            return new DataTable();
+            return Query(TypeCount + " ORDER BY s.sort_name, s.sort_id");
         }
 
         /// <summary>
@@ -39,9 +57,11 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectAllWithNewPopedom(string userId, int sortId)
         {
-            // No categories and no create-permission data come back, whatever the userId or
-            // sortId.
-            return new DataTable();
+            // 分类及其中该用户可以新建的流程数（sortId 为 0 时列出全部分类）
+            return Query("SELECT s.sort_id, s.sort_name, (SELECT count(*) FROM org_flow_type t WHERE t.sort_id = s.sort_id AND (instr(COALESCE(t.new_user, ''), ',' || @user_id || ',') > 0"
+                + " OR instr(COALESCE(t.new_dept, ''), ',0,') > 0 OR EXISTS (SELECT 1 FROM org_user u WHERE u.id::text = @user_id AND instr(COALESCE(t.new_dept, ''), ',' || u.dept_id || ',') > 0)))"
+                + " AS type_count FROM org_flow_sort s WHERE @sort_id = 0 OR s.sort_id = @sort_id ORDER BY s.sort_name, s.sort_id",
+                Param("@user_id", userId ?? ""), Param("@sort_id", sortId));
         }
 
 
@@ -52,8 +72,10 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectExcel(string userId, bool isAdministrator)
         {
-            // The export table has no columns, so writing it out produces no headers.
-            return new DataTable();
+            // 含有可导出 Excel 且该用户可以查询的流程的分类
+            return Query("SELECT s.sort_id, s.sort_name FROM org_flow_sort s WHERE EXISTS (SELECT 1 FROM org_flow_type t WHERE t.sort_id = s.sort_id AND t.query_excel = 1"
+                + " AND (@is_admin OR instr(COALESCE(t.query_user, ''), ',' || @user_id || ',') > 0 OR instr(COALESCE(t.manage_user, ''), ',' || @user_id || ',') > 0))"
+                + " ORDER BY s.sort_name, s.sort_id", Param("@is_admin", isAdministrator), Param("@user_id", userId ?? ""));
         }
 
         /// <summary>
@@ -64,8 +86,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectBySortId(int sortId)
         {
-            // An empty table means no category matches this sortId.
-            return new DataTable();
+            return Query(TypeCount + " WHERE s.sort_id = @sort_id", Param("@sort_id", sortId));
         }
 
         /// <summary>
@@ -75,6 +96,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Insert(FlowSortData data)
         {
+            Execute("INSERT INTO org_flow_sort (sort_name) VALUES (@sort_name)", Param("@sort_name", data.SortName));
         }
 
         /// <summary>
@@ -84,8 +106,10 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Delete(int sortId)
         {
-            // Always reports success, so callers cannot detect a category that was still in use.
-            return true;
+            // 分类下还有流程时不删除
+            return Convert.ToInt32(SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text,
+                "WITH d AS (DELETE FROM org_flow_sort WHERE sort_id = @sort_id AND NOT EXISTS (SELECT 1 FROM org_flow_type WHERE sort_id = @sort_id) RETURNING 1) SELECT count(*) FROM d",
+                Param("@sort_id", sortId))) > 0;
         }
 
         /// <summary>
@@ -95,6 +119,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Update(FlowSortData data)
         {
+            Execute("UPDATE org_flow_sort SET sort_name = @sort_name WHERE sort_id = @sort_id", Param("@sort_name", data.SortName), Param("@sort_id", data.SortId));
         }
 
         /// <summary>
@@ -105,8 +130,8 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string CountFlowTypeNumber(int sortId)
         {
-            // The count comes back as an empty string, not "0", so int.Parse on it throws.
-            return "";
+            return Convert.ToString(SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text,
+                "SELECT count(*) FROM org_flow_type WHERE sort_id = @sort_id", Param("@sort_id", sortId)));
         }
     }
 }

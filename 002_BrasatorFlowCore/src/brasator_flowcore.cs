@@ -837,12 +837,38 @@ namespace Brasator.FlowCore {
     /// </summary>
     public class FlowFormDao {
 
+        private static DataTable Query(string sql, params SqlParameter[] parameters) {
+            return Data.SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text, sql, parameters).Tables[0];
+        }
+
+        /// <summary>
+        /// 表单行转为表单数据；没有该表单时为 null
+        /// </summary>
+        private static FlowFormData ToData(DataTable table) {
+            if (table.Rows.Count == 0) {
+                return null;
+            }
+            DataRow row = table.Rows[0];
+            return new FlowFormData {
+                FormId = Convert.ToInt32(row["form_id"]), FormName = row["form_name"].ToString(), FormLanguage = row["form_language"].ToString(),
+                FormModel = row["form_model"].ToString(), FormSetting = row["form_setting"].ToString(), FormJsAttachmentId = row["form_js_attachment_id"].ToString(),
+                FormScript = row["form_script"].ToString(), FormCssHtml = row["form_css_html"].ToString(), FormCssDocx = row["form_css_docx"].ToString(),
+                FormCssPdf = row["form_css_pdf"].ToString(), FormHeaderPdf = row["form_header_pdf"].ToString(), FormFooterPdf = row["form_footer_pdf"].ToString(),
+                FormRemark = row["form_remark"].ToString()
+            };
+        }
+
         /// <summary>
         /// The three FlowFormData arguments are passed by ref, so each may be replaced by the call.
         /// Read them after it returns and do not keep earlier references to the old objects.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void GetFormModelByFlowId(int flowId, ref FlowFormData flowFormData, ref FlowFormData flowFormData2, ref FlowFormData flowFormData3) {
+            // 流程的表单 1-3；流程未设该表单时为 null
+            DataSet forms = SelectAllByFlowId(flowId);
+            flowFormData = ToData(forms.Tables[0]);
+            flowFormData2 = ToData(forms.Tables[1]);
+            flowFormData3 = ToData(forms.Tables[2]);
         }
 
 
@@ -852,12 +878,13 @@ namespace Brasator.FlowCore {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void GetFormModelByFormId(int formId, ref FlowFormData flowFormData) {
+            flowFormData = ToData(SelectByFormId(formId));
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectAll() {
-            return default;
+            return Query("SELECT form_id, form_name, form_label, lib_name, form_language, form_remark FROM org_flow_form ORDER BY form_name, form_id");
         }
 
 
@@ -875,13 +902,21 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectByFormId(int formId) {
-            return default;
+            return Query("SELECT * FROM org_flow_form WHERE form_id = @form_id", new SqlParameter("@form_id", formId));
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataSet SelectAllByFlowId(int flowId) {
-            return default;
+            // 三个表：流程的表单 1、2、3（未设时为空表）
+            DataSet forms = new DataSet();
+            foreach (string column in new[] { "form_id", "form_id2", "form_id3" }) {
+                DataTable form = Query("SELECT f.* FROM org_flow_form f JOIN org_flow_type t ON t.flow_id = @flow_id AND f.form_id = t." + column,
+                    new SqlParameter("@flow_id", flowId)).Copy();
+                form.TableName = column;
+                forms.Tables.Add(form);
+            }
+            return forms;
         }
 
 
