@@ -357,3 +357,314 @@ CREATE TABLE org_attachment (
     delete_flag    boolean NOT NULL DEFAULT false
 );
 CREATE INDEX org_attachment_attachment_id ON org_attachment (attachment_id);
+
+-- ---------------------------------------------------------------------------------------------
+-- Workflow design (issue 7): flow categories, flow types, forms, steps, delegation rules, open forms and
+-- the minimal run tables; the oa_*, FLOW_*, FORMS_*, HR_USER and SYS_DEPT names the given SQL uses are views.
+-- Every user list of a flow (handlers, managers, who may start, ...) holds org_user.id as text, wrapped in
+-- commas (",1,5,"); department lists likewise hold org_department.dept_id.
+-- Field lists of forms 1-3 (editable, hidden, auto-filled, title and query fields) are three comma lists
+-- joined by "|": ",DATA_1,DATA_2,|,|,".
+-- ---------------------------------------------------------------------------------------------
+-- SQL-dialect functions the given SQL calls
+CREATE OR REPLACE FUNCTION instr(str text, sub text) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT strpos(str, sub) $$;
+CREATE OR REPLACE FUNCTION instr(str text, sub bigint) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT strpos(str, sub::text) $$;
+-- one-argument ISNULL: true when the value is NULL
+CREATE OR REPLACE FUNCTION isnull(value anyelement) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT value IS NULL $$;
+
+-- Flow categories (Brasator.FlowCore.FlowSortData)
+CREATE TABLE org_flow_sort (
+    sort_id    serial PRIMARY KEY,
+    sort_name  varchar(200) NOT NULL
+);
+
+-- Forms (Brasator.FlowCore.FlowFormData); lib_name 'eSignatureTemplate' marks e-signature templates
+CREATE TABLE org_flow_form (
+    form_id                serial PRIMARY KEY,
+    form_name              varchar(200) NOT NULL,
+    form_label             varchar(200),
+    lib_name               varchar(100) NOT NULL DEFAULT '',
+    form_language          varchar(50),
+    form_model             text,
+    form_setting           text,
+    form_js_attachment_id  varchar(64),
+    form_script            text,
+    form_css_html          text,
+    form_css_docx          text,
+    form_css_pdf           text,
+    form_header_pdf        text,
+    form_footer_pdf        text,
+    form_remark            text
+);
+
+-- Flow types (Brasator.FlowCore.FlowTypeData). flow_type: 1, 2 or 3 as the create page stores it (the edit
+-- page stores its choice's label); auto_sn is the counter of the automatic numbering; manage_user = who may
+-- monitor/manage, query_user = who may query, new_user/new_dept = who may start.
+CREATE TABLE org_flow_type (
+    flow_id                   serial PRIMARY KEY,
+    flow_no                   varchar(100),
+    flow_name                 varchar(200) NOT NULL,
+    sort_id                   integer NOT NULL DEFAULT 0,
+    flow_type                 varchar(100),
+    form_id                   integer NOT NULL DEFAULT 0,
+    form_id2                  integer NOT NULL DEFAULT 0,
+    form_id3                  integer NOT NULL DEFAULT 0,
+    subflow                   varchar(500),
+    auto_name                 varchar(250),
+    auto_counter              varchar(250),
+    auto_len                  integer NOT NULL DEFAULT 0,
+    auto_edit                 varchar(250),
+    auto_sn                   integer NOT NULL DEFAULT 0,
+    new_user                  text,
+    new_dept                  text,
+    manage_user               text,
+    query_user                text,
+    title_item                text,
+    query_item                text,
+    rule_other                varchar(100),
+    flow_desc                 text,
+    flow_doc                  text,
+    copy_flag                 integer NOT NULL DEFAULT 0,
+    query_excel               integer NOT NULL DEFAULT 0,
+    pindx                     integer NOT NULL DEFAULT 0,
+    print_model               integer NOT NULL DEFAULT 0,
+    docx_split_print          integer NOT NULL DEFAULT 0,
+    pdf_split_print           integer NOT NULL DEFAULT 0,
+    print_template_signature  integer NOT NULL DEFAULT 0,
+    print_template_attach     integer NOT NULL DEFAULT 0,
+    print_template_comment    integer NOT NULL DEFAULT 0,
+    print_template_diagram    integer NOT NULL DEFAULT 0
+);
+
+-- Steps (Brasator.FlowCore.FlowProcessData): process_id is the row, prcs_id the step number within the flow;
+-- prcs_to lists the next step numbers ("2,3"); set_left/set_top place the step in the diagram.
+CREATE TABLE org_flow_process (
+    process_id             serial PRIMARY KEY,
+    flow_id                integer NOT NULL,
+    prcs_id                integer NOT NULL,
+    prcs_name              varchar(200),
+    prcs_guid              varchar(50),
+    forms_title            varchar(200),
+    forms_id               integer,
+    forms_verify_type      varchar(10),
+    forms_begin_user       varchar(500),
+    forms_random           varchar(64),
+    forms_attach           boolean NOT NULL DEFAULT false,
+    approval_field         varchar(200),
+    prcs_item              text,
+    auto_item              text,
+    hidden_item            text,
+    prcs_user              text,
+    prcs_dept              text,
+    prcs_to                varchar(500),
+    set_left               integer NOT NULL DEFAULT 0,
+    set_top                integer NOT NULL DEFAULT 0,
+    condition_in           text,
+    condition_in_formula   text,
+    condition_out          text,
+    condition_out_formula  text,
+    condition_desc         text,
+    comment                integer NOT NULL DEFAULT 0,
+    turn_priv              integer NOT NULL DEFAULT 0,
+    user_filter            integer NOT NULL DEFAULT 0,
+    auto_type              integer NOT NULL DEFAULT 0,
+    user_lock              integer NOT NULL DEFAULT 0,
+    top_default            boolean NOT NULL DEFAULT true,
+    auto_user_op           varchar(500),
+    auto_user              text,
+    time_out               integer,
+    allow_back             integer NOT NULL DEFAULT 0,
+    attach_priv            text,
+    UNIQUE (flow_id, prcs_id)
+);
+
+-- Delegation rules (Brasator.FlowCore.FlowRuleData): user_id hands the flow's work to to_id between the dates;
+-- visit_user_id may also read the delegated work, notice_type says how the delegate is told.
+CREATE TABLE org_flow_rule (
+    rule_id        serial PRIMARY KEY,
+    flow_id        integer,
+    user_id        varchar(50) NOT NULL,
+    to_id          varchar(50) NOT NULL,
+    begin_date     timestamp,
+    end_date       timestamp,
+    visit_user_id  text,
+    notice_type    varchar(50),
+    create_time    timestamp NOT NULL DEFAULT now()
+);
+
+-- Open forms (Brasator.FlowCore.WorkflowOpenForms): forms filled in from outside through a link or QR code.
+-- open_type 'collect' = a step's collecting link, 'create' = a form created through a link, 'monitor' = a
+-- monitored field; forms_random is the code in the link.
+CREATE TABLE org_flow_open_form (
+    open_form_id      serial PRIMARY KEY,
+    open_type         varchar(10) NOT NULL,
+    flow_id           integer,
+    form_id           integer,
+    run_id            bigint,
+    prcs_id           integer,
+    flow_prcs         integer,
+    item_id           varchar(100),
+    item_name         varchar(200),
+    forms_random      varchar(64),
+    forms_title       varchar(500),
+    user_id           varchar(50),
+    delete_user       varchar(50),
+    monitor_type      varchar(50),
+    monitor_relation  varchar(50),
+    monitor_value     text,
+    handle_status     integer NOT NULL DEFAULT 0,
+    data_rtx          text,
+    data_fax          text,
+    data_email        text,
+    data_md5          text,
+    data_rsa          text,
+    data_private      text,
+    memo              text,
+    create_time       timestamp NOT NULL DEFAULT now(),
+    handle_time       timestamp
+);
+
+-- Runs (minimal: the columns the design pages read; the workflow runtime extends both tables).
+-- org_flow_run_prcs: one row per handler of a run's step; flow_prcs is the step's process_id.
+CREATE TABLE org_flow_run (
+    run_id       bigserial PRIMARY KEY,
+    run_name     varchar(500),
+    flow_id      integer NOT NULL,
+    begin_user   varchar(50),
+    create_time  timestamp NOT NULL DEFAULT now()
+);
+CREATE TABLE org_flow_run_prcs (
+    id           bigserial PRIMARY KEY,
+    run_id       bigint NOT NULL,
+    prcs_id      integer NOT NULL,
+    flow_prcs    integer,
+    prcs_item    text,
+    user_id      varchar(50),
+    role_id      integer,
+    dept_id      integer,
+    create_time  timestamp NOT NULL DEFAULT now()
+);
+
+-- Per-flow settings kept by pages outside this repository; deleting a flow type clears them.
+CREATE TABLE org_flow_process_stop (id serial PRIMARY KEY, flow_id integer NOT NULL);
+CREATE TABLE org_flow_comment_model (id serial PRIMARY KEY, flow_id integer NOT NULL);
+CREATE TABLE org_flow_print_template (id serial PRIMARY KEY, flow_id integer NOT NULL);
+CREATE TABLE org_flow_option_remember (id serial PRIMARY KEY, flow_id integer NOT NULL);
+CREATE TABLE org_flow_preset (id serial PRIMARY KEY, flow_id integer NOT NULL);
+-- Script help files of a flow (folder_name 'ximeta' / 'ximeta_proactive', file_name 'flow_<id>.js')
+CREATE TABLE org_flow_flowfile_help (id serial PRIMARY KEY, folder_name varchar(100) NOT NULL, file_name varchar(200) NOT NULL);
+
+-- Licence rows (in_data, secret_type identify the licence, out_data is its code); a fresh install has none.
+CREATE TABLE org_sys_random (
+    id           serial PRIMARY KEY,
+    secret_type  varchar(50) NOT NULL,
+    in_data      varchar(200) NOT NULL,
+    out_data     text
+);
+
+-- Items of a user's office view (desktop shortcuts); block_flag/block_deadline lock an item for a while.
+CREATE TABLE org_user_office_view (
+    id              serial PRIMARY KEY,
+    user_id         varchar(50) NOT NULL,
+    href            varchar(500) NOT NULL,
+    block_flag      varchar(10),
+    block_deadline  timestamp
+);
+
+-- Diagram of a flow's steps: a box per step at set_left/set_top, a VML line from a step to each next step.
+CREATE OR REPLACE FUNCTION flow_process_html(p_flow_id integer) RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT COALESCE(string_agg(format('<div id="step_%s" class="flow-step" style="position:absolute;left:%spx;top:%spx;width:120px;height:40px;border:1px solid #06c">%s. %s</div>',
+               prcs_id, set_left, set_top, prcs_id, replace(replace(replace(COALESCE(prcs_name, ''), '&', '&amp;'), '<', '&lt;'), '>', '&gt;')), '' ORDER BY prcs_id), '')
+    FROM org_flow_process WHERE flow_id = p_flow_id
+$$;
+CREATE OR REPLACE FUNCTION flow_process_line_html(p_flow_id integer) RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT COALESCE(string_agg(format('<v:line id="line_%s_%s" from="%spx,%spx" to="%spx,%spx" strokecolor="#06c"><v:stroke endarrow="classic"/></v:line>',
+               s.prcs_id, t.prcs_id, s.set_left + 60, s.set_top + 40, t.set_left + 60, t.set_top), '' ORDER BY s.prcs_id, t.prcs_id), '')
+    FROM org_flow_process s
+    JOIN org_flow_process t ON t.flow_id = s.flow_id AND t.prcs_id::text = ANY (string_to_array(replace(COALESCE(s.prcs_to, ''), ' ', ''), ','))
+    WHERE s.flow_id = p_flow_id
+$$;
+
+-- Names the given SQL uses
+CREATE VIEW oa_flow_sort AS SELECT sort_id, sort_name FROM org_flow_sort;
+CREATE VIEW oa_flow_form AS SELECT form_id, form_name, form_label, lib_name FROM org_flow_form;
+-- the is_* switches are 0/1; new_priv is who may start (users); flow_manager_id is manage_user
+CREATE VIEW oa_flow_type AS
+    SELECT flow_id, flow_no, flow_name, sort_id, flow_type, form_id, form_id2, form_id3, auto_name, auto_counter, auto_len,
+           auto_edit, auto_sn, rule_other, flow_doc, flow_desc, docx_split_print AS is_docx_split_print,
+           pdf_split_print AS is_pdf_split_print, print_template_signature AS is_print_template_signature,
+           print_template_attach AS is_print_template_attach, print_template_comment AS is_print_template_comment,
+           print_template_diagram AS is_print_template_diagram, query_excel AS is_query_excel, new_user AS new_priv,
+           manage_user, query_user, manage_user AS flow_manager_id
+    FROM org_flow_type;
+-- FLOW_PROCESS: a step with its previous steps (prcs_from), entry condition (prcs_from_set) and the flow's diagram
+CREATE VIEW flow_process AS
+    SELECT p.process_id, p.flow_id, p.prcs_id, p.prcs_name, p.prcs_name AS prcs_item_name, p.prcs_to,
+           (SELECT string_agg(s.prcs_id::text, ',' ORDER BY s.prcs_id) FROM org_flow_process s
+             WHERE s.flow_id = p.flow_id AND p.prcs_id::text = ANY (string_to_array(replace(COALESCE(s.prcs_to, ''), ' ', ''), ','))) AS prcs_from,
+           p.condition_in AS prcs_from_set, flow_process_html(p.flow_id) AS process_html,
+           flow_process_line_html(p.flow_id) AS process_line_html
+    FROM org_flow_process p;
+-- FLOW_PROCESS_ITEM: a step's fields and handlers: prcs_item editable fields, prcs_item_auto auto-filled fields,
+-- prcs_role/prcs_user handlers, prcs_role_priv_other handler departments, op_flag 1 = first handler is the host,
+-- prcs_up_auto the host picked automatically; prcs_item_percent is not kept
+CREATE VIEW flow_process_item AS
+    SELECT p.flow_id, p.prcs_id, t.flow_name, p.prcs_item, p.top_default::integer AS op_flag, p.auto_item AS prcs_item_auto,
+           p.auto_user_op AS prcs_up_auto, NULL::integer AS prcs_item_percent, p.prcs_user AS prcs_role,
+           p.prcs_dept AS prcs_role_priv_other, p.prcs_user
+    FROM org_flow_process p LEFT JOIN org_flow_type t ON t.flow_id = p.flow_id;
+CREATE VIEW oa_flow_rule AS SELECT rule_id, flow_id, user_id, to_id, begin_date, end_date FROM org_flow_rule;
+-- FLOW_RULE (delegation list): principal hands over to prxoy (sic) / proxy_name
+CREATE VIEW flow_rule AS
+    SELECT r.rule_id, r.user_id AS principal, u.user_name AS principal_name, r.to_id AS prxoy, p.user_name AS proxy_name,
+           r.begin_date AS start_date, r.end_date, r.flow_id, t.flow_name, r.visit_user_id,
+           (SELECT string_agg(v.user_name, ',' ORDER BY v.id) FROM org_user v WHERE instr(',' || COALESCE(r.visit_user_id, '') || ',', ',' || v.id || ',') > 0) AS visit_user_name,
+           r.notice_type, r.create_time AS create_date
+    FROM org_flow_rule r
+    LEFT JOIN org_user u ON u.id::text = r.user_id
+    LEFT JOIN org_user p ON p.id::text = r.to_id
+    LEFT JOIN org_flow_type t ON t.flow_id = r.flow_id;
+CREATE VIEW forms_collect AS
+    SELECT o.open_form_id AS collect_id, o.flow_id, t.flow_name, o.item_id, o.item_name, o.forms_random AS collect_code,
+           o.user_id AS creator, o.create_time AS create_date, o.delete_user
+    FROM org_flow_open_form o LEFT JOIN org_flow_type t ON t.flow_id = o.flow_id WHERE o.open_type = 'collect';
+CREATE VIEW forms_create AS
+    SELECT open_form_id AS form_run_id, form_id, flow_id, run_id, forms_title AS field11, user_id AS create_user,
+           create_time AS create_date
+    FROM org_flow_open_form WHERE open_type = 'create';
+CREATE VIEW forms_monitor AS
+    SELECT o.open_form_id AS monitor_id, o.flow_id, t.flow_name, o.item_id, o.item_name, o.form_id, f.form_name,
+           o.forms_random AS monitor_code, o.monitor_type, o.monitor_relation, o.monitor_value, o.handle_status, o.data_rtx,
+           o.data_fax, o.data_email, o.data_md5, o.data_rsa, o.data_private, o.memo, o.create_time AS monitor_date,
+           o.handle_time AS handle_date
+    FROM org_flow_open_form o LEFT JOIN org_flow_type t ON t.flow_id = o.flow_id LEFT JOIN org_flow_form f ON f.form_id = o.form_id
+    WHERE o.open_type = 'monitor';
+CREATE VIEW oa_flow_run AS SELECT run_id, run_name, flow_id, begin_user, create_time FROM org_flow_run;
+CREATE VIEW flow_run AS SELECT run_id, run_name, flow_id, begin_user, create_time FROM org_flow_run;
+-- FLOW_RUN_PRCS: fp_id is the design step (process_id); prcs_user/prcs_role/prcs_dept the handler
+CREATE VIEW flow_run_prcs AS
+    SELECT id, run_id, prcs_id, flow_prcs AS fp_id, prcs_item, user_id AS prcs_user, role_id AS prcs_role, dept_id AS prcs_dept,
+           create_time
+    FROM org_flow_run_prcs;
+CREATE VIEW oa_flow_process_stop AS SELECT id, flow_id FROM org_flow_process_stop;
+CREATE VIEW oa_flow_comment_model AS SELECT id, flow_id FROM org_flow_comment_model;
+CREATE VIEW oa_flow_print_template AS SELECT id, flow_id FROM org_flow_print_template;
+CREATE VIEW oa_flow_option_remember AS SELECT id, flow_id FROM org_flow_option_remember;
+CREATE VIEW oa_flow_preset AS SELECT id, flow_id FROM org_flow_preset;
+CREATE VIEW oa_flow_flowfile_help AS SELECT id, folder_name, file_name FROM org_flow_flowfile_help;
+CREATE VIEW oa_sys_random AS SELECT id, secret_type, in_data, out_data FROM org_sys_random;
+CREATE VIEW oa_system_myoffice_view AS SELECT id, user_id AS userid, href, block_flag, block_deadline FROM org_user_office_view;
+-- Users and rights under the legacy names: user_id is org_user.id as text; right_code lists, between commas, the
+-- codes of the functions the user's role grants (workflow: 402 types, 404 categories, 406 data, 408 settings).
+CREATE VIEW oa_system_user AS SELECT id::varchar AS user_id, user_name, dept_id FROM org_user;
+CREATE VIEW oa_system_right AS
+    SELECT u.id::varchar AS user_id,
+           ',' || COALESCE((SELECT string_agg(f.func_code, ',' ORDER BY f.func_id) FROM org_function f
+                             WHERE ',' || COALESCE(r.func_ids, '') || ',' LIKE '%,' || f.func_id || ',%'), '') || ',' AS right_code
+    FROM org_user u LEFT JOIN org_role r ON r.role_id = u.role_id;
+-- Default privileges per role (type 3): dept_id holds the role id, dept_priv the role's function ids
+CREATE VIEW oa_system_purv_set AS
+    SELECT 3 AS type_id, role_id::varchar AS dept_id, COALESCE(func_ids, '') AS dept_priv, role_id AS priv_order FROM org_role;
+CREATE VIEW hr_user AS SELECT id::varchar AS user_id, user_name, dept_id, role_id AS user_priv FROM org_user;
+-- dept_parent as text, NULL for a top-level department (the given code reads it as a string)
+CREATE VIEW sys_dept AS SELECT dept_id, dept_no, NULLIF(parent_dept, 0)::varchar AS dept_parent, dept_name FROM org_department;

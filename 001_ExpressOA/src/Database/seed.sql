@@ -39,3 +39,15 @@ INSERT INTO org_role (role_id, role_no, role_name, func_ids, no_delete) VALUES (
 ON CONFLICT (role_id) DO UPDATE SET no_delete = true;
 SELECT setval('org_role_role_id_seq', (SELECT max(role_id) FROM org_role));
 INSERT INTO org_sys_org (org_id, name) VALUES (1, 'ExpressOA');
+
+-- Workflow design (issue 7): the workflow rights as functions of a Workflow menu (func_code is the right code
+-- the flow pages check), granted to the administrator role.
+INSERT INTO org_menu (menu_name) VALUES ('Workflow');
+INSERT INTO org_function (menu_id, func_name, func_code, func_url) VALUES
+    ((SELECT max(menu_id) FROM org_menu WHERE menu_name = 'Workflow'), 'Flow types', '402', '/flow/type/list'),
+    ((SELECT max(menu_id) FROM org_menu WHERE menu_name = 'Workflow'), 'Flow categories', '404', '/flow/type/list'),
+    ((SELECT max(menu_id) FROM org_menu WHERE menu_name = 'Workflow'), 'Flow data', '406', '/flow/type/type_data'),
+    ((SELECT max(menu_id) FROM org_menu WHERE menu_name = 'Workflow'), 'Flow settings', '408', '/flow/type/type_edit');
+UPDATE org_role SET func_ids = concat_ws(',', NULLIF(func_ids, ''),
+    (SELECT string_agg(func_id::text, ',' ORDER BY func_id) FROM org_function WHERE func_code IN ('402', '404', '406', '408')))
+WHERE role_id = 1;
