@@ -65,7 +65,10 @@ namespace Brasator.FlowCore
 
         public static byte[] MakeQrCode(string strQrContent)
         {
-            return null;
+            // PNG 图像
+            using SKImage image = MakeMobileWebQrCode(strQrContent);
+            using SKData data = image.Encode(SKEncodedImageFormat.Png, 100);
+            return data.ToArray();
         }
 
         /// <summary>
@@ -77,7 +80,8 @@ namespace Brasator.FlowCore
 
         public static string IdGenerator()
         {
-            return null;
+            // 12 位小写字母与数字的随机串
+            return System.Security.Cryptography.RandomNumberGenerator.GetString("abcdefghijklmnopqrstuvwxyz0123456789", 12);
         }
     }
 }

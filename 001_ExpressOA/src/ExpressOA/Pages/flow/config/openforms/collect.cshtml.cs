@@ -44,7 +44,7 @@ namespace ExpressOA.Pages.flow.config.openforms
         public string FormsUrl(string strFormsRandom)
         {
             // 分隔符如果是^则不能出正确结果，因为它是特殊字符要用\^分隔，|经过测试仍不能拆分，最终定为#号^#号没改之前
-            string strUrl = System.Security.Cryptography.CryptographyHelper.Decrypt(Request.Cookies["__JSL_Clearance__"].Split("#")[3], "YOUR_COLLECT_FORMS_URL_KEY") + "?formsRandom=" + strFormsRandom;
+            string strUrl = Brasator.Security.CryptographyHelper.Decrypt(Request.Cookies["__JSL_Clearance__"].Split("#")[3], "YOUR_COLLECT_FORMS_URL_KEY") + "?formsRandom=" + strFormsRandom;
             return strUrl;
         }
 

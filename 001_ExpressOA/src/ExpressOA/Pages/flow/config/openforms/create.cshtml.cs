@@ -116,7 +116,7 @@ namespace ExpressOA.Pages.flow.config.openforms
 
         public string FormsUrl(string strFormsRandom)
         {
-            string strUrl = System.Security.Cryptography.CryptographyHelper.Decrypt(Request.Cookies["__JSL_Clearance__"].Split("#")[3], "YOUR_CREATE_FORMS_URL_KEY") + "?formsRandom=" + strFormsRandom;
+            string strUrl = Brasator.Security.CryptographyHelper.Decrypt(Request.Cookies["__JSL_Clearance__"].Split("#")[3], "YOUR_CREATE_FORMS_URL_KEY") + "?formsRandom=" + strFormsRandom;
             return strUrl;
         }
 
