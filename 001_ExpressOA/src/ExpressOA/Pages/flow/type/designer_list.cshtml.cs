@@ -53,7 +53,7 @@ namespace ExpressOA.Pages.flow.type
             // PRCS_ID is selected twice; the first copy carries the alias F1E2.
             dtbFlowProcess = Funs.DB.ToDataTable("SELECT F.PRCS_ID AS F1E2,F.PRCS_ID,PRCS_NAME,PRCS_FROM,PRCS_TO,PRCS_FROM_SET,PRCS_ROLE,PRCS_ROLE_PRIV_OTHER," +
                       "PRCS_ITEM,OP_FLAG,PRCS_ITEM_AUTO,PRCS_UP_AUTO,PRCS_ITEM_PERCENT FROM FLOW_PROCESS F,FLOW_PROCESS_ITEM I " +
-                      "WHERE F.FLOW_ID = @0 AND F.PRCS_ID = I.PRCS_ID ORDER BY F.PRCS_ID", intFlowId);
+                      "WHERE F.FLOW_ID = @0 AND F.PRCS_ID = I.PRCS_ID AND F.FLOW_ID = I.FLOW_ID ORDER BY F.PRCS_ID", intFlowId);
 
             // With no rows, strMessage holds a ready-made table row spanning four columns.
             if (dtbFlowProcess.Rows.Count <= 0)
@@ -120,6 +120,20 @@ namespace ExpressOA.Pages.flow.type
             }
             // Drops the leading separator added by createStr.
             return strDept.Substring(1);
+        }
+
+        /// <summary>
+        /// 各编号对应的人员姓名（编号与 DEPT_NO 相同的行），每个前面加逗号接在 strResult 后
+        /// </summary>
+        private static void createStr(ref string strResult, string[] arrId, DataSet dst)
+        {
+            foreach (string strId in arrId)
+            {
+                foreach (DataRow row in dst.Tables[0].Select("DEPT_NO='" + strId.Replace("'", "''") + "'"))
+                {
+                    strResult += "," + row["USER_NAME"];
+                }
+            }
         }
 
         //根据部门和部门流水号取得部门名称

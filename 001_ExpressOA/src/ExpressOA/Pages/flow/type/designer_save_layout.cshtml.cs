@@ -1,4 +1,5 @@
 using System.Web;
+using System.Data;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Mvc;
@@ -23,6 +24,12 @@ namespace ExpressOA.Pages.flow.type
         /// </summary>
         public void OnGet()
         {
+            // 步骤在流程图中的位置：?flow_id=流程&id=步骤编号&left=左&top=上
+            DataRow drowProcess = FlowTypeService.GetProcessRow(Request.Query["flow_id"].ObjToInt(), Request.Query["id"].ObjToInt());
+            if (drowProcess != null)
+            {
+                Brasator.FlowCore.FlowProcessDao.SavePosition(Convert.ToInt32(drowProcess["process_id"]), Request.Query["left"].ObjToInt(), Request.Query["top"].ObjToInt());
+            }
         }
     }
 }

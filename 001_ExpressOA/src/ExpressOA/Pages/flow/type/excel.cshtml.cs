@@ -1,11 +1,3 @@
-using ExpressoaParams;
-using ExpressOA.Dao;
-using ExpressOA.Dao.Flow;
-using ExpressOA.Dao.Flow.Extend;
-using ExpressOA.Dao.Flow.Extend.Material;
-using ExpressOA.Models;
-using ExpressOA.Utils;
-using ExpressOA.Entity;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Localization;
@@ -13,12 +5,9 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
-using static ExpressOA.Models.ModelEnum;
 using Dapper;
 using Microsoft.VisualBasic.FileIO;
-using ExpressOA.Ext;
 using Microsoft.AspNetCore.Http.Features;
-using ExpressOA.Pages.inc;
 
 namespace ExpressOA.Pages.flow.type
 {
@@ -76,7 +65,39 @@ namespace ExpressOA.Pages.flow.type
         //数据初始化
         public void OnGet()
         {
-          
+            if (ShowFlow(out System.Data.DataRow drow))
+            {
+                Options(drow["query_item"].ToString());
+            }
+        }
+
+        /// <summary>
+        /// 流程名称；没有该流程时给出提示并返回 false
+        /// </summary>
+        private bool ShowFlow(out System.Data.DataRow drow)
+        {
+            drow = ExpressOA.Code.FlowTypeFactory.GetFlowTypeRow(intFlowId);
+            if (drow == null)
+            {
+                strMessage = _stringLocalizer["be.be_type_not_exist"];
+                return false;
+            }
+            strFlowName = drow["flow_name"].ToString();
+            return true;
+        }
+
+        /// <summary>
+        /// 表单 1-3 的字段选项，已选为导出（查询）字段的打勾
+        /// </summary>
+        private void Options(string strQueryItem)
+        {
+            Brasator.FlowCore.FlowFormData[] arrForm = ExpressOA.Code.FlowFormItems.FormsOfFlow(intFlowId);
+            strFormName = arrForm[0]?.FormName;
+            strFormName2 = arrForm[1]?.FormName;
+            strFormName3 = arrForm[2]?.FormName;
+            listQueryItem = ExpressOA.Code.FlowFormItems.Options(arrForm[0], ExpressOA.Code.FlowFormItems.Section(strQueryItem, 0));
+            listQueryItem2 = ExpressOA.Code.FlowFormItems.Options(arrForm[1], ExpressOA.Code.FlowFormItems.Section(strQueryItem, 1));
+            listQueryItem3 = ExpressOA.Code.FlowFormItems.Options(arrForm[2], ExpressOA.Code.FlowFormItems.Section(strQueryItem, 2));
         }
         #endregion
 
@@ -84,7 +105,14 @@ namespace ExpressOA.Pages.flow.type
         //生成相应的文件--excel
         public void OnPost()
         {
-          
+            // 保存导出 Excel 的字段（流程的查询字段）
+            if (ShowFlow(out System.Data.DataRow drow))
+            {
+                string strQueryItem = ExpressOA.Code.FlowFormItems.Join(QueryItem, QueryItem2, QueryItem3);
+                Brasator.FlowCore.FlowTypeDao.UpdateQueryItem(intFlowId, strQueryItem);
+                Options(strQueryItem);
+                strMessage = _stringLocalizer["flow.excel.saved"];
+            }
         }
         #endregion
 

@@ -1,13 +1,10 @@
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Models;
-using ExpressOA.Utils;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.AspNetCore.Mvc;
 using Dapper;
-using ExpressOA.Ext;
 using Microsoft.VisualBasic.FileIO;
 
 namespace ExpressOA.Pages.flow.type
@@ -32,9 +29,11 @@ namespace ExpressOA.Pages.flow.type
 
         public void OnGet()
         {
-          
-
-           
+            // 流程定义（设定与步骤）的 XML；没有该流程时为空
+            if (FlowTypeFactory.GetFlowTypeRow(intFlowId) != null)
+            {
+                strXml = FlowTypeService.ExportXml(intFlowId);
+            }
         }
         #endregion
 

@@ -1,14 +1,11 @@
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Dao;
-using ExpressOA.Utils;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Localization;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
-using ExpressOA.Ext;
 using Microsoft.AspNetCore.Http;
 using static System.Net.Mime.MediaTypeNames;
 
@@ -53,7 +50,23 @@ namespace ExpressOA.Pages.flow.type
         
         public void OnGet()
         {
-          
+            ShowFlow();
+        }
+
+        /// <summary>
+        /// 导入到的流程的名称与分类；没有该流程时给出提示并返回 false
+        /// </summary>
+        private bool ShowFlow()
+        {
+            System.Data.DataRow drow = FlowTypeFactory.GetFlowTypeRow(intFlowId);
+            if (drow == null)
+            {
+                strMessage = _stringLocalizer["be.be_type_not_exist"];
+                return false;
+            }
+            strFlowName = drow["flow_name"].ToString();
+            strSortId = drow["sort_id"].ToString();
+            return true;
         }
         #endregion
 
@@ -61,8 +74,24 @@ namespace ExpressOA.Pages.flow.type
 
         public void OnPost()
         {
-           
-
+            if (!ShowFlow())
+            {
+                return;
+            }
+            if (fileXml == null || fileXml.Length == 0)
+            {
+                strMessage = _stringLocalizer["flow.import.nofile"];
+                return;
+            }
+            try
+            {
+                using Stream stream = fileXml.OpenReadStream();
+                strMessage = FlowTypeService.ImportXml(intFlowId, stream, isUserOn) ? _stringLocalizer["flow.import.success"] : _stringLocalizer["flow.import.invalid"];
+            }
+            catch (System.Xml.XmlException)
+            {
+                strMessage = _stringLocalizer["flow.import.invalid"];
+            }
         }
 
         #endregion

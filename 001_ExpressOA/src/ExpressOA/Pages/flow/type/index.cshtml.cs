@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Transactions;
 using System.Web;
+using System.Data;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.AspNetCore.Mvc;
@@ -88,7 +89,33 @@ namespace ExpressOA.Pages.flow.type
         public bool isExportToPdfSupported = ExpressOA.Utility.IsExportToPdfSupported();
         public void OnGet()
         {
+            listSortId = Brasator.FlowCore.FlowSortDao.SelectAll().AsEnumerable()
+                .Select(row => new SelectListItem(row["sort_name"].ToString(), row["sort_id"].ToString(), row["sort_id"].ToString() == strSortId)).ToList();
+            listSortId.Insert(0, new SelectListItem(_stringLocalizer["flow.edit.type.noclassified"], "0"));
+            DataTable dtbForm = Brasator.FlowCore.FlowFormDao.SelectAll();
+            listFormId = FormList(dtbForm, strFormId);
+            listFormId2 = FormList(dtbForm, strFormId2);
+            listFormId3 = FormList(dtbForm, strFormId3);
+        }
 
+        private List<SelectListItem> FormList(DataTable dtbForm, string strSelected)
+        {
+            List<SelectListItem> listForm = dtbForm.AsEnumerable()
+                .Select(row => new SelectListItem(row["form_name"].ToString(), row["form_id"].ToString(), row["form_id"].ToString() == strSelected)).ToList();
+            listForm.Insert(0, new SelectListItem(_stringLocalizer["flow.edit.newform.blank"], "0"));
+            return listForm;
+        }
+
+        /// <summary>
+        /// 流程编号：填写的编号；没有填写时为下一个流程号（4 位，不足补 0）
+        /// </summary>
+        private string GetFlowNo(string strNo)
+        {
+            if (!string.IsNullOrWhiteSpace(strNo))
+            {
+                return strNo.Trim();
+            }
+            return Convert.ToInt32(ExpressOA.Data.Funs.DB.ExecuteScalar("SELECT COALESCE(max(flow_id), 0) + 1 FROM org_flow_type")).ToString("0000");
         }
         public string strMessage;
         /// <summary>
@@ -159,7 +186,7 @@ namespace ExpressOA.Pages.flow.type
             // A positive ID means the insert succeeded; anything else leads to the error page.
             int flowId = FlowTypeService.InsertFlowType(flowType);
             if (flowId > 0)
-                Response.Redirect("designer_act.aspx?op=1&flow_id=" + flowId);
+                Response.Redirect("designer_list?flow_id=" + flowId);
             else
             {
                 Response.Redirect("/Error/error_402");

@@ -1,7 +1,5 @@
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Models;
-using ExpressOA.Utils;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Localization;
@@ -9,9 +7,7 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
 using System.Data;
-using static ExpressOA.Models.ModelEnum;
 using Dapper;
-using ExpressOA.Ext;
 
 namespace ExpressOA.Pages.flow.type
 {
@@ -48,7 +44,14 @@ namespace ExpressOA.Pages.flow.type
 
         public void OnGet()
         {
-            
+            dtbFlowType = Brasator.FlowCore.FlowTypeDao.SelectAllByFlowSort(intSortId);
+            TotalItems = dtbFlowType.Rows.Count;
+            DataTable dtbSort = Brasator.FlowCore.FlowSortDao.SelectBySortId(intSortId);
+            strSortName = dtbSort.Rows.Count > 0 ? dtbSort.Rows[0]["sort_name"].ToString() : _stringLocalizer["flow.edit.type.noclassified"];
+            if (TotalItems == 0)
+            {
+                strMessage = _stringLocalizer["没有找到符合条件的记录"];
+            }
         }
         #endregion
 
@@ -57,14 +60,37 @@ namespace ExpressOA.Pages.flow.type
         /// <summary>
         /// Always gives an empty string for any flow id.
         /// </summary>
-        public string FlowNums(int flowId) => string.Empty;
+        public string FlowNums(int flowId) => Convert.ToString(ExpressOA.Data.Funs.DB.ExecuteScalar("SELECT count(*) FROM org_flow_run WHERE flow_id = @0", flowId));
 
         /// <summary>
         /// Currently always returns null, so callers must allow for a null result.
         /// </summary>
         public string GetNewUserDeptPriv(string strNewUser, string strNewDept)
         {
-           return null;
+            // 可以新建的人员与部门（部门带上级路径；部门 0 为全体）
+            List<string> listName = new List<string>();
+            if (!string.IsNullOrEmpty(GetUserNames(strNewUser)))
+            {
+                listName.Add(GetUserNames(strNewUser));
+            }
+            DataTable dtbDepartment = Brasator.FlowCore.Data.DepartmentDao.SelectAll();
+            foreach (string strDeptId in (strNewDept ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string strDeptName = "";
+                if (strDeptId == "0")
+                {
+                    strDeptName = _stringLocalizer["全体部门"];
+                }
+                else if (int.TryParse(strDeptId, out int intDeptId))
+                {
+                    PrentDeptName(intDeptId, ref strDeptName, dtbDepartment);
+                }
+                if (strDeptName != "")
+                {
+                    listName.Add(strDeptName);
+                }
+            }
+            return string.Join(",", listName);
         }
 
         /// <summary>
@@ -72,13 +98,18 @@ namespace ExpressOA.Pages.flow.type
         /// </summary>
         public string GetUserNames(string userIds)
         {
-            return null;
+            return Convert.ToString(ExpressOA.Data.Funs.DB.ExecuteScalar("SELECT string_agg(user_name, ',' ORDER BY id) FROM org_user WHERE instr(',' || @0 || ',', ',' || id || ',') > 0", (userIds ?? "").Trim(',')));
         }
 
         //递归--取部门名称
         public void PrentDeptName(int deptId, ref string deptName, DataTable dtbDepartment)
         {
-       
+            DataRow dtrDept = dtbDepartment.AsEnumerable().FirstOrDefault(row => Convert.ToInt32(row["dept_id"]) == deptId);
+            if (dtrDept != null)
+            {
+                deptName = deptName == "" ? dtrDept["dept_name"].ToString() : dtrDept["dept_name"] + " / " + deptName;
+                PrentDeptName(Convert.ToInt32(dtrDept["parent_dept"]), ref deptName, dtbDepartment);
+            }
         }
 
         #endregion

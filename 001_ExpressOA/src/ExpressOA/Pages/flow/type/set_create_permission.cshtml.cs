@@ -1,10 +1,5 @@
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Dao;
-using ExpressOA.Dao.Person;
-using ExpressOA.Models;
-using ExpressOA.Utils;
-using ExpressOA.Entity;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Localization;
@@ -13,7 +8,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
 using System.Data;
 using Dapper;
-using ExpressOA.Ext;
 
 namespace ExpressOA.Pages.flow.type
 {
@@ -67,8 +61,17 @@ namespace ExpressOA.Pages.flow.type
 
         public void OnPost()
         {
-           
-
+            // 可以新建（发起）的人员 strToUser 与部门 strToId（部门 0 为全体）
+            DataRow drow = FlowTypeFactory.GetFlowTypeRow(intFlowId);
+            if (drow == null)
+            {
+                strMessage = _stringLocalizer["be.be_type_not_exist"];
+                return;
+            }
+            strFlowName = drow["flow_name"].ToString();
+            strSortId = drow["sort_id"].ToString();
+            Brasator.FlowCore.FlowTypeDao.UpdateNewPriv(intFlowId, FlowTypeService.WrapIds(strToUser), FlowTypeService.WrapIds(strToId));
+            strMessage = _stringLocalizer["flow.set_create_permission.saved"];
         }
 
         #endregion

@@ -1,16 +1,13 @@
 using ExpressOA.Base;
 using ExpressOA.Code;
-using ExpressOA.Models;
-using ExpressOA.Utils;
-using ExpressOA.Entity;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Localization;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
+using System.Data;
 using Dapper;
-using ExpressOA.Ext;
 
 namespace ExpressOA.Pages.flow.type
 {
@@ -43,8 +40,33 @@ namespace ExpressOA.Pages.flow.type
 
         public void OnGet()
         {
-            
+            // 当前的人员（编号与姓名）
+            if (ShowFlow(out DataRow drow))
+            {
+                strToUser = drow["query_user"].ToString().Trim(',');
+                strToUserName = string.Join(",", FlowUserNames(strToUser));
+            }
+        }
 
+        /// <summary>
+        /// 流程名称与分类；没有该流程时给出提示并返回 false
+        /// </summary>
+        private bool ShowFlow(out DataRow drow)
+        {
+            drow = FlowTypeFactory.GetFlowTypeRow(intFlowId);
+            if (drow == null)
+            {
+                strMessage = _stringLocalizer["be.be_type_not_exist"];
+                return false;
+            }
+            strFlowName = drow["flow_name"].ToString();
+            strSortId = drow["sort_id"].ToString();
+            return true;
+        }
+
+        private static IEnumerable<string> FlowUserNames(string strUserIds)
+        {
+            return Brasator.FlowCore.Service.UserExtend.GetReplaceUserIdToEnd(strUserIds).Select(id => Brasator.FlowCore.Service.DB._FlowContext.Users.Where(x => x.UserId == id).Select(x => x.UserName).FirstOrDefault()).Where(x => x != null);
         }
         #endregion
 
@@ -52,7 +74,11 @@ namespace ExpressOA.Pages.flow.type
 
         public void OnPost()
         {
-           
+            if (ShowFlow(out DataRow drow))
+            {
+                Brasator.FlowCore.FlowTypeDao.UpdateQueryUser(intFlowId, FlowTypeService.WrapIds(strToUser));
+                strMessage = _stringLocalizer["flow.set_query_admin.saved"];
+            }
         }
 
         #endregion

@@ -27,7 +27,7 @@ public class type_set_title_fieldsModel : PageModel
 
     public type_set_title_fieldsModel(IStringLocalizer<type_set_title_fieldsModel> stringLocalizer)
     {
-
+        _stringLocalizer = stringLocalizer;
     }
 
     //传递变量
@@ -77,11 +77,51 @@ public class type_set_title_fieldsModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public  void OnGet()
     {
-
+        if (ShowFlow(out System.Data.DataRow drow))
+        {
+            Options(drow["title_item"].ToString());
+        }
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
     public  void OnPost()
     {
+        // 保存标题栏字段
+        if (ShowFlow(out System.Data.DataRow drow))
+        {
+            string strTitleItem = ExpressOA.Code.FlowFormItems.Join(TitleItem, TitleItem2, TitleItem3);
+            Brasator.FlowCore.FlowTypeDao.UpdateTitleItem(intFlowId, strTitleItem);
+            Options(strTitleItem);
+            strMessage = _stringLocalizer["flow.set_title_fields.saved"];
+        }
+    }
 
+    /// <summary>
+    /// 流程名称与分类；没有该流程时给出提示并返回 false
+    /// </summary>
+    private bool ShowFlow(out System.Data.DataRow drow)
+    {
+        drow = ExpressOA.Code.FlowTypeFactory.GetFlowTypeRow(intFlowId);
+        if (drow == null)
+        {
+            strMessage = _stringLocalizer["be.be_type_not_exist"];
+            return false;
+        }
+        strFlowName = drow["flow_name"].ToString();
+        strSortId = drow["sort_id"].ToString();
+        return true;
+    }
+
+    /// <summary>
+    /// 表单 1-3 的字段选项，已选为标题栏的打勾
+    /// </summary>
+    private void Options(string strTitleItem)
+    {
+        Brasator.FlowCore.FlowFormData[] arrForm = ExpressOA.Code.FlowFormItems.FormsOfFlow(intFlowId);
+        strFormName = arrForm[0]?.FormName;
+        strFormName2 = arrForm[1]?.FormName;
+        strFormName3 = arrForm[2]?.FormName;
+        listTitleItem = ExpressOA.Code.FlowFormItems.Options(arrForm[0], ExpressOA.Code.FlowFormItems.Section(strTitleItem, 0));
+        listTitleItem2 = ExpressOA.Code.FlowFormItems.Options(arrForm[1], ExpressOA.Code.FlowFormItems.Section(strTitleItem, 1));
+        listTitleItem3 = ExpressOA.Code.FlowFormItems.Options(arrForm[2], ExpressOA.Code.FlowFormItems.Section(strTitleItem, 2));
     }
 }

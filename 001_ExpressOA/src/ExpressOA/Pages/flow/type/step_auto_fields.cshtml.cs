@@ -1,5 +1,3 @@
-using ExpressBase.Workflow;
-using ExpressOA.Models;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -75,9 +73,57 @@ public class step_auto_fieldsModel : PageModel
     /// </summary>
     public void OnGet()
     {
+        System.Data.DataRow drowProcess = Load();
+        if (drowProcess != null)
+        {
+            Options(drowProcess["auto_item"].ToString());
+        }
     }
 
     public void OnPost()
     {
+        System.Data.DataRow drowProcess = Load();
+        if (drowProcess == null)
+        {
+            return;
+        }
+        // 表单 1-3 中自动赋值的字段
+        Brasator.FlowCore.FlowProcessData data = ExpressOA.Code.FlowTypeService.ToFlowProcessData(drowProcess);
+        data.AutoItem = ExpressOA.Code.FlowFormItems.Join(AutoItem, AutoItem2, AutoItem3);
+        Brasator.FlowCore.FlowProcessDao.SetAutoItem(data);
+        Options(data.AutoItem);
+        strMessage = _stringLocalizer["workflow.step_auto_fields.saved"];
+    }
+
+    /// <summary>
+    /// 流程与步骤的名称、表单名称；没有该步骤时给出提示并返回 null
+    /// </summary>
+    private System.Data.DataRow Load()
+    {
+        System.Data.DataRow drowFlow = ExpressOA.Code.FlowTypeFactory.GetFlowTypeRow(intFlowId);
+        System.Data.DataRow drowProcess = ExpressOA.Code.FlowTypeService.GetProcessRow(intFlowId, intProcessId);
+        if (drowFlow == null || drowProcess == null)
+        {
+            strMessage = _stringLocalizer["workflow.step_user.step_not_exist"]; // 该步骤不存在或已删除
+            return null;
+        }
+        strFlowName = drowFlow["flow_name"].ToString();
+        strPrcsId = drowProcess["prcs_id"].ToString();
+        strPrcsName = drowProcess["prcs_name"].ToString();
+        return drowProcess;
+    }
+
+    /// <summary>
+    /// 表单 1-3 的字段选项，已设为自动赋值的打勾
+    /// </summary>
+    private void Options(string strAutoItem)
+    {
+        Brasator.FlowCore.FlowFormData[] arrForm = ExpressOA.Code.FlowFormItems.FormsOfFlow(intFlowId);
+        strFormName = arrForm[0]?.FormName;
+        strFormName2 = arrForm[1]?.FormName;
+        strFormName3 = arrForm[2]?.FormName;
+        listAutoItem = ExpressOA.Code.FlowFormItems.Options(arrForm[0], ExpressOA.Code.FlowFormItems.Section(strAutoItem, 0));
+        listAutoItem2 = ExpressOA.Code.FlowFormItems.Options(arrForm[1], ExpressOA.Code.FlowFormItems.Section(strAutoItem, 1));
+        listAutoItem3 = ExpressOA.Code.FlowFormItems.Options(arrForm[2], ExpressOA.Code.FlowFormItems.Section(strAutoItem, 2));
     }
 }

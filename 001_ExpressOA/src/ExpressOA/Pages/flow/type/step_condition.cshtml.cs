@@ -1,4 +1,3 @@
-using ExpressBase.Workflow;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -83,6 +82,14 @@ public class step_conditionModel : PageModel
 
     public void OnGet()
     {
+        System.Data.DataRow drowProcess = Load();
+        if (drowProcess != null)
+        {
+            strConditionIn = drowProcess["condition_in"].ToString();
+            strConditionOut = drowProcess["condition_out"].ToString();
+            strConditionInFormula = drowProcess["condition_in_formula"].ToString();
+            strConditionOutFormula = drowProcess["condition_out_formula"].ToString();
+        }
     }
 
     /// <summary>
@@ -90,5 +97,37 @@ public class step_conditionModel : PageModel
     /// </summary>
     public void OnPost()
     {
+        System.Data.DataRow drowProcess = Load();
+        if (drowProcess == null)
+        {
+            return;
+        }
+        // 转入条件、转出条件及其公式
+        Brasator.FlowCore.FlowProcessData data = ExpressOA.Code.FlowTypeService.ToFlowProcessData(drowProcess);
+        data.ConditionIn = strConditionIn;
+        data.ConditionOut = strConditionOut;
+        data.ConditionInFormula = strConditionInFormula;
+        data.ConditionOutFormula = strConditionOutFormula;
+        Brasator.FlowCore.FlowProcessDao.SetCondition(data);
+        strMessage = _stringLocalizer["workflow.step_condition.saved"];
+    }
+
+    /// <summary>
+    /// 流程与步骤的名称、表单 1-3 的字段（条件中可用）；没有该步骤时给出提示并返回 null
+    /// </summary>
+    private System.Data.DataRow Load()
+    {
+        System.Data.DataRow drowFlow = ExpressOA.Code.FlowTypeFactory.GetFlowTypeRow(intFlowId);
+        System.Data.DataRow drowProcess = ExpressOA.Code.FlowTypeService.GetProcessRow(intFlowId, intProcessId);
+        if (drowFlow == null || drowProcess == null)
+        {
+            strMessage = _stringLocalizer["workflow.step_user.step_not_exist"]; // 该步骤不存在或已删除
+            return null;
+        }
+        strFlowName = drowFlow["flow_name"].ToString();
+        strPrcsId = drowProcess["prcs_id"].ToString();
+        strPrcsName = drowProcess["prcs_name"].ToString();
+        listItemName = ExpressOA.Code.FlowFormItems.FormsOfFlow(intFlowId).SelectMany(form => ExpressOA.Code.FlowFormItems.Options(form, null)).ToList();
+        return drowProcess;
     }
 }

@@ -1,4 +1,3 @@
-using ExpressBase.Workflow;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Authorization;
@@ -42,6 +41,27 @@ public class step_deleteModel : PageModel
 
     public void OnGet()
     {
+        // 删除步骤，并从其他步骤的下一步中去掉该步骤
+        System.Data.DataRow drowProcess = ExpressOA.Code.FlowTypeService.GetProcessRow(intFlowId, intProcessId);
+        if (drowProcess == null)
+        {
+            strMessage = _stringLocalizer["workflow.step_user.step_not_exist"]; // 该步骤不存在或已删除
+            return;
+        }
+        intPrcsId = intProcessId;
+        Brasator.FlowCore.FlowProcessDao.Delete(Convert.ToInt32(drowProcess["process_id"]));
+        foreach (System.Data.DataRow drowNext in Brasator.FlowCore.FlowProcessDao.SelectByFlowId(intFlowId).Rows)
+        {
+            string[] arrPrcsTo = drowNext["prcs_to"].ToString().Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            if (arrPrcsTo.Contains(intPrcsId.ToString()))
+            {
+                strLeavelStep = string.Join(",", arrPrcsTo.Where(x => x != intPrcsId.ToString()));
+                Brasator.FlowCore.FlowProcessData data = ExpressOA.Code.FlowTypeService.ToFlowProcessData(drowNext);
+                data.PrcsTo = strLeavelStep;
+                Brasator.FlowCore.FlowProcessDao.SetBase(data);
+            }
+        }
+        strMessage = _stringLocalizer["workflow.step_delete.deleted"];
     }
 }
 

@@ -17,8 +17,6 @@ using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Primitives;
 using System.Web;
-using AspNetCoreGeneratedDocument;
-using ExpressOA.Common;
 using System.Collections.Generic;
 using Microsoft.Extensions.Localization;
 
@@ -110,8 +108,85 @@ public class step_editable_fieldsModel : PageModel
     public string strMessage;//向用户显示一些文字
     public void OnGet()
     {
+        System.Data.DataRow drowProcess = Load();
+        if (drowProcess == null)
+        {
+            return;
+        }
+        // 附件与各部分的权限：attach_priv 中列出的项为允许
+        string[] arrPriv = drowProcess["attach_priv"].ToString().Split(',', StringSplitOptions.RemoveEmptyEntries);
+        isAttachPrivNew = arrPriv.Contains("new");
+        isAttachPrivDelete = arrPriv.Contains("delete");
+        isForm = arrPriv.Contains("form");
+        isForm2 = arrPriv.Contains("form2");
+        isForm3 = arrPriv.Contains("form3");
+        isSignature = arrPriv.Contains("signature");
+        isAttach = arrPriv.Contains("attach");
+        isDiagram = arrPriv.Contains("diagram");
+        isComment = drowProcess["comment"].ToString() == "1";
+        Options(drowProcess["prcs_item"].ToString(), drowProcess["hidden_item"].ToString());
     }
     public void OnPost()
     {
+        System.Data.DataRow drowProcess = Load();
+        if (drowProcess == null)
+        {
+            return;
+        }
+        // 可写字段 prcs_item、隐藏字段 hidden_item（表单 1-3），权限 attach_priv，会签意见 comment
+        Brasator.FlowCore.FlowProcessData data = ExpressOA.Code.FlowTypeService.ToFlowProcessData(drowProcess);
+        data.PrcsItem = ExpressOA.Code.FlowFormItems.Join(FormItem, FormItem2, FormItem3);
+        data.HiddenItem = ExpressOA.Code.FlowFormItems.Join(FormHidden, FormHidden2, FormHidden3);
+        List<string> listPriv = new List<string>();
+        if (isAttachPrivNew) listPriv.Add("new");
+        if (isAttachPrivDelete) listPriv.Add("delete");
+        if (isForm) listPriv.Add("form");
+        if (isForm2) listPriv.Add("form2");
+        if (isForm3) listPriv.Add("form3");
+        if (isSignature) listPriv.Add("signature");
+        if (isAttach) listPriv.Add("attach");
+        if (isDiagram) listPriv.Add("diagram");
+        data.AttachPriv = "," + string.Join(",", listPriv) + ",";
+        data.Comment = isComment ? 1 : 0;
+        Brasator.FlowCore.FlowProcessDao.SetPrcsItemPriv(data);
+        Brasator.FlowCore.FlowProcessDao.SetHiddenItem(data);
+        Options(data.PrcsItem, data.HiddenItem);
+        strMessage = _stringLocalizer["workflow.step_editable_fields.saved"];
+    }
+
+    /// <summary>
+    /// 流程与步骤的名称；没有该步骤时给出提示并返回 null
+    /// </summary>
+    private System.Data.DataRow Load()
+    {
+        isWithESignature = ExpressOA.Utility.IsWithESignature();
+        System.Data.DataRow drowFlow = ExpressOA.Code.FlowTypeFactory.GetFlowTypeRow(intFlowId);
+        System.Data.DataRow drowProcess = ExpressOA.Code.FlowTypeService.GetProcessRow(intFlowId, intProcessId);
+        if (drowFlow == null || drowProcess == null)
+        {
+            strMessage = _stringLocalizer["workflow.step_user.step_not_exist"]; // 该步骤不存在或已删除
+            return null;
+        }
+        strFlowName = drowFlow["flow_name"].ToString();
+        strPrcsId = drowProcess["prcs_id"].ToString();
+        strPrcsName = drowProcess["prcs_name"].ToString();
+        return drowProcess;
+    }
+
+    /// <summary>
+    /// 表单 1-3 的字段选项：可写的、隐藏的打勾
+    /// </summary>
+    private void Options(string strPrcsItem, string strHiddenItem)
+    {
+        Brasator.FlowCore.FlowFormData[] arrForm = ExpressOA.Code.FlowFormItems.FormsOfFlow(intFlowId);
+        strFormName = arrForm[0]?.FormName;
+        strFormName2 = arrForm[1]?.FormName;
+        strFormName3 = arrForm[2]?.FormName;
+        listFormItem = ExpressOA.Code.FlowFormItems.Options(arrForm[0], ExpressOA.Code.FlowFormItems.Section(strPrcsItem, 0));
+        listFormItem2 = ExpressOA.Code.FlowFormItems.Options(arrForm[1], ExpressOA.Code.FlowFormItems.Section(strPrcsItem, 1));
+        listFormItem3 = ExpressOA.Code.FlowFormItems.Options(arrForm[2], ExpressOA.Code.FlowFormItems.Section(strPrcsItem, 2));
+        listFormHidden = ExpressOA.Code.FlowFormItems.Options(arrForm[0], ExpressOA.Code.FlowFormItems.Section(strHiddenItem, 0));
+        listFormHidden2 = ExpressOA.Code.FlowFormItems.Options(arrForm[1], ExpressOA.Code.FlowFormItems.Section(strHiddenItem, 1));
+        listFormHidden3 = ExpressOA.Code.FlowFormItems.Options(arrForm[2], ExpressOA.Code.FlowFormItems.Section(strHiddenItem, 2));
     }
 }

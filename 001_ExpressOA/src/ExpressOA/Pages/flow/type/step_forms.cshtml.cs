@@ -17,8 +17,6 @@ using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Primitives;
 using System.Web;
-using AspNetCoreGeneratedDocument;
-using ExpressOA.Common;
 
 namespace ExpressOA.Pages.flow.type;
 
@@ -37,10 +35,17 @@ public class step_formsModel : PageModel
     /// </summary>
     public ActionResult OnGetShortCode()
     {
-        return null;
+        // 开放表单链接的随机短码
+        return new JsonResult(new { code = Brasator.FlowCore.ImageHelper.IdGenerator() });
     }
     public ActionResult OnGetQrCode()
     {
-        return null;
+        // 文本（?text=，如开放表单的链接）的二维码 PNG
+        string strText = Request.Query["text"].ToString();
+        if (strText == "")
+        {
+            return BadRequest();
+        }
+        return File(Brasator.FlowCore.ImageHelper.MakeQrCode(strText), "image/png");
     }
 }

@@ -10,7 +10,6 @@ using Microsoft.Extensions.Localization;
 using Brasator.FlowCore;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Brasator.FlowCore.Service;
-using Brasator.FlowCore.Util.Cache;
 using System.Text.Encodings.Web;
 using Microsoft.AspNetCore.Authorization;
 
@@ -280,15 +279,71 @@ namespace ExpressOA.Pages.flow.type
 
         public void OnPost()
         {
-
+            // 新增步骤：步骤编号为正整数且在本流程中不重复
+            System.Data.DataRow drowFlow = ExpressOA.Code.FlowTypeFactory.GetFlowTypeRow(intFlowId);
+            if (drowFlow == null)
+            {
+                strMessage = _stringLocalizer["be.be_type_not_exist"]; // 该流程模版不存在或已删除
+                return;
+            }
+            strFlowName = drowFlow["flow_name"].ToString();
+            if (!int.TryParse(strPrcsId, out int intPrcsId) || intPrcsId <= 0)
+            {
+                strMessage = _stringLocalizer["workflow.step_new.invalid_id"];
+                return;
+            }
+            if (ExpressOA.Code.FlowTypeService.GetProcessRow(intFlowId, intPrcsId) != null)
+            {
+                strMessage = _stringLocalizer["workflow.step_new.id_exist"];
+                return;
+            }
+            string strPrcsTo = !string.IsNullOrWhiteSpace(dataPrcsTo) ? dataPrcsTo : string.Join(",", (listPrcsToRight ?? []).Select(x => x.Code));
+            FlowProcessData data = new FlowProcessData
+            {
+                FlowId = intFlowId,
+                PrcsId = intPrcsId,
+                PrcsName = string.IsNullOrWhiteSpace(strPrcsName) ? _stringLocalizer["workflow.step_new.default_pname"] + " " + intPrcsId : strPrcsName.Trim(),
+                PrcsTo = string.Join(",", strPrcsTo.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)),
+                ApprovalField = strApprovalItemId,
+                UserFilter = ExpressOA.Code.ObjectExtensions.ObjToInt(strUserFilter),
+                AutoType = ExpressOA.Code.ObjectExtensions.ObjToInt(strAutoType),
+                UserLock = ExpressOA.Code.ObjectExtensions.ObjToInt(strUserLock),
+                TopDefault = isTopDefault,
+                AutoUserOp = strAutoUserOp,
+                AutoUser = ExpressOA.Code.FlowTypeService.WrapIds(strAutoUser),
+                Comment = ExpressOA.Code.ObjectExtensions.ObjToInt(strComment),
+                TurnPriv = ExpressOA.Code.ObjectExtensions.ObjToInt(strTurnPriv),
+                AllowBack = ExpressOA.Code.ObjectExtensions.ObjToInt(strAllowBack),
+                TimeOut = int.TryParse(strTimeout, out int intTimeout) ? intTimeout : null,
+                // 新步骤在流程图中按编号排开，每行五个
+                SetLeft = 40 + (intPrcsId - 1) % 5 * 160,
+                SetTop = 40 + (intPrcsId - 1) / 5 * 100
+            };
+            if (int.TryParse(strFormsId, out int intFormsId) && intFormsId > 0)
+            {
+                // 开放表单
+                data.FormsId = intFormsId;
+                data.FormsTitle = strFormsTitle;
+                data.FormsVerifyType = strFormsVerifyType;
+                data.FormsAttach = strFormsAttach is "1" or "true" or "on";
+                data.FormsRandom = ImageHelper.IdGenerator();
+                FlowProcessDao.InsertWithOpenForms(data);
+            }
+            else
+            {
+                FlowProcessDao.Insert(data);
+            }
+            Response.Redirect((strGraph == "1" ? "designer_diagram" : "designer_list") + "?flow_id=" + intFlowId);
         }
 
+        /// <summary>
+        /// 表单的字段（审批人字段的选项）：?handler=SelectFormItemList&form_id=表单编号
+        /// </summary>
         public ActionResult OnGetSelectFormItemList()
         {
-            return new JsonResult(new
-            {
-                bkg = 1
-            });
+            FlowFormData form = null;
+            FlowFormDao.GetFormModelByFormId(ExpressOA.Code.ObjectExtensions.ObjToInt(Request.Query["form_id"].ToString()), ref form);
+            return new JsonResult(ExpressOA.Code.FlowFormItems.Parse(form?.FormModel).Select(x => new { value = x.Code, text = x.Name }));
         }
     }
 }

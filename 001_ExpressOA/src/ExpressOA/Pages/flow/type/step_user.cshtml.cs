@@ -8,7 +8,6 @@ using Brasator.FlowCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using System.Data;
 using Brasator.FlowCore.Service;
-using Brasator.FlowCore.Util.Cache;
 using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Authorization;
 
@@ -125,7 +124,22 @@ namespace ExpressOA.Pages.flow.type
 
         public void OnPost()
         {
-
+            // 经办人 strToUser，主办人（缺省经办人）strToId
+            System.Data.DataRow drowFlow = ExpressOA.Code.FlowTypeFactory.GetFlowTypeRow(intFlowId);
+            System.Data.DataRow drowProcess = ExpressOA.Code.FlowTypeService.GetProcessRow(intFlowId, intProcessId);
+            if (drowFlow == null || drowProcess == null)
+            {
+                strMessage = _stringLocalizer["workflow.step_user.step_not_exist"]; // 该步骤不存在或已删除
+                return;
+            }
+            strFlowName = drowFlow["flow_name"].ToString();
+            strPrcsId = drowProcess["prcs_id"].ToString();
+            strPrcsName = drowProcess["prcs_name"].ToString();
+            FlowProcessData data = ExpressOA.Code.FlowTypeService.ToFlowProcessData(drowProcess);
+            data.PrcsUser = ExpressOA.Code.FlowTypeService.WrapIds(strToUser);
+            data.AutoUserOp = string.IsNullOrWhiteSpace(strToId) ? null : strToId.Trim(',', ' ');
+            FlowProcessDao.SetPrcsUser(data);
+            strMessage = _stringLocalizer["workflow.step_user.saved"];
         }
     }
 }

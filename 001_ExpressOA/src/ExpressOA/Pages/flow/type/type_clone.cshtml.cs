@@ -89,7 +89,31 @@ namespace ExpressOA.Pages.flow.type
 
         public void OnPost()
         {
-
+            // 复制流程：新名称不能为空，名称与编号不能与已有流程相同
+            if (Convert.ToInt32(ExpressOA.Data.Funs.DB.ExecuteScalar("SELECT count(*) FROM org_flow_type WHERE flow_id = @0", intFlowId)) == 0)
+            {
+                strMessage = _stringLocalizer["be.be_type_not_exist"]; // 该流程模版不存在或已删除
+                return;
+            }
+            strNewFlowName = strNewFlowName?.Trim() ?? "";
+            strFlowNo = strFlowNo?.Trim() ?? "";
+            if (strNewFlowName == "")
+            {
+                strMessage = _stringLocalizer["flow.edit.message3"];
+                return;
+            }
+            if (Convert.ToInt32(ExpressOA.Data.Funs.DB.ExecuteScalar("SELECT count(*) FROM org_flow_type WHERE flow_name = @0", strNewFlowName)) > 0)
+            {
+                strMessage = _stringLocalizer["market.opinion.message23"] + strNewFlowName + _stringLocalizer["market.opinion.message24"];
+                return;
+            }
+            if (strFlowNo != "" && Convert.ToInt32(ExpressOA.Data.Funs.DB.ExecuteScalar("SELECT count(*) FROM org_flow_type WHERE flow_no = @0", strFlowNo)) > 0)
+            {
+                strMessage = _stringLocalizer["flow.edit.message1"];
+                return;
+            }
+            int intNewFlowId = ExpressOA.Code.FlowTypeService.CloneFlowType(intFlowId, strNewFlowName, strFlowNo);
+            Response.Redirect("designer_list?flow_id=" + intNewFlowId);
         }
     }
 }

@@ -384,7 +384,7 @@ public class type_editModel(IStringLocalizer<type_editModel> stringLocalizer) : 
             {
                 MaxAge = TimeSpan.FromSeconds(60 * 60 * 24 * 365)
             });
-            Response.Cookies.Append("user:selectedmenu:level1", "/v4/workstation.flow", new CookieOptions
+            Response.Cookies.Append(Uri.EscapeDataString("user:selectedmenu:level1"), "/v4/workstation.flow", new CookieOptions
             {
                 MaxAge = TimeSpan.FromSeconds(60 * 60 * 24)
             });

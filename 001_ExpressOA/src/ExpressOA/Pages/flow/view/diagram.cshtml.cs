@@ -35,6 +35,20 @@ namespace ExpressOA.Pages.flow.view
         	}
         public void OnGet()
         {
+            // 流程信息与流程图：有步骤时为各步骤及其连线，没有步骤（自由流程）时为自由流程图
+            ExpressOA.Model.FlowType typeModel = ExpressOA.Code.FlowTypeService.GetFlowTypeModel(intFlowId, ref strTitle, ref strFlowDesc);
+            intFlowType = typeModel?.FLOW_TYPE ?? 0;
+            strTypeName = typeModel?.SORT_NAME;
+            System.Data.DataTable dtbProcess = ExpressOA.Data.Funs.DB.ToDataTable("SELECT process_html, process_line_html FROM flow_process WHERE flow_id = @0 LIMIT 1", intFlowId);
+            if (dtbProcess.Rows.Count > 0)
+            {
+                strVmlDiv = dtbProcess.Rows[0]["process_html"].ToString();
+                strVmlLine = dtbProcess.Rows[0]["process_line_html"].ToString();
+            }
+            else if (typeModel != null)
+            {
+                new Brasator.FlowCore.WorkflowProcessDiagram { FlowId = intFlowId, PrcsId = 0, PrcsTo = "ALL_DEPT", IsView = true }.GetView(ref strVmlDiv, ref strVmlLine);
+            }
         }
     }
 }

@@ -42,6 +42,11 @@ namespace ExpressOA.Pages.flow.view
         /// </summary>
         public void OnGet()
         {
+            //流程信息与当前用户
+            ExpressOA.Model.FlowType typeModel = FlowTypeService.GetFlowTypeModel(intFlowId, ref strTitle, ref strFlowDesc);
+            intFlowType = typeModel?.FLOW_TYPE ?? 0;
+            strTypeName = typeModel?.SORT_NAME;
+            OpUserId = int.TryParse(User.Identity?.Name, out int intUserId) ? intUserId : 0;
             // The filter is appended after the join conditions, so it must start with " AND".
             string strAnd;
             strAnd = "";
@@ -77,6 +82,20 @@ namespace ExpressOA.Pages.flow.view
             }
             // Removes the leading separator that createStr is expected to add before each name.
             return strDept.Substring(1);
+        }
+
+        /// <summary>
+        /// 逗号分隔的各编号对应的人员姓名（编号与 DEPT_NO 相同的行），每个前面加逗号接在 strResult 后
+        /// </summary>
+        private static void createStr(ref string strResult, string strIds, DataSet dst)
+        {
+            foreach (string strId in strIds.Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                foreach (DataRow row in dst.Tables[0].Select("DEPT_NO='" + strId.Replace("'", "''") + "'"))
+                {
+                    strResult += "," + row["USER_NAME"];
+                }
+            }
         }
 
         //根据部门和部门流水号取得部门名称
