@@ -18,7 +18,7 @@ namespace ExpressOA.Base
         public static bool Proving(string strUserLib, PageModel page, string strNoPrivUrl, bool isEndResponse)
         {
             string strUserId = page.User.Identity?.Name ?? "";
-            if (QuickSQL.ReadFieldValue("SELECT count(*) FROM org_user u JOIN org_role r ON r.role_id = u.role_id WHERE r.no_delete AND u.id::text = '" + strUserId.Replace("'", "''") + "'", 0) > 0)
+            if (Convert.ToInt32(ExpressOA.Data.Funs.DB.ExecuteScalar("SELECT count(*) FROM org_user u JOIN org_role r ON r.role_id = u.role_id WHERE r.no_delete AND u.id::text = @0", strUserId)) > 0)
             {
                 return true;
             }
