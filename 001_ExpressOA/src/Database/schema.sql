@@ -359,6 +359,661 @@ CREATE TABLE org_attachment (
 CREATE INDEX org_attachment_attachment_id ON org_attachment (attachment_id);
 
 -- ---------------------------------------------------------------------------------------------
+-- Issue 4, news and announcements. News (信息; Brasator.FlowCore.Office.NewsData, NewsCommentData) are read
+-- through ExpressOA.Base.News and NewsDao; announcements (公告; ZalvaDex OfficeAnnouncement,
+-- OfficeAnnouncementToId) through the EF MyDbContext and ExpressOA.Base.Announcement. User ids here are
+-- org_user.id.
+-- ---------------------------------------------------------------------------------------------
+-- News: to_id holds the receiving departments ('0' = every department), to_user the receiving users (comma
+-- lists of ids); readers the users who have read it.
+CREATE TABLE org_news (
+    news_id        bigserial PRIMARY KEY,
+    user_id        varchar(50) NOT NULL,
+    to_id          text,
+    to_user        text,
+    subject        varchar(500) NOT NULL,
+    news_content   text,
+    send_time      timestamp NOT NULL DEFAULT now(),
+    attachment_id  varchar(64),
+    view_count     integer NOT NULL DEFAULT 0,
+    readers        text,
+    home_picture   varchar(500)
+);
+
+CREATE TABLE org_news_comment (
+    comment_id       bigserial PRIMARY KEY,
+    news_id          bigint NOT NULL REFERENCES org_news (news_id) ON DELETE CASCADE,
+    user_id          varchar(50) NOT NULL,
+    comment_content  text NOT NULL,
+    reply_time       timestamp NOT NULL DEFAULT now()
+);
+
+-- Announcements: shown to their readers from begin_date to end_date (whole days); is_com_priv 1 = important;
+-- readers holds the users who have read it.
+CREATE TABLE org_announcement (
+    announcement_id        bigserial PRIMARY KEY,
+    user_id                bigint NOT NULL,
+    subject                varchar(500) NOT NULL,
+    begin_date             timestamp NOT NULL,
+    end_date               timestamp NOT NULL,
+    announcement_content   text,
+    announcement_richtext  text,
+    is_com_priv            integer NOT NULL DEFAULT 0,
+    attachment             text,
+    send_time              timestamp NOT NULL DEFAULT now(),
+    last_update_time       timestamp,
+    update_user_id         bigint,
+    view_count             integer NOT NULL DEFAULT 0,
+    readers                text
+);
+
+-- Who an announcement goes to (one row per announcement): departments (to_id, 'ALLDEPT_PRIV' = all), users
+-- (to_user, 'ALL_USER' = all) and roles (priv_other_id); comma lists of ids.
+CREATE TABLE org_announcement_to (
+    announcement_id  bigint PRIMARY KEY REFERENCES org_announcement (announcement_id) ON DELETE CASCADE,
+    to_id            text,
+    to_user          text,
+    priv_other_id    text
+);
+
+-- Replies to an announcement
+CREATE TABLE org_announcement_comment (
+    comment_id       bigserial PRIMARY KEY,
+    announcement_id  bigint NOT NULL REFERENCES org_announcement (announcement_id) ON DELETE CASCADE,
+    user_id          bigint NOT NULL,
+    comment_content  text NOT NULL,
+    reply_time       timestamp NOT NULL DEFAULT now()
+);
+
+-- The names the announcement pages' SQL uses (unquoted, so PostgreSQL folds them to lower case)
+CREATE VIEW office_announcement AS
+SELECT announcement_id, user_id, subject, begin_date, end_date, announcement_content, announcement_richtext, is_com_priv,
+       attachment, send_time, last_update_time, update_user_id, view_count, readers
+FROM org_announcement;
+
+-- dept_id and user_id: the chosen departments and users, empty when all are chosen
+CREATE VIEW office_announcement_to_id AS
+SELECT announcement_id, to_id, to_user, priv_other_id,
+       CASE WHEN to_id = 'ALLDEPT_PRIV' THEN NULL ELSE to_id END AS dept_id,
+       CASE WHEN to_user = 'ALL_USER' THEN NULL ELSE to_user END AS user_id
+FROM org_announcement_to;
+
+-- every user (at work) an announcement goes to
+CREATE VIEW office_announcement_to_user AS
+SELECT t.announcement_id, u.id::bigint AS user_id
+FROM org_announcement_to t
+JOIN org_user u ON u.user_status = 0 AND (t.to_id = 'ALLDEPT_PRIV' OR t.to_user = 'ALL_USER'
+    OR ',' || t.to_id || ',' LIKE '%,' || u.dept_id || ',%'
+    OR ',' || t.to_user || ',' LIKE '%,' || u.id || ',%'
+    OR ',' || t.priv_other_id || ',' LIKE '%,' || u.role_id || ',%');
+
+-- standard privileges are the roles; a role chosen as reader (PRIV_OTHER) stands for itself
+CREATE VIEW stnd_priv AS
+SELECT role_id AS stnd_priv_no, role_name AS stnd_priv_name FROM org_role;
+CREATE VIEW priv_other AS
+SELECT role_id AS priv_other_no, role_id AS stnd_priv_no FROM org_role;
+
+-- users with their department; running_flag_desc 在职 (at work) or 离职 (left), appellation_no the position
+CREATE VIEW user_info AS
+SELECT u.id::bigint AS user_id, u.user_name, u.dept_id, d.dept_name, u.role_id,
+       CASE WHEN u.user_status = 0 THEN '在职' ELSE '离职' END AS running_flag_desc, u.position AS appellation_no
+FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id;
+
+-- Area 4c: attachments, wordpad and calendar
+-- ---------------------------------------------------------------------------------------------
+-- Wordpad (personal text templates; Brasator.FlowCore.Office.WordPadData plus the columns the pages write):
+-- creator is the author's numeric org_user.id, dept_code the department id, word_flag 0 = in use.
+CREATE TABLE org_wordpad (
+    word_id      serial PRIMARY KEY,
+    word_subject varchar(500) NOT NULL DEFAULT '',
+    word_content text,
+    word_time    timestamp NOT NULL DEFAULT now(),
+    creator      bigint NOT NULL,
+    dept_code    varchar(50),
+    word_flag    integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_wordpad_creator ON org_wordpad (creator);
+-- the name the wordpad pages' SQL uses
+CREATE VIEW app_office_wordpad AS
+    SELECT word_id, word_subject, word_content, word_time, creator, dept_code, word_flag FROM org_wordpad;
+
+-- Calendar events (Brasator.FlowCore.Office.OfficeCalendarData): user_id is the owner's login id; manager_* is
+-- the managing user who put the event into that calendar.
+CREATE TABLE org_calendar (
+    event_id                   bigserial PRIMARY KEY,
+    event_type                 varchar(50),
+    event_title                varchar(500) NOT NULL,
+    event_location             varchar(500),
+    event_description          text,
+    user_id                    varchar(50) NOT NULL,
+    user_name                  varchar(100),
+    dept_name                  varchar(200),
+    start_time                 timestamp NOT NULL,
+    end_time                   timestamp,
+    is_all_day                 boolean NOT NULL DEFAULT false,
+    recurrence_rule            text,
+    attachment_id              varchar(64),
+    add_time                   timestamp NOT NULL DEFAULT now(),
+    manager_user_id            varchar(50),
+    manager_user_name          varchar(100),
+    manager_dept_name          varchar(200),
+    manager_attachment_id      varchar(64),
+    manager_submit_description text,
+    manager_submit_time        timestamp
+);
+CREATE INDEX org_calendar_user_id ON org_calendar (user_id, start_time);
+
+-- Issue 4, mail and contacts (office/email, mobile/web/office/email, office/contact): one mail table,
+-- one receipts table, one contact table, one contact-group table; the names the given SQL uses are views.
+-- ---------------------------------------------------------------------------------------------
+-- Mail (ExpressOA EmailData): one row per mail written. uid = sender (org_user.id); to_id = the recipients'
+-- org_user.id list as posted (separated by , ; or |); attachment = org_attachment.attachment_id of its files;
+-- status 1 = in the sender's outbox, 0 = the sender deleted it.
+CREATE TABLE org_email (
+    id             bigserial PRIMARY KEY,
+    uid            bigint NOT NULL,
+    from_id        integer NOT NULL DEFAULT 0,
+    to_id          text NOT NULL DEFAULT '',
+    to_types       integer NOT NULL DEFAULT 1,
+    to_name        text,
+    receiver       text,
+    title          varchar(1000) NOT NULL DEFAULT '',
+    content        text,
+    attachment     varchar(64) NOT NULL DEFAULT '',
+    is_astrict     integer NOT NULL DEFAULT 0,
+    status         integer NOT NULL DEFAULT 1,
+    status2        integer NOT NULL DEFAULT 1,
+    forward_userid bigint NOT NULL DEFAULT 0,
+    crystal        integer NOT NULL DEFAULT 0,
+    create_time    timestamp NOT NULL DEFAULT now(),
+    update_time    timestamp NOT NULL DEFAULT now(),
+    send_time      timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX org_email_uid ON org_email (uid);
+
+-- Receipts (EmailReceiveData): one row per recipient of a mail, the recipient's inbox.
+-- read_flag '0' unread, '1' read; delete_flag '0' kept, '1' deleted by the recipient.
+CREATE TABLE org_email_receipt (
+    id               bigserial PRIMARY KEY,
+    parent_id        bigint NOT NULL REFERENCES org_email (id) ON DELETE CASCADE,
+    to_userid        bigint NOT NULL,
+    read_flag        varchar(1) NOT NULL DEFAULT '0',
+    delete_flag      varchar(1) NOT NULL DEFAULT '0',
+    receive_type     varchar(1) NOT NULL DEFAULT '1',
+    is_allow_forward integer NOT NULL DEFAULT 1,
+    read_time        timestamp
+);
+CREATE INDEX org_email_receipt_to_userid ON org_email_receipt (to_userid);
+CREATE INDEX org_email_receipt_parent_id ON org_email_receipt (parent_id);
+
+-- Contact groups (is_public 1 = public group, else owned by user_id) and contacts (Office.ContactData).
+CREATE TABLE org_contact_group (
+    group_id   serial PRIMARY KEY,
+    group_name varchar(200) NOT NULL,
+    is_public  integer NOT NULL DEFAULT 0,
+    user_id    varchar(50),
+    sort_no    integer NOT NULL DEFAULT 0
+);
+CREATE TABLE org_contact (
+    contact_id    bigserial PRIMARY KEY,
+    contact_name  varchar(200) NOT NULL,
+    add_time      timestamp NOT NULL DEFAULT now(),
+    group_id      integer NOT NULL DEFAULT 0,
+    is_public     boolean NOT NULL DEFAULT true,
+    attachment_id varchar(64),
+    share_to      text,
+    user_id       varchar(50),
+    user_name     varchar(100),
+    sex           integer NOT NULL DEFAULT 0,
+    birthday      date,
+    dept_name     varchar(200),
+    company_name  varchar(200),
+    job_title     varchar(100),
+    department    varchar(200),
+    address       text,
+    mobile_phone  varchar(50),
+    landline      varchar(50),
+    email         varchar(200),
+    notes         text
+);
+CREATE VIEW contact_group AS SELECT * FROM org_contact_group;
+CREATE VIEW contact AS SELECT * FROM org_contact;
+
+-- MySQL / SQL Server functions the given mail SQL calls.
+CREATE OR REPLACE FUNCTION locate(substr text, str text) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT strpos(str, substr) $$;
+CREATE OR REPLACE FUNCTION charindex(substr text, str text) RETURNS integer LANGUAGE sql IMMUTABLE AS $$ SELECT strpos(str, substr) $$;
+CREATE OR REPLACE FUNCTION find_in_set(str text, strlist text) RETURNS integer LANGUAGE sql IMMUTABLE AS
+$$ SELECT coalesce(array_position(string_to_array(strlist, ','), str), 0) $$;
+CREATE OR REPLACE FUNCTION isnull(anyelement, anyelement) RETURNS anyelement LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce($1, $2) $$;
+CREATE OR REPLACE FUNCTION group_concat_step(acc text, str text) RETURNS text LANGUAGE sql IMMUTABLE AS
+$$ SELECT CASE WHEN str IS NULL THEN acc WHEN acc IS NULL THEN str ELSE acc || ',' || str END $$;
+CREATE OR REPLACE AGGREGATE group_concat(text) (SFUNC = group_concat_step, STYPE = text);
+
+-- Desktop mail SQL (office/email/query): mixed-case names in quotes, the same names unquoted in lower case;
+-- OA_email_door."FromId" as text: the query unions it with an empty string;
+-- user ids as text, because the given SQL compares them with the recipient list.
+CREATE VIEW OA_email AS
+SELECT id AS "Id", uid::text AS "Uid", from_id AS "FromId", to_id AS "ToId", to_id AS toid, title AS "Title",
+       content AS "Content", attachment AS "Attachment", is_astrict AS "IsAstrict", send_time AS "SendTime",
+       update_time AS "UpdateTime", create_time AS "CreateTime", crystal AS "Crystal", to_types AS "ToTypes",
+       status AS "Status", status2 AS "Status2", forward_userid AS "ForwardUserid"
+FROM org_email;
+CREATE VIEW OA_email_attach AS
+SELECT id AS "Id", parent_id AS "ParentId", parent_id AS parentid, to_userid AS "ToUserid", to_userid AS touserid,
+       read_flag AS "ReadFlag", delete_flag AS "DeleteFlag", receive_type AS "ReceiveType", is_allow_forward AS "IsAllowForward"
+FROM org_email_receipt;
+CREATE VIEW OA_email_door AS
+SELECT r.parent_id AS parentid, e.from_id::text AS "FromId", r.to_userid AS touserid
+FROM org_email_receipt r JOIN org_email e ON e.id = r.parent_id;
+CREATE VIEW OA_Account_User AS SELECT id::text AS "UId", id::text AS uid, user_id AS "UserName" FROM org_user;
+CREATE VIEW OA_Hr_Employee AS SELECT id::text AS uid, user_name AS truename FROM org_user;
+
+-- Files: the legacy one-row-per-file view (attachment_id is the file's row id; a record's group id is
+-- attachment_group) and the mobile file views (sys_file.file_id is the mail id).
+CREATE VIEW attachment AS
+SELECT id AS attachment_id, attachment_id AS attachment_group, ''::varchar(10) AS attach_secret,
+       CASE WHEN name ~ '\.[^.]+$' THEN regexp_replace(name, '\.[^.]+$', '') ELSE name END AS file_name,
+       coalesce(substring(name FROM '\.([^.]+)$'), '') AS file_ext, content_length AS file_size, file_path, user_id, add_time
+FROM org_attachment WHERE NOT delete_flag;
+CREATE VIEW sys_file AS
+SELECT e.id AS file_id, a.id AS ufile_id, a.name AS filename, a.file_path, ''::text AS dravavan_store_url,
+       ''::text AS aws_store_url, ceil(a.content_length / 1024.0)::bigint AS filesize
+FROM org_attachment a JOIN org_email e ON e.attachment = a.attachment_id AND e.attachment <> ''
+WHERE NOT a.delete_flag;
+CREATE VIEW sys_ufile AS SELECT id AS ufile_id, name AS real_name FROM org_attachment;
+
+-- The legacy mail view (office/email/read, sent, contact/public): one row per mail with comma lists of the
+-- recipients; belong_system 'oa' while the mail is in the sender's outbox; send_flag 1 once a recipient read it.
+CREATE VIEW email AS
+SELECT e.id AS email_id, e.id AS root_id, 0::bigint AS reply_email_id,
+       CASE WHEN e.status = 1 THEN 'oa' ELSE 'deleted' END::varchar(20) AS belong_system,
+       e.uid AS sender_id, su.user_name AS sender_realname, sd.dept_name AS sender_deptname,
+       e.title, e.title AS subject, e.content, e.send_time,
+       CASE WHEN r.read_count > 0 THEN 1 ELSE 0 END AS send_flag,
+       coalesce(r.to_id, '') AS to_id, coalesce(r.to_name, '') AS to_name, coalesce(r.to_deptname, '') AS to_deptname,
+       coalesce(r.to_account, '') AS to_account, coalesce(r.to_email, '') AS to_email, 'to'::varchar(10) AS to_flag,
+       coalesce((SELECT string_agg(a.id::text, ',' ORDER BY a.id) FROM org_attachment a
+                 WHERE e.attachment <> '' AND a.attachment_id = e.attachment AND NOT a.delete_flag), '') AS attachment_id
+FROM org_email e
+LEFT JOIN org_user su ON su.id = e.uid
+LEFT JOIN org_department sd ON sd.dept_id = su.dept_id
+LEFT JOIN LATERAL (
+    SELECT string_agg(u.id::text, ',' ORDER BY x.id) AS to_id, string_agg(u.user_name, ',' ORDER BY x.id) AS to_name,
+           string_agg(coalesce(d.dept_name, ''), ',' ORDER BY x.id) AS to_deptname,
+           string_agg(u.user_id, ',' ORDER BY x.id) AS to_account,
+           string_agg(coalesce(split_part(u.email, '@', 2), ''), ',' ORDER BY x.id) AS to_email,
+           count(*) FILTER (WHERE x.read_flag <> '0') AS read_count
+    FROM org_email_receipt x JOIN org_user u ON u.id = x.to_userid LEFT JOIN org_department d ON d.dept_id = u.dept_id
+    WHERE x.parent_id = e.id) r ON true;
+
+-- The mobile mail SQL (SQL Server era): one row per recipient; read_flag/delete_flag 'N'/'Y'.
+-- cc_user_id is the ',id,' list of copies (the mail here has none).
+CREATE VIEW office_email AS
+SELECT e.id, (CASE WHEN e.attachment <> '' THEN e.id ELSE 0 END)::bigint AS file_id, e.title AS subject,
+       e.content AS email_content, e.uid AS from_user_id, r.to_userid AS to_user_id, ','::text AS cc_user_id,
+       e.send_time, CASE WHEN r.read_flag = '0' THEN 'N' ELSE 'Y' END::varchar(1) AS read_flag,
+       CASE WHEN r.delete_flag = '0' THEN 'N' ELSE 'Y' END::varchar(1) AS delete_flag
+FROM org_email_receipt r JOIN org_email e ON e.id = r.parent_id;
+CREATE FUNCTION office_email_update() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE org_email_receipt
+    SET read_flag = CASE WHEN NEW.read_flag = 'Y' THEN '1' ELSE '0' END,
+        read_time = CASE WHEN NEW.read_flag = 'Y' THEN coalesce(read_time, now()) END,
+        delete_flag = CASE WHEN NEW.delete_flag = 'Y' THEN '1' ELSE '0' END
+    WHERE parent_id = OLD.id AND to_userid = OLD.to_user_id;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER office_email_update INSTEAD OF UPDATE ON office_email FOR EACH ROW EXECUTE FUNCTION office_email_update();
+
+-- Users and departments under the names the mobile mail pages use (asset_user keeps area D's columns first).
+CREATE OR REPLACE VIEW asset_user AS
+SELECT id, esign_color, esign_tip_size AS esign_tipsize, password AS pass, pass_sha AS sha, old_password AS oldpass,
+       last_change_pass AS passdt, modify_user_id, modify_date, user_name AS name, dept_id
+FROM org_user;
+CREATE VIEW asset_dept AS SELECT dept_id, dept_name, parent_dept AS parent_id FROM org_department;
+CREATE VIEW OA_DEPARTMENT AS SELECT dept_id, dept_name, parent_dept AS parent_id FROM org_department;
+CREATE VIEW VIEW_DEPT_TREE AS SELECT dept_id, parent_dept AS parent_id, dept_name FROM org_department;
+CREATE VIEW OA_USER AS SELECT id AS user_id, user_name, dept_id FROM org_user WHERE user_status = 0;
+
+-- Content (CMS): categories, posts and comments (issue 5). One table each; the names the CMS pages'
+-- SQL uses (cms_type, cms_post, Cms_Post, CmsPost, cms_comment, OFFICE_CMS_*, sys_user, ...) are views.
+-- Users and departments keep their own tables; in the ZalvaDex names a user's or a department's gid is
+-- its numeric id as text.
+-- ---------------------------------------------------------------------------------------------
+-- Categories (Brasator.FlowCore.Office.CmsTypeData: type_id, type_name, type_setting). post_type is the
+-- section (Brasator.FlowCore.Office.PostType) a built-in category stands for, NULL for the categories the
+-- administrator adds; func_id is the ZalvaDex function (emCmsType: 1 post). The allow/forbid lists hold
+-- comma-separated department ids (org) and user ids; manage_user the users who manage the category.
+CREATE TABLE org_cms_type (
+    type_id          serial PRIMARY KEY,
+    gid              varchar(36) NOT NULL UNIQUE DEFAULT gen_random_uuid()::text,
+    type_name        varchar(200) NOT NULL,
+    type_setting     text,
+    post_type        integer,
+    func_id          integer NOT NULL DEFAULT 1,
+    parent_id        integer NOT NULL DEFAULT 0,
+    type_chief       varchar(500) NOT NULL DEFAULT '',
+    allow_comment    integer NOT NULL DEFAULT 1,
+    remark           text NOT NULL DEFAULT '',
+    new_filename     varchar(500) NOT NULL DEFAULT '',
+    allow_org_id     text NOT NULL DEFAULT '',
+    allow_user       text NOT NULL DEFAULT '',
+    forbidden_org_id text NOT NULL DEFAULT '',
+    forbidden_user   text NOT NULL DEFAULT '',
+    manage_user      text NOT NULL DEFAULT '',
+    allow_groups     varchar(36)
+);
+
+-- Posts (Brasator.FlowCore.Office.CmsPostData). The category is kept by number (type_id) and by gid
+-- (type_gid, the ZalvaDex pages' type_id); the trigger fills the one from the other, the section
+-- (post_type) from the category and the author's name and department from user_id (org_user.id as text).
+-- to_id / to_user: comma-separated departments / users that may read it ('' = everyone).
+-- The files of a post are org_attachment rows with attach_type 'cms' and attachment_id = the post id.
+CREATE TABLE org_cms_post (
+    post_id          bigserial PRIMARY KEY,
+    gid              varchar(36) NOT NULL DEFAULT gen_random_uuid()::text,
+    type_id          integer,
+    type_gid         varchar(36),
+    post_type        integer,
+    post_title       varchar(500) NOT NULL DEFAULT '',
+    post_outline     text,
+    post_content     text,
+    post_time        timestamp NOT NULL DEFAULT now(),
+    post_ip          varchar(64),
+    post_browser     varchar(500),
+    attachment_id    varchar(64),
+    public_attach    text NOT NULL DEFAULT '',
+    private_attach   text NOT NULL DEFAULT '',
+    home_picture     varchar(64),
+    user_id          varchar(50),
+    user_name        varchar(100),
+    dept_id          integer,
+    dept_name        varchar(200),
+    to_id            text NOT NULL DEFAULT '',
+    to_user          text NOT NULL DEFAULT '',
+    is_important     integer NOT NULL DEFAULT 0,
+    is_published     integer NOT NULL DEFAULT 1,
+    is_allow_comment integer NOT NULL DEFAULT 1,
+    view_count       integer NOT NULL DEFAULT 0,
+    comment_count    integer NOT NULL DEFAULT 0,
+    display_order    integer NOT NULL DEFAULT 9999,
+    publish_date     date,
+    is_top           integer NOT NULL DEFAULT 0,
+    is_bottom        integer NOT NULL DEFAULT 0,
+    post_status      integer NOT NULL DEFAULT 1,
+    last_modify_time timestamp,
+    last_modify_ip   varchar(64),
+    last_modify_user varchar(50),
+    delete_flag      integer NOT NULL DEFAULT 0,
+    delete_user      varchar(50),
+    delete_time      timestamp
+);
+CREATE INDEX org_cms_post_type ON org_cms_post (type_id, post_time);
+
+-- Comments (Brasator.FlowCore.Office.CmsCommentData). comment_gid is the key the ZalvaDex pages write
+-- (their cms_comment.id), gid their global id; reply_to is the comment a reply answers.
+CREATE TABLE org_cms_comment (
+    comment_id      bigserial PRIMARY KEY,
+    comment_gid     varchar(36) NOT NULL UNIQUE DEFAULT gen_random_uuid()::text,
+    gid             varchar(36) NOT NULL DEFAULT gen_random_uuid()::text,
+    post_id         bigint NOT NULL,
+    comment_content text,
+    comment_time    timestamp NOT NULL DEFAULT now(),
+    user_id         varchar(50),
+    user_name       varchar(100),
+    dept_id         integer,
+    dept_name       varchar(200),
+    user_ip         varchar(64),
+    reply_to        bigint,
+    comment_status  integer NOT NULL DEFAULT 1
+);
+CREATE INDEX org_cms_comment_post ON org_cms_comment (post_id);
+
+CREATE FUNCTION org_cms_post_fill() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.type_gid IS NOT NULL AND (TG_OP = 'INSERT' OR NEW.type_gid IS DISTINCT FROM OLD.type_gid) THEN
+        NEW.type_id := (SELECT type_id FROM org_cms_type WHERE gid = NEW.type_gid);
+    ELSIF NEW.type_id IS NOT NULL THEN
+        NEW.type_gid := (SELECT gid FROM org_cms_type WHERE type_id = NEW.type_id);
+    END IF;
+    NEW.post_type := (SELECT post_type FROM org_cms_type WHERE type_id = NEW.type_id);
+    NEW.attachment_id := COALESCE(NEW.attachment_id, NEW.post_id::text);
+    IF NEW.user_id IS NOT NULL AND (TG_OP = 'INSERT' OR NEW.user_id IS DISTINCT FROM OLD.user_id) THEN
+        SELECT u.user_name, u.dept_id, d.dept_name INTO NEW.user_name, NEW.dept_id, NEW.dept_name
+        FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id::text = NEW.user_id;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER org_cms_post_fill BEFORE INSERT OR UPDATE ON org_cms_post FOR EACH ROW EXECUTE FUNCTION org_cms_post_fill();
+
+CREATE FUNCTION org_cms_comment_fill() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.user_id IS NOT NULL AND NEW.user_name IS NULL THEN
+        SELECT u.user_name, u.dept_id, d.dept_name INTO NEW.user_name, NEW.dept_id, NEW.dept_name
+        FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id::text = NEW.user_id;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER org_cms_comment_fill BEFORE INSERT ON org_cms_comment FOR EACH ROW EXECUTE FUNCTION org_cms_comment_fill();
+
+-- A post's comments go with it.
+CREATE FUNCTION org_cms_post_delete() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    DELETE FROM org_cms_comment WHERE post_id = OLD.post_id;
+    RETURN OLD;
+END $$;
+CREATE TRIGGER org_cms_post_delete AFTER DELETE ON org_cms_post FOR EACH ROW EXECUTE FUNCTION org_cms_post_delete();
+
+-- SQL Server functions the given SQL calls.
+CREATE OR REPLACE FUNCTION getdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT localtimestamp';
+CREATE OR REPLACE FUNCTION isnull(anyelement, anyelement) RETURNS anyelement LANGUAGE sql IMMUTABLE AS 'SELECT COALESCE($1, $2)';
+
+-- Categories: cms_type (reader pages: type_id, type_name; ZalvaDex: id = gid, name, func_id, lists;
+-- Cms_Type: f_cms_type_*) and OFFICE_CMS_TYPE (category settings page).
+CREATE VIEW cms_type AS
+    SELECT type_id, type_name, gid AS id, type_name AS name, func_id, post_type, allow_org_id, allow_user, forbidden_org_id,
+           forbidden_user, manage_user, allow_groups, type_id::text AS f_cms_type_id, parent_id::text AS f_cms_type_parent_id
+    FROM org_cms_type;
+CREATE VIEW office_cms_type AS
+    SELECT type_id, type_name, type_chief, allow_comment, remark, new_filename, post_type FROM org_cms_type;
+
+-- Posts: cms_post carries the names of every dialect that folds to it: reader pages (post_id, post_title,
+-- post_content, create_time, attachment, allow_comment, ...), ZalvaDex (id, title, content, creator,
+-- read_count, published / is_published, ...), Cms_Post (f_cms_post_*; ids as text, like Sys_User's) and the
+-- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...).
+-- Cms_Post's type id is text, as the v3.0 pages compare it with text parameters.
+CREATE VIEW cms_post AS
+    SELECT post_id, post_id AS id, gid, type_gid AS type_id, type_id AS category_id, post_type, post_title, post_title AS title,
+           post_content, post_content AS content, post_time AS create_time, post_time, user_id, user_id AS creator, user_name,
+           dept_id, dept_name, to_id, to_id AS display_name, to_user, attachment_id AS attachment, attachment_id, public_attach,
+           private_attach, home_picture, view_count, view_count AS read_count, comment_count, is_allow_comment AS allow_comment,
+           is_allow_comment, is_published AS published, is_published, publish_date, display_order, is_top, is_bottom,
+           post_ip, post_status, delete_flag,
+           post_id AS f_cms_post_id, type_id::text AS f_cms_type_id, post_title AS f_cms_post_title,
+           post_content AS f_cms_post_content, post_ip AS f_cms_post_ip_address, post_browser AS f_cms_post_browser,
+           user_id AS f_user_id, post_time AS f_cms_post_date, to_char(post_time, 'YYYY') AS f_cms_post_year,
+           CASE WHEN post_type = 3 THEN 'XKJIGOUZWGK-GONGKAIZHINAN-ZHINANLANMU-GUIZHANGZHIDU' END AS channel_code,
+           CASE WHEN is_published = 1 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
+           CASE WHEN to_id = '' AND to_user = '' THEN ',1,' ELSE ',' || regexp_replace(to_id || ',', '([^,]+),', '#department#,\1,', 'g')
+               || regexp_replace(to_user || ',', '([^,]+),', '#user#,\1,', 'g') END AS readers,
+           ',' || CASE WHEN to_user = '' THEN '0,' ELSE regexp_replace(to_user || ',', '([^,]+),', 'u\1,', 'g') END AS to_be_read_id,
+           ''::text AS is_read_id,
+           post_time AS post_org_date
+    FROM org_cms_post;
+
+-- Comments: reader pages (post_id, content, user_id, create_time) and ZalvaDex (id, gid, creator).
+CREATE VIEW cms_comment AS
+    SELECT comment_gid AS id, gid, comment_id, post_id, comment_content AS content, comment_time AS create_time, user_id,
+           user_id AS creator, user_name, dept_name, reply_to
+    FROM org_cms_comment;
+
+-- People and departments under the names the CMS SQL uses.
+CREATE VIEW user_role AS SELECT id::bigint AS user_id, role_id FROM org_user;
+CREATE VIEW dept AS SELECT dept_id, dept_name FROM org_department;
+CREATE VIEW sys_user AS
+    SELECT id::text AS gid, user_name AS name, id::text AS default_position_gid, position AS post_name, id::text AS f_user_id,
+           user_name AS f_user_name, dept_id::text AS f_dept_id
+    FROM org_user;
+CREATE VIEW sys_user_position AS
+    SELECT id::text AS id, id::text AS gid, id::text AS user_gid, dept_id::text AS dir_gid, user_name AS name FROM org_user;
+CREATE VIEW sys_dir AS
+    SELECT dept_id::text AS id, dept_id::text AS gid, dept_name AS name, dept_name AS display_name FROM org_department;
+CREATE VIEW sys_dept AS SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_name FROM org_department;
+
+-- Box_File (regulation v3.0): the CMS files; rid is the record (a post id), del_group the upload's group.
+CREATE VIEW box_file AS
+    SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS rid, attachment_id AS del_group, attach_type AS del_groupid, delete_flag AS del, name, file_guid
+    FROM org_attachment;
+
+-- ic_inf_receive (ZalvaDex post replies): the notices of a reply to a post, kept as notifications of type
+-- 'cms_reply' (to_id the user's id, type_id the category gid, inf_id the post, active 1 unread / 0 read / -1 own).
+CREATE VIEW ic_inf_receive AS
+    SELECT notification_id::text AS id, notification_id::text AS gid, 1 AS inf_type, notification_parameter AS type_id, to_id,
+           related_id::text AS inf_id, extension_flags AS active, notification_time AS create_time,
+           CASE WHEN remind_flag THEN NULL ELSE notification_time END AS sign_time
+    FROM org_notification WHERE notification_type = 'cms_reply';
+CREATE FUNCTION ic_inf_receive_write() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF TG_OP = 'INSERT' THEN
+        INSERT INTO org_notification (to_user_id, to_id, notification_type, notification_parameter, related_id, extension_flags, remind_flag,
+                                      notification_content, notification_url)
+        SELECT u.user_id, NEW.to_id, 'cms_reply', NEW.type_id, NEW.inf_id::bigint, NEW.active, NEW.active = 1, p.post_title,
+               '/office/mgmt/cms/post/read?type_id=' || NEW.type_id || '&id=' || NEW.inf_id
+        FROM org_user u LEFT JOIN org_cms_post p ON p.post_id = NEW.inf_id::bigint WHERE u.id::text = NEW.to_id;
+        RETURN NEW;
+    END IF;
+    UPDATE org_notification SET extension_flags = NEW.active, remind_flag = (NEW.active = 1) WHERE notification_id = OLD.id::bigint;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER ic_inf_receive_write INSTEAD OF INSERT OR UPDATE ON ic_inf_receive FOR EACH ROW EXECUTE FUNCTION ic_inf_receive_write();
+
+-- SQL Server string concatenation (N'%' + @PostTitle + N'%') for text.
+DO $$ BEGIN
+    CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
+EXCEPTION WHEN duplicate_function OR duplicate_object THEN NULL;
+END $$;
+
+-- Regulation administration (CmsPost, HrDepartment, HrEmployee, CmsFiles and the dbo functions it calls):
+-- the regulation section's posts; DeleteYn marks a post deleted.
+CREATE VIEW cmspost AS
+    SELECT post_id AS postid, post_time AS issuedate, post_title AS title, post_content AS content, is_published AS ispublished,
+           is_allow_comment AS isallowcomment, to_user AS touser, to_id AS toid, user_id AS createuser, post_time AS createdate,
+           last_modify_user AS changeuser, last_modify_time AS changedate, delete_flag AS deleteyn, delete_user AS deleteuser,
+           delete_time AS deletedate
+    FROM org_cms_post WHERE post_type = 3;
+CREATE VIEW hrdepartment AS SELECT dept_id::text AS departmentid, dept_name AS name FROM org_department;
+CREATE VIEW hremployee AS SELECT id::text AS guid, user_name AS name FROM org_user;
+CREATE VIEW cmsfiles AS
+    SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS postid, name, file_guid,
+           CASE WHEN file_guid = (SELECT home_picture FROM org_cms_post WHERE post_id::text = attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
+    FROM org_attachment WHERE attach_type = 'cms';
+-- CmsLearning (learning administration's delete): the learning section's posts.
+CREATE VIEW cmslearning AS SELECT post_id AS postid, post_title AS title FROM org_cms_post WHERE post_type = 0;
+CREATE SCHEMA IF NOT EXISTS dbo;
+-- names of comma-separated user ids / department ids
+CREATE FUNCTION dbo.funhremployeename(ids text) RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT string_agg(user_name, ',' ORDER BY id) FROM org_user WHERE id::text = ANY (string_to_array(ids, ','))
+$$;
+CREATE FUNCTION dbo.funhrdepartmentname(ids text) RETURNS text LANGUAGE sql STABLE AS $$
+    SELECT string_agg(dept_name, ',' ORDER BY dept_id) FROM org_department WHERE dept_id::text = ANY (string_to_array(ids, ','))
+$$;
+
+-- Stored procedures of the notice (party, post_type 4) and learning (post_type 0) administration, as functions.
+-- All parameters are text, as the pages pass them; flags are 'Y' / 'N'.
+CREATE FUNCTION org_cms_section_type(section integer, category text) RETURNS integer LANGUAGE sql STABLE AS $$
+    SELECT COALESCE(NULLIF(category, '0')::integer, (SELECT type_id FROM org_cms_type WHERE post_type = section ORDER BY type_id LIMIT 1))
+$$;
+CREATE FUNCTION sp_insert_cms_post(cmspostid text, templateto text, cmsposttitle text, cmspostcontent text, cmspostcontentrichtxt text,
+        cmspoststate text, commentmode text, modifiedby text, supunitid text, companyid text, departmentid text, isanonymous text,
+        modifieddate text, formid text, cmspostcategoryid text) RETURNS bigint LANGUAGE sql AS $$
+    INSERT INTO org_cms_post (type_id, to_id, post_title, post_content, is_published, is_allow_comment, user_id, post_time, publish_date)
+    VALUES (org_cms_section_type(4, cmspostcategoryid), COALESCE(templateto, ''), cmsposttitle, COALESCE(NULLIF(cmspostcontentrichtxt, ''), cmspostcontent),
+            CASE WHEN cmspoststate = 'Y' THEN 1 ELSE 0 END, CASE WHEN commentmode = 'Y' THEN 1 ELSE 0 END, modifiedby,
+            COALESCE(modifieddate::timestamp, localtimestamp), current_date)
+    RETURNING post_id
+$$;
+-- Notices found by title and time (a page of pagesize from pageindex 0), with the total.
+CREATE FUNCTION sp_get_cms_post(jobtitle text, starttime text, endtime text, userid text, deptid text, companyid text, trantype text,
+        pageindex text, pagesize text)
+    RETURNS TABLE (id bigint, title varchar, posttime timestamp, username varchar, deptname varchar, ispublished text, viewedcount integer, total_count bigint)
+    LANGUAGE sql STABLE AS $$
+    SELECT post_id, post_title, post_time, user_name, dept_name, CASE WHEN is_published = 1 THEN 'Y' ELSE 'N' END, view_count, count(*) OVER ()
+    FROM org_cms_post
+    WHERE post_type = 4 AND delete_flag = 0 AND post_title ILIKE '%' || COALESCE(jobtitle, '') || '%'
+      AND post_time >= COALESCE(starttime::timestamp, '-infinity') AND post_time <= COALESCE(endtime::timestamp, 'infinity')
+    ORDER BY post_time DESC, post_id DESC
+    LIMIT COALESCE(NULLIF(pagesize, '')::integer, 15) OFFSET COALESCE(NULLIF(pageindex, '')::integer, 0) * COALESCE(NULLIF(pagesize, '')::integer, 15)
+$$;
+-- One notice; compare_user 'Y' counts a view.
+CREATE FUNCTION sp_get_cms_posts(post_id text, a_u_id text, a_c_id text, a_d_id text, trantype text, compare_dept text, compare_user text, status text)
+    RETURNS TABLE (deptname varchar, username varchar, posttime timestamp, viewedcount integer, content text, filepath text, cloudfilepath text,
+                   cloudfiletitle text, cloudfilename text, title varchar, posttype integer, createruserid varchar, status integer, commentmode text,
+                   uniqueid text)
+    LANGUAGE sql AS $$
+    UPDATE org_cms_post p SET view_count = p.view_count + 1 WHERE p.post_id = $1::bigint AND $7 = 'Y';
+    SELECT p.dept_name, p.user_name, p.post_time, p.view_count, p.post_content,
+           (SELECT string_agg(a.name, ', ' ORDER BY a.id) FROM org_attachment a WHERE a.attach_type = 'cms' AND a.attachment_id = p.post_id::text),
+           p.home_picture::text, h.name::text, h.name::text, p.post_title, p.post_type, p.user_id, p.post_status,
+           CASE WHEN p.is_allow_comment = 1 THEN 'Y' ELSE 'N' END, p.post_id::text
+    FROM org_cms_post p LEFT JOIN org_attachment h ON h.attach_type = 'cms' AND h.file_guid = p.home_picture
+    WHERE p.post_id = $1::bigint AND p.delete_flag = 0
+$$;
+CREATE FUNCTION sp_get_cms_comments(post_id text, r_u_id text, r_c_id text, r_d_id text, is1st text, trantype text, compare_dept text,
+        compare_user text, status text)
+    RETURNS TABLE (id bigint, content text, create_time timestamp, user_id varchar, user_name varchar, dept_name varchar)
+    LANGUAGE sql STABLE AS $$
+    SELECT comment_id, comment_content, comment_time, user_id, user_name, dept_name FROM org_cms_comment
+    WHERE org_cms_comment.post_id = sp_get_cms_comments.post_id::bigint ORDER BY comment_time, comment_id
+$$;
+-- A comment is deleted by its author or a system administrator; -1 when neither.
+CREATE FUNCTION sp_delete_cmscommentreply(id text, intd_u_id text) RETURNS integer LANGUAGE plpgsql AS $$
+DECLARE deleted integer;
+BEGIN
+    DELETE FROM org_cms_comment c WHERE c.comment_id = sp_delete_cmscommentreply.id::bigint
+        AND (c.user_id = intd_u_id OR EXISTS (SELECT 1 FROM org_user u JOIN org_role r ON r.role_id = u.role_id WHERE u.id::text = intd_u_id AND r.no_delete));
+    GET DIAGNOSTICS deleted = ROW_COUNT;
+    RETURN CASE WHEN deleted = 0 THEN -1 ELSE deleted END;
+END $$;
+CREATE FUNCTION sp_insert_cms_comment_reply(post_id text, commentby text, commentcontent text, commentcontentrichtxt text, modifiedby text,
+        companyid text, departmentid text) RETURNS bigint LANGUAGE sql AS $$
+    UPDATE org_cms_post SET comment_count = comment_count + 1 WHERE org_cms_post.post_id = sp_insert_cms_comment_reply.post_id::bigint;
+    INSERT INTO org_cms_comment (post_id, comment_content, user_id) VALUES (post_id::bigint, COALESCE(NULLIF(commentcontentrichtxt, ''), commentcontent), commentby)
+    RETURNING comment_id
+$$;
+-- Learning posts for the administration list: the newest pagesize in the time range, with the total.
+CREATE FUNCTION sp_get_all_cms_post(starttime text, endtime text, companyid text, pagesize text)
+    RETURNS TABLE (id bigint, title varchar, posttime timestamp, username varchar, deptname varchar, ispublished text, viewedcount integer, total_count bigint)
+    LANGUAGE sql STABLE AS $$
+    SELECT post_id, post_title, post_time, user_name, dept_name, CASE WHEN is_published = 1 THEN 'Y' ELSE 'N' END, view_count, count(*) OVER ()
+    FROM org_cms_post
+    WHERE post_type = 0 AND delete_flag = 0 AND post_time >= COALESCE(starttime::timestamp, '-infinity') AND post_time <= COALESCE(endtime::timestamp, 'infinity')
+    ORDER BY post_time DESC, post_id DESC LIMIT COALESCE(NULLIF(pagesize, '')::integer, 15)
+$$;
+CREATE FUNCTION sp_get_cms_post_edit(id text, dept_id text, user_id text, comp_id text, comp_deptid text, departmentid text, userid text, companyid text)
+    RETURNS TABLE (cmsposttitle varchar, cmspostcontentrichtxt text, templateto text, templatetoname text, ispublishshow text, isallowcomment text,
+                   cloudfilepath bytea, cloudfilecategory varchar, cloudfiletitle varchar, cloudfilename varchar)
+    LANGUAGE sql STABLE AS $$
+    SELECT p.post_title, p.post_content, p.to_id, dbo.funhrdepartmentname(p.to_id), CASE WHEN p.is_published = 1 THEN 'Y' ELSE 'N' END,
+           CASE WHEN p.is_allow_comment = 1 THEN 'Y' ELSE 'N' END, NULL::bytea, h.content_type, h.name, h.name
+    FROM org_cms_post p LEFT JOIN org_attachment h ON h.attach_type = 'cms' AND h.file_guid = p.home_picture
+    WHERE p.post_id = sp_get_cms_post_edit.id::bigint AND p.delete_flag = 0
+$$;
+CREATE FUNCTION sp_update_cms_post(id text, templateto text, cmsposttitle text, cmspostcontent text, cmspostcontentrichtxt text, cmspoststate text,
+        commentmode text, modifiedby text, companyid text, departmentid text, supunitid text, supsubunitid text, username text, modifieddate text,
+        userid text, opr text, formid text, selectedstr text) RETURNS integer LANGUAGE sql AS $$
+    UPDATE org_cms_post SET to_id = COALESCE(templateto, ''), post_title = cmsposttitle,
+           post_content = COALESCE(NULLIF(cmspostcontentrichtxt, ''), cmspostcontent), is_published = CASE WHEN cmspoststate = 'Y' THEN 1 ELSE 0 END,
+           is_allow_comment = CASE WHEN commentmode = 'Y' THEN 1 ELSE 0 END, last_modify_user = modifiedby, last_modify_time = localtimestamp
+    WHERE post_id = sp_update_cms_post.id::bigint;
+    SELECT 1
+$$;
+-- The home picture: the file uniqueid of the post, or its first image.
+CREATE FUNCTION sp_set_cms_home_picture(post_id text, userid text, uniqueid text, is_home_picture text) RETURNS integer LANGUAGE sql AS $$
+    UPDATE org_cms_post p SET home_picture = (SELECT a.file_guid FROM org_attachment a WHERE a.attach_type = 'cms' AND a.attachment_id = p.post_id::text
+           AND (a.file_guid = uniqueid OR a.content_type LIKE 'image/%') ORDER BY a.file_guid = uniqueid DESC, a.id LIMIT 1)
+    WHERE p.post_id = sp_set_cms_home_picture.post_id::bigint AND is_home_picture = 'Y';
+    SELECT 1
+$$;
 -- Workflow design (issue 7): flow categories, flow types, forms, steps, delegation rules, open forms and
 -- the minimal run tables; the oa_*, FLOW_*, FORMS_*, HR_USER and SYS_DEPT names the given SQL uses are views.
 -- Every user list of a flow (handlers, managers, who may start, ...) holds org_user.id as text, wrapped in
@@ -666,5 +1321,8 @@ CREATE VIEW oa_system_right AS
 CREATE VIEW oa_system_purv_set AS
     SELECT 3 AS type_id, role_id::varchar AS dept_id, COALESCE(func_ids, '') AS dept_priv, role_id AS priv_order FROM org_role;
 CREATE VIEW hr_user AS SELECT id::varchar AS user_id, user_name, dept_id, role_id AS user_priv FROM org_user;
--- dept_parent as text, NULL for a top-level department (the given code reads it as a string)
-CREATE VIEW sys_dept AS SELECT dept_id, dept_no, NULLIF(parent_dept, 0)::varchar AS dept_parent, dept_name FROM org_department;
+-- SYS_DEPT (made by the CMS section) gains the columns the flow pages read: dept_parent as text, NULL for a
+-- top-level department (the given code reads it as a string)
+CREATE OR REPLACE VIEW sys_dept AS
+    SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_name, dept_id, dept_no, NULLIF(parent_dept, 0)::varchar AS dept_parent, dept_name
+    FROM org_department;
