@@ -48,3 +48,15 @@ INSERT INTO org_cms_type (type_id, type_name, post_type, type_chief) VALUES
 SELECT setval('org_cms_type_type_id_seq', (SELECT max(type_id) FROM org_cms_type));
 -- Replies to CMS posts may be written and deleted (events administration).
 INSERT INTO org_sys_para (para_name, para_value) VALUES ('CMS_ALLOW_REPLY', '1'), ('CMS_ALLOW_REPLY_DELETE', '1') ON CONFLICT (para_name) DO NOTHING;
+
+-- Workflow design (issue 7): the workflow rights as functions of a Workflow menu (func_code is the right code
+-- the flow pages check), granted to the administrator role.
+INSERT INTO org_menu (menu_name) VALUES ('Workflow');
+INSERT INTO org_function (menu_id, func_name, func_code, func_url) VALUES
+    ((SELECT max(menu_id) FROM org_menu WHERE menu_name = 'Workflow'), 'Flow types', '402', '/flow/type/list'),
+    ((SELECT max(menu_id) FROM org_menu WHERE menu_name = 'Workflow'), 'Flow categories', '404', '/flow/type/list'),
+    ((SELECT max(menu_id) FROM org_menu WHERE menu_name = 'Workflow'), 'Flow data', '406', '/flow/type/type_data'),
+    ((SELECT max(menu_id) FROM org_menu WHERE menu_name = 'Workflow'), 'Flow settings', '408', '/flow/type/type_edit');
+UPDATE org_role SET func_ids = concat_ws(',', NULLIF(func_ids, ''),
+    (SELECT string_agg(func_id::text, ',' ORDER BY func_id) FROM org_function WHERE func_code IN ('402', '404', '406', '408')))
+WHERE role_id = 1;
