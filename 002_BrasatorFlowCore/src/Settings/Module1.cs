@@ -566,7 +566,17 @@ namespace Brasator.FlowCore
         /// <returns>长型部门</returns>
         public static string GetLongDeptName(int deptId)
         {
-            return null;
+            // 从最上级部门到本部门的名称，以 "/" 分隔（部门表 org_department）
+            System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+            for (int id = deptId, depth = 0; id > 0 && depth < 100; depth++)
+            {
+                System.Data.DataTable dtbDept = Brasator.FlowCore.Data.DepartmentDao.SelectByDeptId(id);
+                if (dtbDept.Rows.Count == 0)
+                    break;
+                names.Insert(0, Convert.ToString(dtbDept.Rows[0]["dept_name"]));
+                id = Convert.ToInt32(dtbDept.Rows[0]["parent_dept"]);
+            }
+            return string.Join("/", names);
         }
 
         /// <summary>

@@ -174,6 +174,21 @@ namespace ExpressOA.Base
         }
 
         /// <summary>
+        /// 当前用户发布公告：发给部门 toId（逗号分隔的编号，"ALLDEPT_PRIV" 为全部部门）与人员 toUser（逗号分隔的 org_user.id，
+        /// "ALL_USER" 为全体人员），attachmentId 为附件编号；返回公告编号
+        /// </summary>
+        public long Add(string toId, string toUser, string subject, string content, DateTime beginDate, DateTime endDate, bool isImportant, string attachmentId)
+        {
+            return Convert.ToInt64(Query("WITH a AS (INSERT INTO org_announcement (user_id, subject, begin_date, end_date, announcement_content, is_com_priv, attachment," +
+                " send_time, last_update_time, update_user_id) VALUES (@user_id, @subject, @begin_date, @end_date, @content, @is_com_priv, @attachment, now(), now(), @user_id)" +
+                " RETURNING announcement_id) INSERT INTO org_announcement_to (announcement_id, to_id, to_user) SELECT announcement_id, @to_id, @to_user FROM a RETURNING announcement_id",
+                new SqlParameter("@user_id", _userId), new SqlParameter("@subject", subject), new SqlParameter("@begin_date", beginDate) { DbType = DbType.DateTime2 },
+                new SqlParameter("@end_date", endDate) { DbType = DbType.DateTime2 }, new SqlParameter("@content", (object)content ?? DBNull.Value),
+                new SqlParameter("@is_com_priv", isImportant ? 1 : 0), new SqlParameter("@attachment", (object)attachmentId ?? ""),
+                new SqlParameter("@to_id", (object)toId ?? ""), new SqlParameter("@to_user", (object)toUser ?? "")).Rows[0][0]);
+        }
+
+        /// <summary>
         /// 当前用户回复公告
         /// </summary>
         public void AddComment(long announcementId, string content)

@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Brasator.FlowCore.Developer;
-using static OpenWebAPI;
+using static Brasator.FlowCore.OpenWebAPI;
 
 namespace Brasator.FlowCore.Controllers
 {
@@ -44,6 +44,11 @@ namespace Brasator.FlowCore.Controllers
             OpenWebAPI.Result responseMessageResult = await openWebAPI.ApiNetPost(memberId);
 
             #endregion
+
+            if (pdfMergeSettings.input_files == null || !pdfMergeSettings.input_files.Any())
+            {
+                return new PdfMergeResult { message = "병합할 파일이 없습니다.", result = false };
+            }
 
             #region PDF Merge
 

@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Mvc;
 using Brasator.FlowCore.Developer;
 using System.Security.Cryptography;
 using System.Xml;
-using static OpenWebAPI;
+using static Brasator.FlowCore.OpenWebAPI;
 
 namespace Brasator.FlowCore.Controllers;
 
@@ -83,6 +83,34 @@ public class PowerPdfSplitController : ControllerBase
         XmlNode node_ResultInfo = SoapXmlUtil.GetNode(SoapXmlUtil.NODE_TYPE_INFO_RESULT, SoapXmlUtil.ToXmlNode(strTokenKey));
         XmlNode node_DocumentInfo = SoapXmlUtil.GetNode(SoapXmlUtil.NODE_TYPE_INFO_DOCUMENT, node_ResultInfo);
         byte[]? binary = Convert.FromBase64String(node_DocumentInfo == null ? "" : SoapXmlUtil.GetValue(SoapXmlUtil.NODE_BIZ_DOC_CONTENT, node_DocumentInfo));
+        if (binary.Length == 0)
+        {
+            return new PdfSplitResult { file = null, message = SoapXmlUtil.GetValue(SoapXmlUtil.PARAMETER_ERROR_MSG, node_ResultInfo), result = false };
+        }
+
+        // 每页写成一个 PDF（文件名_页号.pdf），打包为 ZIP
+        MemoryStream msZipFile = new MemoryStream();
+        try
+        {
+            using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(msZipFile, System.IO.Compression.ZipArchiveMode.Create, true))
+            {
+                PeterO.Documents.PdfDocument pdfMom = PeterO.Documents.PdfDocument.Load(new MemoryStream(binary));
+                for (int i = 0; i < pdfMom.PageCount; i++)
+                {
+                    PeterO.Documents.PdfDocument pdfSon = new PeterO.Documents.PdfDocument();
+                    pdfSon.InsertPages(-1, pdfMom, new[] { i });
+                    MemoryStream msPageFile = new MemoryStream();
+                    pdfSon.Save(msPageFile, new PeterO.Documents.PdfWriteOptions { StrictPdf = true, UseObjectStreams = false });
+                    using Stream entry = zip.CreateEntry(Path.GetFileNameWithoutExtension(docMainInfo.FileName) + "_" + (i + 1) + ".pdf").Open();
+                    entry.Write(msPageFile.ToArray());
+                }
+            }
+        }
+        catch (Exception ex) when (ex is InvalidOperationException || ex is PdfSharp.Pdf.IO.PdfReaderException)
+        {
+            return new PdfSplitResult { file = null, message = ex.Message, result = false };
+        }
+        binary = msZipFile.ToArray();
 
         #endregion
 
@@ -90,7 +118,7 @@ public class PowerPdfSplitController : ControllerBase
 
         return new  PdfSplitResult{
             file = Convert.ToBase64String(binary),
-            message = "정상 병합 되었습니다.",
+            message = "정상 분할 되었습니다.",
             result = true
         };
     }

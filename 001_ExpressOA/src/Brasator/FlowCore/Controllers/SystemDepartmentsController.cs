@@ -94,8 +94,8 @@ public class SystemDepartmentsController : ControllerBase
         return new SystemDepartmentsResult
         {
             department = departments,
-            message = "AAAS",
-            result = false
+            message = departments != null ? "" : "사용자 정보가 없습니다.",
+            result = departments != null
         };
     }
 }

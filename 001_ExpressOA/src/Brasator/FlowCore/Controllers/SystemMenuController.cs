@@ -4,7 +4,8 @@ using Brasator.FlowCore.Code;
 using Brasator.FlowCore.Code.Brasator.Code.Common.WEB;
 using Brasator.FlowCore.Developer;
 using System.Xml;
-using static OpenWebAPI;
+using static Brasator.FlowCore.OpenWebAPI;
+using ZalvaDex;
 
 namespace Brasator.FlowCore.Controllers;
 
@@ -121,8 +122,8 @@ public class SystemMenuController: ControllerBase
         return new SystemMenuResult
         {
             menu = myFormsMnuList,
-            message = "AAA",
-            result = false
+            message = myFormsMnuList != null ? "" : "사용자 정보가 없습니다.",
+            result = myFormsMnuList != null
         };
     }
 }

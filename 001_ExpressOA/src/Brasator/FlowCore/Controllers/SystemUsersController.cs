@@ -63,7 +63,7 @@ public class SystemUsersController : ControllerBase
 
         //일반적으로 불러오면 한글이 깨진다 ⇒ 인코딩 변경
         var recvBuf = System.Text.Encoding.Convert(System.Text.Encoding.GetEncoding("EUC-KR"), System.Text.Encoding.Unicode, System.Text.Encoding.Default.GetBytes(strResponse));
-        strResponse = System.Text.Encoding.Default.GetString(recvBuf);
+        strResponse = System.Text.Encoding.Unicode.GetString(recvBuf);
 
         DateTime dtStartTime = DateTime.Now;
         var memId = memberId;
@@ -91,8 +91,8 @@ public class SystemUsersController : ControllerBase
         return new SystemUsersResult
         {
             user = userInfo,
-            message = "TEST",
-            result = false
+            message = userInfo.Count > 0 ? "" : "사용자 정보가 없습니다.",
+            result = userInfo.Count > 0
         };
     }
 }

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Brasator.FlowCore.Code;
 using Brasator.FlowCore.Code.Brasator.Code.Common.WEB;
+using Brasator.FlowCore.Data;
 using Brasator.FlowCore.Developer;
 
 namespace Brasator.FlowCore.Controllers;
@@ -37,7 +38,7 @@ public class UserManagementScopeController : ControllerBase
         Code.PwPrivacyUtil.DecryptInfos infos = Code.PwPrivacyUtil.GetDecryptInfos();
         string? member_id = string.Empty;
 
-        if (!string.IsNullOrEmpty(HttpContext.Request.Cookies["userid"]))
+        if (!string.IsNullOrEmpty(HttpContext.Request.Cookies["userid"]) && !string.IsNullOrEmpty(memberId))
         {
             var memberIdCookie = HttpContext.Request.Cookies["userid"];
 
@@ -47,18 +48,45 @@ public class UserManagementScopeController : ControllerBase
         {
             return new UserManagementScopeResult
             {
-                departments = null,
-                message = "사용자 정보가 없습니다.",
-                result = false
+                ReturnUserManagementScope = null,
+                ErrorMessage = "사용자 정보가 없습니다.",
+                ReturnCode = "002"
             };
         }
         #endregion END
 
+        // userId 的管理范围（不给时为当前用户）：ScopeDepartments 为可管理的部门编号（逗号分隔）；没有设置时管理全部部门
+        string scopeUserId = string.IsNullOrEmpty(userId) ? member_id : userId;
+        DataTable dtbUser = UserDao.SelectByUserId(scopeUserId);
+        UserManagementScopeModel scope = null;
+        if (dtbUser.Rows.Count > 0)
+        {
+            UserManagementScopeData data = UserManagementScopeDao.Get(scopeUserId) ?? new UserManagementScopeData { UserId = scopeUserId, ScopeType = ManagementScopeType.AllDepartments };
+            int deptId = Convert.ToInt32(dtbUser.Rows[0]["dept_id"]);
+            string childDeptIds = "";
+            if (data.ScopeType == ManagementScopeType.CurrentAndAllSubDepartments)
+                UserManagementScopeDao.GetChildDeptIds(deptId, ref childDeptIds);
+            scope = new UserManagementScopeModel
+            {
+                UserId = scopeUserId,
+                ScopeType = data.ScopeType,
+                ScopeDepartments = data.ScopeType switch
+                {
+                    ManagementScopeType.None => "",
+                    ManagementScopeType.AllDepartments => string.Join(",", DepartmentDao.SelectAll().AsEnumerable().Select(dr => dr["dept_id"])),
+                    ManagementScopeType.CurrentDepartment => deptId.ToString(),
+                    ManagementScopeType.CurrentAndAllSubDepartments => (deptId + "," + childDeptIds).TrimEnd(','),
+                    _ => data.ScopeDepartments ?? ""
+                },
+                ScopeUsers = data.ScopeUsers ?? ""
+            };
+        }
         return new UserManagementScopeResult
         {
-            departments = null,
-            message = "TEST",
-            result = false
+            ReturnUserManagementScope = scope,
+            ErrorMessage = scope != null ? "" : "사용자 정보가 없습니다.",
+            ReturnCode = scope != null ? "001" : "002",
+            IsUserExist = scope != null
         };
     }
 }

@@ -93,6 +93,16 @@ namespace Brasator.FlowCore.Developer
         /// 合并PDF文件的下载地址URL
         /// </summary>
         public List<string> PdfFilesDownloadURLs { get; set; }
+
+        /// <summary>
+        /// 要一并取出的文档编号（附件的 file_guid）
+        /// </summary>
+        public List<string> document_ids { get; set; } = new List<string>();
+
+        /// <summary>
+        /// 依次合并的 PDF 文件内容（Base64）
+        /// </summary>
+        public List<string> input_files { get; set; } = new List<string>();
     }
 
     /// <summary>
@@ -135,6 +145,20 @@ namespace Brasator.FlowCore.Developer
         /// 总共用了几毫秒
         /// </summary>
         public string TotalMilliseconds { get; set; }
+
+        /// <summary>
+        /// 合并后的 PDF 文件内容（Base64）
+        /// </summary>
+        public string document_content { get; set; }
+
+        /// <summary>
+        /// 合并后的文件名
+        /// </summary>
+        public string file_name { get; set; }
+
+        public string message { get; set; }
+
+        public bool result { get; set; }
     }
 
     /// <summary>
@@ -153,6 +177,11 @@ namespace Brasator.FlowCore.Developer
         /// 拆分后的PDF文件下载地址列表
         /// </summary>
         public List<string> PdfFilesDownloadURLs { get; set; }
+
+        /// <summary>
+        /// 要拆分的文档编号（附件的 file_guid）
+        /// </summary>
+        public string document_id { get; set; }
     }
 
     /// <summary>
@@ -190,6 +219,15 @@ namespace Brasator.FlowCore.Developer
         /// 总共用了几毫秒
         /// </summary>
         public string TotalMilliseconds { get; set; }
+
+        /// <summary>
+        /// 拆分结果：每页一个 PDF 的 ZIP 文件内容（Base64）
+        /// </summary>
+        public string file { get; set; }
+
+        public string message { get; set; }
+
+        public bool result { get; set; }
     }
     /// <summary>
     /// 获取当前角色所在组织所有部门的结果体
@@ -205,6 +243,21 @@ namespace Brasator.FlowCore.Developer
         /// 获取当前角色所在组织所有部门的结果体
         /// </summary>
         public List<SystemDepartmentModel> ReturnDepartments { get; set; }
+
+        /// <summary>
+        /// 全部部门，每个部门一项（列名 → 值）（单点登录接口）
+        /// </summary>
+        public List<Dictionary<string, object>> department { get; set; }
+
+        /// <summary>
+        /// 失败时的信息（单点登录接口）
+        /// </summary>
+        public string message { get; set; }
+
+        /// <summary>
+        /// 是否成功（单点登录接口）
+        /// </summary>
+        public bool result { get; set; }
 
         /// <summary>
         /// 返回的错误信息
@@ -282,6 +335,21 @@ namespace Brasator.FlowCore.Developer
         /// 获取当前角色的菜单功能
         /// </summary>
         public List<SystemFunctionModel> ReturnSystemFunction { get; set; }
+
+        /// <summary>
+        /// 当前用户的菜单（MenuId、MenuName、Functions）（单点登录接口）
+        /// </summary>
+        public List<Dictionary<string, object>> menu { get; set; }
+
+        /// <summary>
+        /// 失败时的信息（单点登录接口）
+        /// </summary>
+        public string message { get; set; }
+
+        /// <summary>
+        /// 是否成功（单点登录接口）
+        /// </summary>
+        public bool result { get; set; }
 
         /// <summary>
         /// 返回的错误信息

@@ -98,6 +98,21 @@ namespace Brasator.FlowCore.Developer
             set { _users = value; }
         }
 
+        /// <summary>
+        /// 当前用户的信息（列名 → 值）（单点登录接口）
+        /// </summary>
+        public Dictionary<string, object> user { get; set; }
+
+        /// <summary>
+        /// 失败时的信息（单点登录接口）
+        /// </summary>
+        public string message { get; set; }
+
+        /// <summary>
+        /// 是否成功（单点登录接口）
+        /// </summary>
+        public bool result { get; set; }
+
         public string ErrorMessage
         {
             get { return _errorMessage; }
