@@ -674,3 +674,120 @@ CREATE VIEW asset_dept AS SELECT dept_id, dept_name, parent_dept AS parent_id FR
 CREATE VIEW OA_DEPARTMENT AS SELECT dept_id, dept_name, parent_dept AS parent_id FROM org_department;
 CREATE VIEW VIEW_DEPT_TREE AS SELECT dept_id, parent_dept AS parent_id, dept_name FROM org_department;
 CREATE VIEW OA_USER AS SELECT id AS user_id, user_name, dept_id FROM org_user WHERE user_status = 0;
+
+-- ---------------------------------------------------------------------------------------------
+-- Issue 6, meetings (Brasator.FlowCore.Office.MeetingData, MeetingRoomData, MeetingScheduleData,
+-- MeetingMinutesData). User ids are org_user.id; to_id holds the hosts, attendee the attendees (comma lists
+-- of ids). The admin pages' SQL names VelteRel_* objects unquoted (PostgreSQL folds them to lower case): they
+-- are views over these tables; Id and MeetingId both name the meeting in VelteRel_Meeting.
+-- ---------------------------------------------------------------------------------------------
+-- Rooms; creator* columns are written by the room page (the user, his name and the organisation).
+CREATE TABLE org_meeting_room (
+    room_id              serial PRIMARY KEY,
+    room_name            varchar(200) NOT NULL,
+    capacity             varchar(100),
+    opening_hours        varchar(200),
+    city                 varchar(100),
+    location             varchar(500),
+    equipment_checklist  text,
+    description          text,
+    usage_status         integer NOT NULL DEFAULT 0,
+    delete_flag          boolean NOT NULL DEFAULT false,
+    creator              varchar(50),
+    creator_name         varchar(100),
+    creater_site         varchar(50),
+    active_date          timestamp NOT NULL DEFAULT now()
+);
+
+-- Meetings: start/end as date and time of day; schedule_id is the schedule last arranged (edit page),
+-- attachment_id groups its files in org_attachment; active_date is the last change.
+CREATE TABLE org_meeting (
+    meeting_id       bigserial PRIMARY KEY,
+    room_id          integer NOT NULL DEFAULT 0,
+    title            varchar(500) NOT NULL,
+    is_published     boolean NOT NULL DEFAULT false,
+    is_important     integer NOT NULL DEFAULT 0,
+    is_multi_day     boolean NOT NULL DEFAULT false,
+    to_id            text,
+    to_name          text,
+    attendee         text,
+    attendee_name    text,
+    guest            text,
+    start_date       date,
+    end_date         date,
+    start_time       time,
+    end_time         time,
+    attachment_id    varchar(64),
+    home_picture     varchar(500),
+    meeting_content  text,
+    user_id          varchar(50) NOT NULL,
+    user_name        varchar(100),
+    dept_name        varchar(200),
+    create_time      timestamp NOT NULL DEFAULT now(),
+    create_ip        varchar(64),
+    delete_flag      boolean NOT NULL DEFAULT false,
+    schedule_id      bigint NOT NULL DEFAULT 0,
+    active_date      timestamp NOT NULL DEFAULT now()
+);
+
+-- Schedules (days and times) of a meeting; the edit page also keeps each day's room, hosts and attendees.
+CREATE TABLE org_meeting_schedule (
+    schedule_id      bigserial PRIMARY KEY,
+    meeting_id       bigint NOT NULL REFERENCES org_meeting (meeting_id) ON DELETE CASCADE,
+    meeting_agenda   text,
+    start_date       date NOT NULL,
+    start_time       time,
+    end_time         time,
+    is_all_day       boolean NOT NULL DEFAULT false,
+    room_id          integer NOT NULL DEFAULT 0,
+    to_id            text,
+    to_name          text,
+    attendee         text,
+    attendee_name    text,
+    guest            text,
+    creator          varchar(50),
+    creator_name     varchar(100),
+    active_date      timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX org_meeting_schedule_meeting_id ON org_meeting_schedule (meeting_id, start_date);
+
+-- Minutes: one row per written record; user_id is its author, crystal the key of its cookie signature.
+CREATE TABLE org_meeting_minutes (
+    record_id         bigserial PRIMARY KEY,
+    meeting_id        bigint NOT NULL REFERENCES org_meeting (meeting_id) ON DELETE CASCADE,
+    attachment_id     varchar(64),
+    record_content    text,
+    record_date       timestamp NOT NULL DEFAULT now(),
+    last_submit_time  timestamp,
+    user_id           varchar(50) NOT NULL,
+    user_name         varchar(100),
+    dept_name         varchar(200),
+    delete_flag       boolean NOT NULL DEFAULT false,
+    crystal           integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_meeting_minutes_meeting_id ON org_meeting_minutes (meeting_id);
+
+CREATE VIEW VelteRel_MeetingRoom AS
+SELECT room_id AS Id, room_name AS RoomName, usage_status AS UsageStatus, capacity AS Capacity, opening_hours AS OpeningHours,
+       city AS City, location AS Location, equipment_checklist AS EquipmentChecklist, description AS Description,
+       creator AS Creator, creator_name AS CreatorName, creater_site AS CreaterSite, active_date AS ActiveDate
+FROM org_meeting_room;
+
+CREATE VIEW VelteRel_Meeting AS
+SELECT meeting_id AS Id, meeting_id AS MeetingId, title AS Title, schedule_id AS ScheduleId, attendee AS Attendees,
+       attendee_name AS AttendeesName, guest AS Guests, room_id AS RoomId, to_id AS CompereId, to_name AS CompereName,
+       attachment_id AS Attach, is_published AS IsPublished, user_id AS Creator, user_name AS CreatorName,
+       create_time AS CreateTime, active_date AS ActiveDate
+FROM org_meeting;
+CREATE VIEW Ex_VelteRel_Meeting AS
+SELECT meeting_id AS Id, title AS Title, attachment_id AS Attach, meeting_content AS MeetingContent FROM org_meeting;
+
+CREATE VIEW VelteRel_MeetingSchedule AS
+SELECT schedule_id AS Id, schedule_id AS ScheduleId, meeting_id AS MeetingId, start_date AS StartDate, start_time AS StartTime,
+       end_time AS EndTime, meeting_agenda AS MeetingAgenda, is_all_day AS IsAllDay, attendee AS Attendees,
+       attendee_name AS AttendeesName, guest AS Guests, room_id AS RoomId, to_id AS CompereId, to_name AS CompereName,
+       creator AS Creator, creator_name AS CreatorName, active_date AS ActiveDate
+FROM org_meeting_schedule;
+
+-- Departments under the name the meeting admin list uses
+CREATE VIEW OUSetup_Dept AS SELECT dept_id AS Id, dept_name AS Name, parent_dept AS ParentId FROM org_department;
