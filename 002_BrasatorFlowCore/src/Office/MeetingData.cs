@@ -155,9 +155,9 @@ namespace Brasator.FlowCore.Office
             set =>  deptName = value;
         }
 
-        public DateTime? CreateTime
+        public DateTime CreateTime
         {
-            get =>  createTime;
+            get =>  createTime ?? DateTime.MinValue;
             set =>  createTime = value;
         }
 
@@ -175,6 +175,60 @@ namespace Brasator.FlowCore.Office
         {
             get =>  deleteFlag;
             set =>  deleteFlag = value;
+        }
+
+        /// <summary>
+        /// 会议编号（同 MeetingId）
+        /// </summary>
+        public long Id
+        {
+            get => meetingId;
+            set => meetingId = value;
+        }
+
+        /// <summary>
+        /// 会议已删除（同 DeleteFlag）
+        /// </summary>
+        public bool State
+        {
+            get => deleteFlag;
+            set => deleteFlag = value;
+        }
+
+        /// <summary>
+        /// 建会议者的部门名称（同 DeptName）
+        /// </summary>
+        public string Dname
+        {
+            get => deptName;
+            set => deptName = value;
+        }
+
+        /// <summary>
+        /// 参会人：读取会议的用户是其参会人或主持人时为该用户编号，否则为 0（由读取者填入）
+        /// </summary>
+        public long Participant { get; set; }
+
+        /// <summary>
+        /// 负责人：建会议者的用户编号（同 UserId）
+        /// </summary>
+        public long ResponsiblePerson
+        {
+            get => long.TryParse(userId, out long id) ? id : 0;
+            set => userId = value.ToString();
+        }
+
+        /// <summary>
+        /// 会议日程：每天一行“日期 开始->结束”，以 &lt;br/&gt; 分隔
+        /// </summary>
+        public static string GetSchedule(long meetingId)
+        {
+            string scheduleTimes = "";
+            foreach (MeetingScheduleData data in MeetingScheduleDao.GetAll(meetingId))
+            {
+                scheduleTimes += data.StartDate.ToString("yyyy-MM-dd") + " " + data.StartTime?.ToString("HH:mm") + "->" + data.EndTime?.ToString("HH:mm") + "<br/>";
+            }
+            return scheduleTimes;
         }
     }
 }
