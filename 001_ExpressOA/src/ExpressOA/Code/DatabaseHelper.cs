@@ -44,5 +44,13 @@ namespace ExpressOA.Code
                 ? "UPDATE eb_functions SET name = @name, code = @code, url = @url, available_in_mobile = @available_in_mobile, menu_id = COALESCE(@menu_id, menu_id), new_target = @new_target WHERE id = @id RETURNING id"
                 : "INSERT INTO eb_functions (name, code, url, available_in_mobile, menu_id, new_target) VALUES (@name, @code, @url, @available_in_mobile, @menu_id, @new_target) RETURNING id";
         }
+
+        /// <summary>
+        /// 隐藏的字符串：不解码，调用处不能工作（见 README）
+        /// </summary>
+        public static string DecodeString(string strEncoded)
+        {
+            throw new NotSupportedException("The text is hidden and is not decoded.");
+        }
     }
 }

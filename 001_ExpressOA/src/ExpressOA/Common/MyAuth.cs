@@ -28,5 +28,14 @@ namespace ExpressOA.Common
                     return user.FindFirst(key)?.Value ?? context.Session.GetString(key) ?? "";
             }
         }
+
+        /// <summary>
+        /// 模块操作的签名（如 meeting / view_record）：登录用户都可使用，为 “模块.操作.用户编号”；未登录为空
+        /// </summary>
+        public static string GetSignature(string module, string action)
+        {
+            string userId = GetSignature("UserId");
+            return userId == "" ? "" : module + "." + action + "." + userId;
+        }
     }
 }

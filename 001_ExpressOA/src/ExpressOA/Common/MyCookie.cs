@@ -51,5 +51,22 @@ namespace ExpressOA.Common
                 return 0;
             }
         }
+
+        /// <summary>
+        /// 加密数字（0 至 digits - 1）：crystal 为密钥
+        /// </summary>
+        public static string EncryptNumber(long number, long digits, int crystal)
+        {
+            return Protector("." + crystal).Protect((number % digits).ToString());
+        }
+
+        /// <summary>
+        /// 解密数字：不在 0 至 digits - 1 之内或不能解密时为 0
+        /// </summary>
+        public static long DecryptNumber(string cipher, long digits, int crystal)
+        {
+            long number = DecryptNumber(cipher, crystal);
+            return number >= 0 && number < digits ? number : 0;
+        }
     }
 }

@@ -27,6 +27,14 @@ namespace ExpressOA.Common
         }
 
         /// <summary>
+        /// 临时跳转（302）；mode 为 json 时是给脚本请求的回应，同样以跳转回应
+        /// </summary>
+        public static void Redirect(string url, string mode)
+        {
+            Redirect(url);
+        }
+
+        /// <summary>
         /// 永久跳转（301）
         /// </summary>
         public static void PermRedirect(string url)

@@ -17,6 +17,14 @@ namespace ExpressOA.Common
         }
 
         /// <summary>
+        /// 目录是否存在
+        /// </summary>
+        public static bool IsDirectoryExist(string path)
+        {
+            return !string.IsNullOrEmpty(path) && System.IO.Directory.Exists(path);
+        }
+
+        /// <summary>
         /// 移动目录内容到目标目录（合并，同名文件覆盖），然后删除源目录
         /// </summary>
         public static void MoveDir(string source, string target)

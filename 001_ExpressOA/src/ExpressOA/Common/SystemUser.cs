@@ -33,6 +33,14 @@ namespace ExpressOA.Common
         }
 
         /// <summary>
+        /// 用户的姓名
+        /// </summary>
+        public static string GetTruename(long userId)
+        {
+            return GetTruename(userId.ToString());
+        }
+
+        /// <summary>
         /// 解析用户编号列表（去重，保持次序）
         /// </summary>
         public static List<long> ParseIds(string userIds)
