@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
+using Brasator.FlowCore.Office;
 
 namespace ExpressOA.Pages.office.meeting
 {
@@ -15,6 +16,7 @@ namespace ExpressOA.Pages.office.meeting
 
         public allModel(IStringLocalizer<allModel> stringLocalizer)
         {
+            _stringLocalizer = stringLocalizer;
         }
 
         private long intId;
@@ -25,17 +27,29 @@ namespace ExpressOA.Pages.office.meeting
         [BindProperty(Name = "pager", SupportsGet = true)]
         public long CurrentPage { get; set; }
         public long TotalItems;
-        public int PageSize;
+        public int PageSize = 10;
         public string strPager;
         /// <summary>
         /// Always reports zero pages, whatever TotalItems and PageSize hold.
         /// </summary>
-        public long TotalPages => 0;
+        public long TotalPages => (long)Math.Ceiling((decimal)TotalItems / PageSize);
         public System.Data.DataTable dtbMeeting;
         public string strMessage;
 
+        /// <summary>
+        /// 已发布的会议，按页列出
+        /// </summary>
         public void OnGet()
         {
+            MeetingService meetingService = new MeetingService();
+            TotalItems = meetingService.CountPublished();
+            CurrentPage = Math.Min(Math.Max(CurrentPage, 1), Math.Max(TotalPages, 1));
+            dtbMeeting = meetingService.GetPublished(PageSize, CurrentPage);
+            strPager = new Brasator.FlowCore.AppPager(TotalItems, CurrentPage, PageSize).GetPagerBar("all");
+            if (TotalItems == 0)
+            {
+                strMessage = _stringLocalizer["No meetings."];
+            }
         }
 
         /// <summary>
@@ -43,7 +57,10 @@ namespace ExpressOA.Pages.office.meeting
         /// </summary>
         public ActionResult OnGetSelectRoom()
         {
-            return null!;
+            intId = CurrentPage;
+            MeetingService meetingService = new MeetingService();
+            bool canView = meetingService.CanView(meetingService.Get(intId));
+            return new JsonResult(new { result = MeetingService.ToList(canView ? meetingService.GetMeeting(intId) : null) });
         }
 
         /// <summary>
@@ -51,22 +68,22 @@ namespace ExpressOA.Pages.office.meeting
         /// </summary>
         public string GetSchedule(long meetingId)
         {
-            return null!;
+            return MeetingData.GetSchedule(meetingId);
         }
 
         public string GetUserNames(string userIds)
         {
-            return null!;
+            return XCommon.GetUserNames(userIds);
         }
 
         public string GetMeetingRoom(int roomId)
         {
-            return null!;
+            return XCommon.GetMeetingRoom(roomId);
         }
 
         public string GetDeptNames(string deptIds)
         {
-            return null!;
+            return XCommon.GetDeptNames(deptIds);
         }
     }
 }

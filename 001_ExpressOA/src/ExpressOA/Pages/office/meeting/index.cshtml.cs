@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
+using Brasator.FlowCore.Office;
 
 namespace ExpressOA.Pages.office.meeting
 {
@@ -12,6 +13,7 @@ namespace ExpressOA.Pages.office.meeting
 
         public indexModel(IStringLocalizer<indexModel> stringLocalizer)
         {
+            _stringLocalizer = stringLocalizer;
         }
 
         /// <summary>
@@ -27,8 +29,17 @@ namespace ExpressOA.Pages.office.meeting
 
         public string strMessage;
 
+        /// <summary>
+        /// 我的会议（参会、主持或自己建的会议）；query_id 为会议编号时只列该会议
+        /// </summary>
         public void OnGet()
         {
+            strUserId = User.Identity.Name;
+            dtbMeeting = new MeetingService().GetMyMeetings(strUserId, long.TryParse(strQueryId, out long lngMeetingId) ? lngMeetingId : 0);
+            if (dtbMeeting.Rows.Count == 0)
+            {
+                strMessage = _stringLocalizer["No meetings."];
+            }
         }
 
         /// <summary>
@@ -36,27 +47,29 @@ namespace ExpressOA.Pages.office.meeting
         /// </summary>
         public ActionResult OnGetSelectRoom()
         {
-            return null!;
+            strUserId = User.Identity.Name;
+            long lngMeetingId = long.TryParse(strQueryId, out long lngId) && lngId > 0 ? lngId : -1;
+            return new JsonResult(new { result = MeetingService.ToList(new MeetingService().GetMyMeetings(strUserId, lngMeetingId)) });
         }
 
         public string GetSchedule(long meetingId)
         {
-            return null!;
+            return MeetingData.GetSchedule(meetingId);
         }
 
         public string GetUserNames(string userIds)
         {
-            return null!;
+            return XCommon.GetUserNames(userIds);
         }
 
         public string GetMeetingRoom(int roomId)
         {
-            return null!;
+            return XCommon.GetMeetingRoom(roomId);
         }
 
         public string GetDeptNames(string deptIds)
         {
-            return null!;
+            return XCommon.GetDeptNames(deptIds);
         }
     }
 }

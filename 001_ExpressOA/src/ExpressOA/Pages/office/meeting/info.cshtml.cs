@@ -18,6 +18,7 @@ namespace ExpressOA.Pages.office.meeting
 
         public infoModel(IStringLocalizer<infoModel> stringLocalizer)
         {
+            _stringLocalizer = stringLocalizer;
         }
 
         /// <summary>
@@ -52,28 +53,47 @@ namespace ExpressOA.Pages.office.meeting
         public bool isPosted = false;
         public string strMessage;
 
+        /// <summary>
+        /// 会议及其纪要：会议已发布，或当前用户是其参会人、主持人或建会议者
+        /// </summary>
         public void OnGet()
         {
+            intId = intMeetingId;
+            MeetingService meetingService = new MeetingService();
+            meetingData = meetingService.Get(intId);
+            if (!meetingService.CanView(meetingData))
+            {
+                meetingData = null;
+                strMessage = _stringLocalizer["The meeting does not exist or you may not view it."];
+                return;
+            }
+            strMeetingTitle = meetingData.Title;
+            strDeptName = meetingData.Dname;
+            strUserName = meetingData.UserName;
+            strCreateTime = meetingData.CreateTime.ToString("yyyy-MM-dd HH:mm");
+            listRecord = MeetingMinutesDao.GetAll(intId);
+            strAttachMaxSize = ExpressOA.Common.SystemConfig.AttachMaxSize.ToString();
+            intMaxFileSize = ExpressOA.Common.SystemConfig.AttachMaxCount * ExpressOA.Common.SystemConfig.AttachMaxSize;
         }
 
         public string GetSchedule(long meetingId)
         {
-            return null!;
+            return MeetingData.GetSchedule(meetingId);
         }
 
         public string GetUserNames(string userIds)
         {
-            return null!;
+            return XCommon.GetUserNames(userIds);
         }
 
         public string GetMeetingRoom(int roomId)
         {
-            return null!;
+            return XCommon.GetMeetingRoom(roomId);
         }
 
         public string GetDeptNames(string deptIds)
         {
-            return null!;
+            return XCommon.GetDeptNames(deptIds);
         }
     }
 }

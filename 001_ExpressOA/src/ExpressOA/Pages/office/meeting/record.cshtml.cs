@@ -91,9 +91,6 @@ namespace ExpressOA.Pages.office.meeting
                                 intDigits,
                                 intCrystal);
 
-                            if (intRecordId > 0)
-                                objVariable.DelCookie("intRecordId");
-
                             IDataReader dtlReader = null!;
                             new MeetingMinutesService().GetList(
                                     ref dtlReader,
@@ -145,7 +142,6 @@ namespace ExpressOA.Pages.office.meeting
                     MeetingMinutesData paramRecord = new();
                     int intCrystal = paramRecord.Crystal;
                     long intDigits = (long)MyMath.Pow(2, 40);
-                    FastZip fastZip = new();
 
                     MyVariableConfigService myVariable = new MyVariableConfigService();
                     myVariable.SetCookie("intMeetingId", intMeetingId.ToString(), 15 * 60);
@@ -165,6 +161,7 @@ namespace ExpressOA.Pages.office.meeting
                                     objRecord.MeetingId = meetingData.Id;
                                     Int64 intParticipant = Convert.ToInt64(strUserId);
                                     objRecord.Participant = intParticipant;
+                                    objRecord.Insert2();
                                     strRecordContent = strRecordContent.Replace(Systemconstant.VirtualUploads2 + "/attachment_meeting/clientimg", Systemconstant.VirtualUploads + "/attachment_repair/clientimg/" + objRecord.Id);
                                     strRecordContent = strRecordContent.Replace(Systemconstant.VirtualUploads2 + "/attachment_meeting/file", Systemconstant.VirtualUploads + "/attachment_repair/file/" + objRecord.Id);
                                     objRecord.Content = strRecordContent;
@@ -184,19 +181,19 @@ namespace ExpressOA.Pages.office.meeting
                                     if (Directory.Exists(clientimgSource) && Directory.GetFiles(clientimgSource)?.Length != 0)
                                     {
                                         Check.Directory(clientimgTarget);
-                                        fastZip.ExtractZip(clientimgSource, clientimgTarget, FastZip.Overwrite.Always, null, "", "", true);
+                                        MyIO.CopyDir(clientimgSource, clientimgTarget);
                                         Directory.Delete(clientimgSource, true);
                                     }
 
                                     if (Directory.Exists(fileSource) && Directory.GetFiles(fileSource)?.Length != 0)
                                     {
                                         Check.Directory(fileTarget);
-                                        fastZip.ExtractZip(fileSource, fileTarget, FastZip.Overwrite.Always, null, "", "", true);
+                                        MyIO.CopyDir(fileSource, fileTarget);
                                         Directory.Delete(strTempPath, true);
                                     }
                                 }
 
-                                int intCnt = objRecord.Insert2();
+                                int intCnt = objRecord.Update();
 
                                 if (intCnt > 0)
                                 {

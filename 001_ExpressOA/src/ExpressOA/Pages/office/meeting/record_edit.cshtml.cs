@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Http.Extensions;
 using System.Web;
 using ExpressOA.Common;
 using Brasator.FlowCore.Office;
-using Brasator.FlowCore.System.User;
 using System.Text.RegularExpressions;
 using Microsoft.Extensions.Localization;
 
@@ -80,7 +79,6 @@ namespace ExpressOA.Pages.office.meeting
                         IVariable objVariable = new MyVariableClientCore();
                         long intRecordId = MyCookie.DecryptNumber(objVariable.GetCookie("intRecordId"), intDigits, intCrystal);
                         strAttach = Systemconstant.VirtualUploads + "/attachment_repair/file/" + intRecordId + "/";
-						strAttach = strAttach.Replace("/", @"\");
 
 						objRecord.Get(intRecordId);
 
@@ -88,8 +86,6 @@ namespace ExpressOA.Pages.office.meeting
                         {
                             if (objRecord.Id > 0)
                             {
-                                objVariable.DelCookie("intRecordId");
-
                                 strDeptName = meetingData.Dname.ToString();
                                 strMeetingTitle = meetingData.Title.ToString();
                                 strUserName = SystemUser.GetTruename(objRecord.Participant);
@@ -136,7 +132,6 @@ namespace ExpressOA.Pages.office.meeting
                                 {
                                     objRecord.Content = strRecordContent;
                                     MyVariableConfigService myVariable = new MyVariableConfigService();
-                                    FastZip fastZip = new();
 
                                     if (MyValue.CStr(strTempGuid) != "")
                                     {
@@ -151,14 +146,14 @@ namespace ExpressOA.Pages.office.meeting
                                         if (Directory.Exists(clientimgSource) && Directory.GetFiles(clientimgSource)?.Length != 0)
                                         {
                                             Check.Directory(clientimgTarget);
-                                            fastZip.ExtractZip(clientimgSource, clientimgTarget, FastZip.Overwrite.Always, null, "", "", true);
+                                            MyIO.CopyDir(clientimgSource, clientimgTarget);
                                             Directory.Delete(clientimgSource, true);
                                         }
 
                                         if (Directory.Exists(fileSource) && Directory.GetFiles(fileSource)?.Length != 0)
                                         {
                                             Check.Directory(fileTarget);
-                                            fastZip.ExtractZip(fileSource, fileTarget, FastZip.Overwrite.Always, null, "", "", true);
+                                            MyIO.CopyDir(fileSource, fileTarget);
                                             Directory.Delete(strTempPath, true);
                                         }
                                     }
@@ -188,7 +183,7 @@ namespace ExpressOA.Pages.office.meeting
             if (ModelState.IsValid)
             {
                 strAttach = Request.Query["attach"].ToString();
-                string strAttachRoot = Systemconstant.VirtualUploads + "/attachment_repair/file/";
+                string strAttachRoot = Systemconstant.VirtualUploads + "/attachment_repair/file/" + OwnRecordId() + "/";
                 if (string.IsNullOrEmpty(strAttach))
                 {
                     MyHttpContext.Redirect("/office/meeting/record_edit", "json");
@@ -229,6 +224,16 @@ namespace ExpressOA.Pages.office.meeting
             }
 
             return Page();
+        }
+
+        /// <summary>
+        /// Cookie 中的纪要编号，须为当前用户所写；否则为 -1
+        /// </summary>
+        private static long OwnRecordId()
+        {
+            MeetingMinutesData objRecord = new MeetingMinutesData();
+            objRecord.Get(MyCookie.DecryptNumber(new MyVariableClientCore().GetCookie("intRecordId"), (long)MyMath.Pow(2, 40), objRecord.Crystal));
+            return objRecord.Id > 0 && objRecord.Participant.ToString() == MyAuth.GetSignature("UserId") ? objRecord.Id : -1;
         }
 
         private static bool IsInsideFolder(string strPath, string strBase)

@@ -5,7 +5,7 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
     /// <summary>
     /// Route values id and pager are not bound here; this model is empty.
     /// </summary>
-    public class deleteModel : PageModel
+    public partial class deleteModel : PageModel
     {
     }
 }

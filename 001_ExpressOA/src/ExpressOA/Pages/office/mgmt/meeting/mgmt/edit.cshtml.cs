@@ -83,7 +83,7 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
         [BindProperty]
         public string strTempGuid { get; set; }
 
-        [BindProperty]
+        [BindProperty(SupportsGet = true)]
         public long intScheduleId { get; set; } = 0;
 
         [BindProperty]
@@ -98,8 +98,40 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
         [BindProperty]
         public string strMeetingAgenda { get; set; }
 
+        /// <summary>
+        /// 会议的内容、时间、会议室、人员与附件填入表单
+        /// </summary>
         public void OnGet()
         {
+            HostConfig hostConfig = new HostConfig(HttpContext);
+            listRoomId = Brasator.FlowCore.Office.MeetingRoomDao.GetAll().Select(room => new SelectListItem(room.RoomName, room.RoomId.ToString())).ToList();
+            strAttachMaxSize = ExpressOA.Common.SystemConfig.AttachMaxSize.ToString();
+            intMaxFileSize = ExpressOA.Common.SystemConfig.AttachMaxCount * ExpressOA.Common.SystemConfig.AttachMaxSize;
+            string strTempId = "";
+            Brasator.FlowCore.Office.OfficeStorage.GenerateUniqueTempId(hostConfig.UserId, ref strTempId);
+            strTempGuid = strTempId;
+            strStorageError = "";
+            Brasator.FlowCore.Office.MeetingData meetingData = new Brasator.FlowCore.Office.MeetingService().Get(intMeetingId);
+            if (meetingData.Id <= 0)
+            {
+                strMessage = _stringLocalizer["The meeting does not exist."];
+                return;
+            }
+            ToId = meetingData.ToId;
+            ToName = XCommon.GetUserNames(meetingData.ToId);
+            Attendee = meetingData.Attendee;
+            AttendeeName = XCommon.GetUserNames(meetingData.Attendee);
+            strGuest = meetingData.Guest;
+            intRoomId = meetingData.RoomId;
+            IsMultiDay = meetingData.IsMultiDay;
+            strStartDate = meetingData.StartDate.ToString("yyyy-MM-dd");
+            strStartTime = meetingData.StartTime?.ToString("HH:mm");
+            strEndTime = meetingData.EndTime?.ToString("HH:mm");
+            strTitle = meetingData.Title;
+            strMeetingContent = meetingData.MeetingContent;
+            strMeetingRichtext = meetingData.MeetingContent;
+            isPublished = meetingData.IsPublished;
+            strAttach = Brasator.FlowCore.Office.OfficeStorage.Display(hostConfig.UserId, meetingData.AttachmentId, hostConfig.Culture);
         }
 
         public void OnPost()
@@ -111,11 +143,29 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
             {
                 strScheduleEndTime = "23:59";
             }
+            isPost = true;
+            HostConfig hostConfig = new HostConfig(HttpContext);
+            Brasator.FlowCore.Office.MeetingService meetingService = new Brasator.FlowCore.Office.MeetingService();
+            Brasator.FlowCore.Office.MeetingData meetingData = meetingService.Get(intMeetingId);
+            if (meetingData.Id <= 0 || !Brasator.FlowCore.Office.MeetingService.SetContent(meetingData, strTitle, strMeetingContent, strStartDate, strStartTime, strEndTime, IsMultiDay))
+            {
+                strMessage = _stringLocalizer["Enter the title, the date and the times of the meeting."];
+                return;
+            }
+            meetingData.RoomId = intRoomId;
+            meetingData.ToId = ToId ?? "";
+            meetingData.Attendee = Attendee ?? "";
+            meetingData.Guest = strGuest ?? "";
+            meetingData.IsPublished = isPublished;
+            meetingData.AttachmentId = meetingService.SaveAttachments(strTempGuid, meetingData.AttachmentId, hostConfig);
+            meetingService.Update(meetingData);
+            OnGet();
+            strMessage = _stringLocalizer["The meeting is saved."];
         }
         
         public string MomentShortDatePattern()
         {
-            return DateTimeHelper.GetDateFormat(Sys.GetValue("wf_moment_shortdatepattern", Session.SiteId));
+            return DateTimeHelper.GetDateFormat(ExpressOA.Code.Sys.GetValue("wf_moment_shortdatepattern", Session.SiteId));
         }
         
         public ActionResult OnGetSelectSchedule()
@@ -386,13 +436,26 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
             }
         }
         
+        /// <summary>
+        /// 会议附件中的第一张图片作为首页图片（附件的文件编号）
+        /// </summary>
         public ActionResult OnGetHomePicture()
         {
+            Brasator.FlowCore.Office.MeetingService meetingService = new Brasator.FlowCore.Office.MeetingService();
+            Brasator.FlowCore.Office.MeetingData meetingData = meetingService.Get(intMeetingId);
+            DataRow drImage = meetingData.Id > 0 && !string.IsNullOrEmpty(meetingData.AttachmentId)
+                ? Brasator.FlowCore.Office.OfficeFilesDao.SelectByAttachmentId(meetingData.AttachmentId).Rows.Cast<DataRow>().FirstOrDefault(dr => Convert.ToString(dr["content_type"]).StartsWith("image/"))
+                : null;
+            if (drImage != null)
+            {
+                meetingData.HomePicture = Convert.ToString(drImage["file_guid"]);
+                meetingService.Update(meetingData);
+            }
             var forum = new
             {
-                success = "false",
-                roomId = 0,
-                message = ""
+                success = drImage != null ? "true" : "false",
+                roomId = drImage != null ? intMeetingId : 0,
+                message = drImage != null ? meetingData.HomePicture : ""
             };
 
             return new JsonResult(forum);

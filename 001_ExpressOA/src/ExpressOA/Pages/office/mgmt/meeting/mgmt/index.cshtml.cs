@@ -37,9 +37,20 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
             }
         }
 
+        /// <summary>
+        /// 全部会议，按页列出
+        /// </summary>
         public void OnGet()
         {
-
+            Brasator.FlowCore.Office.MeetingService meetingService = new Brasator.FlowCore.Office.MeetingService();
+            TotalItems = meetingService.CountAll();
+            CurrentPage = Math.Min(Math.Max(CurrentPage, 1), Math.Max(TotalPages, 1));
+            dtbMeeting = meetingService.GetAll(PageSize, CurrentPage);
+            strPager = new Brasator.FlowCore.AppPager(TotalItems, CurrentPage, PageSize).GetPagerBar("index");
+            if (TotalItems == 0)
+            {
+                strMessage = _stringLocalizer["No meetings."];
+            }
         }
 
         public ActionResult OnGetSelectRoom()

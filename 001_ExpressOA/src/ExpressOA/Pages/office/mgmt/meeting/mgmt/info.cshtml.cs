@@ -1,17 +1,11 @@
-using ExpressOA.EntityFrameworkCore;
-using ExpressOA.Options;
-using ExpressOA.Security;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.EntityFrameworkCore;
-using Brasator.FlowCore.Flow;
 using Brasator.FlowCore.Office;
 using static System.Reflection.Metadata.BlobBuilder;
 using static Brasator.FlowCore.Office.MeetingData;
-using MimeKit.Text;
 using Microsoft.Extensions.Options;
-using Document = Brasator.FlowCore.Flow.Document;
 using Microsoft.Extensions.Localization;
 namespace ExpressOA.Pages.office.mgmt.meeting.mgmt;
 
@@ -50,9 +44,26 @@ public class infoModel : PageModel
     public bool isPosted;
     public string strMessage;
 
+    /// <summary>
+    /// 会议及其纪要（管理）
+    /// </summary>
     public void OnGet()
     {
-       
+        _intMeetingId = intMeetingId;
+        meetingData = new MeetingService().Get(_intMeetingId);
+        if (meetingData.Id <= 0)
+        {
+            meetingData = null;
+            strMessage = _stringLocalizer["The meeting does not exist."];
+            return;
+        }
+        strMeetingTitle = meetingData.Title;
+        strDeptName = meetingData.Dname;
+        strUserName = meetingData.UserName;
+        strCreateTime = meetingData.CreateTime.ToString("yyyy-MM-dd HH:mm");
+        listRecord = MeetingMinutesDao.GetAll(_intMeetingId);
+        strAttachMaxSize = ExpressOA.Common.SystemConfig.AttachMaxSize.ToString();
+        intMaxFileSize = ExpressOA.Common.SystemConfig.AttachMaxCount * ExpressOA.Common.SystemConfig.AttachMaxSize;
     }
     /// <summary>
     /// Delegates to MeetingData so the Razor view can call the schedule lookup through the page

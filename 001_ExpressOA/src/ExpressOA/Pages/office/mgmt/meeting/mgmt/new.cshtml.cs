@@ -1,17 +1,12 @@
 using Microsoft.AspNetCore.Localization;
-using ExpressOA.PageBase;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Mvc.Rendering;
-using MimeKit.Text;
 using Brasator.FlowCore.Office;
 using static Brasator.FlowCore.Office.MeetingData;
-using ExpressOA.Options;
 using Microsoft.Extensions.Options;
 using static System.Reflection.Metadata.BlobBuilder;
-using MimeKit;
-using Document = Brasator.FlowCore.Flow.Document;
 using Microsoft.Extensions.Localization;
 
 namespace ExpressOA.Pages.office.mgmt.meeting.mgmt;
@@ -90,12 +85,47 @@ public class newModel : PageModel
     private string _strAttendee;
     private string _strGuest;
     private string _srtToId;
+    /// <summary>
+    /// 会议室列表、附件限制与上传附件的临时编号
+    /// </summary>
     public void OnGet()
     {
-
+        HostConfig hostConfig = new HostConfig(HttpContext);
+        listRoomId = MeetingRoomDao.GetAll().Select(room => new SelectListItem(room.RoomName, room.RoomId.ToString())).ToList();
+        strAttachMaxSize = ExpressOA.Common.SystemConfig.AttachMaxSize.ToString();
+        intMaxFileSize = ExpressOA.Common.SystemConfig.AttachMaxCount * ExpressOA.Common.SystemConfig.AttachMaxSize;
+        _strTempGuid = "";
+        OfficeStorage.GenerateUniqueTempId(hostConfig.UserId, ref _strTempGuid);
+        strTempGuid = _strTempGuid;
+        strStorageError = "";
     }
+
+    /// <summary>
+    /// 建会议与其第一天的日程，附件取自临时上传目录；然后转到编辑页（安排日程）
+    /// </summary>
     public void OnPost()
     {
-
+        isPost = true;
+        HostConfig hostConfig = new HostConfig(HttpContext);
+        MeetingService meetingService = new MeetingService();
+        MeetingData meetingData = new MeetingData
+        {
+            RoomId = intRoomId, IsPublished = isPublished, ToId = ToId ?? "", Attendee = Attendee ?? "", Guest = strGuest ?? "",
+            UserId = User.Identity.Name, UserName = hostConfig.UserName, DeptName = hostConfig.DeptName, CreateTime = DateTime.Now, CreateIp = hostConfig.IpAddress
+        };
+        if (!MeetingService.SetContent(meetingData, strTitle, strMeetingContent, strStartDate, strStartTime, strEndTime, IsMultiDay))
+        {
+            strMessage = _stringLocalizer["Enter the title, the date and the times of the meeting."];
+            OnGet();
+            return;
+        }
+        meetingData.AttachmentId = meetingService.SaveAttachments(strTempGuid, null, hostConfig);
+        long lngMeetingId = meetingService.Insert(meetingData);
+        MeetingScheduleDao.Insert(new MeetingScheduleData
+        {
+            MeetingId = lngMeetingId, MeetingAgenda = meetingData.Title, StartDate = meetingData.StartDate, StartTime = meetingData.StartTime, EndTime = meetingData.EndTime
+        });
+        new ExpressOA.Log(long.Parse(User.Identity.Name)).Add("会议", "新建", "新建标题为" + meetingData.Title + "的会议!");
+        Response.Redirect("/office/mgmt/meeting/mgmt/edit?id=" + lngMeetingId + "&pager=1");
     }
 }

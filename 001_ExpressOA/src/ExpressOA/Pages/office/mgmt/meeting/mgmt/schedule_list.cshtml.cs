@@ -1,14 +1,10 @@
-using ExpressOA.EntityFrameworkCore;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.EntityFrameworkCore;
 using Brasator.FlowCore.Office;
 using static Brasator.FlowCore.Office.MeetingData;
-using MimeKit;
 using Microsoft.Extensions.Localization;
-using Brasator.FlowCore.Flow;
-using Brasator.FlowCore.System.Authorize;
 
 namespace ExpressOA.Pages.office.mgmt.meeting.mgmt;
 /// <summary>
@@ -30,8 +26,14 @@ public class schedule_listModel : PageModel
     [BindProperty(Name = "id", SupportsGet = true)]
     public long intMeetingId { get; set; }
     private long _intMeetingId;
+    /// <summary>
+    /// 会议的日程（按日期、开始时刻）
+    /// </summary>
+    public List<MeetingScheduleData> listSchedule;
     public void OnGet()
     {
+        _intMeetingId = intMeetingId;
+        listSchedule = MeetingScheduleDao.GetAll(_intMeetingId);
     }
     /// <summary>
     /// Pass-through to XCommon so the view can format a start and end pair.

@@ -1,5 +1,6 @@
 using ExpressOA.Base;
 using ExpressOA.Code;
+using ZalvaDex;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -21,9 +22,11 @@ namespace ExpressOA.Pages.office.mgmt.meeting.room
         public indexModel(CommonLocalizationService localization,
             Microsoft.Extensions.Localization.IStringLocalizer<indexModel> stringLocalizer)
         {
+            _localization = localization;
+            _stringLocalizer = stringLocalizer;
         }
 
-        [BindProperty]
+        [BindProperty(SupportsGet = true)]
         public int intRoomId { get; set; } = 0;
 
         [BindProperty]
