@@ -419,6 +419,30 @@ public class OfficeMeetingTests
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_meeting WHERE meeting_content = '{marker}'"));
     }
 
+    [Theory]
+    [InlineData(1, "/office/meeting/info?id=999999999", "The meeting does not exist or you may not view it.")]
+    [InlineData(2, "/office/meeting/record?id=999999999", "")]
+    [InlineData(3, "/office/meeting/record_edit?id=999999999", "")]
+    [InlineData(4, "/office/mgmt/meeting/mgmt/info?id=999999999", "The meeting does not exist.")]
+    [InlineData(5, "/office/mgmt/meeting/mgmt/edit?id=999999999", "The meeting does not exist.")]
+    [InlineData(6, "/office/mgmt/meeting/mgmt/record?id=999999999", "The meeting does not exist.")]
+    [InlineData(7, "/office/mgmt/meeting/mgmt/record_edit?id=999999999", "You have written no minutes for this meeting.")]
+    [InlineData(8, "/office/mgmt/meeting/mgmt/schedule_list?id=999999999", null)]
+    public async Task Pages_of_an_unknown_meeting_show_no_meeting(int n, string url, string message)
+    {
+        (HttpClient client, _) = await SignedIn("10.63.14." + n);
+
+        HttpResponseMessage response = await client.GetAsync(url);
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        string page = await AppFixture.Text(response);
+        Assert.DoesNotContain("<td>", page);
+        if (message != null)
+        {
+            Assert.Contains($"<p id=\"message\">{message}</p>", page);
+        }
+    }
+
     [Fact]
     public async Task Room_without_a_name_or_unknown_room_is_refused()
     {
