@@ -502,3 +502,138 @@ CREATE TABLE org_calendar (
     manager_submit_time        timestamp
 );
 CREATE INDEX org_calendar_user_id ON org_calendar (user_id, start_time);
+
+-- ---------------------------------------------------------------------------------------------
+-- Issue 6, plans (office/plan; Brasator.FlowCore.Office.OfficePlanData, PlanLogData, PlanCommentData).
+-- User ids are org_user.id as text; to_id (负责人), participator (参与人) and manager (主管) are comma lists of
+-- them, with or without leading and trailing commas. A plan's files are org_attachment rows: attachment_id holds
+-- the files added on creation and with progress logs, 'Plan<plan_id>' the plan's shared files (file page), a
+-- comment's attachment_id the files of that comment. comment_guid: 'c…' a comment; parent_guid the item it
+-- answers ('p<log_id>' a progress log, 't…' / 'c…' a comment).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE org_plan (
+    plan_id           bigserial PRIMARY KEY,
+    name              varchar(200) NOT NULL,
+    plan_content      text,
+    to_id             varchar(500),
+    participator      varchar(500),
+    manager           varchar(500),
+    create_date       timestamp NOT NULL DEFAULT now(),
+    attachment_id     varchar(64),
+    completed_percent integer NOT NULL DEFAULT 0,
+    status            integer NOT NULL DEFAULT 0,
+    leader            varchar(500),
+    creator           varchar(50) NOT NULL
+);
+CREATE TABLE org_plan_log (
+    log_id        bigserial PRIMARY KEY,
+    plan_id       bigint NOT NULL REFERENCES org_plan ON DELETE CASCADE,
+    log_time      timestamp NOT NULL DEFAULT now(),
+    progress      varchar(50),
+    log_content   text,
+    attachment_id varchar(64),
+    log_user_id   varchar(50) NOT NULL
+);
+CREATE INDEX org_plan_log_plan_id ON org_plan_log (plan_id, log_time);
+CREATE TABLE org_plan_comment (
+    comment_id      bigserial PRIMARY KEY,
+    plan_id         bigint NOT NULL REFERENCES org_plan ON DELETE CASCADE,
+    comment_guid    varchar(64) NOT NULL UNIQUE,
+    parent_guid     varchar(64),
+    comment_time    timestamp NOT NULL DEFAULT now(),
+    comment_content text,
+    attachment_id   varchar(64),
+    comment_user_id varchar(50) NOT NULL
+);
+CREATE INDEX org_plan_comment_parent_guid ON org_plan_comment (parent_guid);
+
+-- Is id one of the comma list's ids (spaces and empty entries ignored)
+CREATE FUNCTION org_in_list(list text, id text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$
+    SELECT $2 <> '' AND (',' || replace(coalesce($1, ''), ' ', '') || ',') LIKE ('%,' || $2 || ',%')
+$$;
+-- A comma list of ids as ',id,id,' (spaces and empty entries dropped; '' when empty)
+CREATE FUNCTION org_id_list(list text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
+    SELECT coalesce(',' || nullif(array_to_string(array_remove(string_to_array(replace(coalesce($1, ''), ' ', ''), ','), ''), ','), '') || ',', '')
+$$;
+-- Plan members: the creator, 负责人, 参与人 and 主管 (they write progress, edit and comment)
+CREATE FUNCTION org_plan_member(plan_id bigint, user_id text) RETURNS boolean LANGUAGE sql STABLE AS $$
+    SELECT EXISTS (SELECT 1 FROM org_plan p WHERE p.plan_id = $1
+        AND (p.creator = $2 OR org_in_list(p.to_id, $2) OR org_in_list(p.participator, $2) OR org_in_list(p.manager, $2)))
+$$;
+-- Plans a user sees (我的计划 / 本部门计划): members, and users of the creator's department
+CREATE FUNCTION org_plan_visible(plan_id bigint, user_id text) RETURNS boolean LANGUAGE sql STABLE AS $$
+    SELECT org_plan_member($1, $2) OR EXISTS (SELECT 1 FROM org_plan p JOIN org_user c ON CONCAT(c.id, '') = p.creator
+        JOIN org_user u ON CONCAT(u.id, '') = $2 AND u.dept_id = c.dept_id WHERE p.plan_id = $1)
+$$;
+
+-- The f-prefixed names the plan pages read (ExpressOA.Plan): fcreator_dept is the creator's department
+CREATE VIEW office_plan AS
+    SELECT p.plan_id AS fid, p.name AS fname, p.plan_content AS fcontent, p.to_id AS ftoid, p.participator AS fparticipator,
+        p.manager AS fmanager, p.leader AS fleader, p.status AS fstatus, p.completed_percent AS fcompletedpercent,
+        p.create_date AS fcreatedate, p.creator AS fcreator, u.user_name AS fcreatorname, u.dept_id AS fcreator_dept,
+        p.attachment_id AS fattachment
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator;
+-- fcontext: the log text, fprogress: the progress (percent) it reports
+CREATE VIEW office_plan_log AS
+    SELECT l.log_id AS fid, l.plan_id AS fplanid, l.progress AS fprogress, l.log_content AS fcontext, l.log_time AS fcreatedate,
+        l.log_user_id AS fcreator, u.user_name AS fcreatorname, l.attachment_id AS fattachment
+    FROM org_plan_log l LEFT JOIN org_user u ON CONCAT(u.id, '') = l.log_user_id;
+
+-- The stored procedures the plan pages call (DBMySQL.RunProcedureDT / RunProcedureNone)
+CREATE FUNCTION SAContentWeek(id bigint) RETURNS TABLE (Name varchar, CompletedPercent integer, ToDepartmentId integer,
+    CreateUserId varchar, CreateDate timestamp, ToId varchar, ParticipatorId varchar, ManagerId varchar, Content text, Status integer)
+LANGUAGE sql STABLE AS $$
+    SELECT p.name, p.completed_percent, u.dept_id, p.creator, p.create_date, p.to_id, p.participator, p.manager, p.plan_content, p.status
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator WHERE p.plan_id = $1
+$$;
+CREATE FUNCTION SAContentWeekTeam(id bigint) RETURNS TABLE (Name varchar, CompletedPercent integer, ToDepartmentId integer,
+    CreateUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT p.name, p.completed_percent, u.dept_id, p.creator, p.create_date
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator WHERE p.plan_id = $1
+$$;
+-- The latest progress log of a plan
+CREATE FUNCTION SAProgressLast(planid bigint) RETURNS TABLE (Title text, QCreateUserId varchar, QCreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT to_char(l.log_time, 'YYYY"年"MM"月进度"'), l.log_user_id, l.log_time FROM org_plan_log l WHERE l.plan_id = $1
+    ORDER BY l.log_time DESC, l.log_id DESC LIMIT 1
+$$;
+-- A progress log: week of the month, year, month, writer and time
+CREATE FUNCTION SAContentProgress(id bigint) RETURNS TABLE (WeekTH integer, Year integer, Month integer, CreateUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT to_char(l.log_time, 'W')::integer, extract(year FROM l.log_time)::integer, extract(month FROM l.log_time)::integer, l.log_user_id, l.log_time
+    FROM org_plan_log l WHERE l.log_id = $1
+$$;
+-- A forum entry ('t…') or a comment ('c…') by its guid
+CREATE FUNCTION SAContentForumGuid(guid text) RETURNS TABLE (FromUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT c.comment_user_id, c.comment_time FROM org_plan_comment c WHERE c.comment_guid = $1 AND c.comment_guid LIKE 't%'
+$$;
+CREATE FUNCTION SAContentCommentGuid(guid text) RETURNS TABLE (FromUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT c.comment_user_id, c.comment_time FROM org_plan_comment c WHERE c.comment_guid = $1 AND c.comment_guid LIKE 'c%'
+$$;
+-- One file by its file_guid: Id is its attachment id
+CREATE FUNCTION SAAttachmentGuid(guid text) RETURNS TABLE (Id varchar, FileName varchar)
+LANGUAGE sql STABLE AS $$
+    SELECT a.attachment_id, a.name FROM org_attachment a WHERE a.file_guid = $1 AND NOT a.delete_flag
+$$;
+-- Id lists are stored as ',id,id,'
+CREATE PROCEDURE SAPlanUpdate(id bigint, name text, toid text, participatorid text, managerid text, status bigint,
+    completedpercent integer, content text)
+LANGUAGE sql AS $$
+    UPDATE org_plan SET name = $2, to_id = org_id_list($3), participator = org_id_list($4), manager = org_id_list($5), status = $6,
+        completed_percent = $7, plan_content = $8
+    WHERE plan_id = $1
+$$;
+-- Deletes the plan with its logs and comments; their files are marked deleted
+CREATE PROCEDURE SAPlanDelete(id bigint)
+LANGUAGE sql AS $$
+    UPDATE org_attachment SET delete_flag = true WHERE attachment_id IN (
+        SELECT attachment_id FROM org_plan WHERE plan_id = $1
+        UNION SELECT attachment_id FROM org_plan_log WHERE plan_id = $1
+        UNION SELECT attachment_id FROM org_plan_comment WHERE plan_id = $1);
+    DELETE FROM org_plan_comment WHERE plan_id = $1;
+    DELETE FROM org_plan_log WHERE plan_id = $1;
+    DELETE FROM org_plan WHERE plan_id = $1;
+$$;
