@@ -18,6 +18,11 @@ public class PlanCommentData
     public long PlanId {get;set;}
 
     /// <summary>
+    /// 评论编号（c 开头）
+    /// </summary>
+    public string CommentGuid {get;set;}
+
+    /// <summary>
     /// 父节点,可以为空
     /// </summary>
     public string ParentGuid {get;set;}

@@ -499,7 +499,22 @@ namespace Brasator.FlowCore
         /// <returns></returns>
         public static string GetUserNames(string userIds, string culture)
         {
-            return null;
+            // 用户编号为 org_user.id，按编号组中的顺序，以逗号分隔
+            return GetNames("SELECT user_name AS name FROM org_user WHERE org_in_list(@ids, CONCAT(id, ''))" +
+                " ORDER BY strpos(org_id_list(@ids), CONCAT(',', id, ','))", userIds);
+        }
+
+        /// <summary>
+        /// 编号组（以逗号或分号分隔）对应的名称，以逗号分隔；没有编号时为空字符串
+        /// </summary>
+        private static string GetNames(string sql, string ids)
+        {
+            string list = string.Join(",", (ids ?? "").Split(new[] { ',', ';', '；' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+            if (list.Length == 0)
+                return "";
+            System.Data.DataTable dtb = Brasator.FlowCore.Data.SqlHelper.ExecuteDataset(DbConfig.ConnectionString, System.Data.CommandType.Text, sql,
+                new Microsoft.Data.SqlClient.SqlParameter("@ids", list) { DbType = System.Data.DbType.String }).Tables[0];
+            return string.Join(",", System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Data.DataRow>(dtb.Rows), dr => Convert.ToString(dr["name"])));
         }
 
         /// <summary>
@@ -532,7 +547,9 @@ namespace Brasator.FlowCore
         /// <returns></returns>
         public static string GetDeptNames(string deptIds, string culture)
         {
-            return null;
+            // 部门编号为 org_department.dept_id，按编号组中的顺序，以逗号分隔
+            return GetNames("SELECT dept_name AS name FROM org_department WHERE org_in_list(@ids, CONCAT(dept_id, ''))" +
+                " ORDER BY strpos(org_id_list(@ids), CONCAT(',', dept_id, ','))", deptIds);
         }
 
         /// <summary>
