@@ -10,6 +10,8 @@ global using System.Text.Encodings.Web;
 global using System.Web;
 global using System.Xml.Linq;
 global using ExpressOA.Base;
+// ExpressOA.Base.File (the attachment file helpers) would clash with System.IO.File wherever File is used unqualified
+global using File = System.IO.File;
 global using Microsoft.AspNetCore.DataProtection.EntityFrameworkCore;
 global using Microsoft.AspNetCore.Http.HttpResults;
 global using Microsoft.AspNetCore.Mvc;

@@ -14,5 +14,15 @@ namespace ExpressOA.Base
         {
             return user.FindFirstValue(ClaimTypes.GivenName) ?? "";
         }
+
+        /// <summary>
+        /// 登录用户的信息行（列 fid 编号, fname 姓名, fdeptid 部门编号；见 User.GetCurrent）
+        /// </summary>
+        public static DataRow GetCurrentUser(this ClaimsPrincipal user)
+        {
+            long lngUserId = long.TryParse(user.Identity?.Name, out long lngId) ? lngId : 0;
+            DataTable dtbUser = new User(lngUserId).GetCurrent(lngUserId);
+            return dtbUser.Rows.Count > 0 ? dtbUser.Rows[0] : null;
+        }
     }
 }

@@ -31,5 +31,21 @@ namespace ExpressOA.Base
             dtbDept.Columns["dept_name"].ColumnName = "fname";
             return dtbDept;
         }
+
+        /// <summary>
+        /// 编号组（以逗号分隔）中的部门（列 fid 部门编号, fname 部门名称），按编号组中的顺序
+        /// </summary>
+        public List<DataRow> GetDepts(string deptIds)
+        {
+            List<DataRow> listDept = new List<DataRow>();
+            foreach (string strId in (deptIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            {
+                if (int.TryParse(strId, out int intDeptId) && GetCurrent(intDeptId) is DataTable dtbDept && dtbDept.Rows.Count > 0)
+                {
+                    listDept.Add(dtbDept.Rows[0]);
+                }
+            }
+            return listDept;
+        }
     }
 }

@@ -32,6 +32,14 @@ namespace ExpressOA.Base
         }
 
         /// <summary>
+        /// 编号组（以逗号分隔）中用户的姓名，以逗号分隔；strTitle 不为空时加在前面（如 "领导：张三,李四"）
+        /// </summary>
+        public string GetNames(string strTitle, string userIds)
+        {
+            return VDMS.Workflow.Library.GetNames.GetUserNames(strTitle, userIds);
+        }
+
+        /// <summary>
         /// 对当前用户的称呼：给出的称呼（ClaimsPrincipal.GetTitle()），没有时为当前用户的姓名
         /// </summary>
         public string GetTitleName(string title)
