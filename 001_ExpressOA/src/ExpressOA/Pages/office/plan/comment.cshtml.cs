@@ -1,8 +1,4 @@
-using De.Hochstaetter.Fop;
 using ExpressBase;
-using LogStack;
-using LogStack.Logging;
-using MailSenderObjects;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -167,7 +163,7 @@ namespace ExpressOA.Pages.office.plan
             }
             else
             {
-                strMessage = forum.Delete(strSheetName, _planId.ToString(), strTempGuid);
+                strMessage += forum.Delete(strSheetName, _planId.ToString(), strTempGuid);
                 strStorageError = "本次交流没有成功！";
             }
         }
@@ -233,7 +229,7 @@ namespace ExpressOA.Pages.office.plan
                 {
                     path = System.Configuration.ConfigurationManager.AppSettings["UploadFileRootPath"] + attachmentId + @"E/";
                 }
-                strResult = @"<a class=""attachment"" href=""/DownloadAttachment/Display?path=" + path + @"&filename=" + fileName + @""">" + fileName + @"</a><br/>";
+                strResult = @"<a class=""attachment"" href=""/office/attach/download?guid=" + System.Net.WebUtility.UrlEncode(attachmentId) + @""">" + System.Net.WebUtility.HtmlEncode(fileName) + @"</a><br/>";
             }
             else
             {

@@ -1,8 +1,4 @@
-using De.Hochstaetter.Fop;
 using ExpressBase;
-using LogStack;
-using LogStack.Logging;
-using MailSenderObjects;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -123,7 +119,7 @@ namespace ExpressOA.Pages.office.plan
                 {
                     string strPath = GetPath(dtbResult.Rows[0]["Id"].ToString()) + @"/";
                     string strFileName = dtbResult.Rows[0]["FileName"].ToString();
-                    strResult = @"<b><a class=""attachment"" href=""/DownloadAttachment/Display?path=" + strPath + @"&filename=" + strFileName + @""">" + strFileName + @"</a></b>";
+                    strResult = @"<b><a class=""attachment"" href=""/office/attach/download?guid=" + System.Net.WebUtility.UrlEncode(strFileGuid) + @""">" + System.Net.WebUtility.HtmlEncode(strFileName) + @"</a></b>";
                 }
             }
             catch (Exception)

@@ -152,7 +152,7 @@ namespace ExpressOA.Pages.office.plan
                 if (isPost == true)
                 {
                     strTempGuid = Guid.NewGuid().ToString();
-                    intMaxFileSize = ExpressOA.System.Sys.GetSys().fattachmaxsize;
+                    intMaxFileSize = ExpressOA.Base.Sys.GetSys().fattachmaxsize;
                     strAttachMaxSize = (intMaxFileSize / 1024.0 / 1024).ToString();
                 }
             }
@@ -200,8 +200,8 @@ namespace ExpressOA.Pages.office.plan
                 {
                     //转储附件
                     listAttachment = new List<SelectListItem>();
-                    attachDir = ExpressOA.System.Sys.GetSys().fattachdir;
-                    ExpressOA.System.Attachment sysAttachment = new ExpressOA.System.Attachment();
+                    attachDir = ExpressOA.Base.Sys.GetSys().fattachdir;
+                    ExpressOA.Base.Attachment sysAttachment = new ExpressOA.Base.Attachment();
                     sysAttachment.MoveAttachment("plan", strTempGuid, drPlan["fattachment"].ToString(), long.Parse(User.Identity.Name), listAttachment, out string strError, out string attachSize);
                     if (strError == null)
                     {
@@ -234,7 +234,7 @@ namespace ExpressOA.Pages.office.plan
                     listAttachment = new List<SelectListItem>();
 
                     //附件目录
-                    attachDir = ExpressOA.System.Sys.GetSys().fattachdir;
+                    attachDir = ExpressOA.Base.Sys.GetSys().fattachdir;
 
                     foreach (IFormFile file in Request.Form.Files)
                     {
@@ -244,11 +244,11 @@ namespace ExpressOA.Pages.office.plan
                         string fileExtension = fileName.Substring(fileName.LastIndexOf(".") + 1).ToLower();
 
                         //一个附件的最大Byte数
-                        intMaxFileSize = ExpressOA.System.Sys.GetSys().fattachmaxsize; ;
+                        intMaxFileSize = ExpressOA.Base.Sys.GetSys().fattachmaxsize; ;
                         strAttachMaxSize = (intMaxFileSize / 1024.0 / 1024).ToString();
 
                         //文件储存类
-                        strStorageError = ExpressOA.System.Sys.GetStorage();
+                        strStorageError = ExpressOA.Base.Sys.GetStorage();
 
                         if (file.Length == 0 || file.Length > intMaxFileSize || fileName == "")
                         {
@@ -259,12 +259,12 @@ namespace ExpressOA.Pages.office.plan
 
                         switch (strStorageError)
                         {
-                            case ExpressOA.System.Sys.LOCAL_STORAGE:
+                            case ExpressOA.Base.Sys.LOCAL_STORAGE:
                                 {
                                     string uploadFilepath, physicalPath;
 
                                     uploadFilepath = "/" + attachDir + "/" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/";
-                                    physicalPath = ExpressOA.System.Sys.GetSys().WebRootPath + uploadFilepath;
+                                    physicalPath = ExpressOA.Base.Sys.GetSys().WebRootPath + uploadFilepath;
 
                                     //创建目录
                                     Directory.CreateDirectory(physicalPath);
@@ -286,14 +286,14 @@ namespace ExpressOA.Pages.office.plan
                                     listAttachment.Add(item);
                                     break;
                                 }
-                            case ExpressOA.System.Sys.AWSS3_STORAGE:
+                            case ExpressOA.Base.Sys.AWSS3_STORAGE:
                                 {
-                                    string bucketName = ExpressOA.System.Sys.GetSys().ActiveAWSS3Storage.Bucketname; 
+                                    string bucketName = ExpressOA.Base.Sys.GetSys().ActiveAWSS3Storage.Bucketname; 
                                     string covertPath = attachDir + @"\" + DateTime.Now.Year.ToString() + @"\" + DateTime.Now.Month.ToString() + @"\";
 
                                     string filename = ExpressOA.Base.File.NewFileName(file.FileName);
                                     
-                                    ExpressOA.Base.File.AmazonS3Upload(bucketName, file.FileName, file.OpenReadStream());
+                                    ExpressOA.Base.File.AmazonS3Upload(bucketName, covertPath + filename, file.OpenReadStream());
 
                                     //生成附近Item
                                     SelectListItem item = new SelectListItem(file.FileName,
@@ -302,9 +302,9 @@ namespace ExpressOA.Pages.office.plan
                                     listAttachment.Add(item);
                                     break;
                                 }
-                            case ExpressOA.System.Sys.AZURE_STORAGE:
+                            case ExpressOA.Base.Sys.AZURE_STORAGE:
                                 {
-                                    string containerName = ExpressOA.System.Sys.GetSys().ActiveAzureStorage.Containername.Trim();
+                                    string containerName = ExpressOA.Base.Sys.GetSys().ActiveAzureStorage.Containername.Trim();
                                     string filename = ExpressOA.Base.File.NewFileName(file.FileName);
                                     string covertPath = attachDir + @"/" + DateTime.Now.Year.ToString() + @"/" + DateTime.Now.Month.ToString() + @"/";
                                     string strSaveFilename = covertPath + filename;
@@ -328,7 +328,7 @@ namespace ExpressOA.Pages.office.plan
                         DataTable dtbPlan2 = plan.GetCurrent(intPlanId);
                         DataRow drPlan2 = dtbPlan2.Rows[0];
                         bool b = plan2.AddAttachment(long.Parse(drPlan2["fid"].ToString()), drPlan2["fattachment"].ToString(),
-                            ExpressOA.System.Attachment.GetAttachmentSaveString(listAttachment, long.Parse(User.Identity.Name)));
+                            ExpressOA.Base.Attachment.GetAttachmentSaveString(listAttachment, long.Parse(User.Identity.Name)));
 
                         if (!b)
                         {
@@ -342,7 +342,7 @@ namespace ExpressOA.Pages.office.plan
                                 //保存成功后删除物理路径该次的附件
                                 switch (strStorageError)
                                 {
-                                    case ExpressOA.System.Sys.LOCAL_STORAGE:
+                                    case ExpressOA.Base.Sys.LOCAL_STORAGE:
                                         {
                                             if (global::System.IO.File.Exists(item.Value.Substring(0, item.Value.IndexOf(";"))))
                                             {
@@ -350,9 +350,9 @@ namespace ExpressOA.Pages.office.plan
                                             }
                                             break;
                                         }
-                                    case ExpressOA.System.Sys.AWSS3_STORAGE:
+                                    case ExpressOA.Base.Sys.AWSS3_STORAGE:
                                         { break; }
-                                    case ExpressOA.System.Sys.AZURE_STORAGE:
+                                    case ExpressOA.Base.Sys.AZURE_STORAGE:
                                         { break; }
                                 }
                             }
@@ -371,7 +371,7 @@ namespace ExpressOA.Pages.office.plan
         /// <returns>附件html</returns>
         public string Display(string attachmentId)
         {
-            return "<div class=\"attach\"><i class=\"bx bx-paperclip\"></i> " + ExpressOA.System.Attachment.Display(attachmentId);
+            return "<div class=\"attach\"><i class=\"bx bx-paperclip\"></i> " + ExpressOA.Base.Attachment.Display(attachmentId);
         }
     }
 }

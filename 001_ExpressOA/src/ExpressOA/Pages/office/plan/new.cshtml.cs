@@ -113,7 +113,7 @@ namespace ExpressOA.Pages.office.plan
             isPost = HttpContext.User.Identity.IsAuthenticated;
             strTempGuid = Guid.NewGuid().ToString();
 
-            intMaxFileSize = ExpressOA.System.Sys.GetSys().fattachmaxsize;
+            intMaxFileSize = ExpressOA.Base.Sys.GetSys().fattachmaxsize;
             strAttachMaxSize = (intMaxFileSize / 1024.0 / 1024).ToString();
         }
 
@@ -158,9 +158,9 @@ namespace ExpressOA.Pages.office.plan
                     //转储附件
                     List<SelectListItem> listAttachment = new List<SelectListItem>();
                     //附件目录
-                    string attachDir = ExpressOA.System.Sys.GetSys().fattachdir;
+                    string attachDir = ExpressOA.Base.Sys.GetSys().fattachdir;
 
-                    ExpressOA.System.Attachment sysAttachment = new ExpressOA.System.Attachment();
+                    ExpressOA.Base.Attachment sysAttachment = new ExpressOA.Base.Attachment();
                     sysAttachment.MoveAttachment("plan", strTempGuid, strAttachment, long.Parse(User.Identity.Name), listAttachment, out string strError, out string attachSize);
                     if (strError == null)
                     {
@@ -193,7 +193,7 @@ namespace ExpressOA.Pages.office.plan
                     SelectListItem[] attachments = [];
 
                     //附件目录
-                    string attachDir = ExpressOA.System.Sys.GetSys().fattachdir;
+                    string attachDir = ExpressOA.Base.Sys.GetSys().fattachdir;
 
                     //存储桶名
                     string bucketName = null;
@@ -201,7 +201,7 @@ namespace ExpressOA.Pages.office.plan
                     string containerName = null;
 
                     //文件储存类
-                    strStorageError = ExpressOA.System.Sys.GetStorage();
+                    strStorageError = ExpressOA.Base.Sys.GetStorage();
 
                     //上传附件
                     foreach (IFormFile file in Request.Form.Files)
@@ -213,7 +213,7 @@ namespace ExpressOA.Pages.office.plan
                         
 
                         //一个附件的最大Byte数
-                        intMaxFileSize = ExpressOA.System.Sys.GetSys().fattachmaxsize;
+                        intMaxFileSize = ExpressOA.Base.Sys.GetSys().fattachmaxsize;
                         strAttachMaxSize = (intMaxFileSize / 1024.0 / 1024).ToString();
 
                         if (file.Length == 0 || file.Length > intMaxFileSize || fileName == "")
@@ -225,13 +225,13 @@ namespace ExpressOA.Pages.office.plan
 
                         switch (strStorageError)
                         {
-                            case ExpressOA.System.Sys.LOCAL_STORAGE:
+                            case ExpressOA.Base.Sys.LOCAL_STORAGE:
                                 {
                                     string uploadFilepath, physicalPath;
-                                    string webRootPath = ExpressOA.System.Sys.GetSys().WebRootPath;
+                                    string webRootPath = ExpressOA.Base.Sys.GetSys().WebRootPath;
 
                                     uploadFilepath = "/" + attachDir + "/" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/";
-                                    physicalPath = webRootPath + @"\" + attachDir + @"\" + DateTime.Now.Year.ToString() + @"\" + DateTime.Now.Month.ToString() + @"\";
+                                    physicalPath = webRootPath + uploadFilepath;
 
                                     //创建目录
                                     Directory.CreateDirectory(physicalPath);
@@ -253,9 +253,9 @@ namespace ExpressOA.Pages.office.plan
                                         + fileExtension + ";" + DateTime.Now.ToString("yyyyMMdd"));
                                     break;
                                 }
-                            case ExpressOA.System.Sys.AWSS3_STORAGE:
+                            case ExpressOA.Base.Sys.AWSS3_STORAGE:
                                 {
-                                    bucketName = ExpressOA.System.Sys.GetSys().ActiveAWSS3Storage.Bucketname;
+                                    bucketName = ExpressOA.Base.Sys.GetSys().ActiveAWSS3Storage.Bucketname;
 
                                     string covertPath = attachDir + @"/" + DateTime.Now.Year.ToString() + @"/" + DateTime.Now.Month.ToString() + @"/";
 
@@ -263,7 +263,7 @@ namespace ExpressOA.Pages.office.plan
                                     string filename = ExpressOA.Base.File.NewFileName(file.FileName);
 
                                     //上传到Amazon S3
-                                    ExpressOA.Base.File.AmazonS3Upload(bucketName, file.FileName, file.OpenReadStream());
+                                    ExpressOA.Base.File.AmazonS3Upload(bucketName, covertPath + filename, file.OpenReadStream());
 
                                     //生成附近Item
                                     Array.Resize(ref attachments, attachments.Length + 1);
@@ -271,9 +271,9 @@ namespace ExpressOA.Pages.office.plan
                                         + fileExtension + @";" + DateTime.Now.ToString("yyyyMMdd"));
                                     break;
                                 }
-                            case ExpressOA.System.Sys.AZURE_STORAGE:
+                            case ExpressOA.Base.Sys.AZURE_STORAGE:
                                 {
-                                    containerName = ExpressOA.System.Sys.GetSys().ActiveAzureStorage.Containername.Trim();
+                                    containerName = ExpressOA.Base.Sys.GetSys().ActiveAzureStorage.Containername.Trim();
                                     string filename = ExpressOA.Base.File.NewFileName(file.FileName);
                                     string covertPath = attachDir + @"/" + DateTime.Now.Year.ToString() + @"/" + DateTime.Now.Month.ToString() + @"/";
                                     string strSaveFilename = covertPath + filename;
@@ -294,7 +294,7 @@ namespace ExpressOA.Pages.office.plan
                     {
                         try
                         {
-                            bool b = plan.AddAttachment(lngPlanId, strAttachment, ExpressOA.System.Attachment.GetAttachmentSaveString(attachments, long.Parse(User.Identity.Name)));
+                            bool b = plan.AddAttachment(lngPlanId, strAttachment, ExpressOA.Base.Attachment.GetAttachmentSaveString(attachments, long.Parse(User.Identity.Name)));
 
                             foreach (SelectListItem item in attachments)
                             {
@@ -305,9 +305,9 @@ namespace ExpressOA.Pages.office.plan
                                     //保存不成功删除文件
                                     switch (strStorageError)
                                     {
-                                        case ExpressOA.System.Sys.LOCAL_STORAGE:
+                                        case ExpressOA.Base.Sys.LOCAL_STORAGE:
                                             {
-                                                fsaveFilename = ExpressOA.System.Sys.GetSys().WebRootPath + fsaveFilename;
+                                                fsaveFilename = ExpressOA.Base.Sys.GetSys().WebRootPath + fsaveFilename;
 
                                                 if (global::System.IO.File.Exists(item.Value.Substring(0, item.Value.IndexOf(";"))))
                                                 {
@@ -320,14 +320,14 @@ namespace ExpressOA.Pages.office.plan
                                                 }
                                                 break;
                                             }
-                                        case ExpressOA.System.Sys.AWSS3_STORAGE:
+                                        case ExpressOA.Base.Sys.AWSS3_STORAGE:
                                             {
                                                 ExpressOA.Base.File afile = new ExpressOA.Base.File();
                                                 afile.DeleteS3Object(bucketName, fsaveFilename);
 
                                                 break;
                                             }
-                                        case ExpressOA.System.Sys.AZURE_STORAGE:
+                                        case ExpressOA.Base.Sys.AZURE_STORAGE:
                                             {
                                                 ExpressOA.Base.File.AzureStorageDelete(containerName, fsaveFilename);
                                                 break;
@@ -342,7 +342,7 @@ namespace ExpressOA.Pages.office.plan
                                     //保存成功后删除物理路径该次的附件
                                     switch (strStorageError)
                                     {
-                                        case ExpressOA.System.Sys.LOCAL_STORAGE:
+                                        case ExpressOA.Base.Sys.LOCAL_STORAGE:
                                             {
                                                 if (global::System.IO.File.Exists(item.Value.Substring(0, item.Value.IndexOf(";"))))
                                                 {
@@ -350,9 +350,9 @@ namespace ExpressOA.Pages.office.plan
                                                 }
                                                 break;
                                             }
-                                        case ExpressOA.System.Sys.AWSS3_STORAGE:
+                                        case ExpressOA.Base.Sys.AWSS3_STORAGE:
                                             { break; }
-                                        case ExpressOA.System.Sys.AZURE_STORAGE:
+                                        case ExpressOA.Base.Sys.AZURE_STORAGE:
                                             { break; }
                                     }
                                 }
@@ -368,9 +368,9 @@ namespace ExpressOA.Pages.office.plan
                                 //保存不成功删除文件
                                 switch (strStorageError)
                                 {
-                                    case ExpressOA.System.Sys.LOCAL_STORAGE:
+                                    case ExpressOA.Base.Sys.LOCAL_STORAGE:
                                         {
-                                            fsaveFilename = ExpressOA.System.Sys.GetSys().WebRootPath + fsaveFilename;
+                                            fsaveFilename = ExpressOA.Base.Sys.GetSys().WebRootPath + fsaveFilename;
 
                                             if (global::System.IO.File.Exists(item.Value.Substring(0, item.Value.IndexOf(";"))))
                                             {
@@ -383,13 +383,13 @@ namespace ExpressOA.Pages.office.plan
                                             }
                                             break;
                                         }
-                                    case ExpressOA.System.Sys.AWSS3_STORAGE:
+                                    case ExpressOA.Base.Sys.AWSS3_STORAGE:
                                         {
                                             ExpressOA.Base.File afile = new ExpressOA.Base.File();
                                             afile.DeleteS3Object(bucketName, fsaveFilename.Substring(fsaveFilename.IndexOf("/") + 1));
                                             break;
                                         }
-                                    case ExpressOA.System.Sys.AZURE_STORAGE:
+                                    case ExpressOA.Base.Sys.AZURE_STORAGE:
                                         {
                                             ExpressOA.Base.File.AzureStorageDelete(containerName, fsaveFilename);
                                             break;

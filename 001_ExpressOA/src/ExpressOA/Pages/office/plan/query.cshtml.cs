@@ -92,7 +92,7 @@ namespace ExpressOA.Pages.office.plan
                 //查询条件
                 ExpressOA.Plan plan = new ExpressOA.Plan(long.Parse(User.Identity.Name));
                 TotalItems = plan.GetTotalItem(strName, strPlanContent, strBeginDate, strEndDate);
-                dtbPlan = plan.GetPlan(Global.InitPageSize, 1);
+                dtbPlan = plan.GetPlan(Global.InitPageSize, 0);
 
                 if (dtbPlan.Rows.Count == 0)
                 {
@@ -173,22 +173,23 @@ namespace ExpressOA.Pages.office.plan
         /// <param name="teamId">主管编号,,分隔</param>
         /// <param name="creator">创建者</param>
         /// <param name="manager">实施人编号,,分隔</param>
+        /// <param name="planId">计划标识号</param>
         /// <returns>超链接html</returns>
-        public string GetAction(string teamId, string creator, string manager)
+        public string GetAction(string teamId, string creator, string manager, string planId)
         {
             if (Convert.ToInt64(User.Identity.Name) == long.Parse(creator))
             {
-                return "<a href=\"log\" title=\"添加日志\" class=\"btn-lg\" style=\"\"><i class=\"bx bx-book\"></i></a>";
+                return "<a href=\"log?id=" + planId + "\" title=\"添加日志\" class=\"btn-lg\" style=\"\"><i class=\"bx bx-book\"></i></a>";
             }
 
             if (("," + teamId + ",").IndexOf("," + User.Identity.Name + ",") > -1)
             {
-                return "<a href=\"log\" title=\"添加日志\" class=\"btn-lg\" style=\"\"><i class=\"bx bx-book\"></i></a>";
+                return "<a href=\"log?id=" + planId + "\" title=\"添加日志\" class=\"btn-lg\" style=\"\"><i class=\"bx bx-book\"></i></a>";
             }
 
             if (("," + manager + ",").IndexOf("," + User.Identity.Name + ",") > -1)
             {
-                return "<a href=\"log\" title=\"添加日志\" class=\"btn-lg\" style=\"\"><i class=\"bx bx-book\"></i></a>";
+                return "<a href=\"log?id=" + planId + "\" title=\"添加日志\" class=\"btn-lg\" style=\"\"><i class=\"bx bx-book\"></i></a>";
             }
 
             return "";
