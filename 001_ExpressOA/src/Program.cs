@@ -38,6 +38,9 @@ builder.Services.AddSingleton<ZalvaDex.CommonLocalizationService>();
 builder.Services.AddSingleton<LoginManager>();
 builder.Services.AddScoped<ExpressOA.Base.UserInfo>();
 builder.Services.AddDbContext<ExpressOA.DbEntity.ExpOAContext>(options => options.UseNpgsql(DbConfig.ConnectionString));
+// 表单设计器与运行中的表单从服务取出的表单记录
+builder.Services.AddTransient<ExpressFlow.Data.MDFormRecord>();
+builder.Services.AddTransient<ExpressFlow.Data.WFFormRecord>();
 
 // 限流策略 "openEndpoints" 与 "webAPI"（固定窗口，设置见 RateLimiting）
 builder.Services.AddRateLimiter(options =>
@@ -78,6 +81,12 @@ if (!app.Environment.IsDevelopment())
 }
 app.UseStatusCodePagesWithReExecute("/errors", "?error_code={0}");
 app.UseStaticFiles();
+// 系统上传的文件（表单编辑器中的图片）以 /files/ 提供
+app.UseStaticFiles(new StaticFileOptions
+{
+    FileProvider = new Microsoft.Extensions.FileProviders.PhysicalFileProvider(Directory.CreateDirectory(ExpressOA.Code._Directory.SYS_FILE_UPLOAD).FullName),
+    RequestPath = "/files"
+});
 app.UseRouting();
 app.UseRateLimiter();
 app.UseAuthentication();

@@ -930,18 +930,46 @@ namespace Brasator.FlowCore {
         }
 
 
+        /// <summary>
+        /// 值为 null 时写入 NULL
+        /// </summary>
+        private static SqlParameter Param(string name, string value) {
+            return new SqlParameter(name, (object)value ?? DBNull.Value);
+        }
+
+
+        /// <summary>
+        /// 新增表单（名称、语言、设置、备注、模型）；新表单的编号写回 data.FormId
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Insert(FlowFormData data) {
+            data.FormId = Convert.ToInt32(Data.SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text,
+                "INSERT INTO org_flow_form (form_name, form_language, form_setting, form_remark, form_model) VALUES (@form_name, @form_language, @form_setting, @form_remark, @form_model) RETURNING form_id",
+                Param("@form_name", data.FormName), Param("@form_language", data.FormLanguage), Param("@form_setting", data.FormSetting),
+                Param("@form_remark", data.FormRemark), Param("@form_model", data.FormModel ?? "")));
         }
 
 
+        /// <summary>
+        /// 修改表单名称及其属性（语言、设置、备注）
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void UpdateName(FlowFormData data) {
+            Data.SqlHelper.ExecuteNonQuery(DbConfig.ConnectionString, CommandType.Text,
+                "UPDATE org_flow_form SET form_name = @form_name, form_language = @form_language, form_setting = @form_setting, form_remark = @form_remark WHERE form_id = @form_id",
+                Param("@form_name", data.FormName), Param("@form_language", data.FormLanguage), Param("@form_setting", data.FormSetting),
+                Param("@form_remark", data.FormRemark), new SqlParameter("@form_id", data.FormId));
         }
 
 
+        /// <summary>
+        /// 保存设计器中的表单模型（HTML）
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void UpdateModel(FlowFormData data) {
+            Data.SqlHelper.ExecuteNonQuery(DbConfig.ConnectionString, CommandType.Text,
+                "UPDATE org_flow_form SET form_model = @form_model WHERE form_id = @form_id",
+                Param("@form_model", data.FormModel ?? ""), new SqlParameter("@form_id", data.FormId));
         }
 
 

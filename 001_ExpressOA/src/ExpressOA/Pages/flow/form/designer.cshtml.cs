@@ -1,7 +1,5 @@
-using ExpressOA.Pages.devs;
 using ExpressOA.Pages.users;
 using ExpressBase.Common;
-using ExpressBase.Data;
 using ExpressOA;
 using ExpressFlow.Data;
 using Microsoft.AspNetCore.Authorization;
@@ -9,14 +7,12 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
-using Syncfusion.DocIO;
-using Syncfusion.DocIO.DLS;
-using Syncfusion.DocIORenderer;
-using Syncfusion.Pdf;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using Microsoft.AspNetCore.Mvc.RazorPages;
 using System.Data;
 using System.Net.Http;
 using System.Text;
-using static ExpressBase.Common.HttpClientHelper;
 
 namespace ExpressOA.Pages.flow.form
 {
@@ -107,22 +103,23 @@ namespace ExpressOA.Pages.flow.form
             WFFormRecord wfFormRecord = this.WFFlowDesigner.DoGenerateWFDesignModel(intFormId);
 
             //Initialize DocIO Reader with Word document stream
-            using (WordDocument wordDocument = new WordDocument(new MemoryStream(Convert.FromBase64String(_Values["Data"])), FormatType.Word2013))
+            using (WordprocessingDocument wordDocument = AppFormReadOnly.OpenWordDocument(_Values["Data"]))
             {
+                if (wordDocument == null) return new JsonResult(new { updated = false });
                 //Subscribe for saving embedded images and metafiles
-                wordDocument.SaveOptions.ImageNodeVisited += this.SaveImage;
+                AppFormReadOnly.ImageNodeVisited(wordDocument, this.SaveImage);
                 //Saving attachment photos and styles of the form
-                foreach (TextBodyItem bodyItem in wordDocument.Sections[0].Body.ChildEntities)
+                foreach (OpenXmlElement bodyItem in wordDocument.MainDocumentPart.Document.Body.ChildElements)
                 {
                     AppFormReadOnly.SaveToWordFormat(bodyItem, AppConst.EXPRESSFORM_HTML_TAG);
                 }
 
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
-                    wordDocument.Save(memoryStream, FormatType.Doc);
+                    wordDocument.Clone(memoryStream).Dispose();
                     //Download the Word document in the browser.
-                    FileStreamResult fileStreamResult = new FileStreamResult(new MemoryStream(memoryStream.ToArray()), "application/msword");
-                    fileStreamResult.FileDownloadName = $"{Guid.NewGuid()}.doc";
+                    FileStreamResult fileStreamResult = new FileStreamResult(new MemoryStream(memoryStream.ToArray()), "application/vnd.openxmlformats-officedocument.wordprocessingml.document");
+                    fileStreamResult.FileDownloadName = $"{Guid.NewGuid()}.docx";
                     return fileStreamResult;
                 }
             }
@@ -136,8 +133,9 @@ namespace ExpressOA.Pages.flow.form
                 string body = Convert.ToBase64String(ms.ToArray());
                 ms.Position = 0;
                 // Load the document
-                using (WordDocument wordDocument = new WordDocument(ms, FormatType.Word2013))
+                using (WordprocessingDocument wordDocument = AppFormReadOnly.OpenWordDocument(body))
                 {
+                    if (wordDocument == null) return new JsonResult(new { loaded = false });
                 }
                 
                 return new JsonResult(new { loaded = body });
@@ -169,30 +167,20 @@ namespace ExpressOA.Pages.flow.form
             WFFormRecord wfFormRecord = this.WFFlowDesigner.DoGenerateWFDesignModel(intFormId);
 
             //Initialize DocIO Reader with Word document stream
-            using (WordDocument wordDocument = new WordDocument(new MemoryStream(Convert.FromBase64String(_Values["Data"])), FormatType.Word2013))
+            using (WordprocessingDocument wordDocument = AppFormReadOnly.OpenWordDocument(_Values["Data"]))
             {
+                if (wordDocument == null) return new JsonResult(new { updated = false });
                 //Subscribe for saving embedded images and metafiles
-                wordDocument.SaveOptions.ImageNodeVisited += this.SaveImage;
+                AppFormReadOnly.ImageNodeVisited(wordDocument, this.SaveImage);
 
                 //Saving attachment photos and styles of the form
-                foreach (TextBodyItem bodyItem in wordDocument.Sections[0].Body.ChildEntities)
+                foreach (OpenXmlElement bodyItem in wordDocument.MainDocumentPart.Document.Body.ChildElements)
                 {
                     AppFormReadOnly.SaveToWordFormat(bodyItem, AppConst.EXPRESSFORM_HTML_TAG);
                 }
 
-                DocIORenderer render = new DocIORenderer();
-
-                using (MemoryStream memoryStream = new MemoryStream())
-                {
-                    // Convert the Word document to PDF
-                    PdfDocument pdfDocument = render.ConvertToPDF(wordDocument);
-                    pdfDocument.Save(memoryStream);
-
-                    // Download the PDF document in the browser.
-                    FileStreamResult fileStreamResult = new FileStreamResult(new MemoryStream(memoryStream.ToArray()), "application/pdf");
-                    fileStreamResult.FileDownloadName = $"{Guid.NewGuid()}.pdf";
-                    return fileStreamResult;
-                }
+                // Convert the Word document to PDF: no Word-to-PDF renderer is at hand (OnGet shows isExportToPdfSupported = false)
+                return new JsonResult(new { updated = false });
             }
         }
 
@@ -205,26 +193,26 @@ namespace ExpressOA.Pages.flow.form
             string strContentTag;
 
             //Initialize DocIO Reader with Word document Word stream
-            using (WordDocument wordDocument = new WordDocument(new MemoryStream(Convert.FromBase64String(_Values["Data"])), FormatType.Docx))
+            using (WordprocessingDocument wordDocument = AppFormReadOnly.OpenWordDocument(_Values["Data"]))
             {
+                if (wordDocument == null) return new JsonResult(new { updated = false });
                 //Subscribe for saving embedded images and metafiles
-                wordDocument.SaveOptions.ImageNodeVisited += this.SaveImage;
+                AppFormReadOnly.ImageNodeVisited(wordDocument, this.SaveImage);
 
                 //Saving attachment photos and styles of the form
-                foreach (TextBodyItem bodyItem in wordDocument.Sections[0].Body.ChildEntities)
+                foreach (OpenXmlElement bodyItem in wordDocument.MainDocumentPart.Document.Body.ChildElements)
                 {
                     AppFormReadOnly.SaveToWordFormat(bodyItem, AppConst.EXPRESSFORM_HTML_TAG);
                 }
 
-                WPageSetup pageSetting = wordDocument.Sections[0].PageSetup;
+                WPageSetup pageSetting = AppFormReadOnly.PageSetup(wordDocument);
                 float printWidth = pageSetting.PageSize.Width - pageSetting.Margins.Left - pageSetting.Margins.Right - (pageSetting.PageSize.Width - pageSetting.Margins.Left - pageSetting.Margins.Right) % 72;
                 float printHeight = pageSetting.PageSize.Height - pageSetting.Margins.Top - pageSetting.Margins.Bottom - (pageSetting.PageSize.Height - pageSetting.Margins.Top - pageSetting.Margins.Bottom) % 72;
 
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
-                    wordDocument.Save(memoryStream, FormatType.Docx);
-                    wordDocument.Close();
-                    strContentTag = Encoding.UTF8.GetString(memoryStream.ToArray());
+                    wordDocument.Clone(memoryStream).Dispose();
+                    strContentTag = Convert.ToBase64String(memoryStream.ToArray());
                 }
 
                 return new JsonResult(new { pdfData = strContentTag, preload = strPreloadData, pageWidth = printWidth, pageHeight = printHeight });
@@ -257,14 +245,12 @@ namespace ExpressOA.Pages.flow.form
                 });
 
             // Load the rendered form into a Word document
-            using (WordDocument wordDocument = new WordDocument(new MemoryStream(Encoding.UTF8.GetBytes(strContentTag)), FormatType.Html))
+            using (WordprocessingDocument wordDocument = AppFormReadOnly.HtmlToWordDocument(strContentTag))
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                wordDocument.Save(memoryStream, FormatType.Docx);
+                wordDocument.Clone(memoryStream).Dispose();
 
-                wordDocument.Close();
-
-                strContentTag = Encoding.UTF8.GetString(memoryStream.ToArray());
+                strContentTag = Convert.ToBase64String(memoryStream.ToArray());
 
                 return new JsonResult(new { pdfData = strContentTag, preload = strPreloadData });
             }

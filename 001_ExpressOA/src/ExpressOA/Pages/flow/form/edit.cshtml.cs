@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Globalization;
+using Brasator.FlowCore;
+using ExpressOA.Code;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
@@ -113,11 +116,111 @@ namespace ExpressOA.Pages.flow.form
     [BindProperty]
     public string strFormRemark { get; set; }
 
-    public void OnGet()
-    {}
+    /// <summary>
+    /// 表单可用的语言
+    /// </summary>
+    private static readonly string[] arrCulture = { AppConst.ZH_CN, "zh-TW", AppConst.EN_US };
 
+    /// <summary>
+    /// 显示表单的名称、打印与导出设置、语言与备注
+    /// </summary>
+    public void OnGet()
+    {
+      if (Validation.Proving(Request.Cookies["UserLib"] ?? "", this, "a/no_priv.aspx", false) == false)
+      {
+        return;
+      }
+      FlowFormData flowFormData = null;
+      FlowFormDao.GetFormModelByFormId(intFormId, ref flowFormData);
+      if (flowFormData == null)
+      {
+        strMessage = _stringLocalizer["form_does_not_exist"];
+        InitList();
+        return;
+      }
+      FormSetting formSetting = FormSetting.FromXml(flowFormData.FormSetting);
+      string[] arrDocxMargins = FormSetting.SplitMargins(formSetting.DocxMargins), arrPdfMargins = FormSetting.SplitMargins(formSetting.PdfMargins);
+      strFormName = flowFormData.FormName;
+      isLandscapePrint = formSetting.LandscapePrint;
+      strTableBorderColor = formSetting.TableBorderColor;
+      strTableBorderListViewColor = formSetting.TableBorderListViewColor;
+      strDocxPageSize = formSetting.DocxPageSize;
+      (strDocxMargins, strDocxCustomMarginsTop, strDocxCustomMarginsBottom, strDocxCustomMarginsLeft, strDocxCustomMarginsRight)
+        = (arrDocxMargins[0], arrDocxMargins[1], arrDocxMargins[2], arrDocxMargins[3], arrDocxMargins[4]);
+      strDocxPageBreak = formSetting.DocxPageBreak;
+      strPdfDocumentProperty = formSetting.PdfDocumentProperty ? "true" : "false";
+      strPdfPageSize = formSetting.PdfPageSize;
+      (strPdfMargins, strPdfCustomMarginsTop, strPdfCustomMarginsBottom, strPdfCustomMarginsLeft, strPdfCustomMarginsRight)
+        = (arrPdfMargins[0], arrPdfMargins[1], arrPdfMargins[2], arrPdfMargins[3], arrPdfMargins[4]);
+      strPdfPageNumberTemplate = formSetting.PdfPageNumberTemplate;
+      strPdfPageNumberPosition = formSetting.PdfPageNumberPosition;
+      strCulture = strOldFormLanguage = flowFormData.FormLanguage;
+      strFormRemark = flowFormData.FormRemark;
+      InitList();
+    }
+
+    /// <summary>
+    /// 保存表单的名称、打印与导出设置、语言与备注
+    /// </summary>
     public void OnPost()
-    {}
+    {
+      if (Validation.Proving(Request.Cookies["UserLib"] ?? "", this, "a/no_priv.aspx", false) == false)
+      {
+        return;
+      }
+      InitList();
+      FlowFormData flowFormData = null;
+      FlowFormDao.GetFormModelByFormId(intFormId, ref flowFormData);
+      if (flowFormData == null)
+      {
+        strMessage = _stringLocalizer["form_does_not_exist"];
+        return;
+      }
+      if (string.IsNullOrWhiteSpace(strFormName))
+      {
+        strMessage = _stringLocalizer["form_name_required"];
+        return;
+      }
+      if (!arrCulture.Contains(strCulture))
+      {
+        strMessage = _stringLocalizer["form_culture_invalid"];
+        return;
+      }
+      flowFormData.FormName = strFormName.Trim();
+      flowFormData.FormLanguage = strCulture;
+      flowFormData.FormRemark = strFormRemark ?? "";
+      flowFormData.FormSetting = new FormSetting
+      {
+        LandscapePrint = isLandscapePrint,
+        TableBorderColor = strTableBorderColor,
+        TableBorderListViewColor = strTableBorderListViewColor,
+        DocxPageSize = strDocxPageSize,
+        DocxMargins = FormSetting.JoinMargins(strDocxMargins, strDocxCustomMarginsTop, strDocxCustomMarginsBottom, strDocxCustomMarginsLeft, strDocxCustomMarginsRight),
+        DocxPageBreak = strDocxPageBreak,
+        PdfDocumentProperty = strPdfDocumentProperty is "true" or "True" or "1" or "on",
+        PdfPageSize = strPdfPageSize,
+        PdfMargins = FormSetting.JoinMargins(strPdfMargins, strPdfCustomMarginsTop, strPdfCustomMarginsBottom, strPdfCustomMarginsLeft, strPdfCustomMarginsRight),
+        PdfPageNumberTemplate = strPdfPageNumberTemplate,
+        PdfPageNumberPosition = strPdfPageNumberPosition
+      }.ToXml();
+      FlowFormDao.UpdateName(flowFormData);
+      strOldFormLanguage = strCulture;
+      strMessage = _stringLocalizer["form_saved"];
+    }
+
+    /// <summary>
+    /// 纸张大小与语言的选项
+    /// </summary>
+    private void InitList()
+    {
+      listDocxPageSize = FormSetting.PageSizes.Select(size => new SelectListItem(size, size, size == strDocxPageSize)).ToList();
+      listPdfPageSize = FormSetting.PageSizes.Select(size => new SelectListItem(size, size, size == strPdfPageSize)).ToList();
+      listCulture = arrCulture.Select(culture => new CultureInfo(culture))
+        .Select(culture => new SelectListItem(FormatNativeName(culture.EnglishName, culture.NativeName), culture.Name, culture.Name == strCulture)).ToList();
+      isBusinessOrEnterpriseEdition = ExpressOA.Utility.IsBusinessOrEnterpriseEdition();
+      isPowerUltimate = ExpressOA.Utility.IsPowerUltimate();
+      isExportToPdfSupported = ExpressOA.Utility.IsExportToPdfSupported();
+    }
 
 
     /// <summary>
@@ -131,12 +234,12 @@ namespace ExpressOA.Pages.flow.form
 
     public string FormatCentimeter()
     {
-      return default(string);
+      return _stringLocalizer["Centimeter"].Value.Replace("{0}", Convert.ToString(_Configures.FormCentimeter));
     }
 
     public string FormatNativeName(string name, string nativeName) 
     {
-      return default(string);
+      return name == nativeName ? name : $"{name}-{nativeName}";
     }
   }
 }

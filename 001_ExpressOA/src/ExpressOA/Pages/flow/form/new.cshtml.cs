@@ -6,7 +6,8 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using ExpressOA.Code;
 using ExpressOA.Business;
-using ExpressOA.Entity;
+using Brasator.FlowCore;
+using System.Globalization;
 using System.Security.Cryptography;
 using Microsoft.Extensions.Caching.Distributed;
 
@@ -103,13 +104,84 @@ namespace ExpressOA.Pages.flow.form
         public bool isExportToPdfSupported;
         public string strMessage = null!;
 
+        /// <summary>
+        /// 表单可用的语言
+        /// </summary>
+        private static readonly string[] arrCulture = { AppConst.ZH_CN, "zh-TW", AppConst.EN_US };
+
         public void OnGet()
         {
+            if (Validation.Proving(Request.Cookies["UserLib"] ?? "", this, "a/no_priv.aspx", false) == false)
+            {
+                return;
+            }
+            strTableBorderColor = strTableBorderListViewColor = "#000000";
+            strDocxPageSize = strPdfPageSize = "A4";
+            strDocxMargins = strPdfMargins = "normal";
+            strDocxCustomMarginsTop = strDocxCustomMarginsBottom = strDocxCustomMarginsLeft = strDocxCustomMarginsRight
+                = strPdfCustomMarginsTop = strPdfCustomMarginsBottom = strPdfCustomMarginsLeft = strPdfCustomMarginsRight
+                = _Configures.FormCentimeter.ToString(CultureInfo.InvariantCulture);
+            strCulture = AppConst.ZH_CN;
+            InitList();
         }
 
+        /// <summary>
+        /// 新建表单（名称、打印与导出设置、语言、备注），然后转到表单设计器
+        /// </summary>
         public void OnPost()
         {
+            if (Validation.Proving(Request.Cookies["UserLib"] ?? "", this, "a/no_priv.aspx", false) == false)
+            {
+                return;
+            }
+            InitList();
+            if (string.IsNullOrWhiteSpace(strFormName))
+            {
+                strMessage = _stringLocalizer["form_name_required"];
+                return;
+            }
+            if (!arrCulture.Contains(strCulture))
+            {
+                strMessage = _stringLocalizer["form_culture_invalid"];
+                return;
+            }
+            FlowFormData flowFormData = new FlowFormData
+            {
+                FormName = strFormName.Trim(),
+                FormLanguage = strCulture,
+                FormRemark = strFormRemark ?? "",
+                FormModel = "",
+                FormSetting = new FormSetting
+                {
+                    LandscapePrint = isLandscapePrint,
+                    TableBorderColor = strTableBorderColor,
+                    TableBorderListViewColor = strTableBorderListViewColor,
+                    DocxPageSize = strDocxPageSize,
+                    DocxMargins = FormSetting.JoinMargins(strDocxMargins, strDocxCustomMarginsTop, strDocxCustomMarginsBottom, strDocxCustomMarginsLeft, strDocxCustomMarginsRight),
+                    DocxPageBreak = strDocxPageBreak,
+                    PdfDocumentProperty = strPdfDocumentProperty is "true" or "True" or "1" or "on",
+                    PdfPageSize = strPdfPageSize,
+                    PdfMargins = FormSetting.JoinMargins(strPdfMargins, strPdfCustomMarginsTop, strPdfCustomMarginsBottom, strPdfCustomMarginsLeft, strPdfCustomMarginsRight),
+                    PdfPageNumberTemplate = strPdfPageNumberTemplate,
+                    PdfPageNumberPosition = strPdfPageNumberPosition
+                }.ToXml()
+            };
+            FlowFormDao.Insert(flowFormData);
+            Response.Redirect("/flow/form/designer?form_id=" + flowFormData.FormId);
+        }
 
+        /// <summary>
+        /// 纸张大小与语言的选项
+        /// </summary>
+        private void InitList()
+        {
+            listDocxPageSize = FormSetting.PageSizes.Select(size => new SelectListItem(size, size, size == strDocxPageSize)).ToList();
+            listPdfPageSize = FormSetting.PageSizes.Select(size => new SelectListItem(size, size, size == strPdfPageSize)).ToList();
+            listCulture = arrCulture.Select(culture => new CultureInfo(culture))
+                .Select(culture => new SelectListItem(FormatNativeName(culture.EnglishName, culture.NativeName), culture.Name, culture.Name == strCulture)).ToList();
+            isBusinessOrEnterpriseEdition = ExpressOA.Utility.IsBusinessOrEnterpriseEdition();
+            isPowerUltimate = ExpressOA.Utility.IsPowerUltimate();
+            isExportToPdfSupported = ExpressOA.Utility.IsExportToPdfSupported();
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA;
-using ExpressOA.Pages.devs;
 using ExpressOA.Pages.users;
 using ExpressFlow.Data;
 using ExpressFlow.Shared.Interfaces;
