@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # Starts the stand-ins for the outside services, in the background on 127.0.0.1, at the ports that
 # 001_ExpressOA/src/appsettings.json names: s3rver (Amazon S3 and S3-compatible storage, with both
-# buckets made at start), azurite (Azure Blob) and sms-stub.js (the SMS gateway). Their process ids
-# go to stubs/.run/*.pid; stubs/stop.sh ends them. Run `npm ci` in stubs/ first.
+# buckets made at start), azurite (Azure Blob), sms-stub.js (the SMS gateway) and print-stub.js (the print
+# service; needs Debian's chromium). Their process ids go to stubs/.run/*.pid; stubs/stop.sh ends them.
+# Run `npm ci` in stubs/ first.
 set -euo pipefail
 cd "$(dirname "$0")"
 SETTINGS=../001_ExpressOA/src/appsettings.json
@@ -14,6 +15,7 @@ S3_BUCKET=$(setting "s.CloudStorage.AmazonS3.BucketName")
 S3C_BUCKET=$(setting "s.CloudStorage.S3Compatible.BucketName")
 BLOB_PORT=$(setting "new URL(/BlobEndpoint=([^;]+)/.exec(s.CloudStorage.AzureBlob.ConnectionString)[1]).port")
 SMS_PORT=$(setting "new URL(s.SmsConfig['5Connect'].ServiceURL).port")
+PRINT_PORT=$(setting "new URL(s.PrintService.ServiceURL).port")
 
 node_modules/.bin/s3rver -d .run/s3 -a 127.0.0.1 -p "$S3_PORT" --silent \
     --configure-bucket "$S3_BUCKET" --configure-bucket "$S3C_BUCKET" > .run/s3rver.log 2>&1 &
@@ -23,8 +25,10 @@ node_modules/.bin/azurite-blob --blobHost 127.0.0.1 --blobPort "$BLOB_PORT" \
 echo $! > .run/azurite.pid
 node sms-stub.js "$SETTINGS" > .run/sms-stub.log 2>&1 &
 echo $! > .run/sms-stub.pid
+node print-stub.js "$SETTINGS" > .run/print-stub.log 2>&1 &
+echo $! > .run/print-stub.pid
 
-for port in "$S3_PORT" "$BLOB_PORT" "$SMS_PORT"; do
+for port in "$S3_PORT" "$BLOB_PORT" "$SMS_PORT" "$PRINT_PORT"; do
     for i in $(seq 1 30); do
         (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && continue 2
         sleep 1
@@ -32,4 +36,4 @@ for port in "$S3_PORT" "$BLOB_PORT" "$SMS_PORT"; do
     echo "stand-in on port $port did not start; see stubs/.run/*.log" >&2
     exit 1
 done
-echo "stand-ins: s3rver :$S3_PORT, azurite :$BLOB_PORT, sms-stub :$SMS_PORT"
+echo "stand-ins: s3rver :$S3_PORT, azurite :$BLOB_PORT, sms-stub :$SMS_PORT, print-stub :$PRINT_PORT"

@@ -37,6 +37,9 @@ builder.Services.AddLocalization();
 builder.Services.AddSingleton<ZalvaDex.CommonLocalizationService>();
 builder.Services.AddSingleton<LoginManager>();
 builder.Services.AddScoped<ExpressOA.Base.UserInfo>();
+// 归档目录与签名设置（flow/archiving）
+builder.Services.Configure<ExpressOA.BsafOption>(configuration.GetSection("BsafOption"));
+builder.Services.Configure<ExpressOA.DigitalSignOptions>(configuration.GetSection("DigitalSign"));
 builder.Services.AddDbContext<ExpressOA.DbEntity.ExpOAContext>(options => options.UseNpgsql(DbConfig.ConnectionString));
 
 // 限流策略 "openEndpoints" 与 "webAPI"（固定窗口，设置见 RateLimiting）
@@ -71,6 +74,7 @@ builder.Services.AddDbContext<DataProtectionKeysContext>(options => options.UseN
 builder.Services.AddDataProtection().PersistKeysToDbContext<DataProtectionKeysContext>();
 
 var app = builder.Build();
+ExpressOA.exBase.serviceProvider = app.Services;
 
 if (!app.Environment.IsDevelopment())
 {

@@ -35,8 +35,8 @@ namespace Brasator.FlowCore
             return new[]
             {
                 Param("@rule_id", data.RuleId), new SqlParameter("@flow_id", SqlDbType.Int) { Value = (object)data.FlowId ?? DBNull.Value }, Param("@user_id", data.UserId), Param("@to_id", data.ToId),
-                new SqlParameter("@begin_date", SqlDbType.DateTime) { Value = (object)data.BeginDate ?? DBNull.Value },
-                new SqlParameter("@end_date", SqlDbType.DateTime) { Value = (object)data.EndDate ?? DBNull.Value }
+                new SqlParameter("@begin_date", SqlDbType.DateTime2) { Value = (object)data.BeginDate ?? DBNull.Value },
+                new SqlParameter("@end_date", SqlDbType.DateTime2) { Value = (object)data.EndDate ?? DBNull.Value }
             };
         }
 

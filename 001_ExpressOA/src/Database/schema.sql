@@ -1326,3 +1326,20 @@ CREATE VIEW hr_user AS SELECT id::varchar AS user_id, user_name, dept_id, role_i
 CREATE OR REPLACE VIEW sys_dept AS
     SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_name, dept_id, dept_no, NULLIF(parent_dept, 0)::varchar AS dept_parent, dept_name
     FROM org_department;
+
+-- ---------------------------------------------------------------------------------------------
+-- Workflow archiving (issue 7, config/print/archiving part): a run's body documents. diff1 is the path of the
+-- body PDF (or Word file) relative to the archive folder (BsafOption:UserPdfPath, by default flow_archives under
+-- Storage:OfficeFilesPath); the newest doc_id is the run's current body. Given SQL names it oa_flow_doing
+-- ({FieldInfo.strTablePrefix}_doing).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE org_flow_doing (
+    doc_id       bigserial PRIMARY KEY,
+    run_id       bigint NOT NULL,
+    doc_name     varchar(500),
+    diff1        varchar(1000) NOT NULL,
+    user_id      varchar(50),
+    create_time  timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX org_flow_doing_run ON org_flow_doing (run_id, doc_id);
+CREATE VIEW oa_flow_doing AS SELECT doc_id, run_id, doc_name, diff1, user_id, create_time FROM org_flow_doing;

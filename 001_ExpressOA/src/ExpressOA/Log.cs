@@ -34,5 +34,29 @@ namespace ExpressOA
                 "SELECT user_id FROM org_user WHERE id = @id", new SqlParameter("@id", _userId));
             SysLogger.Log(Convert.ToString(loginId), module, action + ": " + text);
         }
+
+        /// <summary>
+        /// 记一条调试日志（类型 Debug，用户为当前登录名）
+        /// </summary>
+        public static void Debug(string text)
+        {
+            SysLogger.Log(CurrentLoginId(), "Debug", text);
+        }
+
+        /// <summary>
+        /// 记一条错误日志（类型 Error，用户为当前登录名）
+        /// </summary>
+        public static void Error(string text)
+        {
+            SysLogger.Log(CurrentLoginId(), "Error", text);
+        }
+
+        /// <summary>
+        /// 当前请求的登录名（未登录时为 null）
+        /// </summary>
+        private static string CurrentLoginId()
+        {
+            return ExpressOA.Code.Context.HttpContext?.User?.FindFirst(System.Security.Claims.ClaimTypes.NameIdentifier)?.Value;
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace ExpressOA.Pages.flow.archiving
 
                 // Takes the diff1 path of the highest doc_id for this run, so only the most recent
                 // document is archived.
-                string strDbSql = "select top 1 diff1 from " + FieldInfo.strTablePrefix + "_doing where run_id=" + flow_form.longRunId + " order by doc_id desc";
+                string strDbSql = "select diff1 from " + FieldInfo.strTablePrefix + "_doing where run_id=" + flow_form.longRunId + " order by doc_id desc limit 1";
 
                 Row = DbHelperSQL.GetDataRow(strDbSql);
                 string pdfUtil = Row["diff1"].ToString() ?? "";
@@ -72,7 +72,7 @@ namespace ExpressOA.Pages.flow.archiving
                 }
                 // File name is the date folder plus 10 hex characters from a GUID; the folder is
                 // ensured just above so the merge can write there.
-                flow_attach.strAttachNewPath = flow_form.strMkTypeFullDate + "\\" + Guid.NewGuid().ToString().Replace("-", "")[..10] + ".pdf";
+                flow_attach.strAttachNewPath = flow_form.strMkTypeFullDate + "/" + Guid.NewGuid().ToString().Replace("-", "")[..10] + ".pdf";
 
                 strMessage = flow_attach.strAttachNewPath;
 
@@ -111,7 +111,7 @@ namespace ExpressOA.Pages.flow.archiving
         private void DigitalSignPdf(string pdfFullPath, ref string strArchiveError) {
             try{
                 Timjhwor5.PdfDigitalSign(
-                    pfx_path: AppDomain.CurrentDomain.BaseDirectory + "Files\\Sign.pfx",
+                    pfx_path: AppDomain.CurrentDomain.BaseDirectory + "Files/Sign.pfx",
                     pdfFullPath: pdfFullPath,
                     reason: "归档原因：已通过RongOA电子审批系统签批",
                     location: "库房",

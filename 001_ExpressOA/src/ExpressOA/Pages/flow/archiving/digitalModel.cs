@@ -38,7 +38,7 @@ namespace ExpressOA.Pages.flow.archiving
 
                 Word5 objWordBoard = new();
 
-                string strInFilePath = AppDomain.CurrentDomain.BaseDirectory + "Files\\Sign.pfx";
+                string strInFilePath = AppDomain.CurrentDomain.BaseDirectory + "Files/Sign.pfx";
 
                 // Without the certificate file nothing is signed and only message 11021 is shown.
                 if (!System.IO.File.Exists(strInFilePath))
@@ -109,7 +109,7 @@ namespace ExpressOA.Pages.flow.archiving
                     {
                         objWordBoard.InsertExcel(flow_method.RefreshHandSignToStamp(
                             objwordhandsign: objWordHandSign,
-                            picname: AppDomain.CurrentDomain.BaseDirectory + "Files\\content.png"
+                            picname: AppDomain.CurrentDomain.BaseDirectory + "Files/content.png"
                         ));
                     }
                     else
@@ -131,7 +131,7 @@ namespace ExpressOA.Pages.flow.archiving
 
                         objWordBoard.InsertExcel(flow_method.RefreshHandSignToStamp(
                             objwordhandsign: objWordHandSign,
-                            picname: AppDomain.CurrentDomain.BaseDirectory + "Files\\content.png"
+                            picname: AppDomain.CurrentDomain.BaseDirectory + "Files/content.png"
                         ));
                     }
 
@@ -161,7 +161,7 @@ namespace ExpressOA.Pages.flow.archiving
                         strFilever: "MidetiaAppV5.4.1.2"
                     );
 
-                    flow_attach.strAttachNewPath = flow_form.strMkTypeFullDate + "\\" + Guid.NewGuid().ToString().Replace("-", "")[..10] + ".pdf";
+                    flow_attach.strAttachNewPath = flow_form.strMkTypeFullDate + "/" + Guid.NewGuid().ToString().Replace("-", "")[..10] + ".pdf";
 
                     objWordBoard.TempFilePath = flow_attach.strAttachTempPath;
 
@@ -185,6 +185,16 @@ namespace ExpressOA.Pages.flow.archiving
             {
                 strFindError = e.ToString();
             }
+        }
+
+        /// <summary>
+        /// 读取证书文件的签名人（CN）与主题
+        /// </summary>
+        private void DigitalSignInfoParsing(string cer_file)
+        {
+            using var objCertificate = System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadPkcs12FromFile(cer_file, "");
+            strName = objCertificate.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false);
+            strCertificateInfo = objCertificate.Subject;
         }
 
         /// <summary>

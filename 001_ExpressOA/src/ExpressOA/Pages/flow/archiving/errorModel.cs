@@ -20,6 +20,8 @@ namespace ExpressOA.Pages.flow.archiving
         public string strMessage;
         public void OnGet()
         {
+            // 本用户最近一次归档、签名未完成的原因
+            strMessage = flow_method.LastBackMessage;
         }
 
         /// <summary>

@@ -22,6 +22,13 @@ namespace ExpressOA.Pages.flow.archiving
 
         public void OnGet()
         {
+            // 签名证书（Files/Sign.pfx）的主题与有效期；没有证书时为空
+            string strInFilePath = AppDomain.CurrentDomain.BaseDirectory + "Files/Sign.pfx";
+            if (System.IO.File.Exists(strInFilePath))
+            {
+                using var objCertificate = System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadPkcs12FromFile(strInFilePath, "");
+                strTokenInfo = objCertificate.Subject + " (" + objCertificate.NotBefore.ToString("yyyy-MM-dd") + " - " + objCertificate.NotAfter.ToString("yyyy-MM-dd") + ")";
+            }
         }
 
         /// <summary>

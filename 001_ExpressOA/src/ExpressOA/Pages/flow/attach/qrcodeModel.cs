@@ -20,8 +20,9 @@ namespace ExpressOA.Pages.flow.attach
         {
 
 
-            BarcodeWriter writer = new BarcodeWriter
+            BarcodeWriter<SkiaSharp.SKBitmap> writer = new BarcodeWriter<SkiaSharp.SKBitmap>
             {
+                Renderer = new SkiaBarcodeRenderer(),
                 Format = BarcodeFormat.QR_CODE,
                 Options = new QrCodeEncodingOptions
                 {
@@ -38,7 +39,7 @@ namespace ExpressOA.Pages.flow.attach
             using (var portraitBitmap = writer.Write(flow_attach.strBarCodeString))
             using (MemoryStream imageStream = new())       // 定义一个data内存输出流
             {
-                portraitBitmap.Save(imageStream, System.Drawing.Imaging.ImageFormat.Png);
+                portraitBitmap.Encode(imageStream, SkiaSharp.SKEncodedImageFormat.Png, 100);
                 // 使用图象数据返回图象结果
                 return File(imageStream.ToArray(), "image/png");
             }

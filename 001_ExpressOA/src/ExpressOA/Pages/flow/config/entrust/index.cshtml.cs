@@ -23,10 +23,10 @@ namespace ExpressOA.Pages.flow.config.entrust
         public void OnGet()
         {
             int intCount;
-            string strKeyword = Brasator.Web.FormValue.ValString(Request, "keyword")?.Replace("\"", "\"\"");
+            string strKeyword = Brasator.Web.FormValue.ValString(Request, "keyword")?.Replace("'", "''");
             string strSearch = "";
             if (strKeyword != "")
-                strSearch = @" where (t1.PRINCIPAL_NAME like """ + strKeyword + @""" or t1.PRINCIPAL_NAME like """ + strKeyword + "%\" or t1.PRINCIPAL_NAME like \"%" + strKeyword + "%\" or t1.PRINCIPAL_NAME like \"%" + strKeyword + @""") ";
+                strSearch = @" where (t1.PRINCIPAL_NAME like '" + strKeyword + @"' or t1.PRINCIPAL_NAME like '" + strKeyword + "%' or t1.PRINCIPAL_NAME like '%" + strKeyword + "%' or t1.PRINCIPAL_NAME like '%" + strKeyword + @"') ";
             string strOrder = @" order by t1.start_date desc ";
 
             string strField = "t1.rule_id,t1.principal,t1.principal_name, t1.prxoy,t1.proxy_name,t1.start_date,t1.end_date,t1.flow_id,t1.flow_name,t1.visit_user_id,t1.visit_user_name,t1.notice_type,t1.create_date";

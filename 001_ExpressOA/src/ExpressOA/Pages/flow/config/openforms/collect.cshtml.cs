@@ -23,10 +23,10 @@ namespace ExpressOA.Pages.flow.config.openforms
         public void OnGet()
         {
             int intCount;
-            string strKeyword = Brasator.Web.FormValue.ValString(Request, "keyword")?.Replace("\"", "\"\"");
+            string strKeyword = Brasator.Web.FormValue.ValString(Request, "keyword")?.Replace("'", "''");
             string strSearch = "";
             if (strKeyword != "")
-                strSearch = @" where t1.ITEM_NAME like """ + strKeyword + @"%"" ";
+                strSearch = @" where t1.ITEM_NAME like '" + strKeyword + @"%' ";
             string strOrder = @" order by t1.collect_id ";
 
             string strField = "t1.collect_id,t1.flow_id,t1.flow_name,t1.item_id, t1.item_name,t1.collect_code,t1.creator,t1.create_date,t1.delete_user";

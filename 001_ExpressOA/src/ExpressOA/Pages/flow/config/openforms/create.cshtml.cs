@@ -23,10 +23,10 @@ namespace ExpressOA.Pages.flow.config.openforms
         public void OnGet()
         {
             int intCount;
-            string strKeyword = Brasator.Web.FormValue.ValString(Request, "keyword")?.Replace("\"", "\"\"");
+            string strKeyword = Brasator.Web.FormValue.ValString(Request, "keyword")?.Replace("'", "''");
             string strSearch = "";
             if (strKeyword != "")
-                strSearch = @"where t1.FIELD11 like """ + strKeyword + @"%"" ";
+                strSearch = @"where t1.FIELD11 like '" + strKeyword + @"%' ";
             string strOrder = @"order by t1.FIELD11 ";
 
             string strField = "t1.form_run_id,t1.form_id,t1.flow_id,t1.run_id,t1.field11,t1.create_user,t1.create_date";

@@ -23,10 +23,10 @@ namespace ExpressOA.Pages.flow.config.openforms
         public void OnGet()
         {
             int intCount;
-            string strKeyword = Brasator.Web.FormValue.ValString(Request, "keyword")?.Replace("\"", "\"\"");
+            string strKeyword = Brasator.Web.FormValue.ValString(Request, "keyword")?.Replace("'", "''");
             string strSearch = "";
             if (strKeyword != "")
-                strSearch = @" where (t1.ITEM_NAME like """ + strKeyword + @""" or t1.form_name like """ + strKeyword + @""") ";
+                strSearch = @" where (t1.ITEM_NAME like '" + strKeyword + @"' or t1.form_name like '" + strKeyword + @"') ";
             string strOrder = @" order by t1.monitor_date ";
 
             string strField = "t1.monitor_id,t1.flow_id,t1.flow_name,t1.item_id,t1.item_name,t1.form_id,t1.form_name,t1.monitor_code,t1.monitor_type,t1.monitor_relation,t1.monitor_value,t1.handle_status,t1.data_rtx,t1.data_fax,t1.data_email,t1.data_md5,t1.data_rsa,t1.data_private,t1.memo,t1.monitor_date,t1.handle_date";

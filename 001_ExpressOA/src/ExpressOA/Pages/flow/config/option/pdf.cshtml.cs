@@ -59,10 +59,41 @@ namespace ExpressOA.Pages.flow.config.option
 
         public void OnGet()
         {
+            // 已保存的设置（系统参数 Pdf*）
+            strPdfDocumentProperty = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfDocumentProperty") ?? "";
+            strPdfMargins = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfMargins") ?? "";
+            strPdfCustomMarginsTop = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfCustomMarginsTop") ?? "";
+            strPdfCustomMarginsBottom = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfCustomMarginsBottom") ?? "";
+            strPdfCustomMarginsLeft = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfCustomMarginsLeft") ?? "";
+            strPdfCustomMarginsRight = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfCustomMarginsRight") ?? "";
+            strPdfPageNumberTemplate = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfPageNumberTemplate") ?? "";
+            strPdfPageNumberPosition = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfPageNumberPosition") ?? "";
+            strPdfDocumentSecurity = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfDocumentSecurity") ?? "";
+            strPdfFont = Brasator.FlowCore.Data.SysParaDao.GetPara("PdfFont") ?? "";
         }
 
         public void OnPost()
         {
+            // 边距为点数（FormatCentimeter 换算为厘米），须为数字或留空
+            foreach (string strMargin in new[] { strPdfMargins, strPdfCustomMarginsTop, strPdfCustomMarginsBottom, strPdfCustomMarginsLeft, strPdfCustomMarginsRight })
+            {
+                if (!string.IsNullOrWhiteSpace(strMargin) && !decimal.TryParse(strMargin, out _))
+                {
+                    strMessage = _stringLocalizer["flow.option.pdf.margin_invalid"];
+                    return;
+                }
+            }
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfDocumentProperty", strPdfDocumentProperty ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfMargins", strPdfMargins?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfCustomMarginsTop", strPdfCustomMarginsTop?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfCustomMarginsBottom", strPdfCustomMarginsBottom?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfCustomMarginsLeft", strPdfCustomMarginsLeft?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfCustomMarginsRight", strPdfCustomMarginsRight?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfPageNumberTemplate", strPdfPageNumberTemplate ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfPageNumberPosition", strPdfPageNumberPosition ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfDocumentSecurity", strPdfDocumentSecurity ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PdfFont", strPdfFont ?? "");
+            strMessage = _stringLocalizer["flow.option.pdf.saved"];
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using Microsoft.EntityFrameworkCore;
 using ExpressOA.Code;
 using ExpressOA.Base;
 using Brasator.Print;
-using Brasator.Common;
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 
@@ -64,10 +63,41 @@ namespace ExpressOA.Pages.flow.config.option
 
         public void OnGet()
         {
+            // 已保存的设置（系统参数 PrintPdf*）
+            strPdfDocumentProperty = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfDocumentProperty") ?? "";
+            strPdfMargins = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfMargins") ?? "";
+            strPdfCustomMarginsTop = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfCustomMarginsTop") ?? "";
+            strPdfCustomMarginsBottom = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfCustomMarginsBottom") ?? "";
+            strPdfCustomMarginsLeft = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfCustomMarginsLeft") ?? "";
+            strPdfCustomMarginsRight = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfCustomMarginsRight") ?? "";
+            strPdfPageNumberTemplate = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfPageNumberTemplate") ?? "";
+            strPdfPageNumberPosition = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfPageNumberPosition") ?? "";
+            strPdfDocumentSecurity = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfDocumentSecurity") ?? "";
+            strPdfFont = Brasator.FlowCore.Data.SysParaDao.GetPara("PrintPdfFont") ?? "";
         }
 
         public void OnPost()
         {
+            // 边距为点数（FormatCentimeter 换算为厘米），须为数字或留空
+            foreach (string strMargin in new[] { strPdfMargins, strPdfCustomMarginsTop, strPdfCustomMarginsBottom, strPdfCustomMarginsLeft, strPdfCustomMarginsRight })
+            {
+                if (!string.IsNullOrWhiteSpace(strMargin) && !decimal.TryParse(strMargin, out _))
+                {
+                    strMessage = _stringLocalizer["flow.option.pdf.margin_invalid"];
+                    return;
+                }
+            }
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfDocumentProperty", strPdfDocumentProperty ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfMargins", strPdfMargins?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfCustomMarginsTop", strPdfCustomMarginsTop?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfCustomMarginsBottom", strPdfCustomMarginsBottom?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfCustomMarginsLeft", strPdfCustomMarginsLeft?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfCustomMarginsRight", strPdfCustomMarginsRight?.Trim() ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfPageNumberTemplate", strPdfPageNumberTemplate ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfPageNumberPosition", strPdfPageNumberPosition ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfDocumentSecurity", strPdfDocumentSecurity ?? "");
+            Brasator.FlowCore.Data.SysParaDao.SetPara("PrintPdfFont", strPdfFont ?? "");
+            strMessage = _stringLocalizer["flow.option.pdf.saved"];
         }
 
         /// <summary>

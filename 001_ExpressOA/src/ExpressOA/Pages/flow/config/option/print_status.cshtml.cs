@@ -7,7 +7,6 @@ using Microsoft.EntityFrameworkCore;
 using ExpressOA.Code;
 using ExpressOA.Base;
 using Brasator.Print;
-using Brasator.Common;
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 using Brasator.PrintService.Models;

@@ -32,17 +32,17 @@ namespace ExpressOA.Pages.flow.config.option
             var clientStatus3 = new Brasator.PrintService.PrintServiceClient(_httpClientFactory);
             Brasator.PrintService.Models.PrintServiceResult printStatus3 = await clientStatus3.Status(argToken);
 
-            string strTaoUrl = "http://127.0.0.1:9300/Label/CNLabel/YHLabelCn800.aspx?ApplicationName=DemoFlowLabelNetLib8.0_Core&pickUpMark=DemoFlow&deviceID=SYSTEM0001&userGUID=demo@example.com&imageSize=60x60&token=" + argToken;
+            string strTaoUrl = Brasator.Print.PrintServiceInfo.ServiceURL.TrimEnd('/') + "/Label/CNLabel/YHLabelCn800.aspx?ApplicationName=DemoFlowLabelNetLib8.0_Core&pickUpMark=DemoFlow&deviceID=SYSTEM0001&userGUID=demo@example.com&imageSize=60x60&token=" + argToken;
             var response = await _httpClientFactory.CreateClient().GetAsync(strTaoUrl);
-            using (var streamToWriteTo = System.IO.File.Open(@"D:\cf5f9111a07c4376ba3de1a2ce1b2cb1.jpg", System.IO.FileMode.Create))
+            using (var streamToWriteTo = System.IO.File.Open(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cf5f9111a07c4376ba3de1a2ce1b2cb1.jpg"), System.IO.FileMode.Create))
             {
                 await (await response.Content.ReadAsStreamAsync()).CopyToAsync(streamToWriteTo);
             }
 
             // 淘宝图片地址抓取
-            string strTaoUrl2 = "http://127.0.0.1:9300/Label/CNLabel/YHLabelCn800.aspx?ApplicationName=DemoFlowLabelNetLib8.0_Core&taobaoOrderID=E2210726160901005210&pickUpMark=DemoFlow&deviceID=SYSTEM0001&userGUID=demo@example.com";
+            string strTaoUrl2 = Brasator.Print.PrintServiceInfo.ServiceURL.TrimEnd('/') + "/Label/CNLabel/YHLabelCn800.aspx?ApplicationName=DemoFlowLabelNetLib8.0_Core&taobaoOrderID=E2210726160901005210&pickUpMark=DemoFlow&deviceID=SYSTEM0001&userGUID=demo@example.com";
             var taoStream = await _httpClientFactory.CreateClient().GetStreamAsync(strTaoUrl2);
-            using (System.IO.FileStream taoFileStream = new(@"D:\cf5f9111a07c4376ba3de1a2ce1b2cb1.jpg", System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
+            using (System.IO.FileStream taoFileStream = new(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cf5f9111a07c4376ba3de1a2ce1b2cb1.jpg"), System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
             {
                 await taoStream.CopyToAsync(taoFileStream);
             }
@@ -50,9 +50,9 @@ namespace ExpressOA.Pages.flow.config.option
             Response.Headers.Append("Cache-Control", "no-cache");
             Response.Headers.Append("Content-Encoding", "none"); //为了兼容IE
             Response.ContentType = "image/jpeg";
-            await Response.SendFileAsync(@"D:\cf5f9111a07c4376ba3de1a2ce1b2cb1.jpg");
+            await Response.SendFileAsync(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cf5f9111a07c4376ba3de1a2ce1b2cb1.jpg"));
 
-            return null;
+            return new Microsoft.AspNetCore.Mvc.EmptyResult();
         }
     }
 }
