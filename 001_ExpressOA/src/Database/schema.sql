@@ -751,7 +751,8 @@ CREATE TABLE org_cms_post (
 CREATE INDEX org_cms_post_type ON org_cms_post (type_id, post_time);
 
 -- Comments (Brasator.FlowCore.Office.CmsCommentData). comment_gid is the key the ZalvaDex pages write
--- (their cms_comment.id), gid their global id; reply_to is the comment a reply answers.
+-- (their cms_comment.id), gid their global id; reply_to is the comment a reply answers; is_reply and
+-- post_id_tree are what the events administration (OFFICE_CMS_COMMENT) writes with a reply.
 CREATE TABLE org_cms_comment (
     comment_id      bigserial PRIMARY KEY,
     comment_gid     varchar(36) NOT NULL UNIQUE DEFAULT gen_random_uuid()::text,
@@ -765,7 +766,9 @@ CREATE TABLE org_cms_comment (
     dept_name       varchar(200),
     user_ip         varchar(64),
     reply_to        bigint,
-    comment_status  integer NOT NULL DEFAULT 1
+    comment_status  integer NOT NULL DEFAULT 1,
+    is_reply        integer NOT NULL DEFAULT 0,
+    post_id_tree    text
 );
 CREATE INDEX org_cms_comment_post ON org_cms_comment (post_id);
 
@@ -820,7 +823,8 @@ CREATE VIEW office_cms_type AS
 -- Posts: cms_post carries the names of every dialect that folds to it: reader pages (post_id, post_title,
 -- post_content, create_time, attachment, allow_comment, ...), ZalvaDex (id, title, content, creator,
 -- read_count, published / is_published, ...), Cms_Post (f_cms_post_*; ids as text, like Sys_User's) and the
--- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...).
+-- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...). In readers
+-- ',1,' marks a post for everyone, so one for department 1 or user 1 ('#department#,1,') reads as public too.
 -- Cms_Post's type id is text, as the v3.0 pages compare it with text parameters.
 CREATE VIEW cms_post AS
     SELECT post_id, post_id AS id, gid, type_gid AS type_id, type_id AS category_id, post_type, post_title, post_title AS title,
@@ -833,10 +837,10 @@ CREATE VIEW cms_post AS
            post_content AS f_cms_post_content, post_ip AS f_cms_post_ip_address, post_browser AS f_cms_post_browser,
            user_id AS f_user_id, post_time AS f_cms_post_date, to_char(post_time, 'YYYY') AS f_cms_post_year,
            CASE WHEN post_type = 3 THEN 'XKJIGOUZWGK-GONGKAIZHINAN-ZHINANLANMU-GUIZHANGZHIDU' END AS channel_code,
-           CASE WHEN is_published = 1 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
+           CASE WHEN is_published = 1 AND delete_flag = 0 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
            CASE WHEN to_id = '' AND to_user = '' THEN ',1,' ELSE ',' || regexp_replace(to_id || ',', '([^,]+),', '#department#,\1,', 'g')
                || regexp_replace(to_user || ',', '([^,]+),', '#user#,\1,', 'g') END AS readers,
-           ',' || CASE WHEN to_user = '' THEN '0,' ELSE regexp_replace(to_user || ',', '([^,]+),', 'u\1,', 'g') END AS to_be_read_id,
+           ',' || CASE WHEN to_id = '' AND to_user = '' THEN '0,' ELSE regexp_replace(to_user || ',', '([^,]+),', 'u\1,', 'g') END AS to_be_read_id,
            ''::text AS is_read_id,
            post_time AS post_org_date
     FROM org_cms_post;
@@ -905,8 +909,8 @@ CREATE VIEW hrdepartment AS SELECT dept_id::text AS departmentid, dept_name AS n
 CREATE VIEW hremployee AS SELECT id::text AS guid, user_name AS name FROM org_user;
 CREATE VIEW cmsfiles AS
     SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS postid, name, file_guid,
-           CASE WHEN file_guid = (SELECT home_picture FROM org_cms_post WHERE post_id::text = attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
-    FROM org_attachment WHERE attach_type = 'cms';
+           CASE WHEN file_guid = (SELECT p.home_picture FROM org_cms_post p WHERE p.post_id::text = f.attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
+    FROM org_attachment f WHERE attach_type = 'cms';
 -- CmsLearning (learning administration's delete): the learning section's posts.
 CREATE VIEW cmslearning AS SELECT post_id AS postid, post_title AS title FROM org_cms_post WHERE post_type = 0;
 CREATE SCHEMA IF NOT EXISTS dbo;
@@ -1014,6 +1018,57 @@ CREATE FUNCTION sp_set_cms_home_picture(post_id text, userid text, uniqueid text
     WHERE p.post_id = sp_set_cms_home_picture.post_id::bigint AND is_home_picture = 'Y';
     SELECT 1
 $$;
+
+-- Regulation reader (cms/regulation index, query: cms_post above) and events administration
+-- (mgmt/cms/events query, read, upload_image): the OFFICE_CMS_* names of their Oracle SQL.
+-- Oracle functions that SQL calls (its bare sysdate is written sysdate() there).
+CREATE OR REPLACE FUNCTION sysdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT localtimestamp';
+CREATE OR REPLACE FUNCTION trunc(timestamp) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT date_trunc(''day'', $1)';
+
+-- Posts not deleted: list_id is the post id; user_id / post_user the author (org_user.id), first_time the
+-- posting time, last_time the last edit or reply; has_attachment 1 when the post has files.
+CREATE VIEW office_cms_post AS
+    SELECT post_id AS list_id, type_id, post_title, post_content, post_time, post_time AS first_time,
+           COALESCE(last_modify_time, post_time) AS last_time,
+           CASE WHEN EXISTS (SELECT 1 FROM org_attachment a WHERE a.attach_type = 'cms' AND a.attachment_id = post_id::text AND NOT a.delete_flag)
+                THEN 1 ELSE 0 END AS has_attachment,
+           is_allow_comment, CASE WHEN user_id ~ '^[0-9]+$' THEN user_id::bigint END AS user_id,
+           CASE WHEN user_id ~ '^[0-9]+$' THEN user_id::bigint END AS post_user, dept_id, view_count, is_published
+    FROM org_cms_post WHERE delete_flag = 0;
+
+-- Replies: comm_id (also list_id_reply) is the reply, list_id its post, post_user the author's name.
+CREATE VIEW office_cms_comment AS
+    SELECT comment_id AS comm_id, comment_id AS list_id_reply, reply_to AS comm_id_reply, post_id AS list_id,
+           comment_content AS comm_content, is_reply, comment_time AS post_time, dept_id, user_id, user_name AS post_user, user_ip, post_id_tree
+    FROM org_cms_comment;
+
+-- The events administration writes reply ids itself (the largest + 1): keep the id sequence past them.
+CREATE FUNCTION org_cms_comment_sequence() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.comment_id >= (SELECT last_value FROM org_cms_comment_comment_id_seq) THEN
+        PERFORM setval('org_cms_comment_comment_id_seq', NEW.comment_id);
+    END IF;
+    RETURN NULL;
+END $$;
+CREATE TRIGGER org_cms_comment_sequence AFTER INSERT ON org_cms_comment FOR EACH ROW EXECUTE FUNCTION org_cms_comment_sequence();
+
+-- CMS files: a post's own files (attach_type 'cms', upload_module 1) and the images the events editor
+-- uploads (attach_type 'office_cms', upload_module 0; list_id_new is their post, 0 before they have one).
+-- upload_sub_module is 'HOME_PIC' for a post's home picture.
+CREATE VIEW office_cms_attachment AS
+    SELECT id AS attach_id, file_guid, name AS file_name, file_path, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS list_id_new,
+           CASE WHEN attach_type = 'cms' THEN 1 ELSE 0 END AS upload_module,
+           CASE WHEN file_guid = (SELECT p.home_picture FROM org_cms_post p WHERE p.post_id::text = f.attachment_id) THEN 'HOME_PIC' ELSE '' END AS upload_sub_module,
+           add_time, user_id, user_name
+    FROM org_attachment f WHERE attach_type IN ('cms', 'office_cms');
+
+-- Reply settings of the CMS (scope 1): the system parameters CMS_ALLOW_REPLY and CMS_ALLOW_REPLY_DELETE
+-- ('1' = allowed); no row while neither is set.
+CREATE VIEW office_cms_config AS
+    SELECT 1 AS config_scope, max(para_value) FILTER (WHERE para_name = 'CMS_ALLOW_REPLY') AS allow_reply,
+           max(para_value) FILTER (WHERE para_name = 'CMS_ALLOW_REPLY_DELETE') AS allow_reply_delete
+    FROM org_sys_para WHERE para_name IN ('CMS_ALLOW_REPLY', 'CMS_ALLOW_REPLY_DELETE') HAVING count(*) > 0;
+
 -- Workflow design (issue 7): flow categories, flow types, forms, steps, delegation rules, open forms and
 -- the minimal run tables; the oa_*, FLOW_*, FORMS_*, HR_USER and SYS_DEPT names the given SQL uses are views.
 -- Every user list of a flow (handlers, managers, who may start, ...) holds org_user.id as text, wrapped in
@@ -1328,6 +1383,255 @@ CREATE OR REPLACE VIEW sys_dept AS
     FROM org_department;
 
 -- ---------------------------------------------------------------------------------------------
+-- Issue 6, meetings (Brasator.FlowCore.Office.MeetingData, MeetingRoomData, MeetingScheduleData,
+-- MeetingMinutesData). User ids are org_user.id; to_id holds the hosts, attendee the attendees (comma lists
+-- of ids). The admin pages' SQL names VelteRel_* objects unquoted (PostgreSQL folds them to lower case): they
+-- are views over these tables; Id and MeetingId both name the meeting in VelteRel_Meeting.
+-- ---------------------------------------------------------------------------------------------
+-- Rooms; creator* columns are written by the room page (the user, his name and the organisation).
+CREATE TABLE org_meeting_room (
+    room_id              serial PRIMARY KEY,
+    room_name            varchar(200) NOT NULL,
+    capacity             varchar(100),
+    opening_hours        varchar(200),
+    city                 varchar(100),
+    location             varchar(500),
+    equipment_checklist  text,
+    description          text,
+    usage_status         integer NOT NULL DEFAULT 0,
+    delete_flag          boolean NOT NULL DEFAULT false,
+    creator              varchar(50),
+    creator_name         varchar(100),
+    creater_site         varchar(50),
+    active_date          timestamp NOT NULL DEFAULT now()
+);
+
+-- Meetings: start/end as date and time of day; schedule_id is the schedule last arranged (edit page),
+-- attachment_id groups its files in org_attachment; active_date is the last change.
+CREATE TABLE org_meeting (
+    meeting_id       bigserial PRIMARY KEY,
+    room_id          integer NOT NULL DEFAULT 0,
+    title            varchar(500) NOT NULL,
+    is_published     boolean NOT NULL DEFAULT false,
+    is_important     integer NOT NULL DEFAULT 0,
+    is_multi_day     boolean NOT NULL DEFAULT false,
+    to_id            text,
+    to_name          text,
+    attendee         text,
+    attendee_name    text,
+    guest            text,
+    start_date       date,
+    end_date         date,
+    start_time       time,
+    end_time         time,
+    attachment_id    varchar(64),
+    home_picture     varchar(500),
+    meeting_content  text,
+    user_id          varchar(50) NOT NULL,
+    user_name        varchar(100),
+    dept_name        varchar(200),
+    create_time      timestamp NOT NULL DEFAULT now(),
+    create_ip        varchar(64),
+    delete_flag      boolean NOT NULL DEFAULT false,
+    schedule_id      bigint NOT NULL DEFAULT 0,
+    active_date      timestamp NOT NULL DEFAULT now()
+);
+
+-- Schedules (days and times) of a meeting; the edit page also keeps each day's room, hosts and attendees.
+CREATE TABLE org_meeting_schedule (
+    schedule_id      bigserial PRIMARY KEY,
+    meeting_id       bigint NOT NULL REFERENCES org_meeting (meeting_id) ON DELETE CASCADE,
+    meeting_agenda   text,
+    start_date       date NOT NULL,
+    start_time       time,
+    end_time         time,
+    is_all_day       boolean NOT NULL DEFAULT false,
+    room_id          integer NOT NULL DEFAULT 0,
+    to_id            text,
+    to_name          text,
+    attendee         text,
+    attendee_name    text,
+    guest            text,
+    creator          varchar(50),
+    creator_name     varchar(100),
+    active_date      timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX org_meeting_schedule_meeting_id ON org_meeting_schedule (meeting_id, start_date);
+
+-- Minutes: one row per written record; user_id is its author, crystal the key of its cookie signature.
+CREATE TABLE org_meeting_minutes (
+    record_id         bigserial PRIMARY KEY,
+    meeting_id        bigint NOT NULL REFERENCES org_meeting (meeting_id) ON DELETE CASCADE,
+    attachment_id     varchar(64),
+    record_content    text,
+    record_date       timestamp NOT NULL DEFAULT now(),
+    last_submit_time  timestamp,
+    user_id           varchar(50) NOT NULL,
+    user_name         varchar(100),
+    dept_name         varchar(200),
+    delete_flag       boolean NOT NULL DEFAULT false,
+    crystal           integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_meeting_minutes_meeting_id ON org_meeting_minutes (meeting_id);
+
+CREATE VIEW VelteRel_MeetingRoom AS
+SELECT room_id AS Id, room_name AS RoomName, usage_status AS UsageStatus, capacity AS Capacity, opening_hours AS OpeningHours,
+       city AS City, location AS Location, equipment_checklist AS EquipmentChecklist, description AS Description,
+       creator AS Creator, creator_name AS CreatorName, creater_site AS CreaterSite, active_date AS ActiveDate
+FROM org_meeting_room;
+
+CREATE VIEW VelteRel_Meeting AS
+SELECT meeting_id AS Id, meeting_id AS MeetingId, title AS Title, schedule_id AS ScheduleId, attendee AS Attendees,
+       attendee_name AS AttendeesName, guest AS Guests, room_id AS RoomId, to_id AS CompereId, to_name AS CompereName,
+       attachment_id AS Attach, is_published AS IsPublished, user_id AS Creator, user_name AS CreatorName,
+       create_time AS CreateTime, active_date AS ActiveDate
+FROM org_meeting;
+CREATE VIEW Ex_VelteRel_Meeting AS
+SELECT meeting_id AS Id, title AS Title, attachment_id AS Attach, meeting_content AS MeetingContent FROM org_meeting;
+
+CREATE VIEW VelteRel_MeetingSchedule AS
+SELECT schedule_id AS Id, schedule_id AS ScheduleId, meeting_id AS MeetingId, start_date AS StartDate, start_time AS StartTime,
+       end_time AS EndTime, meeting_agenda AS MeetingAgenda, is_all_day AS IsAllDay, attendee AS Attendees,
+       attendee_name AS AttendeesName, guest AS Guests, room_id AS RoomId, to_id AS CompereId, to_name AS CompereName,
+       creator AS Creator, creator_name AS CreatorName, active_date AS ActiveDate
+FROM org_meeting_schedule;
+
+-- Departments under the name the meeting admin list uses
+CREATE VIEW OUSetup_Dept AS SELECT dept_id AS Id, dept_name AS Name, parent_dept AS ParentId FROM org_department;
+
+-- Issue 6, plans (office/plan; Brasator.FlowCore.Office.OfficePlanData, PlanLogData, PlanCommentData).
+-- User ids are org_user.id as text; to_id (负责人), participator (参与人) and manager (主管) are comma lists of
+-- them, with or without leading and trailing commas. A plan's files are org_attachment rows: attachment_id holds
+-- the files added on creation and with progress logs, 'Plan<plan_id>' the plan's shared files (file page), a
+-- comment's attachment_id the files of that comment. comment_guid: 'c…' a comment; parent_guid the item it
+-- answers ('p<log_id>' a progress log, 't…' / 'c…' a comment).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE org_plan (
+    plan_id           bigserial PRIMARY KEY,
+    name              varchar(200) NOT NULL,
+    plan_content      text,
+    to_id             varchar(500),
+    participator      varchar(500),
+    manager           varchar(500),
+    create_date       timestamp NOT NULL DEFAULT now(),
+    attachment_id     varchar(64),
+    completed_percent integer NOT NULL DEFAULT 0,
+    status            integer NOT NULL DEFAULT 0,
+    leader            varchar(500),
+    creator           varchar(50) NOT NULL
+);
+CREATE TABLE org_plan_log (
+    log_id        bigserial PRIMARY KEY,
+    plan_id       bigint NOT NULL REFERENCES org_plan ON DELETE CASCADE,
+    log_time      timestamp NOT NULL DEFAULT now(),
+    progress      varchar(50),
+    log_content   text,
+    attachment_id varchar(64),
+    log_user_id   varchar(50) NOT NULL
+);
+CREATE INDEX org_plan_log_plan_id ON org_plan_log (plan_id, log_time);
+CREATE TABLE org_plan_comment (
+    comment_id      bigserial PRIMARY KEY,
+    plan_id         bigint NOT NULL REFERENCES org_plan ON DELETE CASCADE,
+    comment_guid    varchar(64) NOT NULL UNIQUE,
+    parent_guid     varchar(64),
+    comment_time    timestamp NOT NULL DEFAULT now(),
+    comment_content text,
+    attachment_id   varchar(64),
+    comment_user_id varchar(50) NOT NULL
+);
+CREATE INDEX org_plan_comment_parent_guid ON org_plan_comment (parent_guid);
+
+-- Is id one of the comma list's ids (spaces and empty entries ignored)
+CREATE FUNCTION org_in_list(list text, id text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$
+    SELECT $2 <> '' AND (',' || replace(coalesce($1, ''), ' ', '') || ',') LIKE ('%,' || $2 || ',%')
+$$;
+-- A comma list of ids as ',id,id,' (spaces and empty entries dropped; '' when empty)
+CREATE FUNCTION org_id_list(list text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
+    SELECT coalesce(',' || nullif(array_to_string(array_remove(string_to_array(replace(coalesce($1, ''), ' ', ''), ','), ''), ','), '') || ',', '')
+$$;
+-- Plan members: the creator, 负责人, 参与人 and 主管 (they write progress, edit and comment)
+CREATE FUNCTION org_plan_member(plan_id bigint, user_id text) RETURNS boolean LANGUAGE sql STABLE AS $$
+    SELECT EXISTS (SELECT 1 FROM org_plan p WHERE p.plan_id = $1
+        AND (p.creator = $2 OR org_in_list(p.to_id, $2) OR org_in_list(p.participator, $2) OR org_in_list(p.manager, $2)))
+$$;
+-- Plans a user sees (我的计划 / 本部门计划): members, and users of the creator's department
+CREATE FUNCTION org_plan_visible(plan_id bigint, user_id text) RETURNS boolean LANGUAGE sql STABLE AS $$
+    SELECT org_plan_member($1, $2) OR EXISTS (SELECT 1 FROM org_plan p JOIN org_user c ON CONCAT(c.id, '') = p.creator
+        JOIN org_user u ON CONCAT(u.id, '') = $2 AND u.dept_id = c.dept_id WHERE p.plan_id = $1)
+$$;
+
+-- The f-prefixed names the plan pages read (ExpressOA.Plan): fcreator_dept is the creator's department
+CREATE VIEW office_plan AS
+    SELECT p.plan_id AS fid, p.name AS fname, p.plan_content AS fcontent, p.to_id AS ftoid, p.participator AS fparticipator,
+        p.manager AS fmanager, p.leader AS fleader, p.status AS fstatus, p.completed_percent AS fcompletedpercent,
+        p.create_date AS fcreatedate, p.creator AS fcreator, u.user_name AS fcreatorname, u.dept_id AS fcreator_dept,
+        p.attachment_id AS fattachment
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator;
+-- fcontext: the log text, fprogress: the progress (percent) it reports
+CREATE VIEW office_plan_log AS
+    SELECT l.log_id AS fid, l.plan_id AS fplanid, l.progress AS fprogress, l.log_content AS fcontext, l.log_time AS fcreatedate,
+        l.log_user_id AS fcreator, u.user_name AS fcreatorname, l.attachment_id AS fattachment
+    FROM org_plan_log l LEFT JOIN org_user u ON CONCAT(u.id, '') = l.log_user_id;
+
+-- The stored procedures the plan pages call (DBMySQL.RunProcedureDT / RunProcedureNone)
+CREATE FUNCTION SAContentWeek(id bigint) RETURNS TABLE (Name varchar, CompletedPercent integer, ToDepartmentId integer,
+    CreateUserId varchar, CreateDate timestamp, ToId varchar, ParticipatorId varchar, ManagerId varchar, Content text, Status integer)
+LANGUAGE sql STABLE AS $$
+    SELECT p.name, p.completed_percent, u.dept_id, p.creator, p.create_date, p.to_id, p.participator, p.manager, p.plan_content, p.status
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator WHERE p.plan_id = $1
+$$;
+CREATE FUNCTION SAContentWeekTeam(id bigint) RETURNS TABLE (Name varchar, CompletedPercent integer, ToDepartmentId integer,
+    CreateUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT p.name, p.completed_percent, u.dept_id, p.creator, p.create_date
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator WHERE p.plan_id = $1
+$$;
+-- The latest progress log of a plan
+CREATE FUNCTION SAProgressLast(planid bigint) RETURNS TABLE (Title text, QCreateUserId varchar, QCreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT to_char(l.log_time, 'YYYY"年"MM"月进度"'), l.log_user_id, l.log_time FROM org_plan_log l WHERE l.plan_id = $1
+    ORDER BY l.log_time DESC, l.log_id DESC LIMIT 1
+$$;
+-- A progress log: week of the month, year, month, writer and time
+CREATE FUNCTION SAContentProgress(id bigint) RETURNS TABLE (WeekTH integer, Year integer, Month integer, CreateUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT to_char(l.log_time, 'W')::integer, extract(year FROM l.log_time)::integer, extract(month FROM l.log_time)::integer, l.log_user_id, l.log_time
+    FROM org_plan_log l WHERE l.log_id = $1
+$$;
+-- A forum entry ('t…') or a comment ('c…') by its guid
+CREATE FUNCTION SAContentForumGuid(guid text) RETURNS TABLE (FromUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT c.comment_user_id, c.comment_time FROM org_plan_comment c WHERE c.comment_guid = $1 AND c.comment_guid LIKE 't%'
+$$;
+CREATE FUNCTION SAContentCommentGuid(guid text) RETURNS TABLE (FromUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT c.comment_user_id, c.comment_time FROM org_plan_comment c WHERE c.comment_guid = $1 AND c.comment_guid LIKE 'c%'
+$$;
+-- One file by its file_guid: Id is its attachment id
+CREATE FUNCTION SAAttachmentGuid(guid text) RETURNS TABLE (Id varchar, FileName varchar)
+LANGUAGE sql STABLE AS $$
+    SELECT a.attachment_id, a.name FROM org_attachment a WHERE a.file_guid = $1 AND NOT a.delete_flag
+$$;
+-- Id lists are stored as ',id,id,'
+CREATE PROCEDURE SAPlanUpdate(id bigint, name text, toid text, participatorid text, managerid text, status bigint,
+    completedpercent integer, content text)
+LANGUAGE sql AS $$
+    UPDATE org_plan SET name = $2, to_id = org_id_list($3), participator = org_id_list($4), manager = org_id_list($5), status = $6,
+        completed_percent = $7, plan_content = $8
+    WHERE plan_id = $1
+$$;
+-- Deletes the plan with its logs and comments; their files are marked deleted
+CREATE PROCEDURE SAPlanDelete(id bigint)
+LANGUAGE sql AS $$
+    UPDATE org_attachment SET delete_flag = true WHERE attachment_id IN (
+        SELECT attachment_id FROM org_plan WHERE plan_id = $1
+        UNION SELECT attachment_id FROM org_plan_log WHERE plan_id = $1
+        UNION SELECT attachment_id FROM org_plan_comment WHERE plan_id = $1);
+    DELETE FROM org_plan_comment WHERE plan_id = $1;
+    DELETE FROM org_plan_log WHERE plan_id = $1;
+    DELETE FROM org_plan WHERE plan_id = $1;
+$$;
 -- Workflow archiving (issue 7, config/print/archiving part): a run's body documents. diff1 is the path of the
 -- body PDF (or Word file) relative to the archive folder (BsafOption:UserPdfPath, by default flow_archives under
 -- Storage:OfficeFilesPath); the newest doc_id is the run's current body. Given SQL names it oa_flow_doing
