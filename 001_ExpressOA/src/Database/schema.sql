@@ -1381,3 +1381,269 @@ CREATE VIEW hr_user AS SELECT id::varchar AS user_id, user_name, dept_id, role_i
 CREATE OR REPLACE VIEW sys_dept AS
     SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_name, dept_id, dept_no, NULLIF(parent_dept, 0)::varchar AS dept_parent, dept_name
     FROM org_department;
+
+-- ---------------------------------------------------------------------------------------------
+-- Issue 6, meetings (Brasator.FlowCore.Office.MeetingData, MeetingRoomData, MeetingScheduleData,
+-- MeetingMinutesData). User ids are org_user.id; to_id holds the hosts, attendee the attendees (comma lists
+-- of ids). The admin pages' SQL names VelteRel_* objects unquoted (PostgreSQL folds them to lower case): they
+-- are views over these tables; Id and MeetingId both name the meeting in VelteRel_Meeting.
+-- ---------------------------------------------------------------------------------------------
+-- Rooms; creator* columns are written by the room page (the user, his name and the organisation).
+CREATE TABLE org_meeting_room (
+    room_id              serial PRIMARY KEY,
+    room_name            varchar(200) NOT NULL,
+    capacity             varchar(100),
+    opening_hours        varchar(200),
+    city                 varchar(100),
+    location             varchar(500),
+    equipment_checklist  text,
+    description          text,
+    usage_status         integer NOT NULL DEFAULT 0,
+    delete_flag          boolean NOT NULL DEFAULT false,
+    creator              varchar(50),
+    creator_name         varchar(100),
+    creater_site         varchar(50),
+    active_date          timestamp NOT NULL DEFAULT now()
+);
+
+-- Meetings: start/end as date and time of day; schedule_id is the schedule last arranged (edit page),
+-- attachment_id groups its files in org_attachment; active_date is the last change.
+CREATE TABLE org_meeting (
+    meeting_id       bigserial PRIMARY KEY,
+    room_id          integer NOT NULL DEFAULT 0,
+    title            varchar(500) NOT NULL,
+    is_published     boolean NOT NULL DEFAULT false,
+    is_important     integer NOT NULL DEFAULT 0,
+    is_multi_day     boolean NOT NULL DEFAULT false,
+    to_id            text,
+    to_name          text,
+    attendee         text,
+    attendee_name    text,
+    guest            text,
+    start_date       date,
+    end_date         date,
+    start_time       time,
+    end_time         time,
+    attachment_id    varchar(64),
+    home_picture     varchar(500),
+    meeting_content  text,
+    user_id          varchar(50) NOT NULL,
+    user_name        varchar(100),
+    dept_name        varchar(200),
+    create_time      timestamp NOT NULL DEFAULT now(),
+    create_ip        varchar(64),
+    delete_flag      boolean NOT NULL DEFAULT false,
+    schedule_id      bigint NOT NULL DEFAULT 0,
+    active_date      timestamp NOT NULL DEFAULT now()
+);
+
+-- Schedules (days and times) of a meeting; the edit page also keeps each day's room, hosts and attendees.
+CREATE TABLE org_meeting_schedule (
+    schedule_id      bigserial PRIMARY KEY,
+    meeting_id       bigint NOT NULL REFERENCES org_meeting (meeting_id) ON DELETE CASCADE,
+    meeting_agenda   text,
+    start_date       date NOT NULL,
+    start_time       time,
+    end_time         time,
+    is_all_day       boolean NOT NULL DEFAULT false,
+    room_id          integer NOT NULL DEFAULT 0,
+    to_id            text,
+    to_name          text,
+    attendee         text,
+    attendee_name    text,
+    guest            text,
+    creator          varchar(50),
+    creator_name     varchar(100),
+    active_date      timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX org_meeting_schedule_meeting_id ON org_meeting_schedule (meeting_id, start_date);
+
+-- Minutes: one row per written record; user_id is its author, crystal the key of its cookie signature.
+CREATE TABLE org_meeting_minutes (
+    record_id         bigserial PRIMARY KEY,
+    meeting_id        bigint NOT NULL REFERENCES org_meeting (meeting_id) ON DELETE CASCADE,
+    attachment_id     varchar(64),
+    record_content    text,
+    record_date       timestamp NOT NULL DEFAULT now(),
+    last_submit_time  timestamp,
+    user_id           varchar(50) NOT NULL,
+    user_name         varchar(100),
+    dept_name         varchar(200),
+    delete_flag       boolean NOT NULL DEFAULT false,
+    crystal           integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_meeting_minutes_meeting_id ON org_meeting_minutes (meeting_id);
+
+CREATE VIEW VelteRel_MeetingRoom AS
+SELECT room_id AS Id, room_name AS RoomName, usage_status AS UsageStatus, capacity AS Capacity, opening_hours AS OpeningHours,
+       city AS City, location AS Location, equipment_checklist AS EquipmentChecklist, description AS Description,
+       creator AS Creator, creator_name AS CreatorName, creater_site AS CreaterSite, active_date AS ActiveDate
+FROM org_meeting_room;
+
+CREATE VIEW VelteRel_Meeting AS
+SELECT meeting_id AS Id, meeting_id AS MeetingId, title AS Title, schedule_id AS ScheduleId, attendee AS Attendees,
+       attendee_name AS AttendeesName, guest AS Guests, room_id AS RoomId, to_id AS CompereId, to_name AS CompereName,
+       attachment_id AS Attach, is_published AS IsPublished, user_id AS Creator, user_name AS CreatorName,
+       create_time AS CreateTime, active_date AS ActiveDate
+FROM org_meeting;
+CREATE VIEW Ex_VelteRel_Meeting AS
+SELECT meeting_id AS Id, title AS Title, attachment_id AS Attach, meeting_content AS MeetingContent FROM org_meeting;
+
+CREATE VIEW VelteRel_MeetingSchedule AS
+SELECT schedule_id AS Id, schedule_id AS ScheduleId, meeting_id AS MeetingId, start_date AS StartDate, start_time AS StartTime,
+       end_time AS EndTime, meeting_agenda AS MeetingAgenda, is_all_day AS IsAllDay, attendee AS Attendees,
+       attendee_name AS AttendeesName, guest AS Guests, room_id AS RoomId, to_id AS CompereId, to_name AS CompereName,
+       creator AS Creator, creator_name AS CreatorName, active_date AS ActiveDate
+FROM org_meeting_schedule;
+
+-- Departments under the name the meeting admin list uses
+CREATE VIEW OUSetup_Dept AS SELECT dept_id AS Id, dept_name AS Name, parent_dept AS ParentId FROM org_department;
+
+-- Issue 6, plans (office/plan; Brasator.FlowCore.Office.OfficePlanData, PlanLogData, PlanCommentData).
+-- User ids are org_user.id as text; to_id (负责人), participator (参与人) and manager (主管) are comma lists of
+-- them, with or without leading and trailing commas. A plan's files are org_attachment rows: attachment_id holds
+-- the files added on creation and with progress logs, 'Plan<plan_id>' the plan's shared files (file page), a
+-- comment's attachment_id the files of that comment. comment_guid: 'c…' a comment; parent_guid the item it
+-- answers ('p<log_id>' a progress log, 't…' / 'c…' a comment).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE org_plan (
+    plan_id           bigserial PRIMARY KEY,
+    name              varchar(200) NOT NULL,
+    plan_content      text,
+    to_id             varchar(500),
+    participator      varchar(500),
+    manager           varchar(500),
+    create_date       timestamp NOT NULL DEFAULT now(),
+    attachment_id     varchar(64),
+    completed_percent integer NOT NULL DEFAULT 0,
+    status            integer NOT NULL DEFAULT 0,
+    leader            varchar(500),
+    creator           varchar(50) NOT NULL
+);
+CREATE TABLE org_plan_log (
+    log_id        bigserial PRIMARY KEY,
+    plan_id       bigint NOT NULL REFERENCES org_plan ON DELETE CASCADE,
+    log_time      timestamp NOT NULL DEFAULT now(),
+    progress      varchar(50),
+    log_content   text,
+    attachment_id varchar(64),
+    log_user_id   varchar(50) NOT NULL
+);
+CREATE INDEX org_plan_log_plan_id ON org_plan_log (plan_id, log_time);
+CREATE TABLE org_plan_comment (
+    comment_id      bigserial PRIMARY KEY,
+    plan_id         bigint NOT NULL REFERENCES org_plan ON DELETE CASCADE,
+    comment_guid    varchar(64) NOT NULL UNIQUE,
+    parent_guid     varchar(64),
+    comment_time    timestamp NOT NULL DEFAULT now(),
+    comment_content text,
+    attachment_id   varchar(64),
+    comment_user_id varchar(50) NOT NULL
+);
+CREATE INDEX org_plan_comment_parent_guid ON org_plan_comment (parent_guid);
+
+-- Is id one of the comma list's ids (spaces and empty entries ignored)
+CREATE FUNCTION org_in_list(list text, id text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$
+    SELECT $2 <> '' AND (',' || replace(coalesce($1, ''), ' ', '') || ',') LIKE ('%,' || $2 || ',%')
+$$;
+-- A comma list of ids as ',id,id,' (spaces and empty entries dropped; '' when empty)
+CREATE FUNCTION org_id_list(list text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
+    SELECT coalesce(',' || nullif(array_to_string(array_remove(string_to_array(replace(coalesce($1, ''), ' ', ''), ','), ''), ','), '') || ',', '')
+$$;
+-- Plan members: the creator, 负责人, 参与人 and 主管 (they write progress, edit and comment)
+CREATE FUNCTION org_plan_member(plan_id bigint, user_id text) RETURNS boolean LANGUAGE sql STABLE AS $$
+    SELECT EXISTS (SELECT 1 FROM org_plan p WHERE p.plan_id = $1
+        AND (p.creator = $2 OR org_in_list(p.to_id, $2) OR org_in_list(p.participator, $2) OR org_in_list(p.manager, $2)))
+$$;
+-- Plans a user sees (我的计划 / 本部门计划): members, and users of the creator's department
+CREATE FUNCTION org_plan_visible(plan_id bigint, user_id text) RETURNS boolean LANGUAGE sql STABLE AS $$
+    SELECT org_plan_member($1, $2) OR EXISTS (SELECT 1 FROM org_plan p JOIN org_user c ON CONCAT(c.id, '') = p.creator
+        JOIN org_user u ON CONCAT(u.id, '') = $2 AND u.dept_id = c.dept_id WHERE p.plan_id = $1)
+$$;
+
+-- The f-prefixed names the plan pages read (ExpressOA.Plan): fcreator_dept is the creator's department
+CREATE VIEW office_plan AS
+    SELECT p.plan_id AS fid, p.name AS fname, p.plan_content AS fcontent, p.to_id AS ftoid, p.participator AS fparticipator,
+        p.manager AS fmanager, p.leader AS fleader, p.status AS fstatus, p.completed_percent AS fcompletedpercent,
+        p.create_date AS fcreatedate, p.creator AS fcreator, u.user_name AS fcreatorname, u.dept_id AS fcreator_dept,
+        p.attachment_id AS fattachment
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator;
+-- fcontext: the log text, fprogress: the progress (percent) it reports
+CREATE VIEW office_plan_log AS
+    SELECT l.log_id AS fid, l.plan_id AS fplanid, l.progress AS fprogress, l.log_content AS fcontext, l.log_time AS fcreatedate,
+        l.log_user_id AS fcreator, u.user_name AS fcreatorname, l.attachment_id AS fattachment
+    FROM org_plan_log l LEFT JOIN org_user u ON CONCAT(u.id, '') = l.log_user_id;
+
+-- The stored procedures the plan pages call (DBMySQL.RunProcedureDT / RunProcedureNone)
+CREATE FUNCTION SAContentWeek(id bigint) RETURNS TABLE (Name varchar, CompletedPercent integer, ToDepartmentId integer,
+    CreateUserId varchar, CreateDate timestamp, ToId varchar, ParticipatorId varchar, ManagerId varchar, Content text, Status integer)
+LANGUAGE sql STABLE AS $$
+    SELECT p.name, p.completed_percent, u.dept_id, p.creator, p.create_date, p.to_id, p.participator, p.manager, p.plan_content, p.status
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator WHERE p.plan_id = $1
+$$;
+CREATE FUNCTION SAContentWeekTeam(id bigint) RETURNS TABLE (Name varchar, CompletedPercent integer, ToDepartmentId integer,
+    CreateUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT p.name, p.completed_percent, u.dept_id, p.creator, p.create_date
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator WHERE p.plan_id = $1
+$$;
+-- The latest progress log of a plan
+CREATE FUNCTION SAProgressLast(planid bigint) RETURNS TABLE (Title text, QCreateUserId varchar, QCreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT to_char(l.log_time, 'YYYY"年"MM"月进度"'), l.log_user_id, l.log_time FROM org_plan_log l WHERE l.plan_id = $1
+    ORDER BY l.log_time DESC, l.log_id DESC LIMIT 1
+$$;
+-- A progress log: week of the month, year, month, writer and time
+CREATE FUNCTION SAContentProgress(id bigint) RETURNS TABLE (WeekTH integer, Year integer, Month integer, CreateUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT to_char(l.log_time, 'W')::integer, extract(year FROM l.log_time)::integer, extract(month FROM l.log_time)::integer, l.log_user_id, l.log_time
+    FROM org_plan_log l WHERE l.log_id = $1
+$$;
+-- A forum entry ('t…') or a comment ('c…') by its guid
+CREATE FUNCTION SAContentForumGuid(guid text) RETURNS TABLE (FromUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT c.comment_user_id, c.comment_time FROM org_plan_comment c WHERE c.comment_guid = $1 AND c.comment_guid LIKE 't%'
+$$;
+CREATE FUNCTION SAContentCommentGuid(guid text) RETURNS TABLE (FromUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT c.comment_user_id, c.comment_time FROM org_plan_comment c WHERE c.comment_guid = $1 AND c.comment_guid LIKE 'c%'
+$$;
+-- One file by its file_guid: Id is its attachment id
+CREATE FUNCTION SAAttachmentGuid(guid text) RETURNS TABLE (Id varchar, FileName varchar)
+LANGUAGE sql STABLE AS $$
+    SELECT a.attachment_id, a.name FROM org_attachment a WHERE a.file_guid = $1 AND NOT a.delete_flag
+$$;
+-- Id lists are stored as ',id,id,'
+CREATE PROCEDURE SAPlanUpdate(id bigint, name text, toid text, participatorid text, managerid text, status bigint,
+    completedpercent integer, content text)
+LANGUAGE sql AS $$
+    UPDATE org_plan SET name = $2, to_id = org_id_list($3), participator = org_id_list($4), manager = org_id_list($5), status = $6,
+        completed_percent = $7, plan_content = $8
+    WHERE plan_id = $1
+$$;
+-- Deletes the plan with its logs and comments; their files are marked deleted
+CREATE PROCEDURE SAPlanDelete(id bigint)
+LANGUAGE sql AS $$
+    UPDATE org_attachment SET delete_flag = true WHERE attachment_id IN (
+        SELECT attachment_id FROM org_plan WHERE plan_id = $1
+        UNION SELECT attachment_id FROM org_plan_log WHERE plan_id = $1
+        UNION SELECT attachment_id FROM org_plan_comment WHERE plan_id = $1);
+    DELETE FROM org_plan_comment WHERE plan_id = $1;
+    DELETE FROM org_plan_log WHERE plan_id = $1;
+    DELETE FROM org_plan WHERE plan_id = $1;
+$$;
+-- Workflow archiving (issue 7, config/print/archiving part): a run's body documents. diff1 is the path of the
+-- body PDF (or Word file) relative to the archive folder (BsafOption:UserPdfPath, by default flow_archives under
+-- Storage:OfficeFilesPath); the newest doc_id is the run's current body. Given SQL names it oa_flow_doing
+-- ({FieldInfo.strTablePrefix}_doing).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE org_flow_doing (
+    doc_id       bigserial PRIMARY KEY,
+    run_id       bigint NOT NULL,
+    doc_name     varchar(500),
+    diff1        varchar(1000) NOT NULL,
+    user_id      varchar(50),
+    create_time  timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX org_flow_doing_run ON org_flow_doing (run_id, doc_id);
+CREATE VIEW oa_flow_doing AS SELECT doc_id, run_id, doc_name, diff1, user_id, create_time FROM org_flow_doing;
