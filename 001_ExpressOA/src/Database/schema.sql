@@ -502,3 +502,307 @@ CREATE TABLE org_calendar (
     manager_submit_time        timestamp
 );
 CREATE INDEX org_calendar_user_id ON org_calendar (user_id, start_time);
+
+-- ---------------------------------------------------------------------------------------------
+-- Issue 6b: teams and work reports. User ids are org_user.id. The team pages' SQL and EF names
+-- (team, team_progress, attach, eb_messagequeue, ...) and the comment/report pages' names (app_office_*,
+-- app_employee, app_filemng_file) are views over the tables below.
+-- ---------------------------------------------------------------------------------------------
+-- Teams: to_ids the leaders (',id,id,'); saved_by the user who last saved the details; status and
+-- completed_percent the team's progress, credit its review; attachment_id groups the team's files.
+-- Ids come from the pages (EBClient.EB_NextId), so the column has no sequence.
+CREATE TABLE org_team (
+    id                bigint PRIMARY KEY,
+    subject           varchar(500) NOT NULL DEFAULT '',
+    team_content      text,
+    to_ids            text,
+    status            varchar(50) NOT NULL DEFAULT 'Not Started',
+    completed_percent integer NOT NULL DEFAULT 0,
+    credit            integer NOT NULL DEFAULT 0,
+    attachment_id     varchar(64),
+    creator           bigint NOT NULL DEFAULT 0,
+    created_time      timestamp NOT NULL DEFAULT now(),
+    saved_by          varchar(50),
+    modifier          bigint,
+    modified_time     timestamp,
+    eb_del            char(1) NOT NULL DEFAULT 'F'
+);
+
+-- Members: member_role P = participator, M = manager; eb_del 'T' once replaced.
+CREATE TABLE org_team_member (
+    id            bigserial PRIMARY KEY,
+    team_id       bigint NOT NULL REFERENCES org_team (id) ON DELETE CASCADE,
+    user_id       bigint NOT NULL,
+    user_name     text,
+    member_role   char(1) NOT NULL,
+    created_by    bigint,
+    created_time  timestamp NOT NULL DEFAULT now(),
+    modified_by   bigint,
+    modified_time timestamp,
+    eb_del        char(1) NOT NULL DEFAULT 'F'
+);
+CREATE INDEX org_team_member_team_id ON org_team_member (team_id);
+
+-- Team log: entries by a member (created_by set) and entries kept with the author's names as written
+-- (created_by NULL, dept_name/creator_name set: the "done log").
+CREATE TABLE org_team_log (
+    id             bigserial PRIMARY KEY,
+    team_id        bigint NOT NULL REFERENCES org_team (id) ON DELETE CASCADE,
+    progress       varchar(100),
+    log_content    text,
+    created_by     bigint,
+    created_time   timestamp NOT NULL DEFAULT now(),
+    dept_name      varchar(200),
+    creator_name   varchar(100),
+    attachment_id  varchar(64),
+    eb_del         char(1) NOT NULL DEFAULT 'F'
+);
+CREATE INDEX org_team_log_team_id ON org_team_log (team_id);
+
+-- Team comments (Brasator.FlowCore.Office.TeamCommentData) plus the comment's own guid, the author's
+-- department id, the upload temp guid and the delete flag the comment pages use.
+CREATE TABLE org_team_comment (
+    comment_id         bigserial PRIMARY KEY,
+    team_id            bigint NOT NULL REFERENCES org_team (id) ON DELETE CASCADE,
+    parent_guid        varchar(64),
+    comment_guid       varchar(64),
+    comment_time       timestamp NOT NULL DEFAULT now(),
+    comment_content    text,
+    attachment_id      varchar(64),
+    comment_user_id    varchar(50),
+    comment_user_name  varchar(100),
+    comment_dept_name  varchar(200),
+    dept_id            varchar(50),
+    temp_guid          varchar(64),
+    delete_flag        integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_team_comment_team_id ON org_team_comment (team_id);
+
+-- Work reports (Brasator.FlowCore.Office.WorkReportData), one row per receiver; cc_to a copied user,
+-- to_flag 3 = sent to a department. delete_flag: 1 = the receiver deleted it, 2 = the sender; the row
+-- goes when both have.
+CREATE TABLE org_work_report (
+    report_id        bigserial PRIMARY KEY,
+    from_user_id     bigint NOT NULL,
+    from_user_name   varchar(100),
+    from_dept_name   varchar(200),
+    to_user_id       bigint NOT NULL,
+    to_user_name     varchar(100),
+    to_dept_name     varchar(200),
+    cc_to            bigint NOT NULL DEFAULT 0,
+    to_flag          integer NOT NULL DEFAULT 1,
+    report_title     varchar(500) NOT NULL,
+    report_type      varchar(10) NOT NULL DEFAULT '1',
+    report_content   text,
+    report_time      timestamp NOT NULL DEFAULT now(),
+    attachment_id    varchar(64),
+    comment_content  text,
+    comment_time     timestamp,
+    read_flag        boolean NOT NULL DEFAULT false,
+    important        boolean NOT NULL DEFAULT false,
+    delete_flag      integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_work_report_to ON org_work_report (to_user_id);
+CREATE INDEX org_work_report_from ON org_work_report (from_user_id);
+
+-- Mails the team pages queue (nothing in this area sends them)
+CREATE TABLE org_message_queue (
+    id             bigserial PRIMARY KEY,
+    ref_id         bigint NOT NULL DEFAULT 0,
+    message_type   integer NOT NULL,
+    created_by     bigint,
+    created_time   timestamp NOT NULL DEFAULT now(),
+    from_address   text,
+    to_address     text,
+    subject        text,
+    message        text,
+    loc_id         integer,
+    round          integer NOT NULL DEFAULT 0,
+    src_del_msg_id bigint NOT NULL DEFAULT 0,
+    src_crt_msg_id bigint NOT NULL DEFAULT 0
+);
+
+-- The team pages' names. Manager and participators come from the member rows.
+CREATE VIEW team AS
+SELECT t.id, t.subject, t.team_content, t.to_ids AS course, t.saved_by AS enrollment_year, t.creator, t.creator AS createdby,
+       t.created_time AS createdtime, t.created_time AS createtime, t.modifier AS modifiedby, t.modified_time AS modifiedtime, t.eb_del,
+       coalesce((SELECT min(m.user_id) FROM org_team_member m WHERE m.team_id = t.id AND m.member_role = 'M' AND m.eb_del = 'F'), 0) AS manager,
+       coalesce((SELECT ',' || string_agg(m.user_id::text, ',') || ',' FROM org_team_member m
+                 WHERE m.team_id = t.id AND m.member_role = 'P' AND m.eb_del = 'F'), '') AS participators
+FROM org_team t;
+
+CREATE VIEW team_progress AS
+SELECT id AS team_id, subject AS title, completed_percent, status, NULL::text AS remark, created_time AS createdtime,
+       modifier AS modifiedby, modified_time AS modifiedtime, eb_del
+FROM org_team;
+
+CREATE VIEW team_review AS
+SELECT id AS team_id, credit, eb_del FROM org_team;
+
+CREATE VIEW team_participators AS
+SELECT team_id, user_id, user_name, created_by AS createdby, created_time AS createdtime, modified_by AS modifiedby,
+       modified_time AS modifiedtime, eb_del, member_role
+FROM org_team_member WHERE member_role = 'P';
+ALTER VIEW team_participators ALTER COLUMN member_role SET DEFAULT 'P';
+
+CREATE VIEW team_managers AS
+SELECT team_id, user_id, user_name, created_by AS createdby, created_time AS createdtime, modified_by AS modifiedby,
+       modified_time AS modifiedtime, eb_del, member_role
+FROM org_team_member WHERE member_role = 'M';
+ALTER VIEW team_managers ALTER COLUMN member_role SET DEFAULT 'M';
+
+-- the leaders (ToId) one row each
+CREATE VIEW team_outbox AS
+SELECT t.id AS team_id, u.id::bigint AS from_id, u.user_name AS from_name, t.eb_del
+FROM org_team t CROSS JOIN LATERAL unnest(string_to_array(t.to_ids, ',')) AS s (uid)
+JOIN org_user u ON u.id::text = trim(s.uid);
+
+CREATE VIEW team_log AS
+SELECT id, team_id, progress, log_content AS team_log, created_by, created_time AS createtime, attachment_id, eb_del
+FROM org_team_log WHERE created_by IS NOT NULL;
+
+CREATE VIEW team_done_log AS
+SELECT id, team_id, progress, log_content AS team_log, dept_name AS done_dept, creator_name AS done_creator,
+       created_time AS done_time, eb_del
+FROM org_team_log WHERE created_by IS NULL;
+
+-- The team's files (a temporary upload can become one). Column 2 is the file path (relative to the storage
+-- folder); file_guid the upload batch (attachment id), file_id one file. Setting tbl_id links the row's
+-- file to that team, eb_del 'T' deletes it.
+CREATE VIEW attach AS
+SELECT a.id, CASE WHEN a.attach_type IN ('temp', 'team') THEN 'Team' ELSE a.attach_type END AS tbl_name, a.file_path,
+       coalesce(t.id, 0) AS tbl_id, a.attachment_id AS file_guid, a.file_guid AS file_id, a.attachment_id AS dir_path,
+       a.name AS file_name, a.content_type AS file_type, a.content_length AS file_size, a.user_name AS created_by,
+       a.add_time AS create_time, a.user_id AS sign_in, CASE WHEN a.delete_flag THEN 'T' ELSE 'F' END AS eb_del
+FROM org_attachment a LEFT JOIN org_team t ON t.attachment_id = a.attachment_id;
+
+CREATE FUNCTION attach_update() RETURNS trigger LANGUAGE plpgsql AS $$
+DECLARE
+    v_attachment_id varchar(64);
+BEGIN
+    IF NEW.tbl_id IS DISTINCT FROM OLD.tbl_id AND NEW.tbl_id <> 0 THEN
+        UPDATE org_team SET attachment_id = coalesce(attachment_id, OLD.file_guid) WHERE id = NEW.tbl_id
+        RETURNING attachment_id INTO v_attachment_id;
+        IF v_attachment_id IS NOT NULL THEN
+            UPDATE org_attachment SET attachment_id = v_attachment_id, attach_type = 'team' WHERE id = OLD.id;
+        END IF;
+    END IF;
+    IF NEW.eb_del = 'T' AND OLD.eb_del = 'F' THEN
+        UPDATE org_attachment SET delete_flag = true WHERE id = OLD.id;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER attach_update INSTEAD OF UPDATE ON attach FOR EACH ROW EXECUTE FUNCTION attach_update();
+
+-- Team users in the ExpressBase form: in schema eb, as public.eb_users already names the users with other
+-- columns (the team pages' connection searches eb first). eb_role 'Administrators' for the administrator role.
+CREATE SCHEMA eb;
+CREATE VIEW eb.eb_users AS
+SELECT u.id::bigint AS id, u.user_name AS fullname, coalesce(u.email, '') AS email, u.dept_id::text AS user_dept_id,
+       CASE WHEN u.user_status = 0 THEN 'F' ELSE 'T' END AS eb_del, CASE WHEN u.disabled THEN 'T' ELSE 'F' END AS eb_iscomputationsdisabled,
+       (SELECT CASE WHEN r.no_delete THEN 'Administrators' ELSE r.role_name END FROM org_role r WHERE r.role_id = u.role_id) AS eb_role
+FROM org_user u;
+
+-- user groups are the roles
+CREATE VIEW eb_usergroup_members AS
+SELECT u.email, r.role_name AS usergroupid, 'F'::char(1) AS eb_del
+FROM org_user u JOIN org_role r ON r.role_id = u.role_id;
+
+-- the organisation as the one location (column 2 is its id)
+CREATE VIEW eb_location AS
+SELECT org_id AS id, name AS shortname, org_id AS eb_loc_id FROM org_sys_org;
+
+CREATE VIEW eb_messagequeue AS
+SELECT id, ref_id AS refid, message_type, created_by AS createdby, created_time AS createdtime, from_address AS fromaddress,
+       to_address AS toaddress, subject AS ebsubject, message, loc_id AS eb_loc_id, round AS eb_round,
+       src_del_msg_id AS eb_src_eb_del_msg_id, src_crt_msg_id AS eb_src_eb_crt_msg_id
+FROM org_message_queue;
+
+-- The comment and delete pages' names: percent as text, create_time yyyyMMddHHmmss, to_cre the leaders
+-- (';' list), last_progress the latest log entry's progress, team_attach the team's attachment id.
+CREATE VIEW app_office_teamtask AS
+SELECT t.id AS team_id, t.subject AS team_name, t.completed_percent::text AS percent,
+       coalesce((SELECT d.dept_name FROM org_user u JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id = t.creator), '') AS dept_name,
+       t.creator AS from_cre, replace(trim(BOTH ',' FROM coalesce(t.to_ids, '')), ',', ';') AS to_cre,
+       to_char(t.created_time, 'YYYYMMDDHH24MISS') AS create_time,
+       coalesce((SELECT l.progress FROM org_team_log l WHERE l.team_id = t.id AND l.eb_del = 'F' ORDER BY l.id DESC LIMIT 1), '') AS last_progress,
+       coalesce(t.attachment_id, '') AS team_attach
+FROM org_team t WHERE t.eb_del = 'F';
+
+CREATE VIEW app_office_teamtask_log AS
+SELECT id, team_id, coalesce(attachment_id, '') AS task_attach FROM org_team_log;
+
+CREATE VIEW app_office_teamtask_comment AS
+SELECT comment_id AS c_id, comment_guid AS c_guid, comment_content AS c_content, team_id AS c_team_id,
+       comment_user_id AS c_from_cre, dept_id AS c_from_dept, comment_time AS c_from_time, delete_flag AS c_del_flag,
+       temp_guid AS c_temp_guid
+FROM org_team_comment;
+
+CREATE VIEW app_employee AS
+SELECT id::bigint AS emp_id, user_name AS emp_name, dept_id FROM org_user;
+
+-- The sender's copies of the work reports (report_attach the attachment id, dept_name the receiving
+-- department). Deleting one marks the sender's copy deleted; the row goes when the receiver's is too.
+CREATE VIEW app_office_workreport AS
+SELECT report_id, from_user_id AS report_from_cre, to_user_id AS report_to_cre, cc_to AS report_cc_to, to_flag AS report_to_flag,
+       coalesce(to_dept_name, '') AS dept_name, report_title, report_type, report_time, report_content,
+       coalesce(attachment_id, '') AS report_attach, to_user_name, read_flag, important
+FROM org_work_report WHERE delete_flag & 2 = 0;
+
+CREATE FUNCTION app_office_workreport_delete() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE org_work_report SET delete_flag = delete_flag | 2 WHERE report_id = OLD.report_id;
+    DELETE FROM org_work_report WHERE report_id = OLD.report_id AND delete_flag = 3;
+    RETURN OLD;
+END $$;
+CREATE TRIGGER app_office_workreport_delete INSTEAD OF DELETE ON app_office_workreport FOR EACH ROW EXECUTE FUNCTION app_office_workreport_delete();
+
+-- Files in the form of the comment and report pages: file_type -10 = a team comment's file (file_id the
+-- comment), temp_guid the upload batch of a temporary file; file_path is the download address the pages
+-- put the file name after (Public.GetFileDomain() + file_path + "/" + file_guid + file_ext).
+CREATE VIEW app_filemng_file AS
+SELECT a.id, CASE WHEN a.attach_type = 'team_comment' THEN -10 ELSE 0 END AS file_type,
+       (SELECT c.comment_id FROM org_team_comment c WHERE c.attachment_id = a.attachment_id AND a.attach_type = 'team_comment') AS file_id,
+       CASE WHEN a.attach_type = 'temp' THEN a.attachment_id END AS temp_guid, a.attachment_id, a.name AS file_name,
+       coalesce(substring(a.name FROM '\.[^./\\]*$'), '') AS file_ext,
+       '/office/attach/download?guid=' || a.file_guid || '&file=' AS file_path, a.file_guid, a.content_length AS file_size
+FROM org_attachment a WHERE NOT a.delete_flag;
+
+-- file_type -10 with file_id moves a temporary file to that comment's files
+CREATE FUNCTION app_filemng_file_update() RETURNS trigger LANGUAGE plpgsql AS $$
+DECLARE
+    v_attachment_id varchar(64);
+BEGIN
+    IF NEW.file_type = -10 AND NEW.file_id IS NOT NULL THEN
+        UPDATE org_team_comment SET attachment_id = coalesce(attachment_id, OLD.attachment_id) WHERE comment_id = NEW.file_id
+        RETURNING attachment_id INTO v_attachment_id;
+        IF v_attachment_id IS NOT NULL THEN
+            UPDATE org_attachment SET attachment_id = v_attachment_id, attach_type = 'team_comment' WHERE id = OLD.id;
+        END IF;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER app_filemng_file_update INSTEAD OF UPDATE ON app_filemng_file FOR EACH ROW EXECUTE FUNCTION app_filemng_file_update();
+
+-- a report's file stays while a receiver still has the report
+CREATE FUNCTION app_filemng_file_delete() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF EXISTS (SELECT 1 FROM org_work_report r WHERE r.attachment_id = OLD.attachment_id AND r.delete_flag & 1 = 0) THEN
+        RETURN NULL;
+    END IF;
+    DELETE FROM org_attachment WHERE id = OLD.id;
+    RETURN OLD;
+END $$;
+CREATE TRIGGER app_filemng_file_delete INSTEAD OF DELETE ON app_filemng_file FOR EACH ROW EXECUTE FUNCTION app_filemng_file_delete();
+
+-- The report list pages' SQL Server statement names OA_Attachment (it does not parse in PostgreSQL)
+CREATE VIEW oa_attachment AS
+SELECT file_guid AS id, name AS strattachmentname, coalesce(substring(name FROM '\.[^./\\]*$'), '') AS strext,
+       0 AS intstord, ''::text AS strstoragename
+FROM org_attachment WHERE NOT delete_flag;
+
+-- CommonBusiness.ProcGlobal: the user handled the record (key) of the table
+CREATE PROCEDURE task_handle_user_emp(p_table varchar, p_key varchar, p_user varchar) LANGUAGE sql AS $$
+    INSERT INTO org_log (user_id, log_type, remark)
+    SELECT user_id, 'handle', p_table || ': ' || p_key FROM org_user WHERE id::text = p_user;
+$$;
