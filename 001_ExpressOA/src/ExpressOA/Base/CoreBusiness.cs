@@ -1,3 +1,4 @@
+using System.Security.Claims;
 using Brasator.FlowCore.Data;
 
 namespace ExpressOA.Base
@@ -14,6 +15,16 @@ namespace ExpressOA.Base
         {
             string strValue = SysParaDao.GetPara(strKey);
             return string.IsNullOrEmpty(strValue) ? strDefaultValue : strValue;
+        }
+
+        /// <summary>
+        /// 当前用户是否系统管理员（其角色为不可删除的管理员角色）
+        /// </summary>
+        public static bool IsUserAdmin()
+        {
+            string strRoleId = ExpressOA.Code.Context.HttpContext?.User.FindFirstValue(ClaimTypes.Role);
+            DataTable dtbRole = int.TryParse(strRoleId, out int intRoleId) ? UserRoleDao.SelectByRoleId(intRoleId) : null;
+            return dtbRole != null && dtbRole.Rows.Count > 0 && Convert.ToBoolean(dtbRole.Rows[0]["no_delete"]);
         }
     }
 }
