@@ -133,7 +133,7 @@ namespace ExpressOA.Pages.office.team
                 {
                     if (strCommentGuid == "")
                     {
-                        long lngCommentId = CommonBusiness.Insert("app_office_teamtask_comment", "c_guid,c_content,c_team_id,c_from_cre,c_from_dept,c_from_time,c_del_flag,c_temp_guid", strCommentContent.Replace("<p></p>", "").Replace("<p>&nbsp;</p>", "").Trim() + ";" + strCommentGuid + ";" + intTeamId + ";" + lngLoginCode + ";" + strLoginDeptCode + ";" + dbTime + ";0;");
+                        long lngCommentId = CommonBusiness.Insert("app_office_teamtask_comment", "c_guid,c_team_id,c_from_cre,c_from_dept,c_from_time,c_del_flag,c_temp_guid,c_content", Public.CreateGuid() + ";" + intTeamId + ";" + lngLoginCode + ";" + strLoginDeptCode + ";" + dbTime + ";0;" + strTempGuid + ";" + strCommentContent.Replace("<p></p>", "").Replace("<p>&nbsp;</p>", "").Trim());
                         if (lngCommentId > 0)
                         {
                             CommonBusiness.ProcGlobal("app_office_teamtask_comment", "c_" + lngCommentId, "task_handle_user_emp", lngLoginCode.ToString());

@@ -64,23 +64,23 @@ namespace ExpressOA.Pages.office.team
                         }
                     }
 
-                    strSql = "DELETE FROM app_office_teamtask WHERE team_id=" + intTeamId + "\n"
-+ "DELETE FROM app_office_teamtask_log WHERE team_id=" + intTeamId + "\n"
-+ "DELETE FROM app_office_teamtask_comment WHERE c_team_id=" + intTeamId + "\n"
-+ "DELETE FROM app_filemng_file WHERE file_type=-10 AND file_id=" + intTeamId + "\n";
+                    strSql = "DELETE FROM app_filemng_file WHERE file_type=-10 AND file_id IN (SELECT c_id FROM app_office_teamtask_comment WHERE c_team_id=" + intTeamId + ");\n"
++ "DELETE FROM app_office_teamtask WHERE team_id=" + intTeamId + ";\n"
++ "DELETE FROM app_office_teamtask_log WHERE team_id=" + intTeamId + ";\n"
++ "DELETE FROM app_office_teamtask_comment WHERE c_team_id=" + intTeamId + ";\n";
                     CommonBusiness.Execute(strSql);
                 }
                 else
                 {
                     strMessage = _stringLocalizer["strMessageNoPermission"];
 
-                    Response.Redirect("./team/?pager=" + intPage);
+                    Response.Redirect("./?pager=" + intPage);
                     Response.End();
                 }
             }
             else
             {
-                Response.Redirect("./team/?pager=" + intPage);
+                Response.Redirect("./?pager=" + intPage);
                 Response.End();
             }
         }

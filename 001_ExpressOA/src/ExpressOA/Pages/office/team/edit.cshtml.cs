@@ -1,6 +1,5 @@
 using System.Data;
 using System.Text.RegularExpressions;
-using BasicAuthenticationSchemes;
 using LorveRio.Security;
 using ExpressOA.Data;
 using Microsoft.AspNetCore.Authorization;
@@ -16,7 +15,7 @@ namespace ExpressOA.Pages.office.team
 {
     [Authorize]
     [ValidateAntiForgeryToken]
-    public class editModel : PageModel
+    public class editModel : EbPageModel
     {
         private readonly IStringLocalizer<editModel> _stringLocalizer;
 
@@ -124,8 +123,8 @@ namespace ExpressOA.Pages.office.team
                     {
                         if (ebClient != null)
                         {
-                            Query(ref ebClient, ref drc, "select coalesce(team_content, '') as team_content from team ");
-                            Query(ref ebClient, ref drd, "select coalesce(title, '') as name, completed_percent, coalesce(status, 'Not Started') as status from team_progress ");
+                            Query(ref ebClient, ref drc, "select coalesce(team_content, '') as team_content from team ", " WHERE eb_del = 'F' and id = ", intTeamId);
+                            Query(ref ebClient, ref drd, "select coalesce(title, '') as name, completed_percent, coalesce(status, 'Not Started') as status from team_progress ", " WHERE eb_del = 'F' and team_id = ", intTeamId);
 
                             Query(ref ebClient, ref drv, "select creator, manager, createdby, createdtime from team ", " WHERE eb_del = 'F' and id = ", intTeamId);
                         }
@@ -309,15 +308,15 @@ namespace ExpressOA.Pages.office.team
 
                         strUrl = Request.GetDisplayUrl().ToLower();
 
-                        strUrlPrefix = strUrl.Substring(strUrl.IndexOf("pages/office/team/edit.cshtml") - 4, 3);
+                        strUrlPrefix = strUrl.Substring(strUrl.IndexOf("office/team/edit") - 4, 3);
 
                         if (strUrlPrefix == "new")
                         {
-                            strUrl = strUrl.Replace(strUrlPrefix + "/edit.cshtml", "index.cshtml");
+                            strUrl = strUrl.Replace(strUrlPrefix + "/edit", "index");
                         }
                         else
                         {
-                            strUrl = strUrl.Replace("edit.cshtml", "index.cshtml");
+                            strUrl = strUrl.Replace("/edit", "/index");
                         }
 
                         Response.Redirect(strUrl);
@@ -361,9 +360,9 @@ namespace ExpressOA.Pages.office.team
                     set_Monitor_Parameter(ref ebClient, monitorParam);
                 }
 
-                strName = System.Web.HttpUtility.HtmlEncode(strName.Trim());
-                strCompletedPercent = strCompletedPercent.Trim();
-                intSummerNote = strTeamContent.IndexOf("note-editable");
+                strName = System.Web.HttpUtility.HtmlEncode((strName ?? "").Trim());
+                strCompletedPercent = (strCompletedPercent ?? "").Trim();
+                intSummerNote = (strTeamContent ??= "").IndexOf("note-editable");
 
                 if (intSummerNote == -1)
                 {
@@ -398,9 +397,9 @@ namespace ExpressOA.Pages.office.team
                 {
                     if (ebClient != null)
                     {
-                        ExecuteNonQuery(ref ebClient, "insert into team (subject, team_content, course, enrollment_year, createdby, createdtime) values ", " (" + ebClient.EB_NextId("team", true), ", '" + strName + "', '" + strTeamContent.Replace("'", "''") + "', '" + CurrentUser(ebClient) + "', now())");
+                        ExecuteNonQuery(ref ebClient, "insert into team (id, subject, team_content, createdby, createdtime) values ", " (" + ebClient.EB_NextId("team", true), ", '" + strName + "', '" + strTeamContent.Replace("'", "''") + "', '" + CurrentUser(ebClient) + "', now())");
 
-                        Query(ref ebClient, ref drs, "select max(id) as maxid from team ", " where eb_del = 'F' and subject = '", strName, "' and team_content = '", strTeamContent.Replace("'", "''"), "' and createdby = '", CurrentUser(ebClient), "' and createdtime = now()");
+                        Query(ref ebClient, ref drs, "select max(id) as maxid from team ", " where eb_del = 'F' and subject = '", strName, "' and team_content = '", strTeamContent.Replace("'", "''"), "' and createdby = '", CurrentUser(ebClient), "'");
                     }
 
                     if (drs != null && drs.Read())
@@ -458,7 +457,7 @@ namespace ExpressOA.Pages.office.team
                         ExecuteNonQuery(ref ebClient, "update team_participators set eb_del = 'T', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and team_id = ", intTeamId);
                     }
 
-                    if (ParticipatorId.Length > 0)
+                    if (ParticipatorId?.Length > 0)
                     {
 
                         ids = ParticipatorId.Split(",");
@@ -485,7 +484,7 @@ namespace ExpressOA.Pages.office.team
                         ExecuteNonQuery(ref ebClient, "update team_managers set eb_del = 'T', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and team_id = ", intTeamId);
                     }
 
-                    if (ManagerId.Length > 0)
+                    if (ManagerId?.Length > 0)
                     {
 
                         ids = ManagerId.Split(",");

@@ -1,5 +1,4 @@
 using System.Data;
-using BasicAuthenticationSchemes;
 using LorveRio.Security;
 using ExpressOA.Data;
 using Microsoft.AspNetCore.Authorization;
@@ -15,7 +14,7 @@ namespace ExpressOA.Pages.office.team
 {
     [Authorize]
     [ValidateAntiForgeryToken]
-    public class fileModel : PageModel
+    public class fileModel : EbPageModel
     {
         private readonly IStringLocalizer<fileModel> _stringLocalizer;
 
@@ -58,8 +57,8 @@ namespace ExpressOA.Pages.office.team
 
             var Query = from tbl1 in _dbContext.Team 
                         join tbl2 in _dbContext.EBUsers on tbl1.Creator equals tbl2.Id into temp1
-                        join tbl3 in _dbContext.EBUsers on tbl1.Manager equals tbl3.Id into temp2
                         from dataRow1 in temp1.DefaultIfEmpty()
+                        join tbl3 in _dbContext.EBUsers on tbl1.Manager equals tbl3.Id into temp2
                         from dataRow2 in temp2.DefaultIfEmpty()
                         where tbl1.EbDel == "F" && tbl1.Id == intTeamId
                         orderby tbl1.Id descending
@@ -146,6 +145,31 @@ namespace ExpressOA.Pages.office.team
 
         public void OnPost()
         {
+            EBClient ebClient = null;
+            try
+            {
+                ebClient = BasePagePreamble(ebClient);
+
+                // Add the files uploaded under the temp guid to the team's files
+                if (ebClient != null && !string.IsNullOrEmpty(strTempGuid))
+                {
+                    ExecuteNonQuery(ref ebClient, "update attach set tbl_id = @teamId where tbl_name = 'Team' and file_guid = @fileGuid and sign_in = @userId",
+                        new Parameter("teamId", EbDataTypes.Int32, intTeamId),
+                        new Parameter("fileGuid", EbDataTypes.Text, strTempGuid),
+                        new Parameter("userId", EbDataTypes.Text, User.FindFirst(System.Security.Claims.ClaimTypes.NameIdentifier)?.Value));
+                }
+            }
+            catch (Exception ex)
+            {
+                strMessage = Validation_Error(ex, Request);
+            }
+            finally
+            {
+                Final(ebClient);
+            }
+
+            isPost = true;
+            OnGet();
         }
 
         public string Display(string strFileGuid)

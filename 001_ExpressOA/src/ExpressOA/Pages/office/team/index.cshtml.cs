@@ -1,6 +1,5 @@
 using System.Data;
 using System.Text;
-using BasicAuthenticationSchemes;
 using LorveRio.Security;
 using ExpressOA.Data;
 using Microsoft.AspNetCore.Authorization;
@@ -15,7 +14,7 @@ using Parameter = LorveRio.Security.Parameter;
 namespace ExpressOA.Pages.office.team
 {
     [Authorize]
-    public class indexModel : PageModel
+    public class indexModel : EbPageModel
     {
         private readonly IStringLocalizer<indexModel> _stringLocalizer;
 
@@ -45,8 +44,8 @@ namespace ExpressOA.Pages.office.team
         {
             var Query = (from tbl1 in _dbContext.Team
                                     join tbl2 in _dbContext.EBUsers on tbl1.Creator equals tbl2.Id into temp1
-                                    join tbl3 in _dbContext.EBUsers on tbl1.Manager equals tbl3.Id into temp2
                                     from dataRow1 in temp1.DefaultIfEmpty()
+                                    join tbl3 in _dbContext.EBUsers on tbl1.Manager equals tbl3.Id into temp2
                                     from dataRow2 in temp2.DefaultIfEmpty()
                                     where tbl1.EbDel == "F" &&
                                     (tbl1.Creator == ebSecurity.User.iD || tbl1.Manager == ebSecurity.User.iD || tbl1.Participators.Contains(ebSecurity.User.iD.ToString()))
@@ -153,7 +152,7 @@ namespace ExpressOA.Pages.office.team
             return strResponse;
         }
 
-        public string GetDeptNames(string deptIds)
+        public static string GetDeptNames(string deptIds)
         {
             return OA_Get_Dept_Names_By_Ids(deptIds);
         }

@@ -1,5 +1,4 @@
 using System.Data;
-using BasicAuthenticationSchemes;
 using LorveRio.Security;
 using ExpressOA.Data;
 using Microsoft.AspNetCore.Authorization;
@@ -15,7 +14,7 @@ namespace ExpressOA.Pages.office.team
 {
     [ValidateAntiForgeryToken]
     [Authorize]
-    public class logModel : PageModel
+    public class logModel : EbPageModel
     {
         private readonly IStringLocalizer<logModel> _stringLocalizer;
 
@@ -70,8 +69,8 @@ namespace ExpressOA.Pages.office.team
 
             var Query = from tbl1 in _dbContext.Team
                         join tbl2 in _dbContext.EBUsers on tbl1.Creator equals tbl2.Id into temp1
-                        join tbl3 in _dbContext.EBUsers on tbl1.Manager equals tbl3.Id into temp2
                         from dataRow1 in temp1.DefaultIfEmpty()
+                        join tbl3 in _dbContext.EBUsers on tbl1.Manager equals tbl3.Id into temp2
                         from dataRow2 in temp2.DefaultIfEmpty()
                         where tbl1.EbDel == "F" && tbl1.Id == intTeamId
                         orderby tbl1.Id descending
@@ -161,7 +160,7 @@ namespace ExpressOA.Pages.office.team
 
 
 
-            var logs = queryDoneLog.Union(queryLog).OrderByDescending(_ => _.eb_id).ToList();
+            var logs = queryDoneLog.AsEnumerable().Union(queryLog).OrderByDescending(_ => _.eb_id).ToList();
             var datatemp = logs.ToDataTable();
             dtbLog = datatemp;
 
@@ -193,6 +192,14 @@ namespace ExpressOA.Pages.office.team
 
                 if (ebClient != null) Page_IsAdmin(ebClient);
                 strStorageError = Get_Storage_Error(ref ebClient);
+
+                // Save the log entry (with the files uploaded under the temp guid) to an existing team
+                if (ebClient != null && !string.IsNullOrWhiteSpace(strLogContent) && _dbContext.Team.Any(team => team.Id == intTeamId && team.EbDel == "F"))
+                {
+                    _dbContext.TeamLog.Add(new TeamLog { TeamId = intTeamId, Progress = strProgress ?? "", TeamLog1 = strLogContent, CreatedBy = ebClient.UserId, Createtime = DateTime.Now, AttachmentId = CommonBusiness.MoveTempFiles(strTempGuid, "team"), EbDel = "F" });
+                    _dbContext.SaveChanges();
+                    strMessage = "The log has been saved.";
+                }
             }
             catch (Exception ex)
             {
@@ -202,6 +209,9 @@ namespace ExpressOA.Pages.office.team
             {
                 Final(ebClient);
             }
+
+            isPost = true;
+            OnGet();
         }
 
         public string Display(string attachmentId)

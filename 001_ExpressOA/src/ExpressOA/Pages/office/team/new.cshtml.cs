@@ -1,6 +1,5 @@
 using System.Data;
 using System.Text.RegularExpressions;
-using BasicAuthenticationSchemes;
 using LorveRio.Security;
 using ExpressOA.Data;
 using Microsoft.AspNetCore.Authorization;
@@ -16,7 +15,7 @@ namespace ExpressOA.Pages.office.team
 {
     [Authorize]
     [ValidateAntiForgeryToken]
-    public class newModel : PageModel
+    public class newModel : EbPageModel
     {
         private readonly IStringLocalizer<newModel> _stringLocalizer;
 
@@ -90,9 +89,9 @@ namespace ExpressOA.Pages.office.team
                     set_Monitor_Parameter(ref ebClient, monitorParam);
                 }
 
-                strName = System.Web.HttpUtility.HtmlEncode(strName.Trim());
-                strCompletedPercent = strCompletedPercent.Trim();
-                intSummerNote = strTeamContent.IndexOf("note-editable");
+                strName = System.Web.HttpUtility.HtmlEncode((strName ?? "").Trim());
+                strCompletedPercent = (strCompletedPercent ?? "").Trim();
+                intSummerNote = (strTeamContent ??= "").IndexOf("note-editable");
 
                 if (intSummerNote == -1)
                 {
@@ -124,9 +123,9 @@ namespace ExpressOA.Pages.office.team
 
                 if (ebClient != null)
                 {
-                    ExecuteNonQuery(ref ebClient, "insert into team (subject, team_content, course, enrollment_year, createdby, createdtime) values ", " (" + ebClient.EB_NextId("team", true), ", '" + strName + "', '" + strTeamContent.Replace("'", "''") + "', '" + CurrentUser(ebClient) + "', now())");
+                    ExecuteNonQuery(ref ebClient, "insert into team (id, subject, team_content, createdby, createdtime) values ", " (" + ebClient.EB_NextId("team", true), ", '" + strName + "', '" + strTeamContent.Replace("'", "''") + "', '" + CurrentUser(ebClient) + "', now())");
 
-                    Query(ref ebClient, ref drs, "select max(id) as maxid from team ", " where eb_del = 'F' and subject = '", strName, "' and team_content = '", strTeamContent.Replace("'", "''"), "' and createdby = '", CurrentUser(ebClient), "' and createdtime = now()");
+                    Query(ref ebClient, ref drs, "select max(id) as maxid from team ", " where eb_del = 'F' and subject = '", strName, "' and team_content = '", strTeamContent.Replace("'", "''"), "' and createdby = '", CurrentUser(ebClient), "'");
                 }
 
                 if (drs != null && drs.Read())
@@ -146,7 +145,7 @@ namespace ExpressOA.Pages.office.team
                 if (!string.IsNullOrEmpty(strTempGuid))
                 {
                     if (ebClient != null)
-                        ExecuteNonQuery(ref ebClient, "Update [attach] set tbl_id = @NewteamId WHERE tbl_name = 'Team' AND file_guid = @fileGuid ",
+                        ExecuteNonQuery(ref ebClient, "Update attach set tbl_id = @NewteamId WHERE tbl_name = 'Team' AND file_guid = @fileGuid ",
                             new Parameter("NewteamId", EbDataTypes.Int32, intTeamId),
                             new Parameter("fileGuid", EbDataTypes.Text, strTempGuid));
                 }
