@@ -1,0 +1,191 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using Npgsql;
+
+namespace ExpressOA.Tests;
+
+/// <summary>
+/// Teams (create, members, log, files, comments, delete) and work reports (write, received and sent lists, read, delete).
+/// </summary>
+[Collection("app")]
+public class OfficeTeamReportTests
+{
+    private const string PasswordHash = "xAOaWBDmeosetyzCudny5Vyg4v0rhPVeISrTojrsibw=";
+
+    private readonly AppFixture app;
+
+    public OfficeTeamReportTests(AppFixture app) => this.app = app;
+
+    private object Scalar(string sql)
+    {
+        using NpgsqlConnection connection = new NpgsqlConnection(app.ConnectionString);
+        connection.Open();
+        using NpgsqlCommand command = new NpgsqlCommand(sql, connection);
+        return command.ExecuteScalar();
+    }
+
+    private static string NewId(string prefix) => prefix + Guid.NewGuid().ToString("N")[..10];
+
+    /// <summary>
+    /// A user with the administrator's password; returns its login id and numeric id.
+    /// </summary>
+    private (string login, long id) NewUser()
+    {
+        string login = NewId("t");
+        app.Sql($"INSERT INTO org_user (user_id, user_name, password, dept_id) VALUES ('{login}', 'Name {login}', '{PasswordHash}', 1)");
+        return (login, Convert.ToInt64(Scalar($"SELECT id FROM org_user WHERE user_id = '{login}'")));
+    }
+
+    private async Task<HttpClient> SignedIn(string ip, string login = AppFixture.AdminUser)
+    {
+        HttpClient client = app.NewClient(ip);
+        HttpResponseMessage response = await AppFixture.SignIn(client, login, AppFixture.AdminPassword);
+        Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+        return client;
+    }
+
+    private static async Task<string> Token(HttpClient client, string url) =>
+        Regex.Match(await client.GetStringAsync(url), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+
+    private static async Task<HttpResponseMessage> Post(HttpClient client, string page, Dictionary<string, string> form, string tokenPage = null)
+    {
+        form["__RequestVerificationToken"] = await Token(client, tokenPage ?? page);
+        return await client.PostAsync(page, new FormUrlEncodedContent(form));
+    }
+
+    private static async Task<string> Get(HttpClient client, string url) => await AppFixture.Text(await client.GetAsync(url));
+
+    private static async Task Upload(HttpClient client, string tempId, string name, string content)
+    {
+        MultipartFormDataContent form = new MultipartFormDataContent();
+        form.Add(new StringContent(await Token(client, "/office/attach/uploader?id=" + tempId)), "__RequestVerificationToken");
+        form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(content)), "uploadFiles", name);
+        Assert.Equal(HttpStatusCode.OK, (await client.PostAsync("/office/attach/uploader?id=" + tempId, form)).StatusCode);
+    }
+
+    /// <summary>
+    /// Creates a team through the new page; returns its id.
+    /// </summary>
+    private async Task<long> NewTeam(HttpClient client, string name)
+    {
+        string page = await AppFixture.Text(await Post(client, "/office/team/new", new Dictionary<string, string>
+        {
+            ["strName"] = name, ["strCompletedPercent"] = "0", ["strTeamContent"] = "About " + name, ["strTempGuid"] = ""
+        }));
+        Assert.Contains("The team has been successfully created.", page);
+        return Convert.ToInt64(Scalar($"SELECT id FROM org_team WHERE subject = '{name}'"));
+    }
+
+    [Fact]
+    public async Task A_team_created_with_members_is_seen_by_them_with_its_log()
+    {
+        (string memberLogin, long memberId) = NewUser();
+        (string outsiderLogin, _) = NewUser();
+        HttpClient admin = await SignedIn("10.62.1.1");
+        string name = NewId("Team ");
+        long teamId = await NewTeam(admin, name);
+        Assert.Equal(1L, Scalar($"SELECT creator FROM org_team WHERE id = {teamId}"));
+
+        string edited = await AppFixture.Text(await Post(admin, $"/office/team/edit?id={teamId}&pager=1", new Dictionary<string, string>
+        {
+            ["strName"] = name, ["strCompletedPercent"] = "40", ["strStatus"] = "In Progress", ["strTeamContent"] = "Plan",
+            ["ToId"] = "1,", ["ParticipatorId"] = memberId + ",", ["ParticipatorName"] = "Member", ["ManagerId"] = "1,", ["ManagerName"] = "Administrator"
+        }));
+        Assert.Contains("The team has been successfully updated.", edited);
+        Assert.Equal(40, Scalar($"SELECT completed_percent FROM org_team WHERE id = {teamId} AND status = 'In Progress'"));
+        Assert.Equal($",{memberId},", Scalar($"SELECT participators FROM team WHERE id = {teamId}"));
+
+        string logged = await AppFixture.Text(await Post(admin, $"/office/team/log?id={teamId}", new Dictionary<string, string>
+        {
+            ["strProgress"] = "Kick-off", ["strLogContent"] = "First steps taken", ["strTempGuid"] = ""
+        }));
+        Assert.Contains("The log has been saved.", logged);
+
+        HttpClient member = await SignedIn("10.62.1.2", memberLogin);
+        Assert.Contains(name, await Get(member, "/office/team/index"));
+        string log = await Get(member, $"/office/team/log?id={teamId}");
+        Assert.Contains("First steps taken", log);
+        Assert.Contains("Kick-off", log);
+        Assert.Contains("Administrator", log);
+        string form = await Get(member, $"/office/team/edit?id={teamId}&pager=1");
+        Assert.Contains($"value=\"{memberId},\"", form);
+        Assert.Contains("value=\"Administrator\"", form);
+
+        HttpClient outsider = await SignedIn("10.62.1.3", outsiderLogin);
+        Assert.DoesNotContain(name, await Get(outsider, "/office/team/index"));
+    }
+
+    [Fact]
+    public async Task Files_uploaded_for_a_team_are_listed_and_deleted()
+    {
+        HttpClient admin = await SignedIn("10.62.2.1");
+        long teamId = await NewTeam(admin, NewId("Files "));
+        string tempId = Guid.NewGuid().ToString("N");
+        await Upload(admin, tempId, "plan.txt", "team plan");
+        string page = await AppFixture.Text(await Post(admin, $"/office/team/file?id={teamId}", new Dictionary<string, string> { ["strTempGuid"] = tempId }));
+        Assert.Contains("plan.txt", page);
+        string guid = (string)Scalar($"SELECT file_id FROM attach WHERE tbl_id = {teamId}");
+        Assert.Equal("team plan", await (await admin.GetAsync("/office/attach/download?guid=" + guid)).Content.ReadAsStringAsync());
+
+        string result = await (await admin.GetAsync($"/office/team/edit?handler=DeleteFile&id={teamId}&temp_guid=none")).Content.ReadAsStringAsync();
+        Assert.Equal("\"1,\"", result);
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM attach WHERE tbl_id = {teamId}"));
+    }
+
+    [Fact]
+    public async Task A_comment_with_a_file_is_shown_and_the_team_deleted_with_it()
+    {
+        HttpClient admin = await SignedIn("10.62.3.1");
+        string name = NewId("Talk ");
+        long teamId = await NewTeam(admin, name);
+        string tempId = Guid.NewGuid().ToString("N");
+        await Upload(admin, tempId, "notes.txt", "meeting notes");
+        await Post(admin, $"/office/team/comment?id={teamId}", new Dictionary<string, string>
+        {
+            ["strCommentContent"] = "Agreed; next week", ["strTempGuid"] = tempId, ["hidAttachmentId"] = tempId
+        });
+        Assert.Equal("Agreed; next week", Scalar($"SELECT comment_content FROM org_team_comment WHERE team_id = {teamId} AND comment_user_id = '1'"));
+        string page = await Get(admin, $"/office/team/comment?id={teamId}");
+        Assert.Contains("Agreed; next week", page);
+        Assert.Contains("notes.txt", page);
+        Assert.Contains(name, page);
+
+        HttpResponseMessage deleted = await admin.GetAsync($"/office/team/delete?id={teamId}&pager=1");
+        Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_team WHERE id = {teamId}"));
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_team_comment WHERE team_id = {teamId}"));
+        Assert.Equal(0L, Scalar("SELECT count(*) FROM org_attachment WHERE name = 'notes.txt' AND attach_type = 'team_comment' AND user_id = 'admin' AND add_time > now() - interval '1 minute'"));
+    }
+
+    [Fact]
+    public async Task Only_the_creator_a_leader_or_an_administrator_deletes_a_team()
+    {
+        (string login, _) = NewUser();
+        HttpClient admin = await SignedIn("10.62.4.1");
+        long teamId = await NewTeam(admin, NewId("Keep "));
+        HttpClient other = await SignedIn("10.62.4.2", login);
+        HttpResponseMessage response = await other.GetAsync($"/office/team/delete?id={teamId}&pager=2");
+        Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+        Assert.Equal("./?pager=2", response.Headers.Location.OriginalString);
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_team WHERE id = {teamId}"));
+    }
+
+    [Theory]
+    [InlineData("", "0", "Name cannot be empty.")]
+    [InlineData("Percent", "150", "Completed Percent must be 0-100.")]
+    [InlineData("Percent", "x", "Completed Percent is not valid.")]
+    public async Task A_team_needs_a_name_and_a_percent_from_0_to_100(string name, string percent, string message)
+    {
+        HttpClient admin = await SignedIn("10.62.5." + (percent.Length + name.Length));
+        string subject = name == "" ? "" : NewId(name);
+        string page = await AppFixture.Text(await Post(admin, "/office/team/new", new Dictionary<string, string>
+        {
+            ["strName"] = subject, ["strCompletedPercent"] = percent, ["strTeamContent"] = "x", ["strTempGuid"] = ""
+        }));
+        Assert.Contains(message, page);
+        if (subject != "")
+        {
+            Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_team WHERE subject = '{subject}'"));
+        }
+    }
+}
