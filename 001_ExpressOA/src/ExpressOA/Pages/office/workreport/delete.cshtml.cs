@@ -1,4 +1,4 @@
-using ExpressOA.Code;
+using Brasator.FlowCore.Office;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -55,6 +55,14 @@ namespace ExpressOA.Pages.office.workreport
         /// </summary>
         public void OnGet()
         {
+            longReportIdValue = intReportId;
+            longCurrentPageValue = CurrentPage;
+            if (longReportIdValue > 0)
+            {
+                WorkReportDao.Delete(longReportIdValue, User.Identity.Name);
+            }
+            Response.Redirect("./?pager=" + longCurrentPageValue);
+            Response.End();
         }
 
     }

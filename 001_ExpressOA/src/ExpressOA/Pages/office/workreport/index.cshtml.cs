@@ -1,9 +1,10 @@
+using Brasator.FlowCore;
+using Brasator.FlowCore.Office;
 using ExpressOA.Code;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
-using StackExchange.Redis;
 using System.Data;
 using System.Security.Claims;
 using System.Text;
@@ -195,6 +196,14 @@ namespace ExpressOA.Pages.office.workreport
         /// </summary>
         public void OnGet()
         {
+            string strUserId = User.Identity.Name;
+            PageSize = new Belsalia.FlowCore.SystemConfig().PageSize;
+            TotalItems = Convert.ToInt64(WorkReportDao.SelectPaged(PageSize, 1, true, strUserId, ref TotalNew).Rows[0]["total"]);
+            longCurrentPageValue = Math.Clamp(CurrentPage, 1, TotalPages);
+            CurrentPage = longCurrentPageValue;
+            dtbReport = WorkReportDao.SelectPaged(PageSize, CurrentPage, false, strUserId, ref TotalNew);
+            strPager = new AppPager(TotalItems, CurrentPage, PageSize).GetPagerBar("");
+            strMessage = TempData["Message"] as string;
         }
     }
 }

@@ -1,10 +1,10 @@
+using Brasator.FlowCore.Office;
 using ExpressOA.Code;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.Extensions.Localization;
-using StackExchange.Redis;
 using System.Security.Claims;
 
 namespace ExpressOA.Pages.office.workreport
@@ -123,6 +123,16 @@ namespace ExpressOA.Pages.office.workreport
         /// </summary>
         public void OnGet()
         {
+            listReportType = listReportTypeItems = new List<SelectListItem>
+            {
+                new SelectListItem(_stringLocalizer["strWorkDayrReport"], "1"),
+                new SelectListItem(_stringLocalizer["strWorkWeeklyReport"], "2"),
+                new SelectListItem(_stringLocalizer["strWorkMonthlyReport"], "3")
+            };
+            intMaxFileSize = CommonBusiness.AttachMaxSize;
+            strAttachMaxSize = CommonBusiness.AttachMaxSizeName;
+            strTempGuid ??= Public.CreateGuid();
+            strStorageError = "";
         }
 
         /// <summary>
@@ -130,6 +140,34 @@ namespace ExpressOA.Pages.office.workreport
         /// </summary>
         public void OnPost()
         {
+            isPost = true;
+            HostConfig hostConfig = new(HttpContext);
+            strToIdValue = ToId ?? "";
+            strReportTitleValue = (strReportTitle ?? "").Trim();
+            strReportTypeValue = strReportType is "1" or "2" or "3" ? strReportType : "1";
+            strReportContentValue = strReportContent ?? "";
+            // 接收人：存在的用户（编号以逗号分隔）
+            long[] toIds = strToIdValue.Split(',', ';').Select(id => long.TryParse(id.Trim(), out long lngId) ? lngId : 0).Where(id => id > 0).Distinct()
+                .Where(id => CommonBusiness.SelectDataRow("SELECT emp_id FROM app_employee WHERE emp_id=" + id) != null).ToArray();
+            if (toIds.Length == 0 || strReportTitleValue == "")
+            {
+                strMessage = toIds.Length == 0 ? _stringLocalizer["Choose at least one receiver."] : _stringLocalizer["The title cannot be empty."];
+                OnGet();
+                return;
+            }
+            string strAttachmentId = CommonBusiness.MoveTempFiles(strTempGuid, "workreport");
+            foreach (long toId in toIds)
+            {
+                WorkReportDao.Insert(new WorkReportData
+                {
+                    FromUserId = hostConfig.LoginCode.ToString(), FromUserName = hostConfig.UserName, FromDeptName = hostConfig.DeptName, ToUserId = toId.ToString(),
+                    ReportTitle = strReportTitleValue, ReportType = strReportTypeValue, ReportContent = strReportContentValue, ReportTime = DateTime.Now,
+                    AttachmentId = strAttachmentId, Important = isImportant
+                });
+            }
+            strMessage = _stringLocalizer["The report has been sent."];
+            strTempGuid = null;
+            OnGet();
         }
     }
 }

@@ -1,3 +1,4 @@
+using Brasator.FlowCore.Office;
 using ExpressOA.Code;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -5,7 +6,6 @@ using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Localization;
-using StackExchange.Redis;
 using System.Data;
 using System.IO.Compression;
 using System.Security.Claims;
@@ -142,6 +142,7 @@ namespace ExpressOA.Pages.office.workreport
         /// </summary>
         public void OnGet()
         {
+            strNavTitle = _stringLocalizer["strNavTitle"];
         }
 
         /// <summary>
@@ -149,6 +150,22 @@ namespace ExpressOA.Pages.office.workreport
         /// </summary>
         public void OnPost()
         {
+            OnGet();
+            isPost = true;
+            isGoBack = true;
+            strTypeValue = strType ?? "";
+            strReadFlagValue = strReadFlag ?? "";
+            strBeginDateValue = strBeginDate ?? "";
+            strEndDateValue = strEndDate ?? "";
+            strToIdValue = ToId ?? "";
+            strTitleValue = strTitle ?? "";
+            strAttachmentNameValue = strAttachmentName ?? "";
+            DateTime? dtBegin = DateTime.TryParse(strBeginDateValue, out DateTime dtValue) ? dtValue : null;
+            DateTime? dtEnd = DateTime.TryParse(strEndDateValue, out dtValue) ? dtValue : null;
+            dtbReceivedReport = WorkReportDao.Search(User.Identity.Name, false, strTypeValue, strReadFlagValue, dtBegin, dtEnd, strToIdValue, strTitleValue, strAttachmentNameValue);
+            ReceivedTotalItems = dtbReceivedReport.Rows.Count;
+            dtbSentReport = WorkReportDao.Search(User.Identity.Name, true, strTypeValue, strReadFlagValue, dtBegin, dtEnd, strToIdValue, strTitleValue, strAttachmentNameValue);
+            SentTotalItems = dtbSentReport.Rows.Count;
         }
         /// <summary>
         /// 文件大小

@@ -40,13 +40,13 @@ namespace ExpressOA.Pages.office.workreport
 
             if (intReportId > 0)
             {
-                DataTable dtbReport = CommonBusiness.SelectDataTable("SELECT * FROM app_office_workreport WHERE report_id=" + intReportId, "");
+                DataTable dtbReport = Brasator.FlowCore.Office.WorkReportDao.SelectByReportId(intReportId, lngLoginCode.ToString());
                 if (dtbReport.Rows.Count > 0)
                 {
                     lngReportToCreator = Convert.ToInt64(dtbReport.Rows[0]["report_to_cre"]);
                     lngReportCcTo = Convert.ToInt64(dtbReport.Rows[0]["report_cc_to"]);
 
-                    if (lngReportToCreator == lngLoginCode || CommonBusiness.SelectByID("app_employee", "emp_id", lngReportCcTo, "") == 1)
+                    if (lngReportToCreator == lngLoginCode || lngReportCcTo == lngLoginCode)
                     {
                         strReadFlag = "1";
 

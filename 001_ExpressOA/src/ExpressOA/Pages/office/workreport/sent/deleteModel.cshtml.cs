@@ -46,12 +46,12 @@ namespace ExpressOA.Pages.office.workreport.sent
                                         string[] strFoldName = { "office/workreport" };
                                         CloudStorage.DeleteFile(strFoldName, dtbAttachment.Rows[0]["file_name"].ToString());
                                     }
-                                    strSql = strSql + "DELETE FROM app_filemng_file WHERE attachment_id = '" + CommonBusiness.FilterString(strAttachment[i].Trim()) + "'\n";
+                                    strSql = strSql + "DELETE FROM app_filemng_file WHERE attachment_id = '" + CommonBusiness.FilterString(strAttachment[i].Trim()) + "';\n";
                                 }
                             }
                         }
 
-                        strSql = strSql + "DELETE FROM app_office_workreport WHERE report_id=" + intReportId + "\n";
+                        strSql = strSql + "DELETE FROM app_office_workreport WHERE report_id=" + intReportId + ";\n";
 
                         CommonBusiness.Execute(strSql, "");
                     }

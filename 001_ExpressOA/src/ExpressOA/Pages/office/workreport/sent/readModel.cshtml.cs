@@ -49,7 +49,7 @@ namespace ExpressOA.Pages.office.workreport.sent
                     long lngReportToFlag = Convert.ToInt64(dtbReport.Rows[0]["report_to_flag"]);
                     lngReportCcTo = Convert.ToInt64(dtbReport.Rows[0]["report_cc_to"]);
 
-                    if (lngReportToCreator == lngLoginCode || lngReportToFlag == 3 || CommonBusiness.SelectByID("app_employee", "emp_id", lngReportCcTo, "") == 1)
+                    if (Convert.ToInt64(dtbReport.Rows[0]["report_from_cre"]) == lngLoginCode)
                     {
                         strReadFlag = "1";
 
