@@ -188,4 +188,134 @@ public class OfficeTeamReportTests
             Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_team WHERE subject = '{subject}'"));
         }
     }
+
+    /// <summary>
+    /// Sends a report from the signed-in user to the given users; returns the title.
+    /// </summary>
+    private async Task<string> SendReport(HttpClient client, string toIds, string tempId = "", string type = "2")
+    {
+        string title = NewId("Report ");
+        string page = await AppFixture.Text(await Post(client, "/office/workreport/new", new Dictionary<string, string>
+        {
+            ["ToId"] = toIds, ["strReportTitle"] = title, ["strReportType"] = type, ["strReportContent"] = "Done this week", ["strTempGuid"] = tempId
+        }));
+        Assert.Contains("The report has been sent.", page);
+        return title;
+    }
+
+    private long ReportId(string title, long toId) => Convert.ToInt64(Scalar($"SELECT report_id FROM org_work_report WHERE report_title = '{title}' AND to_user_id = {toId}"));
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task A_report_is_in_the_receivers_and_the_senders_lists_and_each_deletes_its_copy(bool isSenderFirst)
+    {
+        (string login, long receiverId) = NewUser();
+        int n = isSenderFirst ? 2 : 1;
+        HttpClient admin = await SignedIn($"10.62.{10 + n}.1");
+        string tempId = Guid.NewGuid().ToString("N");
+        await Upload(admin, tempId, "week.txt", "weekly figures");
+        string title = await SendReport(admin, receiverId + ",", tempId);
+        long reportId = ReportId(title, receiverId);
+
+        HttpClient receiver = await SignedIn($"10.62.{10 + n}.2", login);
+        string received = await Get(receiver, "/office/workreport/index");
+        Assert.Contains(title, received);
+        Assert.Contains("<span id=\"total-new\">1</span>", received);
+        Assert.Contains(title, await Get(admin, "/office/workreport/sent/"));
+        Assert.Contains(title, await Get(admin, $"/office/workreport/sent/read?id={reportId}"));
+
+        async Task DeleteAsSender()
+        {
+            HttpResponseMessage response = await admin.GetAsync($"/office/workreport/sent/delete?id={reportId}&pager=1");
+            Assert.Equal("./?pager=1", response.Headers.Location.OriginalString);
+            Assert.DoesNotContain(title, await Get(admin, "/office/workreport/sent/"));
+        }
+        if (isSenderFirst)
+        {
+            await DeleteAsSender();
+        }
+
+        string read = await Get(receiver, $"/office/workreport/read?id={reportId}&pager=1");
+        Assert.Contains("Done this week", read);
+        Assert.Contains("Administrator", read);
+        Assert.Contains("week.txt", read);
+        string guid = (string)Scalar($"SELECT a.file_guid FROM org_attachment a JOIN org_work_report r ON r.attachment_id = a.attachment_id WHERE r.report_id = {reportId}");
+        Assert.Equal("weekly figures", await (await receiver.GetAsync("/office/attach/download?guid=" + guid)).Content.ReadAsStringAsync());
+        Assert.Contains("<span id=\"total-new\">0</span>", await Get(receiver, "/office/workreport/index"));
+
+        HttpResponseMessage deleted = await receiver.GetAsync($"/office/workreport/delete?id={reportId}&pager=1");
+        Assert.Equal("./?pager=1", deleted.Headers.Location.OriginalString);
+        Assert.DoesNotContain(title, await Get(receiver, "/office/workreport/index"));
+        if (!isSenderFirst)
+        {
+            Assert.Contains(title, await Get(admin, "/office/workreport/sent/"));
+            await DeleteAsSender();
+        }
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_work_report WHERE report_id = {reportId}"));
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_attachment WHERE file_guid = '{guid}'"));
+    }
+
+    [Fact]
+    public async Task Only_the_receiver_reads_and_deletes_a_received_report_and_only_the_sender_a_sent_one()
+    {
+        (string receiverLogin, long receiverId) = NewUser();
+        (string otherLogin, _) = NewUser();
+        HttpClient admin = await SignedIn("10.62.20.1");
+        string title = await SendReport(admin, receiverId.ToString());
+        long reportId = ReportId(title, receiverId);
+        HttpClient receiver = await SignedIn("10.62.20.2", receiverLogin);
+        HttpClient other = await SignedIn("10.62.20.3", otherLogin);
+
+        foreach ((HttpClient client, string url) in new[] { (other, "read"), (admin, "read"), (other, "sent/read"), (receiver, "sent/read") })
+        {
+            string page = await Get(client, $"/office/workreport/{url}?id={reportId}");
+            Assert.Contains("This report cannot be read.", page);
+            Assert.DoesNotContain("Done this week", page);
+        }
+        await other.GetAsync($"/office/workreport/delete?id={reportId}");
+        await other.GetAsync($"/office/workreport/sent/delete?id={reportId}");
+        await receiver.GetAsync($"/office/workreport/sent/delete?id={reportId}");
+        Assert.Equal(0, Scalar($"SELECT delete_flag FROM org_work_report WHERE report_id = {reportId}"));
+    }
+
+    [Fact]
+    public async Task Reports_are_searched_in_both_lists_by_title_and_type()
+    {
+        (string login, long receiverId) = NewUser();
+        HttpClient admin = await SignedIn("10.62.21.1");
+        string weekly = await SendReport(admin, receiverId.ToString(), type: "2");
+        string monthly = await SendReport(admin, receiverId.ToString(), type: "3");
+        HttpClient receiver = await SignedIn("10.62.21.2", login);
+
+        string received = await AppFixture.Text(await Post(receiver, "/office/workreport/query", new Dictionary<string, string> { ["strType"] = "3", ["strTitle"] = "Report" }));
+        Assert.Contains(monthly, received);
+        Assert.DoesNotContain(weekly, received);
+        Assert.Contains("<p id=\"received-total\">1</p>", received);
+        Assert.Contains("<p id=\"sent-total\">0</p>", received);
+
+        string sent = await AppFixture.Text(await Post(admin, "/office/workreport/query", new Dictionary<string, string> { ["strTitle"] = weekly[7..], ["ToId"] = receiverId.ToString() }));
+        Assert.Contains(weekly, sent);
+        Assert.DoesNotContain(monthly, sent);
+        Assert.Contains("<p id=\"sent-total\">1</p>", sent);
+    }
+
+    [Theory]
+    [InlineData("", "Title", "Choose at least one receiver.")]
+    [InlineData("999999", "Title", "Choose at least one receiver.")]
+    [InlineData("1", "", "The title cannot be empty.")]
+    public async Task A_report_needs_an_existing_receiver_and_a_title(string toId, string title, string message)
+    {
+        HttpClient client = await SignedIn("10.62.22." + (toId.Length + title.Length));
+        string subject = title == "" ? "" : NewId(title);
+        string page = await AppFixture.Text(await Post(client, "/office/workreport/new", new Dictionary<string, string>
+        {
+            ["ToId"] = toId, ["strReportTitle"] = subject, ["strReportType"] = "1", ["strReportContent"] = "x", ["strTempGuid"] = ""
+        }));
+        Assert.Contains(message, page);
+        if (subject != "")
+        {
+            Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_work_report WHERE report_title = '{subject}'"));
+        }
+    }
 }
