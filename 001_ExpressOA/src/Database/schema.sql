@@ -1629,3 +1629,38 @@ CREATE PROCEDURE task_handle_user_emp(p_table varchar, p_key varchar, p_user var
     INSERT INTO org_log (user_id, log_type, remark)
     SELECT user_id, 'handle', p_table || ': ' || p_key FROM org_user WHERE id::text = p_user;
 $$;
+
+-- The team pages' stored procedures (called through DBMySQL as functions returning a table). Id lists are
+-- comma lists of org_user.id; ToDepartmentId is the creator's department.
+CREATE FUNCTION SAContentTeam(p_id bigint)
+RETURNS TABLE (id bigint, name varchar, completedpercent integer, todepartmentid text, createuserid bigint, createdate timestamp,
+               toid text, participatorid text, managerid text, content text)
+LANGUAGE sql STABLE AS $$
+    SELECT t.id, t.subject, t.completed_percent, (SELECT u.dept_id::text FROM org_user u WHERE u.id = t.creator), t.creator, t.created_time,
+           trim(BOTH ',' FROM coalesce(t.to_ids, '')),
+           coalesce((SELECT string_agg(m.user_id::text, ',' ORDER BY m.id) FROM org_team_member m WHERE m.team_id = t.id AND m.member_role = 'P' AND m.eb_del = 'F'), ''),
+           coalesce((SELECT string_agg(m.user_id::text, ',' ORDER BY m.id) FROM org_team_member m WHERE m.team_id = t.id AND m.member_role = 'M' AND m.eb_del = 'F'), ''),
+           t.team_content
+    FROM org_team t WHERE t.id = p_id AND t.eb_del = 'F'
+$$;
+
+-- the latest log entry of a team
+CREATE FUNCTION SAProgressLastTeam(p_team_id bigint)
+RETURNS TABLE (qcreateuserid bigint, qcreatedate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT created_by, created_time FROM org_team_log WHERE team_id = p_team_id AND created_by IS NOT NULL AND eb_del = 'F'
+    ORDER BY id DESC LIMIT 1
+$$;
+
+-- teams of a user (creator, leader, participator or manager) whose name and content contain the given texts,
+-- created between the given dates (NULL: no bound)
+CREATE FUNCTION SAQueryTeam(p_user_id bigint, p_name text, p_content text, p_begin timestamp, p_end timestamp)
+RETURNS TABLE (id bigint, name varchar, completedpercent integer, todepartmentid text, createuserid bigint, createdate timestamp,
+               toid text, participatorid text, managerid text, content text)
+LANGUAGE sql STABLE AS $$
+    SELECT c.* FROM org_team t CROSS JOIN LATERAL SAContentTeam(t.id) c
+    WHERE t.eb_del = 'F' AND t.subject LIKE '%' || coalesce(p_name, '') || '%' AND coalesce(t.team_content, '') LIKE '%' || coalesce(p_content, '') || '%'
+      AND (p_begin IS NULL OR t.created_time >= p_begin) AND (p_end IS NULL OR t.created_time < p_end + interval '1 day')
+      AND (t.creator = p_user_id OR ',' || c.toid || ',' || c.participatorid || ',' || c.managerid || ',' LIKE '%,' || p_user_id || ',%')
+    ORDER BY t.id DESC
+$$;
