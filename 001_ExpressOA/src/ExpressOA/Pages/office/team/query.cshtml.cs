@@ -1,8 +1,4 @@
-using De.Hochstaetter.Fop;
 using ExpressBase;
-using LogStack;
-using LogStack.Logging;
-using MailSenderObjects;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -96,6 +92,16 @@ namespace ExpressOA.Pages.office.team
         public void OnPost()
         {
             isPost = true;
+
+            // 当前用户所在的团队中，名称与内容包含所填文字、创建于所填日期之间的
+            IDataParameter[] parameters = new IDataParameter[5];
+            parameters[0] = DBMySQL.MakeParam("UserId", DbType.Int64, 0, User.Identity.Name);
+            parameters[1] = DBMySQL.MakeParam("Name", DbType.String, 50, strName);
+            parameters[2] = DBMySQL.MakeParam("TeamContent", DbType.String, 10000, strTeamContent);
+            parameters[3] = DBMySQL.MakeParam("BeginDate", DbType.DateTime, 0, DateTime.TryParse(strBeginDate, out DateTime dtBegin) ? dtBegin : null);
+            parameters[4] = DBMySQL.MakeParam("EndDate", DbType.DateTime, 0, DateTime.TryParse(strEndDate, out DateTime dtEnd) ? dtEnd : null);
+            dtbTeam = DBMySQL.RunProcedureDT(DBMySQL.Conn, "SAQueryTeam", parameters, "QueryTeam");
+            TotalItems = dtbTeam.Rows.Count;
         }
 
         public string GetStatus(int status)

@@ -1,8 +1,4 @@
-using De.Hochstaetter.Fop;
 using ExpressBase;
-using LogStack;
-using LogStack.Logging;
-using MailSenderObjects;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
