@@ -115,6 +115,72 @@ public class OfficeTeamReportTests
         Assert.DoesNotContain(name, await Get(outsider, "/office/team/index"));
     }
 
+    /// <summary>
+    /// A team with the given participator, made through the new and edit pages.
+    /// </summary>
+    private async Task<long> NewTeamWith(HttpClient admin, string name, long participatorId)
+    {
+        long teamId = await NewTeam(admin, name);
+        await Post(admin, $"/office/team/edit?id={teamId}&pager=1", new Dictionary<string, string>
+        {
+            ["strName"] = name, ["strCompletedPercent"] = "60", ["strStatus"] = "In Progress", ["strTeamContent"] = "Work of " + name,
+            ["ToId"] = "1,", ["ParticipatorId"] = participatorId + ",", ["ParticipatorName"] = "Member", ["ManagerId"] = "", ["ManagerName"] = ""
+        });
+        return teamId;
+    }
+
+    [Fact]
+    public async Task Teams_are_searched_among_the_users_own()
+    {
+        (string memberLogin, long memberId) = NewUser();
+        (string outsiderLogin, _) = NewUser();
+        HttpClient admin = await SignedIn("10.62.6.1");
+        string name = NewId("Search ");
+        await NewTeamWith(admin, name, memberId);
+
+        HttpClient member = await SignedIn("10.62.6.2", memberLogin);
+        string found = await AppFixture.Text(await Post(member, "/office/team/query", new Dictionary<string, string>
+        {
+            ["strName"] = name[7..], ["strTeamContent"] = "Work", ["strBeginDate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["strEndDate"] = DateTime.Today.ToString("yyyy-MM-dd")
+        }));
+        Assert.Contains(name, found);
+        Assert.Contains("<p id=\"total-items\">1</p>", found);
+        Assert.Contains("Administrator", found);
+
+        HttpClient outsider = await SignedIn("10.62.6.3", outsiderLogin);
+        string none = await AppFixture.Text(await Post(outsider, "/office/team/query", new Dictionary<string, string> { ["strName"] = name[7..] }));
+        Assert.Contains("<p id=\"total-items\">0</p>", none);
+    }
+
+    [Fact]
+    public async Task The_work_page_shows_a_team_with_its_people_and_files_to_its_members()
+    {
+        (string memberLogin, long memberId) = NewUser();
+        (string outsiderLogin, _) = NewUser();
+        HttpClient admin = await SignedIn("10.62.7.1");
+        string name = NewId("Work ");
+        long teamId = await NewTeamWith(admin, name, memberId);
+        string tempId = Guid.NewGuid().ToString("N");
+        await Upload(admin, tempId, "charter.txt", "team charter");
+        await Post(admin, $"/office/team/file?id={teamId}", new Dictionary<string, string> { ["strTempGuid"] = tempId });
+
+        HttpClient member = await SignedIn("10.62.7.2", memberLogin);
+        string page = await Get(member, $"/office/team/work?id={teamId}");
+        Assert.Contains(name, page);
+        Assert.Contains("Work of " + name, page);
+        Assert.Contains($"Name {memberLogin}", page);
+        Assert.Contains("charter.txt", page);
+        Assert.Contains("60%", page);
+        Assert.Contains("leftNavi", page);
+        string guid = (string)Scalar($"SELECT file_id FROM attach WHERE tbl_id = {teamId}");
+        Assert.Equal("team charter", await (await member.GetAsync("/office/attach/download?guid=" + guid)).Content.ReadAsStringAsync());
+
+        HttpClient outsider = await SignedIn("10.62.7.3", outsiderLogin);
+        string denied = await Get(outsider, $"/office/team/work?id={teamId}");
+        Assert.Contains("您没有此权限", denied);
+        Assert.DoesNotContain("charter.txt", denied);
+    }
+
     [Fact]
     public async Task Files_uploaded_for_a_team_are_listed_and_deleted()
     {
