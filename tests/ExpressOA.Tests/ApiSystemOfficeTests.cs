@@ -273,6 +273,25 @@ public class ApiSystemOfficeTests
     }
 
     [Fact]
+    public async Task Work_report_created_through_the_api_shows_in_the_receivers_list()
+    {
+        User("api_w1");
+        long toId = User("api_w2");
+        string title = "Api report " + Guid.NewGuid().ToString("N")[..8];
+
+        HttpResponseMessage response = await Signed("10.91.12.1").PostAsJsonAsync("/webapi/v2/office/workreport/create", new
+        {
+            UserId = "api_w1", ToUserId = "api_w2", ReportTitle = title, ReportType = "2", ReportContent = "<p>Done</p>", Important = false
+        });
+
+        Assert.Equal("01", (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("returnCode").GetString());
+        Assert.Equal("Name api_w1", Scalar($"SELECT from_user_name FROM org_work_report WHERE to_user_id = {toId} AND report_title = '{title}' AND report_type = '2'"));
+        HttpClient receiver = app.NewClient("10.91.12.2");
+        await AppFixture.SignIn(receiver, "api_w2", "Start@123");
+        Assert.Contains(title, await AppFixture.Text(await receiver.GetAsync("/office/workreport/index")));
+    }
+
+    [Fact]
     public async Task Two_pdfs_merge_into_one_and_split_back_into_pages()
     {
         User("api_p1");
