@@ -70,6 +70,11 @@ namespace Brasator.FlowCore
         /// 删除标志
         /// </summary>
         public bool DeleteFlag { get; set; }
+
+        /// <summary>
+        /// 文件编号（附件表 file_guid）
+        /// </summary>
+        public string FileGuid { get; set; }
         /// <summary>
         /// Empty constructor leaves every string null, AttachId and ContentLength at zero and
         /// AddTime at DateTime.MinValue.

@@ -1,5 +1,9 @@
+using System;
 using System.Data;
 using System.Runtime.CompilerServices;
+using Brasator.FlowCore.Data;
+using FlowCore;
+using Microsoft.Data.SqlClient;
 
 namespace Brasator.FlowCore
 {
@@ -8,6 +12,33 @@ namespace Brasator.FlowCore
     /// </summary>
 	public class FlowRunCommentDao
 	{
+        private const string Names = "SELECT c.*, u.user_name, d.dept_name FROM org_flow_run_comment c LEFT JOIN org_user u ON u.id::text = c.user_id"
+            + " LEFT JOIN org_department d ON d.dept_id = u.dept_id";
+
+        private static DataTable Query(string sql, params SqlParameter[] parameters)
+        {
+            return SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text, sql, parameters).Tables[0];
+        }
+
+        /// <summary>
+        /// 插入或更新：有会签编号时更新该条，否则为该用户在该步骤当前（最近）到达的会签，没有时插入；返回会签编号
+        /// </summary>
+        private static long Save(FlowRunCommentData data, string column, object value)
+        {
+            object commentId = SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text,
+                "WITH t AS (SELECT COALESCE((SELECT max(p.turn_id) FROM org_flow_run_prcs p WHERE p.run_id = @run_id AND p.prcs_id = @prcs_id AND p.user_id = @user_id), 0) AS turn_id),"
+                + " u AS (UPDATE org_flow_run_comment c SET " + column + " = @value, edit_time = localtimestamp, comment_ip = COALESCE(@comment_ip, c.comment_ip) FROM t"
+                + " WHERE (@comment_id > 0 AND c.comment_id = @comment_id) OR (@comment_id <= 0 AND c.run_id = @run_id AND c.prcs_id = @prcs_id AND c.user_id = @user_id AND c.turn_id = t.turn_id)"
+                + " RETURNING c.comment_id)"
+                + " INSERT INTO org_flow_run_comment (run_id, prcs_id, flow_prcs, turn_id, user_id, " + column + ", comment_ip)"
+                + " SELECT @run_id, @prcs_id, @flow_prcs, t.turn_id, @user_id, @value, @comment_ip FROM t WHERE NOT EXISTS (SELECT 1 FROM u) AND @comment_id <= 0"
+                + " RETURNING comment_id",
+                new SqlParameter("@comment_id", data.CommentId), new SqlParameter("@run_id", data.RunId), new SqlParameter("@prcs_id", data.PrcsId),
+                new SqlParameter("@flow_prcs", data.FlowPrcs), new SqlParameter("@user_id", data.UserId ?? ""), new SqlParameter("@value", value ?? DBNull.Value),
+                new SqlParameter("@comment_ip", (object)data.CommentIp ?? DBNull.Value));
+            return commentId == null || commentId == DBNull.Value ? data.CommentId : Convert.ToInt64(commentId);
+        }
+
         /// <summary>
         /// 根据流程编号与进制步骤编号查询相应的会签内容
         /// </summary>
@@ -17,8 +48,8 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable GetInfoByRunIdPrcsId( long runId , int prcsId )
         {
-            // No countersign rows come back for any runId and prcsId pair.
-            return new DataTable();
+            return Query(Names + " WHERE c.run_id = @run_id AND c.prcs_id = @prcs_id ORDER BY c.turn_id, c.edit_time, c.comment_id",
+                new SqlParameter("@run_id", runId), new SqlParameter("@prcs_id", prcsId));
         }
 
         /// <summary>
@@ -29,8 +60,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectByRunId( long runId )
         {
-            // The table has no rows, so iterating over it runs zero times.
-            return new DataTable();
+            return Query(Names + " WHERE c.run_id = @run_id ORDER BY c.turn_id, c.edit_time, c.comment_id", new SqlParameter("@run_id", runId));
         }
 
         /// <summary>
@@ -43,8 +73,10 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectCurrentPrcs(long runId, int prcsId, string userId)
         {
-            // Callers must treat the empty table as having no current-step data for this user.
-            return new DataTable();
+            // 该用户在该步骤最近一次到达的会签
+            return Query(Names + " WHERE c.run_id = @run_id AND c.prcs_id = @prcs_id AND c.user_id = @user_id AND c.turn_id = COALESCE((SELECT max(p.turn_id)"
+                + " FROM org_flow_run_prcs p WHERE p.run_id = @run_id AND p.prcs_id = @prcs_id AND p.user_id = @user_id), 0) ORDER BY c.comment_id DESC",
+                new SqlParameter("@run_id", runId), new SqlParameter("@prcs_id", prcsId), new SqlParameter("@user_id", userId ?? ""));
         }
 
         /// <summary>
@@ -54,6 +86,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void InsertOrUpdateCommentContent(FlowRunCommentData data)
         {
+            data.CommentId = Save(data, "comment_content", data.CommentContent);
         }
 
         /// <summary>
@@ -63,6 +96,7 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void InsertOrUpdateAttachmentId(FlowRunCommentData data)
         {
+            data.CommentId = Save(data, "attachment_id", data.AttachmentId);
         }
     }
 }

@@ -1,5 +1,9 @@
+using System;
 using System.Data;
 using System.Runtime.CompilerServices;
+using Brasator.FlowCore.Data;
+using FlowCore;
+using Microsoft.Data.SqlClient;
 
 namespace Brasator.FlowCore
 {
@@ -8,6 +12,11 @@ namespace Brasator.FlowCore
     /// </summary>
 	public class FlowRunDataDao
 	{
+        private static DataTable Query(string sql, params SqlParameter[] parameters)
+        {
+            return SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text, sql, parameters).Tables[0];
+        }
+
         /// <summary>
         /// 根据运行编号获取表单数据
         /// </summary>
@@ -17,6 +26,11 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void SelectDataByRunId(long runId, ref System.Collections.Hashtable hsbRunData, ref System.Data.DataTable dtbRunData)
         {
+            // 字段名 -> 值，以及全部数据行
+            dtbRunData = SelectByRunId(runId);
+            hsbRunData = new System.Collections.Hashtable();
+            foreach (DataRow dr in dtbRunData.Rows)
+                hsbRunData[Convert.ToString(dr["item_id"])] = Convert.ToString(dr["item_data"]);
         }
 
         /// <summary>
@@ -27,8 +41,8 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectByRunId(long runId)
         {
-            // The form data table is empty and has no columns.
-            return new DataTable();
+            // 表单数据：每个字段一行（item_id, item_data）
+            return Query("SELECT item_id, item_data FROM org_flow_run_data WHERE run_id = @run_id ORDER BY id", new SqlParameter("@run_id", runId));
         }
 
         /// <summary>
@@ -40,9 +54,23 @@ namespace Brasator.FlowCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetItemData( long runId , string itemId )
         {
-            // Condition evaluation gets an empty string for every itemId, which it must not take
-            // for a real value.
-            return "";
+            // 没有该字段的数据时为空
+            return Convert.ToString(SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text, "SELECT item_data FROM org_flow_run_data WHERE run_id = @run_id AND item_id = @item_id",
+                new SqlParameter("@run_id", runId), new SqlParameter("@item_id", itemId ?? ""))) ?? "";
+        }
+
+        /// <summary>
+        /// 保存字段的数据（没有时插入）
+        /// </summary>
+        /// <param name="runId"></param>
+        /// <param name="itemId"></param>
+        /// <param name="itemData"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void InsertOrUpdate(long runId, string itemId, string itemData)
+        {
+            SqlHelper.ExecuteNonQuery(DbConfig.ConnectionString, CommandType.Text, "INSERT INTO org_flow_run_data (run_id, item_id, item_data) VALUES (@run_id, @item_id, @item_data)"
+                + " ON CONFLICT (run_id, item_id) DO UPDATE SET item_data = EXCLUDED.item_data", new SqlParameter("@run_id", runId), new SqlParameter("@item_id", itemId),
+                new SqlParameter("@item_data", (object)itemData ?? DBNull.Value));
         }
     }
 }

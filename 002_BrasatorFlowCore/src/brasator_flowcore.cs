@@ -463,24 +463,53 @@ namespace Brasator.FlowCore {
     /// </summary>
     public class WorkflowFileAccessId {
 
+        private static readonly object locker = new object();
+
+        /// <summary>
+        /// 缓存键（每个用户一项，滑动过期 12 小时）
+        /// </summary>
+        private static string Key(string userId) => "WorkflowFileAccessId:" + userId;
+
+        private static WorkflowFileAccessData Get(string userId) => MemoryCache.Default.Get(Key(userId)) as WorkflowFileAccessData;
+
+        /// <summary>
+        /// 允许用户打开该附件编码（或文件编号）下的文件（页面显示附件时调用）
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Add(string userId, string attachmentId) {
+            if (string.IsNullOrEmpty(userId) || string.IsNullOrEmpty(attachmentId))
+                return;
+            lock (locker) {
+                WorkflowFileAccessData data = Get(userId) ?? new WorkflowFileAccessData { AttachmentIds = new List<string>() };
+                if (!data.AttachmentIds.Contains(attachmentId))
+                    data.AttachmentIds.Add(attachmentId);
+                MemoryCache.Default.Set(Key(userId), data, new CacheItemPolicy { SlidingExpiration = TimeSpan.FromHours(12) });
+            }
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Contains(string userId, string attachmentId) {
-            return true;
+            if (string.IsNullOrEmpty(userId) || string.IsNullOrEmpty(attachmentId))
+                return false;
+            lock (locker) {
+                WorkflowFileAccessData data = Get(userId);
+                return data != null && data.AttachmentIds.Contains(attachmentId);
+            }
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Remove(string userId, string attachmentId) {
+            lock (locker) {
+                Get(userId)?.AttachmentIds.Remove(attachmentId);
+            }
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ClearAll(string userId) {
+            MemoryCache.Default.Remove(Key(userId));
         }
 
 
@@ -530,10 +559,14 @@ namespace Brasator.FlowCore {
         }
 
 
+        /// <summary>
+        /// 流程附件目录：设置 Storage:FlowFilesPath，缺省为工作目录下的 flow_files；每个文件在以其 file_guid 命名的子目录中
+        /// </summary>
         public static string FlowFilesPath {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
-                return default;
+                string path = DbConfig.Configuration?["Storage:FlowFilesPath"];
+                return Path.GetFullPath(string.IsNullOrWhiteSpace(path) ? Path.Combine(Directory.GetCurrentDirectory(), "flow_files") : path);
             }
         }
 
@@ -572,7 +605,10 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetUniqueFileName(string fullPath) {
-            return default;
+            string dir = Path.GetDirectoryName(fullPath), name = Path.GetFileNameWithoutExtension(fullPath), ext = Path.GetExtension(fullPath);
+            for (int i = 1; File.Exists(fullPath); i++)
+                fullPath = Path.Combine(dir, name + "(" + i + ")" + ext);
+            return fullPath;
         }
 
 
@@ -584,7 +620,19 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string Display(string userId, string attachmentId, string currentCulture) {
-            return default;
+            // 附件编码下的文件（下载链接），该用户随之可以打开这些文件
+            DataTable dtb = FlowFilesDao.SelectByAttachmentId(attachmentId);
+            if (dtb.Rows.Count == 0)
+                return string.Empty;
+            WorkflowFileAccessId.Add(userId, attachmentId);
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (DataRow dr in dtb.Rows) {
+                string guid = Convert.ToString(dr["file_guid"]);
+                WorkflowFileAccessId.Add(userId, guid);
+                sb.Append("<div class=\"attachment\"><a href=\"/webapi/v2/flowfile/download?guid=" + guid + "\">" + System.Net.WebUtility.HtmlEncode(Convert.ToString(dr["name"]))
+                    + "</a> (" + FormatSize(Convert.ToInt64(dr["content_length"])) + ")</div>");
+            }
+            return sb.ToString();
         }
 
 
@@ -596,7 +644,7 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetSavedPath(string attachmentId) {
-            return default;
+            return Path.Combine(FlowFilesPath, Path.GetFileName(attachmentId ?? ""));
         }
 
 
@@ -618,7 +666,13 @@ namespace Brasator.FlowCore {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GenerateUniquePath(ref string attachmentId) {
-            return default;
+            // 没有附件编码时生成一个新的（目录与附件表中都没有）
+            if (string.IsNullOrEmpty(attachmentId)) {
+                do {
+                    attachmentId = DateTime.Now.ToString("yyyyMMddHHmmss") + Random.Shared.Next(100000, 999999);
+                } while (Directory.Exists(GetSavedPath(attachmentId)) || FlowFilesDao.ExistsAttachmentId(attachmentId));
+            }
+            return GetSavedPath(attachmentId);
         }
 
 
@@ -693,7 +747,12 @@ namespace Brasator.FlowCore {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string FormatSize(long size) {
-            return default;
+            string[] units = { "B", "KB", "MB", "GB", "TB" };
+            double value = size;
+            int unit = 0;
+            for (; value >= 1024 && unit < units.Length - 1; unit++)
+                value /= 1024;
+            return value.ToString(unit == 0 ? "0" : "0.##", System.Globalization.CultureInfo.InvariantCulture) + " " + units[unit];
         }
     }
 
@@ -778,15 +837,25 @@ namespace Brasator.FlowCore {
     /// </summary>
     public class FlowFilesDao {
 
+        /// <summary>
+        /// 流程的文件：工作的公共附件（workflow）与会签意见的附件（workflow_comment），都在附件表中
+        /// </summary>
+        private const string FlowFiles = "SELECT * FROM org_attachment WHERE attach_type IN ('workflow', 'workflow_comment') AND delete_flag = false";
+
+        private static DataTable Query(string sql, params SqlParameter[] parameters) {
+            return Brasator.FlowCore.Data.SqlHelper.ExecuteDataset(DbConfig.ConnectionString, CommandType.Text, sql, parameters).Tables[0];
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ExistsAttachmentId(string attachmentId) {
-            return true;
+            return Convert.ToInt64(Brasator.FlowCore.Data.SqlHelper.ExecuteScalar(DbConfig.ConnectionString, CommandType.Text,
+                "SELECT count(*) FROM org_attachment WHERE attachment_id = @attachment_id", new SqlParameter("@attachment_id", attachmentId ?? ""))) > 0;
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectByAttachmentId(string attachmentId) {
-            return default;
+            return Query(FlowFiles + " AND attachment_id = @attachment_id ORDER BY id", new SqlParameter("@attachment_id", attachmentId ?? ""));
         }
 
 
@@ -822,12 +891,26 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataTable SelectByFileGuid(string fileGuid) {
-            return default;
+            return Query(FlowFiles + " AND file_guid = @file_guid", new SqlParameter("@file_guid", fileGuid ?? ""));
         }
 
 
+        /// <summary>
+        /// 插入文件行：文件在 WorkflowStorage.GetSavedPath(FileGuid) 目录中（FileGuid 为空时生成，回写到 data）
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Insert(FlowFilesData data) {
+            data.FileGuid = string.IsNullOrEmpty(data.FileGuid) ? Guid.NewGuid().ToString("N") : data.FileGuid;
+            Brasator.FlowCore.Data.SqlHelper.ExecuteNonQuery(DbConfig.ConnectionString, CommandType.Text,
+                "INSERT INTO org_attachment (attachment_id, file_guid, attach_type, name, file_path, content_type, content_length, user_id, user_name, dept_name, add_time, add_ip, delete_flag)"
+                + " VALUES (@attachment_id, @file_guid, @attach_type, @name, @file_path, @content_type, @content_length, @user_id, @user_name, @dept_name, @add_time, @add_ip, @delete_flag)",
+                new SqlParameter("@attachment_id", data.AttachmentId), new SqlParameter("@file_guid", data.FileGuid), new SqlParameter("@attach_type", data.AttachType ?? "workflow"),
+                new SqlParameter("@name", data.Name), new SqlParameter("@file_path", data.FileGuid + "/" + Path.GetFileName(data.Name ?? "")),
+                new SqlParameter("@content_type", (object)data.ContentType ?? DBNull.Value), new SqlParameter("@content_length", data.ContentLength),
+                new SqlParameter("@user_id", (object)data.UserId ?? DBNull.Value), new SqlParameter("@user_name", (object)data.UserName ?? DBNull.Value),
+                new SqlParameter("@dept_name", (object)data.DeptName ?? DBNull.Value),
+                new SqlParameter("@add_time", SqlDbType.DateTime2) { Value = data.AddTime == default ? DateTime.Now : data.AddTime },
+                new SqlParameter("@add_ip", (object)data.AddIp ?? DBNull.Value), new SqlParameter("@delete_flag", data.DeleteFlag));
         }
     }
 

@@ -23,8 +23,10 @@ namespace Brasator.FlowCore.Data
       SqlHelper.ExecuteNonQuery(connectionString, commandType, commandText, (SqlParameter[]) null);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static void ExecuteNonQuery(string connectionString, CommandType commandType, string commandText, params SqlParameter[] commandParameters)
+    [MethodImpl(MethodImplOptions.NoInlining)] public static int ExecuteNonQuery(string connectionString, CommandType commandType, string commandText, params SqlParameter[] commandParameters)
     {
+      // 返回受影响的行数
+      int rows = 0;
       // An engine value outside the three cases falls through and runs nothing.
       switch (DbConfig.GetDbDataType())
       {
@@ -35,7 +37,7 @@ namespace Brasator.FlowCore.Data
             if (commandParameters != null)
               command.Parameters.AddRange(commandParameters);
             connection1.Open();
-            command.ExecuteNonQuery();
+            rows = command.ExecuteNonQuery();
             // Clearing detaches the caller's SqlParameter objects. A SqlParameter can belong to
             // only one SqlParameterCollection, so the same array can then be passed to another
             // call.
@@ -54,7 +56,7 @@ namespace Brasator.FlowCore.Data
             if (npgParameters != null)
               command.Parameters.AddRange(npgParameters);
             connection2.Open();
-            command.ExecuteNonQuery();
+            rows = command.ExecuteNonQuery();
             command.Parameters.Clear();
           }
           connection2.Close();
@@ -68,13 +70,14 @@ namespace Brasator.FlowCore.Data
             if (mySqlParameters != null)
               command.Parameters.AddRange(mySqlParameters);
             connection3.Open();
-            command.ExecuteNonQuery();
+            rows = command.ExecuteNonQuery();
             command.Parameters.Clear();
           }
           connection3.Close();
           connection3.Dispose();
           break;
       }
+      return rows;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)] public static DataSet ExecuteDataset(string connectionString, CommandType commandType, string commandText)
@@ -293,6 +296,13 @@ namespace Brasator.FlowCore.Data
         // Setting DbType after construction replaces the type Npgsql would infer from the value,
         // so a null or DBNull value keeps the declared type.
         x.DbType = sqlParameters[index].DbType;
+        // sql_variant 参数不带类型发送（文本），由服务器按语句推断类型，如 SQL Server 的隐式转换
+        if (sqlParameters[index].SqlDbType == SqlDbType.Variant)
+        {
+          x.NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
+          x.Value = sqlParameters[index].Value is DateTime time ? time.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF") : sqlParameters[index].Value is bool flag ? (flag ? "true" : "false")
+            : sqlParameters[index].Value == null || sqlParameters[index].Value == DBNull.Value ? DBNull.Value : Convert.ToString(sqlParameters[index].Value, System.Globalization.CultureInfo.InvariantCulture);
+        }
         pList[index] = x;
       }
       return pList;

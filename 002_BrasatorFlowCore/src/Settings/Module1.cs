@@ -489,7 +489,8 @@ namespace Brasator.FlowCore
         /// <returns></returns>
         public static string FormatUserNameWithDeptName(string userName, string deptName, string culture)
         {
-            return null;
+            return string.Format("{0}<span class=\"text_deptname\">({1})</span>", System.Net.WebUtility.HtmlEncode(userName ?? ""),
+                System.Net.WebUtility.HtmlEncode(string.IsNullOrEmpty(deptName) ? ((culture ?? "").StartsWith("en") ? "No department" : "无部门") : deptName));
         }
 
         /// <summary>
@@ -499,7 +500,11 @@ namespace Brasator.FlowCore
         /// <returns></returns>
         public static string GetUserNames(string userIds, string culture)
         {
-            return null;
+            // 用户编号（org_user.id，逗号分隔）按列表的次序
+            System.Data.DataTable dtb = Brasator.FlowCore.Data.SqlHelper.ExecuteDataset(global::FlowCore.DbConfig.ConnectionString, System.Data.CommandType.Text,
+                "SELECT u.user_name FROM unnest(string_to_array(@user_ids, ',')) WITH ORDINALITY AS x(id, ord) JOIN org_user u ON u.id::text = trim(x.id) ORDER BY x.ord",
+                new Microsoft.Data.SqlClient.SqlParameter("@user_ids", userIds ?? "")).Tables[0];
+            return string.Join(";", System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<System.Data.DataRow>(dtb.Rows), dr => Convert.ToString(dr["user_name"])));
         }
 
         /// <summary>
@@ -566,7 +571,11 @@ namespace Brasator.FlowCore
         /// <returns>长型部门</returns>
         public static string GetLongDeptName(int deptId)
         {
-            return null;
+            // 从顶级部门起以“/”连接
+            return Convert.ToString(Brasator.FlowCore.Data.SqlHelper.ExecuteScalar(global::FlowCore.DbConfig.ConnectionString, System.Data.CommandType.Text,
+                "WITH RECURSIVE d AS (SELECT dept_id, parent_dept, dept_name, 0 AS depth FROM org_department WHERE dept_id = @dept_id"
+                + " UNION ALL SELECT p.dept_id, p.parent_dept, p.dept_name, d.depth + 1 FROM org_department p JOIN d ON p.dept_id = d.parent_dept WHERE d.depth < 20)"
+                + " SELECT string_agg(dept_name, '/' ORDER BY depth DESC) FROM d", new Microsoft.Data.SqlClient.SqlParameter("@dept_id", deptId))) ?? "";
         }
 
         /// <summary>
