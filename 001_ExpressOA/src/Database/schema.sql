@@ -1326,3 +1326,184 @@ CREATE VIEW hr_user AS SELECT id::varchar AS user_id, user_name, dept_id, role_i
 CREATE OR REPLACE VIEW sys_dept AS
     SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_name, dept_id, dept_no, NULLIF(parent_dept, 0)::varchar AS dept_parent, dept_name
     FROM org_department;
+
+-- ---------------------------------------------------------------------------------------------
+-- Workflow runtime (issue 8, the engine: Brasator.FlowCore.WorkflowCore over ExpressBase.WorkflowSql): runs, run
+-- steps, form data, comments (feedback) and handwritten signatures. Attachments are org_attachment rows:
+-- attach_type 'workflow' = a run's public attachments (group org_flow_run.attachment_id), 'workflow_comment' = the
+-- attachments of a comment (group org_flow_run_comment.attachment_id); each file lies in its own folder named by
+-- its file_guid under the flow files folder (setting Storage:FlowFilesPath).
+-- A run step row (org_flow_run_prcs) is one handler at one visit of a step:
+--   prcs_id, prcs_id1  the design step number (org_flow_process.prcs_id; the engine keeps both equal)
+--   flow_prcs          the design step row (org_flow_process.process_id; legacy name fp_id)
+--   turn_id            the visit: 1 for the start, one more each time the run moves (forward, return)
+--   prcs_flag          1 received, 2 being handled (opened), 3 passed on (forwarded, returned, handed over),
+--                      4 ended here, 5 approved offline (batch approval, closed by flow/list/data_finish)
+--   op_flag            '1' the row is active (its user has the work now), '0' not active
+--   top_flag           '1' the user's part is open, '0' the user marked it done (countersign done)
+--   host_flag          '1' the host (主办: passes the step on), '0' a co-handler; top_mode = the host mode
+--                      (0 designated host, 1 the first to open becomes host, 2 no host: any handler passes it on)
+--   to_prcs            the step the row passed the run on to (its own step while active, 0 = the run ended);
+--                      the legacy views call it flow_prcs
+--   transfer '1'       handed over to another user (entrust); back '1' the run was returned from this row
+--   priv_user          ",id," users who may act for the row's user (the delegating user of a delegation rule)
+--   prcs_time          opened at; deliver_time passed on at; time_out the step's time limit in hours
+-- User ids are org_user.id as text (flow-core convention).
+-- ---------------------------------------------------------------------------------------------
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS begin_dept integer NOT NULL DEFAULT 0;
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS run_ip varchar(64);
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS attachment_id varchar(64);
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS parent bigint NOT NULL DEFAULT 0;
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS team_id bigint NOT NULL DEFAULT 0;
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS auto_counter bigint NOT NULL DEFAULT 0;
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS end_time timestamp;
+-- delete_flag 1 = in the recycle bin (deleted by delete_user at delete_time)
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS delete_flag integer NOT NULL DEFAULT 0;
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS delete_user varchar(50);
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS delete_time timestamp;
+ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS archive_time timestamp;
+
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS flow_id integer;
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS prcs_id1 integer;
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS turn_id integer NOT NULL DEFAULT 0;
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS prcs_flag integer NOT NULL DEFAULT 1;
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS op_flag varchar(1) NOT NULL DEFAULT '0';
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS top_flag varchar(1) NOT NULL DEFAULT '0';
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS host_flag varchar(1) NOT NULL DEFAULT '0';
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS top_mode integer NOT NULL DEFAULT 0;
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS to_prcs integer;
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS transfer varchar(1) NOT NULL DEFAULT '0';
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS back varchar(1) NOT NULL DEFAULT '0';
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS priv_user text;
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS prcs_time timestamp;
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS deliver_time timestamp;
+ALTER TABLE org_flow_run_prcs ADD COLUMN IF NOT EXISTS time_out integer NOT NULL DEFAULT 0;
+-- a run's steps, data and comments go with it
+ALTER TABLE org_flow_run_prcs ADD CONSTRAINT org_flow_run_prcs_run FOREIGN KEY (run_id) REFERENCES org_flow_run (run_id) ON DELETE CASCADE;
+CREATE INDEX org_flow_run_prcs_run_id ON org_flow_run_prcs (run_id, turn_id);
+CREATE INDEX org_flow_run_prcs_user_id ON org_flow_run_prcs (user_id, op_flag);
+
+-- Form data of a run (Brasator.FlowCore.FlowRunDataDao): one row per form field (item_id = the field's name)
+CREATE TABLE org_flow_run_data (
+    id         bigserial PRIMARY KEY,
+    run_id     bigint NOT NULL REFERENCES org_flow_run (run_id) ON DELETE CASCADE,
+    item_id    varchar(100) NOT NULL,
+    item_data  text,
+    UNIQUE (run_id, item_id)
+);
+
+-- Comments (会签意见; Brasator.FlowCore.FlowRunCommentData): one per user and step visit (turn_id)
+CREATE TABLE org_flow_run_comment (
+    comment_id       bigserial PRIMARY KEY,
+    run_id           bigint NOT NULL REFERENCES org_flow_run (run_id) ON DELETE CASCADE,
+    prcs_id          integer NOT NULL,
+    flow_prcs        integer,
+    turn_id          integer NOT NULL DEFAULT 0,
+    user_id          varchar(50) NOT NULL,
+    comment_content  text,
+    attachment_id    varchar(64),
+    edit_time        timestamp NOT NULL DEFAULT now(),
+    comment_ip       varchar(64)
+);
+CREATE INDEX org_flow_run_comment_run_id ON org_flow_run_comment (run_id);
+
+-- Handwritten signatures (Brasator.FlowCore.FlowSignData) with their image
+CREATE TABLE org_flow_sign (
+    sign_id        serial PRIMARY KEY,
+    user_id        varchar(50) NOT NULL,
+    sign_type      varchar(50),
+    sign_password  varchar(200),
+    sign_data      bytea,
+    create_time    timestamp NOT NULL DEFAULT now()
+);
+
+-- SQL Server functions the given runtime SQL calls (+ between texts is the CMS section's operator):
+-- CONVERT(VARCHAR, x) (VARCHAR is a column of flow_run_prcs below, so the call resolves), CHARINDEX with a start
+-- position and ISNULL of a text and a number.
+CREATE OR REPLACE FUNCTION convert(target text, value text) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT value $$;
+CREATE OR REPLACE FUNCTION convert(target text, value bigint) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT value::text $$;
+CREATE OR REPLACE FUNCTION charindex(substr text, str text, start integer) RETURNS integer LANGUAGE sql IMMUTABLE AS
+    $$ SELECT CASE WHEN strpos(substr(str, greatest(start, 1)), substr) = 0 THEN 0 ELSE strpos(substr(str, greatest(start, 1)), substr) + greatest(start, 1) - 1 END $$;
+CREATE OR REPLACE FUNCTION isnull(value text, replacement integer) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT COALESCE(value, replacement::text) $$;
+-- with the overload above, ISNULL(text, '') would take '' for a number: a text replacement keeps it text
+CREATE OR REPLACE FUNCTION isnull(value text, replacement text) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT COALESCE(value, replacement) $$;
+
+-- Names the given SQL uses (columns of the design section's views first)
+CREATE OR REPLACE VIEW flow_run AS
+    SELECT run_id, run_name, flow_id, begin_user, create_time, begin_dept, parent, attachment_id, team_id, auto_counter, end_time,
+           delete_flag
+    FROM org_flow_run;
+-- FLOW_RUN_PRCS: user_id the handler; flow_prcs the step the row passed the run on to (see above); VARCHAR is
+-- the target of CONVERT(VARCHAR, x)
+CREATE OR REPLACE VIEW flow_run_prcs AS
+    SELECT id, run_id, prcs_id, flow_prcs AS fp_id, prcs_item, user_id AS prcs_user, role_id AS prcs_role, dept_id AS prcs_dept,
+           create_time, user_id, flow_id, to_prcs AS flow_prcs, prcs_id1, turn_id, prcs_flag, op_flag, top_flag, host_flag, transfer,
+           back, priv_user, prcs_time, deliver_time, time_out, NULL::text AS "varchar"
+    FROM org_flow_run_prcs;
+-- FLOW_RUN_FEEDBACK: one row per attachment file of a run (feed_id 0, a public attachment, at the step its
+-- uploader was handling) or of a comment; attachment_id is the file's guid, flag '1' = deleted. Deleting a row
+-- deletes the file's row, setting flag marks it deleted.
+CREATE VIEW flow_run_feedback AS
+    SELECT c.comment_id AS feed_id, c.run_id, c.prcs_id, c.flow_prcs, c.user_id, c.comment_content AS content, c.edit_time,
+           a.file_guid AS attachment_id, a.name AS attachment_name, CASE WHEN a.delete_flag THEN '1' ELSE '0' END AS flag
+    FROM org_flow_run_comment c JOIN org_attachment a ON a.attachment_id = c.attachment_id AND a.attach_type = 'workflow_comment'
+    UNION ALL
+    SELECT 0, r.run_id,
+           COALESCE((SELECT p.prcs_id FROM org_flow_run_prcs p WHERE p.run_id = r.run_id AND p.user_id = a.user_id AND p.create_time <= a.add_time
+                     ORDER BY p.turn_id DESC, p.id DESC LIMIT 1), 0),
+           NULL, a.user_id, NULL, a.add_time, a.file_guid, a.name, CASE WHEN a.delete_flag THEN '1' ELSE '0' END
+    FROM org_flow_run r JOIN org_attachment a ON a.attachment_id = r.attachment_id AND a.attach_type = 'workflow';
+CREATE FUNCTION flow_run_feedback_write() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF TG_OP = 'DELETE' THEN
+        DELETE FROM org_attachment WHERE file_guid = OLD.attachment_id AND attach_type IN ('workflow', 'workflow_comment');
+        RETURN OLD;
+    END IF;
+    UPDATE org_attachment SET delete_flag = (NEW.flag = '1') WHERE file_guid = OLD.attachment_id AND attach_type IN ('workflow', 'workflow_comment');
+    RETURN NEW;
+END $$;
+CREATE TRIGGER flow_run_feedback_write INSTEAD OF UPDATE OR DELETE ON flow_run_feedback FOR EACH ROW EXECUTE FUNCTION flow_run_feedback_write();
+
+-- FLOW_RUN_CALLBACK_POST (flow/list/callback): takes back the user's latest forwarded step while nobody has
+-- opened the next one; error_message is '工作已收回' when done.
+CREATE PROCEDURE flow_run_callback_post(run_id bigint, user_id text, INOUT error_message text DEFAULT NULL) LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+DECLARE
+    v_turn integer;
+BEGIN
+    SELECT p.turn_id INTO v_turn FROM org_flow_run_prcs p JOIN org_flow_run r ON r.run_id = p.run_id
+    WHERE p.run_id = $1 AND p.user_id = $2 AND p.prcs_flag = 3 AND p.back = '0' AND p.transfer = '0'
+      AND r.end_time IS NULL AND r.delete_flag = 0
+    ORDER BY p.turn_id DESC LIMIT 1;
+    IF v_turn IS NULL THEN
+        error_message := '没有可以收回的工作';
+        RETURN;
+    END IF;
+    IF EXISTS (SELECT 1 FROM org_flow_run_prcs p WHERE p.run_id = $1 AND (p.turn_id > v_turn + 1 OR (p.turn_id = v_turn + 1 AND p.prcs_flag <> 1)))
+       OR NOT EXISTS (SELECT 1 FROM org_flow_run_prcs p WHERE p.run_id = $1 AND p.turn_id = v_turn + 1) THEN
+        error_message := '下一步骤已开始办理，无法收回';
+        RETURN;
+    END IF;
+    DELETE FROM org_flow_run_prcs p WHERE p.run_id = $1 AND p.turn_id = v_turn + 1;
+    UPDATE org_flow_run_prcs p SET op_flag = '1', top_flag = '1', prcs_flag = 2, to_prcs = p.prcs_id, deliver_time = NULL
+    WHERE p.run_id = $1 AND p.turn_id = v_turn AND p.prcs_flag = 3 AND p.transfer = '0';
+    error_message := '工作已收回';
+END $$;
+
+-- FLOW_RUN_DATA_FINISH (flow/list/data_finish): closes the user's offline-approved rows (prcs_flag 5) of a running
+-- run: the user's part is done at today; error_message is empty when done.
+CREATE PROCEDURE flow_run_data_finish(run_id bigint, user_id text, today timestamp, INOUT error_message text DEFAULT NULL) LANGUAGE plpgsql AS $$
+#variable_conflict use_column
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM org_flow_run r WHERE r.run_id = $1 AND r.end_time IS NULL AND r.delete_flag = 0) THEN
+        error_message := '工作已结束或不存在';
+        RETURN;
+    END IF;
+    UPDATE org_flow_run_prcs p SET prcs_flag = 2, top_flag = '0', deliver_time = $3
+    WHERE p.run_id = $1 AND p.user_id = $2 AND p.prcs_flag = 5 AND p.op_flag = '1';
+    IF NOT FOUND THEN
+        error_message := '当前没有离线审批的工作';
+        RETURN;
+    END IF;
+    error_message := '';
+END $$;
