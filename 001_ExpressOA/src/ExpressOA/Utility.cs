@@ -41,5 +41,20 @@ namespace ExpressOA
         {
             return Documents.LicenseEdition() == "4";
         }
+
+        /// <summary>
+        /// 删除磁盘上的文件（存储目录之外的路径不删）；文件所在目录空了时一并删除
+        /// </summary>
+        public static void DeleteFile(HttpContext httpContext, string path)
+        {
+            string strFullPath = Path.GetFullPath(path ?? "");
+            string strRoot = Path.GetFullPath(Brasator.FlowCore.WorkflowStorage.FlowFilesPath) + Path.DirectorySeparatorChar;
+            if (!strFullPath.StartsWith(strRoot) || !File.Exists(strFullPath))
+                return;
+            File.Delete(strFullPath);
+            string strDir = Path.GetDirectoryName(strFullPath);
+            if (Directory.Exists(strDir) && !Directory.EnumerateFileSystemEntries(strDir).Any())
+                Directory.Delete(strDir);
+        }
     }
 }

@@ -37,6 +37,65 @@ namespace ExpressOA.Code
         }
 
         /// <summary>
+        /// 办理页面的表单：各字段填入工作数据（values：字段名 -> 值）；可编辑字段（editable）之外的字段只读，隐藏字段（hidden）不显示
+        /// </summary>
+        public static string Fill(string strFormModel, System.Collections.Hashtable values, ICollection<string> editable, ICollection<string> hidden)
+        {
+            string strHtml = Regex.Replace(strFormModel ?? "", @"<textarea\b([^>]*)>(.*?)</textarea>", match =>
+            {
+                string strName = Attribute(match.Value, "name");
+                if (strName == "")
+                    return match.Value;
+                if (hidden.Contains(strName))
+                    return "";
+                return "<textarea" + ReadOnly(match.Groups[1].Value, strName, editable) + ">" + System.Net.WebUtility.HtmlEncode(Convert.ToString(values[strName]) ?? "") + "</textarea>";
+            }, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            strHtml = Regex.Replace(strHtml, @"<select\b([^>]*)>(.*?)</select>", match =>
+            {
+                string strName = Attribute(match.Value, "name");
+                if (strName == "")
+                    return match.Value;
+                if (hidden.Contains(strName))
+                    return "";
+                string strValue = values.ContainsKey(strName) ? Convert.ToString(values[strName]) : null;
+                string strOptions = Regex.Replace(match.Groups[2].Value, @"<option\b([^>]*)>([^<]*)", option =>
+                {
+                    string strOption = Regex.Replace(option.Groups[1].Value, @"\sselected(=(""[^""]*""|'[^']*'))?", "", RegexOptions.IgnoreCase);
+                    string strOptionValue = Regex.IsMatch(option.Groups[1].Value, @"\bvalue\s*=", RegexOptions.IgnoreCase) ? Attribute(option.Value, "value") : option.Groups[2].Value.Trim();
+                    return "<option" + strOption + (strValue != null && strOptionValue == strValue ? " selected=\"selected\"" : "") + ">" + option.Groups[2].Value;
+                }, RegexOptions.IgnoreCase);
+                return "<select" + ReadOnly(match.Groups[1].Value, strName, editable, "disabled") + ">" + strOptions + "</select>";
+            }, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            return Regex.Replace(strHtml, @"<input\b([^>]*?)\s*/?>", match =>
+            {
+                string strName = Attribute(match.Value, "name");
+                if (strName == "")
+                    return match.Value;
+                if (hidden.Contains(strName))
+                    return "";
+                string strType = Attribute(match.Value, "type").ToLowerInvariant();
+                string strAttributes = match.Groups[1].Value;
+                string strValue = values.ContainsKey(strName) ? Convert.ToString(values[strName]) : null;
+                if (strType == "checkbox" || strType == "radio")
+                {
+                    strAttributes = Regex.Replace(strAttributes, @"\schecked(=(""[^""]*""|'[^']*'))?", "", RegexOptions.IgnoreCase);
+                    string strOwn = Attribute(match.Value, "value");
+                    if (strValue != null && (strValue == strOwn || (strOwn == "" && strValue == "on")))
+                        strAttributes += " checked=\"checked\"";
+                    return "<input" + ReadOnly(strAttributes, strName, editable, "disabled") + " />";
+                }
+                if (strValue != null)
+                    strAttributes = Regex.Replace(strAttributes, @"\svalue\s*=\s*(""[^""]*""|'[^']*')", "", RegexOptions.IgnoreCase) + " value=\"" + System.Net.WebUtility.HtmlEncode(strValue) + "\"";
+                return "<input" + ReadOnly(strAttributes, strName, editable) + " />";
+            }, RegexOptions.IgnoreCase);
+        }
+
+        private static string ReadOnly(string strAttributes, string strName, ICollection<string> editable, string strFlag = "readonly")
+        {
+            return editable.Contains(strName) ? strAttributes : strAttributes + " " + strFlag + "=\"" + strFlag + "\"";
+        }
+
+        /// <summary>
         /// 流程的表单 1-3（未设的表单为 null）
         /// </summary>
         public static FlowFormData[] FormsOfFlow(int intFlowId)

@@ -2,6 +2,7 @@ using ExpressOA.Common;
 using FlowCore;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Data.SqlClient;
+using SqlParameter = Microsoft.Data.SqlClient.SqlParameter;
 
 namespace Brasator.FlowCore.Office
 {
