@@ -1,4 +1,6 @@
 using System.Data;
+using System.Globalization;
+using Brasator.FlowCore;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
@@ -30,13 +32,25 @@ namespace ExpressOA.Pages.flow.entrust
             _stringLocalizer = stringLocalizer;
         }
 
+        /// <summary>
+        /// 委托规则：我委托给别人的（dtbFrom）与别人委托给我的（dtbTo）
+        /// </summary>
         public void OnGet()
         {
+            dtbFrom = FlowRuleDao.SelectRuleFrom(User.Identity.Name);
+            dtbTo = FlowRuleDao.SelectRuleTo(User.Identity.Name);
+            strFrom = dtbFrom.Rows.Count.ToString();
+            strTo = dtbTo.Rows.Count.ToString();
+            if (dtbFrom.Rows.Count == 0 && dtbTo.Rows.Count == 0)
+                strMessage = "没有委托规则";
         }
 
+        /// <summary>
+        /// 人员编号（逗号分隔）的姓名，以“;”分隔
+        /// </summary>
         public string GetUserNames(string userIds)
         {
-            return null;
+            return StringHelper.GetUserNames(userIds, CultureInfo.CurrentUICulture.Name);
         }
     }
 }

@@ -67,7 +67,7 @@ namespace ExpressOA.Pages.flow.list
                 listParameters = new List<Common.SqlParameter>
                 {
                     new Common.SqlParameter("@RUN_ID", longRunId),
-                    new Common.SqlParameter("@USER_ID", intUserId),
+                    new Common.SqlParameter("@USER_ID", intUserId.ToString()),
                     new Common.SqlParameter("@ATTACHMENT_ID", strGuid!)
                 };
                 pFlag = Convert.ToInt32(FlowData.ExecuteScalar(HttpContext, System.Data.CommandType.Text, strSql, listParameters)) > 0;

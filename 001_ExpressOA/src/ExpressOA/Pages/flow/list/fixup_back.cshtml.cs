@@ -1,4 +1,5 @@
 using System.Data;
+using Brasator.FlowCore;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc;
@@ -106,7 +107,7 @@ namespace ExpressOA.Pages.flow.list
             }
 
             strSql = @"SELECT PARENT,
-                    (SELECT RUN_NAME FROM flow_run WHERE RUN_ID = flow_run.PARENT) AS RUN_NAME,
+                    (SELECT P.RUN_NAME FROM flow_run AS P WHERE P.RUN_ID = flow_run.PARENT) AS RUN_NAME,
                     flow_run.FLOW_ID
                 FROM flow_run
                 WHERE RUN_ID = @RUN_ID";
@@ -117,6 +118,9 @@ namespace ExpressOA.Pages.flow.list
 
             DataView dv = FlowData.ExecuteDataView(HttpContext, System.Data.CommandType.Text, strSql, listParameters);
 
+            if (dv.Count == 0)
+                strMessage = this.Notice().RunIsNotExist;
+            else
             if (Convert.ToInt32(dv[0]["PARENT"]) != 0)
             {
                 strRunName = dv[0]["RUN_NAME"] + this.NoticeLang().AssociatedNow;
@@ -125,6 +129,38 @@ namespace ExpressOA.Pages.flow.list
             else
             if (!string.IsNullOrEmpty(FlowData.ChildRunExist(HttpContext, longRunId)))
                 strMessage = this.Notice().HaveChildCannotReturn;    // "当前工作存在子工作，无法回退！";
+        }
+
+        /// <summary>
+        /// 回退到所选的步骤（strPrcsId 为“步骤号,人员编号”）：工作回到该步骤最近一次的经办人手中；isNotification 时通知他们
+        /// </summary>
+        public void OnPost()
+        {
+            OnGet();
+            if (!string.IsNullOrEmpty(strMessage))
+                return;
+            WorkflowRunInfo info = new WorkflowRunInfo(longRunId, User.Identity.Name);
+            if (!info.IsOp)
+            {
+                strMessage = this.Notice().NoActPriv;
+                return;
+            }
+            if (!listPrcsId.Any(item => item.Value != "" && item.Value == strPrcsId) || !int.TryParse(strPrcsId.Split(',')[0], out int intToPrcsId))
+            {
+                strMessage = "请选择回退到的步骤";
+                return;
+            }
+            WorkflowCore.RunProcessTurnBack(longRunId, info.PrcsId, User.Identity.Name, intToPrcsId);
+            DataTable dtbCurrent = WorkflowCore.NoFinishUser(longRunId);
+            if (!dtbCurrent.Rows.Cast<DataRow>().Any(dr => Convert.ToInt32(dr["prcs_id"]) == intToPrcsId))
+            {
+                strMessage = "回退失败：只有主办人可以回退";
+                return;
+            }
+            if (isNotification)
+                new FlowData(HttpContext).SendBulletin(HttpContext, this.GetOnlineUserId(), string.Join(",", dtbCurrent.Rows.Cast<DataRow>().Select(dr => Convert.ToString(dr["user_id"]))),
+                    "", "", "工作已回退：" + info.RunName, "/flow/list/get?id=" + longRunId, "0", DateTime.Now.ToString(), (int)longRunId, "", "");
+            strMessage = "工作已回退";
         }
     }
 }

@@ -35,21 +35,23 @@ namespace ExpressOA.Pages.flow.list
             string strSql;
             List<Common.SqlParameter> listParameters;
             
-            strSql = @"SELECT PRCS_ID1, USER_ID FROM flow_run_prcs WHERE RUN_ID = @RUN_ID";
+            strSql = @"SELECT PRCS_ID1, USER_ID FROM flow_run_prcs WHERE RUN_ID = @RUN_ID AND USER_ID = @USER_ID AND OP_FLAG = '1'";
             listParameters = new List<Common.SqlParameter>
             {
-                new Common.SqlParameter("@RUN_ID", longRunId)
+                new Common.SqlParameter("@RUN_ID", longRunId),
+                new Common.SqlParameter("@USER_ID", intUserId.ToString())
             };
             
             DataView dv = FlowData.ExecuteDataView(HttpContext, System.Data.CommandType.Text, strSql, listParameters);
 
             if (dv.Count == 0 || dv[0]["PRCS_ID1"].ToString().Length == 0)
             {
+                strMessage = this.Notice().NoActPriv;
                 return;
             }
 
             string strPrcsId1 = dv[0]["PRCS_ID1"].ToString();
-            int intUserId1 = Convert.ToInt32(dv[0]["USER_ID"]);
+            int intUserId1 = int.TryParse(dv[0]["USER_ID"].ToString(), out int intRowUserId) ? intRowUserId : intUserId;
 
             strSql = @"update flow_run_prcs set TOP_FLAG = '0'
                         where RUN_ID = @RUN_ID
@@ -68,8 +70,10 @@ namespace ExpressOA.Pages.flow.list
 
             if (affected == 0)  // 没有办理权限！
             {
+                strMessage = this.Notice().NoActPriv;
                 return;
             }
+            strMessage = "办理完毕";
 
             UserLog ul = new UserLog(HttpContext);
             ul.OpId = "FLOW_COMMENT_DONE";

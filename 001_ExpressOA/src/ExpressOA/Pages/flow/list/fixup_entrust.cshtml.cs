@@ -61,7 +61,7 @@ namespace ExpressOA.Pages.flow.list
             string strSql = @"SELECT FLOW_PRCS, FLOW_RUN_PRCS.USER_ID, FLOW_PROCESS.PRCS_ID, FLOW_RUN_PRCS.OP_FLAG, FLOW_PROCESS.PRCS_NAME, 
                         FLOW_PROCESS.FLOW_ID, FLOW_PROCESS.PRCS_NAME + (CONVERT(VARCHAR, FLOW_RUN_PRCS.FLOW_PRCS)) AS PRCS_NAME2
                         FROM FLOW_RUN_PRCS (NOLOCK), FLOW_RUN (NOLOCK), FLOW_PROCESS (NOLOCK)
-                        WHERE RUN_ID = @RUN_ID AND FLOW_RUN_PRCS.PRCS_ID = FLOW_PROCESS.PRCS_ID
+                        WHERE FLOW_RUN_PRCS.RUN_ID = @RUN_ID AND FLOW_RUN.RUN_ID = FLOW_RUN_PRCS.RUN_ID AND FLOW_RUN_PRCS.PRCS_ID = FLOW_PROCESS.PRCS_ID
                         AND FLOW_PROCESS.FLOW_ID = FLOW_RUN.FLOW_ID
                         AND FLOW_RUN.FLOW_ID = FLOW_RUN_PRCS.FLOW_ID
                         AND OP_FLAG = '1'
@@ -160,7 +160,7 @@ namespace ExpressOA.Pages.flow.list
             if (!string.IsNullOrEmpty(strToUserId))
                 strAppend += $"&TO_ID={strToUserId}";   // 经办人开启工作流
 
-            string strURL = $"/flow/list/index?" + strAppend;
+            string strURL = $"/flow/list/get?id={longRunId}&" + strAppend;
             Response.Redirect(strURL);
         }
     }

@@ -3,10 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using Brasator.FlowCore;
 using ExpressOA.Base;
-using ExpressOA.Base.Utils;
-using ExpressOA.Base.Contrib.CommFlow;
-using ExpressOA.Base.Lib;
 
 namespace ExpressOA.Pages.flow.list
 {
@@ -51,9 +49,26 @@ namespace ExpressOA.Pages.flow.list
 
         public string strMessage { get; set; }
 
+        /// <summary>
+        /// 选人：步骤 prcs_to 可选的部门与人员（经办人才可选）
+        /// </summary>
         public void OnGet()
         {
-            
+            strUserId = User.Identity.Name;
+            WorkflowRunInfo info = new WorkflowRunInfo(longRunId, strUserId);
+            longFlowId = info.FlowId;
+            if (!info.IsOp)
+            {
+                strMessage = string.IsNullOrEmpty(info.strError) ? "无当前工作的办理权限！" : info.strError;
+                return;
+            }
+            DataTable dtbStep = WorkflowCore.RunProcessGetInfo(longRunId, intPrcsTo);
+            strTitle = dtbStep.Rows.Count > 0 ? intPrcsTo + ". " + dtbStep.Rows[0]["prcs_name"] : intPrcsTo.ToString();
+            intPriv = dtbStep.Rows.Count > 0 ? Convert.ToInt32(dtbStep.Rows[0]["user_filter"]) : 0;
+            dvwDept = WorkflowCore.RunProcessByDept(longRunId, intPrcsTo).DefaultView;
+            dvwUser = WorkflowCore.RunProcessByUser(longRunId, intPrcsTo).DefaultView;
+            intCurrentDeptId = int.TryParse(User.FindFirst("DeptCode")?.Value, out int intDeptId) ? intDeptId : 0;
+            strUserList = string.Join(",", dvwUser.Cast<DataRowView>().Select(row => Convert.ToString(row["user_id"])));
         }
     }
 }

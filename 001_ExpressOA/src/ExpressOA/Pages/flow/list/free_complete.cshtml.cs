@@ -3,6 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using Brasator.FlowCore;
+using ExpressOA.Data;
 
 namespace ExpressOA.Pages.flow.list
 {
@@ -33,12 +35,34 @@ namespace ExpressOA.Pages.flow.list
 
         public void OnGet()
         {
-           
+            Fill();
         }
 
+        private WorkflowRunInfo Fill()
+        {
+            WorkflowRunInfo info = new WorkflowRunInfo(longRunId, User.Identity.Name);
+            strRunName = info.RunName;
+            longFlowId = info.FlowId;
+            if (!info.IsOp)
+            {
+                strMessage = string.IsNullOrEmpty(info.strError) ? "无当前工作的办理权限！" : info.strError;
+                return info;
+            }
+            dvwPassed = WorkflowCore.RunProcessFreePassed(longRunId).DefaultView;
+            return info;
+        }
+
+        /// <summary>
+        /// 结束工作（主办人，或没有主办人时任一经办人）
+        /// </summary>
         public void OnPost()
         {
-           
+            WorkflowRunInfo info = Fill();
+            if (!info.IsOp)
+                return;
+            WorkflowCore.RunProcessFreeStepsComplete(longRunId, info.PrcsId, User.Identity.Name);
+            strMessage = WorkflowCore.GetCurrentWorkByRunId(User.Identity.Name, longRunId).Rows.Count == 0 ? "工作已结束" : "只有主办人可以结束工作";
+            dvwPassed = WorkflowCore.RunProcessFreePassed(longRunId).DefaultView;
         }
     }
 }

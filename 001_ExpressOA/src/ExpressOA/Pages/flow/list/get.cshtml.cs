@@ -1,8 +1,8 @@
 using ExpressOA.Base;
-using ExpressOA.Base.Contrib;
-using ExpressOA.Base.Contrib.Attachment;
-using ExpressOA.Base.Contrib.CommFlow;
-using ExpressOA.Base.Utils;
+using System.Security.Claims;
+using Brasator.FlowCore;
+using ExpressOA.Code;
+using ExpressOA.Data;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -87,7 +87,7 @@ namespace ExpressOA.Pages.flow.list
         /// This placeholder opens an HTML comment and never closes it here, so its text depends on
         /// whatever the page writes after it.
         /// </summary>
-        public string strMobileWebQrCodeButton = "<!-- 无图片 ";
+        public string strMobileWebQrCodeButton = "<!-- 无图片 -->";
         public string strButtons = "<!-- 按钮 -->";
 
         [BindProperty]
@@ -99,7 +99,132 @@ namespace ExpressOA.Pages.flow.list
         /// </summary>
         public void OnGetAsync()
         {
+            runStartTime = DateTime.Now;
+            string strUserId = User.Identity.Name;
+            if (!WorkflowCore.IsView(longRunId, strUserId))
+            {
+                strErrorMessage = "工作不存在或无权查看";
+                return;
+            }
+            WorkflowRunInfo info = new WorkflowRunInfo(longRunId, strUserId);
+            if (!string.IsNullOrEmpty(info.strError))
+            {
+                strErrorMessage = info.strError;
+                return;
+            }
+            longFlowId = info.FlowId;
+            strTitle = info.RunName;
+            strRunName = info.RunName;
+            strPrcsName = info.PrcsName;
+            strOp = info.IsOp ? "1" : "0";
+            isWithESignature = Utility.IsWithESignature();
+            isFileUploadEnable = new Belsalia.FlowCore.SystemConfig().FileUploadEnable;
 
+            // 表单 1：可编辑字段（经办人）与隐藏字段
+            DataTable dtbForms = WorkflowCore.Forms(longRunId);
+            DataRow drForm = dtbForms.Rows.Count > 0 ? dtbForms.Rows[0] : null;
+            System.Collections.Hashtable hsbRunData = null;
+            DataTable dtbRunData = null;
+            FlowRunDataDao.SelectDataByRunId(longRunId, ref hsbRunData, ref dtbRunData);
+            List<string> listEditable = info.IsOp ? FlowFormItems.Section(info.PrcsItem, 0) : new List<string>();
+            strFormHtmlSource = FlowFormItems.Fill(drForm == null ? "" : Convert.ToString(drForm["form_model"]), hsbRunData, listEditable, FlowFormItems.Section(info.HiddenItem, 0));
+            strFormCssHtml = drForm == null ? "" : Convert.ToString(drForm["form_css_html"]);
+            ImageControlList = info.ImageControlList;
+            AttachmentControlList = info.AttachmentControlList;
+            isHaveRichtext = info.RichtextControlList.Count > 0;
+
+            AttachmentView(info.IsOp, info.AttachmentId, info.AttachPriv, Utility.IsBusinessOrEnterpriseEdition(), Utility.IsBusinessOrEnterpriseEdition());
+            isFiles = info.IsFiles;
+            isFilesUpload = info.IsFilesUpload;
+            isComment = info.IsOp && info.Comment == 1;
+            CommentView(longRunId, info.PrcsId, strUserId, Utility.IsBusinessOrEnterpriseEdition(), Utility.IsBusinessOrEnterpriseEdition());
+            string strCommentAttachmentId = info.CommentAttachmentId, strMyComment = "";
+            GetMyCurrentComment(longRunId, info.PrcsId, strUserId, ref strCommentAttachmentId, ref strMyComment);
+            strCommentContent ??= strMyComment;
+            FlowDiagramView(longRunId, info.FlowId, info.FlowType);
+
+            // 经办人的操作：转交（固定流程选步骤，自由流程选人）、回退、移交、办理完毕、收回、删除
+            List<string> listButton = new List<string>();
+            if (info.IsOp)
+            {
+                listButton.Add(info.FlowType == 2 ? "<a id=\"forward\" href=\"/flow/list/free_forward?run_id=" + longRunId + "\">转交</a>"
+                    : "<a id=\"forward\" href=\"/flow/list/fixup_forward?run_id=" + longRunId + "\">转交</a>");
+                if (info.FlowType == 2)
+                    listButton.Add("<a id=\"complete\" href=\"/flow/list/free_complete?run_id=" + longRunId + "\">结束</a>");
+                listButton.Add("<a id=\"back\" href=\"/flow/list/fixup_back?run_id=" + longRunId + "\">回退</a>");
+                listButton.Add("<a id=\"entrust\" href=\"/flow/list/free_entrust?run_id=" + longRunId + "\">移交</a>");
+                listButton.Add("<a id=\"comment-done\" href=\"/flow/list/fixup_comment_done?run_id=" + longRunId + "\">办理完毕</a>");
+                listButton.Add("<a id=\"delete\" href=\"/flow/list/delete?run_id=" + longRunId + "\">删除</a>");
+            }
+            if (FlowRunDao.DisplayCallback(longRunId, strUserId))
+                listButton.Add("<a id=\"callback\" href=\"/flow/list/callback?run_id=" + longRunId + "\">收回</a>");
+            strButtons = string.Join(" ", listButton);
+        }
+
+        /// <summary>
+        /// 保存：经办人填写的表单字段、会签意见及其附件、公共附件；然后回到本页
+        /// </summary>
+        public ActionResult OnPost(List<IFormFile> uploadFiles, List<IFormFile> commentFiles)
+        {
+            string strUserId = User.Identity.Name;
+            WorkflowRunInfo info = new WorkflowRunInfo(longRunId, strUserId);
+            if (!info.IsOp)
+            {
+                OnGetAsync();
+                strErrorMessage = "无当前工作的办理权限！";
+                return Page();
+            }
+            foreach (string strItem in FlowFormItems.Section(info.PrcsItem, 0).Where(item => Request.Form.ContainsKey(item)))
+            {
+                FlowRunDataDao.InsertOrUpdate(longRunId, strItem, Request.Form[strItem].ToString());
+            }
+            HostConfig host = new HostConfig(HttpContext);
+            int intTurnId = Convert.ToInt32(WorkflowCore.GetCurrentWorkByRunId(strUserId, longRunId).Rows[0]["turn_id"]);
+            FlowRunCommentData comment = new FlowRunCommentData { RunId = longRunId, PrcsId = info.PrcsId, FlowPrcs = info.FlowPrcs, UserId = strUserId, CommentIp = host.IpAddress };
+            if (info.Comment == 1 && strCommentContent != null)
+            {
+                comment.CommentContent = strCommentContent;
+                FlowRunCommentDao.InsertOrUpdateCommentContent(comment);
+            }
+            if (info.IsFilesUpload && SaveFiles(uploadFiles, FlowData.AttachmentId(longRunId), "workflow", host) && string.IsNullOrEmpty(info.AttachmentId))
+            {
+                FlowRunDao.UpdateAttachmentId(longRunId, FlowData.AttachmentId(longRunId));
+            }
+            string strCommentAttachmentId = FlowData.AttachmentId(longRunId) + "_" + strUserId + "_" + intTurnId;
+            if (info.Comment == 1 && SaveFiles(commentFiles, strCommentAttachmentId, "workflow_comment", host))
+            {
+                comment.AttachmentId = strCommentAttachmentId;
+                FlowRunCommentDao.InsertOrUpdateAttachmentId(comment);
+            }
+            return Redirect("/flow/list/get?id=" + longRunId);
+        }
+
+        /// <summary>
+        /// 上传的文件存入流程附件目录（每个文件在以其编号命名的目录中）并登记；被禁止的扩展名不收。有文件存入时为 true
+        /// </summary>
+        private bool SaveFiles(List<IFormFile> files, string strAttachmentId, string strAttachType, HostConfig host)
+        {
+            bool isSaved = false;
+            foreach (IFormFile file in (files ?? new List<IFormFile>()).Where(f => f.Length > 0))
+            {
+                string strName = Path.GetFileName(file.FileName);
+                if (strName == "" || ("|" + FileNameFilter.FileDenyExt + "|").Contains("|" + Path.GetExtension(strName).ToLowerInvariant() + "|"))
+                    continue;
+                FlowFilesData data = new FlowFilesData
+                {
+                    AttachmentId = strAttachmentId, AttachType = strAttachType, Name = strName, UserId = User.Identity.Name, UserName = host.UserName,
+                    DeptName = host.DeptName, AddTime = DateTime.Now, AddIp = host.IpAddress, ContentType = file.ContentType, ContentLength = file.Length,
+                    FileGuid = Guid.NewGuid().ToString("N")
+                };
+                string strPath = Directory.CreateDirectory(WorkflowStorage.GetSavedPath(data.FileGuid)).FullName;
+                using (FileStream stream = new FileStream(Path.Combine(strPath, strName), FileMode.CreateNew))
+                {
+                    file.CopyTo(stream);
+                }
+                FlowFilesDao.Insert(data);
+                isSaved = true;
+            }
+            return isSaved;
         }
 
         /// <summary>
@@ -108,6 +233,16 @@ namespace ExpressOA.Pages.flow.list
         /// </summary>
         public ActionResult OnGetMobileWebQrCodeAsync()
         {
+            OnGetAsync();
+            if (strOp == "1" && MobileWebSignInToken.Enable())
+            {
+                // 手机扫码以当前用户登录，办理这一工作
+                string strToken = null;
+                MobileWebSignInToken.Create(User.FindFirstValue(ClaimTypes.NameIdentifier), longRunId, ref strToken);
+                string strUrl = Request.Scheme + "://" + Request.Host + Request.PathBase + "/mobile/web/login?token=" + strToken;
+                isMobileWebQrCode = true;
+                strMobileWebQrCodeImg = "<img id=\"mobile-qrcode\" alt=\"QR\" src=\"data:image/png;base64," + Convert.ToBase64String(ImageHelper.MakeQrCode(strUrl)) + "\" />";
+            }
             return Page();
         }
 
@@ -117,7 +252,28 @@ namespace ExpressOA.Pages.flow.list
 
         void AttachmentView(bool isOp, string publicAttachmentId, string attachPriv, bool isEnterpriseEdition, bool isBusinessEdition)
         {
-            
+            // 公共附件：下载链接；经办人在附件权限含“删除”（或未设定）时可删除自己上传的
+            DataTable dtbFiles = FlowFilesDao.SelectByAttachmentId(publicAttachmentId);
+            WorkflowFileAccessId.Add(User.Identity.Name, publicAttachmentId);
+            bool isDelete = isOp && (string.IsNullOrEmpty(attachPriv) || attachPriv.Contains(",delete,"));
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (DataRow dr in dtbFiles.Rows)
+            {
+                sb.Append(FileLink(dr, isDelete && Convert.ToString(dr["user_id"]) == User.Identity.Name ? "delete_attach" : null));
+            }
+            strFiles = sb.ToString();
+        }
+
+        /// <summary>
+        /// 一个文件：下载链接、大小、上传人；deletePage 不为空时另有删除链接
+        /// </summary>
+        private string FileLink(DataRow dr, string deletePage)
+        {
+            string strGuid = Convert.ToString(dr["file_guid"]);
+            WorkflowFileAccessId.Add(User.Identity.Name, strGuid);
+            return "<div class=\"attachment\"><a href=\"/webapi/v2/flowfile/download?guid=" + strGuid + "\">" + HtmlEncoder.Default.Encode(Convert.ToString(dr["name"])) + "</a> ("
+                + WorkflowStorage.FormatSize(Convert.ToInt64(dr["content_length"])) + ", " + HtmlEncoder.Default.Encode(Convert.ToString(dr["user_name"])) + ")"
+                + (deletePage == null ? "" : " <a class=\"delete\" href=\"/flow/list/" + deletePage + "?run_id=" + longRunId + "&amp;guid=" + strGuid + "\">删除</a>") + "</div>";
         }
 
         #endregion
@@ -126,7 +282,21 @@ namespace ExpressOA.Pages.flow.list
 
         void CommentView(long runId, int prcsId, string userId, bool isEnterpriseEdition, bool isBusinessEdition)
         {
-            
+            // 全部会签意见（步骤、人员、时间、内容、附件）；本人的意见附件可删除
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (DataRow dr in WorkflowCore.GetAllRunComment(runId).Rows)
+            {
+                sb.Append("<div class=\"comment\"><span class=\"comment-user\">" + HtmlEncoder.Default.Encode(Convert.ToString(dr["user_name"])) + "</span> ("
+                    + HtmlEncoder.Default.Encode(Convert.ToString(dr["prcs_name"])) + ", " + Convert.ToDateTime(dr["edit_time"]).ToString("yyyy-MM-dd HH:mm") + "): "
+                    + "<span class=\"comment-content\">" + HtmlEncoder.Default.Encode(Convert.ToString(dr["comment_content"])) + "</span>");
+                foreach (DataRow drFile in FlowFilesDao.SelectByAttachmentId(Convert.ToString(dr["attachment_id"])).Rows)
+                {
+                    sb.Append(FileLink(drFile, Convert.ToString(dr["user_id"]) == userId ? "delete_comment_attach" : null));
+                }
+                sb.Append("</div>");
+            }
+            strComment = sb.ToString();
+            strCommentMessage = sb.Length == 0 ? "暂无会签意见" : "";
         }
 
         #endregion
@@ -135,7 +305,12 @@ namespace ExpressOA.Pages.flow.list
 
         void GetMyCurrentComment(long runId, int prcsId, string userId, ref string commentAttachmentId, ref string commentContent)
         {
-            
+            DataTable dtb = FlowRunCommentDao.SelectCurrentPrcs(runId, prcsId, userId);
+            if (dtb.Rows.Count > 0)
+            {
+                commentAttachmentId = Convert.ToString(dtb.Rows[0]["attachment_id"]);
+                commentContent = Convert.ToString(dtb.Rows[0]["comment_content"]);
+            }
         }
 
         #endregion
@@ -144,7 +319,15 @@ namespace ExpressOA.Pages.flow.list
 
         void FlowDiagramView(long runId, int flowId, int flowType)
         {
-            
+            // 经过的步骤及其经办情况
+            DataTable dtbRunPrcs = WorkflowCore.GetAllRunPrcs(runId);
+            DataTable dtbForms = WorkflowCore.Forms(runId);
+            System.Text.StringBuilder sb = new System.Text.StringBuilder("<ol id=\"flow-diagram\">");
+            foreach (int intPrcsId in dtbRunPrcs.Rows.Cast<DataRow>().Select(dr => Convert.ToInt32(dr["prcs_id"])).Distinct())
+            {
+                sb.Append(GetPrcsDetail(dtbRunPrcs, intPrcsId, dtbForms, "yyyy-MM-dd HH:mm"));
+            }
+            strFlowDiagram = sb.Append("</ol>").ToString();
         }
         #endregion
 
@@ -152,7 +335,22 @@ namespace ExpressOA.Pages.flow.list
 
         public string GetPrcsDetail(DataTable dtbRunPrcs, int prcsId, DataTable dtbForms, string longDateTimePattern)
         {
-            return "";
+            // 该步骤各经办人：姓名、主办、状态、到达时间与用时
+            DataRow[] arrRow = dtbRunPrcs.Select("prcs_id = " + prcsId, "turn_id, id");
+            if (arrRow.Length == 0)
+                return "";
+            System.Text.StringBuilder sb = new System.Text.StringBuilder("<li class=\"prcs\">" + prcsId + ". " + HtmlEncoder.Default.Encode(Convert.ToString(arrRow[0]["prcs_name"])));
+            foreach (DataRow dr in arrRow)
+            {
+                string[] arrFlag = { "", "未接收", "办理中", "已转交", "已结束", "已离线审批" };
+                int intFlag = Convert.ToInt32(dr["prcs_flag"]);
+                string strFlag = Convert.ToString(dr["transfer"]) == "1" ? "已移交" : Convert.ToString(dr["back"]) == "1" ? "已回退" : intFlag < arrFlag.Length ? arrFlag[intFlag] : "";
+                DateTime dtmBegin = Convert.ToDateTime(dr["create_time"]);
+                DateTime dtmEnd = dr["deliver_time"] == DBNull.Value ? DateTime.Now : Convert.ToDateTime(dr["deliver_time"]);
+                sb.Append(" <span class=\"prcs-user\">" + HtmlEncoder.Default.Encode(Convert.ToString(dr["user_name"])) + (Convert.ToString(dr["host_flag"]) == "1" ? "(主办)" : "")
+                    + " " + strFlag + " " + dtmBegin.ToString(longDateTimePattern) + " " + TimeSpanFormat(dtmEnd - dtmBegin) + "</span>");
+            }
+            return sb.Append("</li>").ToString();
         }
         #endregion
 

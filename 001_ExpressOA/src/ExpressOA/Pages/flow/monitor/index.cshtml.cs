@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using Microsoft.AspNetCore.Authorization;
+using System.Text;
+using Brasator.FlowCore;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using ExpressOA.Common;
 using ExpressOA.Data;
-using ExpressOA.Models;
 using ExpressOA.Extensions;
 using Microsoft.Extensions.Localization;
 
@@ -51,6 +52,41 @@ namespace ExpressOA.Pages.flow.monitor
 
             FlowData fd = new FlowData(HttpContext);
             listFlowId = fd.GetMonitorFlowCategory(HttpContext, true, false, true);
+            ajaxInterval = new Belsalia.FlowCore.SystemConfig().AjaxInterval is int intInterval && intInterval > 0 ? intInterval : ajaxInterval;
+
+            // 可监控的工作（所选流程）：当前步骤、经办人、期限与用时；已结束的工作只有结束时间
+            StringBuilder sb = new StringBuilder();
+            IEnumerable<DataRow> rows = WorkflowCore.Monitor(intCurrUserId.ToString()).Rows.Cast<DataRow>()
+                .Where(dr => string.IsNullOrEmpty(strFlowId) || Convert.ToString(dr["flow_id"]) == strFlowId).ToList();
+            TotalItems = rows.Select(dr => Convert.ToInt64(dr["run_id"])).Distinct().Count();
+            foreach (DataRow dr in rows)
+            {
+                long lngRunId = Convert.ToInt64(dr["run_id"]);
+                bool isEnded = dr["end_time"] != DBNull.Value;
+                int intPrcsId = dr["prcs_id"] == DBNull.Value ? 0 : Convert.ToInt32(dr["prcs_id"]);
+                int intTimeout = Convert.ToInt32(dr["time_out"]);
+                sb.Append("<tr class=\"run\" data-run-id=\"" + lngRunId + "\"><td>" + lngRunId + "</td><td>" + HtmlEncoder.Default.Encode(Convert.ToString(dr["flow_name"])) + "</td><td>"
+                    + HtmlEncoder.Default.Encode(Convert.ToString(dr["run_name"])) + "</td><td>" + formatUserNameWithDeptName(HtmlEncoder.Default.Encode(Convert.ToString(dr["begin_user_name"])),
+                    HtmlEncoder.Default.Encode(Convert.ToString(dr["begin_dept_name"]))) + "</td><td class=\"prcs\">"
+                    + (isEnded ? "已结束 " + Convert.ToDateTime(dr["end_time"]).ToString("yyyy-MM-dd HH:mm") : intPrcsId + ". " + HtmlEncoder.Default.Encode(Convert.ToString(dr["prcs_name"])))
+                    + "</td><td>" + (isEnded || dr["user_id"] == DBNull.Value ? "" : formatUserNameWithDeptName(HtmlEncoder.Default.Encode(Convert.ToString(dr["user_name"])),
+                    HtmlEncoder.Default.Encode(Convert.ToString(dr["dept_name"])))) + "</td><td>" + (isEnded ? "" : TimeoutCss(lngRunId, intPrcsId, intTimeout, "timeout"))
+                    + "</td><td>" + (isEnded ? "" : CostTime(lngRunId, intPrcsId, intTimeout)) + "</td></tr>");
+            }
+            strListText = sb.ToString();
+            if (TotalItems == 0)
+                strMessage = "没有可以监控的工作";
+        }
+
+        /// <summary>
+        /// 按所选流程（strFlowId）查看
+        /// </summary>
+        public void OnPost()
+        {
+            string strSelected = strFlowId;
+            intFlowId = int.TryParse(strSelected, out int intSelected) ? intSelected : 0;
+            OnGet();
+            strFlowId = strSelected;
         }
 
         public string TimeoutCss(long runId, int prcsId, int timeout, string strCssClassName)
@@ -59,7 +95,6 @@ namespace ExpressOA.Pages.flow.monitor
                 FlowData.GetFlowProcessCurrentLocalTime(runId, prcsId, timeout));
             if (strBody == ""
                 || strBody == "0000"
-                || strBody.Contains("-") == false
                 )
                 return "";
 
@@ -80,7 +115,6 @@ namespace ExpressOA.Pages.flow.monitor
                 FlowData.GetFlowProcessCostTime(runId, prcsId, timeout));
             if (strBody == ""
                 || strBody == "0000"
-                || strBody.Contains("-") == false
                 )
                 return "";
 
