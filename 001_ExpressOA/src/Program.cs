@@ -37,7 +37,13 @@ builder.Services.AddLocalization();
 builder.Services.AddSingleton<ZalvaDex.CommonLocalizationService>();
 builder.Services.AddSingleton<LoginManager>();
 builder.Services.AddScoped<ExpressOA.Base.UserInfo>();
+// 归档目录与签名设置（flow/archiving）
+builder.Services.Configure<ExpressOA.BsafOption>(configuration.GetSection("BsafOption"));
+builder.Services.Configure<ExpressOA.DigitalSignOptions>(configuration.GetSection("DigitalSign"));
 builder.Services.AddDbContext<ExpressOA.DbEntity.ExpOAContext>(options => options.UseNpgsql(DbConfig.ConnectionString));
+// 表单设计器与运行中的表单从服务取出的表单记录
+builder.Services.AddTransient<ExpressFlow.Data.MDFormRecord>();
+builder.Services.AddTransient<ExpressFlow.Data.WFFormRecord>();
 
 // 限流策略 "openEndpoints" 与 "webAPI"（固定窗口，设置见 RateLimiting）
 builder.Services.AddRateLimiter(options =>
@@ -71,6 +77,7 @@ builder.Services.AddDbContext<DataProtectionKeysContext>(options => options.UseN
 builder.Services.AddDataProtection().PersistKeysToDbContext<DataProtectionKeysContext>();
 
 var app = builder.Build();
+ExpressOA.exBase.serviceProvider = app.Services;
 
 if (!app.Environment.IsDevelopment())
 {
@@ -78,6 +85,12 @@ if (!app.Environment.IsDevelopment())
 }
 app.UseStatusCodePagesWithReExecute("/errors", "?error_code={0}");
 app.UseStaticFiles();
+// 系统上传的文件（表单编辑器中的图片）以 /files/ 提供
+app.UseStaticFiles(new StaticFileOptions
+{
+    FileProvider = new Microsoft.Extensions.FileProviders.PhysicalFileProvider(Directory.CreateDirectory(ExpressOA.Code._Directory.SYS_FILE_UPLOAD).FullName),
+    RequestPath = "/files"
+});
 app.UseRouting();
 app.UseRateLimiter();
 app.UseAuthentication();

@@ -422,7 +422,7 @@ public class FlowRunTests
         string from = await Get(await SignedIn("10.81.15.1", flow.A), "/flow/entrust/index");
         Assert.Contains("<span id=\"from-count\">1</span>", from);
         Assert.Contains($"<td>{flow.Name}</td><td>Name {flow.B.Login}</td>", from);
-        Assert.Contains($"<td>Name {flow.C.Login};Name {flow.D.Login}</td>", from);
+        Assert.Contains($"<td>Name {flow.C.Login},Name {flow.D.Login}</td>", from);
         string to = await Get(await SignedIn("10.81.15.2", flow.B), "/flow/entrust/index");
         Assert.Contains("<span id=\"to-count\">1</span>", to);
         Assert.Contains($"<td>{flow.Name}</td><td>Name {flow.A.Login}</td>", to);

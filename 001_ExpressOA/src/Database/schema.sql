@@ -751,7 +751,8 @@ CREATE TABLE org_cms_post (
 CREATE INDEX org_cms_post_type ON org_cms_post (type_id, post_time);
 
 -- Comments (Brasator.FlowCore.Office.CmsCommentData). comment_gid is the key the ZalvaDex pages write
--- (their cms_comment.id), gid their global id; reply_to is the comment a reply answers.
+-- (their cms_comment.id), gid their global id; reply_to is the comment a reply answers; is_reply and
+-- post_id_tree are what the events administration (OFFICE_CMS_COMMENT) writes with a reply.
 CREATE TABLE org_cms_comment (
     comment_id      bigserial PRIMARY KEY,
     comment_gid     varchar(36) NOT NULL UNIQUE DEFAULT gen_random_uuid()::text,
@@ -765,7 +766,9 @@ CREATE TABLE org_cms_comment (
     dept_name       varchar(200),
     user_ip         varchar(64),
     reply_to        bigint,
-    comment_status  integer NOT NULL DEFAULT 1
+    comment_status  integer NOT NULL DEFAULT 1,
+    is_reply        integer NOT NULL DEFAULT 0,
+    post_id_tree    text
 );
 CREATE INDEX org_cms_comment_post ON org_cms_comment (post_id);
 
@@ -820,7 +823,8 @@ CREATE VIEW office_cms_type AS
 -- Posts: cms_post carries the names of every dialect that folds to it: reader pages (post_id, post_title,
 -- post_content, create_time, attachment, allow_comment, ...), ZalvaDex (id, title, content, creator,
 -- read_count, published / is_published, ...), Cms_Post (f_cms_post_*; ids as text, like Sys_User's) and the
--- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...).
+-- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...). In readers
+-- ',1,' marks a post for everyone, so one for department 1 or user 1 ('#department#,1,') reads as public too.
 -- Cms_Post's type id is text, as the v3.0 pages compare it with text parameters.
 CREATE VIEW cms_post AS
     SELECT post_id, post_id AS id, gid, type_gid AS type_id, type_id AS category_id, post_type, post_title, post_title AS title,
@@ -833,10 +837,10 @@ CREATE VIEW cms_post AS
            post_content AS f_cms_post_content, post_ip AS f_cms_post_ip_address, post_browser AS f_cms_post_browser,
            user_id AS f_user_id, post_time AS f_cms_post_date, to_char(post_time, 'YYYY') AS f_cms_post_year,
            CASE WHEN post_type = 3 THEN 'XKJIGOUZWGK-GONGKAIZHINAN-ZHINANLANMU-GUIZHANGZHIDU' END AS channel_code,
-           CASE WHEN is_published = 1 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
+           CASE WHEN is_published = 1 AND delete_flag = 0 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
            CASE WHEN to_id = '' AND to_user = '' THEN ',1,' ELSE ',' || regexp_replace(to_id || ',', '([^,]+),', '#department#,\1,', 'g')
                || regexp_replace(to_user || ',', '([^,]+),', '#user#,\1,', 'g') END AS readers,
-           ',' || CASE WHEN to_user = '' THEN '0,' ELSE regexp_replace(to_user || ',', '([^,]+),', 'u\1,', 'g') END AS to_be_read_id,
+           ',' || CASE WHEN to_id = '' AND to_user = '' THEN '0,' ELSE regexp_replace(to_user || ',', '([^,]+),', 'u\1,', 'g') END AS to_be_read_id,
            ''::text AS is_read_id,
            post_time AS post_org_date
     FROM org_cms_post;
@@ -905,8 +909,8 @@ CREATE VIEW hrdepartment AS SELECT dept_id::text AS departmentid, dept_name AS n
 CREATE VIEW hremployee AS SELECT id::text AS guid, user_name AS name FROM org_user;
 CREATE VIEW cmsfiles AS
     SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS postid, name, file_guid,
-           CASE WHEN file_guid = (SELECT home_picture FROM org_cms_post WHERE post_id::text = attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
-    FROM org_attachment WHERE attach_type = 'cms';
+           CASE WHEN file_guid = (SELECT p.home_picture FROM org_cms_post p WHERE p.post_id::text = f.attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
+    FROM org_attachment f WHERE attach_type = 'cms';
 -- CmsLearning (learning administration's delete): the learning section's posts.
 CREATE VIEW cmslearning AS SELECT post_id AS postid, post_title AS title FROM org_cms_post WHERE post_type = 0;
 CREATE SCHEMA IF NOT EXISTS dbo;
@@ -1014,6 +1018,57 @@ CREATE FUNCTION sp_set_cms_home_picture(post_id text, userid text, uniqueid text
     WHERE p.post_id = sp_set_cms_home_picture.post_id::bigint AND is_home_picture = 'Y';
     SELECT 1
 $$;
+
+-- Regulation reader (cms/regulation index, query: cms_post above) and events administration
+-- (mgmt/cms/events query, read, upload_image): the OFFICE_CMS_* names of their Oracle SQL.
+-- Oracle functions that SQL calls (its bare sysdate is written sysdate() there).
+CREATE OR REPLACE FUNCTION sysdate() RETURNS timestamp LANGUAGE sql STABLE AS 'SELECT localtimestamp';
+CREATE OR REPLACE FUNCTION trunc(timestamp) RETURNS timestamp LANGUAGE sql IMMUTABLE AS 'SELECT date_trunc(''day'', $1)';
+
+-- Posts not deleted: list_id is the post id; user_id / post_user the author (org_user.id), first_time the
+-- posting time, last_time the last edit or reply; has_attachment 1 when the post has files.
+CREATE VIEW office_cms_post AS
+    SELECT post_id AS list_id, type_id, post_title, post_content, post_time, post_time AS first_time,
+           COALESCE(last_modify_time, post_time) AS last_time,
+           CASE WHEN EXISTS (SELECT 1 FROM org_attachment a WHERE a.attach_type = 'cms' AND a.attachment_id = post_id::text AND NOT a.delete_flag)
+                THEN 1 ELSE 0 END AS has_attachment,
+           is_allow_comment, CASE WHEN user_id ~ '^[0-9]+$' THEN user_id::bigint END AS user_id,
+           CASE WHEN user_id ~ '^[0-9]+$' THEN user_id::bigint END AS post_user, dept_id, view_count, is_published
+    FROM org_cms_post WHERE delete_flag = 0;
+
+-- Replies: comm_id (also list_id_reply) is the reply, list_id its post, post_user the author's name.
+CREATE VIEW office_cms_comment AS
+    SELECT comment_id AS comm_id, comment_id AS list_id_reply, reply_to AS comm_id_reply, post_id AS list_id,
+           comment_content AS comm_content, is_reply, comment_time AS post_time, dept_id, user_id, user_name AS post_user, user_ip, post_id_tree
+    FROM org_cms_comment;
+
+-- The events administration writes reply ids itself (the largest + 1): keep the id sequence past them.
+CREATE FUNCTION org_cms_comment_sequence() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF NEW.comment_id >= (SELECT last_value FROM org_cms_comment_comment_id_seq) THEN
+        PERFORM setval('org_cms_comment_comment_id_seq', NEW.comment_id);
+    END IF;
+    RETURN NULL;
+END $$;
+CREATE TRIGGER org_cms_comment_sequence AFTER INSERT ON org_cms_comment FOR EACH ROW EXECUTE FUNCTION org_cms_comment_sequence();
+
+-- CMS files: a post's own files (attach_type 'cms', upload_module 1) and the images the events editor
+-- uploads (attach_type 'office_cms', upload_module 0; list_id_new is their post, 0 before they have one).
+-- upload_sub_module is 'HOME_PIC' for a post's home picture.
+CREATE VIEW office_cms_attachment AS
+    SELECT id AS attach_id, file_guid, name AS file_name, file_path, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS list_id_new,
+           CASE WHEN attach_type = 'cms' THEN 1 ELSE 0 END AS upload_module,
+           CASE WHEN file_guid = (SELECT p.home_picture FROM org_cms_post p WHERE p.post_id::text = f.attachment_id) THEN 'HOME_PIC' ELSE '' END AS upload_sub_module,
+           add_time, user_id, user_name
+    FROM org_attachment f WHERE attach_type IN ('cms', 'office_cms');
+
+-- Reply settings of the CMS (scope 1): the system parameters CMS_ALLOW_REPLY and CMS_ALLOW_REPLY_DELETE
+-- ('1' = allowed); no row while neither is set.
+CREATE VIEW office_cms_config AS
+    SELECT 1 AS config_scope, max(para_value) FILTER (WHERE para_name = 'CMS_ALLOW_REPLY') AS allow_reply,
+           max(para_value) FILTER (WHERE para_name = 'CMS_ALLOW_REPLY_DELETE') AS allow_reply_delete
+    FROM org_sys_para WHERE para_name IN ('CMS_ALLOW_REPLY', 'CMS_ALLOW_REPLY_DELETE') HAVING count(*) > 0;
+
 -- Workflow design (issue 7): flow categories, flow types, forms, steps, delegation rules, open forms and
 -- the minimal run tables; the oa_*, FLOW_*, FORMS_*, HR_USER and SYS_DEPT names the given SQL uses are views.
 -- Every user list of a flow (handlers, managers, who may start, ...) holds org_user.id as text, wrapped in
@@ -1328,6 +1383,610 @@ CREATE OR REPLACE VIEW sys_dept AS
     FROM org_department;
 
 -- ---------------------------------------------------------------------------------------------
+-- Issue 6, meetings (Brasator.FlowCore.Office.MeetingData, MeetingRoomData, MeetingScheduleData,
+-- MeetingMinutesData). User ids are org_user.id; to_id holds the hosts, attendee the attendees (comma lists
+-- of ids). The admin pages' SQL names VelteRel_* objects unquoted (PostgreSQL folds them to lower case): they
+-- are views over these tables; Id and MeetingId both name the meeting in VelteRel_Meeting.
+-- ---------------------------------------------------------------------------------------------
+-- Rooms; creator* columns are written by the room page (the user, his name and the organisation).
+CREATE TABLE org_meeting_room (
+    room_id              serial PRIMARY KEY,
+    room_name            varchar(200) NOT NULL,
+    capacity             varchar(100),
+    opening_hours        varchar(200),
+    city                 varchar(100),
+    location             varchar(500),
+    equipment_checklist  text,
+    description          text,
+    usage_status         integer NOT NULL DEFAULT 0,
+    delete_flag          boolean NOT NULL DEFAULT false,
+    creator              varchar(50),
+    creator_name         varchar(100),
+    creater_site         varchar(50),
+    active_date          timestamp NOT NULL DEFAULT now()
+);
+
+-- Meetings: start/end as date and time of day; schedule_id is the schedule last arranged (edit page),
+-- attachment_id groups its files in org_attachment; active_date is the last change.
+CREATE TABLE org_meeting (
+    meeting_id       bigserial PRIMARY KEY,
+    room_id          integer NOT NULL DEFAULT 0,
+    title            varchar(500) NOT NULL,
+    is_published     boolean NOT NULL DEFAULT false,
+    is_important     integer NOT NULL DEFAULT 0,
+    is_multi_day     boolean NOT NULL DEFAULT false,
+    to_id            text,
+    to_name          text,
+    attendee         text,
+    attendee_name    text,
+    guest            text,
+    start_date       date,
+    end_date         date,
+    start_time       time,
+    end_time         time,
+    attachment_id    varchar(64),
+    home_picture     varchar(500),
+    meeting_content  text,
+    user_id          varchar(50) NOT NULL,
+    user_name        varchar(100),
+    dept_name        varchar(200),
+    create_time      timestamp NOT NULL DEFAULT now(),
+    create_ip        varchar(64),
+    delete_flag      boolean NOT NULL DEFAULT false,
+    schedule_id      bigint NOT NULL DEFAULT 0,
+    active_date      timestamp NOT NULL DEFAULT now()
+);
+
+-- Schedules (days and times) of a meeting; the edit page also keeps each day's room, hosts and attendees.
+CREATE TABLE org_meeting_schedule (
+    schedule_id      bigserial PRIMARY KEY,
+    meeting_id       bigint NOT NULL REFERENCES org_meeting (meeting_id) ON DELETE CASCADE,
+    meeting_agenda   text,
+    start_date       date NOT NULL,
+    start_time       time,
+    end_time         time,
+    is_all_day       boolean NOT NULL DEFAULT false,
+    room_id          integer NOT NULL DEFAULT 0,
+    to_id            text,
+    to_name          text,
+    attendee         text,
+    attendee_name    text,
+    guest            text,
+    creator          varchar(50),
+    creator_name     varchar(100),
+    active_date      timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX org_meeting_schedule_meeting_id ON org_meeting_schedule (meeting_id, start_date);
+
+-- Minutes: one row per written record; user_id is its author, crystal the key of its cookie signature.
+CREATE TABLE org_meeting_minutes (
+    record_id         bigserial PRIMARY KEY,
+    meeting_id        bigint NOT NULL REFERENCES org_meeting (meeting_id) ON DELETE CASCADE,
+    attachment_id     varchar(64),
+    record_content    text,
+    record_date       timestamp NOT NULL DEFAULT now(),
+    last_submit_time  timestamp,
+    user_id           varchar(50) NOT NULL,
+    user_name         varchar(100),
+    dept_name         varchar(200),
+    delete_flag       boolean NOT NULL DEFAULT false,
+    crystal           integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_meeting_minutes_meeting_id ON org_meeting_minutes (meeting_id);
+
+CREATE VIEW VelteRel_MeetingRoom AS
+SELECT room_id AS Id, room_name AS RoomName, usage_status AS UsageStatus, capacity AS Capacity, opening_hours AS OpeningHours,
+       city AS City, location AS Location, equipment_checklist AS EquipmentChecklist, description AS Description,
+       creator AS Creator, creator_name AS CreatorName, creater_site AS CreaterSite, active_date AS ActiveDate
+FROM org_meeting_room;
+
+CREATE VIEW VelteRel_Meeting AS
+SELECT meeting_id AS Id, meeting_id AS MeetingId, title AS Title, schedule_id AS ScheduleId, attendee AS Attendees,
+       attendee_name AS AttendeesName, guest AS Guests, room_id AS RoomId, to_id AS CompereId, to_name AS CompereName,
+       attachment_id AS Attach, is_published AS IsPublished, user_id AS Creator, user_name AS CreatorName,
+       create_time AS CreateTime, active_date AS ActiveDate
+FROM org_meeting;
+CREATE VIEW Ex_VelteRel_Meeting AS
+SELECT meeting_id AS Id, title AS Title, attachment_id AS Attach, meeting_content AS MeetingContent FROM org_meeting;
+
+CREATE VIEW VelteRel_MeetingSchedule AS
+SELECT schedule_id AS Id, schedule_id AS ScheduleId, meeting_id AS MeetingId, start_date AS StartDate, start_time AS StartTime,
+       end_time AS EndTime, meeting_agenda AS MeetingAgenda, is_all_day AS IsAllDay, attendee AS Attendees,
+       attendee_name AS AttendeesName, guest AS Guests, room_id AS RoomId, to_id AS CompereId, to_name AS CompereName,
+       creator AS Creator, creator_name AS CreatorName, active_date AS ActiveDate
+FROM org_meeting_schedule;
+
+-- Departments under the name the meeting admin list uses
+CREATE VIEW OUSetup_Dept AS SELECT dept_id AS Id, dept_name AS Name, parent_dept AS ParentId FROM org_department;
+
+-- Issue 6, plans (office/plan; Brasator.FlowCore.Office.OfficePlanData, PlanLogData, PlanCommentData).
+-- User ids are org_user.id as text; to_id (负责人), participator (参与人) and manager (主管) are comma lists of
+-- them, with or without leading and trailing commas. A plan's files are org_attachment rows: attachment_id holds
+-- the files added on creation and with progress logs, 'Plan<plan_id>' the plan's shared files (file page), a
+-- comment's attachment_id the files of that comment. comment_guid: 'c…' a comment; parent_guid the item it
+-- answers ('p<log_id>' a progress log, 't…' / 'c…' a comment).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE org_plan (
+    plan_id           bigserial PRIMARY KEY,
+    name              varchar(200) NOT NULL,
+    plan_content      text,
+    to_id             varchar(500),
+    participator      varchar(500),
+    manager           varchar(500),
+    create_date       timestamp NOT NULL DEFAULT now(),
+    attachment_id     varchar(64),
+    completed_percent integer NOT NULL DEFAULT 0,
+    status            integer NOT NULL DEFAULT 0,
+    leader            varchar(500),
+    creator           varchar(50) NOT NULL
+);
+CREATE TABLE org_plan_log (
+    log_id        bigserial PRIMARY KEY,
+    plan_id       bigint NOT NULL REFERENCES org_plan ON DELETE CASCADE,
+    log_time      timestamp NOT NULL DEFAULT now(),
+    progress      varchar(50),
+    log_content   text,
+    attachment_id varchar(64),
+    log_user_id   varchar(50) NOT NULL
+);
+CREATE INDEX org_plan_log_plan_id ON org_plan_log (plan_id, log_time);
+CREATE TABLE org_plan_comment (
+    comment_id      bigserial PRIMARY KEY,
+    plan_id         bigint NOT NULL REFERENCES org_plan ON DELETE CASCADE,
+    comment_guid    varchar(64) NOT NULL UNIQUE,
+    parent_guid     varchar(64),
+    comment_time    timestamp NOT NULL DEFAULT now(),
+    comment_content text,
+    attachment_id   varchar(64),
+    comment_user_id varchar(50) NOT NULL
+);
+CREATE INDEX org_plan_comment_parent_guid ON org_plan_comment (parent_guid);
+
+-- Is id one of the comma list's ids (spaces and empty entries ignored)
+CREATE FUNCTION org_in_list(list text, id text) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$
+    SELECT $2 <> '' AND (',' || replace(coalesce($1, ''), ' ', '') || ',') LIKE ('%,' || $2 || ',%')
+$$;
+-- A comma list of ids as ',id,id,' (spaces and empty entries dropped; '' when empty)
+CREATE FUNCTION org_id_list(list text) RETURNS text LANGUAGE sql IMMUTABLE AS $$
+    SELECT coalesce(',' || nullif(array_to_string(array_remove(string_to_array(replace(coalesce($1, ''), ' ', ''), ','), ''), ','), '') || ',', '')
+$$;
+-- Plan members: the creator, 负责人, 参与人 and 主管 (they write progress, edit and comment)
+CREATE FUNCTION org_plan_member(plan_id bigint, user_id text) RETURNS boolean LANGUAGE sql STABLE AS $$
+    SELECT EXISTS (SELECT 1 FROM org_plan p WHERE p.plan_id = $1
+        AND (p.creator = $2 OR org_in_list(p.to_id, $2) OR org_in_list(p.participator, $2) OR org_in_list(p.manager, $2)))
+$$;
+-- Plans a user sees (我的计划 / 本部门计划): members, and users of the creator's department
+CREATE FUNCTION org_plan_visible(plan_id bigint, user_id text) RETURNS boolean LANGUAGE sql STABLE AS $$
+    SELECT org_plan_member($1, $2) OR EXISTS (SELECT 1 FROM org_plan p JOIN org_user c ON CONCAT(c.id, '') = p.creator
+        JOIN org_user u ON CONCAT(u.id, '') = $2 AND u.dept_id = c.dept_id WHERE p.plan_id = $1)
+$$;
+
+-- The f-prefixed names the plan pages read (ExpressOA.Plan): fcreator_dept is the creator's department
+CREATE VIEW office_plan AS
+    SELECT p.plan_id AS fid, p.name AS fname, p.plan_content AS fcontent, p.to_id AS ftoid, p.participator AS fparticipator,
+        p.manager AS fmanager, p.leader AS fleader, p.status AS fstatus, p.completed_percent AS fcompletedpercent,
+        p.create_date AS fcreatedate, p.creator AS fcreator, u.user_name AS fcreatorname, u.dept_id AS fcreator_dept,
+        p.attachment_id AS fattachment
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator;
+-- fcontext: the log text, fprogress: the progress (percent) it reports
+CREATE VIEW office_plan_log AS
+    SELECT l.log_id AS fid, l.plan_id AS fplanid, l.progress AS fprogress, l.log_content AS fcontext, l.log_time AS fcreatedate,
+        l.log_user_id AS fcreator, u.user_name AS fcreatorname, l.attachment_id AS fattachment
+    FROM org_plan_log l LEFT JOIN org_user u ON CONCAT(u.id, '') = l.log_user_id;
+
+-- The stored procedures the plan pages call (DBMySQL.RunProcedureDT / RunProcedureNone)
+CREATE FUNCTION SAContentWeek(id bigint) RETURNS TABLE (Name varchar, CompletedPercent integer, ToDepartmentId integer,
+    CreateUserId varchar, CreateDate timestamp, ToId varchar, ParticipatorId varchar, ManagerId varchar, Content text, Status integer)
+LANGUAGE sql STABLE AS $$
+    SELECT p.name, p.completed_percent, u.dept_id, p.creator, p.create_date, p.to_id, p.participator, p.manager, p.plan_content, p.status
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator WHERE p.plan_id = $1
+$$;
+CREATE FUNCTION SAContentWeekTeam(id bigint) RETURNS TABLE (Name varchar, CompletedPercent integer, ToDepartmentId integer,
+    CreateUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT p.name, p.completed_percent, u.dept_id, p.creator, p.create_date
+    FROM org_plan p LEFT JOIN org_user u ON CONCAT(u.id, '') = p.creator WHERE p.plan_id = $1
+$$;
+-- The latest progress log of a plan
+CREATE FUNCTION SAProgressLast(planid bigint) RETURNS TABLE (Title text, QCreateUserId varchar, QCreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT to_char(l.log_time, 'YYYY"年"MM"月进度"'), l.log_user_id, l.log_time FROM org_plan_log l WHERE l.plan_id = $1
+    ORDER BY l.log_time DESC, l.log_id DESC LIMIT 1
+$$;
+-- A progress log: week of the month, year, month, writer and time
+CREATE FUNCTION SAContentProgress(id bigint) RETURNS TABLE (WeekTH integer, Year integer, Month integer, CreateUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT to_char(l.log_time, 'W')::integer, extract(year FROM l.log_time)::integer, extract(month FROM l.log_time)::integer, l.log_user_id, l.log_time
+    FROM org_plan_log l WHERE l.log_id = $1
+$$;
+-- A forum entry ('t…') or a comment ('c…') by its guid
+CREATE FUNCTION SAContentForumGuid(guid text) RETURNS TABLE (FromUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT c.comment_user_id, c.comment_time FROM org_plan_comment c WHERE c.comment_guid = $1 AND c.comment_guid LIKE 't%'
+$$;
+CREATE FUNCTION SAContentCommentGuid(guid text) RETURNS TABLE (FromUserId varchar, CreateDate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT c.comment_user_id, c.comment_time FROM org_plan_comment c WHERE c.comment_guid = $1 AND c.comment_guid LIKE 'c%'
+$$;
+-- One file by its file_guid: Id is its attachment id
+CREATE FUNCTION SAAttachmentGuid(guid text) RETURNS TABLE (Id varchar, FileName varchar)
+LANGUAGE sql STABLE AS $$
+    SELECT a.attachment_id, a.name FROM org_attachment a WHERE a.file_guid = $1 AND NOT a.delete_flag
+$$;
+-- Id lists are stored as ',id,id,'
+CREATE PROCEDURE SAPlanUpdate(id bigint, name text, toid text, participatorid text, managerid text, status bigint,
+    completedpercent integer, content text)
+LANGUAGE sql AS $$
+    UPDATE org_plan SET name = $2, to_id = org_id_list($3), participator = org_id_list($4), manager = org_id_list($5), status = $6,
+        completed_percent = $7, plan_content = $8
+    WHERE plan_id = $1
+$$;
+-- Deletes the plan with its logs and comments; their files are marked deleted
+CREATE PROCEDURE SAPlanDelete(id bigint)
+LANGUAGE sql AS $$
+    UPDATE org_attachment SET delete_flag = true WHERE attachment_id IN (
+        SELECT attachment_id FROM org_plan WHERE plan_id = $1
+        UNION SELECT attachment_id FROM org_plan_log WHERE plan_id = $1
+        UNION SELECT attachment_id FROM org_plan_comment WHERE plan_id = $1);
+    DELETE FROM org_plan_comment WHERE plan_id = $1;
+    DELETE FROM org_plan_log WHERE plan_id = $1;
+    DELETE FROM org_plan WHERE plan_id = $1;
+$$;
+-- Workflow archiving (issue 7, config/print/archiving part): a run's body documents. diff1 is the path of the
+-- body PDF (or Word file) relative to the archive folder (BsafOption:UserPdfPath, by default flow_archives under
+-- Storage:OfficeFilesPath); the newest doc_id is the run's current body. Given SQL names it oa_flow_doing
+-- ({FieldInfo.strTablePrefix}_doing).
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE org_flow_doing (
+    doc_id       bigserial PRIMARY KEY,
+    run_id       bigint NOT NULL,
+    doc_name     varchar(500),
+    diff1        varchar(1000) NOT NULL,
+    user_id      varchar(50),
+    create_time  timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX org_flow_doing_run ON org_flow_doing (run_id, doc_id);
+CREATE VIEW oa_flow_doing AS SELECT doc_id, run_id, doc_name, diff1, user_id, create_time FROM org_flow_doing;
+
+
+-- ---------------------------------------------------------------------------------------------
+-- Issue 6b: teams and work reports. User ids are org_user.id. The team pages' SQL and EF names
+-- (team, team_progress, attach, eb_messagequeue, ...) and the comment/report pages' names (app_office_*,
+-- app_employee, app_filemng_file) are views over the tables below.
+-- ---------------------------------------------------------------------------------------------
+-- Teams: to_ids the leaders (',id,id,'); saved_by the user who last saved the details; status and
+-- completed_percent the team's progress, credit its review; attachment_id groups the team's files.
+-- Ids come from the pages (EBClient.EB_NextId), so the column has no sequence.
+CREATE TABLE org_team (
+    id                bigint PRIMARY KEY,
+    subject           varchar(500) NOT NULL DEFAULT '',
+    team_content      text,
+    to_ids            text,
+    status            varchar(50) NOT NULL DEFAULT 'Not Started',
+    completed_percent integer NOT NULL DEFAULT 0,
+    credit            integer NOT NULL DEFAULT 0,
+    attachment_id     varchar(64),
+    creator           bigint NOT NULL DEFAULT 0,
+    created_time      timestamp NOT NULL DEFAULT now(),
+    saved_by          varchar(50),
+    modifier          bigint,
+    modified_time     timestamp,
+    eb_del            char(1) NOT NULL DEFAULT 'F'
+);
+
+-- Members: member_role P = participator, M = manager; eb_del 'T' once replaced.
+CREATE TABLE org_team_member (
+    id            bigserial PRIMARY KEY,
+    team_id       bigint NOT NULL REFERENCES org_team (id) ON DELETE CASCADE,
+    user_id       bigint NOT NULL,
+    user_name     text,
+    member_role   char(1) NOT NULL,
+    created_by    bigint,
+    created_time  timestamp NOT NULL DEFAULT now(),
+    modified_by   bigint,
+    modified_time timestamp,
+    eb_del        char(1) NOT NULL DEFAULT 'F'
+);
+CREATE INDEX org_team_member_team_id ON org_team_member (team_id);
+
+-- Team log: entries by a member (created_by set) and entries kept with the author's names as written
+-- (created_by NULL, dept_name/creator_name set: the "done log").
+CREATE TABLE org_team_log (
+    id             bigserial PRIMARY KEY,
+    team_id        bigint NOT NULL REFERENCES org_team (id) ON DELETE CASCADE,
+    progress       varchar(100),
+    log_content    text,
+    created_by     bigint,
+    created_time   timestamp NOT NULL DEFAULT now(),
+    dept_name      varchar(200),
+    creator_name   varchar(100),
+    attachment_id  varchar(64),
+    eb_del         char(1) NOT NULL DEFAULT 'F'
+);
+CREATE INDEX org_team_log_team_id ON org_team_log (team_id);
+
+-- Team comments (Brasator.FlowCore.Office.TeamCommentData) plus the comment's own guid, the author's
+-- department id, the upload temp guid and the delete flag the comment pages use.
+CREATE TABLE org_team_comment (
+    comment_id         bigserial PRIMARY KEY,
+    team_id            bigint NOT NULL REFERENCES org_team (id) ON DELETE CASCADE,
+    parent_guid        varchar(64),
+    comment_guid       varchar(64),
+    comment_time       timestamp NOT NULL DEFAULT now(),
+    comment_content    text,
+    attachment_id      varchar(64),
+    comment_user_id    varchar(50),
+    comment_user_name  varchar(100),
+    comment_dept_name  varchar(200),
+    dept_id            varchar(50),
+    temp_guid          varchar(64),
+    delete_flag        integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_team_comment_team_id ON org_team_comment (team_id);
+
+-- Work reports (Brasator.FlowCore.Office.WorkReportData), one row per receiver; cc_to a copied user,
+-- to_flag 3 = sent to a department. delete_flag: 1 = the receiver deleted it, 2 = the sender; the row
+-- goes when both have.
+CREATE TABLE org_work_report (
+    report_id        bigserial PRIMARY KEY,
+    from_user_id     bigint NOT NULL,
+    from_user_name   varchar(100),
+    from_dept_name   varchar(200),
+    to_user_id       bigint NOT NULL,
+    to_user_name     varchar(100),
+    to_dept_name     varchar(200),
+    cc_to            bigint NOT NULL DEFAULT 0,
+    to_flag          integer NOT NULL DEFAULT 1,
+    report_title     varchar(500) NOT NULL,
+    report_type      varchar(10) NOT NULL DEFAULT '1',
+    report_content   text,
+    report_time      timestamp NOT NULL DEFAULT now(),
+    attachment_id    varchar(64),
+    comment_content  text,
+    comment_time     timestamp,
+    read_flag        boolean NOT NULL DEFAULT false,
+    important        boolean NOT NULL DEFAULT false,
+    delete_flag      integer NOT NULL DEFAULT 0
+);
+CREATE INDEX org_work_report_to ON org_work_report (to_user_id);
+CREATE INDEX org_work_report_from ON org_work_report (from_user_id);
+
+-- Mails the team pages queue (nothing in this area sends them)
+CREATE TABLE org_message_queue (
+    id             bigserial PRIMARY KEY,
+    ref_id         bigint NOT NULL DEFAULT 0,
+    message_type   integer NOT NULL,
+    created_by     bigint,
+    created_time   timestamp NOT NULL DEFAULT now(),
+    from_address   text,
+    to_address     text,
+    subject        text,
+    message        text,
+    loc_id         integer,
+    round          integer NOT NULL DEFAULT 0,
+    src_del_msg_id bigint NOT NULL DEFAULT 0,
+    src_crt_msg_id bigint NOT NULL DEFAULT 0
+);
+
+-- The team pages' names. Manager and participators come from the member rows.
+CREATE VIEW team AS
+SELECT t.id, t.subject, t.team_content, t.to_ids AS course, t.saved_by AS enrollment_year, t.creator, t.creator AS createdby,
+       t.created_time AS createdtime, t.created_time AS createtime, t.modifier AS modifiedby, t.modified_time AS modifiedtime, t.eb_del,
+       coalesce((SELECT min(m.user_id) FROM org_team_member m WHERE m.team_id = t.id AND m.member_role = 'M' AND m.eb_del = 'F'), 0) AS manager,
+       coalesce((SELECT ',' || string_agg(m.user_id::text, ',') || ',' FROM org_team_member m
+                 WHERE m.team_id = t.id AND m.member_role = 'P' AND m.eb_del = 'F'), '') AS participators
+FROM org_team t;
+
+CREATE VIEW team_progress AS
+SELECT id AS team_id, subject AS title, completed_percent, status, NULL::text AS remark, created_time AS createdtime,
+       modifier AS modifiedby, modified_time AS modifiedtime, eb_del
+FROM org_team;
+
+CREATE VIEW team_review AS
+SELECT id AS team_id, credit, eb_del FROM org_team;
+
+CREATE VIEW team_participators AS
+SELECT team_id, user_id, user_name, created_by AS createdby, created_time AS createdtime, modified_by AS modifiedby,
+       modified_time AS modifiedtime, eb_del, member_role
+FROM org_team_member WHERE member_role = 'P';
+ALTER VIEW team_participators ALTER COLUMN member_role SET DEFAULT 'P';
+
+CREATE VIEW team_managers AS
+SELECT team_id, user_id, user_name, created_by AS createdby, created_time AS createdtime, modified_by AS modifiedby,
+       modified_time AS modifiedtime, eb_del, member_role
+FROM org_team_member WHERE member_role = 'M';
+ALTER VIEW team_managers ALTER COLUMN member_role SET DEFAULT 'M';
+
+-- the leaders (ToId) one row each
+CREATE VIEW team_outbox AS
+SELECT t.id AS team_id, u.id::bigint AS from_id, u.user_name AS from_name, t.eb_del
+FROM org_team t CROSS JOIN LATERAL unnest(string_to_array(t.to_ids, ',')) AS s (uid)
+JOIN org_user u ON u.id::text = trim(s.uid);
+
+CREATE VIEW team_log AS
+SELECT id, team_id, progress, log_content AS team_log, created_by, created_time AS createtime, attachment_id, eb_del
+FROM org_team_log WHERE created_by IS NOT NULL;
+
+CREATE VIEW team_done_log AS
+SELECT id, team_id, progress, log_content AS team_log, dept_name AS done_dept, creator_name AS done_creator,
+       created_time AS done_time, eb_del
+FROM org_team_log WHERE created_by IS NULL;
+
+-- The team's files (a temporary upload can become one). Column 2 is the file path (relative to the storage
+-- folder); file_guid the upload batch (attachment id), file_id one file. Setting tbl_id links the row's
+-- file to that team, eb_del 'T' deletes it.
+CREATE VIEW attach AS
+SELECT a.id, CASE WHEN a.attach_type IN ('temp', 'team') THEN 'Team' ELSE a.attach_type END AS tbl_name, a.file_path,
+       coalesce(t.id, 0) AS tbl_id, a.attachment_id AS file_guid, a.file_guid AS file_id, a.attachment_id AS dir_path,
+       a.name AS file_name, a.content_type AS file_type, a.content_length AS file_size, a.user_name AS created_by,
+       a.add_time AS create_time, a.user_id AS sign_in, CASE WHEN a.delete_flag THEN 'T' ELSE 'F' END AS eb_del
+FROM org_attachment a LEFT JOIN org_team t ON t.attachment_id = a.attachment_id;
+
+CREATE FUNCTION attach_update() RETURNS trigger LANGUAGE plpgsql AS $$
+DECLARE
+    v_attachment_id varchar(64);
+BEGIN
+    IF NEW.tbl_id IS DISTINCT FROM OLD.tbl_id AND NEW.tbl_id <> 0 THEN
+        UPDATE org_team SET attachment_id = coalesce(attachment_id, OLD.file_guid) WHERE id = NEW.tbl_id
+        RETURNING attachment_id INTO v_attachment_id;
+        IF v_attachment_id IS NOT NULL THEN
+            UPDATE org_attachment SET attachment_id = v_attachment_id, attach_type = 'team' WHERE id = OLD.id;
+        END IF;
+    END IF;
+    IF NEW.eb_del = 'T' AND OLD.eb_del = 'F' THEN
+        UPDATE org_attachment SET delete_flag = true WHERE id = OLD.id;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER attach_update INSTEAD OF UPDATE ON attach FOR EACH ROW EXECUTE FUNCTION attach_update();
+
+-- Team users in the ExpressBase form: in schema eb, as public.eb_users already names the users with other
+-- columns (the team pages' connection searches eb first). eb_role 'Administrators' for the administrator role.
+CREATE SCHEMA eb;
+CREATE VIEW eb.eb_users AS
+SELECT u.id::bigint AS id, u.user_name AS fullname, coalesce(u.email, '') AS email, u.dept_id::text AS user_dept_id,
+       CASE WHEN u.user_status = 0 THEN 'F' ELSE 'T' END AS eb_del, CASE WHEN u.disabled THEN 'T' ELSE 'F' END AS eb_iscomputationsdisabled,
+       (SELECT CASE WHEN r.no_delete THEN 'Administrators' ELSE r.role_name END FROM org_role r WHERE r.role_id = u.role_id) AS eb_role
+FROM org_user u;
+
+-- user groups are the roles
+CREATE VIEW eb_usergroup_members AS
+SELECT u.email, r.role_name AS usergroupid, 'F'::char(1) AS eb_del
+FROM org_user u JOIN org_role r ON r.role_id = u.role_id;
+
+-- the organisation as the one location (column 2 is its id)
+CREATE VIEW eb_location AS
+SELECT org_id AS id, name AS shortname, org_id AS eb_loc_id FROM org_sys_org;
+
+CREATE VIEW eb_messagequeue AS
+SELECT id, ref_id AS refid, message_type, created_by AS createdby, created_time AS createdtime, from_address AS fromaddress,
+       to_address AS toaddress, subject AS ebsubject, message, loc_id AS eb_loc_id, round AS eb_round,
+       src_del_msg_id AS eb_src_eb_del_msg_id, src_crt_msg_id AS eb_src_eb_crt_msg_id
+FROM org_message_queue;
+
+-- The comment and delete pages' names: percent as text, create_time yyyyMMddHHmmss, to_cre the leaders
+-- (';' list), last_progress the latest log entry's progress, team_attach the team's attachment id.
+CREATE VIEW app_office_teamtask AS
+SELECT t.id AS team_id, t.subject AS team_name, t.completed_percent::text AS percent,
+       coalesce((SELECT d.dept_name FROM org_user u JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id = t.creator), '') AS dept_name,
+       t.creator AS from_cre, replace(trim(BOTH ',' FROM coalesce(t.to_ids, '')), ',', ';') AS to_cre,
+       to_char(t.created_time, 'YYYYMMDDHH24MISS') AS create_time,
+       coalesce((SELECT l.progress FROM org_team_log l WHERE l.team_id = t.id AND l.eb_del = 'F' ORDER BY l.id DESC LIMIT 1), '') AS last_progress,
+       coalesce(t.attachment_id, '') AS team_attach
+FROM org_team t WHERE t.eb_del = 'F';
+
+CREATE VIEW app_office_teamtask_log AS
+SELECT id, team_id, coalesce(attachment_id, '') AS task_attach FROM org_team_log;
+
+CREATE VIEW app_office_teamtask_comment AS
+SELECT comment_id AS c_id, comment_guid AS c_guid, comment_content AS c_content, team_id AS c_team_id,
+       comment_user_id AS c_from_cre, dept_id AS c_from_dept, comment_time AS c_from_time, delete_flag AS c_del_flag,
+       temp_guid AS c_temp_guid
+FROM org_team_comment;
+
+CREATE VIEW app_employee AS
+SELECT id::bigint AS emp_id, user_name AS emp_name, dept_id FROM org_user;
+
+-- The sender's copies of the work reports (report_attach the attachment id, dept_name the receiving
+-- department). Deleting one marks the sender's copy deleted; the row goes when the receiver's is too.
+CREATE VIEW app_office_workreport AS
+SELECT report_id, from_user_id AS report_from_cre, to_user_id AS report_to_cre, cc_to AS report_cc_to, to_flag AS report_to_flag,
+       coalesce(to_dept_name, '') AS dept_name, report_title, report_type, report_time, report_content,
+       coalesce(attachment_id, '') AS report_attach, to_user_name, read_flag, important
+FROM org_work_report WHERE delete_flag & 2 = 0;
+
+CREATE FUNCTION app_office_workreport_delete() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE org_work_report SET delete_flag = delete_flag | 2 WHERE report_id = OLD.report_id;
+    DELETE FROM org_work_report WHERE report_id = OLD.report_id AND delete_flag = 3;
+    RETURN OLD;
+END $$;
+CREATE TRIGGER app_office_workreport_delete INSTEAD OF DELETE ON app_office_workreport FOR EACH ROW EXECUTE FUNCTION app_office_workreport_delete();
+
+-- Files in the form of the comment and report pages: file_type -10 = a team comment's file (file_id the
+-- comment), temp_guid the upload batch of a temporary file; file_path is the download address the pages
+-- put the file name after (Public.GetFileDomain() + file_path + "/" + file_guid + file_ext).
+CREATE VIEW app_filemng_file AS
+SELECT a.id, CASE WHEN a.attach_type = 'team_comment' THEN -10 ELSE 0 END AS file_type,
+       (SELECT c.comment_id FROM org_team_comment c WHERE c.attachment_id = a.attachment_id AND a.attach_type = 'team_comment') AS file_id,
+       CASE WHEN a.attach_type = 'temp' THEN a.attachment_id END AS temp_guid, a.attachment_id, a.name AS file_name,
+       coalesce(substring(a.name FROM '\.[^./\\]*$'), '') AS file_ext,
+       '/office/attach/download?guid=' || a.file_guid || '&file=' AS file_path, a.file_guid, a.content_length AS file_size
+FROM org_attachment a WHERE NOT a.delete_flag;
+
+-- file_type -10 with file_id moves a temporary file to that comment's files
+CREATE FUNCTION app_filemng_file_update() RETURNS trigger LANGUAGE plpgsql AS $$
+DECLARE
+    v_attachment_id varchar(64);
+BEGIN
+    IF NEW.file_type = -10 AND NEW.file_id IS NOT NULL THEN
+        UPDATE org_team_comment SET attachment_id = coalesce(attachment_id, OLD.attachment_id) WHERE comment_id = NEW.file_id
+        RETURNING attachment_id INTO v_attachment_id;
+        IF v_attachment_id IS NOT NULL THEN
+            UPDATE org_attachment SET attachment_id = v_attachment_id, attach_type = 'team_comment' WHERE id = OLD.id;
+        END IF;
+    END IF;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER app_filemng_file_update INSTEAD OF UPDATE ON app_filemng_file FOR EACH ROW EXECUTE FUNCTION app_filemng_file_update();
+
+-- a report's file stays while a receiver still has the report
+CREATE FUNCTION app_filemng_file_delete() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    IF EXISTS (SELECT 1 FROM org_work_report r WHERE r.attachment_id = OLD.attachment_id AND r.delete_flag & 1 = 0) THEN
+        RETURN NULL;
+    END IF;
+    DELETE FROM org_attachment WHERE id = OLD.id;
+    RETURN OLD;
+END $$;
+CREATE TRIGGER app_filemng_file_delete INSTEAD OF DELETE ON app_filemng_file FOR EACH ROW EXECUTE FUNCTION app_filemng_file_delete();
+
+-- The report list pages' SQL Server statement names OA_Attachment (it does not parse in PostgreSQL)
+CREATE VIEW oa_attachment AS
+SELECT file_guid AS id, name AS strattachmentname, coalesce(substring(name FROM '\.[^./\\]*$'), '') AS strext,
+       0 AS intstord, ''::text AS strstoragename
+FROM org_attachment WHERE NOT delete_flag;
+
+-- CommonBusiness.ProcGlobal: the user handled the record (key) of the table
+CREATE PROCEDURE task_handle_user_emp(p_table varchar, p_key varchar, p_user varchar) LANGUAGE sql AS $$
+    INSERT INTO org_log (user_id, log_type, remark)
+    SELECT user_id, 'handle', p_table || ': ' || p_key FROM org_user WHERE id::text = p_user;
+$$;
+
+-- The team pages' stored procedures (called through DBMySQL as functions returning a table). Id lists are
+-- comma lists of org_user.id; ToDepartmentId is the creator's department.
+CREATE FUNCTION SAContentTeam(p_id bigint)
+RETURNS TABLE (id bigint, name varchar, completedpercent integer, todepartmentid text, createuserid bigint, createdate timestamp,
+               toid text, participatorid text, managerid text, content text)
+LANGUAGE sql STABLE AS $$
+    SELECT t.id, t.subject, t.completed_percent, (SELECT u.dept_id::text FROM org_user u WHERE u.id = t.creator), t.creator, t.created_time,
+           trim(BOTH ',' FROM coalesce(t.to_ids, '')),
+           coalesce((SELECT string_agg(m.user_id::text, ',' ORDER BY m.id) FROM org_team_member m WHERE m.team_id = t.id AND m.member_role = 'P' AND m.eb_del = 'F'), ''),
+           coalesce((SELECT string_agg(m.user_id::text, ',' ORDER BY m.id) FROM org_team_member m WHERE m.team_id = t.id AND m.member_role = 'M' AND m.eb_del = 'F'), ''),
+           t.team_content
+    FROM org_team t WHERE t.id = p_id AND t.eb_del = 'F'
+$$;
+
+-- the latest log entry of a team
+CREATE FUNCTION SAProgressLastTeam(p_team_id bigint)
+RETURNS TABLE (qcreateuserid bigint, qcreatedate timestamp)
+LANGUAGE sql STABLE AS $$
+    SELECT created_by, created_time FROM org_team_log WHERE team_id = p_team_id AND created_by IS NOT NULL AND eb_del = 'F'
+    ORDER BY id DESC LIMIT 1
+$$;
+
+-- teams of a user (creator, leader, participator or manager) whose name and content contain the given texts,
+-- created between the given dates (NULL: no bound)
+CREATE FUNCTION SAQueryTeam(p_user_id bigint, p_name text, p_content text, p_begin timestamp, p_end timestamp)
+RETURNS TABLE (id bigint, name varchar, completedpercent integer, todepartmentid text, createuserid bigint, createdate timestamp,
+               toid text, participatorid text, managerid text, content text)
+LANGUAGE sql STABLE AS $$
+    SELECT c.* FROM org_team t CROSS JOIN LATERAL SAContentTeam(t.id) c
+    WHERE t.eb_del = 'F' AND t.subject LIKE '%' || coalesce(p_name, '') || '%' AND coalesce(t.team_content, '') LIKE '%' || coalesce(p_content, '') || '%'
+      AND (p_begin IS NULL OR t.created_time >= p_begin) AND (p_end IS NULL OR t.created_time < p_end + interval '1 day')
+      AND (t.creator = p_user_id OR ',' || c.toid || ',' || c.participatorid || ',' || c.managerid || ',' LIKE '%,' || p_user_id || ',%')
+    ORDER BY t.id DESC
+$$;
 -- Workflow runtime (issue 8, the engine: Brasator.FlowCore.WorkflowCore over ExpressBase.WorkflowSql): runs, run
 -- steps, form data, comments (feedback) and handwritten signatures. Attachments are org_attachment rows:
 -- attach_type 'workflow' = a run's public attachments (group org_flow_run.attachment_id), 'workflow_comment' = the

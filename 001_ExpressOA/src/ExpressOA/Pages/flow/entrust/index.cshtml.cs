@@ -46,7 +46,7 @@ namespace ExpressOA.Pages.flow.entrust
         }
 
         /// <summary>
-        /// 人员编号（逗号分隔）的姓名，以“;”分隔
+        /// 人员编号（逗号分隔）的姓名，以逗号分隔
         /// </summary>
         public string GetUserNames(string userIds)
         {
