@@ -489,7 +489,8 @@ namespace Brasator.FlowCore
         /// <returns></returns>
         public static string FormatUserNameWithDeptName(string userName, string deptName, string culture)
         {
-            return null;
+            return string.Format("{0}<span class=\"text_deptname\">({1})</span>", System.Net.WebUtility.HtmlEncode(userName ?? ""),
+                System.Net.WebUtility.HtmlEncode(string.IsNullOrEmpty(deptName) ? ((culture ?? "").StartsWith("en") ? "No department" : "无部门") : deptName));
         }
 
         /// <summary>
