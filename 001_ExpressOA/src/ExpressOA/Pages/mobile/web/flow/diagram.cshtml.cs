@@ -9,6 +9,7 @@ using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 using ExpressOA.Common;
 using ExpressOA.Module;
+using Brasator.FlowCore;
 
 namespace ExpressOA.Pages.mobile.web.flow;
 
@@ -48,6 +49,13 @@ public class diagramModel : PageModel
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void OnGet()
     {
+        if (!WorkflowCore.IsView(longRunId, User.Identity.Name))
+        {
+            strMessage = "工作不存在或无权查看";
+            return;
+        }
+        strRunName = Convert.ToString(FlowRunDao.SelectInfoByRunId(longRunId).Rows[0]["run_name"]);
+        strDiagram = FlowDiagramView(longRunId);
     }
 
     /// <summary>
@@ -58,8 +66,13 @@ public class diagramModel : PageModel
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private string FlowDiagramView(long runId)
     {
-        // Returns null here, so callers must cope with a missing diagram.
-        return null;
+        // 经过的各步骤及其经办情况（与办理页面的流程图相同）
+        DataTable dtbRunPrcs = WorkflowCore.GetAllRunPrcs(runId);
+        DataTable dtbForms = WorkflowCore.Forms(runId);
+        System.Text.StringBuilder sb = new System.Text.StringBuilder("<ol id=\"flow-diagram\">");
+        foreach (int intPrcsId in dtbRunPrcs.Rows.Cast<DataRow>().Select(dr => Convert.ToInt32(dr["prcs_id"])).Distinct())
+            sb.Append(GetPrcsDetail(dtbRunPrcs, intPrcsId, dtbForms, "yyyy-MM-dd HH:mm"));
+        return sb.Append("</ol>").ToString();
     }
 
     /// <summary>
@@ -74,7 +87,7 @@ public class diagramModel : PageModel
     {
         // Builds the detail for a single step, prcsId, out of the run's steps and forms. Times are
         // written with the given long date-time pattern.
-        return null;
+        return new ExpressOA.Pages.flow.list.getModel(null).GetPrcsDetail(dtbRunPrcs, prcsId, dtbForms, longDateTimePattern);
     }
 
     /// <summary>

@@ -7,7 +7,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 using ExpressOA.Common;
 using ExpressOA.Module;
-using ExpressOA.Module.Engine;
 
 namespace ExpressOA.Pages.mobile.web.flow.list;
 
@@ -40,5 +39,7 @@ public class callbackModel : PageModel
 
     public void OnGet()
     {
+        // 与桌面页面相同的办理
+        ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.callbackModel(null), page => page.OnGet());
     }
 }

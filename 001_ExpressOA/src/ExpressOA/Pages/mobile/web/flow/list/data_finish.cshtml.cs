@@ -6,7 +6,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 using ExpressOA.Common;
 using ExpressOA.Module;
-using ExpressOA.Module.Engine;
 
 namespace ExpressOA.Pages.mobile.web.flow.list;
 
@@ -39,5 +38,7 @@ public class data_finishModel : PageModel
 
     public void OnGet()
     {
+        // 与桌面页面相同的办理
+        ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.data_finishModel(null), page => page.OnGet());
     }
 }

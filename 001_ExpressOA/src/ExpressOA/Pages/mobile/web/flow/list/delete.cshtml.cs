@@ -39,5 +39,7 @@ public class deleteModel : PageModel
 
     public void OnGet()
     {
+        // 与桌面页面相同的办理
+        ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.deleteModel(null), page => page.OnGet());
     }
 }

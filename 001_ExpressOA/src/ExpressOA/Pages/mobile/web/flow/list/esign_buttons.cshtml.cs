@@ -6,7 +6,6 @@ using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 using ExpressOA.Common;
 using ExpressOA.Module;
-using ExpressOA.Module.Engine;
 
 namespace ExpressOA.Pages.mobile.web.flow.list;
 

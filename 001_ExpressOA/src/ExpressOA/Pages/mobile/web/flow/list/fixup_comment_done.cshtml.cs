@@ -38,7 +38,8 @@ namespace ZalvaDex.Pages.mobile.web.flow.list
 
         public void OnGet()
         {
-            
+            // 与桌面页面相同的办理
+            ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.fixup_comment_doneModel(null), page => page.OnGet());
         }
 
     }

@@ -55,12 +55,14 @@ namespace ZalvaDex.Pages.mobile.web.flow.list
         string toUserValue = "";
         public void OnGet()
         {
-            
+            // 与桌面页面相同的办理
+            ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.fixup_entrustModel(null), page => page.OnGet());
         }
 
         public void OnPost()
         {
-           
+            // 与桌面页面相同的办理
+            ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.fixup_entrustModel(null), page => page.OnPost());
         }
     }
 

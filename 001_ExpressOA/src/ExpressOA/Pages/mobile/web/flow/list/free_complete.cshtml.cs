@@ -37,12 +37,14 @@ namespace ZalvaDex.Pages.mobile.web.flow.list
 
         public void OnGet()
         {
-            
+            // 与桌面页面相同的办理
+            ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.free_completeModel(null), page => page.OnGet());
         }
 
         public void OnPost()
         {
-           
+            // 与桌面页面相同的办理
+            ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.free_completeModel(null), page => page.OnPost());
         }
     }
 

@@ -97,6 +97,20 @@ public class getModel : PageModel
     public void OnGetAsync()
     {
         runStartTime = DateTime.Now;
+        // 与桌面办理页面相同（表单、附件、会签意见、流程图），操作链接指向手机端页面
+        ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.getModel(null), page => page.OnGetAsync());
+        strButtons = strButtons?.Replace("href=\"/flow/list/", "href=\"/mobile/web/flow/list/");
+        strRunTime = (DateTime.Now - runStartTime).TotalMilliseconds.ToString("0.0") + "ms";
+    }
+
+    /// <summary>
+    /// 保存经办人填写的表单字段与会签意见，然后回到本页
+    /// </summary>
+    public IActionResult OnPost()
+    {
+        IActionResult result = null;
+        ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.getModel(null), page => result = page.OnPost(null, null));
+        return result is PageResult ? Page() : Redirect("/mobile/web/flow/list/get?id=" + longRunId);
     }
 
     private void AttachmentView(bool isOp, string publicAttachmentId, string attachPriv)

@@ -1,12 +1,10 @@
-using ZalvaDex.Base.B520.special;
-using ZalvaDex.Base.TableAndClass.tableClass;
-using ZalvaDex.Base.TableAndClass.tableComponent;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using Brasator.FlowCore;
 
 namespace ZalvaDex.Pages.mobile.web.flow.list;
 
@@ -45,21 +43,37 @@ public class queryModel : PageModel
 
     private string _userId;
 
+    /// <summary>
+    /// 我经办过的工作（创建或经办）
+    /// </summary>
     public void OnGet()
     {
-        ;
-    }
-
-    public void OnPost()
-    {
-        ;
+        _userId = User.Identity.Name;
+        dtbFlowRun = WorkflowCore.MyWork(0, 1, false, _userId);
+        TotalItems = dtbFlowRun.Rows.Count;
     }
 
     /// <summary>
-    /// Returns true for every run id.
+    /// 按工作编号查询（只在我经办过的工作中）
+    /// </summary>
+    public void OnPost()
+    {
+        OnGet();
+        isPost = true;
+        long.TryParse(strRunId?.Trim(), out long runId);
+        DataView dvw = dtbFlowRun.DefaultView;
+        dvw.RowFilter = "run_id = " + runId;
+        dtbFlowRun = dvw.ToTable();
+        TotalItems = dtbFlowRun.Rows.Count;
+        if (TotalItems == 0)
+            strMessage = "工作不存在或无权查看";
+    }
+
+    /// <summary>
+    /// 该用户可以收回的工作为 true
     /// </summary>
     public bool DisplayCallback(long runId)
     {
-        return true;
+        return FlowRunDao.DisplayCallback(runId, _userId ?? User.Identity.Name);
     }
 }

@@ -1,6 +1,3 @@
-using ZalvaDex.Base.B520.special;
-using ZalvaDex.Base.TableAndClass.tableClass;
-using ZalvaDex.Base.TableAndClass.tableComponent;
 using ZalvaDex.Utils;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -8,6 +5,7 @@ using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using Brasator.FlowCore;
 
 namespace ZalvaDex.Pages.mobile.web.flow.list;
 
@@ -51,28 +49,40 @@ public class recentModel : PageModel
 
     private List<SelectListItem> _idOptions;
 
+    /// <summary>
+    /// 最近经办过的工作（id 为流程编号的逗号列表，空为全部流程）
+    /// </summary>
     public void OnGet()
     {
+        _userId = User.Identity.Name;
+        dtbFlowRun = WorkflowCore.Recent(_userId, strId ?? "");
+        TotalItems = dtbFlowRun.Rows.Count;
+        if (TotalItems == 0)
+            strMessage = "暂无最近的工作";
     }
 
     public string DisplayNowPrcsName(long runId)
     {
-        return "";
+        int prcsId = 0;
+        string prcsName = "";
+        FlowRunDao.DisplayNowPrcsName(runId, ref prcsId, ref prcsName);
+        return prcsId == 0 ? prcsName : prcsId + ". " + prcsName;
     }
 
     /// <summary>
-    /// Returns true for every run id.
+    /// 该用户可以收回的工作为 true
     /// </summary>
     public bool DisplayCallback(long runId)
     {
-        return true;
+        return FlowRunDao.DisplayCallback(runId, _userId ?? User.Identity.Name);
     }
 
     /// <summary>
-    /// Returns an empty string whatever the owner or status is.
+    /// 删除链接：只给创建人，且只在工作还在办理中时
     /// </summary>
     public string DisplayDeleteWork(long runId, string beginUser, int status)
     {
-        return "";
+        // 创建人可删除还在办理中（status 1）的工作
+        return beginUser == User.Identity.Name && status == 1 ? "<a class=\"delete\" href=\"" + Request.PathBase + "/mobile/web/flow/list/delete?run_id=" + runId + "\">删除</a>" : "";
     }
 }

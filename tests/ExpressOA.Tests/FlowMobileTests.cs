@@ -1,0 +1,288 @@
+using System.Net;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Text.RegularExpressions;
+using Brasator.FlowCore;
+using ExpressOA.Code;
+using Npgsql;
+
+namespace ExpressOA.Tests;
+
+/// <summary>
+/// Workflow runtime on the phone: start (create/index, create/new), the to-do, recent and query lists, the handling
+/// page and its forward/complete/recall/delete pages (the desktop ones' work), the diagram and print pages, and the
+/// flow-file download/preview API. Flow types and steps are made through the design core's own code.
+/// </summary>
+[Collection("app")]
+public class FlowMobileTests
+{
+    private const string PasswordHash = "xAOaWBDmeosetyzCudny5Vyg4v0rhPVeISrTojrsibw=";
+    private const string FormModel = "<p><input name=\"DATA_1\" title=\"Applicant\" /><input name=\"DATA_2\" title=\"Amount\" /><textarea name=\"DATA_3\" title=\"Reason\"></textarea></p>";
+    private readonly AppFixture app;
+
+    public FlowMobileTests(AppFixture app) => this.app = app;
+
+    private record Person(string Login, int Id);
+
+    private record Flow(int FlowId, string Name, Person A, Person B, Person C, Person D, Person Manager);
+
+    private async Task<HttpClient> SignedIn(string ip, Person person)
+    {
+        HttpClient client = app.NewClient(ip);
+        Assert.Equal(HttpStatusCode.Redirect, (await AppFixture.SignIn(client, person.Login, AppFixture.AdminPassword)).StatusCode);
+        return client;
+    }
+
+    private static async Task<string> Get(HttpClient client, string url)
+    {
+        HttpResponseMessage response = await client.GetAsync(url);
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        return await AppFixture.Text(response);
+    }
+
+    private static async Task<string> Token(HttpClient client, string url)
+    {
+        string page = await client.GetStringAsync(url);
+        return Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+    }
+
+    private static async Task<HttpResponseMessage> Send(HttpClient client, string url, params (string Name, string Value)[] form)
+    {
+        List<KeyValuePair<string, string>> fields = form.Select(f => new KeyValuePair<string, string>(f.Name, f.Value)).ToList();
+        fields.Add(new("__RequestVerificationToken", await Token(client, url)));
+        return await client.PostAsync(url, new FormUrlEncodedContent(fields));
+    }
+
+    private static async Task<string> Post(HttpClient client, string url, params (string Name, string Value)[] form)
+    {
+        HttpResponseMessage response = await Send(client, url, form);
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        return await AppFixture.Text(response);
+    }
+
+    /// <summary>
+    /// Posts the handling page as multipart, with files (field, name, text).
+    /// </summary>
+    private static async Task<HttpResponseMessage> PostWithFiles(HttpClient client, string url, (string Name, string Value)[] form, params (string Field, string Name, string Text)[] files)
+    {
+        MultipartFormDataContent content = new MultipartFormDataContent();
+        foreach ((string name, string value) in form)
+            content.Add(new StringContent(value), name);
+        content.Add(new StringContent(await Token(client, url)), "__RequestVerificationToken");
+        foreach ((string field, string name, string text) in files)
+        {
+            ByteArrayContent file = new ByteArrayContent(Encoding.UTF8.GetBytes(text));
+            file.Headers.ContentType = new MediaTypeHeaderValue("text/plain");
+            content.Add(file, field, name);
+        }
+        return await client.PostAsync(url, content);
+    }
+
+    private object Scalar(string sql)
+    {
+        using NpgsqlConnection connection = new NpgsqlConnection(app.ConnectionString);
+        connection.Open();
+        using NpgsqlCommand command = new NpgsqlCommand(sql, connection);
+        object value = command.ExecuteScalar();
+        return value == DBNull.Value ? null : value;
+    }
+
+    private Person NewUser()
+    {
+        string login = "r" + Guid.NewGuid().ToString("N")[..10];
+        int id = (int)Scalar($"INSERT INTO org_user (user_id, user_name, password, role_id, dept_id) VALUES ('{login}', 'Name {login}', '{PasswordHash}', 0, 1) RETURNING id");
+        return new Person(login, id);
+    }
+
+    /// <summary>
+    /// A fixed flow (or a free one) made through the design core: step 1 by A (fields DATA_1, DATA_2), step 2 by B (DATA_3),
+    /// step 3 by C or D with a 24-hour limit, then the end; A may start it, the manager monitors it.
+    /// </summary>
+    private Flow NewFlow(int flowType = 1)
+    {
+        _ = app.Services;
+        Person a = NewUser(), b = NewUser(), c = NewUser(), d = NewUser(), manager = NewUser();
+        int formId = (int)Scalar($"INSERT INTO org_flow_form (form_name, form_model) VALUES ('Form {Guid.NewGuid():N}', '{FormModel}') RETURNING form_id");
+        string name = "Leave " + Guid.NewGuid().ToString("N")[..8];
+        int flowId = FlowTypeService.InsertFlowType(new ExpressOA.Model.FlowType
+        {
+            FLOW_NAME = name, FLOW_NO = Guid.NewGuid().ToString("N"), FLOW_TYPE = flowType, FORM_ID = formId, AUTO_NAME = "{F}-{N}", AUTO_LEN = 3,
+            NEW_USER = FlowTypeService.WrapIds(a.Id.ToString()), NEW_DEPT = null
+        });
+        FlowTypeDao.UpdateManageUser(flowId, FlowTypeService.WrapIds(manager.Id.ToString()));
+        if (flowType == 1)
+        {
+            Step(flowId, 1, "Apply", "2", a.Id.ToString(), ",DATA_1,DATA_2,|,|,", null);
+            Step(flowId, 2, "Approve", "3", b.Id.ToString(), ",DATA_3,|,|,", null);
+            Step(flowId, 3, "Archive", "", c.Id + "," + d.Id, ",|,|,", 24);
+        }
+        return new Flow(flowId, name, a, b, c, d, manager);
+    }
+
+    private static void Step(int flowId, int prcsId, string name, string prcsTo, string users, string items, int? timeOut)
+    {
+        FlowProcessDao.Insert(new FlowProcessData
+        {
+            FlowId = flowId, PrcsId = prcsId, PrcsName = name, PrcsTo = prcsTo, PrcsUser = FlowTypeService.WrapIds(users), AutoUserOp = users.Split(',')[0],
+            PrcsItem = items, HiddenItem = ",|,|,", AttachPriv = ",new,delete,attach,", Comment = 1, TopDefault = true, TimeOut = timeOut
+        });
+    }
+
+    /// <summary>
+    /// A starts a run on the phone (create/new); returns its id.
+    /// </summary>
+    private async Task<long> StartOnMobile(HttpClient a, Flow flow)
+    {
+        HttpResponseMessage started = await Send(a, $"/mobile/web/flow/create/new?id={flow.FlowId}", ("strRunName", ""));
+        Assert.Equal(HttpStatusCode.Redirect, started.StatusCode);
+        return long.Parse(Regex.Match(started.Headers.Location.OriginalString, @"^/mobile/web/flow/list/get\?id=(\d+)$").Groups[1].Value);
+    }
+
+    private static async Task<string> ForwardOnMobile(HttpClient client, long runId, int prcsTo, Person host) =>
+        await Post(client, $"/mobile/web/flow/list/fixup_forward?run_id={runId}&prcs_to={prcsTo}", ("strRealPrcsTo", prcsTo.ToString()), ("strHostUserId", host?.Id.ToString() ?? ""));
+
+    /// <summary>
+    /// Active rows of a run: "step:user:host" in order.
+    /// </summary>
+    private string Active(long runId) => Convert.ToString(Scalar($"SELECT string_agg(concat_ws(':', prcs_id, user_id, host_flag), ';' ORDER BY turn_id, id) FROM org_flow_run_prcs WHERE run_id = {runId} AND op_flag = '1'"));
+
+    [Fact]
+    public async Task A_run_started_on_the_phone_reaches_the_next_handler_and_is_handled_and_completed_on_the_phone()
+    {
+        Flow flow = NewFlow();
+        HttpClient a = await SignedIn("10.85.1.1", flow.A);
+        Assert.Contains($"<a href=\"/mobile/web/flow/create/new?id={flow.FlowId}\">{flow.Name}</a>", await Get(a, "/mobile/web/flow/create/index"));
+        string create = await Get(a, $"/mobile/web/flow/create/new?id={flow.FlowId}");
+        Assert.Contains($"<h1 id=\"flow-name\">{flow.Name}</h1>", create);
+        Assert.Contains("<td>Approve</td>", create);
+        Assert.Contains($"<td>Name {flow.B.Login}</td>", create);
+
+        long runId = await StartOnMobile(a, flow);
+        Assert.Equal($"{flow.Name}-001|{flow.A.Id}", Scalar($"SELECT concat_ws('|', run_name, begin_user) FROM org_flow_run WHERE run_id = {runId}"));
+        string url = $"/mobile/web/flow/list/get?id={runId}";
+        string page = await Get(a, url);
+        Assert.Contains("<span id=\"prcs-name\">Apply</span> <span id=\"op\">1</span>", page);
+        Assert.Contains($"href=\"/mobile/web/flow/list/fixup_forward?run_id={runId}\"", page);
+        HttpResponseMessage saved = await Send(a, url, ("DATA_1", "Alice"), ("strCommentContent", "From my phone"));
+        Assert.Equal(url, saved.Headers.Location.OriginalString);
+        Assert.Equal("Alice", Scalar($"SELECT item_data FROM org_flow_run_data WHERE run_id = {runId} AND item_id = 'DATA_1'"));
+        Assert.Equal("From my phone", Scalar($"SELECT comment_content FROM org_flow_run_comment WHERE run_id = {runId}"));
+
+        Assert.Contains("工作已转交", await ForwardOnMobile(a, runId, 2, flow.B));
+        Assert.Equal($"2:{flow.B.Id}:1", Active(runId));
+        HttpClient b = await SignedIn("10.85.1.2", flow.B);
+        string todo = await Get(b, "/mobile/web/flow/list/index");
+        Assert.Contains($"<a href=\"/mobile/web/flow/list/get?id={runId}\">{runId} {flow.Name}-001</a> <span class=\"prcs-name\">Approve</span>", todo);
+        Assert.DoesNotContain($"get?id={runId}\"", await Get(a, "/mobile/web/flow/list/index"));
+        string recent = await Get(b, $"/mobile/web/flow/list/recent?id={flow.FlowId}");
+        Assert.Contains($"<a href=\"/mobile/web/flow/list/get?id={runId}\">{runId}</a>", recent);
+        Assert.Contains("<td class=\"now-prcs\">2. Approve</td>", recent);
+        Assert.Contains("<span id=\"prcs-name\">Approve</span> <span id=\"op\">1</span>", await Get(b, url));
+
+        Assert.Contains("工作已转交", await ForwardOnMobile(b, runId, 3, flow.C));
+        HttpClient c = await SignedIn("10.85.1.3", flow.C);
+        Assert.Contains("工作已结束", await ForwardOnMobile(c, runId, 0, null));
+        Assert.Equal("", Active(runId));
+        Assert.NotNull(Scalar($"SELECT end_time FROM org_flow_run WHERE run_id = {runId}"));
+        Assert.Contains("<td class=\"now-prcs\"></td>", await Get(c, $"/mobile/web/flow/list/recent"));
+    }
+
+    [Fact]
+    public async Task Diagram_and_print_show_the_run_its_steps_form_and_comments()
+    {
+        Flow flow = NewFlow();
+        HttpClient a = await SignedIn("10.85.2.1", flow.A);
+        long runId = await StartOnMobile(a, flow);
+        await Send(a, $"/mobile/web/flow/list/get?id={runId}", ("DATA_1", "Alice"), ("DATA_2", "300"), ("strCommentContent", "Please approve"));
+        await ForwardOnMobile(a, runId, 2, flow.B);
+
+        string diagram = await Get(a, $"/mobile/web/flow/diagram?id={runId}");
+        Assert.Contains($"<h1 id=\"run-name\">{flow.Name}-001</h1>", diagram);
+        Assert.Matches($"<li class=\"prcs\">1. Apply <span class=\"prcs-user\">Name {flow.A.Login}\\(主办\\) 已转交 ", diagram);
+        Assert.Matches($"<li class=\"prcs\">2. Approve <span class=\"prcs-user\">Name {flow.B.Login}\\(主办\\) 未接收 ", diagram);
+
+        string print = await Get(a, $"/mobile/web/flow/print?id={runId}");
+        Assert.Contains($"<h1 id=\"run-name\">{flow.Name}-001</h1>", print);
+        Assert.Contains("<input name=\"DATA_1\" title=\"Applicant\" value=\"Alice\" readonly=\"readonly\" />", print);
+        Assert.Contains($"Name {flow.A.Login} (Apply): Please approve", print);
+        Assert.Contains("<li class=\"prcs\">2. Approve", print);
+    }
+
+    [Fact]
+    public async Task Flow_files_download_and_preview_only_for_a_user_the_run_showed_them_to()
+    {
+        Flow flow = NewFlow();
+        HttpClient a = await SignedIn("10.85.3.1", flow.A);
+        long runId = await StartOnMobile(a, flow);
+        HttpResponseMessage saved = await PostWithFiles(a, $"/flow/list/get?id={runId}", new[] { ("DATA_1", "x") }, ("uploadFiles", "plan.txt", "the plan"));
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+        string guid = (string)Scalar($"SELECT file_guid FROM org_attachment WHERE attachment_id = 'run{runId}'");
+        Assert.Contains($"/webapi/v2/flowfile/download?guid={guid}\">plan.txt</a>", await Get(a, $"/mobile/web/flow/list/get?id={runId}"));
+
+        HttpResponseMessage download = await a.GetAsync($"/webapi/v2/flowfile/download?guid={guid}");
+        Assert.Equal(HttpStatusCode.OK, download.StatusCode);
+        Assert.Equal("the plan", await download.Content.ReadAsStringAsync());
+        Assert.Equal("plan.txt", download.Content.Headers.ContentDisposition.FileName);
+        HttpResponseMessage preview = await a.GetAsync($"/webapi/v2/flowfile/preview?guid={guid}");
+        Assert.Equal(HttpStatusCode.OK, preview.StatusCode);
+        Assert.Equal("the plan", await preview.Content.ReadAsStringAsync());
+        Assert.Null(preview.Content.Headers.ContentDisposition);
+
+        // B never saw the run: refused; an unknown file: not found; nobody signed in: to the sign-in page
+        HttpClient b = await SignedIn("10.85.3.2", flow.B);
+        foreach (string page in new[] { "download", "preview" })
+        {
+            Assert.Equal(HttpStatusCode.Forbidden, (await b.GetAsync($"/webapi/v2/flowfile/{page}?guid={guid}")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await a.GetAsync($"/webapi/v2/flowfile/{page}?guid={Guid.NewGuid():N}")).StatusCode);
+            HttpResponseMessage anonymous = await app.NewClient("10.85.3.3").GetAsync($"/webapi/v2/flowfile/{page}?guid={guid}");
+            Assert.Equal(HttpStatusCode.Redirect, anonymous.StatusCode);
+            Assert.Contains("/mobile/web/login", anonymous.Headers.Location.OriginalString);
+        }
+    }
+
+    [Fact]
+    public async Task Recall_query_and_delete_on_the_phone_act_as_on_the_desktop()
+    {
+        Flow flow = NewFlow();
+        HttpClient a = await SignedIn("10.85.4.1", flow.A);
+        long runId = await StartOnMobile(a, flow);
+        await ForwardOnMobile(a, runId, 2, flow.B);
+        Assert.Contains($"href=\"/mobile/web/flow/list/callback?run_id={runId}\"", await Get(a, "/mobile/web/flow/list/recent"));
+        Assert.Contains("<p id=\"message\"></p>", await Get(a, $"/mobile/web/flow/list/callback?run_id={runId}"));
+        Assert.Equal($"1:{flow.A.Id}:1", Active(runId));
+
+        string query = await Post(a, "/mobile/web/flow/list/query", ("strRunId", runId.ToString()));
+        Assert.Contains("<span id=\"total\">1</span>", query);
+        Assert.Contains($"<td>{flow.Name}-001</td>", query);
+        Assert.Contains("<span id=\"total\">0</span>", await Post(await SignedIn("10.85.4.2", flow.C), "/mobile/web/flow/list/query", ("strRunId", runId.ToString())));
+
+        await Get(a, $"/mobile/web/flow/list/delete?run_id={runId}");
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_flow_run WHERE run_id = {runId}"));
+    }
+
+    [Theory]
+    [InlineData("/mobile/web/flow/create/new?id={flow}", "没有新建该流程的权限")]
+    [InlineData("/mobile/web/flow/create/new?id=987654", "流程不存在")]
+    [InlineData("/mobile/web/flow/list/get?id={run}", "工作不存在或无权查看")]
+    [InlineData("/mobile/web/flow/diagram?id={run}", "工作不存在或无权查看")]
+    [InlineData("/mobile/web/flow/print?id={run}", "工作不存在或无权查看")]
+    [InlineData("/mobile/web/flow/list/fixup_forward?run_id={run}", "无当前工作的办理权限")]
+    [InlineData("/mobile/web/flow/list/free_entrust?run_id={run}", "无当前工作的办理权限")]
+    public async Task A_user_outside_the_run_or_flow_is_refused(string url, string message)
+    {
+        Flow flow = NewFlow();
+        long runId = await StartOnMobile(await SignedIn("10.85.5.1", flow.A), flow);
+        HttpClient d = await SignedIn("10.85.5.2", flow.D);
+        Assert.Contains(message, await Get(d, url.Replace("{flow}", flow.FlowId.ToString()).Replace("{run}", runId.ToString())));
+    }
+
+    [Fact]
+    public async Task Starting_a_flow_the_user_may_not_start_makes_no_run()
+    {
+        Flow flow = NewFlow();
+        HttpClient b = await SignedIn("10.85.6.1", flow.B);
+        Assert.DoesNotContain(flow.Name, await Get(b, "/mobile/web/flow/create/index"));
+        Assert.Contains("没有新建该流程的权限", await Post(b, $"/mobile/web/flow/create/new?id={flow.FlowId}", ("strRunName", "mine")));
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_flow_run WHERE flow_id = {flow.FlowId}"));
+    }
+}
