@@ -285,4 +285,42 @@ public class FlowMobileTests
         Assert.Contains("没有新建该流程的权限", await Post(b, $"/mobile/web/flow/create/new?id={flow.FlowId}", ("strRunName", "mine")));
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_flow_run WHERE flow_id = {flow.FlowId}"));
     }
+
+    [Fact]
+    public async Task Free_flow_forward_countersign_and_completion_on_the_phone()
+    {
+        Flow flow = NewFlow(2);
+        HttpClient a = await SignedIn("10.85.7.1", flow.A);
+        long runId = await StartOnMobile(a, flow);
+        Assert.Contains($"href=\"/mobile/web/flow/list/free_forward?run_id={runId}\"", await Get(a, $"/mobile/web/flow/list/get?id={runId}"));
+        Assert.Contains("工作已转交", await Post(a, $"/mobile/web/flow/list/free_forward?run_id={runId}", ("ToId", $"{flow.C.Id},{flow.D.Id}")));
+        Assert.Equal($"2:{flow.C.Id}:1;2:{flow.D.Id}:0", Active(runId));
+
+        HttpClient d = await SignedIn("10.85.7.2", flow.D);
+        Assert.Contains("办理完毕", await Get(d, $"/mobile/web/flow/list/fixup_comment_done?run_id={runId}"));
+        Assert.Equal("0", Scalar($"SELECT top_flag FROM org_flow_run_prcs WHERE run_id = {runId} AND user_id = '{flow.D.Id}'"));
+        Assert.Contains("只有主办人可以结束工作", await Post(d, $"/mobile/web/flow/list/free_complete?run_id={runId}"));
+        Assert.Contains("工作已结束", await Post(await SignedIn("10.85.7.3", flow.C), $"/mobile/web/flow/list/free_complete?run_id={runId}"));
+        Assert.NotNull(Scalar($"SELECT end_time FROM org_flow_run WHERE run_id = {runId}"));
+    }
+
+    [Fact]
+    public async Task Return_and_hand_over_on_the_phone()
+    {
+        Flow flow = NewFlow();
+        HttpClient a = await SignedIn("10.85.8.1", flow.A);
+        long runId = await StartOnMobile(a, flow);
+        await ForwardOnMobile(a, runId, 2, flow.B);
+        HttpClient b = await SignedIn("10.85.8.2", flow.B);
+        await ForwardOnMobile(b, runId, 3, flow.C);
+        HttpClient c = await SignedIn("10.85.8.3", flow.C);
+        Assert.Contains("工作已移交", await Post(c, $"/mobile/web/flow/list/free_entrust?run_id={runId}", ("ToId", flow.D.Id.ToString())));
+        Assert.Equal($"3:{flow.D.Id}:1", Active(runId));
+
+        HttpClient d = await SignedIn("10.85.8.4", flow.D);
+        Assert.Contains($"<option value=\"2,{flow.B.Id}\">step: 2, usr: {flow.B.Id}</option>", await Get(d, $"/mobile/web/flow/list/fixup_back?run_id={runId}"));
+        Assert.Contains("工作已回退", await Post(d, $"/mobile/web/flow/list/fixup_back?run_id={runId}", ("strPrcsId", $"2,{flow.B.Id}")));
+        Assert.Equal($"2:{flow.B.Id}:1", Active(runId));
+        Assert.Contains($"get?id={runId}\"", await Get(b, "/mobile/web/flow/list/index"));
+    }
 }
