@@ -2,7 +2,7 @@ using ExpressOA.Code;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
-using StackExchange.Redis;
+using Brasator.FlowCore;
 
 namespace ExpressOA.Pages.open
 {
@@ -109,6 +109,29 @@ namespace ExpressOA.Pages.open
         /// </summary>
         public async void OnGetAsync()
         {
+            // 二维码的令牌：签名人、工作与失效时间；失效或不存在时只有消息
+            if (!Validate())
+                return;
+            strRunName = Convert.ToString(FlowRunDao.SelectInfoByRunId(longRunId).Rows[0]["run_name"]);
+            strMobileWebURL = Request.Scheme + "://" + Request.Host + Request.PathBase;
+        }
+
+        /// <summary>
+        /// 令牌有效时为 true（填 longRunId 与剩余秒数 totalSeconds），否则 strMessage 为失效提示
+        /// </summary>
+        private bool Validate()
+        {
+            strRandomValue = strRandom ?? "";
+            strOrientationValue = strOrientation == "1" ? "1" : "0";
+            string strUserId = "", strValidTimeTo = "";
+            ESignatureToken.Validate(strRandomValue, ref strUserId, ref longRunId, ref strValidTimeTo);
+            if (string.IsNullOrEmpty(strUserId) || !DateTime.TryParse(strValidTimeTo, out DateTime dtmValidTo) || dtmValidTo <= DateTime.Now)
+            {
+                strMessage = "二维码已失效，请重新扫码";
+                return false;
+            }
+            totalSeconds = (int)(dtmValidTo - DateTime.Now).TotalSeconds;
+            return true;
         }
 
         /// <summary>
@@ -116,6 +139,19 @@ namespace ExpressOA.Pages.open
         /// </summary>
         public async void OnPostAsync()
         {
+            // 手写签名（图片数据）交给令牌所属的工作；令牌随之用完
+            if (!Validate())
+                return;
+            strHandSignDataValue = strHandSignData ?? "";
+            if (strHandSignDataValue == "")
+            {
+                OnGetAsync();
+                strMessage = "请先签名";
+                return;
+            }
+            ESignatureToken.Done(strRandomValue, strHandSignDataValue);
+            strRunName = Convert.ToString(FlowRunDao.SelectInfoByRunId(longRunId).Rows[0]["run_name"]);
+            strMessage = "签名已提交";
         }
     }
 }
