@@ -294,7 +294,7 @@ public class FlowMobileTests
         long runId = await StartOnMobile(a, flow);
         Assert.Contains($"href=\"/mobile/web/flow/list/free_forward?run_id={runId}\"", await Get(a, $"/mobile/web/flow/list/get?id={runId}"));
         Assert.Contains("工作已转交", await Post(a, $"/mobile/web/flow/list/free_forward?run_id={runId}", ("ToId", $"{flow.C.Id},{flow.D.Id}")));
-        Assert.Equal($"2:{flow.C.Id}:1;2:{flow.D.Id}:0", Active(runId));
+        Assert.Equal($"2:{flow.C.Id}:1;2:{flow.D.Id}:0", Convert.ToString(Scalar($"SELECT string_agg(concat_ws(':', prcs_id, user_id, host_flag), ';' ORDER BY host_flag DESC) FROM org_flow_run_prcs WHERE run_id = {runId} AND op_flag = '1'")));
 
         HttpClient d = await SignedIn("10.85.7.2", flow.D);
         Assert.Contains("办理完毕", await Get(d, $"/mobile/web/flow/list/fixup_comment_done?run_id={runId}"));
