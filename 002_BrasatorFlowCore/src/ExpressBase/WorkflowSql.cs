@@ -454,7 +454,7 @@ namespace ExpressBase
                 + " CASE WHEN @host_flag = 1 AND x.ord = 1 THEN '1' ELSE '0' END, @top_flag, @flow_prcs, @priv_user, COALESCE(fp.time_out, 0), localtimestamp"
                 + " FROM org_flow_run r CROSS JOIN n CROSS JOIN unnest(string_to_array(@to_id, ',')) WITH ORDINALITY AS x(uid, ord)"
                 + " JOIN org_user u ON u.id::text = x.uid AND NOT u.disabled LEFT JOIN org_flow_process fp ON fp.flow_id = r.flow_id AND fp.prcs_id = @flow_prcs"
-                + " WHERE r.run_id = @run_id AND EXISTS (SELECT 1 FROM c)",
+                + " WHERE r.run_id = @run_id AND EXISTS (SELECT 1 FROM c) ORDER BY x.ord",
                 Run(runId), Prcs(prcsId), Param("@flow_prcs", flowPrcs), Param("@to_id", string.Join(",", arrId)), Param("@host_flag", hostFlag), Param("@top_flag", topFlag),
                 Param("@priv_user", arrRule.Length == 0 ? null : "," + string.Join(",", arrRule) + ","), Param("@back", isBack ? "1" : "0"));
         }

@@ -5,6 +5,8 @@ using System.Data;
 using Microsoft.Extensions.Localization;
 
 using ZalvaDex.Base;
+using Brasator.FlowCore;
+using System.Globalization;
 
 namespace ZalvaDex.Pages.flow.monitor;
 
@@ -52,9 +54,40 @@ public class fixup_completeModel : PageModel
 
     public void OnGet()
     {
+        Fill();
     }
 
+    /// <summary>
+    /// 工作与经过的步骤；不能监控时只有信息
+    /// </summary>
+    private WorkflowRunInfoMonitor Fill()
+    {
+        WorkflowRunInfoMonitor info = new WorkflowRunInfoMonitor(longRunId, User.Identity.Name);
+        strRunName = info.RunName;
+        if (!info.IsOp)
+        {
+            strMessage = string.IsNullOrEmpty(info.strError) ? "无监控此工作的权限！" : info.strError;
+            return info;
+        }
+        dvwPassed = WorkflowCore.RunProcessFixupPassed(longRunId, CultureInfo.CurrentUICulture.Name).DefaultView;
+        return info;
+    }
+
+    /// <summary>
+    /// 监控人结束办理中的工作
+    /// </summary>
     public void OnPost()
     {
+        WorkflowRunInfoMonitor info = Fill();
+        if (!info.IsOp)
+            return;
+        if (WorkflowCore.GetCurrentWorkByMonitor(User.Identity.Name, longRunId).Rows.Count == 0)
+        {
+            strMessage = "工作不在办理中";
+            return;
+        }
+        WorkflowCore.RunProcessFixedStepsCompleteByManager(longRunId, info.PrcsId, User.Identity.Name);
+        strMessage = "工作已结束";
+        dvwPassed = WorkflowCore.RunProcessFixupPassed(longRunId, CultureInfo.CurrentUICulture.Name).DefaultView;
     }
 }

@@ -8,9 +8,9 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Rendering;
 
 using ZalvaDex.Base;
-using static ZalvaDex.Base.cm_publicFun;
-using static ZalvaDex.Base.cm_useroperate;
-using static ZalvaDex.Base.data_operate;
+using Brasator.FlowCore;
+using ExpressOA.Data;
+using System.Globalization;
 
 namespace ZalvaDex.Pages.flow.monitor;
 
@@ -201,9 +201,111 @@ public class fixup_forwardModel : PageModel
 
     public void OnGet()
     {
+        Fill();
+        // 缺省主办人：步骤的默认主办人，没有时为第一位可选的人员
+        strHostUserId ??= _prcsUserIdDefault;
+        listHostUserId?.ForEach(item => item.Selected = item.Value == strHostUserId);
     }
 
+    private string _prcsUserIdDefault = "";
+
+    /// <summary>
+    /// 当前步骤、经过的步骤、可转去的步骤（prcs_to 为所选，缺省第一项）及其可选的经办人；不能监控或工作不在办理中时只有信息
+    /// </summary>
+    private WorkflowRunInfoMonitor Fill()
+    {
+        WorkflowRunInfoMonitor info = new WorkflowRunInfoMonitor(longRunId, User.Identity.Name);
+        strRunName = info.RunName;
+        if (!info.IsOp)
+        {
+            strMessage = string.IsNullOrEmpty(info.strError) ? "无监控此工作的权限！" : info.strError;
+            return info;
+        }
+        string strCulture = CultureInfo.CurrentUICulture.Name;
+        dvwPassed = WorkflowCore.RunProcessFixupPassed(longRunId, strCulture).DefaultView;
+        List<DataRow> listCurrent = WorkflowCore.GetCurrentWorkByMonitor(User.Identity.Name, longRunId).Rows.Cast<DataRow>()
+            .OrderByDescending(dr => Convert.ToString(dr["host_flag"]) == "1").ToList();
+        if (listCurrent.Count == 0)
+        {
+            strMessage = "工作不在办理中";
+            info.IsOp = false;
+            return info;
+        }
+        strCurrentPrcsId = info.PrcsId.ToString();
+        strCurrentPrcsName = info.PrcsName;
+        strCurrentUserName = string.Join(",", listCurrent.Select(dr => Convert.ToString(dr["user_name"])));
+        listFlowPrcs = WorkflowCore.RunProcessFixupNextInfo(longRunId, info.PrcsId, strCulture).Rows.Cast<DataRow>()
+            .Select(dr => new SelectListItem(Convert.ToInt32(dr["prcs_id"]) == 0 ? Convert.ToString(dr["prcs_name"]) : dr["prcs_id"] + ". " + dr["prcs_name"], Convert.ToString(dr["prcs_id"]))).ToList();
+        intPrcsTo = int.TryParse(strPrcsTo, out int intTo) && listFlowPrcs.Any(item => item.Value == strPrcsTo) ? intTo : int.Parse(listFlowPrcs.First().Value);
+        listFlowPrcs.ForEach(item => item.Selected = item.Value == intPrcsTo.ToString());
+        strSelectFlowPrcs = intPrcsTo.ToString();
+        isUserVisible = intPrcsTo != 0;
+        isNotificationVisible = true;
+        if (isUserVisible)
+        {
+            DataTable dtbStep = WorkflowCore.RunProcessGetInfo(longRunId, intPrcsTo);
+            if (dtbStep.Rows.Count > 0)
+            {
+                intUserFilter = Convert.ToInt32(dtbStep.Rows[0]["user_filter"]);
+                intAutoType = Convert.ToInt32(dtbStep.Rows[0]["auto_type"]);
+                intUserLock = Convert.ToInt32(dtbStep.Rows[0]["user_lock"]);
+                isTopDefault = Convert.ToBoolean(dtbStep.Rows[0]["top_default"]);
+            }
+            DataTable dtbUser = WorkflowCore.RunProcessByUser(longRunId, intPrcsTo);
+            listHostUserId = dtbUser.Rows.Cast<DataRow>().Select(dr => new SelectListItem(dr["user_name"] + " (" + dr["dept_name"] + ")", Convert.ToString(dr["user_id"]))).ToList();
+            DataRow drHost = dtbUser.Rows.Cast<DataRow>().FirstOrDefault(dr => Convert.ToInt32(dr["is_host"]) == 1) ?? dtbUser.Rows.Cast<DataRow>().FirstOrDefault();
+            _prcsUserIdDefault = drHost == null ? "" : Convert.ToString(drHost["user_id"]);
+            strUserPrompt = dtbUser.Rows.Count == 0 ? "该步骤没有可选的经办人" : "请选择主办人与经办人";
+        }
+        strLitButton = intPrcsTo == 0 ? "结束工作" : "转交";
+        return info;
+    }
+
+    /// <summary>
+    /// 监控人转交到所选步骤（strRealPrcsTo）：主办人 strHostUserId 与经办人 strPrcsUserId（逗号分隔）须为该步骤可选的人员；
+    /// 所选为“结束”（0）时结束工作。按所选通知下一步经办人、创建人、全部经办过的人员
+    /// </summary>
     public void OnPost()
     {
+        WorkflowRunInfoMonitor info = Fill();
+        if (!info.IsOp)
+            return;
+        if (!int.TryParse(strRealPrcsTo, out int intRealPrcsTo) || !listFlowPrcs.Any(item => item.Value == intRealPrcsTo.ToString()))
+        {
+            strMessage = "请选择下一步骤";
+            return;
+        }
+        string strUserId = User.Identity.Name;
+        bool isAdministrator = User.IsInRole(ExpressOA.Common.SecurityAdmin.PrivAuth);
+        FlowData fd = new FlowData(HttpContext);
+        int intUserId = int.Parse(strUserId);
+        string strUrl = "/flow/list/get?id=" + longRunId;
+        if (intRealPrcsTo == 0)
+        {
+            WorkflowCore.RunProcessForwardByManager(longRunId, info.PrcsId, strUserId, "", 0, 0, 0, "", isAdministrator);
+            if (isWorkflowNoticeCreateUser)
+                fd.SendBulletin(HttpContext, intUserId, Convert.ToString(WorkflowCore.CreateUser(longRunId).Rows[0]["user_id"]), "", "", "工作已结束：" + strRunName, strUrl, "0", DateTime.Now.ToString(), (int)longRunId, "", "");
+            strMessage = "工作已结束";
+            dvwPassed = WorkflowCore.RunProcessFixupPassed(longRunId, CultureInfo.CurrentUICulture.Name).DefaultView;
+            return;
+        }
+        List<string> listTo = new[] { strHostUserId }.Concat((strPrcsUserId ?? "").Split(',')).Select(id => (id ?? "").Trim()).Where(id => id != "").Distinct()
+            .Where(id => WorkflowCore.RunProcessByUserVerify(longRunId, intRealPrcsTo, id)).ToList();
+        if (listTo.Count == 0)
+        {
+            strMessage = "请选择经办人";
+            return;
+        }
+        bool isHost = !string.IsNullOrEmpty(strHostUserId) && listTo[0] == strHostUserId.Trim();
+        WorkflowCore.RunProcessForwardByManager(longRunId, info.PrcsId, strUserId, string.Join(",", listTo), intRealPrcsTo, isHost ? 1 : 0, isHost ? 0 : 2, "", isAdministrator);
+        if (isNotification)
+            fd.SendBulletin(HttpContext, intUserId, string.Join(",", listTo), "", "", "工作待办理：" + strRunName, strUrl, "0", DateTime.Now.ToString(), (int)longRunId, "", "");
+        if (isWorkflowNoticeCreateUser)
+            fd.SendBulletin(HttpContext, intUserId, Convert.ToString(WorkflowCore.CreateUser(longRunId).Rows[0]["user_id"]), "", "", "工作已转交：" + strRunName, strUrl, "0", DateTime.Now.ToString(), (int)longRunId, "", "");
+        if (isWorkflowNoticeAllUser)
+            fd.SendBulletin(HttpContext, intUserId, string.Join(",", WorkflowCore.PassUser(longRunId).Rows.Cast<DataRow>().Select(dr => Convert.ToString(dr["user_id"])).Except(listTo)), "", "",
+                "工作已转交：" + strRunName, strUrl, "0", DateTime.Now.ToString(), (int)longRunId, "", "");
+        strMessage = "工作已转交";
+        dvwPassed = WorkflowCore.RunProcessFixupPassed(longRunId, CultureInfo.CurrentUICulture.Name).DefaultView;
     }
 }

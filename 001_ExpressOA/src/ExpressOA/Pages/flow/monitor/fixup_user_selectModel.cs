@@ -5,6 +5,7 @@ using System.Data;
 using Microsoft.Extensions.Localization;
 
 using ZalvaDex.Base;
+using Brasator.FlowCore;
 
 namespace ZalvaDex.Pages.flow.monitor;
 
@@ -63,7 +64,22 @@ public class fixup_user_selectModel : PageModel
         set => _message = value;
     }
 
+    /// <summary>
+    /// 选人：步骤 prcs_to 可选的部门与人员（可监控的人才可选）
+    /// </summary>
     public void OnGet()
     {
+        WorkflowRunInfoMonitor info = new WorkflowRunInfoMonitor(longRunId, User.Identity.Name);
+        if (!info.IsOp)
+        {
+            strMessage = string.IsNullOrEmpty(info.strError) ? "无监控此工作的权限！" : info.strError;
+            return;
+        }
+        DataTable dtbStep = WorkflowCore.RunProcessGetInfo(longRunId, intPrcsTo);
+        strTitle = dtbStep.Rows.Count > 0 ? intPrcsTo + ". " + dtbStep.Rows[0]["prcs_name"] : intPrcsTo.ToString();
+        dvwDept = WorkflowCore.RunProcessByDept(longRunId, intPrcsTo).DefaultView;
+        dvwUser = WorkflowCore.RunProcessByUser(longRunId, intPrcsTo).DefaultView;
+        intCurrentDeptId = int.TryParse(User.FindFirst("DeptCode")?.Value, out int intDeptId) ? intDeptId : 0;
+        strUserList = string.Join(",", dvwUser.Cast<DataRowView>().Select(row => Convert.ToString(row["user_id"])));
     }
 }

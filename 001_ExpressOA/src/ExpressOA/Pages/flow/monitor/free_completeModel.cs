@@ -5,7 +5,7 @@ using System.Data;
 using Microsoft.Extensions.Localization;
 
 using ZalvaDex.Base;
-using static ZalvaDex.Base.data_operate;
+using Brasator.FlowCore;
 
 namespace ZalvaDex.Pages.flow.monitor;
 
@@ -46,9 +46,37 @@ public class free_completeModel : PageModel
 
     public void OnGet()
     {
+        Fill();
     }
 
+    private WorkflowRunInfoMonitor Fill()
+    {
+        WorkflowRunInfoMonitor info = new WorkflowRunInfoMonitor(longRunId, User.Identity.Name);
+        strRunName = info.RunName;
+        if (!info.IsOp)
+        {
+            strMessage = string.IsNullOrEmpty(info.strError) ? "无监控此工作的权限！" : info.strError;
+            return info;
+        }
+        dvwPassed = WorkflowCore.RunProcessFreePassed(longRunId).DefaultView;
+        return info;
+    }
+
+    /// <summary>
+    /// 监控人结束办理中的自由流程工作
+    /// </summary>
     public void OnPost()
     {
+        WorkflowRunInfoMonitor info = Fill();
+        if (!info.IsOp)
+            return;
+        if (WorkflowCore.GetCurrentWorkByMonitor(User.Identity.Name, longRunId).Rows.Count == 0)
+        {
+            strMessage = "工作不在办理中";
+            return;
+        }
+        WorkflowCore.RunProcessFreeStepsCompleteByManager(longRunId, info.PrcsId, User.Identity.Name);
+        strMessage = "工作已结束";
+        dvwPassed = WorkflowCore.RunProcessFreePassed(longRunId).DefaultView;
     }
 }

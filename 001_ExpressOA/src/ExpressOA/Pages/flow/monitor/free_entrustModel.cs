@@ -5,7 +5,7 @@ using System.Data;
 using Microsoft.Extensions.Localization;
 
 using ZalvaDex.Base;
-using static ZalvaDex.Base.data_operate;
+using Brasator.FlowCore;
 
 namespace ZalvaDex.Pages.flow.monitor;
 
@@ -59,9 +59,47 @@ public class free_entrustModel : PageModel
 
     public void OnGet()
     {
+        Fill();
     }
 
+    private WorkflowRunInfoMonitor Fill()
+    {
+        WorkflowRunInfoMonitor info = new WorkflowRunInfoMonitor(longRunId, User.Identity.Name);
+        strRunName = info.RunName;
+        if (!info.IsOp)
+        {
+            strMessage = string.IsNullOrEmpty(info.strError) ? "无监控此工作的权限！" : info.strError;
+            return info;
+        }
+        dvwPassed = WorkflowCore.RunProcessFreePassed(longRunId).DefaultView;
+        strCurrentPrcsId = info.PrcsId.ToString();
+        return info;
+    }
+
+    /// <summary>
+    /// 监控人把当前步骤（主办人，没有时第一位经办人的那部分）移交给 ToId（一位人员）
+    /// </summary>
     public void OnPost()
     {
+        WorkflowRunInfoMonitor info = Fill();
+        if (!info.IsOp)
+            return;
+        DataRow drFrom = WorkflowCore.GetCurrentWorkByMonitor(User.Identity.Name, longRunId).Rows.Cast<DataRow>()
+            .OrderByDescending(dr => Convert.ToString(dr["host_flag"]) == "1").FirstOrDefault();
+        if (drFrom == null)
+        {
+            strMessage = "工作不在办理中";
+            return;
+        }
+        string strTo = (ToId ?? "").Trim().Trim(',');
+        if (strTo == "" || strTo.Contains(','))
+        {
+            strMessage = "请选择一位接手的人员";
+            return;
+        }
+        WorkflowCore.RunProcessUserChangeByManager(longRunId, info.PrcsId, Convert.ToString(drFrom["user_id"]), strTo,
+            User.IsInRole(ExpressOA.Common.SecurityAdmin.PrivAuth));
+        strMessage = WorkflowCore.IsOp(longRunId, info.PrcsId, strTo) ? "工作已移交" : "移交失败：人员不存在";
+        dvwPassed = WorkflowCore.RunProcessFreePassed(longRunId).DefaultView;
     }
 }

@@ -1,4 +1,6 @@
 using System.Runtime.CompilerServices;
+using System.Data;
+using Brasator.FlowCore;
 
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -22,7 +24,7 @@ public class deleteModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public deleteModel(IStringLocalizer<deleteModel> stringLocalizer)
     {
-
+        _stringLocalizer = stringLocalizer;
     }
 
     public string strMessage;
@@ -38,6 +40,20 @@ public class deleteModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnGet()
     {
-
+        // 发起人或监控人把工作放入回收站
+        string strUserId = User.Identity.Name;
+        DataTable dtb = FlowRunDao.SelectByRunId(longRunId);
+        if (dtb.Rows.Count == 0 || Convert.ToInt32(dtb.Rows[0]["delete_flag"]) != 0)
+        {
+            strMessage = "工作不存在！";
+            return;
+        }
+        if (Convert.ToString(dtb.Rows[0]["begin_user"]) != strUserId && !WorkflowCore.IsMonitor(longRunId, strUserId))
+        {
+            strMessage = "无删除此工作的权限！";
+            return;
+        }
+        FlowRunDao.Destroy(longRunId, strUserId);
+        strMessage = "工作已删除";
     }
 }

@@ -1,5 +1,8 @@
 using System;
 using System.Data;
+using System.Globalization;
+using System.Text;
+using Brasator.FlowCore;
 using System.Runtime.CompilerServices;
 
 using Microsoft.AspNetCore.Authorization;
@@ -28,7 +31,7 @@ public class myModel : PageModel
 
     public myModel(IStringLocalizer<myModel> stringLocalizer)
     {
-
+        _stringLocalizer = stringLocalizer;
     }
 
     /// <summary>
@@ -45,7 +48,7 @@ public class myModel : PageModel
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
 
-        get;
+        get => PageSize > 0 ? (TotalItems + PageSize - 1) / PageSize : 0;
     }
 
     public long TotalItems; //总共的记录条数
@@ -61,7 +64,19 @@ public class myModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public  void OnGet()
     {
-
+        // 我的工作（自己发起或经办过的），按页；pager 从 1 起
+        runStartTime = DateTime.Now;
+        string strUserId = User.Identity.Name;
+        PageSize = new Belsalia.FlowCore.SystemConfig().PageSize;
+        TotalItems = Convert.ToInt64(WorkflowCore.MyWork(PageSize, 1, true, strUserId).Rows[0]["records"]);
+        CurrentPage = Math.Min(Math.Max(CurrentPage, 1), Math.Max(TotalPages, 1));
+        dtbFlowRun = WorkflowCore.MyWork(PageSize, CurrentPage, false, strUserId);
+        StringBuilder sb = new StringBuilder();
+        for (long lngPage = 1; lngPage <= TotalPages; lngPage++)
+            sb.Append(lngPage == CurrentPage ? "<span class=\"current\">" + lngPage + "</span> " : "<a href=\"/flow/query/my?pager=" + lngPage + "\">" + lngPage + "</a> ");
+        strPager = sb.ToString();
+        if (TotalItems == 0)
+            strMessage = "没有工作";
     }
 
     /// <summary>
@@ -73,7 +88,7 @@ public class myModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public string formatUserNameWithDeptName(string userName,string deptName)
     {
-        return null;
+        return StringHelper.FormatUserNameWithDeptName(userName, deptName, CultureInfo.CurrentUICulture.Name);
     }
 
     /// <summary>
@@ -85,6 +100,7 @@ public class myModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public string DisplayDeleteWork(long runId, string beginUser, int status)
     {
-        return null;
+        // 发起人与监控人可以删除（放入回收站）
+        return beginUser == User.Identity.Name || WorkflowCore.IsMonitor(runId, User.Identity.Name) ? "<a href=\"/flow/query/delete?run_id=" + runId + "\">删除</a>" : "";
     }
 }

@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using Brasator.FlowCore;
 
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -22,7 +23,7 @@ public class deleteModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public deleteModel(IStringLocalizer<deleteModel> stringLocalizer)
     {
-
+        _stringLocalizer = stringLocalizer;
     }
 
     public string strMessage;
@@ -37,6 +38,15 @@ public class deleteModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnGet()
     {
-
+        // id_str 中回收站里该用户可以处理的工作
+        List<long> listRunId = indexModel.AllowedIds(strIds, User.Identity.Name, User.IsInRole(ExpressOA.Common.SecurityAdmin.PrivAuth));
+        if (listRunId.Count == 0)
+        {
+            strMessage = "回收站中没有可处理的工作";
+            return;
+        }
+        foreach (long lngRunId in listRunId)
+            FlowRunDao.Delete(lngRunId, User.Identity.Name);
+        strMessage = "已清除 " + listRunId.Count + " 项工作";
     }
 }

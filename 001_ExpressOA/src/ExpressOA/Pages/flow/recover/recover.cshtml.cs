@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using Brasator.FlowCore;
 
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -22,7 +23,7 @@ public class recoverModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public recoverModel(IStringLocalizer<recoverModel> stringLocalizer)
     {
-
+        _stringLocalizer = stringLocalizer;
     }
 
     public string strMessage;
@@ -37,6 +38,15 @@ public class recoverModel : PageModel
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnGet()
     {
-
+        // id_str 中回收站里该用户可以处理的工作
+        List<long> listRunId = indexModel.AllowedIds(strIds, User.Identity.Name, User.IsInRole(ExpressOA.Common.SecurityAdmin.PrivAuth));
+        if (listRunId.Count == 0)
+        {
+            strMessage = "回收站中没有可处理的工作";
+            return;
+        }
+        foreach (long lngRunId in listRunId)
+            FlowRunDao.Recover(lngRunId, User.Identity.Name);
+        strMessage = "已恢复 " + listRunId.Count + " 项工作";
     }
 }
