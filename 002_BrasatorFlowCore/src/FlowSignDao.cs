@@ -45,7 +45,8 @@ namespace Brasator.FlowCore
         public static DataTable SelectBySignId(int signId)
         {
             // An empty table means no signature was found for this signId.
-            return new DataTable();
+            return Data.SqlHelper.ExecuteDataset(global::FlowCore.DbConfig.ConnectionString, CommandType.Text,
+                "SELECT * FROM org_flow_sign WHERE sign_id = @sign_id", new Microsoft.Data.SqlClient.SqlParameter("@sign_id", signId)).Tables[0];
         }
 
         /// <summary>

@@ -412,7 +412,11 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetPreSignedDownload(string fullKey) {
-            return default;
+            // 下载地址 24 小时内有效；服务地址为 http 时地址也用 http
+            using (AmazonS3Client client = GetS3Client()) {
+                return client.GetPreSignedURL(new GetPreSignedUrlRequest { BucketName = BucketName, Key = fullKey, Verb = HttpVerb.GET, Expires = DateTime.UtcNow.AddHours(24),
+                    Protocol = (ServiceURL ?? "").StartsWith("http:", StringComparison.OrdinalIgnoreCase) ? Protocol.HTTP : Protocol.HTTPS });
+            }
         }
 
 
@@ -424,7 +428,7 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetContentTypeByFileName(string fileName) {
-            return default;
+            return new FileExtensionContentTypeProvider().TryGetContentType(fileName ?? "", out string contentType) ? contentType : "application/octet-stream";
         }
     }
 
@@ -438,7 +442,14 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string FilterSpecialChars(string fileName) {
-            return default;
+            // 文件名中不能用的字符与路径分隔符换成下划线
+            char[] chars = (fileName ?? string.Empty).ToCharArray();
+            for (int i = 0; i < chars.Length; i++) {
+                if (Array.IndexOf(Path.GetInvalidFileNameChars(), chars[i]) >= 0 || "/\\:*?\"<>|".IndexOf(chars[i]) >= 0 || char.IsControl(chars[i])) {
+                    chars[i] = '_';
+                }
+            }
+            return new string(chars);
         }
 
 
@@ -699,6 +710,16 @@ namespace Brasator.FlowCore {
 
     public class ESignatureToken {
 
+        /// <summary>
+        /// 令牌有效时间（秒）
+        /// </summary>
+        private const int ValidSeconds = 300;
+
+        /// <summary>
+        /// 未用的令牌：用户编号（org_user.id）、流程编号与失效时间（UTC）
+        /// </summary>
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, Tuple<string, long, DateTime>> tokens = new System.Collections.Concurrent.ConcurrentDictionary<string, Tuple<string, long, DateTime>>();
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string Base64To(string to) {
             return default;
@@ -706,17 +727,47 @@ namespace Brasator.FlowCore {
 
 
         /// <summary>
-        /// strUserId, runId and strValidTimeTo are passed by ref, so results come back through
-        /// these arguments and not through a return value. Callers must supply assignable
-        /// variables.
+        /// 手机电子签章的令牌：该用户（org_user.id）为该流程签章，5 分钟内有效。strTokenRandom 接收令牌
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void Validate(string strTokenRandom, ref string strUserId, ref long runId, ref string strValidTimeTo) {
+        public static void Create(string strUserId, long runId, ref string strTokenRandom) {
+            strTokenRandom = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
+            tokens[strTokenRandom] = Tuple.Create(strUserId, runId, DateTime.UtcNow.AddSeconds(ValidSeconds));
         }
 
 
+        /// <summary>
+        /// strUserId, runId and strValidTimeTo are passed by ref, so results come back through
+        /// these arguments and not through a return value. Callers must supply assignable
+        /// variables.
+        /// 无效或过期的令牌给出空用户编号、流程编号 0 与空的有效期；有效期为本地时间 yyyy-MM-dd HH:mm:ss
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Validate(string strTokenRandom, ref string strUserId, ref long runId, ref string strValidTimeTo) {
+            strUserId = null;
+            runId = 0;
+            strValidTimeTo = string.Empty;
+            if (strTokenRandom != null && tokens.TryGetValue(strTokenRandom, out Tuple<string, long, DateTime> token) && token.Item3 > DateTime.UtcNow) {
+                strUserId = token.Item1;
+                runId = token.Item2;
+                strValidTimeTo = token.Item3.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            }
+        }
+
+
+        /// <summary>
+        /// 令牌用过即失效。令牌有效且有签章数据（手写签章图片，Base64）时，签章记入该流程：
+        /// org_flow_sign 一行（签章类型 mobile，步骤为该用户在流程中最后的步骤）
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Done(string strTokenRandom, string strItemData) {
+            if (strTokenRandom == null || !tokens.TryRemove(strTokenRandom, out Tuple<string, long, DateTime> token) || token.Item3 <= DateTime.UtcNow || string.IsNullOrEmpty(strItemData)) {
+                return;
+            }
+            Data.SqlHelper.ExecuteNonQuery(DbConfig.ConnectionString, CommandType.Text,
+                "INSERT INTO org_flow_sign (run_id, prcs_id, user_id, sign_type, sign_data) VALUES (@run_id,"
+                + " (SELECT max(prcs_id) FROM org_flow_run_prcs WHERE run_id = @run_id AND user_id = @user_id), @user_id, 'mobile', @sign_data)",
+                new SqlParameter("@run_id", token.Item2), new SqlParameter("@user_id", token.Item1), new SqlParameter("@sign_data", strItemData));
         }
     }
 
