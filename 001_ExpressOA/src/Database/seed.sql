@@ -60,3 +60,7 @@ INSERT INTO org_function (menu_id, func_name, func_code, func_url) VALUES
 UPDATE org_role SET func_ids = concat_ws(',', NULLIF(func_ids, ''),
     (SELECT string_agg(func_id::text, ',' ORDER BY func_id) FROM org_function WHERE func_code IN ('402', '404', '406', '408')))
 WHERE role_id = 1;
+
+-- Workflow runtime: e-signature, upload and settings (issue 8): the site address the open-form settings page
+-- records (empty until the page is first opened).
+INSERT INTO org_sys_para (para_name, para_value) VALUES ('activated_url', '') ON CONFLICT (para_name) DO NOTHING;
