@@ -43,7 +43,8 @@ builder.Services.Configure<ExpressOA.DigitalSignOptions>(configuration.GetSectio
 builder.Services.AddDbContext<ExpressOA.DbEntity.ExpOAContext>(options => options.UseNpgsql(DbConfig.ConnectionString));
 // 表单设计器与运行中的表单从服务取出的表单记录
 builder.Services.AddTransient<ExpressFlow.Data.MDFormRecord>();
-builder.Services.AddTransient<ExpressFlow.Data.WFFormRecord>();
+// 运行中的表单：一个请求一份（GetForm 填入，页面再取出时为同一份）
+builder.Services.AddScoped<ExpressFlow.Data.WFFormRecord>();
 
 // 限流策略 "openEndpoints" 与 "webAPI"（固定窗口，设置见 RateLimiting）
 builder.Services.AddRateLimiter(options =>
