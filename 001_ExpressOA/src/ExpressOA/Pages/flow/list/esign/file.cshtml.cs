@@ -10,7 +10,7 @@ namespace ExpressOA.Pages.flow.list.esign
 {
     [Authorize]
     [ValidateAntiForgeryToken]
-    public partial class fileModel : PageModel
+    public partial class fileModel : FlowFormPageModel
     {
         [Microsoft.AspNetCore.Mvc.BindProperty(Name = "id", SupportsGet = true)]
         public int intSignId { get; set; } = 0;

@@ -11,7 +11,7 @@ namespace ExpressOA.Pages.flow.list.esign
 {
     [Microsoft.AspNetCore.Mvc.ValidateAntiForgeryToken]
     [Authorize]
-    public partial class getModel : PageModel
+    public partial class getModel : FlowFormPageModel
     {
         private readonly IStringLocalizer<getModel> _stringLocalizer;
 

@@ -1,4 +1,5 @@
 using ExpressOA;
+using ExpressOA.Pages.devs;
 using ExpressFlow.Data;
 using ExpressFlow.Shared;
 using ExpressFlow.Shared.Objects;
@@ -9,7 +10,7 @@ namespace ExpressOA.Pages.flow.list.esign
 {
     [Authorize]
     [ValidateAntiForgeryToken]
-    public partial class postModel : PageModel
+    public partial class postModel : FlowFormPageModel
     {
         [Microsoft.AspNetCore.Mvc.BindProperty(Name = "id", SupportsGet = true)]
         public long longRunId { get; set; } = 0L;

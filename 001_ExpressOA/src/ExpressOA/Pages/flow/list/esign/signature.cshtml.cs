@@ -7,7 +7,7 @@ using ExpressFlow.Data;
 namespace ExpressOA.Pages.flow.list.esign
 {
     [Authorize]
-    public partial class signatureModel : PageModel
+    public partial class signatureModel : FlowFormPageModel
     {
         private readonly IStringLocalizer<signatureModel> _stringLocalizer;
 

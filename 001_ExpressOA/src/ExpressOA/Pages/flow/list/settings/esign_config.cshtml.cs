@@ -9,7 +9,7 @@ namespace ExpressOA.Pages.flow.list.settings
 {
     [Authorize]
     [ValidateAntiForgeryToken]
-    public partial class esign_configModel : PageModel
+    public partial class esign_configModel : FlowFormPageModel
     {
         private readonly IStringLocalizer<esign_configModel> _stringLocalizer;
 

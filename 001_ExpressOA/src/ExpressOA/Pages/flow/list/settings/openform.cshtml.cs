@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Localization;
 using ExpressBase.Common;
-using ExpressBase.Data;
 using System.Data;
 using System.Web;
 using ExpressOA;
@@ -13,7 +12,7 @@ using ExpressFlow.Shared;
 namespace ExpressOA.Pages.flow.list.settings
 {
     [Authorize]
-    public partial class openformsModel : PageModel
+    public partial class openformsModel : FlowFormPageModel
     {
         private readonly IStringLocalizer<openformsModel> _stringLocalizer;
 

@@ -6,20 +6,13 @@ using System.Data.SqlTypes;
 using System.Globalization;
 using System.Threading;
 using System.Web;
-using APCurrEnv;
 using ExpressBase.Common;
-using ExpressBase.Common.Extensions;
-using ExpressBase.Common.LocationNSolution;
-using ExpressBase.Common.Structures;
-using ExpressBase.Data;
-using ExpressBase.Objects;
 using ExpressOA;
 using ExpressOA.Pages.devs;
 using ExpressOA.Pages.users;
 using ExpressFlow.Data;
 using ExpressFlow.Shared;
 using ExpressFlow.Shared.Objects;
-using static is_loginModel;
 
 namespace ExpressOA.Pages.flow.list.upload
 {
@@ -27,7 +20,7 @@ namespace ExpressOA.Pages.flow.list.upload
     [Microsoft.AspNetCore.Mvc.RequestSizeLimit(2147483648)]
     [Microsoft.AspNetCore.Mvc.ValidateAntiForgeryToken]
     [Authorize]
-    public partial class imageModel : PageModel
+    public partial class imageModel : FlowFormPageModel
     {
         [Microsoft.AspNetCore.Mvc.BindProperty(Name = "id", SupportsGet = true)]
         public long longRunId { get; set; } = 0L;
@@ -124,7 +117,7 @@ namespace ExpressOA.Pages.flow.list.upload
                         // Eink page refresh.
                         if (Request.Headers.TryGetValue(AppConst.REQUEST_DEVICE_TYPE, out var deviceType) && deviceType == "eink")
                         {
-                            return RedirectToPage("imageList", new { id = longRunId.ToString(), item_id = strItemId });
+                            return RedirectToPage("/flow/list/get", new { id = longRunId.ToString(), item_id = strItemId });
                         }
 
                         return new JsonResult(new {
@@ -175,7 +168,7 @@ namespace ExpressOA.Pages.flow.list.upload
                         // Eink page refresh.
                         if (Request.Headers.TryGetValue(AppConst.REQUEST_DEVICE_TYPE, out var deviceType) && deviceType == "eink")
                         {
-                            return RedirectToPage("imageList", new { id = longRunId.ToString(), item_id = strItemId });
+                            return RedirectToPage("/flow/list/get", new { id = longRunId.ToString(), item_id = strItemId });
                         }
                         return new JsonResult(new { Status = true });
                     }
@@ -226,7 +219,7 @@ namespace ExpressOA.Pages.flow.list.upload
                     // Eink page refresh.
                     if (Request.Headers.TryGetValue(AppConst.REQUEST_DEVICE_TYPE, out var deviceType) && deviceType == "eink")
                     {
-                        return RedirectToPage("imageList", new { id = longRunId.ToString(), item_id = strItemId });
+                        return RedirectToPage("/flow/list/get", new { id = longRunId.ToString(), item_id = strItemId });
                     }
 
                     return new JsonResult(new { Status = true });
@@ -273,6 +266,7 @@ namespace ExpressOA.Pages.flow.list.upload
                 string jsonKey = FormDesign.GetItemDataName(type, itemId);
                 itemData = DataHelper.JsonGetValue(formRecord.ExtendedItemData, jsonKey);
             }
+            else throw new UnauthorizedAccessException($"No form of run {runId} for this user");
         }
     }
 }
