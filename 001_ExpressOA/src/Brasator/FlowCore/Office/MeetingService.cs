@@ -3,6 +3,7 @@ using ExpressOA.Common;
 using FlowCore;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Data.SqlClient;
+using SqlParameter = Microsoft.Data.SqlClient.SqlParameter;
 
 namespace Brasator.FlowCore.Office
 {
