@@ -815,7 +815,7 @@ namespace Brasator.FlowCore {
 
 
         /// <summary>
-        /// 令牌用过即失效。令牌有效且有签章数据（手写签章图片，Base64）时，签章记入该流程：
+        /// 令牌用过即失效。令牌有效且有签章数据（手写签章图片，data URL 或 Base64）时，签章记入该流程：
         /// org_flow_sign 一行（签章类型 mobile，步骤为该用户在流程中最后的步骤）
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -823,10 +823,18 @@ namespace Brasator.FlowCore {
             if (strTokenRandom == null || !tokens.TryRemove(strTokenRandom, out Tuple<string, long, DateTime> token) || token.Item3 <= DateTime.UtcNow || string.IsNullOrEmpty(strItemData)) {
                 return;
             }
+            int intComma = strItemData.IndexOf(',');
+            byte[] image;
+            try {
+                image = Convert.FromBase64String((strItemData.StartsWith("data:", StringComparison.OrdinalIgnoreCase) && intComma > 0 ? strItemData.Substring(intComma + 1) : strItemData).Trim());
+            }
+            catch (FormatException) {
+                return;
+            }
             Data.SqlHelper.ExecuteNonQuery(DbConfig.ConnectionString, CommandType.Text,
                 "INSERT INTO org_flow_sign (run_id, prcs_id, user_id, sign_type, sign_data) VALUES (@run_id,"
                 + " (SELECT max(prcs_id) FROM org_flow_run_prcs WHERE run_id = @run_id AND user_id = @user_id), @user_id, 'mobile', @sign_data)",
-                new SqlParameter("@run_id", token.Item2), new SqlParameter("@user_id", token.Item1), new SqlParameter("@sign_data", strItemData));
+                new SqlParameter("@run_id", token.Item2), new SqlParameter("@user_id", token.Item1), new SqlParameter("@sign_data", image));
         }
     }
 

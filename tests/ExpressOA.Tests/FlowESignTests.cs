@@ -55,6 +55,14 @@ public class FlowESignTests
 
     private string Text(string sql) => Convert.ToString(Scalar(sql));
 
+    private string ItemData(long runId, string item) => Text($"SELECT item_data FROM org_flow_run_data WHERE run_id = {runId} AND item_id = '{item}'");
+
+    private string AllItemData(long runId) =>
+        Text($"SELECT string_agg(item_id || '=' || item_data, ';' ORDER BY item_id) FROM org_flow_run_data WHERE run_id = {runId}");
+
+    private void SetItemData(long runId, string item, string data) =>
+        Scalar($"INSERT INTO org_flow_run_data (run_id, item_id, item_data) VALUES ({runId}, '{item}', $1)", data);
+
     /// <summary>
     /// A flow type whose form has an image item DATA_4 and a signature item DATA_5, and a run of it begun by
     /// the user, who handles its step 1.
@@ -188,19 +196,20 @@ public class FlowESignTests
         int signId = Convert.ToInt32(Scalar($"SELECT sign_id FROM org_flow_sign WHERE run_id = {runId}"));
         Assert.Equal($"1|{user.Id}|esign|DATA_5|SN-42|{Sha256(image)}|{Sm3(image)}|desk|sponsor|sponsor: DATA_5|t",
             Text($"SELECT concat_ws('|', prcs_id, user_id, sign_type, item_id, serial_number, sha_hash, sm3_hash, addition, user_type, remark, reflected) FROM org_flow_sign WHERE sign_id = {signId}"));
-        Assert.Equal(Convert.ToBase64String(image), Text($"SELECT sign_data FROM org_flow_sign WHERE sign_id = {signId}"));
+        Assert.Equal(image, (byte[])Scalar($"SELECT sign_data FROM org_flow_sign WHERE sign_id = {signId}"));
 
         // The run's form data has the sign time, the signature and its stored image, which downloads as posted.
-        using JsonDocument data = JsonDocument.Parse(Text($"SELECT extended_item_data FROM org_flow_run WHERE run_id = {runId}"));
-        Assert.Matches(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}$", data.RootElement.GetProperty("DATA_5").GetString());
-        Assert.Equal(signId.ToString(), data.RootElement.GetProperty("DATA_5_SignId").GetString());
-        string url = data.RootElement.GetProperty("DATA_5_Url").GetString();
+        string signTime = ItemData(runId, "DATA_5");
+        Assert.Matches(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}$", signTime);
+        Assert.Equal(signId.ToString(), ItemData(runId, "DATA_5_SignId"));
+        string url = ItemData(runId, "DATA_5_Url");
         Assert.StartsWith($"http://127.0.0.1:4568/expressoa-compatible/esign/{signId}/", url);
         Assert.Equal(image, await Download(url));
 
-        // The image is a file of the run, and the signing is in the system log with its hashes.
-        Assert.Matches(@"^sign_titlesign_esign(\(\d+\))?\.png\|image/png\|" + image.Length + @"\|" + user.Login + "$",
-            Text($"SELECT concat_ws('|', name, content_type, content_length, user_id) FROM org_attachment WHERE attachment_id = 'flowsign_{runId}' AND attach_type = 'flow_esign'"));
+        // The image is an attachment of the run, and the signing is in the system log with its hashes.
+        Assert.Equal($"sign_titlesign_esign.png|image/png|{image.Length}|{user.Id}|Name {user.Login}",
+            Text($"SELECT concat_ws('|', name, content_type, content_length, user_id, user_name) FROM org_attachment WHERE attachment_id = 'run{runId}' AND attach_type = 'workflow'"));
+        Assert.Equal($"run{runId}", Text($"SELECT attachment_id FROM org_flow_run WHERE run_id = {runId}"));
         string log = Text($"SELECT remark FROM org_log WHERE user_id = '{user.Login}' AND log_type = 'ESignature'");
         Assert.Contains("\"operation_type\":\"save_sign\"", log);
         Assert.Contains($"\"operation_id\":\"{runId}_DATA_5\"", log);
@@ -212,7 +221,7 @@ public class FlowESignTests
         Assert.Contains("<div id=\"jsImageSignInfo\" class=\"item-user-sign\" style=\"font-size:10px\">", shown);
         Assert.Contains($"src=\"{dataUrl}\"", shown);
         Assert.Contains($"sponsor：Name {user.Login}（Clerk）", shown);
-        Assert.Contains("Time：" + DateTime.Parse(data.RootElement.GetProperty("DATA_5").GetString()).ToString("yyyy-MM-dd HH:mm"), shown);
+        Assert.Contains("Time：" + DateTime.Parse(signTime).ToString("yyyy-MM-dd HH:mm"), shown);
     }
 
     [Fact]
@@ -238,7 +247,7 @@ public class FlowESignTests
         TestUser user = NewUser();
         (_, long runId) = NewRun(user);
         byte[] image = Png(3);
-        int signId = Convert.ToInt32(Scalar($"INSERT INTO org_flow_sign (run_id, prcs_id, user_id, sign_type, sign_data) VALUES ({runId}, 1, '{user.Id}', 'esign', '{Convert.ToBase64String(image)}') RETURNING sign_id"));
+        int signId = Convert.ToInt32(Scalar($"INSERT INTO org_flow_sign (run_id, prcs_id, user_id, sign_type, sign_data) VALUES ({runId}, 1, '{user.Id}', 'esign', decode('{Convert.ToBase64String(image)}', 'base64')) RETURNING sign_id"));
         app.Sql($"UPDATE org_user SET esign_tip_size = '8' WHERE id = {user.Id}");
         HttpClient client = await SignedIn("10.83.5.1", user);
 
@@ -287,18 +296,14 @@ public class FlowESignTests
         HttpClient client = await SignedIn("10.83.7.1", user);
         JsonElement uploaded = await Json(await Upload(client, runId, "DATA_4", Png(5)));
         string id = uploaded.GetProperty("id").GetString(), key = uploaded.GetProperty("uniqueName").GetString(), url = uploaded.GetProperty("downloadUrl").GetString();
-        string itemData = JsonSerializer.Serialize(new Dictionary<string, string>
-        {
-            ["DATA_1"] = "Alice",
-            ["DATA_4_AttachId"] = JsonSerializer.Serialize(new { arr = id + "," }),
-            ["DATA_4_FileName"] = JsonSerializer.Serialize(new { arr = key + "," })
-        });
-        Scalar($"UPDATE org_flow_run SET extended_item_data = $1 WHERE run_id = {runId}", itemData);
+        SetItemData(runId, "DATA_1", "Alice");
+        SetItemData(runId, "DATA_4_AttachId", JsonSerializer.Serialize(new { arr = id + "," }));
+        SetItemData(runId, "DATA_4_FileName", JsonSerializer.Serialize(new { arr = key + "," }));
 
         JsonElement removed = await Json(await client.GetAsync($"/flow/list/upload/image?handler=RemoveAll&id={runId}&item_id=DATA_4"));
 
         Assert.True(removed.GetProperty("status").GetBoolean());
-        Assert.Equal("{\"DATA_1\":\"Alice\"}", Text($"SELECT extended_item_data FROM org_flow_run WHERE run_id = {runId}"));
+        Assert.Equal("DATA_1=Alice", AllItemData(runId));
         Assert.Null(Scalar($"SELECT 1 FROM org_attachment WHERE file_guid = '{id}'"));
         using HttpClient storage = new HttpClient();
         Assert.Equal(HttpStatusCode.NotFound, (await storage.GetAsync(url)).StatusCode);
@@ -337,7 +342,7 @@ public class FlowESignTests
         Assert.Null(userId);
         Assert.Equal(0L, tokenRunId);
         Assert.Equal("", validTo);
-        Assert.Equal($"1|{user.Id}|mobile|iVBORw0KGgo=", Text($"SELECT string_agg(concat_ws('|', prcs_id, user_id, sign_type, sign_data), ',') FROM org_flow_sign WHERE run_id = {runId}"));
+        Assert.Equal($"1|{user.Id}|mobile|iVBORw0KGgo=", Text($"SELECT string_agg(concat_ws('|', prcs_id, user_id, sign_type, encode(sign_data, 'base64')), ',') FROM org_flow_sign WHERE run_id = {runId}"));
     }
 
     [Theory]
@@ -351,9 +356,10 @@ public class FlowESignTests
         TestUser owner = NewUser(), other = NewUser();
         (_, long runId) = NewRun(owner);
         byte[] image = Png(6);
-        int signId = Convert.ToInt32(Scalar($"INSERT INTO org_flow_sign (run_id, prcs_id, user_id, sign_type, sign_data, item_id) VALUES ({runId}, 1, '{owner.Id}', 'esign', '{Convert.ToBase64String(image)}', 'DATA_5') RETURNING sign_id"));
-        Scalar($"UPDATE org_flow_run SET extended_item_data = $1 WHERE run_id = {runId}", "{\"DATA_4_AttachId\":\"{\\\"arr\\\":\\\"x,\\\"}\",\"DATA_4_FileName\":\"{\\\"arr\\\":\\\"y,\\\"}\"}");
-        string before = Text($"SELECT extended_item_data FROM org_flow_run WHERE run_id = {runId}");
+        int signId = Convert.ToInt32(Scalar($"INSERT INTO org_flow_sign (run_id, prcs_id, user_id, sign_type, sign_data, item_id) VALUES ({runId}, 1, '{owner.Id}', 'esign', decode('{Convert.ToBase64String(image)}', 'base64'), 'DATA_5') RETURNING sign_id"));
+        SetItemData(runId, "DATA_4_AttachId", "{\"arr\":\"x,\"}");
+        SetItemData(runId, "DATA_4_FileName", "{\"arr\":\"y,\"}");
+        string before = AllItemData(runId);
         HttpClient client = await SignedIn(ip, other);
 
         switch (page)
@@ -378,7 +384,7 @@ public class FlowESignTests
         }
 
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_flow_sign WHERE run_id = {runId}"));
-        Assert.Equal(before, Text($"SELECT extended_item_data FROM org_flow_run WHERE run_id = {runId}"));
+        Assert.Equal(before, AllItemData(runId));
         Assert.Null(Scalar($"SELECT 1 FROM org_log WHERE user_id = '{other.Login}' AND log_type = 'ESignature'"));
     }
 

@@ -2170,11 +2170,15 @@ END $$;
 -- ---------------------------------------------------------------------------------------------
 -- Workflow runtime: e-signature, upload and settings pages (issue 8, flow/list/esign, settings, upload)
 -- ---------------------------------------------------------------------------------------------
--- Signatures placed on a run's step (shared with the workflow engine). sign_data is the signature
--- image as Base64 PNG; item_id the form item signed; reflected = the item's current signature (an
--- item signed again keeps its earlier rows with reflected = false); user_type and remark describe the
--- signer (sponsor/approver); sha_hash/sm3_hash are the image's hashes (hex).
+-- Signatures placed on a run's step (the table the engine section above makes for handwritten signatures;
+-- sign_data is the signature image). item_id = the form item signed; reflected = the item's current
+-- signature (an item signed again keeps its earlier rows with reflected = false); user_type and remark
+-- describe the signer (sponsor/approver); sha_hash/sm3_hash are the image's hashes (hex). A run's form item
+-- data is org_flow_run_data (the JSON the pages handle is item_id -> item_data).
 CREATE TABLE IF NOT EXISTS org_flow_sign (sign_id serial PRIMARY KEY, run_id bigint, prcs_id integer, user_id varchar(50), sign_type varchar(20), sign_data text, sign_time timestamp NOT NULL DEFAULT now());
+ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS run_id bigint;
+ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS prcs_id integer;
+ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS sign_time timestamp NOT NULL DEFAULT now();
 ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS item_id varchar(100);
 ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS serial_number varchar(100);
 ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS sha_hash varchar(128);
@@ -2183,9 +2187,7 @@ ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS addition text;
 ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS user_type varchar(50);
 ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS remark text;
 ALTER TABLE org_flow_sign ADD COLUMN IF NOT EXISTS reflected boolean NOT NULL DEFAULT true;
--- A run's form item data (JSON: item name -> value; images as <item>_AttachId/<item>_FileName, signatures
--- as the sign time with <item>_SignId/<item>_Url), written by the e-sign and upload pages.
-ALTER TABLE org_flow_run ADD COLUMN IF NOT EXISTS extended_item_data text;
+CREATE INDEX IF NOT EXISTS org_flow_sign_run_id ON org_flow_sign (run_id);
 -- Hashes (hex SHA-256 and SM3) of files uploaded into form image items (attach_type 'flow_image',
 -- file_path = the object key in S3-compatible storage).
 ALTER TABLE org_attachment ADD COLUMN IF NOT EXISTS sha_hash varchar(128);

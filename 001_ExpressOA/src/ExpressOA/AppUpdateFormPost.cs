@@ -1,5 +1,4 @@
 using Brasator.FlowCore;
-using Brasator.FlowCore.Office;
 using ExpressFlow.Data;
 using ExpressFlow.Shared;
 using ExpressFlow.Shared.Objects;
@@ -13,22 +12,14 @@ namespace ExpressOA
     public static class AppUpdateFormPost
     {
         /// <summary>
-        /// 流程的电子签章附件的编号（org_attachment.attachment_id）
-        /// </summary>
-        public static string RunESignAttachmentId(long runId)
-        {
-            return "flowsign_" + runId;
-        }
-
-        /// <summary>
-        /// 签章记入表单数据：控件的值为签章时间，&lt;控件&gt;_SignId 为签章编号，&lt;控件&gt;_Url 为图片的下载地址；保存后返回 true
+        /// 签章记入表单数据（org_flow_run_data）：控件的值为签章时间，&lt;控件&gt;_SignId 为签章编号，&lt;控件&gt;_Url 为图片的下载地址；保存后返回 true
         /// </summary>
         public static bool SaveExtendedData(BMETrans trans, WFManager wfManager, long runId, int type, string itemId, ref string extendedItemData, List<string> listUrl, int signId)
         {
             extendedItemData = DataHelper.JsonReplace(extendedItemData, FormDesign.GetItemDataName(type, itemId), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             extendedItemData = DataHelper.JsonReplace(extendedItemData, itemId + "_SignId", signId.ToString());
             extendedItemData = DataHelper.JsonReplace(extendedItemData, itemId + "_Url", string.Join(",", listUrl ?? new List<string>()));
-            return trans.Execute("UPDATE org_flow_run SET extended_item_data = @data WHERE run_id = @run_id", ("data", extendedItemData), ("run_id", runId)) == 1;
+            return trans.Execute(FormService.SAVE_ITEM_DATA, ("0", runId), ("1", extendedItemData)) > 0;
         }
 
         /// <summary>
@@ -42,8 +33,9 @@ namespace ExpressOA
         }
 
         /// <summary>
-        /// 签章图片（args[0] 为预览图片的路径）存为流程的附件：附件存储中编号 flowsign_&lt;流程&gt; 下的“名称.png”
-        /// （同名时加序号），附件表一行（类型 flow_esign）。说明已由 OperateAttachmentFormat 记入签章
+        /// 签章图片（args[0] 为预览图片的路径）存为流程的公共附件：附件表一行（类型 workflow，附件编码为流程的附件编码
+        /// FlowData.AttachmentId，文件在流程附件目录中以其编号命名的目录下，名为“名称.png”），流程尚无附件编码时记上。
+        /// 说明已由 OperateAttachmentFormat 记入签章
         /// </summary>
         public static void FlowAttachData(BMETrans trans, WFManager wfManager, long flowId, string attachName, string extendedItemData, FlowFormData formDesignRecord, string format, object[] args)
         {
@@ -52,16 +44,17 @@ namespace ExpressOA
             {
                 return;
             }
-            string strAttachmentId = RunESignAttachmentId(trans.RunId);
-            string strPath = OfficeStorage.GetUniqueFileName(Path.Combine(Directory.CreateDirectory(OfficeStorage.GetSavedPath(strAttachmentId)).FullName,
-                Path.GetFileName(FileNameFilter.FilterSpecialChars(attachName ?? "") + ".png")));
+            string strAttachmentId = ExpressOA.Data.FlowData.AttachmentId(trans.RunId), strFileGuid = Guid.NewGuid().ToString("N");
+            string strName = Path.GetFileName(FileNameFilter.FilterSpecialChars(attachName ?? "") + ".png");
+            string strPath = Path.Combine(Directory.CreateDirectory(WorkflowStorage.GetSavedPath(strFileGuid)).FullName, strName);
             File.Copy(strSourcePath, strPath);
-            string strName = Path.GetFileName(strPath);
             trans.Execute("INSERT INTO org_attachment (attachment_id, file_guid, attach_type, name, file_path, content_type, content_length, user_id, user_name)"
-                + " SELECT @attachment_id, @file_guid, 'flow_esign', @name, @file_path, 'image/png', @content_length, u.user_id, u.user_name"
+                + " SELECT @attachment_id, @file_guid, 'workflow', @name, @file_path, 'image/png', @content_length, s.user_id, u.user_name"
                 + " FROM org_flow_sign s LEFT JOIN org_user u ON u.id::text = s.user_id WHERE s.sign_id = @sign_id",
-                ("attachment_id", strAttachmentId), ("file_guid", Guid.NewGuid().ToString("N")), ("name", strName), ("file_path", strAttachmentId + "/" + strName),
+                ("attachment_id", strAttachmentId), ("file_guid", strFileGuid), ("name", strName), ("file_path", strFileGuid + "/" + strName),
                 ("content_length", new FileInfo(strPath).Length), ("sign_id", trans.SignId));
+            trans.Execute("UPDATE org_flow_run SET attachment_id = @attachment_id WHERE run_id = @run_id AND COALESCE(attachment_id, '') = ''",
+                ("attachment_id", strAttachmentId), ("run_id", trans.RunId));
         }
 
         /// <summary>

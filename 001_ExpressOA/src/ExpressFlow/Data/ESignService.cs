@@ -57,7 +57,7 @@ namespace ExpressFlow.Data
             {
                 return null;
             }
-            return ESignDTO.DecodeImage(Convert.ToString(dtb.Rows[0]["sign_data"]));
+            return ESignDTO.ImageOf(dtb.Rows[0]["sign_data"]);
         }
     }
 }

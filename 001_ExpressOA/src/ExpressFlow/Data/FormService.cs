@@ -12,12 +12,18 @@ using Npgsql;
 namespace ExpressFlow.Data
 {
     /// <summary>
-    /// 表单服务：表单控件上传的文件（附件表 org_attachment，类型 flow_image）、流程的表单数据（org_flow_run.extended_item_data）、
+    /// 表单服务：表单控件上传的文件（附件表 org_attachment，类型 flow_image）、流程的表单数据（org_flow_run_data）、
     /// 用户的签章设置
     /// </summary>
     public class FormService
     {
         private const string ATTACH_TYPE = "flow_image";
+
+        /// <summary>
+        /// 保存 JSON（@1）中各字段的值到流程（@0）的表单数据
+        /// </summary>
+        internal const string SAVE_ITEM_DATA = "INSERT INTO org_flow_run_data (run_id, item_id, item_data) SELECT @0, j.key, j.value FROM json_each_text(CAST(@1 AS json)) j"
+            + " ON CONFLICT (run_id, item_id) DO UPDATE SET item_data = EXCLUDED.item_data";
 
         private AppDataHandler dataHandler;
 
@@ -100,19 +106,20 @@ namespace ExpressFlow.Data
         }
 
         /// <summary>
-        /// 保存流程的表单数据（JSON）
+        /// 流程的表单数据改为该 JSON（字段 → 值）：JSON 中没有的字段删去
         /// </summary>
         public void UpdateItemData(long runId, string itemData)
         {
+            this.Execute("DELETE FROM org_flow_run_data WHERE run_id = @0 AND item_id NOT IN (SELECT key FROM json_each_text(CAST(@1 AS json)))", runId, itemData);
             this.UpdateExtendedData(runId, itemData);
         }
 
         /// <summary>
-        /// 保存流程的表单数据（JSON）
+        /// 保存 JSON 中各字段的值（其余字段不变）
         /// </summary>
         public void UpdateExtendedData(long runId, string extendedData)
         {
-            this.Execute("UPDATE org_flow_run SET extended_item_data = @0 WHERE run_id = @1", extendedData, runId);
+            this.Execute(SAVE_ITEM_DATA, runId, extendedData);
         }
 
         /// <summary>

@@ -1,13 +1,15 @@
 using System.Globalization;
+using Brasator.FlowCore;
 using ExpressFlow.Shared.Objects;
 using ExpressOA.Code;
 using ExpressOA.Data;
 using ExpressOA.Pages.users;
+using Newtonsoft.Json.Linq;
 
 namespace ExpressFlow.Data
 {
     /// <summary>
-    /// 运行中的表单：流程（org_flow_run）的表单数据、文件目录与签章
+    /// 运行中的表单：流程（org_flow_run）的表单数据（org_flow_run_data，JSON：字段 → 值）、文件目录与签章
     /// </summary>
     public partial class WFFormRecord
     {
@@ -53,12 +55,16 @@ namespace ExpressFlow.Data
             {
                 return false;
             }
-            DataRow drRun = Funs.DB.ToDataTable("SELECT flow_id, COALESCE(extended_item_data, '') AS extended_item_data FROM org_flow_run WHERE run_id = @0", runId).Rows[0];
-            int intFlowId = Convert.ToInt32(drRun["flow_id"]);
+            int intFlowId = Convert.ToInt32(Funs.DB.ExecuteScalar("SELECT flow_id FROM org_flow_run WHERE run_id = @0", runId));
             this.FlowRecord = new MDFlowRecord { flow_id = intFlowId };
             this.FormDesignRecord = FlowFormItems.FormsOfFlow(intFlowId)[0];
             this.FormCultureRecord = this.FormDesignRecord == null ? new MDFormCultureRecord() : MDFormCultureRecord.From(this.FormDesignRecord);
-            this.ExtendedItemData = Convert.ToString(drRun["extended_item_data"]);
+            JObject objItemData = new JObject();
+            foreach (DataRow dr in FlowRunDataDao.SelectByRunId(runId).Rows)
+            {
+                objItemData[Convert.ToString(dr["item_id"])] = Convert.ToString(dr["item_data"]);
+            }
+            this.ExtendedItemData = objItemData.ToString(Formatting.None);
             this.WFAppDirId = "flow";
             this.WFFormDirId = intFlowId.ToString();
             this.WFFormFileId = runId.ToString();
@@ -70,7 +76,7 @@ namespace ExpressFlow.Data
                 + " LEFT JOIN org_user u ON u.id::text = s.user_id WHERE s.run_id = @0 AND s.reflected ORDER BY s.sign_id", runId);
             foreach (DataRow dr in dtbSign.Rows)
             {
-                this.SignImageData ??= ESignDTO.DecodeImage(Convert.ToString(dr["sign_data"]));
+                this.SignImageData ??= ESignDTO.ImageOf(dr["sign_data"]);
                 this.Sign.Add(new ExpressFlow.Shared.Sign
                 {
                     user_name = Convert.ToString(dr["user_name"]),

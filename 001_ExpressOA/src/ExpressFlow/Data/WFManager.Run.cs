@@ -30,7 +30,7 @@ namespace ExpressFlow.Data
         public byte[] GetESignFile(string signId)
         {
             DataTable dtb = int.TryParse(signId, out int intSignId) ? FlowSignDao.SelectBySignId(intSignId) : new DataTable();
-            return dtb.Rows.Count == 0 ? null : ESignDTO.DecodeImage(Convert.ToString(dtb.Rows[0]["sign_data"]));
+            return dtb.Rows.Count == 0 ? null : ESignDTO.ImageOf(dtb.Rows[0]["sign_data"]);
         }
     }
 }

@@ -62,6 +62,14 @@ namespace ExpressFlow.Shared.Objects
         }
 
         /// <summary>
+        /// 签章表中的签章图片：bytea 为字节，文字为 data URL 或 Base64；没有时为 null
+        /// </summary>
+        public static byte[] ImageOf(object signData)
+        {
+            return signData is byte[] arrData ? arrData : signData is string strData ? DecodeImage(strData) : null;
+        }
+
+        /// <summary>
         /// SM3（十六进制）
         /// </summary>
         public static string Sm3Hex(byte[] arrData)
