@@ -37,6 +37,7 @@ builder.Services.AddLocalization();
 builder.Services.AddSingleton<ZalvaDex.CommonLocalizationService>();
 builder.Services.AddSingleton<LoginManager>();
 builder.Services.AddScoped<ExpressOA.Base.UserInfo>();
+builder.Services.AddSingleton<Brasator.FlowCore.Developer.IApiKeyProvider, Brasator.FlowCore.Developer.ApiKeyProvider>();
 // 归档目录与签名设置（flow/archiving）
 builder.Services.Configure<ExpressOA.BsafOption>(configuration.GetSection("BsafOption"));
 builder.Services.Configure<ExpressOA.DigitalSignOptions>(configuration.GetSection("DigitalSign"));

@@ -2166,3 +2166,17 @@ BEGIN
     END IF;
     error_message := '';
 END $$;
+
+-- ============================================================================
+-- Web API: flow routes (issue 9, flow controllers)
+-- ============================================================================
+-- v1 API keys (Brasator.FlowCore.Developer.ApiKeyProvider): each key belongs to one user (org_user.id); only the
+-- SHA-256 (lower-case hex) of the key is stored.
+CREATE TABLE org_api_key (
+    id            serial PRIMARY KEY,
+    api_key_hash  varchar(64) NOT NULL UNIQUE,
+    user_id       integer NOT NULL REFERENCES org_user (id) ON DELETE CASCADE,
+    remark        varchar(200),
+    enabled       boolean NOT NULL DEFAULT true,
+    create_time   timestamp NOT NULL DEFAULT now()
+);

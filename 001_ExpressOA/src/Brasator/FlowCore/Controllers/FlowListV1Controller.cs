@@ -29,7 +29,15 @@ namespace Brasator.FlowCore.Controllers {
 
 			// Query binding under ApiController turns an absent pageSize or pageIndex into 0, and
 			// an absent apiKey or userId into null. No rate-limit policy applies to this route.
-			return new FlowListResultV1();
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			FlowListResultV1 result = new FlowListResultV1 { ReturnCode = FlowApi.Failure };
+			if (FlowApi.AuthorizeV1(HttpContext, apiKey, ref userId, out string error)) {
+				(result.TotalItems, result.FlowList) = FlowListRequest.Fill(userId, pageSize, pageIndex);
+				result.ReturnCode = FlowApi.Success;
+			} else
+				result.ErrorMessage = error;
+			result.TotalMilliseconds = FlowApi.Milliseconds(watch);
+			return result;
 		}
 
 	}

@@ -26,7 +26,11 @@ namespace Brasator.FlowCore.Controllers {
 
 			// The "webAPI" limiter policy name must match one registered at startup. A workflowId
 			// missing from the query binds to 0, and a missing userId binds to null.
-			return new FlowRunActionResult();
+			return FlowApi.RunAction(HttpContext, workflowId, userId, info =>
+			{
+				WorkflowCore.RunProcessOneStepComplete(workflowId, info.PrcsId, userId.Trim());
+				return WorkflowCore.GetCurrentWorkByRunId(userId.Trim(), workflowId).Rows.Count == 0 ? "" : "Only the host can complete the step.";
+			});
 		}
 
 	}

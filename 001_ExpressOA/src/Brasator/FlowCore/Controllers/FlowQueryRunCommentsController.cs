@@ -25,7 +25,14 @@ namespace Brasator.FlowCore.Controllers {
 
 			// Both arguments bind from the query. A missing workflowId becomes 0 and a missing
 			// userId null. The "webAPI" policy name must match a registered limiter.
-			return new FlowQueryRunCommentsResult();
+			FlowQueryRunCommentsResult result = new FlowQueryRunCommentsResult();
+			return FlowApi.View(HttpContext, workflowId, userId, result, run => result.FlowRunCommentsList = WorkflowCore.GetAllRunComment(workflowId).AsEnumerable().Select(dr => new FlowRunCommentItem
+			{
+				CommentId = Convert.ToInt64(dr["comment_id"]), WorkflowId = workflowId, PrcsId = FlowApi.Int(dr, "prcs_id"), PrcsName = FlowApi.Text(dr, "prcs_name"),
+				FlowPrcs = dr["flow_prcs"] == DBNull.Value ? null : FlowApi.Int(dr, "flow_prcs"), UserId = FlowApi.Text(dr, "user_id"), UserName = FlowApi.Text(dr, "user_name"),
+				DeptName = FlowApi.Text(dr, "dept_name"), CommentContent = FlowApi.Text(dr, "comment_content"), AttachmentId = FlowApi.Text(dr, "attachment_id"),
+				EditTime = FlowApi.Time(dr, "edit_time"), CommentIp = FlowApi.Text(dr, "comment_ip")
+			}).ToList());
 		}
 
 	}

@@ -24,7 +24,8 @@ namespace Brasator.FlowCore.Controllers {
 
 			// The route is throttled by the "webAPI" limiter policy. workflowId binds as 0 and
 			// userId as null when either is missing from the query.
-			return new FlowQueryRunResult();
+			FlowQueryRunResult result = new FlowQueryRunResult { IsExist = true, IsHaveViewOrPrintPermissions = true };
+			return FlowApi.View(HttpContext, workflowId, userId, result, run => FlowApi.FillRun(result, workflowId, userId));
 		}
 
 	}

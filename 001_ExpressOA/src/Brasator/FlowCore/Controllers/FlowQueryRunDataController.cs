@@ -24,7 +24,8 @@ namespace Brasator.FlowCore.Controllers {
 
 			// This route has the same signature as run_data/get, but each returns its own result
 			// type. Missing query values bind to 0 and null.
-			return new FlowQueryRunDataResult();
+			FlowQueryRunDataResult result = new FlowQueryRunDataResult();
+			return FlowApi.View(HttpContext, workflowId, userId, result, run => result.FlowRunDataList = FlowApi.RunData(workflowId, run));
 		}
 
 	}

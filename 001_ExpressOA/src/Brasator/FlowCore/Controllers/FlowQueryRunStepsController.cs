@@ -24,7 +24,14 @@ namespace Brasator.FlowCore.Controllers {
 
 			// workflowId and userId bind from the query string. Omitting them yields 0 and null
 			// rather than a binding error, because neither is marked required.
-			return new FlowQueryRunStepsResult();
+			FlowQueryRunStepsResult result = new FlowQueryRunStepsResult();
+			return FlowApi.View(HttpContext, workflowId, userId, result, run => result.FlowRunStepsList = WorkflowCore.GetAllRunPrcs(workflowId).AsEnumerable().Select(dr => new FlowRunStepItem
+			{
+				RunPrcsId = Convert.ToInt64(dr["id"]), WorkflowId = workflowId, PrcsId = FlowApi.Int(dr, "prcs_id"), PrcsName = FlowApi.Text(dr, "prcs_name"),
+				FlowPrcs = dr["to_prcs"] == DBNull.Value ? null : FlowApi.Int(dr, "to_prcs"), UserId = FlowApi.Text(dr, "user_id"), UserName = FlowApi.Text(dr, "user_name"),
+				DeptName = FlowApi.Text(dr, "dept_name"), PrcsTime = FlowApi.Time(dr, "prcs_time"), DeliverTime = FlowApi.Time(dr, "deliver_time"),
+				PrcsFlag = FlowApi.Int(dr, "prcs_flag"), HostFlag = FlowApi.Int(dr, "host_flag"), TopFlag = FlowApi.Int(dr, "top_flag"), TimeOut = FlowApi.Int(dr, "time_out")
+			}).ToList());
 		}
 
 	}

@@ -25,7 +25,14 @@ namespace Brasator.FlowCore.Controllers {
 
 			// The v1 route has no rate limiting attribute. apiKey, workflowId and userId bind from
 			// the query, with null or 0 when absent.
-			return new FlowQueryRunResultV1();
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			FlowQueryRunResultV1 result = new FlowQueryRunResultV1 { ReturnCode = FlowApi.Failure, WorkflowId = workflowId };
+			if (FlowApi.AuthorizeV1(HttpContext, apiKey, ref userId, out string error))
+				FlowApi.FillRun(result, workflowId, userId);
+			else
+				result.ErrorMessage = error;
+			result.TotalMilliseconds = FlowApi.Milliseconds(watch);
+			return result;
 		}
 
 	}

@@ -24,7 +24,10 @@ namespace Brasator.FlowCore.Controllers {
 		public FlowRecentResult Get(string userId, string strId) {
 			// strId is bound as text even though it holds a minimum ID, so callers may send
 			// non-numeric values. A missing strId is null.
-			return new FlowRecentResult();
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			bool isAuthorized = FlowApi.Authorize(HttpContext, userId, out string error);
+			return new FlowRecentResult { ReturnCode = isAuthorized ? FlowApi.Success : FlowApi.Failure, FlowRecentList = isAuthorized ? FlowApi.RecentList(userId, strId) : null,
+				ErrorMessage = error, TotalMilliseconds = FlowApi.Milliseconds(watch) };
 		}
 
 	}

@@ -26,7 +26,10 @@ namespace Brasator.FlowCore.Controllers {
 
 			// This route has no rate limiting, unlike the v2 recent route. apiKey, userId and
 			// strId all bind from the query, with null when absent.
-			return new FlowRecentResultV1 ();
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			bool isAuthorized = FlowApi.AuthorizeV1(HttpContext, apiKey, ref userId, out string error);
+			return new FlowRecentResultV1 { ReturnCode = isAuthorized ? FlowApi.Success : FlowApi.Failure, FlowRecentList = isAuthorized ? FlowApi.RecentList(userId, strId) : null,
+				ErrorMessage = error, TotalMilliseconds = FlowApi.Milliseconds(watch) };
 		}
 
 	}

@@ -23,7 +23,8 @@ namespace Brasator.FlowCore.Controllers {
 		public FlowRunDataGetResult Get(long workflowId, string userId) {
 			// This route has the same parameters as query/run_data but is a separate route and
 			// result type. Missing query values bind to 0 and null.
-			return new FlowRunDataGetResult();
+			FlowRunDataGetResult result = new FlowRunDataGetResult();
+			return FlowApi.View(HttpContext, workflowId, userId, result, run => result.FlowRunDataList = FlowApi.RunData(workflowId, run));
 		}
 
 	}

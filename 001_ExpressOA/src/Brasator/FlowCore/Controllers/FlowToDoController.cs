@@ -22,7 +22,10 @@ namespace Brasator.FlowCore.Controllers
         [HttpGet]
         public FlowToDoResult Get(string userId, string culture)
         {
-            return null;
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            bool isAuthorized = FlowApi.Authorize(HttpContext, userId, out string error);
+            return new FlowToDoResult { ReturnCode = isAuthorized ? FlowApi.Success : FlowApi.Failure, FlowToDoList = isAuthorized ? FlowApi.ToDoList(userId, culture) : null,
+                ErrorMessage = error, TotalMilliseconds = FlowApi.Milliseconds(watch) };
         }
     }
 }

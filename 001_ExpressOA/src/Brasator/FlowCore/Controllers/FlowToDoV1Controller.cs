@@ -17,7 +17,10 @@ namespace Brasator.FlowCore.Controllers
         [HttpGet]
         public FlowToDoResultV1 Get(string apiKey, string userId, string culture)
         {
-            return null;
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            bool isAuthorized = FlowApi.AuthorizeV1(HttpContext, apiKey, ref userId, out string error);
+            return new FlowToDoResultV1 { ReturnCode = isAuthorized ? FlowApi.Success : FlowApi.Failure, FlowToDoList = isAuthorized ? FlowApi.ToDoList(userId, culture) : null,
+                ErrorMessage = error, TotalMilliseconds = FlowApi.Milliseconds(watch) };
         }
     }
 }
