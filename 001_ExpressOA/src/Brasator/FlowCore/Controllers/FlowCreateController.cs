@@ -21,7 +21,7 @@ namespace Brasator.FlowCore.Controllers;
 [ApiController]
 [Route("webapi/v2/flow/create")]
 [EnableRateLimiting("webAPI")]
-public class FlowCreateController : ControllerBase
+public class FlowCreateController : FlowApiControllerBase
 {
     /// <summary>
     /// 创建流程(需提交局部变量)
@@ -37,6 +37,11 @@ public class FlowCreateController : ControllerBase
         UserHelper userHelper = new UserHelper();
         string misApi = StaticData.SystemConfig["Mis_Api"];
         string misToken = StaticData.SystemConfig["Mis_Token"];
+        if (!FlowApi.AuthorizeCaller(HttpContext, out string strError))
+        {
+            result.Error = strError;
+            return result;
+        }
 
         if (string.IsNullOrEmpty(flowCreate.CreateUserId) && string.IsNullOrEmpty(flowCreate.toUserId))
         {

@@ -14,7 +14,7 @@ namespace Brasator.FlowCore.Controllers;
 
 [ApiController]
 [Route("webapi/v1/flow/create")]
-public class FlowCreateV1Controller : ControllerBase
+public class FlowCreateV1Controller : FlowApiControllerBase
 {
     /// <summary>
     /// 创建流程
@@ -138,7 +138,7 @@ public class FlowCreateV1Controller : ControllerBase
             }
 
             user_run = runUserofUID ? DataSource_PageDB().Query<Base_User>().Where(x => x.U_ID == userId.ToString()).FirstOrDefault() : DataSource_PageDB().Query<Base_User>().Where(x => x.Id == userId.ToString()).FirstOrDefault(); ;
-            user_execuser = DataSource_PageDB().Query<Base_User>().Where(x => x.Id == userId_self.ToString()).FirstOrDefault();
+            user_execuser = DataSource_PageDB().Query<Base_User>().Where(x => x.Id == userId.ToString()).FirstOrDefault();
             user_to = DataSource_PageDB().Query<Base_User>().Where(x => x.U_ID == createUserId.AsString()).FirstOrDefault();
 
             if (user_execuser == null)

@@ -284,7 +284,7 @@ namespace Brasator.FlowCore.Developer
                     names.TryAdd(field.Code, field.Name);
             return FlowRunDataDao.SelectByRunId(workflowId).AsEnumerable().Select(dr => new FlowRunDataItem
             {
-                WorkflowId = workflowId, DataId = Convert.ToInt64(dr["id"]), ItemId = Text(dr, "item_id"), ItemData = Text(dr, "item_data"),
+                WorkflowId = workflowId, DataId = dr.Table.Columns.Contains("id") ? Convert.ToInt64(dr["id"]) : 0, ItemId = Text(dr, "item_id"), ItemData = Text(dr, "item_data"),
                 ItemName = names.GetValueOrDefault(Text(dr, "item_id") ?? "")
             }).ToList();
         }
