@@ -211,6 +211,25 @@ public class ApiFlowTests
     }
 
     [Fact]
+    public async Task CreateForward_StartsTheRunForAnotherUser()
+    {
+        Flow flow = NewFlow();
+        HttpClient client = Signed("10.92.7.1");
+        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "/webapi/v2/flow/create_forward")
+        {
+            Content = JsonContent.Create(new { FlowId = flow.FlowId, WorkflowName = "For B", createComment = "On behalf", toUserId = flow.B.ToString(),
+                GLO = new[] { new { Key = "DATA_1", Value = "Bob" } } })
+        };
+        request.Headers.Add("userId", Convert.ToBase64String(Encoding.UTF8.GetBytes(flow.A.ToString())));
+        JsonElement created = await Json(await client.SendAsync(request));
+        Assert.Equal("01", created.GetProperty("returnCode").GetString());
+        long runId = created.GetProperty("workflowId").GetInt64();
+        Assert.Equal((flow.B.ToString(), "For B"), ((string)Scalar($"SELECT begin_user FROM org_flow_run WHERE run_id = {runId}"), (string)Scalar($"SELECT run_name FROM org_flow_run WHERE run_id = {runId}")));
+        Assert.Equal("Bob", Scalar($"SELECT item_data FROM org_flow_run_data WHERE run_id = {runId} AND item_id = 'DATA_1'"));
+        Assert.Contains((await GetJson(client, $"/webapi/v2/flow/todo?userId={flow.B}")).GetProperty("flowToDoList").EnumerateArray(), i => i.GetProperty("workflowId").GetInt64() == runId);
+    }
+
+    [Fact]
     public async Task FixedSteps_EntrustAndComplete()
     {
         Flow flow = NewFlow();

@@ -1,7 +1,5 @@
 using ExpressBase.Common;
 using ExpressOA.Base;
-using ExpressOA.Core;
-using ExpressOA.Core.Hris;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.RateLimiting;
@@ -23,7 +21,7 @@ namespace Brasator.FlowCore.Controllers;
 [ApiController]
 [Route("webapi/v2/flow/create_forward")]
 [EnableRateLimiting("webAPI")]
-public class FlowCreateForwardController : ControllerBase
+public class FlowCreateForwardController : FlowApiControllerBase
 {
     [HttpPost]
     public async Task<FlowCreateForwardResult> Post(FlowCreateForward flowCreate)
@@ -34,20 +32,25 @@ public class FlowCreateForwardController : ControllerBase
         UserHelper userHelper = new UserHelper();
         string misApi = StaticData.SystemConfig["Mis_Api"];
         string misToken = StaticData.SystemConfig["Mis_Token"];
+        if (!FlowApi.AuthorizeCaller(HttpContext, out string strError))
+        {
+            result.Error = strError;
+            return result;
+        }
 
         string userId = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Request.Headers["userId"].ToString()));
 
         result = (FlowCreateForwardResult)userHelper.CheckFieldsRequired(new FlowCreateForward(), flowCreate, nameof(userId));
 
 
-        if (string.IsNullOrEmpty(flowCreate.flowId))
+        if (flowCreate.FlowId == 0)
         {
             result.Error = "flowId不能为空";
             return result;
         }
-        long flowId = flowCreate.flowId.AsLong();
+        long flowId = flowCreate.FlowId;
 
-        if (string.IsNullOrEmpty(flowCreate.runName))
+        if (string.IsNullOrEmpty(flowCreate.WorkflowName))
         {
             result.Error = "runName不能为空";
             return result;
@@ -387,7 +390,7 @@ public class FlowCreateForwardController : ControllerBase
             //创建人
             flowCreate.RunUserId = Convert.ToInt32(user_run?.Id);
             //执行人
-            flowCreate.CreateUserId = Convert.ToInt32(user_to.Id);
+            flowCreate.CreateUserId = user_to.Id;
             OaFlowRun flowRunModel = new OaFlowRun
             {
                 Id = 0,
@@ -400,7 +403,7 @@ public class FlowCreateForwardController : ControllerBase
                 ConDate = DateTime.Now,
                 OldFileId = null,
                 RunCode = 0,
-                RunTitle = flowCreate.runName,
+                RunTitle = flowCreate.WorkflowName,
                 RunDeptId = dept.Id,
                 Ext2 = filePath
             };

@@ -108,5 +108,31 @@ namespace Brasator.FlowCore.Developer {
         this.totalMilliseconds = value;
       }
     }
+
+    private Int64 flowId;
+    /// <summary>
+    /// 流程编号
+    /// </summary>
+    public Int64 FlowId {
+      get {
+        return this.flowId;
+      }
+      set {
+        this.flowId = value;
+      }
+    }
+    /// <summary>
+    /// 以下为创建代码使用的名称，对应上面的成员（不另出现在 JSON 中）
+    /// </summary>
+    [System.Text.Json.Serialization.JsonIgnore]
+    public String Error { get => ErrorMessage; set => ErrorMessage = value; }
+    [System.Text.Json.Serialization.JsonIgnore]
+    public String Files { get => DownloadFileError; set => DownloadFileError = value; }
+    [System.Text.Json.Serialization.JsonIgnore]
+    public Boolean Success { get => ReturnCode == FlowApi.Success; set => ReturnCode = value ? FlowApi.Success : FlowApi.Failure; }
+    [System.Text.Json.Serialization.JsonIgnore]
+    public Int64 RunId { get => WorkflowId; set => WorkflowId = value; }
+    [System.Text.Json.Serialization.JsonIgnore]
+    public String RunName { get => WorkflowName; set => WorkflowName = value; }
   }
 }

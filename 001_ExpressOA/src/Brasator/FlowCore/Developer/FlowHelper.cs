@@ -62,10 +62,21 @@ namespace Brasator.FlowCore.Developer
         public Task DoNewActionV2(FlowCreate flowCreate, DataRow vars, string form, OaFlowRun run, Base_User execUser, Base_User toUser, Base_User runUser,
             long flowId, FlowHelper flowHelper, List<int> hostedUsers, bool isApi, string comment)
         {
-            foreach (KV item in flowCreate.GLO.Where(item => !string.IsNullOrEmpty(item.Key)))
+            return DoNewAction(flowCreate.GLO, flowCreate.Attach_ID, vars, run, toUser, comment);
+        }
+
+        public Task DoNewActionV2(FlowCreateForward flowCreate, DataRow vars, string form, OaFlowRun run, Base_User execUser, Base_User toUser, Base_User runUser,
+            long flowId, FlowHelper flowHelper, List<int> hostedUsers, bool isApi, string comment)
+        {
+            return DoNewAction(flowCreate.GLO, flowCreate.Attach_ID, vars, run, toUser, comment);
+        }
+
+        private Task DoNewAction(GlobalVariables glo, string attachId, DataRow vars, OaFlowRun run, Base_User toUser, string comment)
+        {
+            foreach (KV item in glo.Where(item => !string.IsNullOrEmpty(item.Key)))
                 FlowRunDataDao.InsertOrUpdate(run.Id, item.Key, item.Value ?? "");
             string attachmentId = ExpressOA.Data.FlowData.AttachmentId(run.Id);
-            IEnumerable<string> guids = flowCreate.GLO.Select(item => item.Value).Concat((flowCreate.Attach_ID ?? "").Split(','))
+            IEnumerable<string> guids = glo.Select(item => item.Value).Concat((attachId ?? "").Split(','))
                 .SelectMany(value => (value ?? "").Split(',')).Where(value => value != "");
             int moved = SqlHelper.ExecuteNonQuery(global::FlowCore.DbConfig.ConnectionString, CommandType.Text,
                 "UPDATE org_attachment SET attachment_id = @attachment_id WHERE attachment_id = @prefix || file_guid AND file_guid = ANY (string_to_array(@guids, ','))",

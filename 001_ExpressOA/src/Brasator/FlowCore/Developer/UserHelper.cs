@@ -32,5 +32,13 @@ namespace Brasator.FlowCore.Developer
             hostedUsers = new List<int>();
             return user != null;
         }
+
+        /// <summary>
+        /// 必填检查：input 为空时结果带错误；其余必填项（flowId、runName、createComment）由调用方逐项检查
+        /// </summary>
+        public object CheckFieldsRequired(object template, object input, string fieldName)
+        {
+            return new FlowCreateForwardResult { ErrorMessage = input == null ? "请求参数不能为空" : "" };
+        }
     }
 }
