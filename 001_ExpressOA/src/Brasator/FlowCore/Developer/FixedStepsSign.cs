@@ -16,7 +16,6 @@ namespace Brasator.FlowCore.Developer
             this.httpContext = httpContext;
             this.workflowId = workflowId;
             this.userId = (userId ?? "").Trim();
-
         }
 
         public FlowRunActionResult Result()
@@ -33,7 +32,6 @@ namespace Brasator.FlowCore.Developer
                 return "Only the host can end the workflow.";
             FlowApi.Notify(httpContext, userId, Convert.ToString(WorkflowCore.CreateUser(workflowId).Rows[0]["user_id"]), "工作已结束：" + info.RunName, workflowId);
             return "";
-
         }
     }
 }

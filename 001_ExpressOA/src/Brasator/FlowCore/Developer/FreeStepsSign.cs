@@ -16,7 +16,6 @@ namespace Brasator.FlowCore.Developer
             this.httpContext = httpContext;
             this.workflowId = workflowId;
             this.userId = (userId ?? "").Trim();
-
         }
 
         public FlowRunActionResult Result()
