@@ -323,4 +323,26 @@ public class FlowMobileTests
         Assert.Equal($"2:{flow.B.Id}:1", Active(runId));
         Assert.Contains($"get?id={runId}\"", await Get(b, "/mobile/web/flow/list/index"));
     }
+
+    [Fact]
+    public async Task A_phone_e_signature_through_the_token_lands_on_the_run_once()
+    {
+        Flow flow = NewFlow();
+        long runId = await StartOnMobile(await SignedIn("10.85.9.1", flow.A), flow);
+        string token = null;
+        ESignatureToken.Create(flow.A.Id.ToString(), runId, ref token);
+        HttpClient phone = app.NewClient("10.85.9.2");
+        string url = $"/open/e?token={token}&orientation=1";
+        string page = await Get(phone, url);
+        Assert.Contains($"<h1 id=\"run-name\">{flow.Name}-001</h1>", page);
+        Assert.Matches("<span id=\"seconds\">(29\\d|300)</span>", page);
+
+        Assert.Contains("请先签名", await Post(phone, url, ("strHandSignData", "not an image!")));
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_flow_sign WHERE run_id = {runId}"));
+        Assert.Contains("签名已提交", await Post(phone, url, ("strHandSignData", "data:image/png;base64,iVBORw0KGgo=")));
+        Assert.Equal($"{flow.A.Id}|1|mobile|8", Scalar($"SELECT concat_ws('|', user_id, prcs_id, sign_type, length(sign_data)) FROM org_flow_sign WHERE run_id = {runId}"));
+        // the token is used up
+        Assert.Contains("二维码已失效", await Get(phone, url));
+        Assert.DoesNotContain("<form", await Get(phone, "/open/e?token=unknown"));
+    }
 }

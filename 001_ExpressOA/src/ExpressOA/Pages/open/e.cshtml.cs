@@ -143,7 +143,8 @@ namespace ExpressOA.Pages.open
             if (!Validate())
                 return;
             strHandSignDataValue = strHandSignData ?? "";
-            if (strHandSignDataValue == "")
+            string strBase64 = strHandSignDataValue.StartsWith("data:", StringComparison.OrdinalIgnoreCase) ? strHandSignDataValue[(strHandSignDataValue.IndexOf(',') + 1)..] : strHandSignDataValue;
+            if (strHandSignDataValue == "" || !Convert.TryFromBase64String(strBase64.Trim(), new byte[strBase64.Length], out _))
             {
                 OnGetAsync();
                 strMessage = "请先签名";
