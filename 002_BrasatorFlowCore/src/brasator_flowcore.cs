@@ -357,7 +357,7 @@ namespace Brasator.FlowCore {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UploadRequest(string fullKey, string contentType, Stream inputStream) {
-            PutObjectRequest request = new PutObjectRequest { BucketName = BucketName, Key = fullKey, ContentType = contentType, InputStream = inputStream,
+            PutObjectRequest request = new PutObjectRequest { BucketName = BucketName, Key = fullKey, ContentType = contentType, InputStream = inputStream, UseChunkEncoding = false,
                 DisableDefaultChecksumValidation = DisableDefaultChecksumValidation, DisablePayloadSigning = DisablePayloadSigning, ServerSideEncryptionMethod = ServerSideEncryptionMethod };
             using (AmazonS3Client client = GetS3Client()) {
                 client.PutObjectAsync(request).GetAwaiter().GetResult();

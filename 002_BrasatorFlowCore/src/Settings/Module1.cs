@@ -1153,7 +1153,7 @@ namespace Brasator.FlowCore
     {
       using (Amazon.S3.AmazonS3Client client = GetS3Client())
       {
-        client.PutObjectAsync(new Amazon.S3.Model.PutObjectRequest { BucketName = BucketName, Key = fullKey, ContentType = contentType, InputStream = inputStream }).GetAwaiter().GetResult();
+        client.PutObjectAsync(new Amazon.S3.Model.PutObjectRequest { BucketName = BucketName, Key = fullKey, ContentType = contentType, InputStream = inputStream, UseChunkEncoding = false }).GetAwaiter().GetResult();
       }
     }
 
