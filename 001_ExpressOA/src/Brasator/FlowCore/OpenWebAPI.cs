@@ -229,17 +229,64 @@ namespace Brasator.FlowCore
         }
 
         /// <summary>
-        /// Returns null whatever the arguments, including the 30-minute default expiry; callers
-        /// building links must handle null.
+        /// 附件 attachId 中名为 fileName 的文件的限时下载地址（/webapi/v2/office/download，expireMinutes 分钟内有效，
+        /// 以 V2ApiSecret 签名）；没有该文件或未设签名密钥时为 null
         /// </summary>
         public string PreSignedDownload(string attachId, string fileName, int expireMinutes = 30)
         {
-            return null;
+            return PreSigned("/webapi/v2/office/download", attachId, fileName, expireMinutes);
         }
 
         public string PreSignedPreview(string attachId, string fileName, int expireMinutes = 30)
         {
-            return null;
+            return PreSigned("/webapi/v2/office/preview", attachId, fileName, expireMinutes);
+        }
+
+        private string PreSigned(string path, string attachId, string fileName, int expireMinutes)
+        {
+            DataRow dr = OfficeFilesDao.SelectByAttachmentId(attachId ?? "").AsEnumerable().FirstOrDefault(row => Convert.ToString(row["name"]) == fileName);
+            if (dr == null || string.IsNullOrEmpty(V2ApiSecret))
+                return null;
+            string guid = Convert.ToString(dr["file_guid"]), expires = DateTimeToUnixTimestamp(DateTimeOffset.Now.AddMinutes(expireMinutes)).ToString();
+            return path + "?guid=" + guid + "&expires=" + expires + "&signature=" + HmacSha512(V2ApiSecret, "expires=" + expires + "&guid=" + guid);
+        }
+
+        /// <summary>
+        /// 限时地址（PreSignedDownload/PreSignedPreview）的验证：未过期且签名正确
+        /// </summary>
+        public bool CheckPreSigned(string guid, string expires, string signature)
+        {
+            return !string.IsNullOrEmpty(V2ApiSecret) && !string.IsNullOrEmpty(guid) && long.TryParse(expires, out long expireTime)
+                && expireTime >= DateTimeToUnixTimestamp(DateTimeOffset.Now)
+                && CryptographicOperations.FixedTimeEquals(Encoding.ASCII.GetBytes(HmacSha512(V2ApiSecret, "expires=" + expires + "&guid=" + guid)), Encoding.ASCII.GetBytes((signature ?? "").ToUpperInvariant()));
+        }
+
+        /// <summary>
+        /// 取回打印服务的结果文件，存为新附件编号下的附件 fileName（附件类型 attachType，上传人 user 为 GetUsers 的一行，可为 null），
+        /// 返回附件编号（失败时为空串）与失败的原因
+        /// </summary>
+        public static async Task<(string, string)> SavePrintResultAsync(Brasator.PrintService.Models.PrintServiceResult result, string fileName, DataRow user, string attachType, HttpContext context)
+        {
+            byte[] content;
+            try
+            {
+                content = await new Brasator.PrintService.PrintServiceClient(context.RequestServices.GetRequiredService<IHttpClientFactory>()).Download(result);
+            }
+            catch (Exception ex) when (ex is InvalidOperationException || ex is HttpRequestException || ex is TaskCanceledException)
+            {
+                return ("", ex.Message);
+            }
+            string path = OfficeStorage.GenerateUniquePath(out string attachmentId);
+            await File.WriteAllBytesAsync(Path.Combine(path, Path.GetFileName(fileName)), content);
+            if (!new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider().TryGetContentType(fileName, out string contentType))
+                contentType = "application/octet-stream";
+            OfficeFilesDao.Insert(new OfficeFilesData
+            {
+                AttachmentId = attachmentId, AttachType = attachType, Name = Path.GetFileName(fileName), ContentType = contentType, ContentLength = content.Length,
+                UserId = user == null ? "" : Convert.ToString(user["id"]), UserName = user == null ? "" : Convert.ToString(user["user_name"]),
+                DeptName = user == null ? "" : Convert.ToString(user["dept_name"]), AddIp = new LoginManager().GetRealConnectIp(context)
+            });
+            return (attachmentId, "");
         }
         /// <summary>
         /// Unix 秒数与时间互换（与打印服务的 Expires 相同，以秒计）

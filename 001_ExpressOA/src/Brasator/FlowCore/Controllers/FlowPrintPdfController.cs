@@ -22,11 +22,26 @@ namespace Brasator.FlowCore.Controllers {
 		/// <param name="culture"></param>
 		/// <returns></returns>
 		[HttpGet]
-		public FlowPrintResult Get(long workflowId, int formId, string userId, string culture, bool pdfConformancePdf_A1A = false) {
+		public async Task<FlowPrintResult> Get(long workflowId, int formId, string userId, string culture, bool pdfConformancePdf_A1A = false) {
 
 			// When pdfConformancePdf_A1A is left out of the query, it defaults to false. The other
 			// parameters bind from the query string, with 0 or null when absent.
-			return new FlowPrintResult();
+			// v2 接口（OpenWebAPI 验证密钥与签名）：帐号 userId（可查看该工作）打印工作 workflowId 的表单 formId（编号或序号 1-3，0 为全部），
+			// 文件存为附件，回限时的下载与预览地址
+			DateTime dtStartTime = DateTime.Now;
+			string error = "";
+			OpenWebAPI openWebAPI = new OpenWebAPI();
+			if (!openWebAPI.ValidateRequest(HttpContext, ref error)) {
+				Response.StatusCode = StatusCodes.Status401Unauthorized;
+				return new FlowPrintResult { ReturnCode = "02", ErrorMessage = error, TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString() };
+			}
+			DataTable dtbUser = OpenWebAPI.GetUsers(userId);
+			(string attachId, string fileName, string printError, bool isExist) = await FlowPrint.PrintRunAsync(HttpContext, workflowId, formId, dtbUser.Rows.Count == 1 ? dtbUser.Rows[0] : null, culture, false, pdfConformancePdf_A1A);
+			return new FlowPrintResult {
+				ReturnCode = attachId != "" ? "01" : "02", IsExist = isExist, ReturnAttachId = attachId, ReturnFileName = fileName, ErrorMessage = printError,
+				PreSignedDownloadUrl = openWebAPI.PreSignedDownload(attachId, fileName), PreSignedPreviewUrl = openWebAPI.PreSignedPreview(attachId, fileName),
+				TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString()
+			};
 		}
 
 	}

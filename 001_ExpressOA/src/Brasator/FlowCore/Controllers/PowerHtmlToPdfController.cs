@@ -18,9 +18,25 @@ namespace Brasator.FlowCore.Controllers
         /// automatically.
         /// </summary>
         [HttpPost]
-        public HtmlToPdfResult Post(HtmlToPdfSettings convertSettings)
+        public async Task<HtmlToPdfResult> Post(HtmlToPdfSettings convertSettings)
         {
-            return null;
+            // v2 接口（OpenWebAPI 验证密钥与签名）：经打印服务把 HTML 转为 PDF，文件存为附件，回限时的下载与预览地址
+            DateTime dtStartTime = DateTime.Now;
+            string error = "";
+            OpenWebAPI openWebAPI = new OpenWebAPI();
+            if (!openWebAPI.ValidateRequest(HttpContext, ref error))
+            {
+                Response.StatusCode = StatusCodes.Status401Unauthorized;
+                return new HtmlToPdfResult { ReturnCode = "02", ErrorMessage = error, TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString() };
+            }
+            (string attachId, string fileName, string convertError) = await FlowPrint.ConvertAsync(HttpContext, Request.Headers["CurrentCulture"].FirstOrDefault() ?? Request.Query["CurrentCulture"].FirstOrDefault(),
+                service => service.ConvertHtmlToPdfAsync(convertSettings), convertSettings.FileName, ".pdf", null, "convert");
+            return new HtmlToPdfResult
+            {
+                ReturnCode = attachId != "" ? "01" : "02", ReturnAttachId = attachId, ReturnFileName = fileName, ErrorMessage = convertError,
+                PreSignedDownloadUrl = openWebAPI.PreSignedDownload(attachId, fileName), PreSignedPreviewUrl = openWebAPI.PreSignedPreview(attachId, fileName),
+                TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString()
+            };
         }
     }
 }
