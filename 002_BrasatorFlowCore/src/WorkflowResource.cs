@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Data;
 using System.Runtime.InteropServices;
 
 namespace Brasator.FlowCore
@@ -99,6 +100,31 @@ namespace Brasator.FlowCore
         {
 
         }
+
+        /// <summary>
+        /// 工作的表单（列 FORM_ID 表单编号、ATT_FILE 表单附件“名称*路径”）
+        /// </summary>
+        public IDataReader CurReaderForm { get; set; }
+
+        /// <summary>
+        /// 工作的当前步骤编号（prcs_id）
+        /// </summary>
+        public object CurrentNode { get; set; }
+
+        /// <summary>
+        /// 工作的流程编号
+        /// </summary>
+        public object CurrentFlowId { get; set; }
+
+        /// <summary>
+        /// 工作的概况：CUR_PRCS_NAME 当前步骤名、BEGIN_USER_NAME 发起人姓名、CREATE_TIME 发起时间
+        /// </summary>
+        public Hashtable PrcsWc { get; set; } = new Hashtable();
+
+        /// <summary>
+        /// 流程名
+        /// </summary>
+        public string CurFlowName { get; set; }
 
         #region FlowCore
         /// <summary>

@@ -112,13 +112,13 @@ public class ApiPrintTests
     private static int PdfPages(byte[] file) => Regex.Matches(Encoding.Latin1.GetString(file), @"/Type\s*/Page\b").Count;
 
     /// <summary>
-    /// The HTML of all chunks of a .docx, after checking it is a zip with word/document.xml.
+    /// The HTML of all chunks (the parts other than XML) of a .docx, after checking it is a zip with word/document.xml.
     /// </summary>
     private static string DocxHtml(byte[] file)
     {
         using ZipArchive zip = new ZipArchive(new MemoryStream(file));
         Assert.NotNull(zip.GetEntry("word/document.xml"));
-        return string.Concat(zip.Entries.Where(e => e.FullName.EndsWith(".html")).Select(e => new StreamReader(e.Open()).ReadToEnd()));
+        return string.Concat(zip.Entries.Where(e => !e.FullName.EndsWith(".xml") && !e.FullName.EndsWith(".rels")).Select(e => new StreamReader(e.Open()).ReadToEnd()));
     }
 
     [Fact]
@@ -143,6 +143,29 @@ public class ApiPrintTests
         Assert.Contains("value=\"Alice Print\"", html);
         Assert.Contains("value=\"4321\"", html);
         Assert.EndsWith(".docx", result.GetProperty("returnFileName").GetString());
+    }
+
+    [Fact]
+    public async Task WithThePrintServiceOffTheDocxIsMadeLocallyAndPdfIsRefused()
+    {
+        Run run = NewRun();
+        object enable = Scalar("SELECT para_value FROM org_sys_para WHERE para_name = 'PrintServiceEnable'");
+        app.Sql("DELETE FROM org_sys_para WHERE para_name = 'PrintServiceEnable'; INSERT INTO org_sys_para (para_name, para_value) VALUES ('PrintServiceEnable', '0')");
+        try
+        {
+            JsonElement docx = await Signed("10.93.10.1").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/docx?workflowId={run.RunId}&formId=2&userId={run.Login}");
+            string html = DocxHtml(await Download(docx, "10.93.10.2"));
+            Assert.Contains("value=\"4321\"", html);
+            Assert.DoesNotContain("Alice Print", html);
+
+            JsonElement pdf = await Signed("10.93.10.3").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/pdf?workflowId={run.RunId}&formId=2&userId={run.Login}");
+            Assert.Equal("02", pdf.GetProperty("returnCode").GetString());
+            Assert.Equal("The print service is not enabled.", pdf.GetProperty("errorMessage").GetString());
+        }
+        finally
+        {
+            app.Sql("DELETE FROM org_sys_para WHERE para_name = 'PrintServiceEnable'" + (enable == null ? "" : $"; INSERT INTO org_sys_para (para_name, para_value) VALUES ('PrintServiceEnable', '{enable}')"));
+        }
     }
 
     [Fact]

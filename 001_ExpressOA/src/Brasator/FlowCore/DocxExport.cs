@@ -1,16 +1,12 @@
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
-using ExpressOA.Domain;
-using ExpressOA.Domain.Services;
 using ExpressOA.EliteBase.Extensions;
-using ExpressOA.EliteDB;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Localization;
 using System;
 using System.Data;
 using System.Globalization;
 using System.Linq;
-using System.Linq.Dynamic.Core;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
@@ -19,10 +15,6 @@ using Microsoft.Extensions.Localization;
 using Brasator.FlowCore;
 using Microsoft.Extensions.DependencyInjection;
 using ExpressOA.Domain.Workflows.Services;
-using Brasator.Entity;
-using Abp.Dependency;
-using ExpressOA.EliteNoSql.CloudSuperIsv;
-using ExpressOA.EliteBase.AmazonS3;
 using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml;
 using Microsoft.AspNetCore.Http.Features;
@@ -46,7 +38,7 @@ namespace Brasator.FlowCore
 
         public string StringLocalizer(string strLocal)
         {
-            return Abp.Localization.LocalizationHelper.GetString(WorkflowConsts.LocalizationSourceName, CurrentUICulture, strLocal);
+            return new WorkflowResource().StringLocalizer(strLocal, CurrentUICulture);
         }
 
 
@@ -138,7 +130,7 @@ namespace Brasator.FlowCore
                 htmlStream.Position = 0;
 
                 //写入本地
-                string fileNameAndPath = tempPath + @"\" + tempFileName;
+                string fileNameAndPath = Path.Combine(tempPath, tempFileName);
                 // The raw HTML is written to the target path first; ConvertHtmlToDocx then
                 // recreates the same file as a .docx, replacing it.
                 FileStream fs = File.Create(fileNameAndPath);
@@ -156,9 +148,9 @@ namespace Brasator.FlowCore
         {
             // The string passed on is a URL, not HTML markup, so the .docx gets this address as
             // its HTML chunk content.
-            string html = $@"{GlobalConfigs.AbsoluteWebRootPath}/api/rd/flow/ConvertToHtml/" + runId + "/0/" + userId + "/" + formId + "?isApi=1";
+            string html = string.Join(Controllers.FlowConvertToHtmlController.DocxPageBreak, Controllers.FlowConvertToHtmlController.Html(runId, 0, formId).Select(form => form.Value)); // 即 /api/rd/flow/ConvertToHtml/{runId}/0/{userId}/{formId}?isApi=1 的内容
             //写入本地
-            string fileNameAndPath = tempPath + @"\" + tempFileName;
+            string fileNameAndPath = Path.Combine(tempPath, tempFileName);
             ConvertHtmlToDocx(html, fileNameAndPath);
         }
 
@@ -170,7 +162,7 @@ namespace Brasator.FlowCore
             // matches.
             string html = "" + @"\WFDesigner\html\" + formId + ".html";
             //根据Html生成docx
-            string fileNameAndPath = tempPath + @"\" + tempFileName;
+            string fileNameAndPath = Path.Combine(tempPath, tempFileName);
             //写到word文件中时，不用現實BPMN的按鈕
             html = html.Replace("margin-top:30px;", "display: none;");
             ConvertHtmlToDocx(html, fileNameAndPath);
@@ -198,17 +190,14 @@ namespace Brasator.FlowCore
             {
                 //讀取公共附件的檔案
            
-                var sqlCommand =  @"select * from v_attachment_file where attachment_type = 'Workflow' and attachment_second_type_id = @wfAttachmentId and is_deleted = 0";
-                AmazonS3Helper amazonS3 = new AmazonS3Helper();
-                var attachList = new SqlSugarRepository<V_attachment_file>().Ado.SqlQuery<V_attachment_file>(sqlCommand, new { wfAttachmentId = publicAttachmentId });
-                for(int i=0;i < attachList.Count;i++)
+                // 工作的公共附件（org_attachment，FlowFilesDao），链接为 /webapi/v2/flowfile/download
+                DataTable attachList = FlowFilesDao.SelectByAttachmentId(publicAttachmentId);
+                for(int i=0;i < attachList.Rows.Count;i++)
                 {
-                    var attach = attachList[i];
-                    string AttachmentFiles = amazonS3.UrlMiddle + attach.file_url + "*" + FileHelper.Base64Encode(attach.fileName);
+                    var attach = attachList.Rows[i];
+                    string AttachmentFiles = GlobalConfigs.AbsoluteWebRootPath + "/webapi/v2/flowfile/download?guid=" + attach["file_guid"];
 
-                    var s3stream = S3BucketServices.DownloadFile(amazonS3.bucketPublicName, attach.file_url);
-
-                    outerHtml += "<div style='width:100%'><a href='" + AttachmentFiles + "'>" + attach.fileName + "</a></div>";
+                    outerHtml += "<div style='width:100%'><a href='" + AttachmentFiles + "'>" + System.Net.WebUtility.HtmlEncode(attach["name"].ParseToString()) + "</a></div>";
                 }
             }
             return outerHtml;
@@ -306,8 +295,8 @@ namespace Brasator.FlowCore
         {
             string _result;
             int flowId = WorkflowResourceService.GetFlowIdByPbomPrcsId(prcsId, "PRCS_ID");
-            string flowName = flowId > 0 ? FlowHelper.GetFlowName(flowId.ParseToInt(0)) : "";
-            FlowInfo flowInfo = FlowHelper.GetFlowByFlowId(flowId.ParseToInt(0));
+            string flowName = flowId > 0 ? FlowInfo.GetFlowName(flowId.ParseToInt(0)) : "";
+            FlowInfo flowInfo = FlowInfo.GetFlowByFlowId(flowId.ParseToInt(0));
             // A missing flow counts as OPAID 1; -1 switches to the process-base query, 0 and above
             // keep flow_base.
             int OPAID = flowInfo == null ? 1 : flowInfo.OPAID;
@@ -367,6 +356,16 @@ namespace Brasator.FlowCore
 
 
 
+
+        /// <summary>
+        /// 转交步骤：按 sql（参数 names 依次取 values）查出的步骤名，以“、”连接
+        /// </summary>
+        private string GetNextPrcsDetail(string sql, string[] names, string[] values)
+        {
+            DataTable dtb = Brasator.FlowCore.Data.SqlHelper.ExecuteDataset(global::FlowCore.DbConfig.ConnectionString, CommandType.Text, sql,
+                names.Select((name, i) => new Microsoft.Data.SqlClient.SqlParameter(name, values[i])).ToArray()).Tables[0];
+            return string.Join("、", dtb.Rows.Cast<DataRow>().Select(dr => dtb.Columns.Contains("prcs_base_name") ? dr["prcs_base_name"].ParseToString() : dr[dtb.Columns.Contains("name") ? "name" : dtb.Columns[0].ColumnName].ParseToString()));
+        }
 
         /// <summary>
         /// 时间显示格式
@@ -503,7 +502,7 @@ namespace Brasator.FlowCore
                 {
                     // Close runs even if Save fails, and the using block disposes the document
                     // again.
-                    doc.Close();
+                    doc.Dispose();
                 }
             }
         }

@@ -1,3 +1,4 @@
+using Brasator.FlowCore.Office;
 using Brasator.PrintService.Models;
 using Microsoft.AspNetCore.Http;
 
@@ -20,8 +21,7 @@ namespace Brasator.FlowCore
             {
                 return ("", "", "The print service is not enabled.");
             }
-            string name = string.Concat(Path.GetFileNameWithoutExtension(Path.GetFileName((fileName ?? "").Replace('\\', '/'))).Split(Path.GetInvalidFileNameChars())).Trim();
-            name = (name == "" ? "print" : name) + extension;
+            string name = FileName(fileName, extension);
             global::Brasator.FlowCore.PrintService service = new Brasator.PrintService.PrintServiceClient(context.RequestServices.GetRequiredService<IHttpClientFactory>()).Service;
             if (!string.IsNullOrEmpty(culture))
                 service.CurrentCulture = culture;
@@ -55,6 +55,20 @@ namespace Brasator.FlowCore
                 return ("", "", "The work has no such form.", true);
             }
             string runName = Convert.ToString(drRun["run_name"]);
+            if (isDocx && Brasator.Print.PrintServiceInfo.Enable != "1")
+            {
+                // 未启用打印服务时，Word 文件在本地由 DocxExport 生成（HTML 以 altChunk 放入）
+                string tempPath = OfficeStorage.GenerateUniqueTempPath(), docxName = FileName(runName, ".docx");
+                try
+                {
+                    new DocxExport(culture).CreateSingleFormDocx(runId, Convert.ToString(user["id"]), formId, tempPath, docxName);
+                    return (await OpenWebAPI.SaveAttachmentAsync(await File.ReadAllBytesAsync(Path.Combine(tempPath, docxName)), docxName, user, "workflow_print", context), docxName, "", true);
+                }
+                finally
+                {
+                    Directory.Delete(tempPath, true);
+                }
+            }
             (string attachmentId, string fileName, string error) = isDocx
                 ? await ConvertAsync(context, culture, service => forms.Count == 1
                     ? service.PrintOneFormDocxAsync(new HtmlToDocxModel { FileName = runName + ".docx", Landscape = false, HtmlSource = forms[0].Value })
@@ -71,6 +85,15 @@ namespace Brasator.FlowCore
                         MultiHtmlToPdfList = forms.Select(form => PdfPage(form.Key, form.Value, pdfConformancePdf_A1A)).ToList()
                     }), runName, ".pdf", user, "workflow_print");
             return (attachmentId, fileName, error, true);
+        }
+
+        /// <summary>
+        /// 文件名：去掉路径、扩展名与不可用的字符，加上扩展名 extension（空时为 print）
+        /// </summary>
+        private static string FileName(string fileName, string extension)
+        {
+            string name = string.Concat(Path.GetFileNameWithoutExtension(Path.GetFileName((fileName ?? "").Replace('\\', '/'))).Split(Path.GetInvalidFileNameChars())).Trim();
+            return (name == "" ? "print" : name) + extension;
         }
 
         private static HtmlToPdfModel PdfPage(string title, string html, bool pdfConformancePdf_A1A)

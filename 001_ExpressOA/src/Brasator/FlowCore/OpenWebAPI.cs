@@ -276,6 +276,14 @@ namespace Brasator.FlowCore
             {
                 return ("", ex.Message);
             }
+            return (await SaveAttachmentAsync(content, fileName, user, attachType, context), "");
+        }
+
+        /// <summary>
+        /// 文件内容 content 存为新附件编号下的附件 fileName（附件类型 attachType，上传人 user 为 GetUsers 的一行，可为 null），返回附件编号
+        /// </summary>
+        public static async Task<string> SaveAttachmentAsync(byte[] content, string fileName, DataRow user, string attachType, HttpContext context)
+        {
             string path = OfficeStorage.GenerateUniquePath(out string attachmentId);
             await File.WriteAllBytesAsync(Path.Combine(path, Path.GetFileName(fileName)), content);
             if (!new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider().TryGetContentType(fileName, out string contentType))
@@ -286,7 +294,7 @@ namespace Brasator.FlowCore
                 UserId = user == null ? "" : Convert.ToString(user["id"]), UserName = user == null ? "" : Convert.ToString(user["user_name"]),
                 DeptName = user == null ? "" : Convert.ToString(user["dept_name"]), AddIp = new LoginManager().GetRealConnectIp(context)
             });
-            return (attachmentId, "");
+            return attachmentId;
         }
         /// <summary>
         /// Unix 秒数与时间互换（与打印服务的 Expires 相同，以秒计）
