@@ -125,7 +125,7 @@ public class ApiPrintTests
     public async Task PrintingARunAsPdfStoresThePdfForTheUser()
     {
         Run run = NewRun();
-        JsonElement result = await Signed("10.93.1.1").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/pdf?workflowId={run.RunId}&formId=1&userId={run.Login}&culture=en-US");
+        JsonElement result = await Signed("10.93.1.1").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/pdf?workflowId={run.RunId}&formId=1&userId={run.UserId}&culture=en-US");
 
         Assert.True(IsPdf(await Download(result, "10.93.1.2")));
         Assert.True(result.GetProperty("isExist").GetBoolean());
@@ -137,7 +137,7 @@ public class ApiPrintTests
     public async Task PrintingARunAsDocxPutsAllFormsWithTheirValuesInOneFile()
     {
         Run run = NewRun();
-        JsonElement result = await Signed("10.93.2.1").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/docx?workflowId={run.RunId}&formId=0&userId={run.Login}&culture=en-US");
+        JsonElement result = await Signed("10.93.2.1").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/docx?workflowId={run.RunId}&formId=0&userId={run.UserId}&culture=en-US");
 
         string html = DocxHtml(await Download(result, "10.93.2.2"));
         Assert.Contains("value=\"Alice Print\"", html);
@@ -153,12 +153,12 @@ public class ApiPrintTests
         app.Sql("DELETE FROM org_sys_para WHERE para_name = 'PrintServiceEnable'; INSERT INTO org_sys_para (para_name, para_value) VALUES ('PrintServiceEnable', '0')");
         try
         {
-            JsonElement docx = await Signed("10.93.10.1").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/docx?workflowId={run.RunId}&formId=2&userId={run.Login}");
+            JsonElement docx = await Signed("10.93.10.1").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/docx?workflowId={run.RunId}&formId=2&userId={run.UserId}");
             string html = DocxHtml(await Download(docx, "10.93.10.2"));
             Assert.Contains("value=\"4321\"", html);
             Assert.DoesNotContain("Alice Print", html);
 
-            JsonElement pdf = await Signed("10.93.10.3").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/pdf?workflowId={run.RunId}&formId=2&userId={run.Login}");
+            JsonElement pdf = await Signed("10.93.10.3").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/pdf?workflowId={run.RunId}&formId=2&userId={run.UserId}");
             Assert.Equal("02", pdf.GetProperty("returnCode").GetString());
             Assert.Equal("The print service is not enabled.", pdf.GetProperty("errorMessage").GetString());
         }
@@ -222,8 +222,8 @@ public class ApiPrintTests
     }
 
     [Theory]
-    [InlineData("/webapi/v2/flow/print/pdf?workflowId=1&formId=0&userId=admin")]
-    [InlineData("/webapi/v2/flow/print/docx?workflowId=1&formId=0&userId=admin")]
+    [InlineData("/webapi/v2/flow/print/pdf?workflowId=1&formId=0&userId=1")]
+    [InlineData("/webapi/v2/flow/print/docx?workflowId=1&formId=0&userId=1")]
     [InlineData("/webapi/v2/power/convert_html_pdf")]
     [InlineData("/webapi/v2/power/convert_html_docx")]
     [InlineData("/webapi/v2/power/convert_multi_html_pdf")]
@@ -243,13 +243,13 @@ public class ApiPrintTests
     public async Task AUserWhoMayNotViewTheRunGetsNoPrint(string kind)
     {
         Run run = NewRun();
-        (string stranger, _) = NewUser();
+        (_, int stranger) = NewUser();
         JsonElement result = await Signed("10.93.8.1").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/{kind}?workflowId={run.RunId}&formId=0&userId={stranger}");
 
         Assert.Equal("02", result.GetProperty("returnCode").GetString());
         Assert.True(result.GetProperty("isExist").GetBoolean());
         Assert.Equal(JsonValueKind.Null, result.GetProperty("preSignedDownloadUrl").ValueKind);
-        JsonElement missing = await Signed("10.93.8.2").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/{kind}?workflowId=0&formId=0&userId={run.Login}");
+        JsonElement missing = await Signed("10.93.8.2").GetFromJsonAsync<JsonElement>($"/webapi/v2/flow/print/{kind}?workflowId=0&formId=0&userId={run.UserId}");
         Assert.False(missing.GetProperty("isExist").GetBoolean());
     }
 

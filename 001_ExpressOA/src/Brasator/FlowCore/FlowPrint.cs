@@ -40,7 +40,7 @@ namespace Brasator.FlowCore
 
         /// <summary>
         /// 打印工作 runId 的表单（formId：表单编号或序号 1-3，0 为全部表单合为一个文件）为 PDF 或 docx；
-        /// user 为打印的用户（OpenWebAPI.GetUsers 的一行，须可查看该工作）。返回附件编号（失败时为空串）、文件名、失败原因与工作是否存在
+        /// user 为打印的用户（GetUser 的一行，须可查看该工作）。返回附件编号（失败时为空串）、文件名、失败原因与工作是否存在
         /// </summary>
         public static async Task<(string, string, string, bool)> PrintRunAsync(HttpContext context, long runId, int formId, DataRow user, string culture, bool isDocx, bool pdfConformancePdf_A1A)
         {
@@ -85,6 +85,19 @@ namespace Brasator.FlowCore
                         MultiHtmlToPdfList = forms.Select(form => PdfPage(form.Key, form.Value, pdfConformancePdf_A1A)).ToList()
                     }), runName, ".pdf", user, "workflow_print");
             return (attachmentId, fileName, error, true);
+        }
+
+        /// <summary>
+        /// 在职用户（org_user.id）的一行（id, user_id, user_name, dept_id, dept_name）；没有时为 null
+        /// </summary>
+        public static DataRow GetUser(string userId)
+        {
+            if (!long.TryParse((userId ?? "").Trim(), out long id))
+                return null;
+            DataTable dtb = Brasator.FlowCore.Data.SqlHelper.ExecuteDataset(global::FlowCore.DbConfig.ConnectionString, CommandType.Text,
+                "SELECT u.id, u.user_id, u.user_name, u.dept_id, d.dept_name FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id = @id AND u.user_status = 0",
+                new Microsoft.Data.SqlClient.SqlParameter("@id", id)).Tables[0];
+            return dtb.Rows.Count == 1 ? dtb.Rows[0] : null;
         }
 
         /// <summary>
