@@ -23,10 +23,21 @@ namespace Brasator.FlowCore.Controllers {
 		/// <param name="culture"></param>
 		/// <returns></returns>
 		[HttpGet]
-		public FlowPrintResultV1 Get(string apiKey, long workflowId, int formId, string userId, string culture) {
+		public async Task<FlowPrintResultV1> Get(string apiKey, long workflowId, int formId, string userId, string culture) {
 			// Unlike the v2 route, this one carries no EnableRateLimiting attribute, so the apiKey
 			// query value is the only caller input that separates v1 callers.
-			return new FlowPrintResultV1();
+			// v1 接口：apiKey 经 IApiKeyProvider 对应到用户（userId 为空时即该用户，不为空时须为该用户，FlowApi.AuthorizeV1）；
+			// 打印工作 workflowId 的表单 formId（编号或序号 1-3，0 为全部），文件存为附件 ReturnAttachId
+			DateTime dtStartTime = DateTime.Now;
+			string error;
+			if (!FlowApi.AuthorizeV1(HttpContext, apiKey, ref userId, out error)) {
+				return new FlowPrintResultV1 { ReturnCode = "02", ErrorMessage = error, TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString() };
+			}
+			(string attachId, string fileName, string printError, bool isExist) = await FlowPrint.PrintRunAsync(HttpContext, workflowId, formId, FlowPrint.GetUser(userId), culture, true, false);
+			return new FlowPrintResultV1 {
+				ReturnCode = attachId != "" ? "01" : "02", IsExist = isExist, ReturnAttachId = attachId, ReturnFileName = fileName, ErrorMessage = printError,
+				TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString()
+			};
 		}
 
 	}
