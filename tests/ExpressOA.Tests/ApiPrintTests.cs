@@ -130,7 +130,7 @@ public class ApiPrintTests
         Assert.True(IsPdf(await Download(result, "10.93.1.2")));
         Assert.True(result.GetProperty("isExist").GetBoolean());
         Assert.EndsWith(".pdf", result.GetProperty("returnFileName").GetString());
-        Assert.Equal($"workflow_print:{run.UserId}", Scalar($"SELECT attach_type || ':' || user_id FROM org_attachment WHERE attachment_id = '{result.GetProperty("returnAttachId").GetString()}'"));
+        Assert.Equal($"workflow_print:{run.Login}", Scalar($"SELECT attach_type || ':' || user_id FROM org_attachment WHERE attachment_id = '{result.GetProperty("returnAttachId").GetString()}'"));
     }
 
     [Fact]
@@ -219,6 +219,42 @@ public class ApiPrintTests
         Assert.DoesNotContain("Alice Print", html);
         Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync($"/api/rd/flow/ConvertToHtml/{run.RunId}/0/{run.UserId + 1}/0")).StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, (await app.NewClient("10.93.6.2").GetAsync($"/api/rd/flow/ConvertToHtml/{run.RunId}/0/{run.UserId}/0")).StatusCode);
+    }
+
+    [Fact]
+    public async Task PrintingThroughV1WithTheUsersKeyStoresTheFileForTheUser()
+    {
+        Run run = NewRun();
+        string key = "k" + Guid.NewGuid().ToString("N");
+        app.Sql($"INSERT INTO org_api_key (api_key_hash, user_id) VALUES ('{Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(key))).ToLowerInvariant()}', {run.UserId})");
+        JsonElement result = await app.NewClient("10.93.11.1").GetFromJsonAsync<JsonElement>($"/webapi/v1/flow/print/pdf?apiKey={key}&workflowId={run.RunId}&formId=1&culture=en-US");
+        Assert.Equal("01", result.GetProperty("returnCode").GetString());
+
+        HttpClient client = app.NewClient("10.93.11.2");
+        await AppFixture.SignIn(client, run.Login, "Start@123");
+        string guid = Convert.ToString(Scalar($"SELECT file_guid FROM org_attachment WHERE attachment_id = '{result.GetProperty("returnAttachId").GetString()}' AND user_id = '{run.Login}'"));
+        Assert.True(IsPdf(await client.GetByteArrayAsync($"/webapi/v2/office/download?guid={guid}")));
+
+        JsonElement docx = await app.NewClient("10.93.11.3").GetFromJsonAsync<JsonElement>($"/webapi/v1/flow/print/docx?apiKey={key}&workflowId={run.RunId}&formId=2&userId={run.UserId}");
+        Assert.Equal("01", docx.GetProperty("returnCode").GetString());
+    }
+
+    [Theory]
+    [InlineData("pdf")]
+    [InlineData("docx")]
+    public async Task V1CallsWithAWrongKeyOrAnotherUsersKeyAreRefused(string kind)
+    {
+        Run run = NewRun();
+        (_, int other) = NewUser();
+        string key = "k" + Guid.NewGuid().ToString("N");
+        app.Sql($"INSERT INTO org_api_key (api_key_hash, user_id) VALUES ('{Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(key))).ToLowerInvariant()}', {other})");
+
+        HttpResponseMessage wrongKey = await app.NewClient("10.93.12.1").GetAsync($"/webapi/v1/flow/print/{kind}?apiKey=wrong&workflowId={run.RunId}&formId=0&userId={run.UserId}");
+        Assert.Equal(HttpStatusCode.Unauthorized, wrongKey.StatusCode);
+        HttpResponseMessage othersKey = await app.NewClient("10.93.12.2").GetAsync($"/webapi/v1/flow/print/{kind}?apiKey={key}&workflowId={run.RunId}&formId=0&userId={run.UserId}");
+        Assert.Equal(HttpStatusCode.Forbidden, othersKey.StatusCode);
+        JsonElement notViewable = await app.NewClient("10.93.12.3").GetFromJsonAsync<JsonElement>($"/webapi/v1/flow/print/{kind}?apiKey={key}&workflowId={run.RunId}&formId=0");
+        Assert.Equal("02", notViewable.GetProperty("returnCode").GetString());
     }
 
     [Theory]

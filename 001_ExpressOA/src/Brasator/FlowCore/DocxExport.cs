@@ -14,7 +14,6 @@ using System.Web;
 using Microsoft.Extensions.Localization;
 using Brasator.FlowCore;
 using Microsoft.Extensions.DependencyInjection;
-using ExpressOA.Domain.Workflows.Services;
 using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml;
 using Microsoft.AspNetCore.Http.Features;

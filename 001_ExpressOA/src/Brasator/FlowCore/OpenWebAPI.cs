@@ -262,7 +262,7 @@ namespace Brasator.FlowCore
         }
 
         /// <summary>
-        /// 取回打印服务的结果文件，存为新附件编号下的附件 fileName（附件类型 attachType，上传人 user 为 GetUsers 的一行，可为 null），
+        /// 取回打印服务的结果文件，存为新附件编号下的附件 fileName（附件类型 attachType，上传人 user 为带 user_id（帐号）、user_name、dept_name 的一行，可为 null），
         /// 返回附件编号（失败时为空串）与失败的原因
         /// </summary>
         public static async Task<(string, string)> SavePrintResultAsync(Brasator.PrintService.Models.PrintServiceResult result, string fileName, DataRow user, string attachType, HttpContext context)
@@ -280,7 +280,7 @@ namespace Brasator.FlowCore
         }
 
         /// <summary>
-        /// 文件内容 content 存为新附件编号下的附件 fileName（附件类型 attachType，上传人 user 为 GetUsers 的一行，可为 null），返回附件编号
+        /// 文件内容 content 存为新附件编号下的附件 fileName（附件类型 attachType，上传人 user 为带 user_id（帐号）、user_name、dept_name 的一行，可为 null），返回附件编号
         /// </summary>
         public static async Task<string> SaveAttachmentAsync(byte[] content, string fileName, DataRow user, string attachType, HttpContext context)
         {
@@ -291,7 +291,7 @@ namespace Brasator.FlowCore
             OfficeFilesDao.Insert(new OfficeFilesData
             {
                 AttachmentId = attachmentId, AttachType = attachType, Name = Path.GetFileName(fileName), ContentType = contentType, ContentLength = content.Length,
-                UserId = user == null ? "" : Convert.ToString(user["id"]), UserName = user == null ? "" : Convert.ToString(user["user_name"]),
+                UserId = user == null ? "" : Convert.ToString(user["user_id"]), UserName = user == null ? "" : Convert.ToString(user["user_name"]),
                 DeptName = user == null ? "" : Convert.ToString(user["dept_name"]), AddIp = new LoginManager().GetRealConnectIp(context)
             });
             return attachmentId;

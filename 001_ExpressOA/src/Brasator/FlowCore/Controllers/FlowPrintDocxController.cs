@@ -39,7 +39,7 @@ namespace Brasator.FlowCore.Controllers {
 				Response.StatusCode = StatusCodes.Status401Unauthorized;
 				return new FlowPrintResult { ReturnCode = "02", ErrorMessage = error, TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString() };
 			}
-			(string attachId, string fileName, string printError, bool isExist) = await FlowPrint.PrintRunAsync(HttpContext, workflowId, formId, FlowPrint.GetUser(userId), culture, true, false);
+			(string attachId, string fileName, string printError, bool isExist) = await FlowPrint.PrintRunAsync(HttpContext, workflowId, formId, FlowApi.GetUser(userId), culture, true, false);
 			return new FlowPrintResult {
 				ReturnCode = attachId != "" ? "01" : "02", IsExist = isExist, ReturnAttachId = attachId, ReturnFileName = fileName, ErrorMessage = printError,
 				PreSignedDownloadUrl = openWebAPI.PreSignedDownload(attachId, fileName), PreSignedPreviewUrl = openWebAPI.PreSignedPreview(attachId, fileName),

@@ -36,7 +36,7 @@ namespace Brasator.FlowCore.Controllers {
 			if (!FlowApi.AuthorizeV1(HttpContext, apiKey, ref userId, out error)) {
 				return new FlowPrintResultV1 { ReturnCode = "02", ErrorMessage = error, TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString() };
 			}
-			(string attachId, string fileName, string printError, bool isExist) = await FlowPrint.PrintRunAsync(HttpContext, workflowId, formId, FlowPrint.GetUser(userId), culture, false, pdfConformancePdf_A1A);
+			(string attachId, string fileName, string printError, bool isExist) = await FlowPrint.PrintRunAsync(HttpContext, workflowId, formId, FlowApi.GetUser(userId), culture, false, pdfConformancePdf_A1A);
 			return new FlowPrintResultV1 {
 				ReturnCode = attachId != "" ? "01" : "02", IsExist = isExist, ReturnAttachId = attachId, ReturnFileName = fileName, ErrorMessage = printError,
 				TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString()

@@ -1,10 +1,10 @@
-using Brasator.FlowCore;
 using Brasator.FlowCore.Data;
 
-namespace ExpressOA.Domain.Workflows.Services
+namespace Brasator.FlowCore
 {
     /// <summary>
     /// 导出（DocxExport）用的工作资料：表单、当前步骤、发起人与流程名，步骤与用户的名称
+    /// （不放在命名空间 ExpressOA.Domain：它会遮住页面所用的类 Domain）
     /// </summary>
     public static class WorkflowResourceService
     {
