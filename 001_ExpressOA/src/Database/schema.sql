@@ -2208,3 +2208,13 @@ ALTER TABLE org_attachment ADD COLUMN IF NOT EXISTS sha_hash varchar(128);
 ALTER TABLE org_attachment ADD COLUMN IF NOT EXISTS sm3_hash varchar(128);
 -- Forms as the settings pages name them (form_options = the form's settings).
 CREATE VIEW wf_form AS SELECT form_id AS id, form_name, COALESCE(form_setting, '') AS form_options FROM org_flow_form;
+
+-- ---------------------------------------------------------------------------------------------
+-- Per-user parameters (Brasator.FlowCore.Data.UserParaDao -> EBase.Dao.Org.UserParaDao)
+-- ---------------------------------------------------------------------------------------------
+CREATE TABLE org_user_para (
+    user_id    varchar(50) NOT NULL,
+    para_name  varchar(100) NOT NULL,
+    para_value text,
+    PRIMARY KEY (user_id, para_name)
+);
