@@ -190,12 +190,15 @@ public class AdminDeptMenuLogTests
         HttpClient admin = await Admin("10.11.4.2");
         string log = await AppFixture.Text(await admin.GetAsync("/system/log?loginid=" + id));
         Assert.Contains("<p id=\"total\">2</p>", log);
-        Assert.Matches($"(?s)LoginSuccess</td><td>{user}</td><td>Log User</td><td></td><td>\\[ApplicationLogin\\].*LoginFailed</td><td>{user}</td>", log);
+        Assert.Matches($"(?s)LoginSuccess</td><td>{user}</td><td>Log User</td><td>10.11.4.1</td><td>\\[ApplicationLogin\\].*LoginFailed</td><td>{user}</td>", log);
         Assert.Contains($"LoginSuccess</td><td>{user}</td>", await admin.GetStringAsync("/system/log"));
 
         HttpResponseMessage query = await Post(admin, "/system/log/query", "/system/log/query", new() { ["strLogType"] = "101", ["ToId"] = user });
         string found = await AppFixture.Text(query);
         Assert.Contains("<p id=\"total\">2</p>", found);
         Assert.Equal(2, Regex.Matches(found, $"<td>{user}</td>").Count);
+
+        string byIp = await AppFixture.Text(await Post(admin, "/system/log/query", "/system/log/query", new() { ["strIp"] = "10.11.4.1" }));
+        Assert.Equal(2, Regex.Matches(byIp, $"<td>{user}</td>").Count);
     }
 }

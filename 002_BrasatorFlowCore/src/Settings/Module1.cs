@@ -764,10 +764,23 @@ namespace Brasator.FlowCore
         public static void Log(string userId, string logType, string remark)
         {
             Brasator.FlowCore.Data.SqlHelper.ExecuteNonQuery(global::FlowCore.DbConfig.ConnectionString, System.Data.CommandType.Text,
-                "INSERT INTO org_log (user_id, log_type, remark) VALUES (@user_id, @log_type, @remark)",
+                "INSERT INTO org_log (user_id, log_type, remark, ip) VALUES (@user_id, @log_type, @remark, @ip)",
+                new Microsoft.Data.SqlClient.SqlParameter("@ip", (object)RequestIp() ?? DBNull.Value),
                 new Microsoft.Data.SqlClient.SqlParameter("@user_id", (object)userId ?? DBNull.Value),
                 new Microsoft.Data.SqlClient.SqlParameter("@log_type", logType),
                 new Microsoft.Data.SqlClient.SqlParameter("@remark", (object)remark ?? DBNull.Value));
+        }
+
+        /// <summary>
+        /// 当前请求的客户端地址（有代理转发头时取其第一项）；不在请求中时为空
+        /// </summary>
+        private static string RequestIp()
+        {
+            Microsoft.AspNetCore.Http.HttpContext httpContext = new Microsoft.AspNetCore.Http.HttpContextAccessor().HttpContext;
+            if (httpContext == null)
+                return null;
+            string forwardedFor = httpContext.Request.Headers["X-Forwarded-For"].ToString();
+            return string.IsNullOrWhiteSpace(forwardedFor) ? httpContext.Connection.RemoteIpAddress?.ToString() : forwardedFor.Split(',')[0].Trim();
         }
 
         /// <summary>
