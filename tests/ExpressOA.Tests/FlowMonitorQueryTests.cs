@@ -12,35 +12,17 @@ namespace ExpressOA.Tests;
 /// Flow types and steps are made through the design core's own code; runs are started through the start page.
 /// </summary>
 [Collection("app")]
-public class FlowMonitorQueryTests
+public class FlowMonitorQueryTests : FlowTestBase
 {
-    private const string PasswordHash = "xAOaWBDmeosetyzCudny5Vyg4v0rhPVeISrTojrsibw=";
-    private const string FormModel = "<p><input name=\"DATA_1\" title=\"Applicant\" /></p>";
-    private readonly AppFixture app;
+    private new const string FormModel = "<p><input name=\"DATA_1\" title=\"Applicant\" /></p>";
 
-    public FlowMonitorQueryTests(AppFixture app) => this.app = app;
-
-    private record Person(string Login, int Id);
-
-    private record Flow(int FlowId, string Name, Person A, Person B, Person C, Person D, Person Manager);
+    public FlowMonitorQueryTests(AppFixture app) : base(app)
+    {
+    }
 
     private static readonly Person Admin = new Person(AppFixture.AdminUser, 1);
 
-    private async Task<HttpClient> SignedIn(string ip, Person person)
-    {
-        HttpClient client = app.NewClient(ip);
-        Assert.Equal(HttpStatusCode.Redirect, (await AppFixture.SignIn(client, person.Login, AppFixture.AdminPassword)).StatusCode);
-        return client;
-    }
-
-    private static async Task<string> Get(HttpClient client, string url)
-    {
-        HttpResponseMessage response = await client.GetAsync(url);
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        return await AppFixture.Text(response);
-    }
-
-    private static async Task<string> Post(HttpClient client, string url, params (string Name, string Value)[] form)
+    private static new async Task<string> Post(HttpClient client, string url, params (string Name, string Value)[] form)
     {
         string page = await client.GetStringAsync(url);
         if (!page.Contains("__RequestVerificationToken"))
@@ -52,16 +34,7 @@ public class FlowMonitorQueryTests
         return await AppFixture.Text(response);
     }
 
-    private object Scalar(string sql)
-    {
-        using NpgsqlConnection connection = new NpgsqlConnection(app.ConnectionString);
-        connection.Open();
-        using NpgsqlCommand command = new NpgsqlCommand(sql, connection);
-        object value = command.ExecuteScalar();
-        return value == DBNull.Value ? null : value;
-    }
-
-    private Person NewUser()
+    private new Person NewUser()
     {
         string login = "q" + Guid.NewGuid().ToString("N")[..10];
         int id = (int)Scalar($"INSERT INTO org_user (user_id, user_name, password, role_id, dept_id) VALUES ('{login}', 'Name {login}', '{PasswordHash}', 0, 1) RETURNING id");
@@ -71,7 +44,7 @@ public class FlowMonitorQueryTests
     /// <summary>
     /// A fixed flow (step 1 by A, step 2 by B, step 3 by C or D) or a free one (flowType 2); A may start it, the manager monitors it.
     /// </summary>
-    private Flow NewFlow(int flowType = 1)
+    private new Flow NewFlow(int flowType = 1)
     {
         _ = app.Services;
         Person a = NewUser(), b = NewUser(), c = NewUser(), d = NewUser(), manager = NewUser();
@@ -115,11 +88,6 @@ public class FlowMonitorQueryTests
         Assert.Equal(HttpStatusCode.Redirect, started.StatusCode);
         return long.Parse(Regex.Match(started.Headers.Location.OriginalString, @"^/flow/list/get\?id=(\d+)$").Groups[1].Value);
     }
-
-    /// <summary>
-    /// Active rows of a run: "step:user:host" in order.
-    /// </summary>
-    private string Active(long runId) => Convert.ToString(Scalar($"SELECT string_agg(concat_ws(':', prcs_id, user_id, host_flag), ';' ORDER BY turn_id, id) FROM org_flow_run_prcs WHERE run_id = {runId} AND op_flag = '1'"));
 
     private Task<string> MonitorForward(HttpClient monitor, long runId, int prcsTo, Person host) =>
         Post(monitor, $"/flow/monitor/fixup_forward?run_id={runId}&prcs_to={prcsTo}", ("strRealPrcsTo", prcsTo.ToString()), ("strHostUserId", host?.Id.ToString() ?? ""),
