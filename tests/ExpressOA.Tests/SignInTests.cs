@@ -1,5 +1,6 @@
 using System.Net;
 using Brasator.FlowCore;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace ExpressOA.Tests;
 
@@ -104,6 +105,30 @@ public class SignInTests
 
         HttpResponseMessage again = await app.NewClient("10.0.0.9").GetAsync("/mobile/web/login?token=" + token);
         Assert.Equal(HttpStatusCode.OK, again.StatusCode);
+    }
+
+    [Fact]
+    public async Task With_the_image_captcha_on_a_wrong_code_signs_nothing_in()
+    {
+        Microsoft.AspNetCore.Mvc.Testing.WebApplicationFactory<Program> host = app.WithWebHostBuilder(b => b.UseSetting("LoginManager:ImageCaptcha", "true"));
+        try
+        {
+            HttpClient client = host.CreateClient(new Microsoft.AspNetCore.Mvc.Testing.WebApplicationFactoryClientOptions { AllowAutoRedirect = false, HandleCookies = true });
+            client.DefaultRequestHeaders.Add("X-Forwarded-For", "10.0.0.10");
+            Assert.Contains("src=\"/io/captcha\"", await client.GetStringAsync("/mobile/web/login"));
+            Assert.Equal("image/png", (await client.GetAsync("/io/captcha")).Content.Headers.ContentType.MediaType);
+
+            // the right password without the drawn code is refused, and no retry is counted against the password
+            HttpResponseMessage response = await AppFixture.SignIn(client, AppFixture.AdminUser, AppFixture.AdminPassword);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("验证码错误", await AppFixture.Text(response));
+            Assert.Equal(HttpStatusCode.Redirect, (await client.GetAsync("/account")).StatusCode);
+        }
+        finally
+        {
+            host.Dispose();
+            FlowCore.DbConfig.Configure(app.Services.GetRequiredService<Microsoft.Extensions.Configuration.IConfiguration>());
+        }
     }
 
     [Theory]
