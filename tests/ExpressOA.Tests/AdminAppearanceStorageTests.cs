@@ -304,6 +304,7 @@ public class AdminAppearanceStorageTests
         {
             host.Dispose();
             FlowCore.DbConfig.Configure(app.Services.GetRequiredService<IConfiguration>());
+            ExpressOA.exBase.serviceProvider = app.Services;
         }
     }
 

@@ -128,6 +128,7 @@ public class SignInTests
         {
             host.Dispose();
             FlowCore.DbConfig.Configure(app.Services.GetRequiredService<Microsoft.Extensions.Configuration.IConfiguration>());
+            ExpressOA.exBase.serviceProvider = app.Services;
         }
     }
 
