@@ -7,7 +7,7 @@ namespace Brasator.FlowCore.Developer {
   /// Request to create a workflow and forward it to ForwardHost. All three item lists and the
   /// attachment URL list default to null when omitted, so handlers must treat null and empty alike.
   /// </summary>
-  public class FlowCreateForward {
+  public class FlowCreateForward : FlowCreateInput {
     private Int32 flowId;
     private String createUserId;
     private String workflowName;
@@ -109,33 +109,5 @@ namespace Brasator.FlowCore.Developer {
         this.forwardCC = value;
       }
     }
-
-    /// <summary>
-    /// 以下为创建代码使用的成员（同 FlowCreate）：toUserId 为代其发起的用户（org_user.id），createComment 发起意见，runUserId 创建人，
-    /// GLO 表单数据，GOLs/itemImages 图片字段，GFLs/itemFileDatas 文件字段，fileList 已存文件编号（流程与工作名称即 FlowId、WorkflowName）
-    /// </summary>
-    public String toUserId { get; set; }
-    public String createComment { get; set; }
-    [System.Text.Json.Serialization.JsonIgnore]
-    public String CreateComment { get => createComment; set => createComment = value; }
-    public String runUserId { get; set; }
-    public List<ChildFlowSteps> childFlowSteps { get; set; } = new List<ChildFlowSteps>();
-    public List<KV> GOLs { get; set; } = new List<KV>();
-    public List<KV> GFLs { get; set; } = new List<KV>();
-    public List<FlowCreateItemUrl> itemImages { get; set; } = new List<FlowCreateItemUrl>();
-    public List<FlowCreateItemUrl> itemFileDatas { get; set; } = new List<FlowCreateItemUrl>();
-    public GlobalVariables GLO { get; set; } = new GlobalVariables();
-    public List<FileData> Files { get; set; }
-    public String fileList { get; set; }
-    [System.Text.Json.Serialization.JsonIgnore]
-    public String Attach_ID { get; set; }
-    [System.Text.Json.Serialization.JsonIgnore]
-    public String Attach_Name { get; set; }
-    [System.Text.Json.Serialization.JsonIgnore]
-    public Int64 RunId { get; set; }
-    [System.Text.Json.Serialization.JsonIgnore]
-    public Int64 Flow_Id { get; set; }
-    [System.Text.Json.Serialization.JsonIgnore]
-    public Int32 RunUserId { get; set; }
   }
 }

@@ -59,13 +59,7 @@ namespace Brasator.FlowCore.Developer
         /// 新工作的内容：表单数据（GLO 各项存入工作数据），本次存入的文件（GLO 中的文件编号与 Attach_ID）归入工作的附件，发起人的发起意见；
         /// 回写工作名称到 vars 的 RUNNAME
         /// </summary>
-        public Task DoNewActionV2(FlowCreate flowCreate, DataRow vars, string form, OaFlowRun run, Base_User execUser, Base_User toUser, Base_User runUser,
-            long flowId, FlowHelper flowHelper, List<int> hostedUsers, bool isApi, string comment)
-        {
-            return DoNewAction(flowCreate.GLO, flowCreate.Attach_ID, vars, run, toUser, comment);
-        }
-
-        public Task DoNewActionV2(FlowCreateForward flowCreate, DataRow vars, string form, OaFlowRun run, Base_User execUser, Base_User toUser, Base_User runUser,
+        public Task DoNewActionV2(FlowCreateInput flowCreate, DataRow vars, string form, OaFlowRun run, Base_User execUser, Base_User toUser, Base_User runUser,
             long flowId, FlowHelper flowHelper, List<int> hostedUsers, bool isApi, string comment)
         {
             return DoNewAction(flowCreate.GLO, flowCreate.Attach_ID, vars, run, toUser, comment);
