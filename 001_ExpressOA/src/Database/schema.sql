@@ -77,7 +77,7 @@ CREATE TABLE org_log (
 );
 
 -- ---------------------------------------------------------------------------------------------
--- Area D: notifications, portal widgets, personal settings (mobile pass, esign_config)
+-- Notifications, portal widgets, personal settings (mobile pass, esign_config)
 -- ---------------------------------------------------------------------------------------------
 -- System parameters (name/value); the password rules live here as SEC_PWD_* rows.
 CREATE TABLE IF NOT EXISTS org_sys_para (para_name varchar(100) PRIMARY KEY, para_value text);
@@ -145,7 +145,7 @@ CREATE TABLE org_notification (
 );
 CREATE INDEX org_notification_to_user ON org_notification (to_user_id, notification_time);
 
--- Area A (issue 3): departments, menus and functions, log (pages system/dept, system/menu, system/log)
+-- Departments, menus and functions, log (pages system/dept, system/menu, system/log)
 -- The pages' SQL names eb_* objects; they are views over the org_* tables.
 -- ---------------------------------------------------------------------------------------------
 -- Roles: the base table belongs to the roles area; created here only when missing, same definition.
@@ -253,7 +253,7 @@ SELECT l.id, l.log_type AS logtype, u.id AS userid, l.user_id, u.user_name, uppe
        l.log_time AS date_created, l.ip, l.remark
 FROM org_log l LEFT JOIN org_user u ON u.user_id = l.user_id;
 
--- Area C (appearance, storage, connector): system parameters and desktop components
+-- Appearance, storage, connector: system parameters and desktop components
 -- ---------------------------------------------------------------------------------------------
 -- System parameters (Brasator.FlowCore.Data.SysParaDao; ConfigManager.Appearance* read them)
 CREATE TABLE IF NOT EXISTS org_sys_para (para_name varchar(100) PRIMARY KEY, para_value text);
@@ -287,7 +287,7 @@ SELECT id AS ID, control_id AS IntControlId, control_name AS StrControlName, is_
        is_built_in AS IsBuiltIn, is_delete AS IsDelete
 FROM org_home_control;
 
--- Area B: users, roles, organisation profile, management scope, system parameters
+-- Users, roles, organisation profile, management scope, system parameters
 -- (Brasator.FlowCore.Data.UserRoleData, SysOrgData, UserManagementScopeData; SysParaDao)
 -- ---------------------------------------------------------------------------------------------
 CREATE TABLE IF NOT EXISTS org_role (role_id serial PRIMARY KEY, role_no varchar(50), role_name varchar(100) NOT NULL, func_ids text);
@@ -359,7 +359,7 @@ CREATE TABLE org_attachment (
 CREATE INDEX org_attachment_attachment_id ON org_attachment (attachment_id);
 
 -- ---------------------------------------------------------------------------------------------
--- Issue 4, news and announcements. News (信息; Brasator.FlowCore.Office.NewsData, NewsCommentData) are read
+-- News and announcements. News (信息; Brasator.FlowCore.Office.NewsData, NewsCommentData) are read
 -- through ExpressOA.Base.News and NewsDao; announcements (公告; ZalvaDex OfficeAnnouncement,
 -- OfficeAnnouncementToId) through the EF MyDbContext and ExpressOA.Base.Announcement. User ids here are
 -- org_user.id.
@@ -459,7 +459,7 @@ SELECT u.id::bigint AS user_id, u.user_name, u.dept_id, d.dept_name, u.role_id,
        CASE WHEN u.user_status = 0 THEN '在职' ELSE '离职' END AS running_flag_desc, u.position AS appellation_no
 FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id;
 
--- Area 4c: attachments, wordpad and calendar
+-- Attachments, wordpad and calendar
 -- ---------------------------------------------------------------------------------------------
 -- Wordpad (personal text templates; Brasator.FlowCore.Office.WordPadData plus the columns the pages write):
 -- creator is the author's numeric org_user.id, dept_code the department id, word_flag 0 = in use.
@@ -503,7 +503,7 @@ CREATE TABLE org_calendar (
 );
 CREATE INDEX org_calendar_user_id ON org_calendar (user_id, start_time);
 
--- Issue 4, mail and contacts (office/email, mobile/web/office/email, office/contact): one mail table,
+-- Mail and contacts (office/email, mobile/web/office/email, office/contact): one mail table,
 -- one receipts table, one contact table, one contact-group table; the names the given SQL uses are views.
 -- ---------------------------------------------------------------------------------------------
 -- Mail (ExpressOA EmailData): one row per mail written. uid = sender (org_user.id); to_id = the recipients'
@@ -665,7 +665,7 @@ BEGIN
 END $$;
 CREATE TRIGGER office_email_update INSTEAD OF UPDATE ON office_email FOR EACH ROW EXECUTE FUNCTION office_email_update();
 
--- Users and departments under the names the mobile mail pages use (asset_user keeps area D's columns first).
+-- Users and departments under the names the mobile mail pages use (asset_user keeps the personal-settings columns first).
 CREATE OR REPLACE VIEW asset_user AS
 SELECT id, esign_color, esign_tip_size AS esign_tipsize, password AS pass, pass_sha AS sha, old_password AS oldpass,
        last_change_pass AS passdt, modify_user_id, modify_date, user_name AS name, dept_id
@@ -675,7 +675,7 @@ CREATE VIEW OA_DEPARTMENT AS SELECT dept_id, dept_name, parent_dept AS parent_id
 CREATE VIEW VIEW_DEPT_TREE AS SELECT dept_id, parent_dept AS parent_id, dept_name FROM org_department;
 CREATE VIEW OA_USER AS SELECT id AS user_id, user_name, dept_id FROM org_user WHERE user_status = 0;
 
--- Content (CMS): categories, posts and comments (issue 5). One table each; the names the CMS pages'
+-- Content (CMS): categories, posts and comments. One table each; the names the CMS pages'
 -- SQL uses (cms_type, cms_post, Cms_Post, CmsPost, cms_comment, OFFICE_CMS_*, sys_user, ...) are views.
 -- Users and departments keep their own tables; in the ZalvaDex names a user's or a department's gid is
 -- its numeric id as text.
@@ -1069,7 +1069,7 @@ CREATE VIEW office_cms_config AS
            max(para_value) FILTER (WHERE para_name = 'CMS_ALLOW_REPLY_DELETE') AS allow_reply_delete
     FROM org_sys_para WHERE para_name IN ('CMS_ALLOW_REPLY', 'CMS_ALLOW_REPLY_DELETE') HAVING count(*) > 0;
 
--- Workflow design (issue 7): flow categories, flow types, forms, steps, delegation rules, open forms and
+-- Workflow design: flow categories, flow types, forms, steps, delegation rules, open forms and
 -- the minimal run tables; the oa_*, FLOW_*, FORMS_*, HR_USER and SYS_DEPT names the given SQL uses are views.
 -- Every user list of a flow (handlers, managers, who may start, ...) holds org_user.id as text, wrapped in
 -- commas (",1,5,"); department lists likewise hold org_department.dept_id.
@@ -1383,7 +1383,7 @@ CREATE OR REPLACE VIEW sys_dept AS
     FROM org_department;
 
 -- ---------------------------------------------------------------------------------------------
--- Issue 6, meetings (Brasator.FlowCore.Office.MeetingData, MeetingRoomData, MeetingScheduleData,
+-- Meetings (Brasator.FlowCore.Office.MeetingData, MeetingRoomData, MeetingScheduleData,
 -- MeetingMinutesData). User ids are org_user.id; to_id holds the hosts, attendee the attendees (comma lists
 -- of ids). The admin pages' SQL names VelteRel_* objects unquoted (PostgreSQL folds them to lower case): they
 -- are views over these tables; Id and MeetingId both name the meeting in VelteRel_Meeting.
@@ -1499,7 +1499,7 @@ FROM org_meeting_schedule;
 -- Departments under the name the meeting admin list uses
 CREATE VIEW OUSetup_Dept AS SELECT dept_id AS Id, dept_name AS Name, parent_dept AS ParentId FROM org_department;
 
--- Issue 6, plans (office/plan; Brasator.FlowCore.Office.OfficePlanData, PlanLogData, PlanCommentData).
+-- Plans (office/plan; Brasator.FlowCore.Office.OfficePlanData, PlanLogData, PlanCommentData).
 -- User ids are org_user.id as text; to_id (负责人), participator (参与人) and manager (主管) are comma lists of
 -- them, with or without leading and trailing commas. A plan's files are org_attachment rows: attachment_id holds
 -- the files added on creation and with progress logs, 'Plan<plan_id>' the plan's shared files (file page), a
@@ -1632,7 +1632,7 @@ LANGUAGE sql AS $$
     DELETE FROM org_plan_log WHERE plan_id = $1;
     DELETE FROM org_plan WHERE plan_id = $1;
 $$;
--- Workflow archiving (issue 7, config/print/archiving part): a run's body documents. diff1 is the path of the
+-- Workflow archiving: a run's body documents. diff1 is the path of the
 -- body PDF (or Word file) relative to the archive folder (BsafOption:UserPdfPath, by default flow_archives under
 -- Storage:OfficeFilesPath); the newest doc_id is the run's current body. Given SQL names it oa_flow_doing
 -- ({FieldInfo.strTablePrefix}_doing).
@@ -1650,7 +1650,7 @@ CREATE VIEW oa_flow_doing AS SELECT doc_id, run_id, doc_name, diff1, user_id, cr
 
 
 -- ---------------------------------------------------------------------------------------------
--- Issue 6b: teams and work reports. User ids are org_user.id. The team pages' SQL and EF names
+-- Teams and work reports. User ids are org_user.id. The team pages' SQL and EF names
 -- (team, team_progress, attach, eb_messagequeue, ...) and the comment/report pages' names (app_office_*,
 -- app_employee, app_filemng_file) are views over the tables below.
 -- ---------------------------------------------------------------------------------------------
@@ -1987,7 +1987,7 @@ LANGUAGE sql STABLE AS $$
       AND (t.creator = p_user_id OR ',' || c.toid || ',' || c.participatorid || ',' || c.managerid || ',' LIKE '%,' || p_user_id || ',%')
     ORDER BY t.id DESC
 $$;
--- Workflow runtime (issue 8, the engine: Brasator.FlowCore.WorkflowCore over ExpressBase.WorkflowSql): runs, run
+-- Workflow runtime (the engine: Brasator.FlowCore.WorkflowCore over ExpressBase.WorkflowSql): runs, run
 -- steps, form data, comments (feedback) and handwritten signatures. Attachments are org_attachment rows:
 -- attach_type 'workflow' = a run's public attachments (group org_flow_run.attachment_id), 'workflow_comment' = the
 -- attachments of a comment (group org_flow_run_comment.attachment_id); each file lies in its own folder named by
@@ -2168,7 +2168,7 @@ BEGIN
 END $$;
 
 -- ============================================================================
--- Web API: flow routes (issue 9, flow controllers)
+-- Web API: flow routes (flow controllers)
 -- ============================================================================
 -- v1 API keys (Brasator.FlowCore.Developer.ApiKeyProvider): each key belongs to one user (org_user.id); only the
 -- SHA-256 (lower-case hex) of the key is stored.
@@ -2182,7 +2182,7 @@ CREATE TABLE org_api_key (
 );
 
 -- ---------------------------------------------------------------------------------------------
--- Workflow runtime: e-signature, upload and settings pages (issue 8, flow/list/esign, settings, upload)
+-- Workflow runtime: e-signature, upload and settings pages (flow/list/esign, settings, upload)
 -- ---------------------------------------------------------------------------------------------
 -- Signatures placed on a run's step (the table the engine section above makes for handwritten signatures;
 -- sign_data is the signature image). item_id = the form item signed; reflected = the item's current
