@@ -121,6 +121,28 @@ public class FlowDesignTests
     }
 
     [Fact]
+    public async Task A_type_made_with_a_second_form_and_starters_opens_and_saves_on_the_edit_page()
+    {
+        HttpClient admin = await SignedIn("10.71.1.2");
+        int sortId = NewSort(), formId = NewForm(), formId2 = NewForm();
+        string starter = NewUser(0), starterId = Convert.ToString(Scalar($"SELECT id FROM org_user WHERE user_id = '{starter}'"));
+        string name = Unique("Starters"), flowNo = Unique("No");
+        await Send(admin, "/flow/type/index", ("strFlowName", name), ("strSortId", sortId.ToString()), ("strFlowNo", flowNo), ("strFlowType", "2"),
+            ("strFormId", formId.ToString()), ("strFormId2", formId2.ToString()), ("strFormId3", "0"), ("strNewUser", starterId), ("strNewDept", "1"));
+        int flowId = Convert.ToInt32(Scalar($"SELECT flow_id FROM org_flow_type WHERE flow_name = '{name}'"));
+        Assert.Equal($"{formId2}|,{starterId},|,1,", Column(flowId, "concat_ws('|', form_id2, new_user, new_dept)"));
+
+        string page = await Get(admin, $"/flow/type/type_edit?flow_id={flowId}");
+        Assert.Contains($"<span id=\"form-name2\">{Scalar($"SELECT form_name FROM org_flow_form WHERE form_id = {formId2}")}</span>", page);
+        Assert.Contains($"<span id=\"new-priv\">Name {starter}</span>", page);
+        string saved = await Post(admin, $"/flow/type/type_edit?flow_id={flowId}", ("strFlowName", name), ("strSortId", sortId.ToString()),
+            ("strFlowNo", flowNo), ("strFormId", formId.ToString()), ("strFormId2", formId2.ToString()), ("strFormId3", "0"), ("strFlowType", "1"),
+            ("strRuleOther", ""), ("strFlowDoc", ""), ("strFlowDesc", "Saved"), ("strAutoName", ""), ("strAutoCounter", ""), ("strAutoLen", ""), ("strAutoEdit", ""));
+        Assert.Contains("flow.edit.successprompt", saved);
+        Assert.Equal($"Saved|{formId2}|,{starterId},", Column(flowId, "concat_ws('|', flow_desc, form_id2, new_user)"));
+    }
+
+    [Fact]
     public async Task Edit_page_shows_the_settings_saves_them_and_keeps_the_editions_off_without_a_licence()
     {
         HttpClient admin = await SignedIn("10.71.2.1");

@@ -160,14 +160,16 @@ namespace ExpressOA.Pages.flow.type
             {
                 flowType.FORM_ID = Convert.ToInt32(strFormId);
             }
+            flowType.FORM_ID2 = Convert.ToInt32(strFormId2);
+            flowType.FORM_ID3 = Convert.ToInt32(strFormId3);
 
             flowType.AUTO_NAME = strAutoName?.Trim();
             // Length and counter fall back to 0 when left empty.
             flowType.AUTO_LEN = Convert.ToInt32(strAutoLen);
             flowType.AUTO_COUNTER = Convert.ToInt32(strAutoCounter);
             flowType.AUTO_EDIT = strAutoEdit;
-            flowType.NEW_USER = strNewUser;
-            flowType.NEW_DEPT = strNewDept;
+            flowType.NEW_USER = FlowTypeService.WrapIds(strNewUser);
+            flowType.NEW_DEPT = FlowTypeService.WrapIds(strNewDept);
             flowType.RULE_OTHER = strRuleOther;
             flowType.FLOW_DESC = strFlowDesc;
             // Single quotes are doubled before the value is stored.
