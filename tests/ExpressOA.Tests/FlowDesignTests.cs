@@ -248,7 +248,8 @@ public class FlowDesignTests
     public async Task Exported_xml_imports_back_into_a_new_type_with_or_without_the_users()
     {
         HttpClient admin = await SignedIn("10.71.6.1");
-        int flowId = NewFlow(NewSort(), 0, ", flow_desc, query_user, title_item", ", 'Exported', ',1,', ',DATA_1,|,|,'");
+        int flowId = NewFlow(NewSort(), 0, ", flow_desc, query_user, title_item, pindx", ", 'Exported', ',1,', ',DATA_1,|,|,', 5");
+        app.Sql($"UPDATE org_flow_type SET flow_type = '3' WHERE flow_id = {flowId}");
         NewStep(flowId, 1, "Apply", "2", ",1,");
         NewStep(flowId, 2, "Approve & sign", "");
         string xml = Regex.Match(await Get(admin, $"/flow/type/export_xml?flow_id={flowId}"), "<pre id=\"xml\">(.*)</pre>", RegexOptions.Singleline).Groups[1].Value;
@@ -272,6 +273,10 @@ public class FlowDesignTests
             Assert.Equal("Exported|,DATA_1,|,|,|" + (isUserOn ? ",1," : ""), Column(targetId, "concat_ws('|', flow_desc, title_item, COALESCE(query_user, ''))"));
             Assert.Equal("1:Apply:2:" + (isUserOn ? ",1," : "") + ";2:Approve & sign::",
                 Scalar($"SELECT string_agg(concat_ws(':', prcs_id, prcs_name, prcs_to, COALESCE(prcs_user, '')), ';' ORDER BY prcs_id) FROM org_flow_process WHERE flow_id = {targetId}"));
+            if (isUserOn)
+                foreach (string sql in new[] { "SELECT (to_jsonb(t) - '{flow_id,flow_no,flow_name,sort_id}'::text[])::text FROM org_flow_type t WHERE flow_id = ",
+                    "SELECT string_agg((to_jsonb(p) - '{process_id,flow_id,prcs_guid}'::text[])::text, ';' ORDER BY prcs_id) FROM org_flow_process p WHERE flow_id = " })
+                    Assert.Equal(Scalar(sql + flowId), Scalar(sql + targetId));
         }
     }
 

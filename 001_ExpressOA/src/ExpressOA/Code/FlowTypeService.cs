@@ -98,13 +98,13 @@ namespace ExpressOA.Code
         }
 
         /// <summary>
-        /// 流程定义的 XML：表 flow_type（一行）与 flow_process（各步骤）
+        /// 流程定义的 XML：表 flow_type_data（一行）与 flow_process（各步骤）
         /// </summary>
         public static string ExportXml(int flowId)
         {
             DataSet dataSet = new DataSet("flow");
             DataTable flowType = FlowTypeDao.SelectByFlowId(flowId).Copy();
-            flowType.TableName = "flow_type";
+            flowType.TableName = "flow_type_data";
             DataTable flowProcess = FlowProcessDao.SelectByFlowId(flowId).Copy();
             flowProcess.TableName = "flow_process";
             dataSet.Tables.Add(flowType);
@@ -121,11 +121,11 @@ namespace ExpressOA.Code
         {
             DataSet dataSet = new DataSet();
             dataSet.ReadXml(xml);
-            if (!dataSet.Tables.Contains("flow_type") || dataSet.Tables["flow_type"].Rows.Count == 0)
+            if (!dataSet.Tables.Contains("flow_type_data") || dataSet.Tables["flow_type_data"].Rows.Count == 0)
             {
                 return false;
             }
-            FlowTypeData data = ToFlowTypeData(dataSet.Tables["flow_type"].Rows[0]);
+            FlowTypeData data = ToFlowTypeData(dataSet.Tables["flow_type_data"].Rows[0]);
             data.FlowId = flowId;
             FlowTypeDao.ImportUpdate(data);
             if (isUserOn)
