@@ -268,13 +268,16 @@ public class ApiFlowTests
             .GetProperty("workflowId").GetInt64();
         JsonElement steps = await GetJson(client, $"/webapi/v2/flow/query/steps_model?flowId={flow.FlowId}");
         Assert.Equal(new[] { "Apply", "Approve", "Archive" }, steps.GetProperty("flowStepsModelList").EnumerateArray().Select(s => s.GetProperty("prcsName").GetString()).ToArray());
+        Assert.Equal(Scalar($"SELECT prcs_guid FROM org_flow_process WHERE flow_id = {flow.FlowId} AND prcs_id = 1"), steps.GetProperty("flowStepsModelList")[0].GetProperty("prcsGuid").GetString());
+        JsonElement todo = (await GetJson(client, $"/webapi/v2/flow/todo?userId={flow.A}")).GetProperty("flowToDoList").EnumerateArray().Single(i => i.GetProperty("workflowId").GetInt64() == runId);
+        Assert.Equal(1, todo.GetProperty("flowType").GetInt32());
         JsonElement forms = await GetJson(client, $"/webapi/v2/flow/query/forms_model?flowId={flow.FlowId}&workflowId={runId}");
         Assert.Equal(new[] { "DATA_1", "DATA_2", "DATA_3", "DATA_4" }, forms.GetProperty("formModel").EnumerateArray().Select(f => f.GetProperty("fieldId").GetString()).ToArray());
         JsonElement list = await GetJson(client, $"/webapi/v2/flow/list?userId={flow.A}&pageSize=10&pageIndex=1");
         Assert.Equal(1, list.GetProperty("totalItems").GetInt64());
-        Assert.Equal(runId, list.GetProperty("flowList")[0].GetProperty("workflowId").GetInt64());
-        JsonElement recent = await GetJson(client, $"/webapi/v2/flow/recent?userId={flow.A}&strId={flow.FlowId}");
-        Assert.Equal(runId, recent.GetProperty("flowRecentList")[0].GetProperty("workflowId").GetInt64());
+        Assert.Equal((runId, 1), (list.GetProperty("flowList")[0].GetProperty("workflowId").GetInt64(), list.GetProperty("flowList")[0].GetProperty("flowType").GetInt32()));
+        JsonElement recent = (await GetJson(client, $"/webapi/v2/flow/recent?userId={flow.A}&strId={flow.FlowId}")).GetProperty("flowRecentList")[0];
+        Assert.Equal((runId, 1, "Name " + flow.LoginA), (recent.GetProperty("workflowId").GetInt64(), recent.GetProperty("flowType").GetInt32(), recent.GetProperty("beginUserName").GetString()));
         JsonElement onestep = await GetJson(client, $"/webapi/v2/flow/onestep/complete?workflowId={runId}&userId={flow.A}");
         Assert.Equal("01", onestep.GetProperty("returnCode").GetString());
     }

@@ -336,6 +336,10 @@ public class ApiSystemOfficeTests
         Assert.Equal(new[] { 300 }, PageWidths(Entry("merged_1.pdf")));
         Assert.Equal(new[] { 400 }, PageWidths(Entry("merged_2.pdf")));
 
+        // a document shown to the user merges before the given files
+        JsonElement again = await (await client.PostAsJsonAsync("/webapi/v2/power/pdf_merge", new { document_ids = new[] { guid }, input_files = new[] { Convert.ToBase64String(Pdf(500)) } })).Content.ReadFromJsonAsync<JsonElement>();
+        Assert.Equal(new[] { 300, 400, 500 }, PageWidths(Convert.FromBase64String(again.GetProperty("document_content").GetString())));
+
         // a user to whom no page showed the file may not split it
         HttpClient stranger = app.NewClient("10.91.7.4");
         stranger.DefaultRequestHeaders.Add("Cookie", "userid=api_p1");

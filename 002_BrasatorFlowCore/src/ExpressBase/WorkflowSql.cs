@@ -161,7 +161,7 @@ namespace ExpressBase
         /// </summary>
         public static DataTable List(string userId, string culture)
         {
-            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, r.begin_user, bu.user_name AS begin_user_name, r.create_time, p.turn_id, p.prcs_id,"
+            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, t.flow_type, r.begin_user, bu.user_name AS begin_user_name, r.create_time, p.turn_id, p.prcs_id,"
                 + " fp.prcs_name, p.prcs_flag, p.host_flag, p.create_time AS receive_time, p.prcs_time, p.time_out"
                 + " FROM org_flow_run_prcs p JOIN org_flow_run r ON r.run_id = p.run_id JOIN org_flow_type t ON t.flow_id = r.flow_id"
                 + " LEFT JOIN org_flow_process fp ON fp.flow_id = r.flow_id AND fp.prcs_id = p.prcs_id LEFT JOIN org_user bu ON bu.id::text = r.begin_user"
@@ -174,10 +174,10 @@ namespace ExpressBase
         /// </summary>
         public static DataTable Recent(string userId, string strId)
         {
-            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, r.begin_user, r.create_time, r.end_time, max(p.create_time) AS last_time"
-                + " FROM org_flow_run r JOIN org_flow_run_prcs p ON p.run_id = r.run_id JOIN org_flow_type t ON t.flow_id = r.flow_id"
+            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, t.flow_type, r.begin_user, bu.user_name AS begin_user_name, r.create_time, r.end_time, max(p.create_time) AS last_time"
+                + " FROM org_flow_run r JOIN org_flow_run_prcs p ON p.run_id = r.run_id JOIN org_flow_type t ON t.flow_id = r.flow_id LEFT JOIN org_user bu ON bu.id::text = r.begin_user"
                 + " WHERE r.delete_flag = 0 AND " + ByUserOrPriv + " AND (@flow_ids = '' OR r.flow_id::text = ANY (string_to_array(@flow_ids, ',')))"
-                + " GROUP BY r.run_id, t.flow_name ORDER BY last_time DESC, r.run_id DESC LIMIT 50", User(userId), Param("@flow_ids", string.Join(",", Ids(strId))));
+                + " GROUP BY r.run_id, t.flow_name, t.flow_type, bu.user_name ORDER BY last_time DESC, r.run_id DESC LIMIT 50", User(userId), Param("@flow_ids", string.Join(",", Ids(strId))));
         }
 
         /// <summary>
@@ -631,7 +631,7 @@ namespace ExpressBase
             const string strWhere = " WHERE r.delete_flag = 0 AND (r.begin_user = @user_id OR EXISTS (SELECT 1 FROM org_flow_run_prcs p WHERE p.run_id = r.run_id AND " + ByUserOrPriv + "))";
             if (isCountNumber)
                 return Query("SELECT count(*) AS records FROM org_flow_run r" + strWhere, User(userId));
-            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, r.begin_user, bu.user_name AS begin_user_name, bd.dept_name AS begin_dept_name, r.create_time, r.end_time,"
+            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, t.flow_type, r.begin_user, bu.user_name AS begin_user_name, bd.dept_name AS begin_dept_name, r.create_time, r.end_time,"
                 + " (SELECT string_agg(DISTINCT fp.prcs_name, ',') FROM org_flow_run_prcs c JOIN org_flow_process fp ON fp.flow_id = r.flow_id AND fp.prcs_id = c.prcs_id"
                 + " WHERE c.run_id = r.run_id AND c.op_flag = '1') AS prcs_name"
                 + " FROM org_flow_run r JOIN org_flow_type t ON t.flow_id = r.flow_id LEFT JOIN org_user bu ON bu.id::text = r.begin_user"

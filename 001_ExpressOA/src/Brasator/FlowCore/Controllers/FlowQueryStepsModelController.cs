@@ -34,7 +34,8 @@ namespace Brasator.FlowCore.Controllers {
 			} else {
 				result.FlowStepsModelList = FlowApi.Query("SELECT * FROM org_flow_process WHERE flow_id = @flow_id ORDER BY prcs_id", new Microsoft.Data.SqlClient.SqlParameter("@flow_id", flowId))
 					.AsEnumerable().Select(dr => new FlowStepItem {
-						FlowId = flowId, PrcsId = FlowApi.Int(dr, "prcs_id"), PrcsName = FlowApi.Text(dr, "prcs_name"), FormsTitle = FlowApi.Text(dr, "forms_title"),
+						FlowId = flowId, PrcsId = FlowApi.Int(dr, "prcs_id"), PrcsName = FlowApi.Text(dr, "prcs_name"),
+						PrcsGuid = Guid.TryParse(FlowApi.Text(dr, "prcs_guid"), out Guid prcsGuid) ? prcsGuid : Guid.Empty, FormsTitle = FlowApi.Text(dr, "forms_title"),
 						FormsId = FlowApi.Int(dr, "forms_id"), FormsVerifyType = FlowApi.Text(dr, "forms_verify_type"), FormsRandom = FlowApi.Text(dr, "forms_random"),
 						PrcsItem = FlowApi.Text(dr, "prcs_item"), AutoItem = FlowApi.Text(dr, "auto_item"), HiddenItem = FlowApi.Text(dr, "hidden_item"),
 						PrcsUser = FlowApi.Text(dr, "prcs_user"), PrcsDept = FlowApi.Text(dr, "prcs_dept"), PrcsTo = FlowApi.Text(dr, "prcs_to"),

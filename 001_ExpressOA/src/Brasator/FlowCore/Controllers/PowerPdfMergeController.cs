@@ -45,7 +45,8 @@ namespace Brasator.FlowCore.Controllers
 
             #endregion
 
-            if (pdfMergeSettings.input_files == null || !pdfMergeSettings.input_files.Any())
+            responseMessageResult.documents.AddRange(pdfMergeSettings.input_files ?? new List<string>());
+            if (!responseMessageResult.documents.Any())
             {
                 return new PdfMergeResult { message = "병합할 파일이 없습니다.", result = false };
             }
@@ -56,7 +57,7 @@ namespace Brasator.FlowCore.Controllers
 
             var pdfMom = new PeterO.Documents.PdfDocument();
 
-            foreach (var sInputPdfFile in pdfMergeSettings.input_files)
+            foreach (var sInputPdfFile in responseMessageResult.documents)
             {
                 MemoryStream msInputPdfFile = new MemoryStream(Convert.FromBase64String(sInputPdfFile));
                 PeterO.Documents.PdfDocument pdfSon = PeterO.Documents.PdfDocument.Load(msInputPdfFile);

@@ -180,7 +180,7 @@ namespace Brasator.FlowCore.Developer
         {
             return WorkflowCore.List(userId.Trim(), culture).AsEnumerable().Select(dr => new FlowToDo
             {
-                WorkflowId = Convert.ToInt64(dr["run_id"]), WorkflowName = Text(dr, "run_name"), FlowId = Int(dr, "flow_id"), FlowName = Text(dr, "flow_name"),
+                WorkflowId = Convert.ToInt64(dr["run_id"]), WorkflowName = Text(dr, "run_name"), FlowId = Int(dr, "flow_id"), FlowName = Text(dr, "flow_name"), FlowType = Int(dr, "flow_type"),
                 BeginUser = Text(dr, "begin_user"), BeginUserName = Text(dr, "begin_user_name"), PrcsId = Int(dr, "prcs_id"), FlowPrcs = Int(dr, "prcs_id"),
                 PrcsName = Text(dr, "prcs_name"), PrcsFlag = Int(dr, "prcs_flag"), HostFlag = Int(dr, "host_flag"), TimeOut = Int(dr, "time_out"),
                 PrcsTime = Text(dr, "receive_time"), NowTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
