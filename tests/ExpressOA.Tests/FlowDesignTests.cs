@@ -121,6 +121,28 @@ public class FlowDesignTests
     }
 
     [Fact]
+    public async Task A_type_made_with_a_second_form_and_starters_opens_and_saves_on_the_edit_page()
+    {
+        HttpClient admin = await SignedIn("10.71.1.2");
+        int sortId = NewSort(), formId = NewForm(), formId2 = NewForm();
+        string starter = NewUser(0), starterId = Convert.ToString(Scalar($"SELECT id FROM org_user WHERE user_id = '{starter}'"));
+        string name = Unique("Starters"), flowNo = Unique("No");
+        await Send(admin, "/flow/type/index", ("strFlowName", name), ("strSortId", sortId.ToString()), ("strFlowNo", flowNo), ("strFlowType", "2"),
+            ("strFormId", formId.ToString()), ("strFormId2", formId2.ToString()), ("strFormId3", "0"), ("strNewUser", starterId), ("strNewDept", "1"));
+        int flowId = Convert.ToInt32(Scalar($"SELECT flow_id FROM org_flow_type WHERE flow_name = '{name}'"));
+        Assert.Equal($"{formId2}|,{starterId},|,1,", Column(flowId, "concat_ws('|', form_id2, new_user, new_dept)"));
+
+        string page = await Get(admin, $"/flow/type/type_edit?flow_id={flowId}");
+        Assert.Contains($"<span id=\"form-name2\">{Scalar($"SELECT form_name FROM org_flow_form WHERE form_id = {formId2}")}</span>", page);
+        Assert.Contains($"<span id=\"new-priv\">Name {starter}</span>", page);
+        string saved = await Post(admin, $"/flow/type/type_edit?flow_id={flowId}", ("strFlowName", name), ("strSortId", sortId.ToString()),
+            ("strFlowNo", flowNo), ("strFormId", formId.ToString()), ("strFormId2", formId2.ToString()), ("strFormId3", "0"), ("strFlowType", "1"),
+            ("strRuleOther", ""), ("strFlowDoc", ""), ("strFlowDesc", "Saved"), ("strAutoName", ""), ("strAutoCounter", ""), ("strAutoLen", ""), ("strAutoEdit", ""));
+        Assert.Contains("flow.edit.successprompt", saved);
+        Assert.Equal($"Saved|{formId2}|,{starterId},", Column(flowId, "concat_ws('|', flow_desc, form_id2, new_user)"));
+    }
+
+    [Fact]
     public async Task Edit_page_shows_the_settings_saves_them_and_keeps_the_editions_off_without_a_licence()
     {
         HttpClient admin = await SignedIn("10.71.2.1");
@@ -226,7 +248,8 @@ public class FlowDesignTests
     public async Task Exported_xml_imports_back_into_a_new_type_with_or_without_the_users()
     {
         HttpClient admin = await SignedIn("10.71.6.1");
-        int flowId = NewFlow(NewSort(), 0, ", flow_desc, query_user, title_item", ", 'Exported', ',1,', ',DATA_1,|,|,'");
+        int flowId = NewFlow(NewSort(), 0, ", flow_desc, query_user, title_item, pindx", ", 'Exported', ',1,', ',DATA_1,|,|,', 5");
+        app.Sql($"UPDATE org_flow_type SET flow_type = '3' WHERE flow_id = {flowId}");
         NewStep(flowId, 1, "Apply", "2", ",1,");
         NewStep(flowId, 2, "Approve & sign", "");
         string xml = Regex.Match(await Get(admin, $"/flow/type/export_xml?flow_id={flowId}"), "<pre id=\"xml\">(.*)</pre>", RegexOptions.Singleline).Groups[1].Value;
@@ -250,6 +273,10 @@ public class FlowDesignTests
             Assert.Equal("Exported|,DATA_1,|,|,|" + (isUserOn ? ",1," : ""), Column(targetId, "concat_ws('|', flow_desc, title_item, COALESCE(query_user, ''))"));
             Assert.Equal("1:Apply:2:" + (isUserOn ? ",1," : "") + ";2:Approve & sign::",
                 Scalar($"SELECT string_agg(concat_ws(':', prcs_id, prcs_name, prcs_to, COALESCE(prcs_user, '')), ';' ORDER BY prcs_id) FROM org_flow_process WHERE flow_id = {targetId}"));
+            if (isUserOn)
+                foreach (string sql in new[] { "SELECT (to_jsonb(t) - '{flow_id,flow_no,flow_name,sort_id}'::text[])::text FROM org_flow_type t WHERE flow_id = ",
+                    "SELECT string_agg((to_jsonb(p) - '{process_id,flow_id,prcs_guid}'::text[])::text, ';' ORDER BY prcs_id) FROM org_flow_process p WHERE flow_id = " })
+                    Assert.Equal(Scalar(sql + flowId), Scalar(sql + targetId));
         }
     }
 
