@@ -167,9 +167,43 @@ public class PortalPersonalTests
         string widget = await AppFixture.Text(await client.GetAsync("/init/element?action=notifications"));
         Assert.Contains("Meeting moved to room 5", widget);
         Assert.Contains("/init/notifications?handler=ReadOne&id=" + id, widget);
+    }
 
-        // Widgets of modules not yet in the build answer an empty body.
-        Assert.Equal("", (await client.GetStringAsync("/init/element?action=news")).Trim());
+    /// <summary>
+    /// Each widget lists the user's item of its kind (made as the area's tests make it; {id} is the user's number,
+    /// {login} the sign-in name, {t} the title) with a link to the page that opens it.
+    /// </summary>
+    [Theory]
+    [InlineData("flow", "/flow/list/get?id=", "WITH t AS (INSERT INTO org_flow_type (flow_name) VALUES ('{t}') RETURNING flow_id), r AS (INSERT INTO org_flow_run (run_name, flow_id) " +
+        "SELECT '{t}', flow_id FROM t RETURNING run_id) INSERT INTO org_flow_run_prcs (run_id, prcs_id, user_id, op_flag, top_flag) SELECT run_id, 1, '{id}', '1', '1' FROM r RETURNING run_id")]
+    [InlineData("announcement", "/office/ancmt/read?id=", "WITH a AS (INSERT INTO org_announcement (user_id, subject, begin_date, end_date) VALUES (1, '{t}', now(), now()) " +
+        "RETURNING announcement_id) INSERT INTO org_announcement_to (announcement_id, to_user) SELECT announcement_id, '{id}' FROM a RETURNING announcement_id")]
+    [InlineData("meeting", "/office/meeting/info?id=", "INSERT INTO org_meeting (title, user_id, is_published) VALUES ('{t}', '{id}', true) RETURNING meeting_id")]
+    [InlineData("news", "/office/news/read?id=", "INSERT INTO org_news (user_id, subject, send_time) VALUES ('1', '{t}', now() + interval '1 year') RETURNING news_id")]
+    [InlineData("email", "/office/email/read?id=", "WITH e AS (INSERT INTO org_email (uid, title) VALUES (1, '{t}') RETURNING id) INSERT INTO org_email_receipt (parent_id, to_userid) SELECT id, {id} FROM e RETURNING parent_id")]
+    [InlineData("calendar", "/office/calendar/index?handler=SelectEvent&longEventId=", "INSERT INTO org_calendar (event_title, user_id, start_time) VALUES ('{t}', '{login}', now()) RETURNING event_id")]
+    [InlineData("workreport", "/office/workreport/read?id=", "INSERT INTO org_work_report (from_user_id, to_user_id, report_title) VALUES (1, {id}, '{t}') RETURNING report_id")]
+    [InlineData("plan", "/office/plan/content?id=", "INSERT INTO org_plan (name, creator) VALUES ('{t}', '{id}') RETURNING plan_id")]
+    [InlineData("team", "/office/team/work?id=", "INSERT INTO org_team (id, subject, creator) VALUES ((SELECT coalesce(max(id), 0) + 1 FROM org_team), '{t}', {id}) RETURNING id")]
+    public async Task Portal_widget_lists_the_users_item_with_its_link(string action, string url, string sql)
+    {
+        string login = "pw" + Guid.NewGuid().ToString("N")[..8], title = "Item " + login;
+        HttpClient client = await SignedIn(login, "Start@123", "10.14.8.1");
+        object itemId = Scalar(sql.Replace("{t}", title).Replace("{login}", login).Replace("{id}", Scalar($"SELECT id FROM org_user WHERE user_id = '{login}'").ToString()));
+        string widget = await AppFixture.Text(await client.GetAsync("/init/element?action=" + action));
+        Assert.Contains($"<a href=\"{url}{itemId}\">{title}</a>", widget);
+    }
+
+    [Fact]
+    public async Task Portal_widgets_of_a_user_with_no_items_are_empty_lists()
+    {
+        string login = "pw" + Guid.NewGuid().ToString("N")[..8];
+        HttpClient client = await SignedIn(login, "Start@123", "10.14.8.2");
+        app.Sql($"INSERT INTO org_department (dept_no, parent_dept, dept_name) VALUES ('W', 1, '{login}'); UPDATE org_user SET dept_id = (SELECT dept_id FROM org_department WHERE dept_name = '{login}') WHERE user_id = '{login}'");
+        foreach (string action in new[] { "flow", "meeting", "email", "calendar", "workreport", "plan", "team" })
+        {
+            Assert.Equal($"<ul class=\"{action}\"></ul>", (await client.GetStringAsync("/init/element?action=" + action)).Trim());
+        }
     }
 
     [Fact]
@@ -179,5 +213,27 @@ public class PortalPersonalTests
         HttpResponseMessage response = await Post(client, "/init/check?handler=Date", new Dictionary<string, string>());
         DateTime serverTime = DateTime.ParseExact(await response.Content.ReadAsStringAsync(), "yyyy-MM-dd HH:mm:ss", null);
         Assert.InRange(serverTime, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+    }
+
+    [Fact]
+    public async Task Check_email_answers_the_unread_mail_count()
+    {
+        HttpClient client = await SignedIn("pd_check_mail", "Start@123", "10.14.7.2");
+        app.Sql("DELETE FROM org_email_receipt WHERE to_userid = (SELECT id FROM org_user WHERE user_id = 'pd_check_mail');" +
+                "WITH e AS (INSERT INTO org_email (uid, title) VALUES (1, 'm') RETURNING id) INSERT INTO org_email_receipt (parent_id, to_userid, read_flag)" +
+                " SELECT e.id, u.id, f FROM e, org_user u, unnest(ARRAY['0', '0', '1']) f WHERE u.user_id = 'pd_check_mail'");
+        HttpResponseMessage response = await Post(client, "/init/check?handler=Email", new Dictionary<string, string>());
+        Assert.Equal("2", await response.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task Notification_about_a_run_shows_its_workflow_name()
+    {
+        HttpClient client = await SignedIn("pd_flow_name", "Start@123", "10.14.7.3");
+        string flowName = "Flow " + Guid.NewGuid().ToString("N")[..8];
+        app.Sql($"WITH t AS (INSERT INTO org_flow_type (flow_name) VALUES ('{flowName}') RETURNING flow_id), r AS (INSERT INTO org_flow_run (run_name, flow_id) SELECT 'run', flow_id FROM t RETURNING run_id)" +
+                " INSERT INTO org_notification (to_user_id, notification_type, notification_content, workflow_id) SELECT 'pd_flow_name', 'workflow', 'To do', run_id FROM r");
+        Assert.Contains($"<td>{flowName}</td>", await AppFixture.Text(await client.GetAsync("/init/notifications")));
+        Assert.Contains($"<td>{flowName}</td>", await AppFixture.Text(await client.GetAsync("/init/notifications/history")));
     }
 }

@@ -22,8 +22,11 @@ public class checkModel : PageModel
         return Content(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
     }
 
+    /// <summary>
+    /// Handles POST with handler "Email": answers the signed-in user's unread-mail count as text.
+    /// </summary>
     public ActionResult OnPostEmail()
     {
-        return null;
+        return Content(new Brasator.FlowCore.Office.EmailService().GetTotalNewMail(long.Parse(User.Identity.Name)).ToString());
     }
 }

@@ -78,9 +78,12 @@ namespace ExpressOA.Pages.init.notifications
 		return NotificationData.FormatContent(zhContent, content, parameter);
 	}
 
+	/// <summary>
+	/// 关于工作的通知（workflow_id 为工作编号）：该工作的流程名；其他为空
+	/// </summary>
 	public string GetWorkflowName(string strRunId, string strNotificationType)
 	{
-		return null;
+		return long.TryParse(strRunId, out long lngRunId) ? Convert.ToString(FlowRunDao.SelectInfoByRunId(lngRunId).AsEnumerable().FirstOrDefault()?["flow_name"]) : "";
 	}
 }
 }
