@@ -337,6 +337,22 @@ public class FlowDesignTests
     }
 
     [Fact]
+    public async Task Run_view_of_a_flow_that_is_not_fixed_lists_the_runs_handled_by_the_users_role_in_the_users_department()
+    {
+        HttpClient admin = await SignedIn("10.71.17.1");
+        int flowId = NewFlow(NewSort());
+        app.Sql($"UPDATE org_flow_type SET flow_type = 'Record' WHERE flow_id = {flowId}");
+        NewStep(flowId, 1, "Apply", "");
+        long runId = NewRun(flowId, "2024-06-01 10:00:00");
+        string sameRole = Unique("u"), otherRole = Unique("u"), otherDept = Unique("u");
+        app.Sql($"INSERT INTO org_flow_run_prcs (run_id, prcs_id, user_id, role_id, dept_id) VALUES ({runId}, 1, '{sameRole}', 1, 1), ({runId}, 1, '{otherRole}', 2, 1), ({runId}, 1, '{otherDept}', 1, 2)");
+        string view = await Get(admin, $"/flow/view/list?id={flowId}");
+        Assert.Contains($"<tr><td>{runId}</td><td>1</td><td>Apply</td><td>{sameRole}</td></tr>", view);
+        Assert.DoesNotContain(otherRole, view);
+        Assert.DoesNotContain(otherDept, view);
+    }
+
+    [Fact]
     public async Task Open_form_short_code_is_random_and_the_qr_code_is_a_png()
     {
         HttpClient admin = await SignedIn("10.71.11.1");

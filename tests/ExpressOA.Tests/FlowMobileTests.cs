@@ -212,6 +212,14 @@ public class FlowMobileTests : FlowTestBase
     }
 
     [Fact]
+    public async Task Fixed_hand_over_on_the_phone_gives_the_active_step_to_the_chosen_user()
+    {
+        (Flow flow, long runId, HttpResponseMessage handed) = await HandOver("10.85.10.1", StartOnMobile, "/mobile/web/flow/list/fixup_entrust");
+        Assert.StartsWith($"/flow/list/get?id={runId}&OP_TITLE=", handed.Headers.Location.OriginalString);
+        Assert.Equal($"0:{flow.D.Id}:0", Active(runId));
+    }
+
+    [Fact]
     public async Task A_phone_e_signature_through_the_token_lands_on_the_run_once()
     {
         Flow flow = NewFlow();

@@ -132,6 +132,15 @@ public class FlowRunTests : FlowTestBase
     }
 
     [Fact]
+    public async Task Fixed_hand_over_page_gives_the_active_step_to_the_chosen_user()
+    {
+        (Flow flow, long runId, HttpResponseMessage handed) = await HandOver("10.81.18.1", Start, "/flow/list/fixup_entrust");
+        Assert.Equal(HttpStatusCode.Redirect, handed.StatusCode);
+        Assert.Equal($"0:{flow.D.Id}:0", Active(runId));
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_notification WHERE to_user_id = '{flow.D.Login}' AND notification_content LIKE '%Name {flow.A.Login}%'"));
+    }
+
+    [Fact]
     public async Task Return_sends_the_run_back_to_the_handler_of_an_earlier_step()
     {
         Flow flow = NewFlow();

@@ -127,6 +127,17 @@ public abstract class FlowTestBase
     }
 
     /// <summary>
+    /// A starts a run of a new fixed flow (start) and hands its active step over to D on the hand-over page (fixup_entrust).
+    /// </summary>
+    protected async Task<(Flow Flow, long RunId, HttpResponseMessage Answer)> HandOver(string ip, Func<HttpClient, Flow, Task<long>> start, string page)
+    {
+        Flow flow = NewFlow();
+        HttpClient a = await SignedIn(ip, flow.A);
+        long runId = await start(a, flow);
+        return (flow, runId, await Send(a, $"{page}?run_id={runId}", ("strToUserId", flow.D.Id.ToString())));
+    }
+
+    /// <summary>
     /// Active rows of a run: "step:user:host" in order.
     /// </summary>
     protected string Active(long runId) => Convert.ToString(Scalar($"SELECT string_agg(concat_ws(':', prcs_id, user_id, host_flag), ';' ORDER BY turn_id, id) FROM org_flow_run_prcs WHERE run_id = {runId} AND op_flag = '1'"));

@@ -1351,9 +1351,10 @@ CREATE VIEW forms_monitor AS
     WHERE o.open_type = 'monitor';
 CREATE VIEW oa_flow_run AS SELECT run_id, run_name, flow_id, begin_user, create_time FROM org_flow_run;
 CREATE VIEW flow_run AS SELECT run_id, run_name, flow_id, begin_user, create_time FROM org_flow_run;
--- FLOW_RUN_PRCS: fp_id is the design step (process_id); prcs_user/prcs_role/prcs_dept the handler
+-- FLOW_RUN_PRCS: fp_id is the design step (process_id); prcs_user/prcs_role/prcs_dept the handler (the role as text:
+-- flow/view/list compares it with '' and with HR_USER.user_priv)
 CREATE VIEW flow_run_prcs AS
-    SELECT id, run_id, prcs_id, flow_prcs AS fp_id, prcs_item, user_id AS prcs_user, role_id AS prcs_role, dept_id AS prcs_dept,
+    SELECT id, run_id, prcs_id, flow_prcs AS fp_id, prcs_item, user_id AS prcs_user, role_id::text AS prcs_role, dept_id AS prcs_dept,
            create_time
     FROM org_flow_run_prcs;
 CREATE VIEW oa_flow_process_stop AS SELECT id, flow_id FROM org_flow_process_stop;
@@ -1375,7 +1376,8 @@ CREATE VIEW oa_system_right AS
 -- Default privileges per role (type 3): dept_id holds the role id, dept_priv the role's function ids
 CREATE VIEW oa_system_purv_set AS
     SELECT 3 AS type_id, role_id::varchar AS dept_id, COALESCE(func_ids, '') AS dept_priv, role_id AS priv_order FROM org_role;
-CREATE VIEW hr_user AS SELECT id::varchar AS user_id, user_name, dept_id, role_id AS user_priv FROM org_user;
+-- HR_USER: user_priv is the user's role as text
+CREATE VIEW hr_user AS SELECT id::varchar AS user_id, user_name, dept_id, role_id::text AS user_priv FROM org_user;
 -- SYS_DEPT (made by the CMS section) gains the columns the flow pages read: dept_parent as text, NULL for a
 -- top-level department (the given code reads it as a string)
 CREATE OR REPLACE VIEW sys_dept AS
@@ -2078,9 +2080,12 @@ CREATE TABLE org_flow_sign (
 
 -- SQL Server functions the given runtime SQL calls (+ between texts is the CMS section's operator):
 -- CONVERT(VARCHAR, x) (VARCHAR is a column of flow_run_prcs below, so the call resolves), CHARINDEX with a start
--- position and ISNULL of a text and a number.
+-- position and ISNULL of a text and a number. CONVERT('VARCHAR(n)', time, style) gives the first n characters of the time
+-- as style 24 (hh:mi:ss) or else 120 (yyyy-mm-dd hh:mi:ss).
 CREATE OR REPLACE FUNCTION convert(target text, value text) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT value $$;
 CREATE OR REPLACE FUNCTION convert(target text, value bigint) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT value::text $$;
+CREATE OR REPLACE FUNCTION convert(target text, value timestamp, style integer) RETURNS text LANGUAGE sql IMMUTABLE AS
+    $$ SELECT left(to_char(value, CASE style WHEN 24 THEN 'HH24:MI:SS' ELSE 'YYYY-MM-DD HH24:MI:SS' END), COALESCE(substring(target FROM '[0-9]+')::integer, 30)) $$;
 CREATE OR REPLACE FUNCTION charindex(substr text, str text, start integer) RETURNS integer LANGUAGE sql IMMUTABLE AS
     $$ SELECT CASE WHEN strpos(substr(str, greatest(start, 1)), substr) = 0 THEN 0 ELSE strpos(substr(str, greatest(start, 1)), substr) + greatest(start, 1) - 1 END $$;
 CREATE OR REPLACE FUNCTION isnull(value text, replacement integer) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT COALESCE(value, replacement::text) $$;
@@ -2093,12 +2098,21 @@ CREATE OR REPLACE VIEW flow_run AS
            delete_flag
     FROM org_flow_run;
 -- FLOW_RUN_PRCS: user_id the handler; flow_prcs the step the row passed the run on to (see above); VARCHAR is
--- the target of CONVERT(VARCHAR, x)
+-- the target of CONVERT(VARCHAR, x); prcs_time as text, as flow/list/fixup_entrust writes it
 CREATE OR REPLACE VIEW flow_run_prcs AS
-    SELECT id, run_id, prcs_id, flow_prcs AS fp_id, prcs_item, user_id AS prcs_user, role_id AS prcs_role, dept_id AS prcs_dept,
+    SELECT id, run_id, prcs_id, flow_prcs AS fp_id, prcs_item, user_id AS prcs_user, role_id::text AS prcs_role, dept_id AS prcs_dept,
            create_time, user_id, flow_id, to_prcs AS flow_prcs, prcs_id1, turn_id, prcs_flag, op_flag, top_flag, host_flag, transfer,
-           back, priv_user, prcs_time, deliver_time, time_out, NULL::text AS "varchar"
+           back, priv_user, prcs_time::text AS prcs_time, deliver_time, time_out, NULL::text AS "varchar"
     FROM org_flow_run_prcs;
+-- An insert names the handler twice (user_id, prcs_user): it writes the columns it names to the one row.
+CREATE FUNCTION flow_run_prcs_insert() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    INSERT INTO org_flow_run_prcs (run_id, flow_id, to_prcs, prcs_id, prcs_id1, prcs_flag, user_id, dept_id, role_id, top_flag, prcs_time, op_flag, time_out)
+    VALUES (NEW.run_id, NEW.flow_id, NEW.flow_prcs, NEW.prcs_id, NEW.prcs_id1, NEW.prcs_flag, COALESCE(NEW.user_id, NEW.prcs_user), NEW.prcs_dept,
+            NEW.prcs_role::integer, NEW.top_flag, NEW.prcs_time::timestamp, NEW.op_flag, NEW.time_out);
+    RETURN NEW;
+END $$;
+CREATE TRIGGER flow_run_prcs_insert INSTEAD OF INSERT ON flow_run_prcs FOR EACH ROW EXECUTE FUNCTION flow_run_prcs_insert();
 -- FLOW_RUN_FEEDBACK: one row per attachment file of a run (feed_id 0, a public attachment, at the step its
 -- uploader was handling) or of a comment; attachment_id is the file's guid, flag '1' = deleted. Deleting a row
 -- deletes the file's row, setting flag marks it deleted.

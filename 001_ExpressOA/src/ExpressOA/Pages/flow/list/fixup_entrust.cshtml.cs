@@ -60,7 +60,7 @@ namespace ExpressOA.Pages.flow.list
 
             string strSql = @"SELECT FLOW_PRCS, FLOW_RUN_PRCS.USER_ID, FLOW_PROCESS.PRCS_ID, FLOW_RUN_PRCS.OP_FLAG, FLOW_PROCESS.PRCS_NAME, 
                         FLOW_PROCESS.FLOW_ID, FLOW_PROCESS.PRCS_NAME + (CONVERT(VARCHAR, FLOW_RUN_PRCS.FLOW_PRCS)) AS PRCS_NAME2
-                        FROM FLOW_RUN_PRCS (NOLOCK), FLOW_RUN (NOLOCK), FLOW_PROCESS (NOLOCK)
+                        FROM FLOW_RUN_PRCS, FLOW_RUN, FLOW_PROCESS
                         WHERE FLOW_RUN_PRCS.RUN_ID = @RUN_ID AND FLOW_RUN.RUN_ID = FLOW_RUN_PRCS.RUN_ID AND FLOW_RUN_PRCS.PRCS_ID = FLOW_PROCESS.PRCS_ID
                         AND FLOW_PROCESS.FLOW_ID = FLOW_RUN.FLOW_ID
                         AND FLOW_RUN.FLOW_ID = FLOW_RUN_PRCS.FLOW_ID
@@ -109,7 +109,7 @@ namespace ExpressOA.Pages.flow.list
             strSql = @"INSERT INTO FLOW_RUN_PRCS (RUN_ID, FLOW_ID, FLOW_PRCS, PRCS_ID, PRCS_FLAG, USER_ID, PRCS_DEPT, 
                        PRCS_ROLE, PRCS_USER, TOP_FLAG, PRCS_TIME, OP_FLAG, TIME_OUT, PRCS_ID1) VALUES
                         (@RUN_ID, @FLOW_ID, '1', 0, '2', '', '0', @ROLE_ID, '', '0',   
-                        CONVERT(VARCHAR(10), GETDATE(), 120) + ' ' + CONVERT(VARCHAR(8), GETDATE(), 24),'1',0, @PRCS_ID1)";
+                        CONVERT('VARCHAR(10)', GETDATE(), 120) + ' ' + CONVERT('VARCHAR(8)', GETDATE(), 24),'1',0, @PRCS_ID1)";
             listParameters = new List<SqlParameter>
                     {
                         new SqlParameter("@RUN_ID", longRunId),
@@ -128,7 +128,7 @@ namespace ExpressOA.Pages.flow.list
 
             if (!string.IsNullOrEmpty(strToUserId))
             {
-                string strSql = @"UPDATE FLOW_RUN_PRCS SET [USER_ID] = @USER_ID WHERE OP_FLAG = '1' AND RUN_ID = @RUN_ID";
+                string strSql = @"UPDATE FLOW_RUN_PRCS SET USER_ID = @USER_ID WHERE OP_FLAG = '1' AND RUN_ID = @RUN_ID";
                 List<SqlParameter> listParameters = new List<SqlParameter>
                     {
                         new SqlParameter("@RUN_ID", longRunId),

@@ -112,7 +112,7 @@ namespace ExpressOA.Pages.flow.type
             // The department argument is replaced, so only the user list is used; the "0," prefix
             // keeps the split non-empty.
             strPrcsDept = "0," + strPrcsUser;
-            dst = Funs.DB.GetDataSet("SELECT USER_NAME,DEPT_NO FROM HR_USER,SYS_DEPT WHERE SYS_DEPT.DEPT_ID=[HR_USER].DEPT_ID");
+            dst = Funs.DB.GetDataSet("SELECT USER_NAME,DEPT_NO FROM HR_USER,SYS_DEPT WHERE SYS_DEPT.DEPT_ID=HR_USER.DEPT_ID");
             if (strPrcsDept != "")
             {
                 string[] arr = strPrcsDept.Split(',');

@@ -52,7 +52,7 @@ namespace ExpressOA.Pages.flow.view
             strAnd = "";
             if (intFlowType != 1 && intFlowType != 2)
                 //非固定流程--取出所有经办人中包含自己或者经办角色中包含自己角色或者经办部门中包含自己部门的记录或者授权范围譬如经办记录为EVERYONE的记录
-                strAnd = " AND (prcs_user ='" + OpUserId + "' OR ((prcs_role='' OR prcs_role IN(SELECT user_priv FROM HR_USER WHERE [user_id]='" + OpUserId + "')) AND(prcs_dept = '0' OR prcs_dept = (SELECT dept_id FROM HR_USER WHERE [user_id]='" + OpUserId + "'))))";
+                strAnd = " AND (prcs_user ='" + OpUserId + "' OR ((prcs_role='' OR prcs_role IN(SELECT user_priv FROM HR_USER WHERE user_id='" + OpUserId + "')) AND(prcs_dept = '0' OR prcs_dept = (SELECT dept_id FROM HR_USER WHERE user_id='" + OpUserId + "'))))";
             else
                 //固定流程--取出所有经办人中包含自己和固定流程图中包含自己用户ID的记录或者授权范围譬如经办记录为EVERYONE的记录
                 strAnd = " AND (prcs_user ='" + OpUserId + "' OR " + String.Format(FlowRun.GetRunFlowPrcsTo("prcs_user"), OpUserId) + ")";
@@ -72,7 +72,7 @@ namespace ExpressOA.Pages.flow.view
             // The user list is prefixed with "0," and joined to the department list by "@", so the
             // split below always yields two parts even when both inputs are empty.
             strPrcsDept = "0," + strPrcsUser + "@" + strPrcsDept;
-            dst = Funs.DB.GetDataSet("SELECT USER_NAME,DEPT_NO FROM HR_USER,SYS_DEPT WHERE SYS_DEPT.DEPT_ID=[HR_USER].DEPT_ID");
+            dst = Funs.DB.GetDataSet("SELECT USER_NAME,DEPT_NO FROM HR_USER,SYS_DEPT WHERE SYS_DEPT.DEPT_ID=HR_USER.DEPT_ID");
             // The string is never empty at this point, so this branch always runs.
             if (strPrcsDept != "")
             {
