@@ -323,6 +323,8 @@ namespace ExpressOA.Pages.office.email
                     Response.Cookies.Delete("query_email2");
                     MyHttpContext.SetCookie("query_email2", "dtbInboxSN#" + InboxTotalItems + "#" + strSqlInbox2 + "#0", "Expires=" + DateTime.Now.AddMinutes(60).ToString("R", System.Globalization.CultureInfo.GetCultureInfo("en-US")));
                 }
+                dtbInbox = EmailService.Query(strSqlInbox2);
+                dtbOutbox = EmailService.Query(strSqlOutbox2);
             }
             strMessage = HttpUtility.UrlDecode(Request.Cookies["error"]);
             if (string.IsNullOrEmpty(strMessage))
