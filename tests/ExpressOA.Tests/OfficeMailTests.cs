@@ -42,16 +42,17 @@ public class OfficeMailTests
     }
 
     /// <summary>
-    /// Puts a file where the upload leaves it (the temp folder's file/ part) and sends the compose form; returns the mail id.
+    /// Opens the compose page, uploads the file through its uploader link and sends the form with the page's temp id; returns the mail id.
     /// </summary>
     private async Task<long> Send(HttpClient client, long toId, string subject, string fileName = null, string url = "/office/email/new")
     {
-        string guid = Guid.NewGuid().ToString("N");
+        string page = await client.GetStringAsync(url), guid = Regex.Match(page, "name=\"strTempGuid\" value=\"(\\w+)\"").Groups[1].Value;
+        string uploader = Regex.Match(page, "href=\"(/office/attach/uploader\\?id=" + guid + ")\"").Groups[1].Value;
         if (fileName != null)
         {
-            string dir = ExpressOA.Common.SystemConfig.TempPath.Replace("{guid}", guid) + "/file";
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, fileName), "content of " + subject);
+            string token = Regex.Match(await client.GetStringAsync(uploader), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+            MultipartFormDataContent files = new MultipartFormDataContent { { new StringContent(token), "__RequestVerificationToken" }, { new StringContent("content of " + subject), "uploadFiles", fileName } };
+            Assert.Contains("success", await (await client.PostAsync(uploader, files)).Content.ReadAsStringAsync());
         }
         HttpResponseMessage sent = await Post(client, url, new Dictionary<string, string>
         {

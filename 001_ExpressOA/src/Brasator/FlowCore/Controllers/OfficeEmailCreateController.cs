@@ -41,7 +41,7 @@ namespace Brasator.FlowCore.Controllers
             // 附件先下载到上传临时目录，发信时归入邮件附件
             string tempGuid = Guid.NewGuid().ToString("N");
             (List<string> files, string downloadError) = await OpenWebAPI.DownloadFilesAsync(emailModel.AttachmentDownloadURLs,
-                ExpressOA.Common.SystemConfig.TempPath.Replace("{guid}", tempGuid) + "/file", HttpContext);
+                Brasator.FlowCore.Office.OfficeStorage.GetTempPath(tempGuid), HttpContext);
             Brasator.FlowCore.Office.EmailData email = new Brasator.FlowCore.Office.EmailData
             {
                 Uid = Convert.ToInt64(dtbUser.Rows[0]["id"]), ToId = string.Join(",", toIds), ToTypes = 1, FromId = 0,

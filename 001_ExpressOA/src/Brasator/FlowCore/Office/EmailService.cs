@@ -127,16 +127,16 @@ namespace Brasator.FlowCore.Office
         }
 
         /// <summary>
-        /// 发信：上传临时目录（SystemConfig.TempPath，tempGuid 为临时编号）file 子目录中的文件作为附件，返回收件人数
+        /// 发信：上传临时目录（OfficeStorage.GetTempPath，tempGuid 为临时编号）中的文件作为附件，返回收件人数
         /// </summary>
         public int Send(EmailData data, string tempGuid)
         {
-            string strTempPath = SystemConfig.TempPath.Replace("{guid}", MyIO.SafeFileName(tempGuid ?? ""));
-            if (!string.IsNullOrEmpty(MyIO.SafeFileName(tempGuid ?? "")) && Directory.Exists(strTempPath + "/file"))
+            string strTempPath = OfficeStorage.GetTempPath(MyIO.SafeFileName(tempGuid ?? ""));
+            if (!string.IsNullOrEmpty(MyIO.SafeFileName(tempGuid ?? "")) && Directory.Exists(strTempPath))
             {
                 string strFileDir = SystemConfig.AttachmentPath + "/attachment_email/" + data.Uid + "/file";
-                MyIO.CopyDir(strTempPath + "/file", strFileDir);
-                data.Attachment = string.Join(",", Directory.GetFiles(strTempPath + "/file").Select(Path.GetFileName));
+                MyIO.CopyDir(strTempPath, strFileDir);
+                data.Attachment = string.Join(",", Directory.GetFiles(strTempPath).Select(Path.GetFileName));
                 Directory.Delete(strTempPath, true);
             }
             return Insert(data);

@@ -58,6 +58,7 @@ namespace ExpressOA.Pages.office.email
             else
             {
                 strAttachMaxSize = SystemConfig.AttachMaxSize.ToString();
+                strTempGuid = Guid.NewGuid().ToString("N");
                 intMaxFileSize = SystemConfig.AttachMaxCount * SystemConfig.AttachMaxSize;
             }
 
@@ -94,7 +95,7 @@ namespace ExpressOA.Pages.office.email
 
                 if (MyValue.CStr(strTempGuid) != "")
                 {
-                    string strTempPath = SystemConfig.TempPath.Replace("{guid}", strTempGuid);
+                    string strTempPath = OfficeStorage.GetTempPath(strTempGuid);
                     if (Directory.Exists(strTempPath + "/clientimg") && Directory.GetFiles(strTempPath + "/clientimg")?.Length != 0)
                     {
                         string strClientimgTarget = SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/clientimg";
@@ -102,11 +103,11 @@ namespace ExpressOA.Pages.office.email
                         MyIO.CopyDir(strTempPath + "/clientimg", SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/clientimg");
                     }
 
-                    if (Directory.Exists(strTempPath + "/file") && Directory.GetFiles(strTempPath + "/file")?.Length != 0)
+                    if (Directory.Exists(strTempPath) && Directory.GetFiles(strTempPath)?.Length != 0)
                     {
                         string strFileTarget = SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file";
                         Check.Directory(strFileTarget);
-                        MyIO.CopyDir(strTempPath + "/file", SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file");
+                        MyIO.CopyDir(strTempPath, SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file");
                         objEmail.Attachment = objEmail.Attachment != "" ? objEmail.Attachment + "," : objEmail.Attachment;
 
                         string[] strFiles = Directory.GetFiles(strFileTarget, "*.*");

@@ -68,6 +68,7 @@ namespace ExpressOA.Pages.office.email
                 strStorageError =  _stringLocalizer["Get.Error3"];
 
             strAttachMaxSize = SystemConfig.AttachMaxSize.ToString();
+            strTempGuid = Guid.NewGuid().ToString("N");
             intMaxFileSize = SystemConfig.AttachMaxCount * SystemConfig.AttachMaxSize;
 
             isPost = false;
@@ -169,7 +170,7 @@ namespace ExpressOA.Pages.office.email
 
                         if (MyValue.CStr(strTempGuid) != "")
                         {
-                            string strTempPath = SystemConfig.TempPath.Replace("{guid}", strTempGuid);
+                            string strTempPath = OfficeStorage.GetTempPath(strTempGuid);
                             if (Directory.Exists(strTempPath + "/clientimg") && Directory.GetFiles(strTempPath + "/clientimg")?.Length != 0)
                             {
                                 Check.Directory(SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/clientimg");
@@ -178,12 +179,12 @@ namespace ExpressOA.Pages.office.email
                                 Directory.Delete(strTempPath + "/clientimg", true);
                             }
 
-                            if (Directory.Exists(strTempPath + "/file") && Directory.GetFiles(strTempPath + "/file")?.Length != 0)
+                            if (Directory.Exists(strTempPath) && Directory.GetFiles(strTempPath)?.Length != 0)
                             {
                                 Check.Directory(SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file");
 
-                                MyIO.CopyDir(strTempPath + "/file", SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file");
-                                Directory.Delete(strTempPath + "/file", true);
+                                MyIO.CopyDir(strTempPath, SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file");
+                                Directory.Delete(strTempPath, true);
                                 objEmail.Attachment = objEmail.Attachment != "" ? objEmail.Attachment+"," : objEmail.Attachment;
 
                                 string[] strFiles = Directory.GetFiles(SystemConfig.AttachmentPath + "/attachment_email/" + intUserId + "/file", "*.*");

@@ -63,6 +63,7 @@ namespace ExpressOA.Pages.mobile.web.office.email
             intMaxFileSize = ExpressOA.Base.Common.MaxRequestBodySize;
             double intPackFileSize = (255000 - 500 - ExpressOA.Base.Common.MaxRequestBodySize / 1000000) / 1.36;
             strAttachMaxSize = ExpressOA.Base.Common.ConvertStrToInt(intPackFileSize.ToString("0"), 0).ToString();
+            strTempGuid = Guid.NewGuid().ToString("N");
             isPost = (Request.Method == "POST");
             isPost = false;
             if (!isPost)

@@ -84,6 +84,7 @@ public string strAttach;
         strMenu = _stringLocalizer["邮件"];
         intMaxFileSize = ExpressOA.Base.Common.MaxRequestBodySize;
         strAttachMaxSize = SystemConfig.AttachMaxSize.ToString();
+        strTempGuid = Guid.NewGuid().ToString("N");
         longUserId = ExpressOA.Base.Common.ConvertStrToLong(ExpressOA.Base.Common.getUserId(HttpContext), 0);
         EmailData emailData = new();
         emailData.Get(intEmailId);
@@ -202,7 +203,7 @@ public string strAttach;
     public ActionResult OnGetDeleteFile()
     {
         // attach 为上传的临时编号，data 为文件名
-        string strFile = SystemConfig.TempPath.Replace("{guid}", MyIO.SafeFileName(Request.Query["attach"].ToString())) + "/file/" + MyIO.SafeFileName(Request.Query["data"].ToString());
+        string strFile = OfficeStorage.GetTempPath(MyIO.SafeFileName(Request.Query["attach"].ToString())) + "/" + MyIO.SafeFileName(Request.Query["data"].ToString());
         if (MyIO.SafeFileName(Request.Query["attach"].ToString()) != "" && System.IO.File.Exists(strFile))
             System.IO.File.Delete(strFile);
         return new OkResult();
