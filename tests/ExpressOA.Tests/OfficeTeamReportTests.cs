@@ -115,6 +115,23 @@ public class OfficeTeamReportTests
         Assert.DoesNotContain(name, await Get(outsider, "/office/team/index"));
     }
 
+    [Fact]
+    public async Task A_team_made_on_new_opens_on_edit_with_its_members_status_and_percent()
+    {
+        (_, long memberId) = NewUser();
+        HttpClient admin = await SignedIn("10.62.8.1");
+        string name = NewId("Made ");
+        await Post(admin, "/office/team/new", new Dictionary<string, string>
+        {
+            ["strName"] = name, ["strCompletedPercent"] = "25", ["strStatus"] = "In Progress", ["strTeamContent"] = "Plan", ["strTempGuid"] = "",
+            ["ToId"] = "1,", ["ParticipatorId"] = memberId + ",", ["ParticipatorName"] = "Member", ["ManagerId"] = "1,", ["ManagerName"] = "Administrator"
+        });
+        string form = await Get(admin, $"/office/team/edit?id={Scalar($"SELECT id FROM org_team WHERE subject = '{name}'")}&pager=1");
+        Assert.DoesNotContain("Error", form);
+        foreach (string value in new[] { "1,", memberId + ",", "Member", "Administrator", "In Progress", "25" })
+            Assert.Contains($"value=\"{value}\"", form);
+    }
+
     /// <summary>
     /// A team with the given participator, made through the new and edit pages.
     /// </summary>

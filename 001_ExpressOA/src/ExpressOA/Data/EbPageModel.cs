@@ -121,6 +121,53 @@ namespace ExpressOA.Data
             SqlHelper.ExecuteNonQuery(ebClient.ConnectionString, CommandType.Text, strSql, parameters);
         }
 
+        /// <summary>
+        /// 保存团队的名称、内容、负责人（ToId）、进度与状态、参与者与管理者（编号以逗号分隔；编辑页保存与新建页创建时相同）
+        /// </summary>
+        protected void SaveTeam(ref EBClient ebClient, long intTeamId, string strName, string strTeamContent, string ToId, string strCompletedPercent, string strStatus,
+            string ParticipatorId, string ParticipatorName, string ManagerId, string ManagerName)
+        {
+            if (ebClient != null)
+            {
+
+                ExecuteNonQuery(ref ebClient, "update team set subject = '", strName, "', team_content = '", strTeamContent.Replace("'", "''"), "', course = '", ToId?.Replace("'", "''"), "', enrollment_year = '", CurrentUser(ebClient), "', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and id = ", intTeamId);
+
+                ExecuteNonQuery(ref ebClient, "update team_progress set title = '", strName, "', completed_percent = ", int.Parse(strCompletedPercent), ", status = '", strStatus?.Replace("'", "''"), "', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and team_id = ", intTeamId);
+
+                ExecuteNonQuery(ref ebClient, "update team_participators set eb_del = 'T', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and team_id = ", intTeamId);
+            }
+
+            foreach (long participatorUserId in TeamUserIds(ParticipatorId))
+            {
+                if (ebClient != null)
+                {
+                    ExecuteNonQuery(ref ebClient, "insert into team_participators (team_id, user_id, user_name, createdby, createdtime) values (", intTeamId, ", ", participatorUserId, ", '", ParticipatorName?.Replace("'", "''"), "', '", CurrentUser(ebClient), "', now())");
+                }
+            }
+
+            if (ebClient != null)
+            {
+
+                ExecuteNonQuery(ref ebClient, "update team_managers set eb_del = 'T', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and team_id = ", intTeamId);
+            }
+
+            foreach (long managerId in TeamUserIds(ManagerId))
+            {
+                if (ebClient != null)
+                {
+                    ExecuteNonQuery(ref ebClient, "insert into team_managers (team_id, user_id, user_name, createdby, createdtime) values (", intTeamId, ", ", managerId, ", '", ManagerName?.Replace("'", "''"), "', '", CurrentUser(ebClient), "', now())");
+                }
+            }
+        }
+
+        /// <summary>
+        /// 逗号分隔的用户编号（略过空的与不是数字的）
+        /// </summary>
+        private static IEnumerable<long> TeamUserIds(string strIds)
+        {
+            return (strIds ?? "").Split(",").Where(id => long.TryParse(id, out _)).Select(long.Parse);
+        }
+
         private static IDataReader Reader(DataTable dtb)
         {
             return dtb.CreateDataReader();

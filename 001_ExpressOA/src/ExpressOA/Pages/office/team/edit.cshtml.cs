@@ -345,9 +345,6 @@ namespace ExpressOA.Pages.office.team
             String strMailBody;
             String strActionStamp;
             String strActionCode;
-            string[] ids;
-            long idCount;
-            long idIndex;
 
             try
             {
@@ -447,64 +444,7 @@ namespace ExpressOA.Pages.office.team
                 }
                 else
                 {
-                    if (ebClient != null)
-                    {
-
-                        ExecuteNonQuery(ref ebClient, "update team set subject = '", strName, "', team_content = '", strTeamContent.Replace("'", "''"), "', course = '", ToId?.Replace("'", "''"), "', enrollment_year = '", CurrentUser(ebClient), "', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and id = ", intTeamId);
-
-                        ExecuteNonQuery(ref ebClient, "update team_progress set title = '", strName, "', completed_percent = ", int.Parse(strCompletedPercent), ", status = '", strStatus?.Replace("'", "''"), "', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and team_id = ", intTeamId);
-
-                        ExecuteNonQuery(ref ebClient, "update team_participators set eb_del = 'T', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and team_id = ", intTeamId);
-                    }
-
-                    if (ParticipatorId?.Length > 0)
-                    {
-
-                        ids = ParticipatorId.Split(",");
-                        idCount = ids.Length;
-                        idIndex = 0L;
-                        while (idIndex < idCount)
-                        {
-
-                            if (ids[idIndex].Length > 0 && long.TryParse(ids[idIndex], out long participatorUserId))
-                            {
-                                if (ebClient != null)
-                                {
-                                    ExecuteNonQuery(ref ebClient, "insert into team_participators (team_id, user_id, user_name, createdby, createdtime) values (", intTeamId, ", ", participatorUserId, ", '", ParticipatorName?.Replace("'", "''"), "', '", CurrentUser(ebClient), "', now())");
-                                }
-                            }
-
-                            idIndex++;
-                        }
-                    }
-
-                    if (ebClient != null)
-                    {
-
-                        ExecuteNonQuery(ref ebClient, "update team_managers set eb_del = 'T', modifiedby = '", CurrentUser(ebClient), "', modifiedtime = now() where eb_del = 'F' and team_id = ", intTeamId);
-                    }
-
-                    if (ManagerId?.Length > 0)
-                    {
-
-                        ids = ManagerId.Split(",");
-                        idCount = ids.Length;
-                        idIndex = 0L;
-                        while (idIndex < idCount)
-                        {
-
-                            if (ids[idIndex].Length > 0 && long.TryParse(ids[idIndex], out long managerId))
-                            {
-                                if (ebClient != null)
-                                {
-                                    ExecuteNonQuery(ref ebClient, "insert into team_managers (team_id, user_id, user_name, createdby, createdtime) values (", intTeamId, ", ", managerId, ", '", ManagerName?.Replace("'", "''"), "', '", CurrentUser(ebClient), "', now())");
-                                }
-                            }
-
-                            idIndex++;
-                        }
-                    }
-
+                    SaveTeam(ref ebClient, intTeamId, strName, strTeamContent, ToId, strCompletedPercent, strStatus, ParticipatorId, ParticipatorName, ManagerId, ManagerName);
                     strMessage = "The team has been successfully updated.\nYou will back to last page in 1 second...";
                 }
             }

@@ -29,7 +29,13 @@ namespace ExpressOA.Pages.office.team
         public string ParticipatorId { get; set; }
 
         [BindProperty]
+        public string ParticipatorName { get; set; }
+
+        [BindProperty]
         public string ManagerId { get; set; }
+
+        [BindProperty]
+        public string ManagerName { get; set; }
 
         [BindProperty]
         public string strStatus { get; set; }
@@ -133,6 +139,8 @@ namespace ExpressOA.Pages.office.team
                     intTeamId = drs.GetInt64(0);
                 }
                 drs?.Close();
+
+                SaveTeam(ref ebClient, intTeamId, strName, strTeamContent, ToId, strCompletedPercent, strStatus, ParticipatorId, ParticipatorName, ManagerId, ManagerName);
 
                 // Delete the old attachment image with same team id if exists
                 // Because there is an issue when using add new team page
