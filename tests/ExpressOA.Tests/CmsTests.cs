@@ -262,6 +262,24 @@ public class CmsTests
     }
 
     [Fact]
+    public async Task Learning_edit_tells_the_administrator_it_saved_and_removes_one_file()
+    {
+        HttpClient admin = await Admin("10.51.5.3");
+        string title = NewTitle();
+        await Post(admin, "/office/mgmt/cms/learning/new", PostForm(title));
+        string url = $"/office/mgmt/cms/learning/edit?id={PostId(title)}";
+        Assert.Contains("message_save_success", await Post(admin, url, PostForm(title), "filAttach"));
+
+        string page = await Get(admin, url);
+        string guid = Regex.Match(page, "name=\"strTempGuid\" value=\"(\\w+)\"").Groups[1].Value, file = Regex.Match(page, "([-\\w]+)\\|pic\\.png;;").Groups[1].Value;
+        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, $"{url}&handler=DeleteFile&guid={guid}&path={file}&name=pic.png");
+        request.Headers.Add("X-Requested-With", "XMLHttpRequest");
+        Assert.Equal("\"delete\"", await (await admin.SendAsync(request)).Content.ReadAsStringAsync());
+        Assert.Equal(0L, Files(PostId(title)));
+        Assert.DoesNotContain("pic.png", await Get(admin, url));
+    }
+
+    [Fact]
     public async Task Gallery_pictures_are_shown_as_thumbnails_previews_and_slideshow()
     {
         HttpClient admin = await Admin("10.51.6.1");

@@ -175,9 +175,9 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
                 if (string.IsNullOrEmpty(strMessage))
                 {
                     if (ExpressOAUserInfo.IsAdmin.ToUpper().Equals(AppConstant.Yes))
-                        strMessage = _stringLocalizer["message_save_failed"] + ",<a href=\"" + CommonClass.Get_Full_Path("/office/mgmt/cms/learning/index?pager=" + intPage) + "\">return to list</a>";
-                    else
                         strMessage = _stringLocalizer["message_save_success"] + ",<a href=\"" + CommonClass.Get_Full_Path("/office/mgmt/cms/learning/index?pager=" + intPage) + "\">return to list</a>";
+                    else
+                        strMessage = _stringLocalizer["message_save_failed"] + ",<a href=\"" + CommonClass.Get_Full_Path("/office/mgmt/cms/learning/index?pager=" + intPage) + "\">return to list</a>";
                 }
             }
             catch (Exception ex)
@@ -199,14 +199,12 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
                 string strAttach = HttpContext.Session.GetString("CMS_Attach" + Request.Query["guid"].ToString());
                 if (!(strAttachOld is not null))
                 {
-                    if (strFilePath is not null && strAttach is not null && strAttach.Contains(strFilePath + "|")
-                        && System.IO.File.Exists(CommonClass.Get_Physical_Path(strFilePath)))
-                        System.IO.File.Delete(CommonClass.Get_Physical_Path(strFilePath));
+                    if (strFilePath is not null && strAttach is not null && strAttach.Contains(strFilePath + "|"))
+                        ExpressOA.Models.CmsPosts.DeleteFile(intPostId, strFilePath);
                 }
                 else if (strAttachOld is not null && strAttachOld.ToString().Contains(strFilePath))
                 {
-                    if (System.IO.File.Exists(CommonClass.Get_Physical_Path(strFilePath)))
-                        System.IO.File.Delete(CommonClass.Get_Physical_Path(strFilePath));
+                    ExpressOA.Models.CmsPosts.DeleteFile(intPostId, strFilePath);
                 }
                 HttpContext.Session.SetString("CMS_Attach" + Request.Query["guid"].ToString(), strAttach.ToString().Replace(strFilePath + "|" + Request.Query["name"].ToString() + ";;", ""));
                 return new JsonResult("delete", null);
