@@ -12,7 +12,7 @@ public class ShellPageTests
     [Fact]
     public async Task Robots_txt_answers_the_configured_text()
     {
-        HttpResponseMessage response = await app.NewClient("10.0.1.1").GetAsync("/robots_txt");
+        HttpResponseMessage response = await app.NewClient("10.0.1.1").GetAsync("/robots.txt");
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         Assert.Equal("text/plain", response.Content.Headers.ContentType.MediaType);
         Assert.Equal("User-agent: *\nDisallow: /", (await response.Content.ReadAsStringAsync()).Trim());
