@@ -15,6 +15,8 @@ BaseData.StaticProperty.strRobots_Txt = configuration["RobotsTxt"];
 
 // 页面写 robots.txt 时使用同步写入
 builder.WebHost.ConfigureKestrel(options => options.AllowSynchronousIO = true);
+// 下载等响应头中的中文文件名按 UTF-8 发送
+builder.WebHost.ConfigureKestrel(options => options.ResponseHeaderEncodingSelector = _ => System.Text.Encoding.UTF8);
 
 builder.Services.AddRazorPages(options => options.RootDirectory = "/ExpressOA/Pages");
 builder.Services.AddControllers();

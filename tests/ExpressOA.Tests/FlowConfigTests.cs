@@ -2,6 +2,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using Brasator.FlowCore;
+using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
@@ -180,15 +181,28 @@ public class FlowConfigTests
     [Fact]
     public async Task PdfTestReturnsTheSampleFormAsPdfFromTheStandIn()
     {
-        HttpClient client = await SignedIn("10.73.5.1");
-        HttpResponseMessage response = await client.GetAsync("/flow/config/option/pdf_test");
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Equal("application/pdf", response.Content.Headers.ContentType.MediaType);
-        byte[] pdf = await response.Content.ReadAsByteArrayAsync();
-        Assert.Equal("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
-        using PdfDocument document = PdfReader.Open(new MemoryStream(pdf), PdfDocumentOpenMode.Import);
-        Assert.Equal(1, document.PageCount);
-        Assert.Equal("申请单", document.Info.Title);
+        // on Kestrel, which checks the response headers: the page names the file in Chinese
+        WebApplicationFactory<Program> host = app.WithWebHostBuilder(_ => { });
+        host.UseKestrel(0);
+        try
+        {
+            HttpClient client = host.CreateClient();
+            await AppFixture.SignIn(client, AppFixture.AdminUser, AppFixture.AdminPassword);
+            HttpResponseMessage response = await client.GetAsync("/flow/config/option/pdf_test");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("application/pdf", response.Content.Headers.ContentType.MediaType);
+            byte[] pdf = await response.Content.ReadAsByteArrayAsync();
+            Assert.Equal("%PDF", Encoding.ASCII.GetString(pdf, 0, 4));
+            using PdfDocument document = PdfReader.Open(new MemoryStream(pdf), PdfDocumentOpenMode.Import);
+            Assert.Equal(1, document.PageCount);
+            Assert.Equal("申请单", document.Info.Title);
+        }
+        finally
+        {
+            host.Dispose();
+            FlowCore.DbConfig.Configure(app.Services.GetRequiredService<IConfiguration>());
+            ExpressOA.exBase.serviceProvider = app.Services;
+        }
     }
 
     [Theory]
