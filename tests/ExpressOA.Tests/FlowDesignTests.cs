@@ -417,15 +417,24 @@ public class FlowDesignTests
         Assert.Equal(HttpStatusCode.Redirect, (await user.GetAsync($"/flow/type/type_delete?flow_id={flowId}")).StatusCode);
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_flow_type WHERE flow_id = {flowId}"));
 
-        // the administrator holds the rights but does not manage this flow
-        HttpClient admin = await SignedIn("10.71.15.2");
-        HttpResponseMessage data = await admin.GetAsync($"/flow/type/type_data?flow_id={flowId}");
-        Assert.Equal("/v4/sys_msg?id=1", data.Headers.Location.OriginalString);
-        // (the data page redirects this user, so the form token comes from another page)
-        HttpResponseMessage empty = await admin.PostAsync($"/flow/type/type_data?flow_id={flowId}&handler=EmptyData",
-            new FormUrlEncodedContent(new Dictionary<string, string> { ["__RequestVerificationToken"] = await Token(admin, "/flow/type/index") }));
+        // the user neither manages this flow nor holds the data right (406)
+        HttpResponseMessage empty = await user.PostAsync($"/flow/type/type_data?flow_id={flowId}&handler=EmptyData",
+            new FormUrlEncodedContent(new Dictionary<string, string> { ["__RequestVerificationToken"] = await Token(user, "/mobile/web/login") }));
         Assert.Contains("flow.data.message3", await AppFixture.Text(empty));
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_flow_run WHERE run_id = {runId}"));
+    }
+
+    [Fact]
+    public async Task The_data_right_given_at_sign_in_lets_a_user_empty_a_flow_he_does_not_manage()
+    {
+        // the administrator's role holds the rights 402 to 408; the sign-in keeps them in the cookie UserPrivFlow
+        HttpClient admin = await SignedIn("10.71.15.2");
+        int flowId = NewFlow(NewSort());
+        NewRun(flowId, "2024-01-01 00:00:00");
+        Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync($"/flow/type/type_data?flow_id={flowId}")).StatusCode);
+        Assert.Contains("flow.data.message51flow.data.message2", await Post(admin, $"/flow/type/type_data?flow_id={flowId}&handler=EmptyData"));
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_flow_run WHERE flow_id = {flowId}"));
+        Assert.Contains("UserPrivFlow=;", string.Join(";", (await admin.GetAsync("/init/logout")).Headers.GetValues("Set-Cookie")));
     }
 
     [Fact]

@@ -18,6 +18,7 @@ public class logoutModel : PageModel
         LoginManager.Logout(User.FindFirstValue(ClaimTypes.NameIdentifier));
         await HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
         HttpContext.Session.Clear();
+        Response.Cookies.Delete("UserPrivFlow");
         return Redirect("/mobile/web/login");
     }
 }

@@ -1,9 +1,11 @@
 using System.Security.Claims;
 using Belsalia.FlowCore;
 using Brasator.FlowCore;
+using Brasator.FlowCore.Data;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Localization;
 
 namespace ExpressOA.Pages.mobile.web
@@ -92,7 +94,7 @@ namespace ExpressOA.Pages.mobile.web
         }
 
         /// <summary>
-        /// 检查IP范围后登录：Name 为用户数字编号，另带页面读取的声明与会话键
+        /// 检查IP范围后登录：Name 为用户数字编号，另带页面读取的声明、会话键与权限 Cookie
         /// </summary>
         private async Task<IActionResult> SignInAsync(DataRow drUser, string strIp)
         {
@@ -116,6 +118,9 @@ namespace ExpressOA.Pages.mobile.web
             SysLogger.Log(Convert.ToString(drUser["user_id"]), "1", null);
             HttpContext.Session.SetString("UserId", strId);
             HttpContext.Session.SetInt32("Uid", Convert.ToInt32(drUser["id"]));
+            // 流程管理页读取的权限代码（逗号包围，如 ,402,404,406,）
+            Response.Cookies.Append("UserPrivFlow", Convert.ToString(SqlHelper.ExecuteScalar(global::FlowCore.DbConfig.ConnectionString, CommandType.Text,
+                "SELECT right_code FROM oa_system_right WHERE user_id = @user_id", new SqlParameter("@user_id", strId))));
             return LocalRedirect(Url.IsLocalUrl(strReturnUrl) ? strReturnUrl : "/account");
         }
     }

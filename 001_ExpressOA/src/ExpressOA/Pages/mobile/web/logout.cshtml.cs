@@ -14,6 +14,7 @@ namespace ExpressOA.Pages.mobile.web
             Response.Cookies.Delete("token");
             Response.Cookies.Delete("usercodecache");
             Response.Cookies.Delete("userpasscache");
+            Response.Cookies.Delete("UserPrivFlow");
 
             CookieOptions option = new CookieOptions();
 
