@@ -188,31 +188,31 @@ public class AdminAppearanceStorageTests
     }
 
     [Fact]
-    public async Task Built_in_components_are_listed_and_updated_together()
+    public async Task Built_in_components_are_listed_and_one_is_updated_alone()
     {
         HttpClient client = await SignedIn("10.13.0.6");
         JsonElement list = await Json(await client.GetAsync("/system/appearance/home?handler=BuiltInSelect"));
         Assert.Equal(10, list.GetProperty("count").GetInt32());
+        JsonElement row = list.GetProperty("data")[0];
+        int id = row.GetProperty("intcontrolid").GetInt32();
         try
         {
             JsonElement updated = await Json(await Post(client, "/system/appearance/home?handler=BuiltInUpdate", new Dictionary<string, string>
             {
+                ["intControlId"] = id.ToString(),
                 ["strBuiltInControlName"] = "Hidden",
                 ["BuiltInIsDisplay"] = "false",
                 ["strBuiltInControlNo"] = "b1",
                 ["strBuiltInControlPos"] = "right"
             }));
             Assert.True(updated.GetProperty("result").GetBoolean());
-            Assert.Equal(10L, Scalar("SELECT count(*) FROM org_home_control WHERE is_built_in = 1 AND NOT is_display AND control_name = 'Hidden' AND control_pos = 'right'"));
+            Assert.Equal(id.ToString(), Scalar("SELECT string_agg(control_id::text, ',') FROM org_home_control WHERE NOT is_display AND control_name = 'Hidden' AND control_pos = 'right'"));
         }
         finally
         {
-            foreach (JsonElement row in list.GetProperty("data").EnumerateArray())
-            {
-                Scalar("UPDATE org_home_control SET control_name = @name, is_display = @display, control_no = @no, control_pos = @pos, by_func_code = NULL, by_user_id = NULL WHERE control_id = @id AND is_built_in = 1",
-                    ("name", row.GetProperty("strcontrolname").GetString()), ("display", row.GetProperty("isdisplay").GetBoolean()),
-                    ("no", row.GetProperty("strcontrolno").GetString()), ("pos", row.GetProperty("strcontrolpos").GetString()), ("id", row.GetProperty("intcontrolid").GetInt32()));
-            }
+            Scalar("UPDATE org_home_control SET control_name = @name, is_display = @display, control_no = @no, control_pos = @pos, by_func_code = NULL, by_user_id = NULL WHERE control_id = @id AND is_built_in = 1",
+                ("name", row.GetProperty("strcontrolname").GetString()), ("display", row.GetProperty("isdisplay").GetBoolean()),
+                ("no", row.GetProperty("strcontrolno").GetString()), ("pos", row.GetProperty("strcontrolpos").GetString()), ("id", id));
         }
     }
 

@@ -216,7 +216,7 @@ namespace ExpressOA.Pages.system.appearance
 			ht.Add("StrControlPos", strBuiltInControlPos);
 			ht.Add("StrByFuncCode", "");
 			ht.Add("StrByUserId", "");
-			db.Update("SysDBControl", ht, "IsBuiltIn = 1");
+			db.Update("SysDBControl", ht, "IsBuiltIn = 1 AND IntControlId = " + intControlId);
 			if (db.ExecuteNonquery() > 0)
 			{
 				strResult = JsonConvert.SerializeObject(new { result = true, message = _stringLocalizer["ModifyComponentSuccess"].Value });
