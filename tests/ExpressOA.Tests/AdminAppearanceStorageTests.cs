@@ -91,6 +91,23 @@ public class AdminAppearanceStorageTests
         Assert.Contains("<div id=\"login-hello\"><b>Hello staff</b></div>", page);
         Assert.Contains("<img alt=\"wallpaper\" src=\"/upload/login/wall.png\" />", page);
         Assert.Contains("value=\"Office tab\"", page);
+        // the app starts in its folder, so the wallpaper saved under wwwroot is served at that address
+        Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, await client.GetByteArrayAsync("/upload/login/wall.png"));
+    }
+
+    [Fact]
+    public async Task Sign_in_page_shows_the_login_look_and_leaves_out_empty_settings()
+    {
+        string title = "Sign in " + Guid.NewGuid().ToString("N")[..8];
+        app.Sql($"INSERT INTO org_sys_para (para_name, para_value) VALUES ('AppearanceLoginTitle', '{title}'), ('AppearanceLoginTop', 'Top & news')," +
+            " ('AppearanceLoginWelcome', '<b>Hi</b>'), ('AppearanceLoginBottom', ''), ('AppearanceLoginWallpaper', '/upload/login/w.png')" +
+            " ON CONFLICT (para_name) DO UPDATE SET para_value = EXCLUDED.para_value");
+        string page = await app.NewClient("10.13.0.10").GetStringAsync("/mobile/web/login");
+        Assert.Contains($"<h1 id=\"login-title\">{title}</h1>", page);
+        Assert.Contains("<div id=\"login-top\">Top &amp; news</div>", page);
+        Assert.Contains("<div id=\"login-hello\"><b>Hi</b></div>", page);
+        Assert.Contains("<img id=\"login-wallpaper\" alt=\"wallpaper\" src=\"/upload/login/w.png\" />", page);
+        Assert.DoesNotContain("login-bottom", page);
     }
 
     [Fact]

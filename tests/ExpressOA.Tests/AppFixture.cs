@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.Configuration;
@@ -22,6 +23,9 @@ public class AppFixture : WebApplicationFactory<Program>
 
     protected override void ConfigureWebHost(Microsoft.AspNetCore.Hosting.IWebHostBuilder builder)
     {
+        // the app writes its files under the working directory (started in its folder, as the README says, the
+        // content root): the test host serves that directory's wwwroot
+        builder.UseWebRoot(Directory.CreateDirectory("wwwroot").FullName);
         builder.UseSetting("LoginManager:ImageCaptcha", "false");
         builder.UseSetting("LoginManager:LoginRetryLimit:Times", "3");
         builder.ConfigureServices(services => services.Configure<TestServerOptions>(o => o.AllowSynchronousIO = true));
