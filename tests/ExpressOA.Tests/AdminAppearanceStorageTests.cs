@@ -91,6 +91,23 @@ public class AdminAppearanceStorageTests
         Assert.Contains("<div id=\"login-hello\"><b>Hello staff</b></div>", page);
         Assert.Contains("<img alt=\"wallpaper\" src=\"/upload/login/wall.png\" />", page);
         Assert.Contains("value=\"Office tab\"", page);
+        // the app starts in its folder, so the wallpaper saved under wwwroot is served at that address
+        Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, await client.GetByteArrayAsync("/upload/login/wall.png"));
+    }
+
+    [Fact]
+    public async Task Sign_in_page_shows_the_login_look_and_leaves_out_empty_settings()
+    {
+        string title = "Sign in " + Guid.NewGuid().ToString("N")[..8];
+        app.Sql($"INSERT INTO org_sys_para (para_name, para_value) VALUES ('AppearanceLoginTitle', '{title}'), ('AppearanceLoginTop', 'Top & news')," +
+            " ('AppearanceLoginWelcome', '<b>Hi</b>'), ('AppearanceLoginBottom', ''), ('AppearanceLoginWallpaper', '/upload/login/w.png')" +
+            " ON CONFLICT (para_name) DO UPDATE SET para_value = EXCLUDED.para_value");
+        string page = await app.NewClient("10.13.0.10").GetStringAsync("/mobile/web/login");
+        Assert.Contains($"<h1 id=\"login-title\">{title}</h1>", page);
+        Assert.Contains("<div id=\"login-top\">Top &amp; news</div>", page);
+        Assert.Contains("<div id=\"login-hello\"><b>Hi</b></div>", page);
+        Assert.Contains("<img id=\"login-wallpaper\" alt=\"wallpaper\" src=\"/upload/login/w.png\" />", page);
+        Assert.DoesNotContain("login-bottom", page);
     }
 
     [Fact]
@@ -188,31 +205,31 @@ public class AdminAppearanceStorageTests
     }
 
     [Fact]
-    public async Task Built_in_components_are_listed_and_updated_together()
+    public async Task Built_in_components_are_listed_and_one_is_updated_alone()
     {
         HttpClient client = await SignedIn("10.13.0.6");
         JsonElement list = await Json(await client.GetAsync("/system/appearance/home?handler=BuiltInSelect"));
         Assert.Equal(10, list.GetProperty("count").GetInt32());
+        JsonElement row = list.GetProperty("data")[0];
+        int id = row.GetProperty("intcontrolid").GetInt32();
         try
         {
             JsonElement updated = await Json(await Post(client, "/system/appearance/home?handler=BuiltInUpdate", new Dictionary<string, string>
             {
+                ["intControlId"] = id.ToString(),
                 ["strBuiltInControlName"] = "Hidden",
                 ["BuiltInIsDisplay"] = "false",
                 ["strBuiltInControlNo"] = "b1",
                 ["strBuiltInControlPos"] = "right"
             }));
             Assert.True(updated.GetProperty("result").GetBoolean());
-            Assert.Equal(10L, Scalar("SELECT count(*) FROM org_home_control WHERE is_built_in = 1 AND NOT is_display AND control_name = 'Hidden' AND control_pos = 'right'"));
+            Assert.Equal(id.ToString(), Scalar("SELECT string_agg(control_id::text, ',') FROM org_home_control WHERE NOT is_display AND control_name = 'Hidden' AND control_pos = 'right'"));
         }
         finally
         {
-            foreach (JsonElement row in list.GetProperty("data").EnumerateArray())
-            {
-                Scalar("UPDATE org_home_control SET control_name = @name, is_display = @display, control_no = @no, control_pos = @pos, by_func_code = NULL, by_user_id = NULL WHERE control_id = @id AND is_built_in = 1",
-                    ("name", row.GetProperty("strcontrolname").GetString()), ("display", row.GetProperty("isdisplay").GetBoolean()),
-                    ("no", row.GetProperty("strcontrolno").GetString()), ("pos", row.GetProperty("strcontrolpos").GetString()), ("id", row.GetProperty("intcontrolid").GetInt32()));
-            }
+            Scalar("UPDATE org_home_control SET control_name = @name, is_display = @display, control_no = @no, control_pos = @pos, by_func_code = NULL, by_user_id = NULL WHERE control_id = @id AND is_built_in = 1",
+                ("name", row.GetProperty("strcontrolname").GetString()), ("display", row.GetProperty("isdisplay").GetBoolean()),
+                ("no", row.GetProperty("strcontrolno").GetString()), ("pos", row.GetProperty("strcontrolpos").GetString()), ("id", id));
         }
     }
 
