@@ -355,7 +355,7 @@ public class FlowDesignTests
         app.Sql($"INSERT INTO org_flow_run_prcs (run_id, prcs_id, user_id) VALUES ({runId}, 1, '1')");
         string view = await Get(admin, $"/flow/view/list?id={flowId}");
         Assert.Contains($"<h1 id=\"title\">{Column(flowId, "flow_name")}</h1>", view);
-        Assert.Contains($"<tr><td>{runId}</td><td>1</td><td>Apply</td><td>1</td></tr>", view);
+        Assert.Contains($"<tr><td>{runId}</td><td>1</td><td>Apply</td><td>Administrator</td><td></td></tr>", view);
 
         int processId = Convert.ToInt32(StepColumn(flowId, 1, "process_id"));
         string handlers = await Get(admin, $"/flow/type/step_default_user?id={processId}&dept_id=1");
@@ -372,9 +372,10 @@ public class FlowDesignTests
         NewStep(flowId, 1, "Apply", "");
         long runId = NewRun(flowId, "2024-06-01 10:00:00");
         string sameRole = Unique("u"), otherRole = Unique("u"), otherDept = Unique("u");
-        app.Sql($"INSERT INTO org_flow_run_prcs (run_id, prcs_id, user_id, role_id, dept_id) VALUES ({runId}, 1, '{sameRole}', 1, 1), ({runId}, 1, '{otherRole}', 2, 1), ({runId}, 1, '{otherDept}', 1, 2)");
+        int handler = (int)Scalar($"INSERT INTO org_user (user_id, user_name) VALUES ('{Guid.NewGuid():N}', '{sameRole}') RETURNING id");
+        app.Sql($"INSERT INTO org_flow_run_prcs (run_id, prcs_id, user_id, role_id, dept_id) VALUES ({runId}, 1, '{handler}', 1, 1), ({runId}, 1, '{otherRole}', 2, 1), ({runId}, 1, '{otherDept}', 1, 2)");
         string view = await Get(admin, $"/flow/view/list?id={flowId}");
-        Assert.Contains($"<tr><td>{runId}</td><td>1</td><td>Apply</td><td>{sameRole}</td></tr>", view);
+        Assert.Contains($"<tr><td>{runId}</td><td>1</td><td>Apply</td><td>{sameRole}</td><td>ExpressOA/</td></tr>", view);
         Assert.DoesNotContain(otherRole, view);
         Assert.DoesNotContain(otherDept, view);
     }

@@ -80,21 +80,19 @@ namespace ExpressOA.Pages.flow.view
                 createStr(ref strDept, arr[0], dst);
                 createStr(ref strDept, arr[1], dst);
             }
-            // Removes the leading separator that createStr is expected to add before each name.
-            return strDept.Substring(1);
+            // Removes the leading separator that createStr adds before each name (none when no id names a user).
+            return strDept.Length > 0 ? strDept.Substring(1) : strDept;
         }
 
         /// <summary>
-        /// 逗号分隔的各编号对应的人员姓名（编号与 DEPT_NO 相同的行），每个前面加逗号接在 strResult 后
+        /// 逗号分隔的各用户编号（HR_USER.user_id，即 org_user.id）对应的人员姓名，每个前面加逗号接在 strResult 后；
+        /// dst 只有姓名与部门代码（DEPT_NO，如 001），没有用户编号，故姓名按编号另取
         /// </summary>
         private static void createStr(ref string strResult, string strIds, DataSet dst)
         {
-            foreach (string strId in strIds.Split(',', StringSplitOptions.RemoveEmptyEntries))
+            foreach (DataRow row in ExpressOA.Common.SystemUser.GetUsers(strIds).Rows)
             {
-                foreach (DataRow row in dst.Tables[0].Select("DEPT_NO='" + strId.Replace("'", "''") + "'"))
-                {
-                    strResult += "," + row["USER_NAME"];
-                }
+                strResult += "," + row["user_name"];
             }
         }
 
