@@ -253,13 +253,13 @@ public class OfficeMailTests
     }
 
     [Fact]
-    public async Task Query_lists_the_received_mails_it_finds_and_a_query_without_dates_answers()
+    public async Task Query_lists_the_received_mails_it_finds_by_subject_attachment_and_dates_and_a_query_without_dates_answers()
     {
         (HttpClient a, _) = await SignedIn("ml_a10", "10.41.10.1");
         (HttpClient b, long bId) = await SignedIn("ml_b10", "10.41.10.2");
         string subject = "Listed " + Guid.NewGuid().ToString("N")[..8];
         await Send(a, bId, subject, "listed.txt");
-        Dictionary<string, string> form = new() { ["strType"] = "0", ["strReadFlag"] = "0", ["strSubject"] = subject,
+        Dictionary<string, string> form = new() { ["strType"] = "0", ["strReadFlag"] = "0", ["strSubject"] = subject, ["strAttachmentName"] = "listed.txt",
             ["strBeginDate"] = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"), ["strEndDate"] = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") };
         Assert.Contains($"<tr><td>{subject}</td><td>{DateTime.Now:yyyy-MM-dd}", await AppFixture.Text(await Post(b, "/office/email/query", form)));
 

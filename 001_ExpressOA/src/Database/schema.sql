@@ -592,10 +592,13 @@ CREATE OR REPLACE AGGREGATE group_concat(text) (SFUNC = group_concat_step, STYPE
 -- Desktop mail SQL (office/email/query): mixed-case names in quotes, the same names unquoted in lower case;
 -- OA_email_door."FromId" as text: the query unions it with an empty string;
 -- user ids as text, because the given SQL compares them with the recipient list; "SendTime" as text
--- (yyyy-mm-dd hh:mi:ss), because the given SQL compares it with date strings that may be empty.
+-- (yyyy-mm-dd hh:mi:ss), because the given SQL compares it with date strings that may be empty; "Attachment"
+-- the comma list of the mail's file names ('' for none), because the given SQL searches it for a file name.
 CREATE VIEW OA_email AS
 SELECT id AS "Id", uid::text AS "Uid", from_id AS "FromId", to_id AS "ToId", to_id AS toid, title AS "Title",
-       content AS "Content", attachment AS "Attachment", is_astrict AS "IsAstrict", to_char(send_time, 'YYYY-MM-DD HH24:MI:SS') AS "SendTime",
+       content AS "Content", coalesce((SELECT string_agg(f.name, ',' ORDER BY f.id) FROM org_attachment f
+                                       WHERE org_email.attachment <> '' AND f.attachment_id = org_email.attachment AND NOT f.delete_flag), '') AS "Attachment",
+       is_astrict AS "IsAstrict", to_char(send_time, 'YYYY-MM-DD HH24:MI:SS') AS "SendTime",
        update_time AS "UpdateTime", create_time AS "CreateTime", crystal AS "Crystal", to_types AS "ToTypes",
        status AS "Status", status2 AS "Status2", forward_userid AS "ForwardUserid"
 FROM org_email;
