@@ -373,6 +373,50 @@ public class CmsTests
         Assert.DoesNotContain(title, await Get(admin, "/office/mgmt/cms/regulation/index"));
     }
 
+    /// <summary>
+    /// The regulation is listed and read by the administration and the readers; its file shows on the edit and reader pages.
+    /// </summary>
+    private async Task AssertRegulationShown(HttpClient admin, long id, string title, string file)
+    {
+        Assert.Contains(title, await Get(admin, "/office/mgmt/cms/regulation/index"));
+        Assert.Contains(title, await Get(admin, "/office/cms/regulation/index"));
+        Assert.Contains(title, await Get(admin, $"/office/mgmt/cms/regulation/read?id={id}"));
+        Assert.Contains(file, await Get(admin, $"/office/mgmt/cms/regulation/edit?id={id}"));
+        Assert.Contains(file, await Get(admin, $"/office/cms/regulation/read?id={id}"));
+    }
+
+    [Fact]
+    public async Task Regulation_made_on_the_new_page_takes_its_uploaded_files()
+    {
+        HttpClient admin = await Admin("10.52.7.1");
+        string title = NewTitle(), group = Guid.NewGuid().ToString();
+        app.Sql($"INSERT INTO org_attachment (attachment_id, file_guid, attach_type, name, delete_flag) VALUES ('{group}', '{Guid.NewGuid()}', 'cms', 'new.pdf', true)");
+        Dictionary<string, string> form = PostForm(title);
+        form["strTempGuid"] = group;
+        Assert.Contains("新增成功", await Post(admin, "/office/mgmt/cms/regulation/new", form));
+        long id = PostId(title);
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_attachment WHERE attachment_id = '{id}' AND NOT delete_flag"));
+        await AssertRegulationShown(admin, id, title, "new.pdf");
+    }
+
+    [Fact]
+    public async Task Regulation_made_on_the_edit_page_takes_an_id_no_other_post_holds()
+    {
+        HttpClient admin = await Admin("10.52.8.1");
+        string title = NewTitle();
+        long eventId = Event(title + "e");
+        Dictionary<string, string> form = PostForm(title);
+        form["postid"] = "0";
+        form["file-submit"] = "";
+        form["strPostContentRichtext"] = "Rule";
+        await Post(admin, "/office/mgmt/cms/regulation/edit", form);
+        long id = PostId(title);
+        Assert.True(id > eventId);
+        app.Sql($"INSERT INTO org_attachment (attachment_id, file_guid, attach_type, name) VALUES ('{id}', '{Guid.NewGuid()}', 'cms', 'edit.pdf')");
+        await AssertRegulationShown(admin, id, title, "edit.pdf");
+        Assert.True(Event(title + "f") > id);
+    }
+
     [Fact]
     public async Task Unpublished_and_other_department_posts_are_hidden_from_readers()
     {

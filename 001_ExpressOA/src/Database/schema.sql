@@ -826,17 +826,19 @@ CREATE VIEW office_cms_type AS
 -- read_count, published / is_published, ...), Cms_Post (f_cms_post_*; ids as text, like Sys_User's) and the
 -- regulation reader's published-rules columns (channel_code, process_flag, highlight, readers, ...). In readers
 -- ',1,' marks a post for everyone, so one for department 1 or user 1 ('#department#,1,') reads as public too.
--- Cms_Post's type id is text, as the v3.0 pages compare it with text parameters.
+-- Cms_Post's type id is text, as the v3.0 pages compare it with text parameters. The first twelve columns are in the order
+-- the v3.0 regulation page's INSERT INTO Cms_Post VALUES (...) gives them, without a column list.
 CREATE VIEW cms_post AS
-    SELECT post_id, post_id AS id, gid, type_gid AS type_id, type_id AS category_id, post_type, post_title, post_title AS title,
+    SELECT to_id, type_id::text AS f_cms_type_id, post_title AS f_cms_post_title, post_content AS f_cms_post_content, post_status,
+           is_published, is_allow_comment, post_time AS f_cms_post_date, post_ip AS f_cms_post_ip_address,
+           post_browser AS f_cms_post_browser, user_id AS f_user_id, view_count,
+           post_id, post_id AS id, gid, type_gid AS type_id, type_id AS category_id, post_type, post_title, post_title AS title,
            post_content, post_content AS content, post_time AS create_time, post_time, user_id, user_id AS creator, user_name,
-           dept_id, dept_name, to_id, to_id AS display_name, to_user, attachment_id AS attachment, attachment_id, public_attach,
-           private_attach, home_picture, view_count, view_count AS read_count, comment_count, is_allow_comment AS allow_comment,
-           is_allow_comment, is_published AS published, is_published, publish_date, display_order, is_top, is_bottom,
-           post_ip, post_status, delete_flag,
-           post_id AS f_cms_post_id, type_id::text AS f_cms_type_id, post_title AS f_cms_post_title,
-           post_content AS f_cms_post_content, post_ip AS f_cms_post_ip_address, post_browser AS f_cms_post_browser,
-           user_id AS f_user_id, post_time AS f_cms_post_date, to_char(post_time, 'YYYY') AS f_cms_post_year,
+           dept_id, dept_name, to_id AS display_name, to_user, attachment_id AS attachment, attachment_id, public_attach,
+           private_attach, home_picture, view_count AS read_count, comment_count, is_allow_comment AS allow_comment,
+           is_published AS published, publish_date, display_order, is_top, is_bottom,
+           post_ip, delete_flag,
+           post_id AS f_cms_post_id, to_char(post_time, 'YYYY') AS f_cms_post_year,
            CASE WHEN post_type = 3 THEN 'XKJIGOUZWGK-GONGKAIZHINAN-ZHINANLANMU-GUIZHANGZHIDU' END AS channel_code,
            CASE WHEN is_published = 1 AND delete_flag = 0 THEN 'end' END AS process_flag, 'iscontent'::text AS highlight,
            CASE WHEN to_id = '' AND to_user = '' THEN ',1,' ELSE ',' || regexp_replace(to_id || ',', '([^,]+),', '#department#,\1,', 'g')
@@ -845,6 +847,22 @@ CREATE VIEW cms_post AS
            ''::text AS is_read_id,
            post_time AS post_org_date
     FROM org_cms_post;
+-- An insert names the columns of one dialect (ZalvaDex: id, gid, type_id = the category's gid, title, content, creator, ...;
+-- v3.0: the first twelve); what it leaves out takes the table's default.
+CREATE FUNCTION cms_post_insert() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    INSERT INTO org_cms_post (post_id, gid, type_gid, type_id, to_id, to_user, post_title, post_content, public_attach, private_attach,
+                              display_order, post_status, is_published, publish_date, is_allow_comment, post_time, post_ip, post_browser,
+                              user_id, view_count)
+    VALUES (COALESCE(NEW.id, nextval('org_cms_post_post_id_seq')), COALESCE(NEW.gid, gen_random_uuid()::text), NEW.type_id,
+            NEW.f_cms_type_id::integer, COALESCE(NEW.to_id, ''), COALESCE(NEW.to_user, ''), COALESCE(NEW.title, NEW.f_cms_post_title),
+            COALESCE(NEW.content, NEW.f_cms_post_content), COALESCE(NEW.public_attach, ''), COALESCE(NEW.private_attach, ''),
+            COALESCE(NEW.display_order, 9999), COALESCE(NEW.post_status, 1), COALESCE(NEW.published, NEW.is_published, 1), NEW.publish_date,
+            COALESCE(NEW.allow_comment, NEW.is_allow_comment, 1), COALESCE(NEW.create_time, NEW.f_cms_post_date, localtimestamp),
+            NEW.f_cms_post_ip_address, NEW.f_cms_post_browser, COALESCE(NEW.creator, NEW.f_user_id), COALESCE(NEW.read_count, NEW.view_count, 0));
+    RETURN NEW;
+END $$;
+CREATE TRIGGER cms_post_insert INSTEAD OF INSERT ON cms_post FOR EACH ROW EXECUTE FUNCTION cms_post_insert();
 
 -- Comments: reader pages (post_id, content, user_id, create_time) and ZalvaDex (id, gid, creator).
 CREATE VIEW cms_comment AS
@@ -869,6 +887,13 @@ CREATE VIEW sys_dept AS SELECT dept_id::text AS f_dept_id, dept_name AS f_dept_n
 CREATE VIEW box_file AS
     SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS rid, attachment_id AS del_group, attach_type AS del_groupid, delete_flag AS del, name, file_guid
     FROM org_attachment;
+-- The v3.0 regulation page gives the upload's files to the new post: an update sets rid (the post) and del.
+CREATE FUNCTION box_file_update() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    UPDATE org_attachment SET attachment_id = COALESCE(NEW.rid::text, NEW.del_group), delete_flag = NEW.del WHERE id = OLD.id;
+    RETURN NEW;
+END $$;
+CREATE TRIGGER box_file_update INSTEAD OF UPDATE ON box_file FOR EACH ROW EXECUTE FUNCTION box_file_update();
 
 -- ic_inf_receive (ZalvaDex post replies): the notices of a reply to a post, kept as notifications of type
 -- 'cms_reply' (to_id the user's id, type_id the category gid, inf_id the post, active 1 unread / 0 read / -1 own).
@@ -906,6 +931,17 @@ CREATE VIEW cmspost AS
            last_modify_user AS changeuser, last_modify_time AS changedate, delete_flag AS deleteyn, delete_user AS deleteuser,
            delete_time AS deletedate
     FROM org_cms_post WHERE post_type = 3;
+-- An insert (edit page, id 0) is a regulation. Its PostId is the regulations' highest + 1, which another section's post may
+-- hold: the row takes the sequence's next when that is higher, and the sequence moves past it. IssueDate and CreateDate are
+-- both post_time.
+CREATE FUNCTION cmspost_insert() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+    INSERT INTO org_cms_post (post_id, type_id, post_time, post_title, post_content, is_published, is_allow_comment, to_user, to_id, user_id)
+    VALUES (setval('org_cms_post_post_id_seq', GREATEST(NEW.postid, nextval('org_cms_post_post_id_seq'))), org_cms_section_type(3, NULL),
+            COALESCE(NEW.createdate, localtimestamp), NEW.title, NEW.content, NEW.ispublished, NEW.isallowcomment, NEW.touser, NEW.toid, NEW.createuser);
+    RETURN NEW;
+END $$;
+CREATE TRIGGER cmspost_insert INSTEAD OF INSERT ON cmspost FOR EACH ROW EXECUTE FUNCTION cmspost_insert();
 CREATE VIEW hrdepartment AS SELECT dept_id::text AS departmentid, dept_name AS name FROM org_department;
 CREATE VIEW hremployee AS SELECT id::text AS guid, user_name AS name FROM org_user;
 CREATE VIEW cmsfiles AS

@@ -51,7 +51,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.regulation
         [BindProperty]
         public string strTempGuid { get; set; }
 
-        private string strTypeId;
+        private string strTypeId = Models.CmsPosts.SectionTypeId(Brasator.FlowCore.Office.PostType.Regulation).ToString();
 
         private bool blnWriteFirst;
 
@@ -131,7 +131,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.regulation
 
                         SQLUtilities.ExecuteSQLDbEntity(strSql_temp, dbCommand);
 
-                        dbCommand.CommandText = "Select @@IDENTITY";
+                        dbCommand.CommandText = "Select lastval()";
                         // v4.0 改寫
                         long intPostID = Convert.ToInt64(dbCommand.ExecuteScalar());
 
