@@ -380,7 +380,9 @@ public class CmsTests
     {
         Assert.Contains(title, await Get(admin, "/office/mgmt/cms/regulation/index"));
         Assert.Contains(title, await Get(admin, "/office/cms/regulation/index"));
-        Assert.Contains(title, await Get(admin, $"/office/mgmt/cms/regulation/read?id={id}"));
+        string read = await Get(admin, $"/office/mgmt/cms/regulation/read?id={id}");
+        Assert.Contains(title, read);
+        Assert.Contains(file, read);
         Assert.Contains(file, await Get(admin, $"/office/mgmt/cms/regulation/edit?id={id}"));
         Assert.Contains(file, await Get(admin, $"/office/cms/regulation/read?id={id}"));
     }
