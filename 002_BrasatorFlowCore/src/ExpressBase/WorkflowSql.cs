@@ -161,7 +161,7 @@ namespace ExpressBase
         /// </summary>
         public static DataTable List(string userId, string culture)
         {
-            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, t.flow_type, r.begin_user, bu.user_name AS begin_user_name, r.create_time, p.turn_id, p.prcs_id,"
+            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, t.flow_type, t.title_item, r.begin_user, bu.user_name AS begin_user_name, r.create_time, p.turn_id, p.prcs_id,"
                 + " fp.prcs_name, p.prcs_flag, p.host_flag, p.create_time AS receive_time, p.prcs_time, p.time_out"
                 + " FROM org_flow_run_prcs p JOIN org_flow_run r ON r.run_id = p.run_id JOIN org_flow_type t ON t.flow_id = r.flow_id"
                 + " LEFT JOIN org_flow_process fp ON fp.flow_id = r.flow_id AND fp.prcs_id = p.prcs_id LEFT JOIN org_user bu ON bu.id::text = r.begin_user"

@@ -98,7 +98,7 @@ public class elementModel : PageModel
     private string GetFlowList()
     {
         return DisplayList("flow", WorkflowCore.List(User.Identity.Name, CultureInfo.CurrentUICulture.Name).AsEnumerable(), dr => "/flow/list/get?id=" + dr["run_id"],
-            dr => (dr["run_name"] + " " + DisplayTitleItem(Convert.ToInt64(dr["run_id"]), Convert.ToString(FlowTypeDao.SelectByFlowId(Convert.ToInt32(dr["flow_id"])).Rows[0]["title_item"]))).Trim(),
+            dr => (dr["run_name"] + " " + DisplayTitleItem(Convert.ToInt64(dr["run_id"]), Convert.ToString(dr["title_item"]))).Trim(),
             Time("receive_time"));
     }
 
