@@ -105,6 +105,23 @@ namespace ExpressOA.Models
         }
 
         /// <summary>
+        /// 管理页面的一篇文章：当前用户须可管理该类别；不可管理或没有该文章时返回 null，strMessage 为给用户的提示
+        /// </summary>
+        public static DataRow ReadToManage(long postId, int typeId, out string strMessage)
+        {
+            strMessage = null;
+            if (!CanManage(typeId))
+            {
+                strMessage = "很抱歉！您没有管理此栏目的权限。";
+                return null;
+            }
+            DataRow drPost = Read(postId, typeId, false);
+            if (drPost == null)
+                strMessage = "找不到文章。";
+            return drPost;
+        }
+
+        /// <summary>
         /// 阅读次数加一
         /// </summary>
         public static void AddView(long postId)

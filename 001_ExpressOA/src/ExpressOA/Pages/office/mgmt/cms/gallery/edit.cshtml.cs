@@ -75,17 +75,9 @@ namespace ExpressOA.Pages.office.mgmt.cms.gallery
         {
             intMaxFileSize = 20;
             strAttachMaxSize = intMaxFileSize + "MB";
-            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
-            {
-                strMessage = "很抱歉！您没有管理此栏目的权限。";
-                return;
-            }
-            System.Data.DataRow drPost = ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false);
+            System.Data.DataRow drPost = ExpressOA.Models.CmsPosts.ReadToManage(intPostId, intTypeId, out strMessage);
             if (drPost == null)
-            {
-                strMessage = "找不到文章。";
                 return;
-            }
             if (!isPost)
             {
                 ToId = drPost["to_id"].ToString();

@@ -49,17 +49,9 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
 
         public void OnGet()
         {
-            if (!ExpressOA.Models.CmsPosts.CanManage(intTypeId))
-            {
-                strMessage = "很抱歉！您没有管理此栏目的权限。";
-                return;
-            }
-            System.Data.DataRow drPost = ExpressOA.Models.CmsPosts.Read(intPostId, intTypeId, false);
+            System.Data.DataRow drPost = ExpressOA.Models.CmsPosts.ReadToManage(intPostId, intTypeId, out strMessage);
             if (drPost == null)
-            {
-                strMessage = "找不到文章。";
                 return;
-            }
             strPostTitle = drPost["post_title"].ToString();
             strDeptName = drPost["dept_name"].ToString();
             strUserName = drPost["user_name"].ToString();
