@@ -1,4 +1,5 @@
 using ExpressOA.Base;
+using ExpressOA.Code;
 using System.Globalization;
 using Brasator.FlowCore;
 using ExpressOA.Data;
@@ -157,28 +158,20 @@ namespace ExpressOA.Pages.flow.list
             strCurrentPrcsName = info.PrcsName;
             strCurrentUserName = User.FindFirst(System.Security.Claims.ClaimTypes.GivenName)?.Value;
             dvwPassed = WorkflowCore.RunProcessFixupPassed(longRunId, strCulture).DefaultView;
-            listFlowPrcs = WorkflowCore.RunProcessFixupNextInfo(longRunId, info.PrcsId, strCulture).Rows.Cast<DataRow>()
-                .Select(dr => new SelectListItem(Convert.ToInt32(dr["prcs_id"]) == 0 ? Convert.ToString(dr["prcs_name"]) : dr["prcs_id"] + ". " + dr["prcs_name"], Convert.ToString(dr["prcs_id"]))).ToList();
-            intPrcsTo = int.TryParse(strPrcsTo, out int intTo) && listFlowPrcs.Any(item => item.Value == strPrcsTo) ? intTo : int.Parse(listFlowPrcs.First().Value);
-            listFlowPrcs.ForEach(item => item.Selected = item.Value == intPrcsTo.ToString());
+            listFlowPrcs = FixupForwardStep.NextSteps(longRunId, info.PrcsId, strCulture, strPrcsTo, out intPrcsTo);
             strSelectFlowPrcs = intPrcsTo.ToString();
             isUserVisible = intPrcsTo != 0;
             isNotificationVisible = true;
             if (isUserVisible)
             {
-                DataTable dtbStep = WorkflowCore.RunProcessGetInfo(longRunId, intPrcsTo);
-                if (dtbStep.Rows.Count > 0)
-                {
-                    intUserFilter = Convert.ToInt32(dtbStep.Rows[0]["user_filter"]);
-                    intAutoType = Convert.ToInt32(dtbStep.Rows[0]["auto_type"]);
-                    intUserLock = Convert.ToInt32(dtbStep.Rows[0]["user_lock"]);
-                    isTopDefault = Convert.ToBoolean(dtbStep.Rows[0]["top_default"]);
-                }
-                DataTable dtbUser = WorkflowCore.RunProcessByUser(longRunId, intPrcsTo);
-                listHostUserId = dtbUser.Rows.Cast<DataRow>().Select(dr => new SelectListItem(dr["user_name"] + " (" + dr["dept_name"] + ")", Convert.ToString(dr["user_id"]))).ToList();
-                DataRow drHost = dtbUser.Rows.Cast<DataRow>().FirstOrDefault(dr => Convert.ToInt32(dr["is_host"]) == 1) ?? dtbUser.Rows.Cast<DataRow>().FirstOrDefault();
-                selPrcsUserId = drHost == null ? "" : Convert.ToString(drHost["user_id"]);
-                strUserPrompt = dtbUser.Rows.Count == 0 ? "该步骤没有可选的经办人" : "请选择主办人与经办人";
+                FixupForwardStep step = new FixupForwardStep(longRunId, intPrcsTo);
+                intUserFilter = step.intUserFilter;
+                intAutoType = step.intAutoType;
+                intUserLock = step.intUserLock;
+                isTopDefault = step.isTopDefault;
+                listHostUserId = step.listHostUserId;
+                selPrcsUserId = step.strHostUserId;
+                strUserPrompt = step.strUserPrompt;
             }
             strLitButton = intPrcsTo == 0 ? "结束工作" : "转交";
             return info;
@@ -200,17 +193,15 @@ namespace ExpressOA.Pages.flow.list
             }
             FlowData fd = new FlowData(HttpContext);
             int intUserId = int.Parse(strUserId);
-            string strUrl = "/flow/list/get?id=" + longRunId;
             if (intRealPrcsTo == 0)
             {
                 WorkflowCore.RunProcessFixedStepsComplete(longRunId, info.PrcsId, strUserId);
                 if (isWorkflowNoticeCreateUser)
-                    fd.SendBulletin(HttpContext, intUserId, Convert.ToString(WorkflowCore.CreateUser(longRunId).Rows[0]["user_id"]), "", "", "工作已结束：" + strRunName, strUrl, "0", DateTime.Now.ToString(), (int)longRunId, "", "");
+                    FixupForwardStep.NotifyCreateUser(HttpContext, fd, intUserId, longRunId, "工作已结束：" + strRunName);
                 strMessage = "工作已结束";
                 return;
             }
-            List<string> listTo = new[] { strHostUserId }.Concat((strPrcsUserId ?? "").Split(',')).Select(id => (id ?? "").Trim()).Where(id => id != "").Distinct()
-                .Where(id => WorkflowCore.RunProcessByUserVerify(longRunId, intRealPrcsTo, id)).ToList();
+            List<string> listTo = FixupForwardStep.Recipients(longRunId, intRealPrcsTo, strHostUserId, strPrcsUserId);
             if (listTo.Count == 0)
             {
                 strMessage = "请选择经办人";
@@ -218,13 +209,7 @@ namespace ExpressOA.Pages.flow.list
             }
             bool isHost = !string.IsNullOrEmpty(strHostUserId) && listTo[0] == strHostUserId.Trim();
             WorkflowCore.RunProcessForward(longRunId, info.PrcsId, strUserId, string.Join(",", listTo), intRealPrcsTo, isHost ? 1 : 0, isHost ? 0 : 2, "");
-            if (isNotification)
-                fd.SendBulletin(HttpContext, intUserId, string.Join(",", listTo), "", "", "工作待办理：" + strRunName, strUrl, "0", DateTime.Now.ToString(), (int)longRunId, "", "");
-            if (isWorkflowNoticeCreateUser)
-                fd.SendBulletin(HttpContext, intUserId, Convert.ToString(WorkflowCore.CreateUser(longRunId).Rows[0]["user_id"]), "", "", "工作已转交：" + strRunName, strUrl, "0", DateTime.Now.ToString(), (int)longRunId, "", "");
-            if (isWorkflowNoticeAllUser)
-                fd.SendBulletin(HttpContext, intUserId, string.Join(",", WorkflowCore.PassUser(longRunId).Rows.Cast<DataRow>().Select(dr => Convert.ToString(dr["user_id"])).Except(listTo)), "", "",
-                    "工作已转交：" + strRunName, strUrl, "0", DateTime.Now.ToString(), (int)longRunId, "", "");
+            FixupForwardStep.Notify(HttpContext, fd, intUserId, longRunId, strRunName, listTo, isNotification, isWorkflowNoticeCreateUser, isWorkflowNoticeAllUser);
             strMessage = "工作已转交";
             dvwPassed = WorkflowCore.RunProcessFixupPassed(longRunId, CultureInfo.CurrentUICulture.Name).DefaultView;
         }
