@@ -88,6 +88,29 @@ namespace Brasator.FlowCore
         }
 
         /// <summary>
+        /// v2 接口（OpenWebAPI 验证密钥与签名，未通过时回 401）：用户 userId（org_user.id，可查看该工作）打印工作 workflowId 的表单 formId（编号或序号 1-3，0 为全部），
+        /// 文件存为附件，回限时的下载与预览地址
+        /// </summary>
+        public static async Task<Developer.FlowPrintResult> PrintResultAsync(HttpContext context, long workflowId, int formId, string userId, string culture, bool isDocx, bool pdfConformancePdf_A1A)
+        {
+            DateTime dtStartTime = DateTime.Now;
+            string error = "";
+            OpenWebAPI openWebAPI = new OpenWebAPI();
+            if (!openWebAPI.ValidateRequest(context, ref error))
+            {
+                context.Response.StatusCode = StatusCodes.Status401Unauthorized;
+                return new Developer.FlowPrintResult { ReturnCode = "02", ErrorMessage = error, TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString() };
+            }
+            (string attachId, string fileName, string printError, bool isExist) = await PrintRunAsync(context, workflowId, formId, Developer.FlowApi.GetUser(userId), culture, isDocx, pdfConformancePdf_A1A);
+            return new Developer.FlowPrintResult
+            {
+                ReturnCode = attachId != "" ? "01" : "02", IsExist = isExist, ReturnAttachId = attachId, ReturnFileName = fileName, ErrorMessage = printError,
+                PreSignedDownloadUrl = openWebAPI.PreSignedDownload(attachId, fileName), PreSignedPreviewUrl = openWebAPI.PreSignedPreview(attachId, fileName),
+                TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString()
+            };
+        }
+
+        /// <summary>
         /// 文件名：去掉路径、扩展名与不可用的字符，加上扩展名 extension（空时为 print）
         /// </summary>
         private static string FileName(string fileName, string extension)

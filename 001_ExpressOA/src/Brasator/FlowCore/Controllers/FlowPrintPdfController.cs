@@ -26,21 +26,7 @@ namespace Brasator.FlowCore.Controllers {
 
 			// When pdfConformancePdf_A1A is left out of the query, it defaults to false. The other
 			// parameters bind from the query string, with 0 or null when absent.
-			// v2 接口（OpenWebAPI 验证密钥与签名）：用户 userId（org_user.id，可查看该工作）打印工作 workflowId 的表单 formId（编号或序号 1-3，0 为全部），
-			// 文件存为附件，回限时的下载与预览地址
-			DateTime dtStartTime = DateTime.Now;
-			string error = "";
-			OpenWebAPI openWebAPI = new OpenWebAPI();
-			if (!openWebAPI.ValidateRequest(HttpContext, ref error)) {
-				Response.StatusCode = StatusCodes.Status401Unauthorized;
-				return new FlowPrintResult { ReturnCode = "02", ErrorMessage = error, TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString() };
-			}
-			(string attachId, string fileName, string printError, bool isExist) = await FlowPrint.PrintRunAsync(HttpContext, workflowId, formId, FlowApi.GetUser(userId), culture, false, pdfConformancePdf_A1A);
-			return new FlowPrintResult {
-				ReturnCode = attachId != "" ? "01" : "02", IsExist = isExist, ReturnAttachId = attachId, ReturnFileName = fileName, ErrorMessage = printError,
-				PreSignedDownloadUrl = openWebAPI.PreSignedDownload(attachId, fileName), PreSignedPreviewUrl = openWebAPI.PreSignedPreview(attachId, fileName),
-				TotalMilliseconds = ((long)(DateTime.Now - dtStartTime).TotalMilliseconds).ToString()
-			};
+			return await FlowPrint.PrintResultAsync(HttpContext, workflowId, formId, userId, culture, false, pdfConformancePdf_A1A);
 		}
 
 	}
