@@ -3,29 +3,12 @@ using Microsoft.AspNetCore.Http;
 namespace Brasator.FlowCore.Developer
 {
     /// <summary>
-    /// 自由流程委托他人签核：把当前步骤移交给 toUserId
+    /// 自由流程委托他人签核：把当前步骤移交给 toUserId（同固定步骤流程的 FixedStepsEntrust）
     /// </summary>
-    public class FreeStepsEntrust
+    public class FreeStepsEntrust : FixedStepsEntrust
     {
-        private readonly HttpContext httpContext;
-        private readonly long workflowId;
-        private readonly string userId;
-        private readonly string toUserId;
-
-        public FreeStepsEntrust(HttpContext httpContext, long workflowId, string userId, string toUserId)
+        public FreeStepsEntrust(HttpContext httpContext, long workflowId, string userId, string toUserId) : base(httpContext, workflowId, userId, toUserId)
         {
-            this.httpContext = httpContext;
-            this.workflowId = workflowId;
-            this.userId = (userId ?? "").Trim();
-            this.toUserId = (toUserId ?? "").Trim();
-        }
-
-        public FlowRunActionResult Result()
-        {
-            return FlowApi.RunAction(httpContext, workflowId, userId, info =>
-            {
-                return FixedStepsEntrust.Entrust(httpContext, workflowId, userId, toUserId, info);
-            });
         }
     }
 }
