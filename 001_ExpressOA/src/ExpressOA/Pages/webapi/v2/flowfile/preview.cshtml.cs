@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Html;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Brasator.FlowCore;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.AspNetCore.RateLimiting;
@@ -36,23 +35,7 @@ namespace ExpressOA.Pages.webapi.v2.flowfile
         string strTemp;
         public ActionResult OnGetAsync()
         {
-            // 流程附件：只给页面已向其显示过该文件（或其附件组）的用户
-            DataTable dtb = FlowFilesDao.SelectByFileGuid(strGuid);
-            if (dtb.Rows.Count == 0)
-            {
-                return NotFound(_localizer["Attachment info does not exist in database."].Value);
-            }
-            if (!WorkflowFileAccessId.Contains(User.Identity.Name, strGuid) && !WorkflowFileAccessId.Contains(User.Identity.Name, Convert.ToString(dtb.Rows[0]["attachment_id"])))
-            {
-                return StatusCode(StatusCodes.Status403Forbidden);
-            }
-            string strName = Convert.ToString(dtb.Rows[0]["name"]);
-            strTemp = Path.Combine(WorkflowStorage.GetSavedPath(strGuid), strName);
-            if (!System.IO.File.Exists(strTemp))
-            {
-                return NotFound(_localizer["Attachment info does not exist in database."].Value);
-            }
-            return PhysicalFile(strTemp, CommonBuilder.GetFileContentType(Path.GetExtension(strName)));
+            return WebApiFile.FlowFile(this, _localizer, strGuid, false);
         }
     }
 }
