@@ -80,6 +80,14 @@ namespace ExpressOA.Code
         }
 
         /// <summary>
+        /// 编号列表（逗号分隔）中各用户的姓名，按 UserExtend.GetReplaceUserIdToEnd 的顺序；找不到的用户略去
+        /// </summary>
+        public static IEnumerable<string> UserNames(string strUserIds)
+        {
+            return Brasator.FlowCore.Service.UserExtend.GetReplaceUserIdToEnd(strUserIds).Select(id => Brasator.FlowCore.Service.DB._FlowContext.Users.Where(x => x.UserId == id).Select(x => x.UserName).FirstOrDefault()).Where(x => x != null);
+        }
+
+        /// <summary>
         /// 复制流程类型（设定、表单、人员与全部步骤），返回新流程的编号
         /// </summary>
         public static int CloneFlowType(int flowId, string flowName, string flowNo)

@@ -44,7 +44,7 @@ namespace ExpressOA.Pages.flow.type
             if (ShowFlow(out DataRow drow))
             {
                 strToUser = drow["query_user"].ToString().Trim(',');
-                strToUserName = string.Join(",", FlowUserNames(strToUser));
+                strToUserName = string.Join(",", FlowTypeService.UserNames(strToUser));
             }
         }
 
@@ -62,11 +62,6 @@ namespace ExpressOA.Pages.flow.type
             strFlowName = drow["flow_name"].ToString();
             strSortId = drow["sort_id"].ToString();
             return true;
-        }
-
-        private static IEnumerable<string> FlowUserNames(string strUserIds)
-        {
-            return Brasator.FlowCore.Service.UserExtend.GetReplaceUserIdToEnd(strUserIds).Select(id => Brasator.FlowCore.Service.DB._FlowContext.Users.Where(x => x.UserId == id).Select(x => x.UserName).FirstOrDefault()).Where(x => x != null);
         }
         #endregion
 
