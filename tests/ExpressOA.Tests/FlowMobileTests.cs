@@ -214,9 +214,11 @@ public class FlowMobileTests : FlowTestBase
     [Fact]
     public async Task Fixed_hand_over_on_the_phone_gives_the_active_step_to_the_chosen_user()
     {
-        (Flow flow, long runId, HttpResponseMessage handed) = await HandOver("10.85.10.1", StartOnMobile, "/mobile/web/flow/list/fixup_entrust");
+        (Flow flow, long runId, HttpResponseMessage handed) = await HandOver("10.85.10.1", StartOnMobile, (client, run, prcsTo, host) => ForwardOnMobile(client, run, prcsTo, host),
+            "/mobile/web/flow/list/fixup_entrust");
         Assert.StartsWith($"/flow/list/get?id={runId}&OP_TITLE=", handed.Headers.Location.OriginalString);
-        Assert.Equal($"0:{flow.D.Id}:0", Active(runId));
+        Assert.Contains("工作已转交", await ForwardOnMobile(await SignedIn("10.85.10.2", flow.D), runId, 3, flow.C));
+        Assert.Equal($"3:{flow.C.Id}:1", Active(runId));
     }
 
     [Fact]

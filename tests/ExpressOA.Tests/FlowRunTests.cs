@@ -134,9 +134,10 @@ public class FlowRunTests : FlowTestBase
     [Fact]
     public async Task Fixed_hand_over_page_gives_the_active_step_to_the_chosen_user()
     {
-        (Flow flow, long runId, HttpResponseMessage handed) = await HandOver("10.81.18.1", Start, "/flow/list/fixup_entrust");
+        (Flow flow, long runId, HttpResponseMessage handed) = await HandOver("10.81.18.1", Start, Forward, "/flow/list/fixup_entrust");
         Assert.Equal(HttpStatusCode.Redirect, handed.StatusCode);
-        Assert.Equal($"0:{flow.D.Id}:0", Active(runId));
+        await Forward(await SignedIn("10.81.18.2", flow.D), runId, 3, flow.C);
+        Assert.Equal($"3:{flow.C.Id}:1", Active(runId));
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_notification WHERE to_user_id = '{flow.D.Login}' AND notification_content LIKE '%Name {flow.A.Login}%'"));
     }
 

@@ -127,14 +127,21 @@ public abstract class FlowTestBase
     }
 
     /// <summary>
-    /// A starts a run of a new fixed flow (start) and hands its active step over to D on the hand-over page (fixup_entrust).
+    /// A starts a run of a new fixed flow (start), forwards it to B at step 2 (forward) and hands that step over to D on the
+    /// hand-over page (fixup_entrust), which shows step 2; D then finds the run in the to-do list.
     /// </summary>
-    protected async Task<(Flow Flow, long RunId, HttpResponseMessage Answer)> HandOver(string ip, Func<HttpClient, Flow, Task<long>> start, string page)
+    protected async Task<(Flow Flow, long RunId, HttpResponseMessage Answer)> HandOver(string ip, Func<HttpClient, Flow, Task<long>> start,
+        Func<HttpClient, long, int, Person, Task> forward, string page)
     {
         Flow flow = NewFlow();
         HttpClient a = await SignedIn(ip, flow.A);
         long runId = await start(a, flow);
-        return (flow, runId, await Send(a, $"{page}?run_id={runId}", ("strToUserId", flow.D.Id.ToString())));
+        await forward(a, runId, 2, flow.B);
+        Assert.Contains("<span id=\"prcs-id\">2</span> <span id=\"prcs-name\">Approve</span>", await Get(a, $"{page}?run_id={runId}"));
+        HttpResponseMessage answer = await Send(a, $"{page}?run_id={runId}", ("strToUserId", flow.D.Id.ToString()));
+        Assert.Equal($"2:{flow.D.Id}:1", Active(runId));
+        Assert.Contains($"get?id={runId}\"", await Get(await SignedIn(ip, flow.D), "/mobile/web/flow/list/index"));
+        return (flow, runId, answer);
     }
 
     /// <summary>

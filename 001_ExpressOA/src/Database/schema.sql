@@ -2145,11 +2145,21 @@ CREATE OR REPLACE VIEW flow_run_prcs AS
            back, priv_user, prcs_time::text AS prcs_time, deliver_time, time_out, NULL::text AS "varchar"
     FROM org_flow_run_prcs;
 -- An insert names the handler twice (user_id, prcs_user): it writes the columns it names to the one row.
+-- The hand-over row (prcs_id 0, prcs_id1 the step) becomes the engine's open row of that step, at the design step,
+-- turn and host flag of the step's latest row (the one it replaces).
 CREATE FUNCTION flow_run_prcs_insert() RETURNS trigger LANGUAGE plpgsql AS $$
+DECLARE
+    o org_flow_run_prcs;
 BEGIN
-    INSERT INTO org_flow_run_prcs (run_id, flow_id, to_prcs, prcs_id, prcs_id1, prcs_flag, user_id, dept_id, role_id, top_flag, prcs_time, op_flag, time_out)
-    VALUES (NEW.run_id, NEW.flow_id, NEW.flow_prcs, NEW.prcs_id, NEW.prcs_id1, NEW.prcs_flag, COALESCE(NEW.user_id, NEW.prcs_user), NEW.prcs_dept,
-            NEW.prcs_role::integer, NEW.top_flag, NEW.prcs_time::timestamp, NEW.op_flag, NEW.time_out);
+    IF NEW.prcs_id = 0 AND NEW.prcs_id1 > 0 THEN
+        SELECT * INTO o FROM org_flow_run_prcs p WHERE p.run_id = NEW.run_id AND p.prcs_id = NEW.prcs_id1 ORDER BY p.turn_id DESC, p.id DESC LIMIT 1;
+    END IF;
+    INSERT INTO org_flow_run_prcs (run_id, flow_id, to_prcs, prcs_id, prcs_id1, prcs_flag, user_id, dept_id, role_id, top_flag, prcs_time, op_flag, time_out,
+                                   flow_prcs, turn_id, host_flag, top_mode)
+    VALUES (NEW.run_id, NEW.flow_id, CASE WHEN o.id IS NULL THEN NEW.flow_prcs ELSE o.prcs_id END, COALESCE(o.prcs_id, NEW.prcs_id), NEW.prcs_id1,
+            NEW.prcs_flag, COALESCE(NEW.user_id, NEW.prcs_user), NEW.prcs_dept, NEW.prcs_role::integer,
+            CASE WHEN o.id IS NULL THEN NEW.top_flag ELSE '1' END, NEW.prcs_time::timestamp, NEW.op_flag, NEW.time_out,
+            o.flow_prcs, COALESCE(o.turn_id, 0), COALESCE(o.host_flag, '0'), COALESCE(o.top_mode, 0));
     RETURN NEW;
 END $$;
 CREATE TRIGGER flow_run_prcs_insert INSTEAD OF INSERT ON flow_run_prcs FOR EACH ROW EXECUTE FUNCTION flow_run_prcs_insert();

@@ -86,7 +86,7 @@ namespace ExpressOA.Pages.flow.list
             strSql = @"SELECT PRCS_ID1, FLOW_RUN.FLOW_ID, PRCS_TIME, TIME_OUT, 
                     (SELECT PRCS_NAME FROM FLOW_PROCESS WHERE FLOW_ID = FLOW_RUN.FLOW_ID AND PRCS_ID1 = PRCS_ID) 
                         AS PRCS_NAME  FROM FLOW_RUN_PRCS, FLOW_RUN
-                        WHERE FLOW_RUN.RUN_ID= FLOW_RUN_PRCS.RUN_ID AND FLOW_RUN_PRCS.RUN_ID = @RUN_ID";
+                        WHERE FLOW_RUN.RUN_ID= FLOW_RUN_PRCS.RUN_ID AND FLOW_RUN_PRCS.RUN_ID = @RUN_ID AND OP_FLAG = '1'";
             listParameters = new List<SqlParameter>
                     {
                         new SqlParameter("@RUN_ID", longRunId),
