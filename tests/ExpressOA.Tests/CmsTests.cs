@@ -223,6 +223,24 @@ public class CmsTests
     }
 
     [Fact]
+    public async Task Post_file_is_downloaded_by_a_reader_of_the_post_only()
+    {
+        HttpClient admin = await Admin("10.51.4.3");
+        (HttpClient reader, _, int deptId) = await Reader("10.51.4.4");
+        (HttpClient other, _, _) = await Reader("10.51.4.5");
+        string title = NewTitle();
+        Dictionary<string, string> form = PostForm(title);
+        form["ToId"] = deptId.ToString();
+        await Post(admin, "/office/mgmt/cms/party/new", form, "filAttach");
+        string link = Regex.Match(await Get(reader, $"/office/cms/party/read?id={PostId(title)}"), "<a href=\"(/attachment/\\d+/pic.png)\"").Groups[1].Value;
+
+        HttpResponseMessage file = await reader.GetAsync(link);
+        Assert.Equal(HttpStatusCode.OK, file.StatusCode);
+        Assert.Equal(Convert.FromBase64String(Png), await file.Content.ReadAsByteArrayAsync());
+        Assert.Equal(HttpStatusCode.Redirect, (await other.GetAsync(link)).StatusCode);
+    }
+
+    [Fact]
     public async Task Learning_post_is_created_listed_edited_read_replied_and_deleted()
     {
         HttpClient admin = await Admin("10.51.5.1");

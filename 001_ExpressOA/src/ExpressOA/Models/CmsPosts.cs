@@ -105,6 +105,15 @@ namespace ExpressOA.Models
         }
 
         /// <summary>
+        /// 当前用户可否阅读该文章（读者可读，或可管理其类别）
+        /// </summary>
+        public static bool CanRead(long postId)
+        {
+            DataRow drPost = Read(postId, 0, false);
+            return drPost != null && (Read(postId, 0, true) != null || CanManage(Convert.ToInt32(drPost["type_id"])));
+        }
+
+        /// <summary>
         /// 管理页面的一篇文章：当前用户须可管理该类别；不可管理或没有该文章时返回 null，strMessage 为给用户的提示
         /// </summary>
         public static DataRow ReadToManage(long postId, int typeId, out string strMessage)
@@ -237,11 +246,11 @@ namespace ExpressOA.Models
         }
 
         /// <summary>
-        /// 文章的文件（file_guid, name, content_type, content_length, file_path）
+        /// 文章的文件（id, file_guid, name, content_type, content_length, file_path）
         /// </summary>
         public static DataTable Files(long postId)
         {
-            return Table("SELECT file_guid, name, content_type, content_length, file_path FROM org_attachment WHERE attach_type = @attach_type AND attachment_id = @attachment_id" +
+            return Table("SELECT id, file_guid, name, content_type, content_length, file_path FROM org_attachment WHERE attach_type = @attach_type AND attachment_id = @attachment_id" +
                 " AND NOT delete_flag ORDER BY id", P("@attach_type", AttachType), P("@attachment_id", postId.ToString()));
         }
 
@@ -278,15 +287,15 @@ namespace ExpressOA.Models
         }
 
         /// <summary>
-        /// 文章文件清单（HTML）
+        /// 文章文件清单（HTML），各文件链接到附件下载 /attachment/{附件编号}/{文件名}
         /// </summary>
         public static string FileListHtml(long postId)
         {
             DataTable dtb = Files(postId);
             if (dtb.Rows.Count == 0)
                 return "";
-            return "<ul>" + string.Concat(dtb.Rows.Cast<DataRow>().Select(r => "<li data-fileguid=\"" + r["file_guid"] + "\">" +
-                System.Net.WebUtility.HtmlEncode(Convert.ToString(r["name"])) + "</li>")) + "</ul>";
+            return "<ul>" + string.Concat(dtb.Rows.Cast<DataRow>().Select(r => "<li data-fileguid=\"" + r["file_guid"] + "\"><a href=\"/attachment/" + r["id"] + "/" +
+                Uri.EscapeDataString(Convert.ToString(r["name"])) + "\" target=\"_blank\">" + System.Net.WebUtility.HtmlEncode(Convert.ToString(r["name"])) + "</a></li>")) + "</ul>";
         }
 
         /// <summary>

@@ -220,7 +220,7 @@ namespace Brasator.FlowCore.Office
         /// </summary>
         public DataRow GetAttachmentFile(long id)
         {
-            DataTable dtb = Query("SELECT id, attachment_id, name, file_path, content_type FROM org_attachment WHERE id = @id AND NOT delete_flag", Param("@id", id));
+            DataTable dtb = Query("SELECT id, attachment_id, attach_type, name, file_path, content_type FROM org_attachment WHERE id = @id AND NOT delete_flag", Param("@id", id));
             return dtb.Rows.Count > 0 ? dtb.Rows[0] : null;
         }
 

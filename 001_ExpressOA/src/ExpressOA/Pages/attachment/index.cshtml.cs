@@ -1,4 +1,5 @@
 using Brasator.FlowCore.Office;
+using ExpressOA.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 
@@ -6,7 +7,7 @@ namespace ExpressOA.Pages.attachment
 {
     /// <summary>
     /// 附件下载：页面链接的 /attachment/{附件编号}/{文件名}（附件编号为附件表 org_attachment 一个文件的 id，视图 attachment
-    /// 的 attachment_id）。邮件的附件只有发件人与收件人能下载。
+    /// 的 attachment_id）。邮件的附件只有发件人与收件人能下载；文章（CMS）的文件在对象存储中，能阅读该文章的用户可下载。
     /// </summary>
     [Authorize]
     public class indexModel : PageModel
@@ -17,6 +18,13 @@ namespace ExpressOA.Pages.attachment
         public IActionResult OnGet()
         {
             DataRow row = new EmailService().GetAttachmentFile(intAttachmentId);
+            if (row != null && row["attach_type"].ToString() == CmsPosts.AttachType)
+            {
+                if (!CmsPosts.CanRead(ExpressOA.Base.Common.ConvertStrToLong(row["attachment_id"].ToString(), 0)))
+                    return Forbid();
+                return File(CmsPosts.FileContent(row["file_path"].ToString()), row["content_type"] is string strCmsType && strCmsType != "" ? strCmsType : "application/octet-stream",
+                    row["name"].ToString());
+            }
             // file_path 可为绝对路径（邮件附件），或相对附件存储目录的路径
             string strPath = row == null ? "" : Path.Combine(OfficeStorage.OfficeFilesPath ?? "", row["file_path"].ToString());
             if (row == null || !System.IO.File.Exists(strPath))
