@@ -364,6 +364,8 @@ public class CmsTests
         Assert.Contains(title, await Get(admin, "/office/mgmt/cms/regulation/index"));
         string edit = await Get(admin, $"/office/mgmt/cms/regulation/edit?id={id}");
         Assert.Contains("rule.pdf", edit);
+        string json = "[{\"name\":\"rule2.pdf\",\"type\":\"application/pdf\",\"data\":\"" + Png + "\"}]";
+        await Post(admin, $"/office/mgmt/cms/regulation/edit?id={id}", new() { ["file-submit"] = "OK", ["file_datas"] = Uri.EscapeDataString(json), ["postid"] = id.ToString() });
         Dictionary<string, string> form = PostForm(title + "r");
         form["postid"] = id.ToString();
         form["id"] = id.ToString();
@@ -371,10 +373,12 @@ public class CmsTests
         form["strPostContentRichtext"] = "Rule 2";
         await Post(admin, $"/office/mgmt/cms/regulation/edit?id={id}", form);
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_cms_post WHERE post_id = {id} AND post_title = '{title}r' AND post_content = 'Rule 2' AND last_modify_user = '1'"));
+        Assert.Equal(2L, Files(id));
 
-        string json = "[{\"name\":\"rule2.pdf\",\"type\":\"application/pdf\",\"data\":\"" + Png + "\"}]";
-        await Post(admin, $"/office/mgmt/cms/regulation/edit?id={id}", new() { ["file-submit"] = "OK", ["file_datas"] = Uri.EscapeDataString(json), ["postid"] = id.ToString() });
-        Assert.Equal(1L, Files(id));
+        string second = Convert.ToString(Scalar($"SELECT file_guid FROM org_attachment WHERE attachment_id = '{id}' AND name = 'rule2.pdf'"));
+        await Post(admin, $"/office/mgmt/cms/regulation/edit?id={id}&deleteFile={second}", new() { ["file-submit"] = "OK", ["file_datas"] = "", ["postid"] = id.ToString() });
+        await Post(admin, $"/office/mgmt/cms/regulation/edit?id={id}", form);
+        Assert.Equal("rule.pdf", Scalar($"SELECT string_agg(name, ',') FROM org_attachment WHERE attach_type = 'cms' AND attachment_id = '{id}'"));
         string found = await Post(admin, "/office/mgmt/cms/regulation/query", new() { ["strPostTitle"] = title, ["strBeginTime"] = "", ["strEndTime"] = "" });
         Assert.Contains(title + "r", found);
 

@@ -947,10 +947,13 @@ END $$;
 CREATE TRIGGER cmspost_insert INSTEAD OF INSERT ON cmspost FOR EACH ROW EXECUTE FUNCTION cmspost_insert();
 CREATE VIEW hrdepartment AS SELECT dept_id::text AS departmentid, dept_name AS name FROM org_department;
 CREATE VIEW hremployee AS SELECT id::text AS guid, user_name AS name FROM org_user;
+-- CmsFiles: a post's old files, which the pages purge (regulation save, learning delete): files marked deleted, and the
+-- files of a post that is gone. A live post's files are not in it.
 CREATE VIEW cmsfiles AS
     SELECT id, CASE WHEN attachment_id ~ '^[0-9]+$' THEN attachment_id::bigint END AS postid, name, file_guid,
            CASE WHEN file_guid = (SELECT p.home_picture FROM org_cms_post p WHERE p.post_id::text = f.attachment_id) THEN 'Y' ELSE 'N' END AS ishomepicture
-    FROM org_attachment f WHERE attach_type = 'cms';
+    FROM org_attachment f
+    WHERE attach_type = 'cms' AND (delete_flag OR NOT EXISTS (SELECT 1 FROM org_cms_post p WHERE p.post_id::text = f.attachment_id));
 -- CmsLearning (learning administration's delete): the learning section's posts.
 CREATE VIEW cmslearning AS SELECT post_id AS postid, post_title AS title FROM org_cms_post WHERE post_type = 0;
 CREATE SCHEMA IF NOT EXISTS dbo;
