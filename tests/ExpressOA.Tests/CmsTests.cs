@@ -280,7 +280,7 @@ public class CmsTests
     }
 
     [Fact]
-    public async Task Learning_edit_tells_the_administrator_it_saved_and_removes_one_file()
+    public async Task Learning_edit_tells_the_administrator_and_the_author_it_saved_and_removes_one_file()
     {
         HttpClient admin = await Admin("10.51.5.3");
         string title = NewTitle();
@@ -295,6 +295,11 @@ public class CmsTests
         Assert.Equal("\"delete\"", await (await admin.SendAsync(request)).Content.ReadAsStringAsync());
         Assert.Equal(0L, Files(PostId(title)));
         Assert.DoesNotContain("pic.png", await Get(admin, url));
+
+        (HttpClient author, long authorId, _) = await Reader("10.51.5.4");
+        long mine = Convert.ToInt64(Scalar($"INSERT INTO org_cms_post (type_id, post_title, post_content, user_id) VALUES (6, '{NewTitle()}', 'Mine', '{authorId}') RETURNING post_id"));
+        Assert.Contains("<input type=\"file\" name=\"filAttach\" />", await Get(author, $"/office/mgmt/cms/learning/edit?id={mine}"));
+        Assert.Contains("message_save_success", await Post(author, $"/office/mgmt/cms/learning/edit?id={mine}", PostForm(title + "a")));
     }
 
     [Fact]

@@ -177,7 +177,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
                     if (ExpressOAUserInfo.IsAdmin.ToUpper().Equals(AppConstant.Yes))
                         strMessage = _stringLocalizer["message_save_success"] + ",<a href=\"" + CommonClass.Get_Full_Path("/office/mgmt/cms/learning/index?pager=" + intPage) + "\">return to list</a>";
                     else
-                        strMessage = _stringLocalizer["message_save_failed"] + ",<a href=\"" + CommonClass.Get_Full_Path("/office/mgmt/cms/learning/index?pager=" + intPage) + "\">return to list</a>";
+                        strMessage = _stringLocalizer["message_save_success"] + ",<a href=\"" + CommonClass.Get_Full_Path("/office/mgmt/cms/learning/index?pager=" + intPage) + "\">return to list</a>";
                 }
             }
             catch (Exception ex)
