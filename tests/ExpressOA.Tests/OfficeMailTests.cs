@@ -315,6 +315,17 @@ public class OfficeMailTests
         Assert.Equal("0", Scalar($"SELECT read_flag FROM org_email_receipt WHERE parent_id = {mailId}"));
     }
 
+    [Fact]
+    public async Task Refused_send_leaves_no_file_for_the_next_mail()
+    {
+        (HttpClient a, _) = await SignedIn("ml_a11", "10.41.11.1");
+        (HttpClient b, long bId) = await SignedIn("ml_b11", "10.41.11.2");
+        string subject = "Retry " + Guid.NewGuid().ToString("N")[..8];
+        Assert.Equal(0L, await Send(a, 999999, subject, "first.txt"));
+        long mailId = await Send(a, bId, subject + "b", "second.txt");
+        Assert.Equal("second.txt", Scalar($"SELECT string_agg(a.name, ',') FROM org_attachment a JOIN org_email e ON e.attachment = a.attachment_id WHERE e.id = {mailId}"));
+    }
+
     [Theory]
     [InlineData("999999")]
     [InlineData("")]

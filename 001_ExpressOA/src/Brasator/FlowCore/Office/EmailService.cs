@@ -107,7 +107,12 @@ namespace Brasator.FlowCore.Office
         {
             DataTable dtbUsers = SystemUser.GetUsers(data.ToId);
             if (dtbUsers.Rows.Count == 0)
+            {
+                // 不发送：为这封信暂存在发件人附件目录中的文件一并删除，不留给下一封
+                foreach (string strName in FileNames(data.Attachment).Where(strName => File.Exists(StagingDir(data.Uid) + "/" + strName)))
+                    File.Delete(StagingDir(data.Uid) + "/" + strName);
                 return 0;
+            }
             data.SendTime = DateTime.Now;
             data.Id = Convert.ToInt64(Scalar("INSERT INTO org_email (uid, from_id, to_id, to_types, to_name, receiver, title, content, is_astrict, status, crystal, create_time, update_time, send_time)" +
                 " VALUES (@uid, @from_id, @to_id, @to_types, @to_name, @receiver, @title, @content, @is_astrict, @status, @crystal, @create_time, @update_time, @send_time) RETURNING id",
@@ -143,15 +148,31 @@ namespace Brasator.FlowCore.Office
         }
 
         /// <summary>
+        /// 发件人附件目录：发信前暂存附件文件之处
+        /// </summary>
+        private static string StagingDir(long uid)
+        {
+            return SystemConfig.AttachmentPath + "/attachment_email/" + uid + "/file";
+        }
+
+        /// <summary>
+        /// 逗号分隔的附件文件名（去掉路径，不重复）
+        /// </summary>
+        private static IEnumerable<string> FileNames(string fileNames)
+        {
+            return (fileNames ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(MyIO.SafeFileName).Distinct();
+        }
+
+        /// <summary>
         /// 把发件人附件目录（attachment_email/发件人编号/file）中列出的文件移入新的附件编号目录并记入附件表，返回附件编号
         /// </summary>
         private static string SaveAttachments(long uid, string fileNames)
         {
-            string strFileDir = SystemConfig.AttachmentPath + "/attachment_email/" + uid + "/file";
+            string strFileDir = StagingDir(uid);
             string strGroupId = Guid.NewGuid().ToString("N");
             DataTable dtbUser = Query("SELECT u.user_id, u.user_name, d.dept_name FROM org_user u LEFT JOIN org_department d ON d.dept_id = u.dept_id WHERE u.id = @id", Param("@id", uid));
             int intCount = 0;
-            foreach (string strName in (fileNames ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(MyIO.SafeFileName).Distinct())
+            foreach (string strName in FileNames(fileNames))
             {
                 string strSource = strFileDir + "/" + strName;
                 if (strName == "" || !File.Exists(strSource))
