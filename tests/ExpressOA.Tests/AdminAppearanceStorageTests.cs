@@ -134,12 +134,19 @@ public class AdminAppearanceStorageTests
     {
         HttpClient client = await SignedIn("10.13.0.3");
         foreach (string old in Directory.GetFiles(WallpaperDir())) File.Delete(old);
-        if (file != null) File.WriteAllText(Path.Combine(WallpaperDir(), file), "x");
+        if (file != null)
+        {
+            File.WriteAllText(Path.Combine(WallpaperDir(), file), "x");
+            app.Sql($"INSERT INTO org_sys_para (para_name, para_value) VALUES ('AppearanceLoginWallpaper', '/upload/login/{file}')" +
+                " ON CONFLICT (para_name) DO UPDATE SET para_value = EXCLUDED.para_value");
+        }
 
         JsonElement answer = await Json(await Post(client, "/system/appearance?handler=DeleteWallpaper", new Dictionary<string, string>()));
         Assert.Equal(result, answer.GetProperty("result").GetBoolean());
         Assert.Equal(message, answer.GetProperty("message").GetString());
         Assert.Equal(file != null && !result, Directory.GetFiles(WallpaperDir()).Length > 0);
+        if (file != null)
+            Assert.Equal(result, !(await app.NewClient("10.13.0.5").GetStringAsync("/mobile/web/login")).Contains("login-wallpaper"));
     }
 
     [Fact]

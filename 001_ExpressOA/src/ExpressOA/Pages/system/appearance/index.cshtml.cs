@@ -130,6 +130,8 @@ namespace ExpressOA.Pages.system.appearance
 				}
 				System.IO.File.Delete(fileInfo.FullName);
 			}
+			// 登录页不再显示已删除的壁纸
+			SysParaDao.SetPara("AppearanceLoginWallpaper", "");
 			return new JsonResult(new { result = true, message = _stringLocalizer["DeleteWallpaperSuccess"].Value });
 		}
 	}
