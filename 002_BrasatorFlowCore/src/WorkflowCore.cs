@@ -139,12 +139,13 @@ namespace Brasator.FlowCore
         /// </summary>
         /// <param name="userId">用户Id</param>
         /// <param name="strId">流程Id串</param>
+        /// <param name="minRunId">列出的最小工作Id</param>
         /// <returns>流程表</returns>
-        public static DataTable Recent(string userId, string strId)
+        public static DataTable Recent(string userId, string strId, long minRunId = 0)
         {
             // strId is passed through as one string of flow Ids; its separator format is defined
             // by WorkflowSql.
-            return WorkflowSql.Recent(userId, strId);
+            return WorkflowSql.Recent(userId, strId, minRunId);
         }
 
         /// <summary>

@@ -276,8 +276,10 @@ public class ApiFlowTests
         JsonElement list = await GetJson(client, $"/webapi/v2/flow/list?userId={flow.A}&pageSize=10&pageIndex=1");
         Assert.Equal(1, list.GetProperty("totalItems").GetInt64());
         Assert.Equal((runId, 1), (list.GetProperty("flowList")[0].GetProperty("workflowId").GetInt64(), list.GetProperty("flowList")[0].GetProperty("flowType").GetInt32()));
-        JsonElement recent = (await GetJson(client, $"/webapi/v2/flow/recent?userId={flow.A}&strId={flow.FlowId}")).GetProperty("flowRecentList")[0];
+        JsonElement recent = (await GetJson(client, $"/webapi/v2/flow/recent?userId={flow.A}&strId=0")).GetProperty("flowRecentList")[0];
         Assert.Equal((runId, 1, "Name " + flow.LoginA), (recent.GetProperty("workflowId").GetInt64(), recent.GetProperty("flowType").GetInt32(), recent.GetProperty("beginUserName").GetString()));
+        Assert.Equal(1, (await GetJson(client, $"/webapi/v2/flow/recent?userId={flow.A}&strId={runId}")).GetProperty("flowRecentList").GetArrayLength());
+        Assert.Equal(0, (await GetJson(client, $"/webapi/v2/flow/recent?userId={flow.A}&strId={runId + 1}")).GetProperty("flowRecentList").GetArrayLength());
         JsonElement onestep = await GetJson(client, $"/webapi/v2/flow/onestep/complete?workflowId={runId}&userId={flow.A}");
         Assert.Equal("01", onestep.GetProperty("returnCode").GetString());
     }

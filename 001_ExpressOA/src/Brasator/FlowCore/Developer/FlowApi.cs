@@ -189,11 +189,11 @@ namespace Brasator.FlowCore.Developer
         }
 
         /// <summary>
-        /// 用户最近经办的工作（strId 为流程编号，逗号分隔，空为全部）
+        /// 用户最近经办的工作（strId 为最小工作编号：0、空或非数字为全部）
         /// </summary>
         public static List<FlowRunBase> RecentList(string userId, string strId)
         {
-            return WorkflowCore.Recent(userId.Trim(), strId ?? "").AsEnumerable().Select(ToRunBase).ToList();
+            return WorkflowCore.Recent(userId.Trim(), "", long.TryParse(strId, out long minRunId) ? minRunId : 0).AsEnumerable().Select(ToRunBase).ToList();
         }
 
         /// <summary>
