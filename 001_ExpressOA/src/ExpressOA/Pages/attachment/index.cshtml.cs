@@ -18,12 +18,12 @@ namespace ExpressOA.Pages.attachment
         public IActionResult OnGet()
         {
             DataRow row = new EmailService().GetAttachmentFile(intAttachmentId);
+            string strContentType = row?["content_type"] is string strType && strType != "" ? strType : "application/octet-stream";
             if (row != null && row["attach_type"].ToString() == CmsPosts.AttachType)
             {
                 if (!CmsPosts.CanRead(ExpressOA.Base.Common.ConvertStrToLong(row["attachment_id"].ToString(), 0)))
                     return Forbid();
-                return File(CmsPosts.FileContent(row["file_path"].ToString()), row["content_type"] is string strCmsType && strCmsType != "" ? strCmsType : "application/octet-stream",
-                    row["name"].ToString());
+                return File(CmsPosts.FileContent(row["file_path"].ToString()), strContentType, row["name"].ToString());
             }
             // file_path 可为绝对路径（邮件附件），或相对附件存储目录的路径
             string strPath = row == null ? "" : Path.Combine(OfficeStorage.OfficeFilesPath ?? "", row["file_path"].ToString());
@@ -31,7 +31,7 @@ namespace ExpressOA.Pages.attachment
                 return NotFound();
             if (!new EmailService().CanReadAttachment(row["attachment_id"].ToString(), ExpressOA.Base.Common.ConvertStrToLong(ExpressOA.Base.Common.getUserId(HttpContext), 0)))
                 return Forbid();
-            return PhysicalFile(strPath, row["content_type"] is string strType && strType != "" ? strType : "application/octet-stream", row["name"].ToString());
+            return PhysicalFile(strPath, strContentType, row["name"].ToString());
         }
     }
 }
