@@ -277,7 +277,8 @@ public class ApiFlowTests
         Assert.Equal(1, list.GetProperty("totalItems").GetInt64());
         Assert.Equal((runId, 1), (list.GetProperty("flowList")[0].GetProperty("workflowId").GetInt64(), list.GetProperty("flowList")[0].GetProperty("flowType").GetInt32()));
         JsonElement recent = (await GetJson(client, $"/webapi/v2/flow/recent?userId={flow.A}&strId=0")).GetProperty("flowRecentList")[0];
-        Assert.Equal((runId, 1, "Name " + flow.LoginA), (recent.GetProperty("workflowId").GetInt64(), recent.GetProperty("flowType").GetInt32(), recent.GetProperty("beginUserName").GetString()));
+        Assert.Equal((runId, 1, "Name " + flow.LoginA, (string)Scalar("SELECT dept_name FROM org_department WHERE dept_id = 1")), (recent.GetProperty("workflowId").GetInt64(),
+            recent.GetProperty("flowType").GetInt32(), recent.GetProperty("beginUserName").GetString(), recent.GetProperty("beginDeptName").GetString()));
         Assert.Equal(1, (await GetJson(client, $"/webapi/v2/flow/recent?userId={flow.A}&strId={runId}")).GetProperty("flowRecentList").GetArrayLength());
         Assert.Equal(0, (await GetJson(client, $"/webapi/v2/flow/recent?userId={flow.A}&strId={runId + 1}")).GetProperty("flowRecentList").GetArrayLength());
         JsonElement onestep = await GetJson(client, $"/webapi/v2/flow/onestep/complete?workflowId={runId}&userId={flow.A}");

@@ -174,10 +174,11 @@ namespace ExpressBase
         /// </summary>
         public static DataTable Recent(string userId, string strId, long minRunId = 0)
         {
-            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, t.flow_type, r.begin_user, bu.user_name AS begin_user_name, r.create_time, r.end_time, max(p.create_time) AS last_time"
-                + " FROM org_flow_run r JOIN org_flow_run_prcs p ON p.run_id = r.run_id JOIN org_flow_type t ON t.flow_id = r.flow_id LEFT JOIN org_user bu ON bu.id::text = r.begin_user"
+            return Query("SELECT r.run_id, r.run_name, r.flow_id, t.flow_name, t.flow_type, r.begin_user, bu.user_name AS begin_user_name, bd.dept_name AS begin_dept_name, r.create_time, r.end_time,"
+                + " max(p.create_time) AS last_time FROM org_flow_run r JOIN org_flow_run_prcs p ON p.run_id = r.run_id JOIN org_flow_type t ON t.flow_id = r.flow_id"
+                + " LEFT JOIN org_user bu ON bu.id::text = r.begin_user LEFT JOIN org_department bd ON bd.dept_id = bu.dept_id"
                 + " WHERE r.delete_flag = 0 AND " + ByUserOrPriv + " AND (@flow_ids = '' OR r.flow_id::text = ANY (string_to_array(@flow_ids, ','))) AND r.run_id >= @min_run_id"
-                + " GROUP BY r.run_id, t.flow_name, t.flow_type, bu.user_name ORDER BY last_time DESC, r.run_id DESC LIMIT 50", User(userId), Param("@flow_ids", string.Join(",", Ids(strId))),
+                + " GROUP BY r.run_id, t.flow_name, t.flow_type, bu.user_name, bd.dept_name ORDER BY last_time DESC, r.run_id DESC LIMIT 50", User(userId), Param("@flow_ids", string.Join(",", Ids(strId))),
                 Param("@min_run_id", minRunId));
         }
 
