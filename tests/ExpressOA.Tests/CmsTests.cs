@@ -201,6 +201,7 @@ public class CmsTests
         string title = NewTitle() + ", with a comma";
         Dictionary<string, string> form = PostForm(title);
         form["ToId"] = deptId.ToString();
+        Assert.Contains("<input type=\"file\" name=\"filAttach\" />", await Get(admin, "/office/mgmt/cms/party/new"));
         Assert.Contains("message_save_success", await Post(admin, "/office/mgmt/cms/party/new", form, "filAttach"));
         long id = PostId(title);
         Assert.Equal(4, Scalar($"SELECT post_type FROM org_cms_post WHERE post_id = {id} AND is_allow_comment = 1 AND to_id = '{deptId}'"));
