@@ -124,11 +124,11 @@ public class BrowserTests
         {
             int id = ++lastId;
             await socket.SendAsync(JsonSerializer.SerializeToUtf8Bytes(new { id, method, @params = parameters ?? new { } }), WebSocketMessageType.Text, true, CancellationToken.None);
+            byte[] buffer = new byte[65536];
             while (true)
             {
                 using MemoryStream message = new MemoryStream();
                 WebSocketReceiveResult result;
-                byte[] buffer = new byte[65536];
                 do
                 {
                     result = await socket.ReceiveAsync(buffer, CancellationToken.None);
