@@ -33,6 +33,7 @@ public class ApiFlowTests
         IConfiguration config = app.Services.GetRequiredService<IConfiguration>();
         config["OpenWebAPI:V2ApiKey"] = ApiKey;
         config["OpenWebAPI:V2ApiSecret"] = ApiSecret;
+        config["FlowApi:Mis_Token"] = "mis-token";
     }
 
     private record Flow(int FlowId, int A, int B, int C, string LoginA);
@@ -109,6 +110,9 @@ public class ApiFlowTests
         }
     }
 
+    /// <summary>The token header of the last served request.</summary>
+    private static string servedToken;
+
     /// <summary>
     /// Serves one file once over http on 127.0.0.1; returns its URL.
     /// </summary>
@@ -124,6 +128,7 @@ public class ApiFlowTests
         _ = Task.Run(async () =>
         {
             HttpListenerContext context = await listener.GetContextAsync();
+            servedToken = context.Request.Headers["token"];
             await context.Response.OutputStream.WriteAsync(content);
             context.Response.Close();
             listener.Stop();
@@ -168,6 +173,7 @@ public class ApiFlowTests
             GFLs = new[] { new { Key = "DATA_4", Value = "" } }, itemFileDatas = new[] { new { name = "DATA_4", url } }
         });
         Assert.Equal("01", created.GetProperty("returnCode").GetString());
+        Assert.Null(servedToken);
         long runId = created.GetProperty("workflowId").GetInt64();
         Assert.Equal(flow.FlowId, created.GetProperty("flowId").GetInt64());
         Assert.Equal("API purchase", Scalar($"SELECT run_name FROM org_flow_run WHERE run_id = {runId}"));

@@ -200,12 +200,17 @@ public class FlowCreateController : FlowApiControllerBase
                                                                     1);
                         HttpClient httpClient = new HttpClient
                         {
-                            BaseAddress = new Uri(misApi),
-                            DefaultRequestHeaders = { { "token", misToken } }
+                            BaseAddress = new Uri(misApi)
                         };
 
+                        var requestUri = new Uri(httpClient.BaseAddress, itemImage.url);
+                        // the token goes only to the Mis_Api host
+                        if (requestUri.GetLeftPart(UriPartial.Authority) == httpClient.BaseAddress.GetLeftPart(UriPartial.Authority))
+                        {
+                            httpClient.DefaultRequestHeaders.Add("token", misToken);
+                        }
                         var httpWebRequestAsync =
-                            await httpClient.GetAsync(itemImage.url);
+                            await httpClient.GetAsync(requestUri);
                         var stream = await httpWebRequestAsync.Content.ReadAsStreamAsync();
                         Base_FileData baseFileData = new Base_FileData();
                         baseFileData.FileContent =
@@ -260,11 +265,16 @@ public class FlowCreateController : FlowApiControllerBase
                                                                      1);
                         HttpClient httpClient = new HttpClient
                         {
-                            BaseAddress = new Uri(misApi),
-                            DefaultRequestHeaders = { { "token", misToken } }
+                            BaseAddress = new Uri(misApi)
                         };
 
-                        var httpWebRequestAsync = await httpClient.GetAsync(itemFileData.url);
+                        var requestUri = new Uri(httpClient.BaseAddress, itemFileData.url);
+                        // the token goes only to the Mis_Api host
+                        if (requestUri.GetLeftPart(UriPartial.Authority) == httpClient.BaseAddress.GetLeftPart(UriPartial.Authority))
+                        {
+                            httpClient.DefaultRequestHeaders.Add("token", misToken);
+                        }
+                        var httpWebRequestAsync = await httpClient.GetAsync(requestUri);
                         var stream = await httpWebRequestAsync.Content.ReadAsStreamAsync();
                         Base_FileData baseFileData = new Base_FileData();
                         baseFileData.FileContent =
