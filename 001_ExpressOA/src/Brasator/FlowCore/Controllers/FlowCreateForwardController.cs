@@ -170,12 +170,17 @@ public class FlowCreateForwardController : FlowApiControllerBase
                                                                     1);
                         HttpClient httpClient = new HttpClient
                         {
-                            BaseAddress = new Uri(misApi),
-                            DefaultRequestHeaders = { { "token", misToken } }
+                            BaseAddress = new Uri(misApi)
                         };
 
+                        var imageUri = new Uri(httpClient.BaseAddress, itemImage.url);
+                        // the token goes only to the Mis_Api host
+                        if (string.Equals(imageUri.GetLeftPart(UriPartial.Authority), httpClient.BaseAddress.GetLeftPart(UriPartial.Authority), StringComparison.OrdinalIgnoreCase))
+                        {
+                            httpClient.DefaultRequestHeaders.Add("token", misToken);
+                        }
                         var httpWebRequestAsync =
-                            await httpClient.GetAsync(itemImage.url);
+                            await httpClient.GetAsync(imageUri);
                         var stream = await httpWebRequestAsync.Content.ReadAsStreamAsync();
                         Base_FileData baseFileData = new Base_FileData();
                         baseFileData.FileContent =
@@ -230,11 +235,16 @@ public class FlowCreateForwardController : FlowApiControllerBase
                                                                      1);
                         HttpClient httpClient = new HttpClient
                         {
-                            BaseAddress = new Uri(misApi),
-                            DefaultRequestHeaders = { { "token", misToken } }
+                            BaseAddress = new Uri(misApi)
                         };
 
-                        var httpWebRequestAsync = await httpClient.GetAsync(itemFileData.url);
+                        var fileUri = new Uri(httpClient.BaseAddress, itemFileData.url);
+                        // the token goes only to the Mis_Api host
+                        if (string.Equals(fileUri.GetLeftPart(UriPartial.Authority), httpClient.BaseAddress.GetLeftPart(UriPartial.Authority), StringComparison.OrdinalIgnoreCase))
+                        {
+                            httpClient.DefaultRequestHeaders.Add("token", misToken);
+                        }
+                        var httpWebRequestAsync = await httpClient.GetAsync(fileUri);
                         var stream = await httpWebRequestAsync.Content.ReadAsStreamAsync();
                         Base_FileData baseFileData = new Base_FileData();
                         baseFileData.FileContent =
