@@ -100,10 +100,8 @@ namespace Brasator.FlowCore
                         // A path with no dot has no extension to use as the input type, so that
                         // attachment is skipped; the counter i has already advanced, leaving a gap
                         // in the numbering.
-                        if (attFilePath.Split('.').Length < 2)
+                        if (attFilePath.Split('.').Length >= 2)
                         {
-                            continue;
-                        }
                         // Only the text between the first and second dot is used, so "a.b.png"
                         // yields "b", not "png".
                         string extType = attFilePath.Split('.')[1].ToString();
@@ -115,6 +113,7 @@ namespace Brasator.FlowCore
                             "<tr><td><input type='{2}' src='{3}' value='{4}' /></td></tr>" +
                             "</table></div>", i, StringLocalizer("附件"), extType, extType == "png" || extType == "jpg" ? $"{GlobalConfigs.AbsoluteWebRootPath}/Uploads/" + attFilePath : "", attFilePath.Substring(attFilePath.IndexOf("/") + 1));
                         htmlWriter.Write(fileData);
+                        }
                     }
 
                     data = @"<div style='margin:50px'>
@@ -305,9 +304,9 @@ namespace Brasator.FlowCore
                             id,name,(select displayNames from T_LA_Phrase where name = prcsNameValue and src =@flowName) prcs_base_name
                             ,(select max(processesIndex) + 10 from Prcs_OP_A_Process_Base where setWpa = 0 and flag = 1  and flowId = @flowId) as prcs_base_number, remark 
                             from Prcs_OP_A_Process_Base where setWpa = 0 and flag = 1 and prcsIndex<>'S' and flowId = @flowId and prcsId  = @prcsId"; }
-            string[] paramTwo = { "@flowId", "@prcsId" };
-            // Values are matched by position to paramTwo: first @flowId, then @prcsId.
-            string[] paramValueTwo = { workflowResource.CurrentFlowId.ParseToString(), prcsId.ParseToString() };
+            string[] paramTwo = { "@flowId", "@prcsId", "@flowName" };
+            // Values are matched by position to paramTwo: first @flowId, then @prcsId, then @flowName.
+            string[] paramValueTwo = { workflowResource.CurrentFlowId.ParseToString(), prcsId.ParseToString(), flowName };
 
             _result = @"<!DOCTYPE html><html><header><meta charset='UTF-8'></header>" + "<div style='height:auto;margin-left:300px;padding-left:10px;padding-right:10px;'><h4>" + StringLocalizer("步骤") + "：</h4><div>" + (dtbRunPrcs.Rows.Count > 0 ? dtbRunPrcs.Rows[0]["PRCS_NAME"] : "") + "</div>"
                 + "<h4>" + StringLocalizer("当前步骤") + "：</h4><div>[" + (dtbRunPrcs.Rows.Count > 0 ? dtbRunPrcs.Rows[0]["PRCS_ID"] : "") + "]&nbsp;&nbsp;" + workflowResource.PrcsWc["CUR_PRCS_NAME"] + "</div>" +
