@@ -66,7 +66,7 @@ namespace ExpressOA.Pages.flow.list.esign
                             imgSignInfo = $@"<div id=""jsImageSignInfo"" class=""item-user-sign"" style=""{fontsize}"">
                                                 {imgTitleSignInfo}
                                                 <img id=""jsImageImgInfo"" class=""item-user-sign-mark"" alt=""{_stringLocalizer["Time"]}"" src=""{imageData}"" style=""{width}; {height} {top}"" />
-                                                <div class=""item-user-sign-style"" style=""{fontsize}"">{approveInfo}</div>
+                                                <div class=""item-user-sign-style"" style=""{fontsize}"">{AppUtils.HtmlEncode(approveInfo)}</div>
                                             </div>
                                             {clear}";
                         }
@@ -76,7 +76,7 @@ namespace ExpressOA.Pages.flow.list.esign
                                                 {imgTitleSignInfo}
                                                 <img id=""jsImageImgInfo"" class=""item-user-sign-mark"" alt=""{_stringLocalizer["Time"]}"" src=""{imageData}"" style=""{width}; {height} {top}"" />
                                                 <div class=""item-user-sign-style"" style=""{fontsize}"">
-                                                    {OutputHelper.FormatUserInfo(sign.user_name, sign.user_leader_title, sign.user_type)}
+                                                    {AppUtils.HtmlEncode(OutputHelper.FormatUserInfo(sign.user_name, sign.user_leader_title, sign.user_type))}
                                                 </div>
                                             </div>
                                             {clear}";
