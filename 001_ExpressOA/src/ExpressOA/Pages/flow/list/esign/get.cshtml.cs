@@ -52,7 +52,7 @@ namespace ExpressOA.Pages.flow.list.esign
 
 
                 strResponseText = imgSignInfo;
-                Response.Body.WriteAsync(System.Text.Encoding.UTF8.GetBytes(imgSignInfo));
+                Response.Body.WriteAsync(System.Text.Encoding.UTF8.GetBytes(imgSignInfo)).GetAwaiter().GetResult();
             }
         }
 
@@ -88,14 +88,14 @@ namespace ExpressOA.Pages.flow.list.esign
                         strSignInfo = $@"<div id=""jsImageSignInfo"" class=""item-user-sign"" style=""{fontsize}"">
                                                 {strImgTitleSignInfo}
                                                 <img id=""jsImageImgInfo"" class=""item-user-sign-mark"" alt=""{_stringLocalizer["Time"]}"" src=""{strImageData}"" style=""{width}; {height}; {top}"" />
-                                                <div class=""item-user-sign-style"" style=""{fontsize}"">{approveInfo}</div>
+                                                <div class=""item-user-sign-style"" style=""{fontsize}"">{AppUtils.HtmlEncode(approveInfo)}</div>
                                             </div>
                                             {clear}";
                     } else { 
                         strSignInfo = $@"<div id=""jsImageSignInfo"" class=""item-user-sign"" style=""{fontsize}"">
                                                 {strImgTitleSignInfo}
                                                 <img id=""jsImageImgInfo"" class=""item-user-sign-mark"" alt=""{_stringLocalizer["Time"]}"" src=""{strImageData}"" style=""{width}; {height}; {top}"" />
-                                                <div class=""item-user-sign-style"" style=""{fontsize}"">{OutputHelper.FormatUserInfo(sign.user_name, sign.user_leader_title, sign.user_type)}</div>
+                                                <div class=""item-user-sign-style"" style=""{fontsize}"">{AppUtils.HtmlEncode(OutputHelper.FormatUserInfo(sign.user_name, sign.user_leader_title, sign.user_type))}</div>
                                             </div>
                                             {clear}";
                     }
