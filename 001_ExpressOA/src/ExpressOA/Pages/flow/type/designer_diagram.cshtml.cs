@@ -46,10 +46,16 @@ namespace ExpressOA.Pages.flow.type
             // Also fills strFlowName and strFlowDesc through the ref arguments.
             Model.FlowType typeModel = FlowTypeService.GetFlowTypeModel(intFlowId, ref strFlowName, ref strFlowDesc);
             //取得各个步骤信息
-            strVmlDiv = Funs.DB.GetDataTable("SELECT * FROM FLOW_PROCESS WHERE FLOW_ID=" + intFlowId).Rows[0]["PROCESS_HTML"].ToString();
-            // Only the first FLOW_PROCESS row is read for the diagram HTML and its lines; a flow
-            // with no steps makes Rows[0] throw.
-            strVmlLine = Funs.DB.GetDataTable("SELECT * FROM FLOW_PROCESS WHERE FLOW_ID=" + intFlowId).Rows[0]["PROCESS_LINE_HTML"].ToString();
+            DataTable dtProcess = Funs.DB.GetDataTable("SELECT * FROM FLOW_PROCESS WHERE FLOW_ID=" + intFlowId);
+            strVmlDiv = string.Empty;
+            strVmlLine = string.Empty;
+            if (dtProcess.Rows.Count > 0)
+            {
+                strVmlDiv = dtProcess.Rows[0]["PROCESS_HTML"].ToString();
+                // Only the first FLOW_PROCESS row is read for the diagram HTML and its lines; a flow
+                // with no steps leaves both empty.
+                strVmlLine = dtProcess.Rows[0]["PROCESS_LINE_HTML"].ToString();
+            }
 
         }
     }
