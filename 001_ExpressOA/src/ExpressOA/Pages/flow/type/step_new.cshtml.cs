@@ -177,11 +177,10 @@ namespace ExpressOA.Pages.flow.type
                                 Dcount = dcount,
                             }
                         ); // group by process_id
-            // The suggested step number is the Prcsid of the first group plus one, as a string;
-            // with no steps for this template it is "1", and if the first group's Prcsid is 4 it
-            // is "5". Group order is not set here, so this is not guaranteed to be the highest
-            // step.
-            strPrcsId = ((ts2.FirstOrDefault()?.Prcsid ?? 0) + 1).ToString();
+            // The suggested step number is the highest Prcsid of this template plus one, as a string;
+            // with no steps for this template it is "1", and if the highest Prcsid is 4 it
+            // is "5".
+            strPrcsId = ((DB._FlowContext.flowprocESS.Where(x => x.FlowId == intFlowId).Max(x => (int?)x.Prcsid) ?? 0) + 1).ToString();
             // The default name is the localized prefix, a space and the suggested number, for
             // example "<prefix> 5".
             strPrcsName = _stringLocalizer["workflow.step_new.default_pname"] + " " + strPrcsId;
