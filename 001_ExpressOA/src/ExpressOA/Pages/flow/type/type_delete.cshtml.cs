@@ -31,7 +31,7 @@ public class type_deleteModel(IStringLocalizer<type_deleteModel> stringLocalizer
                     }
                 }
             }
-            else if (Request.Cookies["UserPrivFlow"].IndexOf(",402,") < 0 && Request.Cookies["UserPrivFlow"].IndexOf(",404,") < 0)
+            else if ((Request.Cookies["UserPrivFlow"].IndexOf(",402,") < 0 && Request.Cookies["UserPrivFlow"].IndexOf(",404,") < 0) || QuickSQL.ReadFieldValue("SELECT COUNT(*) FROM oa_system_right WHERE user_id='" + (strUserId ?? "").Replace("'", "''") + "' AND (instr(right_code,',402,')>0 OR instr(right_code,',404,')>0)", 0) == 0)
             {
                 if (Validation.Proving(Request.Cookies["UserLib"] ?? "", this, "a/no_priv.aspx", false) == false)
                 {
