@@ -165,7 +165,7 @@ public class type_editModel(IStringLocalizer<type_editModel> stringLocalizer) : 
                     }
                 }
             }
-            else if (Request.Cookies["UserPrivFlow"].IndexOf(",406,") < 0 && Request.Cookies["UserPrivFlow"].IndexOf(",408,") < 0)
+            else if ((Request.Cookies["UserPrivFlow"].IndexOf(",406,") < 0 && Request.Cookies["UserPrivFlow"].IndexOf(",408,") < 0) || QuickSQL.ReadFieldValue("SELECT COUNT(*) FROM oa_system_right WHERE user_id='" + (strUserId ?? "").Replace("'", "''") + "' AND (instr(right_code,',406,')>0 OR instr(right_code,',408,')>0)", 0) == 0)
             {
                 if (Validation.Proving(Request.Cookies["UserLib"] ?? "", this, "a/no_priv.aspx", false) == false)
                 {
@@ -412,7 +412,7 @@ public class type_editModel(IStringLocalizer<type_editModel> stringLocalizer) : 
                     }
                 }
             }
-            else if (Request.Cookies["UserPrivFlow"].IndexOf(",406,") < 0 && Request.Cookies["UserPrivFlow"].IndexOf(",408,") < 0)
+            else if ((Request.Cookies["UserPrivFlow"].IndexOf(",406,") < 0 && Request.Cookies["UserPrivFlow"].IndexOf(",408,") < 0) || QuickSQL.ReadFieldValue("SELECT COUNT(*) FROM oa_system_right WHERE user_id='" + (strUserId ?? "").Replace("'", "''") + "' AND (instr(right_code,',406,')>0 OR instr(right_code,',408,')>0)", 0) == 0)
             {
                 if (Validation.Proving(Request.Cookies["UserLib"] ?? "", this, "a/no_priv.aspx", false) == false)
                 {
