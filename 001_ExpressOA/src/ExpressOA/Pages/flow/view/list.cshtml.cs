@@ -121,10 +121,7 @@ namespace ExpressOA.Pages.flow.view
             Regex regex = new Regex(@"@[0-9]+");
             // Every "@" followed by digits becomes the localized countersign-handler label, so
             // "@12" shows the label.
-            MatchCollection ms1 = regex.Matches(strResult);
-            if (ms1 != null)
-                foreach (Match m1 in ms1)
-                    strResult = strResult.Replace("@" + m1.Value.Substring(1).ToString(), _stringLocalizer["会签经办人"]);
+            strResult = regex.Replace(strResult, m => _stringLocalizer["会签经办人"].Value);
             // Removes the two dots added above; prcsTo must not be null.
             strResult = strResult.Substring(1, strResult.Length - 2);
             return strResult;
