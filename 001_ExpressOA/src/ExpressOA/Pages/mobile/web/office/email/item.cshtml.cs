@@ -138,7 +138,7 @@ namespace ExpressOA.Pages.mobile.web.office.email
                                 string strFilePath = rowFileInfo["file_path"].ToString();
                                 if (strFilePath == "utest")
                                 {
-                                    strAttach += "<p><img src=\"" + rowFileInfo["filename"].ToString().Replace("(", "%28").Replace(")", "%29").Replace("'", "%27") + "\"></p>";
+                                    strAttach += "<p><img src=\"" + System.Net.WebUtility.HtmlEncode(rowFileInfo["filename"].ToString().Replace("(", "%28").Replace(")", "%29").Replace("'", "%27")) + "\"></p>";
                                 }
                                 else
                                 {
