@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Authorization;
 using ExpressOA.Common;
 using Brasator.FlowCore.Office;
 using System.Reflection;
+using System.Web;
 
 namespace ExpressOA.Pages.mobile.web.office.email;
 
@@ -115,7 +116,7 @@ public string strAttach;
         // Appends one department node to the shared tree builder. The node holds an id, the
         // department name from OA_DEPARTMENT and either users or sub-departments as children.
         this.sbDept.Append("{\"id\":" + deptId + ",");
-        this.sbDept.Append("\"text\":\"" + SqlHelper.GetValue("SELECT DEPT_NAME FROM OA_DEPARTMENT WHERE DEPT_ID=" + deptId) + "\",");
+        this.sbDept.Append("\"text\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(SqlHelper.GetValue("SELECT DEPT_NAME FROM OA_DEPARTMENT WHERE DEPT_ID=" + deptId))) + "\",");
 
         // Null means the department has no users. Any user makes this a closed node listing only
         // those users, and its sub-departments are then not descended into.
@@ -129,7 +130,7 @@ public string strAttach;
         else
         {
             this.sbDept.Append("\"children\":[");
-            // The row count is captured before the loop. Each sub-department is followed by "]" if
+            // The row count is captured before the loop. Each sub-department is followed by "}]" if
             // it is the last one and by "}," otherwise.
             int ii = 0, intCount = Module.Module.UfDataTable("VIEW_DEPT_TREE", "SELECT * FROM VIEW_DEPT_TREE WHERE PARENT_ID=" + deptId + " ORDER BY DEPT_ID");
             foreach (DataRow dr in Module.Module.dtbSource.Rows)
@@ -139,10 +140,12 @@ public string strAttach;
 
                 ii++;
                 if (ii == intCount)
-                    this.sbDept.Append("]");
+                    this.sbDept.Append("}]");
                 else
                     this.sbDept.Append("},");
             }
+            if (ii == 0)
+                this.sbDept.Append("]");
         }
     }
 
@@ -168,9 +171,9 @@ public string strAttach;
                 // The last user gets no trailing comma. For three users the result is
                 // "{..},{..},{..}".
                 if (ii == intCount)
-                    strUserNames += "{\"id\":\"" + dr["USER_ID"] + "\",\"text\":\"" + dr["USER_NAME"] + "\"}";
+                    strUserNames += "{\"id\":\"" + dr["USER_ID"] + "\",\"text\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(dr["USER_NAME"])) + "\"}";
                 else
-                    strUserNames += "{\"id\":\"" + dr["USER_ID"] + "\",\"text\":\"" + dr["USER_NAME"] + "\"},";
+                    strUserNames += "{\"id\":\"" + dr["USER_ID"] + "\",\"text\":\"" + HttpUtility.JavaScriptStringEncode(Convert.ToString(dr["USER_NAME"])) + "\"},";
             }
         }
 
