@@ -124,6 +124,7 @@ public class OfficeAttachWordpadCalendarTests
         {
             HttpResponseMessage preview = await client.GetAsync($"/office/attach/{page}?guid={note}");
             Assert.Equal("text/plain", preview.Content.Headers.ContentType.MediaType);
+            Assert.Null(preview.Content.Headers.ContentDisposition);
             Assert.Equal("hello attachment", await preview.Content.ReadAsStringAsync());
         }
         HttpResponseMessage images = await client.GetAsync("/office/attach/images?id=" + image);
