@@ -28,7 +28,7 @@ namespace ExpressOA.Pages.office.attach
                     FileStream stream = new(strTempFilePath + "/" + Path.GetFileName(file.FileName), FileMode.CreateNew);
                     file.CopyTo(stream);
                     stream.Dispose();
-                    commonBuilder.UploadTempFileToDbAsync(strTempId, file.FileName);
+                    commonBuilder.UploadTempFileToDbAsync(strTempId, file.FileName).GetAwaiter().GetResult();
                 }
                 return new JsonResult(new
                 {
