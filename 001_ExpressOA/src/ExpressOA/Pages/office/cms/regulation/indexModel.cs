@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.Localization;
 using System.Data;
+using System.Net;
 
 namespace ExpressOA.Pages.office.cms.regulation
 {
@@ -101,14 +102,14 @@ namespace ExpressOA.Pages.office.cms.regulation
                                     strSuffix = "&astype=pc";
 
                                 }
-                                strAttachmentLabel = strAttachmentLabel + "<a href=\"/attachment/" + dr["attachment_id"] + "/" + strFileName + "." + strExt + "?id=" + dr["attachment_id"] + strSuffix + "&savetime=oneday\" title=\"下载:" + dr["file_name"] + "." + dr["file_ext"] + "\" target=\"_blank\"><img align=\"absmiddle\" " + strCssStyle + " src=\"" + basepublicClass.getFileIconPath(strExt) + "\" border=\"0\"/></a>";
+                                strAttachmentLabel = strAttachmentLabel + "<a href=\"/attachment/" + dr["attachment_id"] + "/" + WebUtility.HtmlEncode(strFileName + "." + strExt) + "?id=" + dr["attachment_id"] + strSuffix + "&savetime=oneday\" title=\"下载:" + WebUtility.HtmlEncode(dr["file_name"] + "." + dr["file_ext"]) + "\" target=\"_blank\"><img align=\"absmiddle\" " + strCssStyle + " src=\"" + WebUtility.HtmlEncode(basepublicClass.getFileIconPath(strExt)) + "\" border=\"0\"/></a>";
 
                             }
                             else
                             {
                                 string strFileName = dr["file_name"].ToString();
                                 string strExt = dr["file_ext"].ToString();
-                                strAttachmentLabel = strAttachmentLabel + "<img align=\"absmiddle\" src=\"/images/empty.png\" " + strCssStyle + " title=\"" + strFileName + "." + strExt + " 为非普通密级文档,不提供在线预览及下载。\" border=\"0\"/>";
+                                strAttachmentLabel = strAttachmentLabel + "<img align=\"absmiddle\" src=\"/images/empty.png\" " + strCssStyle + " title=\"" + WebUtility.HtmlEncode(strFileName + "." + strExt) + " 为非普通密级文档,不提供在线预览及下载。\" border=\"0\"/>";
 
                             }
                         }
