@@ -123,13 +123,13 @@ namespace ExpressOA.Pages.office.cms.regulation
                                     strFileName = dr["file_name"] + "." + dr["file_ext"];
                                     strSuffix = "&astype=pc";
                                 }
-                                strAttachmentLabel = strAttachmentLabel + "<a href=\"/attachment/" + dr["attachment_id"] + "/" + strFileName + "." + strExt + "?id=" + dr["attachment_id"] + strSuffix + "&savetime=oneday\" title=\"下载:" + dr["file_name"] + "." + dr["file_ext"] + "\" target=\"_blank\"><img align=\"absmiddle\" " + strCssStyle + " src=\"" + basepublicClass.getFileIconPath(strExt) + "\" border=\"0\"/></a>";
+                                strAttachmentLabel = strAttachmentLabel + "<a href=\"/attachment/" + dr["attachment_id"] + "/" + System.Net.WebUtility.HtmlEncode(strFileName) + "." + System.Net.WebUtility.HtmlEncode(strExt) + "?id=" + dr["attachment_id"] + strSuffix + "&savetime=oneday\" title=\"下载:" + System.Net.WebUtility.HtmlEncode(dr["file_name"] + "." + dr["file_ext"]) + "\" target=\"_blank\"><img align=\"absmiddle\" " + strCssStyle + " src=\"" + basepublicClass.getFileIconPath(strExt) + "\" border=\"0\"/></a>";
                             }
                             else
                             {
                                 string strFileName = dr["file_name"].ToString();
                                 string strExt = dr["file_ext"].ToString();
-                                strAttachmentLabel = strAttachmentLabel + "<img align=\"absmiddle\" src=\"/images/empty.png\" " + strCssStyle + " title=\"" + strFileName + "." + strExt + " 为非普通密级文档,不提供在线预览及下载。\" border=\"0\"/>";
+                                strAttachmentLabel = strAttachmentLabel + "<img align=\"absmiddle\" src=\"/images/empty.png\" " + strCssStyle + " title=\"" + System.Net.WebUtility.HtmlEncode(strFileName + "." + strExt) + " 为非普通密级文档,不提供在线预览及下载。\" border=\"0\"/>";
                             }
                         }
                     }
