@@ -128,7 +128,7 @@ namespace ExpressOA.Pages.office.contact
                 {
                     strHtmlBuilder.Append("<span class=\"delimital\">,</span>");
                 }
-                strHtmlBuilder.Append(dtbGroup.Rows[i]["group_name"].ToString());
+                strHtmlBuilder.Append(System.Net.WebUtility.HtmlEncode(dtbGroup.Rows[i]["group_name"].ToString()));
             }
             return Content(strHtmlBuilder.ToString());
         }
