@@ -61,7 +61,7 @@ namespace ExpressOA.Pages.office.email
             }
 
             EmailData emailData = new();
-            if (long.TryParse(MyAuth.GetSignature("UserId"), out long intUserId))
+            if (!long.TryParse(MyAuth.GetSignature("UserId"), out long intUserId))
                 intUserId = MyCookie.DecryptNumber(MyAuth.GetSignature("UserId"), emailData.Crystal);
             string strType = Request.Query["type"];
             PageSize = 20;
