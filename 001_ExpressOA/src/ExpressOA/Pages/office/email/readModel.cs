@@ -87,13 +87,13 @@ namespace ExpressOA.Pages.office.email
                                 {
                                     string strFileName = dr["file_name"].ToString();
                                     string strExt = dr["file_ext"].ToString();
-                                    strAttachment += "<li style=\"height:30px;border:1px dotted #ccccff;line-height:30px;\"><span style=\"float:right; width:280px;\"><a href=\"#\" class=\"hidIconForDetail\" onclick=\"window.open('/attachment/" + dr["attachment_id"] + "/" + strFileName + "." + strExt + "?id=" + dr["attachment_id"] + "&clone=yes&savetime=fiveminute','_blank');return false;\">在线预览</a> | <a href=\"#\" class=\"hidIconForDetail\" onclick=\"window.open('/attachment/" + dr["attachment_id"] + "/" + strFileName + "." + strExt + "?id=" + dr["attachment_id"] + "&clone=yes&savetime=oneday','_blank');return false;\">下载附件</a></span><img src=\"" + basepublicClass.getFileIconPath(strExt) + "\" style=\"float:left;width:16px;height:16px;margin:5px;\" border=\"0\"/>" + strFileName + "." + strExt + "</li>";
+                                    strAttachment += "<li style=\"height:30px;border:1px dotted #ccccff;line-height:30px;\"><span style=\"float:right; width:280px;\"><a href=\"#\" class=\"hidIconForDetail\" onclick=\"window.open('/attachment/" + dr["attachment_id"] + "/" + System.Uri.EscapeDataString(strFileName + "." + strExt) + "?id=" + dr["attachment_id"] + "&clone=yes&savetime=fiveminute','_blank');return false;\">在线预览</a> | <a href=\"#\" class=\"hidIconForDetail\" onclick=\"window.open('/attachment/" + dr["attachment_id"] + "/" + System.Uri.EscapeDataString(strFileName + "." + strExt) + "?id=" + dr["attachment_id"] + "&clone=yes&savetime=oneday','_blank');return false;\">下载附件</a></span><img src=\"" + basepublicClass.getFileIconPath(strExt) + "\" style=\"float:left;width:16px;height:16px;margin:5px;\" border=\"0\"/>" + HttpUtility.HtmlEncode(strFileName + "." + strExt) + "</li>";
                                 }
                                 else
                                 {
                                     string strFileName = dr["file_name"].ToString();
                                     string strExt = dr["file_ext"].ToString();
-                                    strAttachment += "<li style=\"height:30px;border:1px dotted #ccccff;line-height:30px;\"><span style=\"float:right; width:280px;\">非普通密级文档不提供在线预览及下载。</span><img src=\"" + basepublicClass.getFileIconPath(strExt) + "\" style=\"float:left;width:16px;height:16px;margin:5px;\" border=\"0\"/>" + strFileName + "." + strExt + "</li>";
+                                    strAttachment += "<li style=\"height:30px;border:1px dotted #ccccff;line-height:30px;\"><span style=\"float:right; width:280px;\">非普通密级文档不提供在线预览及下载。</span><img src=\"" + basepublicClass.getFileIconPath(strExt) + "\" style=\"float:left;width:16px;height:16px;margin:5px;\" border=\"0\"/>" + HttpUtility.HtmlEncode(strFileName + "." + strExt) + "</li>";
                                 }
                             }
                         }
