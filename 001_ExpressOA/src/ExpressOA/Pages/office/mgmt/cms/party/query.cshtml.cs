@@ -44,15 +44,15 @@ namespace ExpressOA.Pages.office.mgmt.cms.party
                 strBeginTime = DateTime.Now.AddMonths(-1).AddDays(1).ToString("dd-MM-yyyy");
 
                 CommonClass.Initialize_ComboBox("<#,ven_vendortype.VendorTypeId,ven_vendortype.VendorTypeName,Select_VendorType#>",
-                              "ven_vendortype", new string[] { "VendorTypeId", "VendorTypeName" }, "isPublic = 'Y' and Status=Y",
+                              "ven_vendortype", new string[] { "VendorTypeId", "VendorTypeName" }, "isPublic = 'Y' and Status='Y'",
                               "VendorTypeId desc", ref strMessage, Request, RouteData.Values["page"].ToString(), 1, null);
 
                 CommonClass.Initialize_ComboBox("<#,ven_vendorspeciality.VendorSpecialityId,ven_vendorspeciality.VendorSpecialityName,Select_Speciality#>",
-                                "ven_vendorspeciality", new string[] { "VendorSpecialityId", "VendorSpecialityName" }, "isPublic = 'Y' and Status=Y",
+                                "ven_vendorspeciality", new string[] { "VendorSpecialityId", "VendorSpecialityName" }, "isPublic = 'Y' and Status='Y'",
                                 "VendorSpecialityId desc", ref strMessage, Request, RouteData.Values["page"].ToString(), 1, null);
 
                 CommonClass.Initialize_ComboBox("<#,v.ReportId,v.VendorName,Select_Vendor#>",
-                                "v", new string[] { "ReportId", "VendorName" }, "isPublic = 'Y' and Status=Y",
+                                "v", new string[] { "ReportId", "VendorName" }, "isPublic = 'Y' and Status='Y'",
                                 "ReportId,VendorName", ref strMessage, Request, RouteData.Values["page"].ToString(), 6, null, CompanyId: strCompanyId);
             }
             catch (Exception ex)
