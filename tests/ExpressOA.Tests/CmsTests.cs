@@ -190,7 +190,7 @@ public class CmsTests
         content = new MultipartFormDataContent();
         content.Add(new ByteArrayContent(Convert.FromBase64String(Png)), "upload", "party image.png");
         string script = await AppFixture.Text(await admin.PostAsync("/office/mgmt/cms/party/upload-image", content));
-        Assert.Contains("/fckimages/party-image.png", script);
+        Assert.Matches(@"/fckimages/[0-9a-f]{32}-party-image\.png", script);
     }
 
     [Fact]

@@ -32,9 +32,13 @@ namespace ExpressOA.Pages.office.mgmt.cms.party
                     if (upload.Length <= 0)
                         return Page();
                     strFleName = Regex.Replace(Path.GetFileName(upload.FileName), @"[^0-9a-zA-Z\.]+", "-");
+                    string strExt = Path.GetExtension(strFleName).ToLowerInvariant();
+                    if (strExt is not (".jpg" or ".jpeg" or ".png" or ".gif" or ".bmp" or ".webp"))
+                        return new UnprocessableEntityResult();
+                    strFleName = Guid.NewGuid().ToString("N") + "-" + strFleName;
                     string strFilePath = Path.Combine(_Imaga_Path + "/fckimages", strFleName);
                     {
-                        using var fileStream = new FileStream(strFilePath, FileMode.Create);
+                        using var fileStream = new FileStream(strFilePath, FileMode.CreateNew);
                         upload.CopyTo(fileStream);
                     }
                     string url = HttpContext.Request.PathBase + "/fckimages/" + strFleName;
