@@ -69,7 +69,7 @@ public class editModel : PageModel
     public string strAttach; //页面读写临时附件
     public long intMaxFileSize; //附件尺寸限制
     public string strAttachMaxSize; //Form中file类型是否启用属性accept="image/*" multiple="multiple"用strAttachMaxSize传值
-    [BindProperty]
+    [BindProperty(SupportsGet = true)]
     public string strTempGuid { get; set; }
 
     public bool isPost;
