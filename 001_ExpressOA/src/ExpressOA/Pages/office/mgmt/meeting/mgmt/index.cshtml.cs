@@ -90,7 +90,7 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
         {
             
             string userNames = "";
-            if(userIds != null)
+            if(userIds != null && IdList(userIds).Length > 0)
             {
                 string strWhere = "Id in (" + IdList(userIds) + ")";
                 string strField = "Name";
@@ -140,7 +140,7 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
         {
 
             string deptNames = "";
-            if (deptIds != null)
+            if (deptIds != null && IdList(deptIds).Length > 0)
             {
                 string strWhere = "Id in (" + IdList(deptIds) + ")";
                 string strField = "Name";
