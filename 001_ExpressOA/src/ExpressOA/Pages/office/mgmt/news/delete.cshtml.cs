@@ -31,7 +31,7 @@ namespace ExpressOA.Pages.office.mgmt.news
             ExpressOA.Base.News.Delete(intNewsId);
 
             long totalItems = long.TryParse(TempData["TotalItems"] + "", out long lngTotalItems) ? lngTotalItems - 1 : ExpressOA.Base.News.CountNews();
-            if (totalItems > 0)
+            if (totalItems >= 0)
             {
                 TempData["Message"] = "公告删除成功!";
                 new ExpressOA.Log(long.Parse(User.Identity.Name)).Add("公告", "删除", "删除标题为" + strSubject + "的公告!");
