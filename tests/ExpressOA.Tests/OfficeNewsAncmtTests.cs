@@ -274,6 +274,14 @@ public class OfficeNewsAncmtTests
         Assert.Contains("Nice & short", again);
         // three page loads (the comment form was loaded once more for its token), one reader
         Assert.Equal("3|" + user, Scalar($"SELECT view_count || '|' || readers FROM org_news WHERE news_id = {newsId}"));
+
+        string other = NewId();
+        NewUser(other, NewDepartment("M " + other));
+        HttpClient outsider = await SignedIn(other, "10.42.8.2");
+        string open = await Get(outsider, "/office/news/read?id=" + NewNews("Open " + other, "0", ""));
+        string token = Regex.Match(open, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        await outsider.PostAsync("/office/news/read?id=" + newsId, new FormUrlEncodedContent(new Dictionary<string, string> { ["strContent"] = "Not sent to me", ["__RequestVerificationToken"] = token }));
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_news_comment WHERE news_id = {newsId} AND user_id <> '{user}'"));
     }
 
     [Fact]

@@ -146,7 +146,9 @@ namespace ExpressOA.Pages.office.news
         public void OnPost()
         {
             //公告评论
-            if ((intNewsId > 0) && !string.IsNullOrEmpty(strContent))
+            string readers = ExpressOA.Base.News.GetReaders(intNewsId);
+            if ((intNewsId > 0) && !string.IsNullOrEmpty(strContent)
+                && (("," + readers + ",").IndexOf("," + User.Identity.Name + ",") > -1 || ("," + readers + ",").IndexOf(",0,") > -1))
             {
                 //转义
                 strContent = global::System.Net.WebUtility.HtmlEncode(strContent);
