@@ -253,6 +253,7 @@ public class OfficePlanTests
         string outsider = await Get(await SignedIn(NewOutsider(id), "10.61.4.2"), "/office/plan/content?id=" + planId);
         Assert.Contains("alert(\"您没有此权限！\")", outsider);
         Assert.DoesNotContain("spec.txt", outsider);
+        Assert.DoesNotContain($"Content of Shown {id}", outsider);
         Assert.Contains("错误：没有您所要查看的计划信息！", await Get(client, "/office/plan/content?id=0"));
     }
 
