@@ -101,8 +101,17 @@ public class OfficeTeamReportTests
         }));
         Assert.Contains("The log has been saved.", logged);
 
+        string other = NewId("Other ");
+        Scalar($"INSERT INTO org_team_member (team_id, user_id, member_role) VALUES ({await NewTeam(admin, other)}, {memberId * 10 + 1}, 'P')");
         HttpClient member = await SignedIn("10.62.1.2", memberLogin);
-        Assert.Contains(name, await Get(member, "/office/team/index"));
+        string list = await Get(member, "/office/team/index");
+        Assert.Contains(name, list);
+        Assert.DoesNotContain(other, list);
+        string paged = NewId("Paged ");
+        for (int i = 1; i <= 11; i++)
+            Scalar($"INSERT INTO org_team (id, subject, creator) VALUES ((SELECT coalesce(max(id), 0) + 1 FROM org_team), '{paged} {i:00}', {memberId})");
+        Assert.DoesNotContain($"{paged} 01", await Get(member, "/office/team/index"));
+        Assert.Contains($"{paged} 01", await Get(member, "/office/team/index?pager=2"));
         string log = await Get(member, $"/office/team/log?id={teamId}");
         Assert.Contains("First steps taken", log);
         Assert.Contains("Kick-off", log);

@@ -48,7 +48,7 @@ namespace ExpressOA.Pages.office.team
                                     join tbl3 in _dbContext.EBUsers on tbl1.Manager equals tbl3.Id into temp2
                                     from dataRow2 in temp2.DefaultIfEmpty()
                                     where tbl1.EbDel == "F" &&
-                                    (tbl1.Creator == ebSecurity.User.iD || tbl1.Manager == ebSecurity.User.iD || tbl1.Participators.Contains(ebSecurity.User.iD.ToString()))
+                                    (tbl1.Creator == ebSecurity.User.iD || tbl1.Manager == ebSecurity.User.iD || ("," + tbl1.Participators + ",").Contains("," + ebSecurity.User.iD.ToString() + ","))
                                     orderby tbl1.Id descending
                                     select new
                                     {
@@ -68,7 +68,7 @@ namespace ExpressOA.Pages.office.team
 
             TotalItems = teams.Count;
 
-            dtbTeam = teams.ToDataTable();
+            dtbTeam = teams.Skip((int)((Math.Max(CurrentPage, 1L) - 1) * PageSize)).Take(PageSize).ToList().ToDataTable();
 
             strPager = BootPage(CurrentPage, TotalPages);
         }
@@ -111,10 +111,10 @@ namespace ExpressOA.Pages.office.team
             {
                 sb.Append("<tr>" +
                     "<td><div style='display: -webkit-box;-webkit-line-clamp: 2;-webkit-box-orient: vertical;overflow: hidden;height: 100%;'>"
-                    + item.Title + "</div></td>"
+                    + System.Net.WebUtility.HtmlEncode(item.Title) + "</div></td>"
                     + "<td><div  style='display: -webkit-box;-webkit-line-clamp: 2;-webkit-box-orient: vertical;overflow: hidden;height: 100%;'>"
-                    + item.Remark + "</div></td>"
-                    + "<td>" + item.Status + "</td>"
+                    + System.Net.WebUtility.HtmlEncode(item.Remark) + "</div></td>"
+                    + "<td>" + System.Net.WebUtility.HtmlEncode(item.Status) + "</td>"
                     + "<td>" + item.CompletedPercent + "%</td>"
                     + "<td>" + credit + "</td>"
                     + "<td>"
