@@ -205,6 +205,7 @@ public class OfficeTeamReportTests
         string denied = await Get(outsider, $"/office/team/work?id={teamId}");
         Assert.Contains("您没有此权限", denied);
         Assert.DoesNotContain("charter.txt", denied);
+        Assert.DoesNotContain("Work of " + name, denied);
     }
 
     [Fact]

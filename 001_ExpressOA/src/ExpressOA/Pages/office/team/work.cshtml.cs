@@ -63,6 +63,11 @@ namespace ExpressOA.Pages.office.team
             DataTable dt = DBMySQL.RunProcedureDT(DBMySQL.Conn, "SAContentTeam", parameters, "ContentTeam");
             if (dt.Rows.Count == 1)
             {
+                if (!RequestPermission.isInWorkflowGroup(_teamId, HttpContext))
+                {
+                    strMessage = "<script>alert(\"您没有此权限！\");history.go(-1);</script>";
+                    return;
+                }
                 strName = dt.Rows[0]["Name"].ToString();
                 strPercent = MakePercentImage(Int32.Parse(dt.Rows[0]["CompletedPercent"].ToString()));
                 strDeptName = GetNames.GetDeptNames(dt.Rows[0]["ToDepartmentId"].ToString());
@@ -144,7 +149,7 @@ namespace ExpressOA.Pages.office.team
         if (isIn === false) {
             document.getElementById(""leftNavi"").innerHTML += `<p>没有更多建议</p>`;
         }
-        document.getElementById(""leftNavi"").innerHTML = document.getElementById(""leftNavi"").innerHTML.replace(/id/g, " + teamId + @").replace(/tick/g, Date.now());
+        document.getElementById(""leftNavi"").innerHTML = document.getElementById(""leftNavi"").innerHTML.replace(/=id'/g, ""=" + teamId + @"'"").replace(/tick/g, Date.now());
         }
     }
 </script>";
