@@ -90,11 +90,11 @@ namespace ExpressOA.Pages.office.workreport.sent
                     }
                     if (CommonBusiness.AllowStorage == true)
                     {
-                        strAttachFile = strAttachFile + CloudStorage.GetUploadFileName(dtbAttachment.Rows[0]["file_name"].ToString()) + "-" + dtbAttachment.Rows[0]["file_name"] + " (" + FormatSize((long)dtbAttachment.Rows[0]["file_size"]) + ")</span>\n";
+                        strAttachFile = strAttachFile + System.Net.WebUtility.HtmlEncode(CloudStorage.GetUploadFileName(dtbAttachment.Rows[0]["file_name"].ToString()) + "-" + dtbAttachment.Rows[0]["file_name"]) + " (" + FormatSize((long)dtbAttachment.Rows[0]["file_size"]) + ")</span>\n";
                     }
                     else
                     {
-                        strAttachFile = strAttachFile + "<a href=\"" + Public.GetFileDomain() + tenant + dtbAttachment.Rows[0]["file_path"] + "/" + dtbAttachment.Rows[0]["file_guid"] + dtbAttachment.Rows[0]["file_ext"] + "\" target=\"_blank\">" + dtbAttachment.Rows[0]["file_name"] + "</a> (" + FormatSize((long)dtbAttachment.Rows[0]["file_size"]) + ")</span>\n";
+                        strAttachFile = strAttachFile + "<a href=\"" + System.Net.WebUtility.HtmlEncode(Public.GetFileDomain() + tenant + dtbAttachment.Rows[0]["file_path"] + "/" + dtbAttachment.Rows[0]["file_guid"] + dtbAttachment.Rows[0]["file_ext"]) + "\" target=\"_blank\">" + System.Net.WebUtility.HtmlEncode(dtbAttachment.Rows[0]["file_name"].ToString()) + "</a> (" + FormatSize((long)dtbAttachment.Rows[0]["file_size"]) + ")</span>\n";
                     }
                 }
             }
