@@ -86,6 +86,13 @@ public class AdminDeptMenuLogTests
         Assert.Contains("<option value=\"-1\" selected=\"selected\">+TopDepartment</option>", form);
         Assert.Contains("name=\"ManagerName\" value=\"Administrator\"", form);
         Assert.Matches($"<span id=\"\\*1{id}\">{name}</span>", await client.GetStringAsync("/system/dept"));
+
+        // Saving it with a sub-department that has its own sub-department sends the tree with an expand icon.
+        int child = NewDept(Unique("Mid"), id);
+        NewDept(Unique("Leaf"), child);
+        string saved = await AppFixture.Text(await Post(client, page, page, EditForm(name, no, "-1", "1")));
+        Assert.Contains($"parent.document.getElementById('{id}div').innerHTML", saved);
+        Assert.Contains($"ShowDepartment({child},this);", saved);
     }
 
     [Fact]

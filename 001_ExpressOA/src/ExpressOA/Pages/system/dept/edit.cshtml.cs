@@ -380,13 +380,16 @@ parent.document.getElementById('wrap3').innerHTML = """ + GetFormatJs("<font col
 
         private void ChildDepartment(int deptId, string strTemp)
         {
-            DataTable dtTree = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text
+            DataSet dsTree = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text
                 , @"SELECT
 a.id,a.deptno,a.deptname,a.deptphone,a.deptremark,a.parent_dept_id,b.employee_name as manager_name
 ,a.manager_id,f.employee_name as leader_name,a.leader_id,(CASE WHEN c.statuscode IS NULL THEN '0' ELSE '1' END) as mystatus 
 FROM eb_department a 
-LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader_id = f.userid left join eb_users c on a.id = c.dept_id WHERE a.parent_dept_id = @deptid AND a.statuscode = 1 GROUP BY id, deptno, deptname, deptphone, deptremark, parent_dept_id,manager_name,manager_id,leader_name,leader_id,mystatus ORDER BY id Desc"
-                , MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "deptid", DbType = EbDbTypes.Int32, Value = deptId })).Tables[0];
+LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader_id = f.userid left join eb_users c on a.id = c.dept_id WHERE a.parent_dept_id = @deptid AND a.statuscode = 1 GROUP BY id, deptno, deptname, deptphone, deptremark, parent_dept_id,manager_name,manager_id,leader_name,leader_id,mystatus ORDER BY id Desc;
+SELECT id, parent_dept_id FROM eb_department WHERE statuscode = 1"
+                , MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "deptid", DbType = EbDbTypes.Int32, Value = deptId }));
+            DataTable dtTree = dsTree.Tables[0];
+            DataTable dtAllDept = dsTree.Tables[1];
             StringBuilder sbDepartment = new StringBuilder();
             for (int i = 0; i < dtTree.Rows.Count; i++)
             {
@@ -394,7 +397,7 @@ LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader
                 {
                     sbDepartment.Append("<table border=\"0\" cellspacing=\"0\" cellpadding=\"0\" width=\"100%\">");
                 }
-                DataRow[] drs = dtTree.Select("parent_dept_id = " + (int)dtTree.Rows[i]["id"]);
+                DataRow[] drs = dtAllDept.Select("parent_dept_id = " + (int)dtTree.Rows[i]["id"]);
                 sbDepartment.Append("<tr>");
                 sbDepartment.Append("<td id=\"" + dtTree.Rows[i]["id"] + "img\" name=\"" + strTemp + ".\" width=\"20px\" ");
                 if (drs.Length > 0)
@@ -408,7 +411,7 @@ LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader
                 sbDepartment.Append("></td>");
                 sbDepartment.Append("<td class=\"td_deptname\" nowrap=\"nowrap\" >");
                 sbDepartment.Append("<span id=\"" + strTemp + dtTree.Rows[i]["id"] + "\" onclick=\"showdisabled(" + dtTree.Rows[i]["id"] + "," + dtTree.Rows[i]["parent_dept_id"] + ",'" + EncodeJsAttributeValue(dtTree.Rows[i]["deptname"]) + "','" + EncodeJsAttributeValue(dtTree.Rows[i]["deptno"]) + "','" +
-                    EncodeJsAttributeValue(dtTree.Rows[i]["deptphone"]) + "','" + EncodeJsAttributeValue(dtTree.Rows[i]["deptremark"]) + "'," + dtTree.Rows[i]["manager_id"] + ",'" + EncodeJsAttributeValue(dtTree.Rows[i]["manager_name"]) + "'," + dtTree.Rows[i]["leader_id"] + ",'" +
+                    EncodeJsAttributeValue(dtTree.Rows[i]["deptphone"]) + "','" + EncodeJsAttributeValue(dtTree.Rows[i]["deptremark"]) + "','" + EncodeJsAttributeValue(dtTree.Rows[i]["manager_id"]) + "','" + EncodeJsAttributeValue(dtTree.Rows[i]["manager_name"]) + "','" + EncodeJsAttributeValue(dtTree.Rows[i]["leader_id"]) + "','" +
                     EncodeJsAttributeValue(dtTree.Rows[i]["leader_name"]) + "');\" style=\"cursor:hand\" onmouseover=\"onmouseoverevt1(this)\" onmouseout=\"onmouseoutevt1('" + EncodeJsAttributeValue(dtTree.Rows[i]["deptname"]) + "')\">" + EncodeHtmlTextValue(dtTree.Rows[i]["deptname"]) + "</span></td>");
                 if (i < dtTree.Rows.Count - 1)
                     sbDepartment.Append("<td width=\"5px\"><img id=\"" + dtTree.Rows[i]["id"] + "img\" src=\"/images/empty.gif\" align=\"center\" valign=\"middle\" width=\"20px\"></td>");
@@ -427,7 +430,7 @@ LEFT JOIN eb_users b on a.manager_id = b.userid LEFT JOIN eb_users f on a.leader
                     sbDepartment.Append("</table>");
                 }
             }
-            ExecuteJsSubmit("parent." + deptId.ToString() + "div.innerHTML = \"" + GetFormatJs(sbDepartment.ToString()) + "\";");
+            ExecuteJsSubmit("parent.document.getElementById('" + deptId.ToString() + "div').innerHTML = \"" + GetFormatJs(sbDepartment.ToString()) + "\";");
         }
 
         private static string EncodeHtmlTextValue(object value)
