@@ -435,6 +435,7 @@ public class OfficeNewsAncmtTests
         Assert.Contains("MSG_MOD_PERMISSION", await AppFixture.Text(edited));
         Assert.Equal("Guarded " + id, Scalar($"SELECT subject FROM org_announcement WHERE announcement_id = {announcementId}"));
         Assert.Contains("MSG_DEL_PERMISSION", await Get(user, $"/office/mgmt/ancmt/delete?id={announcementId}&pager=1"));
+        Assert.Equal(HttpStatusCode.Redirect, (await user.GetAsync($"/office/mgmt/ancmt/edit?handler=DeleteFile&id={announcementId}&file=upload/temp/x.txt")).StatusCode);
         Assert.Contains("没有删除回复的权限!", await Get(user, $"/office/mgmt/ancmt/read?handler=DeleteReply&id={announcementId}&tid={commentId}"));
         HttpResponseMessage published = await Post(user, "/office/mgmt/ancmt/new", new()
         {

@@ -393,6 +393,11 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
             strTempGuid = strTempGuid.TrimEnd('/');
 
             string TempGuid = this.strTempGuid.Substring(0, this.strTempGuid.Length - Path.GetFileName(this.strTempGuid).Length);
+            if (TempGuid.Split('/', '\\').Contains("..") || Path.IsPathRooted(TempGuid))
+            {
+                strMessage = OA.HtmlTools.Message(_stringLocalizer, _stringLocalizer["MSG_UPLOAD_INVALID"], "", false);
+                return;
+            }
             string strTempDir = Path.Combine(
                 Define.SYS_PARA.UPLOAD_PATH_TEMP,
                 TempGuid
@@ -481,11 +486,6 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
                         }
                         else
                         {
-                            if (OA.UploadHelper.IsValidUploadedFilename(file))
-                            {
-                                oSS.OssUploadDir(Tools.GetOssClient(), Define.SYS_PARA.OSS_BUCKET, Path.Combine(strTempDir, strNewFileName), file.FileName);
-                            }
-
                             if (!OA.HttpHelper.CopyFile(MapPath(Path.Combine(strTempDir, strNewFileName))))
                             {
                                 strStorageError = "拷贝文件" + strNewFileName + "失败";
@@ -561,9 +561,12 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
                     .FirstOrDefault();
 
                 OfficeAnnouncementToId officeAnnouncementToId = dbContext.OfficeAnnouncementToId.Find(lngAnnouncementId);
-                officeAnnouncementToId.ToId = ToId;
-                officeAnnouncementToId.ToUser = ToUser;
-                dbContext.OfficeAnnouncementToId.Update(officeAnnouncementToId);
+                if (OA.Fun.isUserPriv("211"))
+                {
+                    officeAnnouncementToId.ToId = ToId;
+                    officeAnnouncementToId.ToUser = ToUser;
+                    dbContext.OfficeAnnouncementToId.Update(officeAnnouncementToId);
+                }
             }
             catch (Exception ex)
             {
@@ -608,6 +611,14 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
 
         public ActionResult OnGetDeleteFile()
         {
+            if (!ZalvaDex.OA.Fun.isUserPrivMgmt(
+                OA.MyOfficeDefine.OFFICE_ANNT,
+                OA.MyOfficeDefine.PRIV_UPDATE
+                ))
+            {
+                return Forbid();
+            }
+
             OSS oSS = new();
             if (Tools.UploadStorage == "OSS")
             {
