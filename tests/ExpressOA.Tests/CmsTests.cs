@@ -158,8 +158,11 @@ public class CmsTests
         await admin.GetAsync($"/office/mgmt/cms/post/edit?handler=DeleteFile&type_id=1&id={id}&file_guid={fileGuid}");
         Assert.Equal(1L, Files(id));
 
-        Assert.Contains("operation-successful", await Post(admin, $"/office/mgmt/cms/party/edit?id={id}", PostForm(title + "c")));
+        form = PostForm(title + "c");
+        form["ToUser"] = "3,4";
+        Assert.Contains("operation-successful", await Post(admin, $"/office/mgmt/cms/party/edit?id={id}", form));
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM cms_post WHERE id = {id} AND title = '{title}c'"));
+        Assert.Contains(title + "c", await Get(admin, $"/office/mgmt/cms/party/edit?id={id}"));
 
         HttpResponseMessage deleted = await admin.GetAsync($"/office/mgmt/cms/post/delete?type_id=1&id={id}");
         Assert.Equal(HttpStatusCode.Redirect, deleted.StatusCode);

@@ -140,8 +140,8 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
         strSql = @"SELECT B.name AS user_name, C.name AS dept_name, A.name, A.post_name FROM sys_user A 
 					LEFT JOIN sys_user_position B ON A.default_position_gid=B.gid LEFT JOIN sys_dir C ON B.dir_gid=C.gid WHERE A.gid='" + ToSafeSQL(ToUser) + "'";
         var dtbUserInfo = conn.GetDataTable(strSql);
-        strMessage = _stringLocalizer["designated-reader", dtbUserInfo.Rows[0]["dept_name"].ToString(), dtbUserInfo.Rows[0]["name"].ToString(), dtbUserInfo.Rows[0]["post_name"]];
-        return;
+        if (dtbUserInfo.Rows.Count > 0)
+          strMessage = _stringLocalizer["designated-reader", dtbUserInfo.Rows[0]["dept_name"].ToString(), dtbUserInfo.Rows[0]["name"].ToString(), dtbUserInfo.Rows[0]["post_name"]];
       }
 
       var strFilePath = GlobalUtils.strGetUploadPathByFunc("post", id);
@@ -186,6 +186,13 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
       intPageNo = intPage;
 
       dbconn conn = new dbconn(ZalvaDex.GVariable.strOaDbConnection);
+      intReadableTypeCount = conn.CheckReadCmsSubtypeCount(emCmsType.post, Request.Cookies["CurrentOrgId"], Request.Cookies["CurrentUserGid"],
+                      Jdge.IsAdmin() ? true : false);
+      if (intReadableTypeCount < 1)
+      {
+        strMessage = _stringLocalizer["current-mgmt-no-auth-page"];
+        return;
+      }
       string[] strFileExt;
 
       strFileExt = GlobalUtils.InitUploadFileExt();
