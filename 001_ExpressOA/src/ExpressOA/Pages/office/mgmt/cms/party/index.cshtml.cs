@@ -68,6 +68,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
       strSql += " ORDER BY A.display_order, A.create_time DESC";
 
       dtbCmsPost = conn.GetPageDataTable((int)CurrentPage, PageSize, strSql);
+      strPager = Request.Path.ToString();
 
       if (!string.IsNullOrWhiteSpace(strPager))
       {
@@ -81,6 +82,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
           CustomString = ""
         };
         ViewData["PagerList"] = hpager.ToString();
+        strPager = hpager.ToString();
       }
       return;
     }
