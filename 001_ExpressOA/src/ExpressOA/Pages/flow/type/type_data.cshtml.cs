@@ -24,7 +24,7 @@ public class type_dataModel(IStringLocalizer<type_dataModel> stringLocalizer) : 
                     }
                 }
             }
-            else if (Request.Cookies["UserPrivFlow"].IndexOf(",402,") < 0 && Request.Cookies["UserPrivFlow"].IndexOf(",404,") < 0)
+            else if ((Request.Cookies["UserPrivFlow"].IndexOf(",402,") < 0 && Request.Cookies["UserPrivFlow"].IndexOf(",404,") < 0) || QuickSQL.ReadFieldValue("SELECT COUNT(*) FROM oa_system_right WHERE user_id='" + (strUserId ?? "").Replace("'", "''") + "' AND (instr(right_code,',402,')>0 OR instr(right_code,',404,')>0)", 0) == 0)
             {
                 if (Validation.Proving(Request.Cookies["UserLib"] ?? "", this, "a/no_priv.aspx", false) == false)
                 {
@@ -129,7 +129,8 @@ public class type_dataModel(IStringLocalizer<type_dataModel> stringLocalizer) : 
                 return;
             }
             string strManagerIds = QuickSQL.ReadFieldValue("SELECT flow_manager_id FROM oa_flow_type WHERE flow_id=" + this.intFlowId);
-            if (!(strManagerIds.IndexOf("," + strUserId + ",") >= 0 || (Request.Cookies["UserPrivFlow"] + "").IndexOf(",406,") >= 0))
+            bool blnHasRight = QuickSQL.ReadFieldValue("SELECT COUNT(*) FROM oa_system_right WHERE user_id='" + (strUserId ?? "").Replace("'", "''") + "' AND (instr(right_code,',406,')>0)", 0) > 0;
+            if (!(strManagerIds.IndexOf("," + strUserId + ",") >= 0 || blnHasRight))
             {
                 strMessage = this._stringLocalizer["flow.data.message3"];
                 return;
@@ -144,7 +145,7 @@ public class type_dataModel(IStringLocalizer<type_dataModel> stringLocalizer) : 
                     return;
                 }
             }
-            else if (Request.Cookies["UserPrivFlow"].IndexOf(",406,") < 0)
+            else if (!blnHasRight)
             {
                 strMessage = this._stringLocalizer["flow.data.message4"];
                 return;
@@ -211,7 +212,8 @@ public class type_dataModel(IStringLocalizer<type_dataModel> stringLocalizer) : 
                 return;
             }
             string strManagerIds = QuickSQL.ReadFieldValue("SELECT flow_manager_id FROM oa_flow_type WHERE flow_id=" + this.intFlowId);
-            if (!(strManagerIds.IndexOf("," + strUserId + ",") >= 0 || (Request.Cookies["UserPrivFlow"] + "").IndexOf(",406,") >= 0))
+            bool blnHasRight = QuickSQL.ReadFieldValue("SELECT COUNT(*) FROM oa_system_right WHERE user_id='" + (strUserId ?? "").Replace("'", "''") + "' AND (instr(right_code,',406,')>0)", 0) > 0;
+            if (!(strManagerIds.IndexOf("," + strUserId + ",") >= 0 || blnHasRight))
             {
                 strMessage = this._stringLocalizer["flow.data.message3"];
                 return;
@@ -226,7 +228,7 @@ public class type_dataModel(IStringLocalizer<type_dataModel> stringLocalizer) : 
                     return;
                 }
             }
-            else if (Request.Cookies["UserPrivFlow"].IndexOf(",406,") < 0)
+            else if (!blnHasRight)
             {
                 strMessage = this._stringLocalizer["flow.data.message4"];
                 return;
