@@ -194,13 +194,25 @@ namespace Brasator.FlowCore.Office
                 });
                 Npgsql.NpgsqlCommand cmdSql = BrasatordbTool.GetStoredProcedureCommandPostgreSQLWithCursor(proc, dynParams);
                 conn.Open();
-                var cursor = (Npgsql.NpgsqlDataReader)cmdSql.ExecuteScalar();
-                tableCmsPost = BrasatordbTool.ReadDataTableWithCursor(cursor);
-                if (isCountNumber)
+                using (Npgsql.NpgsqlTransaction tran = conn.BeginTransaction())
                 {
-                    Npgsql.NpgsqlCommand cmdFetchCount = new Npgsql.NpgsqlCommand("FETCH ALL IN cursor2;", conn);
-                    var dataReaderCount = cmdFetchCount.ExecuteReader();
-                    tableCount = BrasatordbTool.ReadDataTable(dataReaderCount);
+                    cmdSql.Connection = conn;
+                    cmdSql.Transaction = tran;
+                    string cursorName = Convert.ToString(cmdSql.ExecuteScalar());
+                    Npgsql.NpgsqlCommand cmdFetchPost = new Npgsql.NpgsqlCommand("FETCH ALL IN \"" + cursorName + "\";", conn, tran);
+                    using (var cursor = cmdFetchPost.ExecuteReader())
+                    {
+                        tableCmsPost = BrasatordbTool.ReadDataTable(cursor);
+                    }
+                    if (isCountNumber)
+                    {
+                        Npgsql.NpgsqlCommand cmdFetchCount = new Npgsql.NpgsqlCommand("FETCH ALL IN cursor2;", conn, tran);
+                        using (var dataReaderCount = cmdFetchCount.ExecuteReader())
+                        {
+                            tableCount = BrasatordbTool.ReadDataTable(dataReaderCount);
+                        }
+                    }
+                    tran.Commit();
                 }
             }
             tableCmsPost.TableName = "Post";
@@ -227,7 +239,8 @@ namespace Brasator.FlowCore.Office
                 tableCmsPost = BrasatordbTool.ReadDataTable(dataReader2);
                 if (isCountNumber)
                 {
-                    MySqlConnector.MySqlCommand cmdFetchCount = new MySqlConnector.MySqlCommand("SELECT COUNT(*) FROM cmspost", conn);
+                    MySqlConnector.MySqlCommand cmdFetchCount = new MySqlConnector.MySqlCommand("SELECT COUNT(*) FROM cmspost WHERE PostType = @PostType", conn);
+                    cmdFetchCount.Parameters.AddWithValue("@PostType", postType);
                     var dataReaderCount = cmdFetchCount.ExecuteReader();
                     tableCount = BrasatordbTool.ReadDataTable(dataReaderCount);
                 }
@@ -304,13 +317,25 @@ namespace Brasator.FlowCore.Office
                 });
                 Npgsql.NpgsqlCommand cmdSql = BrasatordbTool.GetStoredProcedureCommandPostgreSQLWithCursor(proc, dynParams);
                 conn.Open();
-                var cursor = (Npgsql.NpgsqlDataReader)cmdSql.ExecuteScalar();
-                tableCmsPost = BrasatordbTool.ReadDataTableWithCursor(cursor);
-                if (isCountNumber)
+                using (Npgsql.NpgsqlTransaction tran = conn.BeginTransaction())
                 {
-                    Npgsql.NpgsqlCommand cmdFetchCount = new Npgsql.NpgsqlCommand("FETCH ALL IN cursor2;", conn);
-                    var dataReaderCount = cmdFetchCount.ExecuteReader();
-                    tableCount = BrasatordbTool.ReadDataTable(dataReaderCount);
+                    cmdSql.Connection = conn;
+                    cmdSql.Transaction = tran;
+                    string cursorName = Convert.ToString(cmdSql.ExecuteScalar());
+                    Npgsql.NpgsqlCommand cmdFetchPost = new Npgsql.NpgsqlCommand("FETCH ALL IN \"" + cursorName + "\";", conn, tran);
+                    using (var cursor = cmdFetchPost.ExecuteReader())
+                    {
+                        tableCmsPost = BrasatordbTool.ReadDataTable(cursor);
+                    }
+                    if (isCountNumber)
+                    {
+                        Npgsql.NpgsqlCommand cmdFetchCount = new Npgsql.NpgsqlCommand("FETCH ALL IN cursor2;", conn, tran);
+                        using (var dataReaderCount = cmdFetchCount.ExecuteReader())
+                        {
+                            tableCount = BrasatordbTool.ReadDataTable(dataReaderCount);
+                        }
+                    }
+                    tran.Commit();
                 }
             }
             tableCmsPost.TableName = "Post";
