@@ -662,14 +662,15 @@ namespace Brasator.FlowCore
         /// <returns></returns>
         public static string Base64FromUrl(string from)
         {
-            // This reverses only the two character swaps made by Base64ToUrl. For example,
-            // "ab-_cd" becomes "ab+/cd". The '=' padding removed there is not put back here before
+            // This reverses the two character swaps made by Base64ToUrl. For example,
+            // "ab-_cd" becomes "ab+/cd". The '=' padding removed there is put back here before
             // Base64From is called.
             from = from
                 .Replace("_", "/")
                 .Replace("-", "+");
-            // Base64From receives the restored alphabet, but the length may be short of a multiple
-            // of four by one or two characters.
+            from = from.PadRight(from.Length + (4 - from.Length % 4) % 4, '=');
+            // Base64From receives the restored alphabet with the length padded to a multiple
+            // of four.
             return Base64From(from);
         }
 
