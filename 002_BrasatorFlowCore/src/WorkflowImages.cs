@@ -23,6 +23,8 @@ namespace Brasator.FlowCore
             foreach (Match m in ms)
             {
                 var oldUrl = m.Groups["url"].Value.Trim();
+                if (oldUrl.Length == 0)
+                    continue;
 
                 // string.Replace changes every occurrence of the URL, including text outside img
                 // tags, and a URL repeated in two tags is rewritten twice, so GetImageSrc must
@@ -47,6 +49,8 @@ namespace Brasator.FlowCore
             foreach (Match m in ms)
             {
                 var oldUrl = m.Groups["url"].Value.Trim();
+                if (oldUrl.Length == 0)
+                    continue;
 
                 // The to-do path keys on culture, not on user, and does not write a temp-table
                 // row.
