@@ -86,10 +86,7 @@ namespace ExpressOA.Pages.flow.type
                         strResult = strResult.Replace("." + m.Value + ".", dst.Tables["Table"].Select(@"PRCS_ID='" + m.Value + "'")[0]["PRCS_NAME"].ToString());
             //会签经办人
             regex = new Regex(@"@[0-9]+");
-            MatchCollection ms1 = regex.Matches(strResult);
-            if (ms1 != null)
-                foreach (Match m1 in ms1)
-                    strResult = strResult.Replace("@" + m1.Value.Substring(1).ToString(), _stringLocalizer["会签经办人"]);
+            strResult = regex.Replace(strResult, m => _stringLocalizer["会签经办人"].Value);
             //去掉前后两个点
             strResult = strResult.Substring(1, strResult.Length - 2);
             // The joined result is itself looked up for a translation and kept as is when none
