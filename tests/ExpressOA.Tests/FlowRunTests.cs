@@ -149,8 +149,9 @@ public class FlowRunTests : FlowTestBase
         long runId = await Start(a, flow);
         await Forward(a, runId, 2, flow.B);
         await Forward(await SignedIn("10.81.5.2", flow.B), runId, 3, flow.C);
-        await Post(await SignedIn("10.81.5.3", flow.C), $"/flow/list/free_entrust?run_id={runId}", ("ToId", flow.D.Id.ToString()));
         HttpClient d = await SignedIn("10.81.5.4", flow.D);
+        Assert.DoesNotContain("usr: ", await Get(d, $"/flow/list/fixup_back?run_id={runId}"));
+        await Post(await SignedIn("10.81.5.3", flow.C), $"/flow/list/free_entrust?run_id={runId}", ("ToId", flow.D.Id.ToString()));
         string page = await Get(d, $"/flow/list/fixup_back?run_id={runId}");
         Assert.Contains($"<option value=\"1,{flow.A.Id}\">step: 1, usr: {flow.A.Id}</option>", page);
         Assert.Contains($"<option value=\"2,{flow.B.Id}\">step: 2, usr: {flow.B.Id}</option>", page);

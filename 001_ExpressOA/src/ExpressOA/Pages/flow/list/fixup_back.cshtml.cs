@@ -81,8 +81,9 @@ namespace ExpressOA.Pages.flow.list
                                 AND PRCS_ID != FLOW_PRCS
                                 AND TRANSFER = '0'
                                 AND BACK = '0'
-                                AND (USER_ID in (@SYS_EMP, CONVERT(VARCHAR, @USER_ID), flow_run_prcs.USER_ID)" +
-                                    " OR PRIV_USER like CONCAT('%,', @USER_ID, ',%'))";
+                                AND EXISTS (SELECT 1 FROM flow_run_prcs AS P WHERE P.RUN_ID = @RUN_ID
+                                    AND (P.USER_ID in (@SYS_EMP, CONVERT(VARCHAR, @USER_ID))" +
+                                    " OR P.PRIV_USER like CONCAT('%,', @USER_ID, ',%')))";
                 listParameters = new List<Common.SqlParameter>
                 {
                     new Common.SqlParameter("@RUN_ID", longRunId),
