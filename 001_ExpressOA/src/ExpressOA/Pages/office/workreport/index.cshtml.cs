@@ -141,6 +141,7 @@ namespace ExpressOA.Pages.office.workreport
                 #region 增加存储物理机支持
                 foreach (DataRow dr in dtbList.Rows)
                 {
+                    storageName = "";
                     // A NULL intStord counts as not stored on a storage machine.
                     if (dr["intStord"] == DBNull.Value)
                     {
