@@ -216,7 +216,7 @@ namespace ExpressOA.Pages.office.team
             {
                 for (int i = 0; i < dtbList.Rows.Count; i++)
                 {
-                    strAttach += "<span><img id=\"imgImage" + i + "\" src=\"/modules/file/images/" + ImageExtension(dtbList.Rows[i]["file_ext"].ToString()) + "\" /><a href=\"" + Public.GetFileDomain() + tenant + dtbList.Rows[i]["file_path"] + "/" + dtbList.Rows[i]["file_guid"] + dtbList.Rows[i]["file_ext"] + "\" target=\"_blank\">" + dtbList.Rows[i]["file_name"] + "</a></span>\n";
+                    strAttach += "<span><img id=\"imgImage" + i + "\" src=\"/modules/file/images/" + ImageExtension(dtbList.Rows[i]["file_ext"].ToString()) + "\" /><a href=\"" + System.Net.WebUtility.HtmlEncode(Public.GetFileDomain() + tenant + dtbList.Rows[i]["file_path"] + "/" + dtbList.Rows[i]["file_guid"] + dtbList.Rows[i]["file_ext"]) + "\" target=\"_blank\">" + System.Net.WebUtility.HtmlEncode(dtbList.Rows[i]["file_name"].ToString()) + "</a></span>\n";
                 }
             }
 
