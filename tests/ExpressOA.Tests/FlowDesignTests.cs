@@ -168,11 +168,13 @@ public class FlowDesignTests
     {
         HttpClient admin = await SignedIn("10.71.3.1");
         int flowId = NewFlow(NewSort());
+        Assert.DoesNotContain("<v:line", await Get(admin, $"/flow/type/designer_diagram?flow_id={flowId}"));
         HttpResponseMessage first = await Send(admin, $"/flow/type/step_new?flow_id={flowId}", ("strPrcsId", "1"), ("strPrcsName", "Apply"), ("dataPrcsTo", "2"));
         Assert.Equal(HttpStatusCode.Redirect, first.StatusCode);
         Assert.Equal($"designer_list?flow_id={flowId}", first.Headers.Location.OriginalString);
         await Send(admin, $"/flow/type/step_new?flow_id={flowId}&graph=1", ("strPrcsId", "2"), ("strPrcsName", "Approve"), ("dataPrcsTo", ""), ("strTimeout", "24"));
         Assert.Equal("24|200|40", StepColumn(flowId, 2, "concat_ws('|', time_out, set_left, set_top)"));
+        Assert.Contains("<input name=\"strPrcsId\" value=\"3\" />", await Get(admin, $"/flow/type/step_new?flow_id={flowId}"));
 
         Assert.Contains("workflow.step_user.saved", await Post(admin, $"/flow/type/step_user?flow_id={flowId}&id=1", ("strToId", "1"), ("strToUser", "1")));
         await Post(admin, $"/flow/type/step_user?flow_id={flowId}&id=2", ("strToId", ""), ("strToUser", "1,1"));
