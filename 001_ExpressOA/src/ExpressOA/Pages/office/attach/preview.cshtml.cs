@@ -34,7 +34,7 @@ namespace ExpressOA.Pages.office.attach
             string a = Path.GetExtension(strAttachmentPath);
             string fileContentType = GetFileContentType(a);
             System.IO.FileStream stream = new(strAttachmentPath, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, useAsync: true);
-            return File(stream, fileContentType, Path.GetFileName(strAttachmentPath));
+            return File(stream, fileContentType);
         }
     }
 }
