@@ -33,7 +33,7 @@ namespace ExpressOA
         private string BlobPath(string id)
         {
             return exBase.serviceProvider!.GetRequiredService<IOptionsMonitor<BsafOption>>().CurrentValue.UserPdfPath
-                + "blobs" + Path.DirectorySeparatorChar + UploadInfoId + Path.DirectorySeparatorChar + Timjhwor5.FileNameRectify(id);
+                + "blobs" + Path.DirectorySeparatorChar + UploadInfoId + Path.DirectorySeparatorChar + PdfDigitalSignature.FileNameRectify(id);
         }
 
         /// <summary>

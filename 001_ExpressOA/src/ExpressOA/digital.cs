@@ -15,7 +15,7 @@ namespace ExpressOA
         /// </summary>
         public static void DigitalSignRelease()
         {
-            Timjhwor5.DigitalSignRelease(DefaultCertificateInfo, SimDiySet.UserPdfPath());
+            PdfDigitalSignature.DigitalSignRelease(DefaultCertificateInfo, SimDiySet.UserPdfPath());
         }
     }
 }

@@ -112,7 +112,7 @@ namespace ExpressOA.Pages.flow.archiving
 
         private void DigitalSignPdf(string pdfFullPath, ref string strArchiveError) {
             try{
-                Timjhwor5.PdfDigitalSign(
+                PdfDigitalSignature.PdfDigitalSign(
                     pfx_path: AppDomain.CurrentDomain.BaseDirectory + "Files/Sign.pfx",
                     pdfFullPath: pdfFullPath,
                     reason: "归档原因：已通过RongOA电子审批系统签批",

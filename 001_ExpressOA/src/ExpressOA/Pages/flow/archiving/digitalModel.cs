@@ -66,7 +66,7 @@ namespace ExpressOA.Pages.flow.archiving
                         cer_file: strInFilePath
                     );
 
-                    Timjhwor5.DigitalSignRelease(
+                    PdfDigitalSignature.DigitalSignRelease(
                         strCertInfo: strCertificateInfo,
                         strTempPath: exBase.serviceProvider!.GetRequiredService<IOptionsMonitor<BsafOption>>().CurrentValue.UserPdfPath!.ToString()
                     );
@@ -75,7 +75,7 @@ namespace ExpressOA.Pages.flow.archiving
                 if (flow_form.strMkType == "word5")
                 {
 
-                    Timjhwor5.DigitalSignRelease(
+                    PdfDigitalSignature.DigitalSignRelease(
                         strCertInfo: strCertificateInfo,
                         strTempPath: SimDiySet.CommonTempPath()
                     );
@@ -146,12 +146,12 @@ namespace ExpressOA.Pages.flow.archiving
                 else
                 {
 
-                    Timjhwor5.DigitalSignRelease(
+                    PdfDigitalSignature.DigitalSignRelease(
                         strCertInfo: strCertificateInfo,
                         strTempPath: SimDiySet.UserPdfPath()
                     );
 
-                    Timjhwor5.ContractSign(
+                    PdfDigitalSignature.ContractSign(
                         strInFilePath: strInFilePath,
                         strName: strName,
                         intX: 10,
@@ -171,7 +171,7 @@ namespace ExpressOA.Pages.flow.archiving
                     // attachment name, and the last element reads that same value, so the order of
                     // these two must stay.
                     objWordBoard.DbFileBlobReplace([
-                        flow_attach.strAttachOldName = Timjhwor5.FileNameRectify(Timjhwor5.AttachName),
+                        flow_attach.strAttachOldName = PdfDigitalSignature.FileNameRectify(PdfDigitalSignature.AttachName),
                         flow_attach.strAttachNewPath,
                         flow_attach.strAttachTempPath,
                         "8",

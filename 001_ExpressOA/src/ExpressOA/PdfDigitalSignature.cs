@@ -9,7 +9,7 @@ namespace ExpressOA
     /// <summary>
     /// PDF 数字签名（PDFsharp，证书为无密码的 PKCS#12 文件）与签名证书的签发
     /// </summary>
-    public static class Timjhwor5
+    public static class PdfDigitalSignature
     {
         /// <summary>
         /// 以证书 pfx_path 给 pdfFullPath 加不可见的数字签名（原文件被签名后的文件替换）；失败时 strErr 为原因
