@@ -1,4 +1,3 @@
-using ZalvaDex.DDDTableFlow8.my1234567890123456789012345678901234567890123456789012345678901234567890g5093;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
