@@ -198,19 +198,7 @@ public class FlowCreateController : FlowApiControllerBase
                         }
                         string fileName = itemImage.url.Substring(itemImage.url.LastIndexOf("/", StringComparison.Ordinal) +
                                                                     1);
-                        HttpClient httpClient = new HttpClient
-                        {
-                            BaseAddress = new Uri(misApi)
-                        };
-
-                        var requestUri = new Uri(httpClient.BaseAddress, itemImage.url);
-                        // the token goes only to the Mis_Api host
-                        if (requestUri.GetLeftPart(UriPartial.Authority) == httpClient.BaseAddress.GetLeftPart(UriPartial.Authority))
-                        {
-                            httpClient.DefaultRequestHeaders.Add("token", misToken);
-                        }
-                        var httpWebRequestAsync =
-                            await httpClient.GetAsync(requestUri);
+                        var httpWebRequestAsync = await GetMisFileAsync(misApi, misToken, itemImage.url);
                         var stream = await httpWebRequestAsync.Content.ReadAsStreamAsync();
                         Base_FileData baseFileData = new Base_FileData();
                         baseFileData.FileContent =
@@ -263,18 +251,7 @@ public class FlowCreateController : FlowApiControllerBase
                     {
                         string fileName = itemFileData.url.Substring(itemFileData.url.LastIndexOf("/", StringComparison.Ordinal) +
                                                                      1);
-                        HttpClient httpClient = new HttpClient
-                        {
-                            BaseAddress = new Uri(misApi)
-                        };
-
-                        var requestUri = new Uri(httpClient.BaseAddress, itemFileData.url);
-                        // the token goes only to the Mis_Api host
-                        if (requestUri.GetLeftPart(UriPartial.Authority) == httpClient.BaseAddress.GetLeftPart(UriPartial.Authority))
-                        {
-                            httpClient.DefaultRequestHeaders.Add("token", misToken);
-                        }
-                        var httpWebRequestAsync = await httpClient.GetAsync(requestUri);
+                        var httpWebRequestAsync = await GetMisFileAsync(misApi, misToken, itemFileData.url);
                         var stream = await httpWebRequestAsync.Content.ReadAsStreamAsync();
                         Base_FileData baseFileData = new Base_FileData();
                         baseFileData.FileContent =

@@ -168,19 +168,7 @@ public class FlowCreateForwardController : FlowApiControllerBase
                         }
                         string fileName = itemImage.url.Substring(itemImage.url.LastIndexOf("/", StringComparison.Ordinal) +
                                                                     1);
-                        HttpClient httpClient = new HttpClient
-                        {
-                            BaseAddress = new Uri(misApi)
-                        };
-
-                        var imageUri = new Uri(httpClient.BaseAddress, itemImage.url);
-                        // the token goes only to the Mis_Api host
-                        if (string.Equals(imageUri.GetLeftPart(UriPartial.Authority), httpClient.BaseAddress.GetLeftPart(UriPartial.Authority), StringComparison.OrdinalIgnoreCase))
-                        {
-                            httpClient.DefaultRequestHeaders.Add("token", misToken);
-                        }
-                        var httpWebRequestAsync =
-                            await httpClient.GetAsync(imageUri);
+                        var httpWebRequestAsync = await GetMisFileAsync(misApi, misToken, itemImage.url);
                         var stream = await httpWebRequestAsync.Content.ReadAsStreamAsync();
                         Base_FileData baseFileData = new Base_FileData();
                         baseFileData.FileContent =
@@ -233,18 +221,7 @@ public class FlowCreateForwardController : FlowApiControllerBase
                     {
                         string fileName = itemFileData.url.Substring(itemFileData.url.LastIndexOf("/", StringComparison.Ordinal) +
                                                                      1);
-                        HttpClient httpClient = new HttpClient
-                        {
-                            BaseAddress = new Uri(misApi)
-                        };
-
-                        var fileUri = new Uri(httpClient.BaseAddress, itemFileData.url);
-                        // the token goes only to the Mis_Api host
-                        if (string.Equals(fileUri.GetLeftPart(UriPartial.Authority), httpClient.BaseAddress.GetLeftPart(UriPartial.Authority), StringComparison.OrdinalIgnoreCase))
-                        {
-                            httpClient.DefaultRequestHeaders.Add("token", misToken);
-                        }
-                        var httpWebRequestAsync = await httpClient.GetAsync(fileUri);
+                        var httpWebRequestAsync = await GetMisFileAsync(misApi, misToken, itemFileData.url);
                         var stream = await httpWebRequestAsync.Content.ReadAsStreamAsync();
                         Base_FileData baseFileData = new Base_FileData();
                         baseFileData.FileContent =

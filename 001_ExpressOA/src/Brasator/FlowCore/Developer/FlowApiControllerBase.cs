@@ -31,6 +31,20 @@ namespace Brasator.FlowCore.Developer
         }
 
         /// <summary>
+        /// 取图片或附件：url 为 misApi 下的相对地址或完整地址；令牌 misToken 只发给 Mis_Api 的主机
+        /// </summary>
+        protected static Task<HttpResponseMessage> GetMisFileAsync(string misApi, string misToken, string url)
+        {
+            HttpClient httpClient = new HttpClient { BaseAddress = new Uri(misApi) };
+            Uri requestUri = new Uri(httpClient.BaseAddress, url);
+            if (requestUri.GetLeftPart(UriPartial.Authority) == httpClient.BaseAddress.GetLeftPart(UriPartial.Authority))
+            {
+                httpClient.DefaultRequestHeaders.Add("token", misToken);
+            }
+            return httpClient.GetAsync(requestUri);
+        }
+
+        /// <summary>
         /// 嵌套列表中的一项（字段 key 第 levels 层各序号）：存为 "key#层#序" 项
         /// </summary>
         protected void UpdateNestedArayList(GlobalVariables glo, string key, int[] levels, string value)
