@@ -90,9 +90,7 @@ namespace ExpressOA.Pages.office.news
             DataTable dtbNews = ExpressOA.Base.News.GetCurrent(intNewsId);
 
             //判断是否该人员有阅读公告的权限
-            string readers = ExpressOA.Base.News.GetReaders(intNewsId);
-
-            if (("," + readers + ",").IndexOf("," + User.Identity.Name + ",") > -1 || ("," + readers + ",").IndexOf(",0,") > -1)
+            if (IsReader())
             {
                 if (dtbNews.Rows.Count == 1)
                 {
@@ -141,14 +139,21 @@ namespace ExpressOA.Pages.office.news
         }
 
         /// <summary>
+        /// 当前用户在信息的阅读人中，或信息发给所有人（0）
+        /// </summary>
+        private bool IsReader()
+        {
+            string readers = ExpressOA.Base.News.GetReaders(intNewsId);
+            return ("," + readers + ",").IndexOf("," + User.Identity.Name + ",") > -1 || ("," + readers + ",").IndexOf(",0,") > -1;
+        }
+
+        /// <summary>
         /// 页Post事件过程
         /// </summary>
         public void OnPost()
         {
             //公告评论
-            string readers = ExpressOA.Base.News.GetReaders(intNewsId);
-            if ((intNewsId > 0) && !string.IsNullOrEmpty(strContent)
-                && (("," + readers + ",").IndexOf("," + User.Identity.Name + ",") > -1 || ("," + readers + ",").IndexOf(",0,") > -1))
+            if ((intNewsId > 0) && !string.IsNullOrEmpty(strContent) && IsReader())
             {
                 //转义
                 strContent = global::System.Net.WebUtility.HtmlEncode(strContent);
