@@ -96,8 +96,6 @@ namespace ExpressOA.Pages.office.plan
                 strWorkflow += "</table>";
 
                 string strAction = GetAction(_planId);
-                if (strAction == "")
-                    strAction = "<script>alert(\"您没有此权限！\");history.go(-1);</script>";
                 strMessage += strAction;
             }
             else

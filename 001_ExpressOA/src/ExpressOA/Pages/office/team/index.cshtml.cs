@@ -68,7 +68,7 @@ namespace ExpressOA.Pages.office.team
 
             TotalItems = teams.Count;
 
-            dtbTeam = teams.Skip((int)((Math.Max(CurrentPage, 1L) - 1) * PageSize)).Take(PageSize).ToList().ToDataTable();
+            dtbTeam = teams.Skip((int)((Math.Max(CurrentPage, 1L) - 1) * PageSize)).Take(PageSize).ToDataTable();
 
             strPager = BootPage(CurrentPage, TotalPages);
         }

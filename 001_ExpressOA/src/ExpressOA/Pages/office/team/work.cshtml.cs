@@ -95,8 +95,6 @@ namespace ExpressOA.Pages.office.team
                 strWorkflow += "</table>";
 
                 string strAction = GetAction(_teamId);
-                if (strAction == "")
-                    strAction = "<script>alert(\"您没有此权限！\");history.go(-1);</script>";
                 strMessage += strAction;
             }
             else
