@@ -71,7 +71,12 @@ public class SystemMenuController: ControllerBase
         #region START 업무 소스 코드 활용
 
         if (memberId == null)
-            memberId = "testuser01";
+            return new SystemMenuResult
+            {
+                menu = null,
+                message = "사용자 정보가 없습니다.",
+                result = false
+            };
         GMF.Security.GMFSecurity gmfSecurity = new GMF.Security.GMFSecurity();
         string res_xml = gmfSecurity.Civil_DecryptSSO(memberId);
 

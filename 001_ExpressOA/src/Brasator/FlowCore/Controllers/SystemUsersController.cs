@@ -57,7 +57,12 @@ public class SystemUsersController : ControllerBase
         #endregion END
 
         if (memberId == null)
-            memberId = "4123";
+            return new SystemUsersResult
+            {
+                user = null,
+                message = "사용자 정보가 없습니다.",
+                result = false
+            };
         GMF.Security.GMFSecurity gmfSecurity = new GMF.Security.GMFSecurity();
         string strResponse = gmfSecurity.Civil_DecryptSSO(memberId);
 
