@@ -365,6 +365,12 @@ namespace ExpressOA.Pages.office.team
                 {
                     strTeamContent = System.Web.HttpUtility.HtmlEncode(strTeamContent);
                 }
+                else
+                {
+                    Ganss.Xss.HtmlSanitizer sanitizer = new();
+                    sanitizer.AllowedAttributes.Add("class");
+                    strTeamContent = sanitizer.Sanitize(strTeamContent);
+                }
 
                 if (strName.Length == 0) strErrorNotes += "Name cannot be empty.".Translate(ebClient, this) + "<br />";
 
