@@ -49,6 +49,11 @@ namespace ExpressOA.Pages.office.team
 
         public void OnGet()
         {
+            if (!VDMS.Workflow.Library.RequestPermission.isInWorkflowGroup(intTeamId, HttpContext))
+            {
+                strMessage = "<script>alert(\"您没有此权限！\");history.go(-1);</script>";
+                return;
+            }
             EBClient ebClient = null;
             ebClient = BasePagePreamble(ebClient);
 
