@@ -33,8 +33,8 @@ public class readModel(IStringLocalizer<readModel> stringLocalizer) : CmsPageMod
         AdoHelper ado = new();
         string SQL;
 
-        SQL = "SELECT a.*,b.dept_name from cms_post a,dept b where a.dept_id=b.dept_id and post_id= @post_id ";
         List<AdoParameter> lstPost = [];
+        SQL = "SELECT a.*,b.dept_name from cms_post a,dept b where a.dept_id=b.dept_id and post_id= @post_id " + ReaderFilter(lstPost);
         lstPost.Add(AdoParameter.Create("@post_id", intPostId));
         dtbPost = ado.ExecuteDataTable(SQL, lstPost);
         if (dtbPost.Rows.Count > 0)
@@ -76,14 +76,31 @@ public class readModel(IStringLocalizer<readModel> stringLocalizer) : CmsPageMod
             strUserRoles = "|2') )";
     }
 
+    /// <summary>
+    /// 阅读人条件（同 query 页）：当前用户在文章的阅读人中
+    /// </summary>
+    private string ReaderFilter(List<AdoParameter> list)
+    {
+        string? strUserId = User.FindFirst("UserID")?.Value;
+        list.Add(AdoParameter.Create("@department", "%#department#," + User.FindFirst("DeptCode")?.Value + ",%"));
+        list.Add(AdoParameter.Create("@department_level", "%#department-level#," + User.FindFirst("DeptLevelCode")?.Value + "%"));
+        list.Add(AdoParameter.Create("@job_level", "%#job-level#," + User.FindFirst("JobCode")?.Value + "%"));
+        list.Add(AdoParameter.Create("@membership_area", "%#membership-area#," + User.FindFirst("MemberCode")?.Value + "%"));
+        list.Add(AdoParameter.Create("@public_area", "%#public-area#," + User.FindFirst("MemberArea")?.Value + "%"));
+        list.Add(AdoParameter.Create("@user", "%#user#," + strUserId + ",%"));
+        list.Add(AdoParameter.Create("@to_be_read", "%,u" + strUserId + ",%"));
+        return "and (readers like '%,1,%' or readers like @department or readers like @department_level or readers like @job_level or readers like @membership_area"
+            + " or readers like @public_area or readers like @user or to_be_read_id like '%,0,%' or to_be_read_id like @to_be_read) ";
+    }
+
     public void OnPost()
     {
         DataTable dtbPost;
         AdoHelper ado = new();
         string SQL;
 
-        SQL = "SELECT a.*,b.dept_name from cms_post a,dept b where a.dept_id=b.dept_id and post_id= @post_id ";
         List<AdoParameter> lstPost = [];
+        SQL = "SELECT a.*,b.dept_name from cms_post a,dept b where a.dept_id=b.dept_id and post_id= @post_id " + ReaderFilter(lstPost);
         lstPost.Add(AdoParameter.Create("@post_id", intPostId));
         dtbPost = ado.ExecuteDataTable(SQL, lstPost);
         if (dtbPost.Rows.Count > 0)
