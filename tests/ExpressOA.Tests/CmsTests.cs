@@ -575,8 +575,8 @@ public class CmsTests
         (HttpClient reader, _, int deptId) = await Reader("10.52.2.1");
         string title = NewTitle();
         Regulation(title + "public");
-        Regulation(title + "dept", toId: deptId.ToString());
-        Regulation(title + "other", toId: OtherDept());
+        long dept = Regulation(title + "dept", toId: deptId.ToString());
+        long other = Regulation(title + "other", toId: OtherDept());
         string today = DateTime.Today.ToString("yyyy-MM-dd"), tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
 
         string found = await Post(reader, "/office/cms/regulation/query", new() { ["strPostTitle"] = title, ["strBeginTime"] = today, ["strEndTime"] = tomorrow });
@@ -588,6 +588,8 @@ public class CmsTests
         string none = await Post(reader, "/office/cms/regulation/query", new() { ["strPostTitle"] = title, ["strBeginTime"] = tomorrow, ["strEndTime"] = "" });
         Assert.Contains("<p id=\"TotalItems\">0</p>", none);
         Assert.Contains("对不起，你没有浏览权限。", none);
+        Assert.Contains(title + "dept", await Get(reader, $"/office/cms/regulation/read?id={dept}"));
+        Assert.DoesNotContain(title + "other", await Get(reader, $"/office/cms/regulation/read?id={other}"));
     }
 
     private long Event(string title) =>

@@ -139,6 +139,12 @@ public class OfficeTeamReportTests
         Assert.DoesNotContain("Error", form);
         foreach (string value in new[] { "1,", memberId + ",", "Member", "Administrator", "In Progress", "25" })
             Assert.Contains($"value=\"{value}\"", form);
+        string rich = NewId("Rich ");
+        await Post(admin, "/office/team/new", new Dictionary<string, string>
+        {
+            ["strName"] = rich, ["strCompletedPercent"] = "0", ["strTeamContent"] = "<div class=\"note-editable\"><p>Plan</p><img src=\"x.png\" onerror=\"alert(1)\"></div>", ["strTempGuid"] = ""
+        });
+        Assert.Equal("<div class=\"note-editable\"><p>Plan</p><img src=\"x.png\"></div>", Scalar($"SELECT team_content FROM team WHERE subject = '{rich}'"));
     }
 
     /// <summary>
@@ -206,6 +212,9 @@ public class OfficeTeamReportTests
         Assert.Contains("您没有此权限", denied);
         Assert.DoesNotContain("charter.txt", denied);
         Assert.DoesNotContain("Work of " + name, denied);
+        string files = await Get(outsider, $"/office/team/file?id={teamId}");
+        Assert.Contains("您没有此权限", files);
+        Assert.DoesNotContain("charter.txt", files);
     }
 
     [Fact]
