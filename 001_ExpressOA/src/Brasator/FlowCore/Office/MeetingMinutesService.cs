@@ -41,7 +41,7 @@ namespace Brasator.FlowCore.Office
         /// </summary>
         public static void MoveTempFiles(string tempGuid, long recordId)
         {
-            if (string.IsNullOrEmpty(tempGuid) || Path.GetFileName(tempGuid) != tempGuid || recordId <= 0)
+            if (!OfficeStorage.ValidateTempId(tempGuid) || recordId <= 0)
                 return;
             string tempPath = ExpressOA.Common.SystemConfig.TempPath.Replace("{guid}", tempGuid);
             foreach (string folder in new[] { "clientimg", "file" })

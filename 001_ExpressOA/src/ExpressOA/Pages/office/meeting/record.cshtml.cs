@@ -168,7 +168,7 @@ namespace ExpressOA.Pages.office.meeting
                                     objRecord.Crystal = intCrystal;
                                 }
 
-                                if (MyValue.CStr(strTempGuid) != "")
+                                if (OfficeStorage.ValidateTempId(strTempGuid))
                                 {
                                     string strTempPath = SystemConfig.TempPath.Replace("{guid}", strTempGuid);
 

@@ -133,7 +133,7 @@ namespace ExpressOA.Pages.office.meeting
                                     objRecord.Content = strRecordContent;
                                     MyVariableConfigService myVariable = new MyVariableConfigService();
 
-                                    if (MyValue.CStr(strTempGuid) != "")
+                                    if (OfficeStorage.ValidateTempId(strTempGuid))
                                     {
                                         string strTempPath = SystemConfig.TempPath.Replace("{guid}", strTempGuid);
 
