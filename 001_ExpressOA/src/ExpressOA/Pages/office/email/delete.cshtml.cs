@@ -24,7 +24,7 @@ namespace ExpressOA.Pages.office.email
         [BindProperty(Name = "box_type", SupportsGet = true)]
         public string strBoxType { get; set; } = string.Empty;
         public string strMessage = string.Empty;
-        public void OnGet()
+        public void OnPost()
         {
             if (string.IsNullOrEmpty(MyAuth.GetSignature("admin")))
             {   //没有登陆用户，请重新登陆

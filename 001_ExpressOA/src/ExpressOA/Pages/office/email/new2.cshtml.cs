@@ -241,7 +241,7 @@ namespace ExpressOA.Pages.office.email
             }
         }
 
-		public ActionResult OnGetDeleteFile()
+		public ActionResult OnPostDeleteFile()
 		{
 			strAttach = Request.Query["attach"].ToString();
 			string strAttachRoot = "../../uploads/attachment_email/";
@@ -249,19 +249,19 @@ namespace ExpressOA.Pages.office.email
 				return new JsonResult("");
 			else
 			{
-				if (Directory.Exists(strAttach) && IsInsideFolder(strAttach, strAttachRoot))
+				if (Directory.Exists(strAttach) && IsInsideFolder(strAttach, strAttachRoot) && IsPartyFolder(strAttach, strAttachRoot))
 				{
 					string strData = Request.Query["data"].ToString();
 					if (!string.IsNullOrEmpty(strData))
 					{
-						if (IsInsideFolder(strAttach + "/" + strData, strAttachRoot) && System.IO.File.Exists(strAttach + "/" + strData))
+						if (IsInsideFolder(strAttach + "/" + strData, strAttachRoot) && IsPartyFolder(strAttach + "/" + strData, strAttachRoot) && System.IO.File.Exists(strAttach + "/" + strData))
 							System.IO.File.Delete(strAttach + "/" + strData);
 						else
 						{
 							Regex regT = new("(.*?)" + MyIO.SafeFileName(Path.GetFileNameWithoutExtension(strData)));
 							Match matT = regT.Match(strEmailContent);
 							string strDir = matT.Success ? matT.Groups[1].Value : strAttach;
-							if (Directory.Exists(strDir) && IsInsideFolder(strDir, strAttachRoot))
+							if (Directory.Exists(strDir) && IsInsideFolder(strDir, strAttachRoot) && IsPartyFolder(strDir, strAttachRoot))
 								Directory.Delete(strDir, true);
 						}
 
@@ -283,8 +283,17 @@ namespace ExpressOA.Pages.office.email
 		private static bool IsInsideFolder(string strPath, string strBase)
 		{
 			string strFullBase = Path.TrimEndingDirectorySeparator(Path.GetFullPath(strBase)) + Path.DirectorySeparatorChar;
-			string strFullPath = Path.GetFullPath(strPath);
+			string strFullPath = Path.TrimEndingDirectorySeparator(Path.GetFullPath(strPath));
 			return strFullPath.StartsWith(strFullBase, StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>
+		/// 目录在当前用户为发件人或收件人的邮件的附件目录中（根目录下第一级为邮件编号）
+		/// </summary>
+		private static bool IsPartyFolder(string strPath, string strBase)
+		{
+			string strEmailId = Path.GetRelativePath(Path.GetFullPath(strBase), Path.GetFullPath(strPath)).Split('/', '\\')[0];
+			return long.TryParse(strEmailId, out long intEmailId) && new EmailService().IsParty(intEmailId, MyCookie.DecryptNumber(MyAuth.GetSignature("UserId"), new EmailData().Crystal));
 		}
 	}
 }
