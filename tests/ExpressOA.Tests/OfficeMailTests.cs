@@ -34,9 +34,9 @@ public class OfficeMailTests
         return (client, Convert.ToInt64(Scalar($"SELECT id FROM org_user WHERE user_id = '{userId}'")));
     }
 
-    private static async Task<HttpResponseMessage> Post(HttpClient client, string url, Dictionary<string, string> form)
+    private static async Task<HttpResponseMessage> Post(HttpClient client, string url, Dictionary<string, string> form, string tokenPage = null)
     {
-        string page = await client.GetStringAsync(url);
+        string page = await client.GetStringAsync(tokenPage ?? url);
         form["__RequestVerificationToken"] = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
         return await client.PostAsync(url, new FormUrlEncodedContent(form));
     }
@@ -162,16 +162,27 @@ public class OfficeMailTests
     [Fact]
     public async Task Reply_page_deletes_an_attached_file_inside_the_mail_folder_only()
     {
-        (HttpClient b, _) = await SignedIn("ml_b12", "10.41.12.1");
-        string dir = "../../uploads/attachment_email/" + Guid.NewGuid().ToString("N");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(dir + "/a.txt", "a");
+        (HttpClient a, _) = await SignedIn("ml_a12", "10.41.12.2");
+        (HttpClient b, long bId) = await SignedIn("ml_b12", "10.41.12.1");
+        string dir = "../../uploads/attachment_email/" + await Send(a, bId, "Reply " + Guid.NewGuid().ToString("N")[..8]);
+        (_, long cId) = await SignedIn("ml_c12", "10.41.12.3");
+        string other = "../../uploads/attachment_email/" + await Send(a, cId, "Other " + Guid.NewGuid().ToString("N")[..8]);
+        foreach (string folder in new[] { dir, other })
+        {
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(folder + "/a.txt", "a");
+        }
         File.WriteAllText("outside.txt", "keep");
+        Task DeleteFile(string attach, string data = "") =>
+            Post(b, $"/office/email/new2?handler=DeleteFile&attach={Uri.EscapeDataString(attach)}&data={data}", new(), "/office/email/new");
 
-        await b.GetAsync($"/office/email/new2?handler=DeleteFile&attach={Uri.EscapeDataString(dir)}&data=a.txt");
+        await DeleteFile(dir, "a.txt");
         Assert.False(File.Exists(dir + "/a.txt"));
-        await b.GetAsync($"/office/email/new2?handler=DeleteFile&attach={Uri.EscapeDataString(dir)}&data=../../../../outside.txt");
+        await DeleteFile(dir, "../../../../outside.txt");
         Assert.True(File.Exists("outside.txt"));
+        await DeleteFile("../../uploads/attachment_email/");
+        await DeleteFile(dir + "/../" + Path.GetFileName(other), "a.txt");
+        Assert.True(File.Exists(other + "/a.txt"));
     }
 
     [Fact]
@@ -182,7 +193,9 @@ public class OfficeMailTests
         string subject = "Old " + Guid.NewGuid().ToString("N")[..8];
         long mailId = await Send(a, bId, subject);
 
-        HttpResponseMessage deleted = await a.GetAsync($"/office/email/delete?id={mailId}&box_type=outbox");
+        await a.GetAsync($"/office/email/delete?id={mailId}&box_type=outbox");
+        Assert.Equal(1, Scalar($"SELECT status FROM org_email WHERE id = {mailId}"));
+        HttpResponseMessage deleted = await Post(a, $"/office/email/delete?id={mailId}&box_type=outbox", new(), "/office/email/new");
         Assert.Equal("/office/email/index?type=outbox", deleted.Headers.Location.OriginalString);
         Assert.Equal(0, Scalar($"SELECT status FROM org_email WHERE id = {mailId}"));
         Assert.DoesNotContain(subject, await AppFixture.Text(await a.GetAsync("/office/email/index?type=outbox")));
@@ -190,7 +203,7 @@ public class OfficeMailTests
 
         // Once the recipient deletes it too, nobody holds the mail and it is removed.
         long receiptId = Convert.ToInt64(Scalar($"SELECT id FROM org_email_receipt WHERE parent_id = {mailId}"));
-        await b.GetAsync($"/office/email/delete?id={receiptId}&box_type=inbox");
+        await Post(b, $"/office/email/delete?id={receiptId}&box_type=inbox", new(), "/office/email/new");
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_email WHERE id = {mailId}"));
     }
 
@@ -310,7 +323,7 @@ public class OfficeMailTests
         Assert.NotEqual(HttpStatusCode.OK, download.StatusCode);
         Assert.DoesNotContain("content of", await download.Content.ReadAsStringAsync());
 
-        await c.GetAsync($"/office/email/delete?id={mailId}&box_type=outbox");
+        await Post(c, $"/office/email/delete?id={mailId}&box_type=outbox", new(), "/office/email/new");
         Assert.Equal(1, Scalar($"SELECT status FROM org_email WHERE id = {mailId}"));
         Assert.Equal("0", Scalar($"SELECT read_flag FROM org_email_receipt WHERE parent_id = {mailId}"));
     }

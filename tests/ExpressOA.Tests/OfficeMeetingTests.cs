@@ -322,7 +322,11 @@ public class OfficeMeetingTests
         string edit = await AppFixture.Text(await attendee.GetAsync(editUrl));
         Assert.Contains("<textarea name=\"strRecordContent\"><p>We agreed.</p></textarea>", edit);
         Assert.Contains("notes.txt", edit);
-        await Post(attendee, editUrl, editUrl, new Dictionary<string, string> { ["strRecordContent"] = "<p>We agreed twice.</p>", ["strTempGuid"] = "" });
+        string outside = "../" + NewId("outside");
+        Directory.CreateDirectory(ExpressOA.Common.SystemConfig.TempPath.Replace("{guid}", outside) + "/file");
+        File.WriteAllText(ExpressOA.Common.SystemConfig.TempPath.Replace("{guid}", outside) + "/file/kept.txt", "kept");
+        await Post(attendee, editUrl, editUrl, new Dictionary<string, string> { ["strRecordContent"] = "<p>We agreed twice.</p>", ["strTempGuid"] = outside });
+        Assert.True(File.Exists(ExpressOA.Common.SystemConfig.TempPath.Replace("{guid}", outside) + "/file/kept.txt"));
         Assert.Equal("<p>We agreed twice.</p>|1", (string)Scalar($"SELECT record_content || '|' || count(*) OVER () FROM org_meeting_minutes WHERE meeting_id = {meetingId}"));
 
         await attendee.GetAsync($"{editUrl}&handler=DeleteFile&attach={Uri.EscapeDataString(folder)}&data=notes.txt");
