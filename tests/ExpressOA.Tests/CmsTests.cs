@@ -398,7 +398,11 @@ public class CmsTests
         Assert.Equal(0L, Comments(id));
         Assert.Contains("Rule 2", await Get(admin, $"/office/cms/regulation/read?id={id}"));
 
-        HttpResponseMessage deleted = await admin.GetAsync($"/office/mgmt/cms/regulation/delete?id={id}&pager=2");
+        (HttpClient reader, _, _) = await Reader("10.51.8.2");
+        await admin.GetAsync($"/office/mgmt/cms/regulation/delete?id={id}&pager=2");
+        await Send(reader, $"/office/mgmt/cms/regulation/delete?id={id}&pager=2", new());
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_cms_post WHERE post_id = {id} AND delete_flag = 1"));
+        HttpResponseMessage deleted = await Send(admin, $"/office/mgmt/cms/regulation/delete?id={id}&pager=2", new());
         Assert.Equal("index?Pager=2", deleted.Headers.Location.OriginalString);
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_cms_post WHERE post_id = {id} AND delete_flag = 1 AND delete_user = '1'"));
         Assert.DoesNotContain(title, await Get(admin, "/office/mgmt/cms/regulation/index"));

@@ -25,11 +25,12 @@ public class deleteModel : PageModel
     public long intPostId { get; set; }
     [BindProperty(Name = "pager", SupportsGet = true)]
     public long intPage { get; set; }
-    public void OnGet()
+    public void OnPost()
     {
         intModuleId = Convert.ToInt64("7005000");
         lngPostId = Convert.ToInt64(!DataHelper.String_IsNumber(DataHelper.QS(this.Request, "id")) ? System.Convert.ToString(0) : DataHelper.QS(this.Request, "id"));
-        DataHelper.ExecuteNonQuery(System.Convert.ToString("UPDATE CmsPost SET DeleteYn=1, DeleteUser=") + System.Convert.ToString(Convert.ToInt64(this.User.Identity.Name)) + System.Convert.ToString(",DeleteDate=getdate() WHERE PostId=") + System.Convert.ToString(lngPostId) + System.Convert.ToString(""));
+        if (ZalvaDex.OA.Fun.isUserPrivMgmt(ZalvaDex.OA.MyOfficeDefine.OFFICE_CMS, ZalvaDex.OA.MyOfficeDefine.PRIV_DELETE))
+            DataHelper.ExecuteNonQuery(System.Convert.ToString("UPDATE CmsPost SET DeleteYn=1, DeleteUser=") + System.Convert.ToString(Convert.ToInt64(this.User.Identity.Name)) + System.Convert.ToString(",DeleteDate=getdate() WHERE PostId=") + System.Convert.ToString(lngPostId) + System.Convert.ToString(""));
         Response.Redirect(("index?Pager=" + System.Convert.ToString(this.intPage)));
         return;
     }
