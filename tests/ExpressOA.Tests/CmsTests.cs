@@ -130,7 +130,11 @@ public class CmsTests
         await Post(admin, $"/office/mgmt/cms/post/read?type_id={typeGid}&id={id}", new() { ["strContent"] = "Reply from admin" });
         Assert.Equal(2L, Comments(id));
         string commentGid = (string)Scalar($"SELECT comment_gid FROM org_cms_comment WHERE post_id = {id} AND comment_content = 'Reply from admin'");
-        await Get(admin, $"/office/mgmt/cms/post/read?type_id={typeGid}&id={id}&op=delete_reply&tid={commentGid}&pid={id}");
+        string deleteReply = $"/office/mgmt/cms/post/read?type_id={typeGid}&id={id}&op=delete_reply&tid={commentGid}&pid={id}";
+        await Get(admin, deleteReply);
+        await Post(reader, deleteReply, new());
+        Assert.Equal(2L, Comments(id));
+        await Post(admin, deleteReply, new());
         Assert.Equal(1L, Comments(id));
     }
 

@@ -46,13 +46,6 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
     public void OnGet()
     {
       dtbCmsComment = new DataTable();
-      strOperation = Request.Query["op"];
-
-      if (strOperation == "delete_reply")
-      {
-        OnGetDeleteReply();
-        return;
-      }
 
       string strCreator;
       dbconn conn = new dbconn(ZalvaDex.GVariable.strOaDbConnection);
@@ -207,7 +200,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
       return;
     }
 
-    public void OnGetDeleteReply()
+    public void OnPostDeleteReply()
     {
       dtbCmsComment = new DataTable();
 
@@ -246,7 +239,9 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
         return;
       }
 
-      strSql = "DELETE FROM cms_comment WHERE id='" + strCommentId + "' AND post_id='" + strReplyPostId + "'";
+      // 只有系统管理员、分类的管理人与评论人本人能删除评论
+      strSql = "DELETE FROM cms_comment WHERE id='" + strCommentId + "' AND post_id='" + strReplyPostId + "'" + (Jdge.IsAdmin() ? "" : " AND (creator='$userGid$'"
+        + " OR EXISTS (SELECT 1 FROM cms_post P INNER JOIN cms_type T ON T.id=P.type_id WHERE P.id=cms_comment.post_id AND (',' || T.manage_user || ',') LIKE '%,$userGid$,%'))");
       conn.ExecuteNonQuery(strSql);
 
       strSql = "SELECT COUNT(id) AS intCount FROM cms_comment WHERE post_id='" + strReplyPostId + "'";
@@ -261,6 +256,14 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
 
     public void OnPost()
     {
+      strOperation = Request.Query["op"];
+
+      if (strOperation == "delete_reply")
+      {
+        OnPostDeleteReply();
+        return;
+      }
+
       dbconn conn = new dbconn(ZalvaDex.GVariable.strOaDbConnection);
 
       if (string.IsNullOrWhiteSpace(strContent))
