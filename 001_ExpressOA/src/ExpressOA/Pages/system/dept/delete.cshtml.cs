@@ -32,8 +32,10 @@ namespace ExpressOA.Pages.system.dept
             _stringLocalizer = stringLocalizer;
         }
 
-        public void OnGet()
+        public void OnPost()
         {
+            if (!ZalvaDex.OA.Fun.isUserPriv("system_dept"))
+                return;
             int intRetVal = MySqlHelper.ExecuteNonQuery(DatabaseHelper.adminDBConStr, CommandType.Text,
                 @"DELETE FROM eb_roles_userids WHERE eb_role_id IN (SELECT id FROM eb_roles WHERE dept_id = @deptid);
 UPDATE eb_roles SET statuscode = 2 WHERE dept_id = @deptid;
