@@ -26,7 +26,7 @@ namespace ExpressOA.Pages.flow.list
 
         public string strMessage { get; set; }
 
-        public void OnGet()
+        public void OnPost()
         {
             int intUserId = this.GetOnlineUserId();
             strMessage = "delete!";

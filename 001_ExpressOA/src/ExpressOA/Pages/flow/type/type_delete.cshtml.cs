@@ -15,7 +15,7 @@ public class type_deleteModel(IStringLocalizer<type_deleteModel> stringLocalizer
     [BindProperty(Name = "sort_id", SupportsGet = true)]
     public int intSortId { set; get; }
     public string strMessage = "";
-    public void OnGet()
+    public void OnPost()
     {
         string? strUserId = Basis.CookieUserId;try
         {

@@ -67,7 +67,7 @@ namespace ExpressOA.Pages.office.plan
         #endregion
 
         #region 操作函数
-        public void OnGet()
+        public void OnPost()
         {
             if (!RequestPermission.isInWorkflowGroup(intPlanId, HttpContext)
                 && !RequestPermission.isCompanyManager(HttpContext)

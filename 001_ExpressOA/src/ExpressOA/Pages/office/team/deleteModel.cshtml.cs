@@ -23,7 +23,7 @@ namespace ExpressOA.Pages.office.team
 
         private string strToCre = "";
 
-        public void OnGet()
+        public void OnPost()
         {
             HttpCookie();
 

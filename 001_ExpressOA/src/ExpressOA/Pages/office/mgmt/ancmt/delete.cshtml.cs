@@ -26,7 +26,7 @@ namespace ZalvaDex.Pages.office.mgmt.ancmt
         private long lngPage;
         public string strMessage = "";
 
-        public void OnGet()
+        public void OnPost()
         {
             lngAnnouncementId = Tools.Conv2Long(Tools.Request2Str("id"));
             lngPage = Tools.Conv2Int(Tools.Request2Str("pager"));

@@ -37,9 +37,9 @@ public class deleteModel : PageModel
     /// </summary>
     public string strMessage { get; set; }
 
-    public void OnGet()
+    public void OnPost()
     {
         // 与桌面页面相同的办理
-        ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.deleteModel(null), page => page.OnGet());
+        ExpressOA.Code.MobileFlowPage.Run(this, new global::ExpressOA.Pages.flow.list.deleteModel(null), page => page.OnPost());
     }
 }
