@@ -105,7 +105,14 @@ public class AdminDeptMenuLogTests
         app.Sql($"INSERT INTO org_user (user_id, user_name, dept_id) VALUES ('{user}', 'Temp User', {id})");
         Assert.Contains(name, await client.GetStringAsync("/system/dept"));
 
-        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/system/dept/delete?dept_id=" + id)).StatusCode);
+        string url = "/system/dept/delete?dept_id=" + id, clerk = Unique("c");
+        app.Sql($"INSERT INTO org_user (user_id, user_name, password, dept_id) VALUES ('{clerk}', 'Clerk', '{Belsalia.FlowCore.WebCryptoHash.Sm3Hash("Start@123")}', 1)");
+        HttpClient other = app.NewClient("10.11.1.4");
+        await AppFixture.SignIn(other, clerk, "Start@123");
+        await client.GetAsync(url);
+        await Post(other, url, url, new());
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_department WHERE dept_id = {id}"));
+        Assert.Equal(HttpStatusCode.OK, (await Post(client, url, url, new())).StatusCode);
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_department WHERE dept_id = {id}"));
         Assert.Equal(1, Scalar($"SELECT user_status FROM org_user WHERE user_id = '{user}'"));
         Assert.DoesNotContain(name, await client.GetStringAsync("/system/dept"));

@@ -323,6 +323,8 @@ public class FlowDesignTests
         app.Sql($"INSERT INTO org_flow_rule (flow_id, user_id, to_id) VALUES ({flowId}, '1', '1')");
         app.Sql($"INSERT INTO org_flow_preset (flow_id) VALUES ({flowId})");
         await Get(admin, $"/flow/type/type_delete?flow_id={flowId}");
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_flow_type WHERE flow_id = {flowId}"));
+        await Post(admin, $"/flow/type/type_delete?flow_id={flowId}");
         Assert.Equal(0L, Scalar($"SELECT (SELECT count(*) FROM org_flow_type WHERE flow_id = {flowId}) + (SELECT count(*) FROM org_flow_rule WHERE flow_id = {flowId}) + (SELECT count(*) FROM org_flow_preset WHERE flow_id = {flowId})"));
     }
 
@@ -441,12 +443,12 @@ public class FlowDesignTests
         int sortId = NewSort();
         int flowId = NewFlow(sortId);
         NewRun(flowId, "2024-01-01 00:00:00");
-        Assert.Contains("flow.data.message10", await Get(admin, $"/flow/type/type_delete?flow_id={flowId}"));
-        Assert.Contains("flow.data.message9", await Get(admin, $"/flow/type/type_delete?sort_id={sortId}"));
+        Assert.Contains("flow.data.message10", await Post(admin, $"/flow/type/type_delete?flow_id={flowId}"));
+        Assert.Contains("flow.data.message9", await Post(admin, $"/flow/type/type_delete?sort_id={sortId}"));
         Assert.Equal(2L, Scalar($"SELECT (SELECT count(*) FROM org_flow_type WHERE flow_id = {flowId}) + (SELECT count(*) FROM org_flow_sort WHERE sort_id = {sortId})"));
 
         int emptySort = NewSort();
-        Assert.Contains("flow.data.message11", await Get(admin, $"/flow/type/type_delete?sort_id={emptySort}"));
+        Assert.Contains("flow.data.message11", await Post(admin, $"/flow/type/type_delete?sort_id={emptySort}"));
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_flow_sort WHERE sort_id = {emptySort}"));
     }
 
@@ -460,7 +462,7 @@ public class FlowDesignTests
         HttpResponseMessage edit = await user.GetAsync($"/flow/type/type_edit?flow_id={flowId}");
         Assert.Equal(HttpStatusCode.Redirect, edit.StatusCode);
         Assert.Equal("/errors/error403", edit.Headers.Location.OriginalString);
-        Assert.Equal(HttpStatusCode.Redirect, (await user.GetAsync($"/flow/type/type_delete?flow_id={flowId}")).StatusCode);
+        Assert.Equal(HttpStatusCode.Redirect, (await Send(user, $"/flow/type/type_delete?flow_id={flowId}")).StatusCode);
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_flow_type WHERE flow_id = {flowId}"));
 
         // the user neither manages this flow nor holds the data right (406)

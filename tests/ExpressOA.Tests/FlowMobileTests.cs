@@ -143,7 +143,7 @@ public class FlowMobileTests : FlowTestBase
         Assert.Contains($"<td>{flow.Name}-001</td>", query);
         Assert.Contains("<span id=\"total\">0</span>", await Post(await SignedIn("10.85.4.2", flow.C), "/mobile/web/flow/list/query", ("strRunId", runId.ToString())));
 
-        await Get(a, $"/mobile/web/flow/list/delete?run_id={runId}");
+        await Post(a, $"/mobile/web/flow/list/delete?run_id={runId}");
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_flow_run WHERE run_id = {runId}"));
     }
 

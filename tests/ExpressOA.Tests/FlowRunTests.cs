@@ -269,10 +269,12 @@ public class FlowRunTests : FlowTestBase
         long runId = await Start(a, flow);
         await PostWithFiles(a, $"/flow/list/get?id={runId}", new[] { ("DATA_1", "x") }, ("uploadFiles", "plan.txt", "p"));
         string guid = (string)Scalar($"SELECT file_guid FROM org_attachment WHERE attachment_id = 'run{runId}'");
-        Assert.Contains("无当前工作的办理权限！", await Get(await SignedIn("10.81.12.2", flow.B), $"/flow/list/delete?run_id={runId}"));
+        Assert.Contains("无当前工作的办理权限！", await Post(await SignedIn("10.81.12.2", flow.B), $"/flow/list/delete?run_id={runId}"));
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_flow_run WHERE run_id = {runId}"));
 
-        Assert.Contains("delete!", await Get(a, $"/flow/list/delete?run_id={runId}"));
+        await Get(a, $"/flow/list/delete?run_id={runId}");
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_flow_run WHERE run_id = {runId}"));
+        Assert.Contains("delete!", await Post(a, $"/flow/list/delete?run_id={runId}"));
         Assert.Equal(0L, Scalar($"SELECT (SELECT count(*) FROM org_flow_run WHERE run_id = {runId}) + (SELECT count(*) FROM org_flow_run_prcs WHERE run_id = {runId})"
             + $" + (SELECT count(*) FROM org_flow_run_data WHERE run_id = {runId}) + (SELECT count(*) FROM org_attachment WHERE attachment_id LIKE 'run{runId}%')"));
         Assert.False(Directory.Exists(WorkflowStorage.GetSavedPath(guid)));

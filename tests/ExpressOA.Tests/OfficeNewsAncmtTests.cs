@@ -147,7 +147,9 @@ public class OfficeNewsAncmtTests
             Scalar("SELECT a.subject || '|' || a.is_com_priv || '|' || a.announcement_content || '|' || t.to_id || '|' || a.update_user_id " +
                    $"FROM org_announcement a JOIN org_announcement_to t USING (announcement_id) WHERE announcement_id = {announcementId}"));
 
-        string deleted = await Get(admin, $"/office/mgmt/ancmt/delete?id={announcementId}&pager=1");
+        await Get(admin, $"/office/mgmt/ancmt/delete?id={announcementId}&pager=1");
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_announcement WHERE announcement_id = {announcementId}"));
+        string deleted = await AppFixture.Text(await Post(admin, $"/office/mgmt/ancmt/delete?id={announcementId}&pager=1", new()));
         Assert.Contains("MSG_DEL_SUCCESS", deleted);
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_announcement_to WHERE announcement_id = {announcementId}"));
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_announcement WHERE announcement_id = {announcementId}"));
@@ -434,7 +436,7 @@ public class OfficeNewsAncmtTests
         });
         Assert.Contains("MSG_MOD_PERMISSION", await AppFixture.Text(edited));
         Assert.Equal("Guarded " + id, Scalar($"SELECT subject FROM org_announcement WHERE announcement_id = {announcementId}"));
-        Assert.Contains("MSG_DEL_PERMISSION", await Get(user, $"/office/mgmt/ancmt/delete?id={announcementId}&pager=1"));
+        Assert.Contains("MSG_DEL_PERMISSION", await AppFixture.Text(await Post(user, $"/office/mgmt/ancmt/delete?id={announcementId}&pager=1", new())));
         Assert.Equal(HttpStatusCode.Redirect, (await user.GetAsync($"/office/mgmt/ancmt/edit?handler=DeleteFile&id={announcementId}&file=upload/temp/x.txt")).StatusCode);
         Assert.Contains("没有删除回复的权限!", await Get(user, $"/office/mgmt/ancmt/read?handler=DeleteReply&id={announcementId}&tid={commentId}"));
         HttpResponseMessage published = await Post(user, "/office/mgmt/ancmt/new", new()
@@ -448,7 +450,7 @@ public class OfficeNewsAncmtTests
         // a role holding the announcement function manages announcements too
         HttpClient manager = await SignedIn(id + "m", "10.42.15.3");
         Assert.Contains("value=\"Guarded " + id + "\"", await Get(manager, $"/office/mgmt/ancmt/edit?id={announcementId}&pager=1"));
-        Assert.Contains("MSG_DEL_SUCCESS", await Get(manager, $"/office/mgmt/ancmt/delete?id={announcementId}&pager=1"));
+        Assert.Contains("MSG_DEL_SUCCESS", await AppFixture.Text(await Post(manager, $"/office/mgmt/ancmt/delete?id={announcementId}&pager=1", new())));
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_announcement WHERE subject LIKE '% {id}'"));
     }
 
@@ -460,6 +462,7 @@ public class OfficeNewsAncmtTests
     public async Task Admin_pages_report_a_missing_announcement(string page, string message)
     {
         HttpClient admin = await SignedIn("admin", "10.42.16.1");
-        Assert.Contains(message, await Get(admin, $"/office/mgmt/ancmt/{page}?id=999999999&pager=1"));
+        string url = $"/office/mgmt/ancmt/{page}?id=999999999&pager=1";
+        Assert.Contains(message, page == "delete" ? await AppFixture.Text(await Post(admin, url, new())) : await Get(admin, url));
     }
 }

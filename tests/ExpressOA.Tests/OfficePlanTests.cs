@@ -307,13 +307,15 @@ public class OfficePlanTests
         OfficeFilesDao.Insert(new OfficeFilesData { AttachmentId = "Plan" + planId, AttachType = "plan", Name = "shared.txt", UserId = id + "c" });
 
         HttpClient client = await SignedIn(id + "c", "10.61.6.1");
-        Assert.Contains("删除成功！<a href=\"/Office/Plan/Query?page=3\">点击返回</a>", await Get(client, $"/office/plan/delete?id={planId}&pager=3"));
+        await Get(client, $"/office/plan/delete?id={planId}&pager=3");
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_plan WHERE plan_id = {planId}"));
+        Assert.Contains("删除成功！<a href=\"/Office/Plan/Query?page=3\">点击返回</a>", await AppFixture.Text(await Post(client, $"/office/plan/delete?id={planId}&pager=3", new())));
         Assert.Equal(0L, Scalar($"SELECT (SELECT count(*) FROM org_plan WHERE plan_id = {planId}) + (SELECT count(*) FROM org_plan_log WHERE plan_id = {planId})" +
             $" + (SELECT count(*) FROM org_plan_comment WHERE plan_id = {planId})"));
         Assert.Equal(true, Scalar($"SELECT delete_flag FROM org_attachment WHERE attachment_id = 'att{id}'"));
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_attachment WHERE attachment_id = 'Plan{planId}'"));
         Assert.False(Directory.Exists(casePath));
-        Assert.Contains("错误：没有您所要删除的计划!", await Get(await SignedIn(AppFixture.AdminUser, "10.61.6.2"), $"/office/plan/delete?id={planId}&pager=3"));
+        Assert.Contains("错误：没有您所要删除的计划!", await AppFixture.Text(await Post(await SignedIn(AppFixture.AdminUser, "10.61.6.2"), $"/office/plan/delete?id={planId}&pager=3", new())));
     }
 
     [Fact]
@@ -420,7 +422,7 @@ public class OfficePlanTests
         long planId = NewPlan("Kept " + id, creator, creator.ToString(), participator.ToString());
         string login = kind switch { "outsider" => NewOutsider(id), "colleague" => id + "t", "participator" => id + "p", "company manager" => id + "a", _ => id + "d" };
         HttpClient client = await SignedIn(login, "10.61.10." + (kind.Length + 1));
-        string page = await Get(client, $"/office/plan/delete?id={planId}&pager=1");
+        string page = await AppFixture.Text(await Post(client, $"/office/plan/delete?id={planId}&pager=1", new()));
         Assert.Equal(allowed ? 0L : 1L, Scalar($"SELECT count(*) FROM org_plan WHERE plan_id = {planId}"));
         Assert.Equal(!allowed, page.Contains("alert(\"您没有此权限！\");history.go(-1);"));
     }

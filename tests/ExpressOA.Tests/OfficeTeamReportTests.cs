@@ -252,7 +252,9 @@ public class OfficeTeamReportTests
         Assert.Contains("notes.txt", page);
         Assert.Contains(name, page);
 
-        HttpResponseMessage deleted = await admin.GetAsync($"/office/team/delete?id={teamId}&pager=1");
+        await admin.GetAsync($"/office/team/delete?id={teamId}&pager=1");
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_team WHERE id = {teamId}"));
+        HttpResponseMessage deleted = await Post(admin, $"/office/team/delete?id={teamId}&pager=1", new());
         Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_team WHERE id = {teamId}"));
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_team_comment WHERE team_id = {teamId}"));
@@ -266,7 +268,7 @@ public class OfficeTeamReportTests
         HttpClient admin = await SignedIn("10.62.4.1");
         long teamId = await NewTeam(admin, NewId("Keep "));
         HttpClient other = await SignedIn("10.62.4.2", login);
-        HttpResponseMessage response = await other.GetAsync($"/office/team/delete?id={teamId}&pager=2");
+        HttpResponseMessage response = await Post(other, $"/office/team/delete?id={teamId}&pager=2", new());
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
         Assert.Equal("./?pager=2", response.Headers.Location.OriginalString);
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_team WHERE id = {teamId}"));
