@@ -167,6 +167,14 @@ public class CmsTests
         Assert.Contains("operation-successful", await Post(admin, $"/office/mgmt/cms/party/edit?id={id}", form));
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM cms_post WHERE id = {id} AND title = '{title}c'"));
         Assert.Contains(title + "c", await Get(admin, $"/office/mgmt/cms/party/edit?id={id}"));
+        string partyFile = Guid.NewGuid().ToString();
+        app.Sql($"INSERT INTO org_attachment (attachment_id, file_guid, attach_type, name) VALUES ('{id}', '{partyFile}', 'cms', 'party.txt')");
+        new Brasator.FlowCore.S3Compatible().UploadRequest($"upload/cms/party/{id}/files/{partyFile}", "text/plain", new MemoryStream(new byte[] { 1 }));
+        string deleteFile = $"/office/mgmt/cms/party/edit?id={id}&type_id={typeGid}&file_guid={partyFile}&file_type=public-attach&handler=DeleteFile";
+        await admin.GetAsync(deleteFile);
+        Assert.Equal(2L, Files(id));
+        await Send(admin, deleteFile, new());
+        Assert.Equal(1L, Files(id));
 
         HttpResponseMessage deleted = await admin.GetAsync($"/office/mgmt/cms/post/delete?type_id=1&id={id}");
         Assert.Equal(HttpStatusCode.Redirect, deleted.StatusCode);

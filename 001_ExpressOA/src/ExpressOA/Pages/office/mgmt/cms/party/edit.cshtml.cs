@@ -291,7 +291,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
       return;
     }
 
-    public ActionResult OnGetDeleteFile()
+    public ActionResult OnPostDeleteFile()
     {
       var intPostId = this.intPostId;
       string strTypeId, strFileGuid, strFileType;
@@ -315,6 +315,8 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
           return new JsonResult(new { error = new { message = _stringLocalizer["not-correct-attribute", "ID"] } });
 
         dbconn conn = new dbconn(ZalvaDex.GVariable.strOaDbConnection);
+        if (conn.CheckReadCmsSubtypeCount(emCmsType.post, Request.Cookies["CurrentOrgId"], Request.Cookies["CurrentUserGid"], Jdge.IsAdmin() ? true : false) < 1)
+          return new JsonResult(new { error = new { message = _stringLocalizer["current-mgmt-no-auth-page"] } });
         strSql = "SELECT type_id FROM cms_post WHERE id=" + intPostId;
         string strPostTypeId = conn.GetFieldValue(strSql);
         if (strPostTypeId == "$EOF")
