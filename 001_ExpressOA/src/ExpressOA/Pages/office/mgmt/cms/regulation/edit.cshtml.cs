@@ -238,9 +238,10 @@ public class editModel : PageModel
         }
         return;
     }
-    public ActionResult OnGetDeleteFile()
+    public ActionResult OnPostDeleteFile()
     {
-
+        if (!ZalvaDex.OA.Fun.isUserPrivMgmt(ZalvaDex.OA.MyOfficeDefine.OFFICE_CMS, ZalvaDex.OA.MyOfficeDefine.PRIV_UPDATE))
+            return Unauthorized();
         string strId = System.Convert.ToString(Convert.ToInt64(!DataHelper.String_IsNumber(DataHelper.QS(this.Request, "id")) ? System.Convert.ToString(0) : DataHelper.QS(this.Request, "id")));
         FileUpload.DeleteOldFile(intItemId, favourite.FavouriteTypeFile);
         DataHelper.ExecuteNonQuery(System.Convert.ToString("DELETE FROM CmsFiles WHERE PostId=" + strId + ""));
