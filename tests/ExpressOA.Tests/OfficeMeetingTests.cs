@@ -167,7 +167,7 @@ public class OfficeMeetingTests
     public async Task Schedules_are_arranged_updated_and_deleted_on_the_edit_page()
     {
         (HttpClient admin, _) = await SignedIn("10.63.3.1");
-        (_, long attendeeId) = await SignedIn("10.63.3.2");
+        (HttpClient attendee, long attendeeId) = await SignedIn("10.63.3.2");
         long roomId = NewRoom(NewId("Room "));
         long meetingId = await NewMeeting(admin, NewId("Workshop "), roomId, "");
         long firstId = Convert.ToInt64(Scalar($"SELECT schedule_id FROM org_meeting_schedule WHERE meeting_id = {meetingId}"));
@@ -202,8 +202,12 @@ public class OfficeMeetingTests
         });
         Assert.Equal("2|14:00:00", (string)Scalar($"SELECT count(*) || '|' || max(start_time) FILTER (WHERE start_date = '2031-05-07') FROM org_meeting_schedule WHERE meeting_id = {meetingId}"));
 
-        // Deleting the first day (the id now binds on GET).
-        await admin.GetAsync($"/office/mgmt/meeting/mgmt/edit?handler=DeleteSchedule&id={meetingId}&pager=1&intScheduleId={firstId}");
+        // Deleting the first day: posted, and by the meeting's responsible person only.
+        string deleteSchedule = $"/office/mgmt/meeting/mgmt/edit?handler=DeleteSchedule&id={meetingId}&pager=1&intScheduleId={firstId}";
+        await admin.GetAsync(deleteSchedule);
+        await Post(attendee, page, deleteSchedule, new Dictionary<string, string>());
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_meeting_schedule WHERE schedule_id = {firstId}"));
+        await Post(admin, page, deleteSchedule, new Dictionary<string, string>());
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_meeting_schedule WHERE schedule_id = {firstId}"));
         Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_meeting_schedule WHERE meeting_id = {meetingId}"));
     }
@@ -245,7 +249,7 @@ public class OfficeMeetingTests
         Assert.Equal((string)Scalar($"SELECT file_guid FROM org_attachment WHERE attachment_id = '{attachmentId}' AND name = 'room.png'"),
             (string)Scalar($"SELECT home_picture FROM org_meeting WHERE meeting_id = {meetingId}"));
 
-        Assert.Equal("true", (await Json(await admin.GetAsync(page + "&handler=DeleteFile"))).GetProperty("success").GetString());
+        Assert.Equal("true", (await Json(await Post(admin, page, page + "&handler=DeleteFile", new Dictionary<string, string>()))).GetProperty("success").GetString());
         Assert.Equal("", (string)Scalar($"SELECT attachment_id FROM org_meeting WHERE meeting_id = {meetingId}"));
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_attachment WHERE attachment_id = '{attachmentId}'"));
     }

@@ -163,6 +163,14 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
             strMessage = _stringLocalizer["The meeting is saved."];
         }
         
+        /// <summary>
+        /// 当前用户是会议的负责人（建会议者）
+        /// </summary>
+        private bool IsResponsiblePerson()
+        {
+            return new Brasator.FlowCore.Office.MeetingService().Get(intMeetingId).UserId == User.Identity.Name;
+        }
+
         public string MomentShortDatePattern()
         {
             return DateTimeHelper.GetDateFormat(ExpressOA.Code.Sys.GetValue("wf_moment_shortdatepattern", Session.SiteId));
@@ -338,13 +346,15 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
             }
         }
 
-        public ActionResult OnGetDeleteSchedule()
+        public ActionResult OnPostDeleteSchedule()
         {
 
             string strMessage;
 
+            if (!IsResponsiblePerson())
+                return new JsonResult(new { success = "false", roomId = 0, message = _stringLocalizer["Only the meeting's responsible person may change it."].Value });
             using var db = new Db();
-            if (db.DelData("Id=" + intScheduleId, "VelteRel_MeetingSchedule", out strMessage))
+            if (db.DelData("Id=" + intScheduleId + " AND MeetingId=" + intMeetingId, "VelteRel_MeetingSchedule", out strMessage))
             {
                 string strWhere = "MeetingId = " + intMeetingId;
                 DataTable dtb;
@@ -398,9 +408,12 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
 
         }
 
-        public ActionResult OnGetDeleteFile()
+        public ActionResult OnPostDeleteFile()
         {
             string strMessage;
+
+            if (!IsResponsiblePerson())
+                return new JsonResult(new { success = "false", roomId = 0, message = _stringLocalizer["Only the meeting's responsible person may change it."].Value });
 
             using var db = new Db();
             DataRow dtr = db.GetDataRow("where Id=" + intMeetingId, "Id,Attach", "Ex_VelteRel_Meeting");
