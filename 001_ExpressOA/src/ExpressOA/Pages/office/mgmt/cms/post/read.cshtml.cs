@@ -239,9 +239,9 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
         return;
       }
 
-      // 只有系统管理员、分类的管理人与评论人本人能删除评论
-      strSql = "DELETE FROM cms_comment WHERE id='" + strCommentId + "' AND post_id='" + strReplyPostId + "'" + (Jdge.IsAdmin() ? "" : " AND (creator='$userGid$'"
-        + " OR EXISTS (SELECT 1 FROM cms_post P INNER JOIN cms_type T ON T.id=P.type_id WHERE P.id=cms_comment.post_id AND (',' || T.manage_user || ',') LIKE '%,$userGid$,%'))");
+      // 有删除回复权限者删除任何评论，其他人只删除自己的评论
+      strSql = "DELETE FROM cms_comment WHERE id='" + strCommentId + "' AND post_id='" + strReplyPostId + "'"
+        + (ZalvaDex.OA.Fun.isUserPrivMgmt(ZalvaDex.OA.MyOfficeDefine.OFFICE_CMS, ZalvaDex.OA.MyOfficeDefine.PRIV_REPLY_DELETE) ? "" : " AND creator='$userGid$'");
       conn.ExecuteNonQuery(strSql);
 
       strSql = "SELECT COUNT(id) AS intCount FROM cms_comment WHERE post_id='" + strReplyPostId + "'";
