@@ -31,15 +31,14 @@ namespace ZalvaDex
         public static bool blnEipSubtypeView = false;
 
         /// <summary>
-        /// 当前用户的 gid（用户编号）：取 CurrentUserGid Cookie，没有时为登录用户
+        /// 当前用户的 gid（用户编号）：登录用户
         /// </summary>
         public static string CurUserGid
         {
             get
             {
                 HttpContext httpContext = ExpressOA.Code.Context.HttpContext;
-                string strGid = httpContext?.Request.Cookies["CurrentUserGid"];
-                return string.IsNullOrEmpty(strGid) ? httpContext?.User.Identity?.Name ?? "" : strGid;
+                return httpContext?.User.Identity?.Name ?? "";
             }
         }
 

@@ -1,7 +1,7 @@
 namespace ZalvaDex.Common
 {
     /// <summary>
-    /// 权限判断。组织与用户以编号（gid）表示；Cookie CurrentOrgId / CurrentUserGid 为空时取登录用户的部门与编号。
+    /// 权限判断。组织与用户以编号（gid）表示；为空时取登录用户的部门与编号。
     /// 名单为逗号分隔的编号，空名单表示不限。
     /// </summary>
     public static class Jdge
@@ -69,8 +69,8 @@ namespace ZalvaDex.Common
         {
             if (IsAdmin())
                 return "";
-            string strOrgId = Common.ToSafeSQL(OrgId(ExpressOA.Code.Context.HttpContext?.Request.Cookies["CurrentOrgId"]));
-            string strUserGid = Common.ToSafeSQL(UserGid(ExpressOA.Code.Context.HttpContext?.Request.Cookies["CurrentUserGid"]));
+            string strOrgId = Common.ToSafeSQL(ExpressOA.Base.UserInfo.Current.strDeptId);
+            string strUserGid = Common.ToSafeSQL(ExpressOA.Base.UserInfo.Current.strUserID);
             return "((to_id = '' AND to_user = '') OR '" + strOrgId + "' = ANY (string_to_array(to_id, ',')) OR '" + strUserGid +
                 "' = ANY (string_to_array(to_user, ',')) OR creator = '" + strUserGid + "')";
         }

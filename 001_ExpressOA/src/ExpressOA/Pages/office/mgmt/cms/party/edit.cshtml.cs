@@ -88,7 +88,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
         return;
       }
 
-      intReadableTypeCount = conn.CheckReadCmsSubtypeCount(emCmsType.post, Request.Cookies["CurrentOrgId"], Request.Cookies["CurrentUserGid"],
+      intReadableTypeCount = conn.CheckReadCmsSubtypeCount(emCmsType.post, ExpressOA.Base.UserInfo.Current.strDeptId, ExpressOA.Base.UserInfo.Current.strUserID,
                       Jdge.IsAdmin() ? true : false);
       if (intReadableTypeCount < 1)
       {
@@ -186,7 +186,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
       intPageNo = intPage;
 
       dbconn conn = new dbconn(ZalvaDex.GVariable.strOaDbConnection);
-      intReadableTypeCount = conn.CheckReadCmsSubtypeCount(emCmsType.post, Request.Cookies["CurrentOrgId"], Request.Cookies["CurrentUserGid"],
+      intReadableTypeCount = conn.CheckReadCmsSubtypeCount(emCmsType.post, ExpressOA.Base.UserInfo.Current.strDeptId, ExpressOA.Base.UserInfo.Current.strUserID,
                       Jdge.IsAdmin() ? true : false);
       if (intReadableTypeCount < 1)
       {
@@ -315,7 +315,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
           return new JsonResult(new { error = new { message = _stringLocalizer["not-correct-attribute", "ID"] } });
 
         dbconn conn = new dbconn(ZalvaDex.GVariable.strOaDbConnection);
-        if (conn.CheckReadCmsSubtypeCount(emCmsType.post, Request.Cookies["CurrentOrgId"], Request.Cookies["CurrentUserGid"], Jdge.IsAdmin() ? true : false) < 1)
+        if (conn.CheckReadCmsSubtypeCount(emCmsType.post, ExpressOA.Base.UserInfo.Current.strDeptId, ExpressOA.Base.UserInfo.Current.strUserID, Jdge.IsAdmin() ? true : false) < 1)
           return new JsonResult(new { error = new { message = _stringLocalizer["current-mgmt-no-auth-page"] } });
         strSql = "SELECT type_id FROM cms_post WHERE id=" + intPostId;
         string strPostTypeId = conn.GetFieldValue(strSql);

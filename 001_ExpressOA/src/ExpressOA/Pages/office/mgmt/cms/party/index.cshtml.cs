@@ -43,7 +43,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
 
 
       dbconn conn = new dbconn(ZalvaDex.GVariable.strOaDbConnection);
-      intReadableTypeCount = conn.CheckReadCmsSubtypeCount(emCmsType.post, Request.Cookies["CurrentOrgId"], Request.Cookies["CurrentUserGid"],
+      intReadableTypeCount = conn.CheckReadCmsSubtypeCount(emCmsType.post, ExpressOA.Base.UserInfo.Current.strDeptId, ExpressOA.Base.UserInfo.Current.strUserID,
                           Jdge.IsAdmin() ? true : false);
       if (intReadableTypeCount <= 0)
       {

@@ -74,7 +74,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
 
       if (!IsAdminRdlv())
       {
-        if ((!Jdge.CurUserHasAuth(Request.Cookies["CurrentOrgId"], Request.Cookies["CurrentUserGid"], strAllowOrgIds, strAllowUsers, strForbiddenOrgIds, strForbiddenUsers, strManageGids))
+        if ((!Jdge.CurUserHasAuth(ExpressOA.Base.UserInfo.Current.strDeptId, ExpressOA.Base.UserInfo.Current.strUserID, strAllowOrgIds, strAllowUsers, strForbiddenOrgIds, strForbiddenUsers, strManageGids))
           && !Jdge.IsAdmin())
         {
           strMessage = _stringLocalizer["current-mgmt-no-auth-page"];

@@ -86,7 +86,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
       string strForbiddenUsers = dtbPostType.Rows[0]["forbidden_user"].ToString();
       string strManageGids = dtbPostType.Rows[0]["manage_user"].ToString();
 
-      if (!Jdge.CurUserHasAuth(Request.Cookies["CurrentOrgId"], Request.Cookies["CurrentUserGid"], strAllowOrgIds, strAllowUsers, strForbiddenOrgIds, strForbiddenUsers, strManageGids))
+      if (!Jdge.CurUserHasAuth(ExpressOA.Base.UserInfo.Current.strDeptId, ExpressOA.Base.UserInfo.Current.strUserID, strAllowOrgIds, strAllowUsers, strForbiddenOrgIds, strForbiddenUsers, strManageGids))
       {
         strMessage = _stringLocalizer["current-mgmt-no-auth-page"];
         return;
@@ -114,7 +114,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.post
       strAllowComment = conn.GetDataTable(strSql).Rows[0]["is_allow_comment"].ToString();
       strCreatorGid = conn.GetDataTable(strSql).Rows[0]["gid"].ToString();
 
-      if (strPublished != "1" && strCreatorGid != Request.Cookies["CurrentUserGid"])
+      if (strPublished != "1" && strCreatorGid != ExpressOA.Base.UserInfo.Current.strUserID)
       {
         strMessage = _stringLocalizer["not-have-permission-view"];
         return;
