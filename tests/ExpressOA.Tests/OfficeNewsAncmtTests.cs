@@ -313,7 +313,9 @@ public class OfficeNewsAncmtTests
         HttpClient admin = await SignedIn("admin", "10.42.10.1");
         await Get(admin, "/office/news/Index");
 
-        HttpResponseMessage response = await admin.GetAsync($"/office/mgmt/news/delete?id={newsId}&pager=1");
+        await Get(admin, $"/office/mgmt/news/delete?id={newsId}&pager=1");
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_news WHERE news_id = {newsId}"));
+        HttpResponseMessage response = await Post(admin, $"/office/mgmt/news/delete?id={newsId}&pager=1", new());
         Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
         Assert.Equal("/office/news/Index", response.Headers.Location.OriginalString);
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_news WHERE news_id = {newsId}"));

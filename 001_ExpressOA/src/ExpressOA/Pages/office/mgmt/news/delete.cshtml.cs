@@ -25,7 +25,7 @@ namespace ExpressOA.Pages.office.mgmt.news
         [BindProperty(Name = "pager", SupportsGet = true)]
         public long intPage { get; set; }
 
-        public void OnGet()
+        public void OnPost()
         {
             string strSubject = ExpressOA.Base.News.GetSubject(intNewsId);
             ExpressOA.Base.News.Delete(intNewsId);

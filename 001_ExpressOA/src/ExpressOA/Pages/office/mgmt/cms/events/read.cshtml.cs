@@ -66,7 +66,7 @@ namespace ZalvaDex.Pages.office.mgmt.cms.events
             dtbCmsComment = ExpressOA.Models.CmsPosts.Comments(intPostId);
         }
 
-        public void OnGetDeleteReply()
+        public void OnPostDeleteReply()
         {
             lngReplyId = Tools.Conv2Long(Tools.Request2Str("strReply"));
             strText = Tools.Request2Str("strSubmitFlag").ToLower();

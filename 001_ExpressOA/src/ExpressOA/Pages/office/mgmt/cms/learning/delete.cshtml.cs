@@ -12,7 +12,7 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
         public long intPostId { get; set; } = 0;
         [BindProperty(Name = "pager", SupportsGet = true)]
         public long intPage { get; set; } = 0;
-        public void OnGet()
+        public void OnPost()
         {
             try
             {

@@ -17,10 +17,10 @@ namespace ZalvaDex.Pages.office.mgmt.cms.party
     private long postId;
     private long pageNo;
 
-    public void OnGet()
+    public void OnPost()
     {
       postId = intPostId;
-      if (postId <= 0)
+      if (postId <= 0 || !OA.Fun.isUserPrivMgmt(OA.MyOfficeDefine.OFFICE_CMS, OA.MyOfficeDefine.PRIV_DELETE))
       {
         return;
       }
