@@ -119,6 +119,7 @@ namespace ExpressOA.Pages.office.meeting
 								objRecord.Content = objRecord.Content.Replace(Systemconstant.VirtualUploads + "/attachment_repair/file/" + objRecord.Id, Systemconstant.VirtualUploads2 + "/attachment_meeting/file");
 								listRecord.Add(objRecord);
                             }
+                            dtlReader.Close();
 
 							strAttachMaxSize = SystemConfig.AttachMaxSize.ToString();
 							intMaxFileSize = SystemConfig.AttachMaxCount * SystemConfig.AttachMaxSize;
@@ -131,6 +132,12 @@ namespace ExpressOA.Pages.office.meeting
 		public void OnPost()
 		{
             isPosted = true;
+
+            if (string.IsNullOrEmpty(MyAuth.GetSignature("meeting", "view_record")))
+            {
+                strMessage = _stringLocalizer["Get2.Error1"];
+                return;
+            }
 
             if (ModelState.IsValid)
             {

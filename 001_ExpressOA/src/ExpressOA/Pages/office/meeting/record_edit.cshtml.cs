@@ -107,6 +107,12 @@ namespace ExpressOA.Pages.office.meeting
         {
             isPosted = true;
 
+            if (string.IsNullOrEmpty(MyAuth.GetSignature("meeting", "edit_record")))
+            {
+                strMessage = _stringLocalizer["Get2.Error1"];
+                return;
+            }
+
             if (ModelState.IsValid)
             {
                 if (intMeetingId != null && intMeetingId > 0)
