@@ -128,7 +128,7 @@ namespace ExpressOA.Pages.office.mgmt.meeting.mgmt
             string strWhere = "Id = " + roomId;
             string strField = "RoomName";
             using var db = new Db();
-            DataTable dtb = db.GetData(strWhere, DatabaseHelper.DecodeString("2DAAAHUAcABkAGEAdABlAGQALABDAHIAZQBhAHQAbwByADIAAQo="), strField);
+            DataTable dtb = db.GetData(strWhere, DatabaseHelper.DecodeString("2DAAAHUAcABkAGEAdABlAGQALABDAHIAZQBhAHQAbwByADIAAQo="), strField, "VelteRel_MeetingRoom");
             if (dtb != null && dtb.Rows.Count > 0)
             {
                 roomName = dtb.Rows[0][0].ToString();
