@@ -204,6 +204,7 @@ public class OfficeTeamReportTests
         Assert.Contains("charter.txt", page);
         Assert.Contains("60%", page);
         Assert.Contains("leftNavi", page);
+        Assert.Contains("if (\"1\" == 1)", page);
         string guid = (string)Scalar($"SELECT file_id FROM attach WHERE tbl_id = {teamId}");
         Assert.Equal("team charter", await (await member.GetAsync("/office/attach/download?guid=" + guid)).Content.ReadAsStringAsync());
 

@@ -123,7 +123,7 @@ namespace ExpressOA.Pages.office.team
 该团队详细信息
 </p>`;
         var isIn = false;
-        if (""0"" == 1) {
+        if (""" + (RequestPermission.isInWorkflowGroup(teamId, HttpContext) ? 1 : 0) + @""" == 1) {
             isIn = true;
             document.getElementById(""leftNavi"").innerHTML += `
 <p><a href=""#"" onclick=""linkUrl('/Work/Team/Update?id=id')"">进度</a>如何通知该团队创建者与参与者 </p>
