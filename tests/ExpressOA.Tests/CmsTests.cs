@@ -136,6 +136,13 @@ public class CmsTests
         Assert.Equal(2L, Comments(id));
         await Post(admin, deleteReply, new());
         Assert.Equal(1L, Comments(id));
+
+        // An unpublished post is the creator's alone, whatever user cookie the browser sends.
+        string draft = NewTitle();
+        await Post(admin, $"/office/mgmt/cms/post/new?type_id={typeGid}", PostForm(draft, published: false));
+        HttpRequestMessage forged = new HttpRequestMessage(HttpMethod.Get, $"/office/mgmt/cms/post/read?type_id={typeGid}&id={PostId(draft)}");
+        forged.Headers.Add("Cookie", "CurrentUserGid=1");
+        Assert.DoesNotContain("Body of " + draft, await AppFixture.Text(await reader.SendAsync(forged)));
     }
 
     [Fact]
@@ -236,6 +243,11 @@ public class CmsTests
         Assert.Contains(title, await Post(reader, "/office/cms/party/query", new() { ["strPostTitle"] = title, ["strBeginTime"] = "", ["strEndTime"] = "" }));
         await Post(reader, $"/office/cms/party/read?id={id}", new() { ["strContent"] = "Seen" });
         Assert.Equal(1L, Comments(id));
+
+        await Send(reader, $"/office/mgmt/cms/party/delete?id={id}", new());
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_cms_post WHERE post_id = {id}"));
+        await Send(admin, $"/office/mgmt/cms/party/delete?id={id}", new());
+        Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_cms_post WHERE post_id = {id}"));
     }
 
     [Fact]
@@ -266,6 +278,7 @@ public class CmsTests
         Assert.Equal(0, Scalar($"SELECT post_type FROM org_cms_post WHERE post_id = {id}"));
 
         Assert.Contains(title, await Get(admin, "/office/mgmt/cms/learning/index"));
+        Assert.DoesNotContain(title, await Get(admin, "/office/mgmt/cms/learning/index?pager=2"));
         Assert.Contains(title, await Post(admin, "/office/mgmt/cms/learning/query", new() { ["strPostTitle"] = title, ["strBeginTime"] = "", ["strEndTime"] = "" }));
         Assert.Contains(title, await Get(admin, $"/office/mgmt/cms/learning/edit?id={id}"));
         Dictionary<string, string> form = PostForm(title + ", edited", published: false);
@@ -287,9 +300,11 @@ public class CmsTests
         await Get(admin, $"/office/mgmt/cms/learning/read?handler=DeleteReply&id={id}&comment_id={commentId}");
         Assert.Equal(1L, Comments(id));
 
-        HttpResponseMessage refused = await reader.GetAsync($"/office/mgmt/cms/learning/delete?id={id}");
+        HttpResponseMessage refused = await Send(reader, $"/office/mgmt/cms/learning/delete?id={id}", new());
         Assert.StartsWith("/errors", refused.Headers.Location.OriginalString);
-        HttpResponseMessage deleted = await admin.GetAsync($"/office/mgmt/cms/learning/delete?id={id}&pager=1");
+        await Get(admin, $"/office/mgmt/cms/learning/delete?id={id}&pager=1");
+        Assert.Equal(1L, Scalar($"SELECT count(*) FROM org_cms_post WHERE post_id = {id}"));
+        HttpResponseMessage deleted = await Send(admin, $"/office/mgmt/cms/learning/delete?id={id}&pager=1", new());
         Assert.Equal("/office/mgmt/cms/learning/index?pager=1", deleted.Headers.Location.OriginalString);
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_cms_post WHERE post_id = {id}"));
         Assert.Equal(0L, Files(id));
@@ -677,7 +692,9 @@ public class CmsTests
         Assert.Contains("First reply", read);
         Assert.Contains("Reader's note", read);
 
-        Assert.Contains("MSG_DEL_NOTES_SUCCESS", await Get(admin, $"/office/mgmt/cms/events/read?handler=DeleteReply&id={id}&strReply={first}"));
+        await Get(admin, $"/office/mgmt/cms/events/read?handler=DeleteReply&id={id}&strReply={first}");
+        Assert.Equal(3L, Comments(id));
+        Assert.Contains("MSG_DEL_NOTES_SUCCESS", await Post(admin, $"/office/mgmt/cms/events/read?id={id}&strReply={first}&handler=DeleteReply", new()));
         Assert.Equal(0L, Scalar($"SELECT count(*) FROM org_cms_comment WHERE comment_id = {first}"));
         Assert.Equal(2L, Comments(id));
     }
@@ -691,18 +708,18 @@ public class CmsTests
         long kept = (long)Scalar($"SELECT comment_id FROM org_cms_comment WHERE post_id = {id}");
 
         Assert.Contains("MSG_BLANK_REPLY", await Post(admin, $"/office/mgmt/cms/events/read?id={id}", new() { ["strContent"] = " " }));
-        Assert.Contains("MSG_NO_DATA", await Get(admin, $"/office/mgmt/cms/events/read?handler=DeleteReply&id={id}&strReply=0"));
+        Assert.Contains("MSG_NO_DATA", await Post(admin, $"/office/mgmt/cms/events/read?id={id}&strReply=0&handler=DeleteReply", new()));
         Assert.Contains("MSG_NO_DATA", await Get(admin, "/office/mgmt/cms/events/read?id=0"));
 
         (HttpClient reader, _, _) = await Reader("10.52.5.2");
         Assert.Contains("MSG_QUERY_PERMISSION", await Get(reader, $"/office/mgmt/cms/events/read?id={id}"));
         Assert.Contains("MSG_NO_PERMISSION", await Post(reader, $"/office/mgmt/cms/events/read?id={id}", new() { ["strContent"] = "Mine" }));
-        Assert.Contains("MSG_DEL_NOTES_PERMISSION", await Get(reader, $"/office/mgmt/cms/events/read?handler=DeleteReply&id={id}&strReply={kept}"));
+        Assert.Contains("MSG_DEL_NOTES_PERMISSION", await Post(reader, $"/office/mgmt/cms/events/read?id={id}&strReply={kept}&handler=DeleteReply", new()));
 
         app.Sql("UPDATE org_sys_para SET para_value = '0' WHERE para_name = 'CMS_ALLOW_REPLY_DELETE'");
         try
         {
-            Assert.Contains("MSG_DEL_NOTES_BLOCKED", await Get(admin, $"/office/mgmt/cms/events/read?handler=DeleteReply&id={id}&strReply={kept}"));
+            Assert.Contains("MSG_DEL_NOTES_BLOCKED", await Post(admin, $"/office/mgmt/cms/events/read?id={id}&strReply={kept}&handler=DeleteReply", new()));
         }
         finally
         {

@@ -1027,14 +1027,15 @@ CREATE FUNCTION sp_insert_cms_comment_reply(post_id text, commentby text, commen
     INSERT INTO org_cms_comment (post_id, comment_content, user_id) VALUES (post_id::bigint, COALESCE(NULLIF(commentcontentrichtxt, ''), commentcontent), commentby)
     RETURNING comment_id
 $$;
--- Learning posts for the administration list: the newest pagesize in the time range, with the total.
-CREATE FUNCTION sp_get_all_cms_post(starttime text, endtime text, companyid text, pagesize text)
+-- Learning posts for the administration list: page pageindex (from 1) of pagesize in the time range, with the total.
+CREATE FUNCTION sp_get_all_cms_post(starttime text, endtime text, companyid text, pagesize text, pageindex text DEFAULT NULL)
     RETURNS TABLE (id bigint, title varchar, posttime timestamp, username varchar, deptname varchar, ispublished text, viewedcount integer, total_count bigint)
     LANGUAGE sql STABLE AS $$
     SELECT post_id, post_title, post_time, user_name, dept_name, CASE WHEN is_published = 1 THEN 'Y' ELSE 'N' END, view_count, count(*) OVER ()
     FROM org_cms_post
     WHERE post_type = 0 AND delete_flag = 0 AND post_time >= COALESCE(starttime::timestamp, '-infinity') AND post_time <= COALESCE(endtime::timestamp, 'infinity')
     ORDER BY post_time DESC, post_id DESC LIMIT COALESCE(NULLIF(pagesize, '')::integer, 15)
+    OFFSET (GREATEST(COALESCE(NULLIF(pageindex, '')::integer, 1), 1) - 1) * COALESCE(NULLIF(pagesize, '')::integer, 15)
 $$;
 CREATE FUNCTION sp_get_cms_post_edit(id text, dept_id text, user_id text, comp_id text, comp_deptid text, departmentid text, userid text, companyid text)
     RETURNS TABLE (cmsposttitle varchar, cmspostcontentrichtxt text, templateto text, templatetoname text, ispublishshow text, isallowcomment text,

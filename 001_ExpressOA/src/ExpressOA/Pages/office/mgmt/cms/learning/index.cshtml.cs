@@ -34,14 +34,14 @@ namespace ExpressOA.Pages.office.mgmt.cms.learning
             {
                 string strCompanyId = ExpressOAUserInfo.CompanyId;
 
-                SqlParameter[] sqlParameters = new SqlParameter[4];
-                string[] spParams = "startTime,endTime,CompanyId,PageSize".Split(",");
+                SqlParameter[] sqlParameters = new SqlParameter[5];
+                string[] spParams = "startTime,endTime,CompanyId,PageSize,PageIndex".Split(",");
                 DateTime beginTime = Convert.ToDateTime("1900-01-01");
                 DateTime endTime = Convert.ToDateTime("2900-12-12");
                 PageSize = AppConstant.pageSize;
-                string strValues = beginTime + "," + endTime + "," + strCompanyId + "," + PageSize;
+                string strValues = beginTime + "," + endTime + "," + strCompanyId + "," + PageSize + "," + CurrentPage;
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < 5; i++)
                     sqlParameters[i] = new SqlParameter(spParams[i], strValues.Split(",")[i]);
                 TotalItems = CommonClass.ExecuteStoreProcedure_Count("Sp_Get_All_Cms_Post", sqlParameters);
                 dtbCmsPost = CommonClass.ExecuteStoreProcedureToDataTable("Sp_Get_All_Cms_Post", sqlParameters);
