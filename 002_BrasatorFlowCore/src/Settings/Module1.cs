@@ -683,7 +683,7 @@ namespace Brasator.FlowCore
         /// <returns></returns>
         public static string FilterXssScript(string str)
         {
-            return str;
+            return str == null ? null : new Ganss.Xss.HtmlSanitizer().Sanitize(str);
         }
 
         /// <summary>
