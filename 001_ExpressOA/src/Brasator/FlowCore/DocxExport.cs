@@ -144,8 +144,6 @@ namespace Brasator.FlowCore
         //以表单作成docx
         public void CreateSingleFormDocx(long runId, string userId, int formId, string tempPath, string tempFileName)
         {
-            // The string passed on is a URL, not HTML markup, so the .docx gets this address as
-            // its HTML chunk content.
             string html = string.Join(Controllers.FlowConvertToHtmlController.DocxPageBreak, Controllers.FlowConvertToHtmlController.Html(runId, 0, formId).Select(form => form.Value)); // 即 /api/rd/flow/ConvertToHtml/{runId}/0/{userId}/{formId}?isApi=1 的内容
             //写入本地
             string fileNameAndPath = Path.Combine(tempPath, tempFileName);
@@ -156,9 +154,7 @@ namespace Brasator.FlowCore
         public void ConvertToDocx(int formId, string tempPath, string tempFileName)
         {
 
-            // This is a relative file path, not file contents; the replace below therefore never
-            // matches.
-            string html = "" + @"\WFDesigner\html\" + formId + ".html";
+            string html = File.ReadAllText(Path.Combine("WFDesigner", "html", formId + ".html"));
             //根据Html生成docx
             string fileNameAndPath = Path.Combine(tempPath, tempFileName);
             //写到word文件中时，不用現實BPMN的按鈕
