@@ -106,7 +106,8 @@ namespace ExpressOA.Pages.office.team
         public string GetAction(long teamId)
         {
             string strResult = "";
-            if (RequestPermission.isInWorkflowGroup(teamId, HttpContext))
+            bool isMember = RequestPermission.isInWorkflowGroup(teamId, HttpContext);
+            if (isMember)
             {
                 strResult = @"<script>
     window.onload = function() {
@@ -123,7 +124,7 @@ namespace ExpressOA.Pages.office.team
 该团队详细信息
 </p>`;
         var isIn = false;
-        if (""" + (RequestPermission.isInWorkflowGroup(teamId, HttpContext) ? 1 : 0) + @""" == 1) {
+        if (""" + (isMember ? 1 : 0) + @""" == 1) {
             isIn = true;
             document.getElementById(""leftNavi"").innerHTML += `
 <p><a href=""#"" onclick=""linkUrl('/Work/Team/Update?id=id')"">进度</a>如何通知该团队创建者与参与者 </p>
