@@ -212,7 +212,9 @@ public class AdminDeptMenuLogTests
         Assert.Contains("<p id=\"total\">2</p>", found);
         Assert.Equal(2, Regex.Matches(found, $"<td>{user}</td>").Count);
 
-        string byIp = await AppFixture.Text(await Post(admin, "/system/log/query", "/system/log/query", new() { ["strIp"] = "10.11.4.1" }));
+        string byIp = await AppFixture.Text(await Post(admin, "/system/log/query", "/system/log/query", new() { ["strLogType"] = "101", ["strIp"] = "10.11.4.1" }));
         Assert.Equal(2, Regex.Matches(byIp, $"<td>{user}</td>").Count);
+        HttpResponseMessage both = await Post(admin, "/system/log/query", "/system/log/query", new() { ["strLogType"] = "101", ["ToId"] = user, ["strIp"] = "10.11.4.2" });
+        Assert.Contains("<p id=\"total\">0</p>", await AppFixture.Text(both));
     }
 }

@@ -203,54 +203,48 @@ namespace ExpressOA.Pages.system.log
 
         public void OnPost()
         {
-            string strsql, sql = DatabaseHelper.SqlAdminLogDetails;
+            string strsql, sql = DatabaseHelper.SqlAdminLogDetails, strwhere = " WHERE ";
             string strorderbysql = " ORDER BY id DESC LIMIT @limit OFFSET @offset";
-            DbParameter[] parameters;
+            List<DbParameter> parameters = new List<DbParameter>(MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
+                    , new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 }));
             if (this.Request.Form["strLogType"] != "101")
             {
                 isPost = true;
-                strsql = sql + (Request.Form["strLogType"] == "" ? " WHERE logtype != @log_type1 AND logtype != @log_type2 AND logtype != @log_type3 "
-                            : " WHERE logtype = @logtype") + strorderbysql;
-                parameters = MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "log_type1", DbType = EbDbTypes.String, Value = "1" }
+                sql += strwhere + (Request.Form["strLogType"] == "" ? "logtype != @log_type1 AND logtype != @log_type2 AND logtype != @log_type3 "
+                            : "logtype = @logtype");
+                strwhere = " AND ";
+                parameters.AddRange(MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "log_type1", DbType = EbDbTypes.String, Value = "1" }
                     , new DbParameter { ParameterName = "log_type2", DbType = EbDbTypes.String, Value = "2" }
                     , new DbParameter { ParameterName = "log_type3", DbType = EbDbTypes.String, Value = "3" }
-                    , new DbParameter { ParameterName = "logtype", DbType = EbDbTypes.String, Value = this.strLogType }
-                    , new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
-                    , new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 });
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters));
-                dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters).Tables[0];
+                    , new DbParameter { ParameterName = "logtype", DbType = EbDbTypes.String, Value = this.strLogType }));
             }
             if (!string.IsNullOrEmpty(this.ToId))
             {
                 isPost = true;
                 string toId = this.ToId.Replace("-", string.Empty);
-                strsql = sql + " WHERE site_id=@siteid" + strorderbysql;
-                parameters = MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "siteid", DbType = EbDbTypes.String, Value = toId.ToUpper() }
-                    ,new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
-                    ,new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 });
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters));
-                dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters).Tables[0];
+                sql += strwhere + "site_id=@siteid";
+                strwhere = " AND ";
+                parameters.AddRange(MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "siteid", DbType = EbDbTypes.String, Value = toId.ToUpper() }));
             }
             if (!string.IsNullOrEmpty(this.strBeginTime))
             {
                 isPost = true;
-                strsql = sql + " WHERE (date_created BETWEEN @begintime AND @endtime)" + strorderbysql;
-                parameters = MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "begintime", DbType = EbDbTypes.Date, Value = strBeginTime }
-                    ,new DbParameter { ParameterName = "endtime", DbType = EbDbTypes.Date, Value = strEndTime }
-                    ,new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
-                    ,new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 });
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters));
-                dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters).Tables[0];
+                sql += strwhere + "(date_created BETWEEN @begintime AND @endtime)";
+                strwhere = " AND ";
+                parameters.AddRange(MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "begintime", DbType = EbDbTypes.Date, Value = strBeginTime }
+                    ,new DbParameter { ParameterName = "endtime", DbType = EbDbTypes.Date, Value = strEndTime }));
             }
             if (!string.IsNullOrEmpty(this.strIp))
             {
                 isPost = true;
-                strsql = sql + " WHERE (ip like '%' || @ip || '%')" + strorderbysql;
-                parameters = MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "ip", DbType = EbDbTypes.String, Value = Request.Form["strIp"].ToString() }
-                    ,new DbParameter { ParameterName = "limit", DbType = EbDbTypes.Int32, Value = 100 }
-                    ,new DbParameter { ParameterName = "offset", DbType = EbDbTypes.Int32, Value = 0 });
-                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters));
-                dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters).Tables[0];
+                sql += strwhere + "(ip like '%' || @ip || '%')";
+                parameters.AddRange(MysqlDatabaseHelper.MakeDbParam(new DbParameter { ParameterName = "ip", DbType = EbDbTypes.String, Value = Request.Form["strIp"].ToString() }));
+            }
+            if (isPost)
+            {
+                strsql = sql + strorderbysql;
+                TotalItems = Convert.ToInt64(MySqlHelper.ExecuteScalar(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters.ToArray()));
+                dtbLog = MySqlHelper.ExecuteDataSet(DatabaseHelper.adminDBConStr, CommandType.Text, strsql, parameters.ToArray()).Tables[0];
             }
             this.listLogType = new List<SelectListItem>
             {
