@@ -97,8 +97,7 @@ namespace ExpressOA.Pages.flow.type
 
         public string GetFlowName(int flowId)
         {
-            // The flow id is passed in as the first parameter and the page's intFlowId as PRCS_ID.
-            return Funs.DB.ExecuteScalar(@"SELECT FLOW_NAME FROM FLOW_PROCESS_ITEM WHERE FLOW_ID=@0 AND PRCS_ID=@1", flowId, intFlowId).ToString();
+            return Funs.DB.ExecuteScalar(@"SELECT FLOW_NAME FROM FLOW_PROCESS_ITEM WHERE FLOW_ID=@0", flowId).ToString();
         }
 
         public string GetPrcsUserPrcsDept(string strPrcsUser, string strPrcsDept)
